@@ -1,0 +1,9 @@
+namespace com.dalrilia.openkernel.search
+{
+public interface ISearchAnalysis
+{
+   string GetAnalysisString();
+
+   void Free();
+}             
+}

@@ -1,0 +1,7 @@
+namespace com.dalrilia.openkernel.search
+{
+public interface ISearchBooleanQuery : ISearchQuery
+{
+   void AddClause(ISearchQuery q);
+}             
+}

@@ -1,0 +1,13 @@
+namespace com.dalrilia.usagetracker.openusage
+{
+
+	public class PortletViewEvent : UTEvent
+	{
+		public PortletViewEvent()
+		{
+			// utDeserialize maps EVENT_PORTLETVIEW back to this class.
+			setEventType(UTEvent.EVENT_PORTLETVIEW);
+		}
+	}
+
+}

@@ -1,0 +1,89 @@
+using com.dalrilia.openfoundation.util;
+using com.dalrilia.openlog;
+using com.dalrilia.server.impl.core;
+using com.dalrilia.server.impl.community;
+using com.dalrilia.openfoundation.perf;
+using com.dalrilia.openschemacontracts.constants;
+using com.dalrilia.openkernel;
+using com.dalrilia.openkernel.log;
+using com.dalrilia.openkernel.impl.db;
+using com.dalrilia.openkernel.db;
+
+namespace com.dalrilia.server.impl.portlet
+{
+    /// <summary>
+    /// Manager for gadget bundle objects: it creates instances, copies link rows on clone, and
+    /// declares the table schema.
+    /// </summary>
+    public class PTGadgetBundleManager : PTBaseObjectManager
+    {
+        private static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.PortletProvider, typeof(PTGadgetBundleManager));
+        private static readonly OMGadgetBundleSchema OMSCHEMA = new OMGadgetBundleSchema();
+
+        public PTGadgetBundleManager(InternalSession internalSession)
+            : base(internalSession)
+        {
+            this.SetCreationRight(OPENPTOBJECTIDL.RIGHT_CREATE_OBJECT);
+        }
+
+        protected override PTBaseObject InstantiateManagedInstance(IXPPropertyBag bag, PTServerContext serverContext,
+                InternalSession session)
+        {
+            return new PTGadgetBundle((IInternalManagedObjectServerContext)serverContext, (InternalSession)session);
+        }
+
+        protected override void OnCreateObject(int nObjID, PTBaseObject spSC)
+        {
+        }
+
+        /// <summary>
+        /// After a clone is stored, this runs CLONE_GADGET_BUNDLE with the new ID, the current time
+        /// and the source ID. The parameter order must match that query.
+        /// </summary>
+        protected override void OnCloneAfterStore(int nObjectID, int nNewObjID, PTBaseObject spObj)
+        {
+            XPDateTime now = new XPDateTime();
+
+            // Set created
+            IOKDBCommand cmd = GetInternalSession().CreateCommand(CommPkgSQL.GetQuery("CLONE_GADGET_BUNDLE"));
+            cmd.SetInt(0, nNewObjID);
+            cmd.SetDate(1, now);
+            cmd.SetInt(2, nObjectID);
+            cmd.Execute();
+        }
+
+        // Overridden
+        public override OMSchema GetSchemaInfo()
+        {
+            return OMSCHEMA;
+        }
+
+        // Schema
+        private class OMGadgetBundleSchema : OMSchema
+        {
+            /// <summary>
+            /// Maps schema property IDs to gadget bundle table columns. The UUID column is sized by
+            /// STRING_UUID_LENGHT.
+            /// </summary>
+            public OMGadgetBundleSchema()
+            {
+                // class
+                OMCLASS_BEGIN(OMSchemaConstants.OMCLASS.OM_CLASS_GADGETBUNDLE, CommPkgT.PTGADGETBUNDLES_TABLE, 
+                    CommPkgT.PTGADGETBUNDLES_TABLE_VIEW, CommPkgT.PTOBJECTSECURITY_TABLE);
+
+                OM_SCHEMAPROP_LONG(PTSchemaConstants.OM_SCHEMAPROP_OWNERID, CommPkgT.PTGADGETBUNDLES_OWNERID);
+                OM_SCHEMAPROP_STRING(PTSchemaConstants.OM_SCHEMAPROP_NAME, CommPkgT.PTGADGETBUNDLES_NAME);
+                OM_SCHEMAPROP_STRING(PTSchemaConstants.OM_SCHEMAPROP_DESCRIPTION, CommPkgT.PTGADGETBUNDLES_DESCRIPTION);
+                OM_SCHEMAPROP_DATE(PTSchemaConstants.OM_SCHEMAPROP_CREATED, CommPkgT.PTGADGETBUNDLES_CREATED);
+                OM_SCHEMAPROP_DATE(PTSchemaConstants.OM_SCHEMAPROP_LASTMODIFIED, CommPkgT.PTGADGETBUNDLES_LASTMODIFIED);
+                OM_SCHEMAPROP_LONG(PTSchemaConstants.OM_SCHEMAPROP_LASTMODIFIEDBY, CommPkgT.PTGADGETBUNDLES_LASTMODIFIEDBY);
+                OM_SCHEMAPROP_LONG(PTSchemaConstants.OM_SCHEMAPROP_FOLDERID, CommPkgT.PTGADGETBUNDLES_FOLDERID);
+                OM_SCHEMAPROP_LONG(PTSchemaConstants.OM_SCHEMAPROP_ISLOCALIZED, CommPkgT.PTGADGETBUNDLES_ISLOCALIZED);
+                OM_SCHEMAPROP_STRING(PTSchemaConstants.OM_SCHEMAPROP_LANG, CommPkgT.PTGADGETBUNDLES_LANG);
+                OM_SCHEMAPROP_STRING(PTSchemaConstants.OM_SCHEMAPROP_UUID, CommPkgT.PTGADGETBUNDLES_UUID, UUIDUtil.STRING_UUID_LENGHT);
+
+                OMCLASS_END();
+            }
+        }
+    }
+}
