@@ -8,6 +8,32 @@ namespace com.dalrilia.openkernel.impl.search
 	/// </summary>
 	public class PRFClusterFailoverConFactory : ISearchPooledConnectionFactory
 	{
-		unsafe private IRFConnectionFactory * _peer;
+		private IRFConnectionFactory _peer;
+
+		public PRFClusterFailoverConFactory()
+		{
+			_peer = new IRFConnectionFactory();
+		}
+
+		/// <summary>Connects to the first server added that answers; when none does, raises OpenSearchConnectException.</summary>
+		public virtual ISearchConnection GetConnection()
+		{
+			return new PRFConnection(PRFProxy.Call(() => _peer.GetConnection()));
+		}
+
+		public virtual void SetSoTimeout(int timeout)
+		{
+			_peer.SetSoTimeout(timeout);
+		}
+
+		public virtual void AddServer(System.String hostname, int port)
+		{
+			_peer.AddServer(hostname, port);
+		}
+
+		public virtual void RemoveServer(System.String hostname, int port)
+		{
+			_peer.RemoveServer(hostname, port);
+		}
 	}
 }

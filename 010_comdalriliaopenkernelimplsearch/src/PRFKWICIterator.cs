@@ -1,20 +1,19 @@
 namespace com.dalrilia.openkernel.impl.search
 {
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	/// <summary>
-	/// Walks a native keyword-in-context list; it owns the list and deletes it in Free.
+	/// Walks a keyword-in-context list; it owns the list and deletes it in Free.
 	/// </summary>
-	public class PRFKWICIterator : PRFProxy, System.Collections.IEnumerator
+	public class PRFKWICIterator : PRFProxy, System.Collections.IEnumerator, com.dalrilia.openfoundation.util.IXPEnumerator
 	{
 		private int _iCurrent;
 		private PRFKWIC _current;
 		
 		/// <summary>
-		/// Native list this iterator owns; null once Free has run, which makes a second Free do
+		/// List this iterator owns; null once Free has run, which makes a second Free do
 		/// nothing.
 		/// </summary>
-		unsafe private std.NativeKwicList * _peer;
-		unsafe public PRFKWICIterator(std.NativeKwicList* kwicList)
+		private com.dalrilia.openkernel.IRFKWICList _peer;
+		public PRFKWICIterator(com.dalrilia.openkernel.IRFKWICList kwicList)
 		{
 			_peer = kwicList;
 			Reset();
@@ -24,32 +23,40 @@ namespace com.dalrilia.openkernel.impl.search
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		override public void  Free()
 		{
-			unsafe
+			// Clears the cached current item first so nothing still points into the list after it is
+			// released.
+			Reset();
+			
+			com.dalrilia.openkernel.IRFKWICList peer = _peer;
+			if (peer != null)
 			{
-				// Clears the cached current item first so nothing still points into the native
-				// list after it is deleted.
-				Reset();
-				
-				std.NativeKwicList* peer = _peer;
-				if (peer != null)
-				{
-					//  Free all resources associated with this 
-					int* fields = (int*)peer;
-					int os = fields[1];
-					if (os != 0)
-					{
-						Module1.delete((void *)os);
-					}
-					fields[1] = 0;
-					fields[2] = 0;
-					fields[3] = 0;
-					
-					Module1.delete((void *)peer);
-					// Nulling the peer stops a later Free from deleting the same native list
-					// twice.
-					_peer = null;
-				}
+				//  Free all resources associated with this 
+				peer.Clear();
+				// Nulling the peer stops a later Free from releasing the same list twice.
+				_peer = null;
 			}
+		}
+		
+		public virtual bool MoveNext()
+		{
+			if (_peer == null || _iCurrent + 1 >= _peer.Count)
+			{
+				_current = null;
+				return false;
+			}
+			_iCurrent++;
+			_current = new PRFKWIC(_peer[_iCurrent]);
+			return true;
+		}
+		
+		public virtual object GetCurrent()
+		{
+			return _current;
+		}
+		
+		public virtual object Current
+		{
+			get { return _current; }
 		}
 		
 		public virtual void  Reset()

@@ -10,10 +10,10 @@ namespace com.dalrilia.openkernel.impl.search
 		/// <summary>
 		/// Native KWIC set this proxy wraps.
 		/// </summary>
-		unsafe protected IRFKWICSet* _peer;
+		protected IRFKWICSet _peer;
 		protected IXPCollection _children;
 		
-		unsafe public PRFKWICSet(IRFKWICSet* peer)
+		public PRFKWICSet(IRFKWICSet peer)
 		{
 			_peer = peer;
 			_children = new XPArrayList();

@@ -4,7 +4,6 @@ using com.dalrilia.openfoundation.util;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFMappingDoc = com.dalrilia.openkernel.IRFMappingDoc;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	public partial class PRFMappingDoc : PRFDoc, ISearchMappingDoc, ISearchAliasDoc, ISearchRelatedDoc, ISearchBestBetDoc, ISearchParameterDoc
 	{

@@ -4,7 +4,6 @@ namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFDoc = com.dalrilia.openkernel.IRFDoc;
 	using IRFDocSet = com.dalrilia.openkernel.IRFDocSet;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	public partial class PRFMappingDocSet : PRFDocSet, ISearchMappingDocSet
 	{

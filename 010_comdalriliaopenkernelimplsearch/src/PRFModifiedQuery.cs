@@ -3,7 +3,6 @@ using com.dalrilia.openkernel.search;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFModifiedQuery = com.dalrilia.openkernel.IRFModifiedQuery;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Wraps a child query with a spelling, normalization or thesaurus change.
@@ -11,6 +10,11 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFModifiedQuery : PRFBaseQuery, ISearchQuery
 	{
 		private ISearchQuery _child;
+
+		public PRFModifiedQuery(ISearchQuery q, ModifiedQueryType type) : base(new IRFModifiedQuery(Call(() => Peer(q)), (uint)type))
+		{
+			_child = q;
+		}
 		
 		/* (non-Javadoc)
 		* @see com.dalrilia.openkernel.search.PRFObject#free()

@@ -2,7 +2,6 @@ using com.dalrilia.openkernel.search;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFNotQuery = com.dalrilia.openkernel.IRFNotQuery;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Negates one child query; the child is kept so it stays reachable while this query lives.
@@ -10,6 +9,11 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFNotQuery : PRFBaseQuery, ISearchQuery
 	{
 		private ISearchQuery _child;
+
+		public PRFNotQuery(ISearchQuery q) : base(new IRFNotQuery(Call(() => Peer(q))))
+		{
+			_child = q;
+		}
 		
 		/* (non-Javadoc)
 		* @see com.dalrilia.openkernel.search.PRFObject#free()

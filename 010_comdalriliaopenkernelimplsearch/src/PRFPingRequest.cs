@@ -2,7 +2,6 @@ using com.dalrilia.openkernel.search;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFPingRequest = com.dalrilia.openkernel.IRFPingRequest;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Ping request bound to a connection and a native peer.
@@ -10,6 +9,22 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFPingRequest : PRFProxy, ISearchPingRequest
 	{
 		private PRFConnection _con;
-		unsafe private IRFPingRequest * _peer;
+		private IRFPingRequest _peer;
+
+		public PRFPingRequest(ISearchConnection con)
+		{
+			_con = con as PRFConnection;
+			_peer = Call(() => new IRFPingRequest(PRFConnection.Peer(con)));
+		}
+
+		override public void Free()
+		{
+		}
+
+		/// <summary>Returns when the server answers; raises the connection or IO failure otherwise.</summary>
+		public virtual void Execute()
+		{
+			Call(() => _peer.Execute());
+		}
 	}
 }

@@ -2,7 +2,6 @@ using com.dalrilia.openkernel.search;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFPurgeRequest = com.dalrilia.openkernel.IRFPurgeRequest;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Purge request bound to a connection and a native peer.
@@ -10,6 +9,22 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFPurgeRequest : PRFProxy, ISearchPurgeRequest
 	{
 		private PRFConnection _con;
-		unsafe private IRFPurgeRequest * _peer;
+		private IRFPurgeRequest _peer;
+
+		public PRFPurgeRequest(ISearchConnection con)
+		{
+			_con = con as PRFConnection;
+			_peer = Call(() => new IRFPurgeRequest(PRFConnection.Peer(con)));
+		}
+
+		override public void Free()
+		{
+		}
+
+		/// <summary>Clears every document and mapping of the index; it cannot be undone.</summary>
+		public virtual ISearchPurgeResponse Execute()
+		{
+			return new PRFPurgeResponse(Call(() => _peer.Execute()));
+		}
 	}
 }

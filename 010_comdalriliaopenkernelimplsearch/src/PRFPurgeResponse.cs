@@ -9,11 +9,18 @@ namespace com.dalrilia.openkernel.impl.search
 	/// </summary>
 	public class PRFPurgeResponse : PRFProxy, ISearchPurgeResponse
 	{
-		unsafe private IRFPurgeResponse * _peer;
+		private IRFPurgeResponse _peer;
 		
-		unsafe public PRFPurgeResponse(IRFPurgeResponse* peer)
+		public PRFPurgeResponse(IRFPurgeResponse peer)
 		{
 			_peer = peer;
 		}
+
+		override public void Free()
+		{
+		}
+
+		public virtual bool WasSuccessful() { return _peer.WasSuccessful(); }
+		public virtual System.String ErrorMessage() { return _peer.ErrorMessage(); }
 	}
 }

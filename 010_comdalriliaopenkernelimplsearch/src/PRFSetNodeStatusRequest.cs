@@ -2,7 +2,6 @@ using com.dalrilia.openkernel.search;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFSetNodeStatusRequest = com.dalrilia.openkernel.IRFSetNodeStatusRequest;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Sets a node's state and durability over a connection.
@@ -10,6 +9,21 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFSetNodeStatusRequest : PRFProxy, ISearchSetNodeStatusRequest
 	{
 		private PRFConnection _con;
-		unsafe private IRFSetNodeStatusRequest * _peer;
+		private IRFSetNodeStatusRequest _peer;
+
+		public PRFSetNodeStatusRequest(ISearchConnection con, System.String state, System.String durability)
+		{
+			_con = con as PRFConnection;
+			_peer = Call(() => new IRFSetNodeStatusRequest(PRFConnection.Peer(con), state, durability));
+		}
+
+		override public void Free()
+		{
+		}
+
+		public virtual ISearchSetNodeStatusResponse Execute()
+		{
+			return new PRFSetNodeStatusResponse(Call(() => _peer.Execute()));
+		}
 	}
 }

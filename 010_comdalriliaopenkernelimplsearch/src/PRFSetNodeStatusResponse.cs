@@ -8,11 +8,19 @@ namespace com.dalrilia.openkernel.impl.search
 	/// </summary>
 	public class PRFSetNodeStatusResponse : PRFProxy, ISearchSetNodeStatusResponse
 	{
-		unsafe private IRFSetNodeStatusResponse * _peer;
+		private IRFSetNodeStatusResponse _peer;
 		
-		unsafe public PRFSetNodeStatusResponse(IRFSetNodeStatusResponse* peer)
+		public PRFSetNodeStatusResponse(IRFSetNodeStatusResponse peer)
 		{
 			_peer = peer;
 		}
+
+		override public void Free()
+		{
+		}
+
+		public virtual bool WasSuccessful() { return _peer.WasSuccessful(); }
+		public virtual System.String ErrorMessage() { return _peer.ErrorMessage(); }
+		public virtual System.String State() { return _peer.State(); }
 	}
 }

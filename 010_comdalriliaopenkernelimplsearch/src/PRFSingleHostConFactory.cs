@@ -8,6 +8,22 @@ namespace com.dalrilia.openkernel.impl.search
 	/// </summary>
 	public class PRFSingleHostConFactory : ISearchConnectionFactory
 	{
-		unsafe private IRFConnectionFactory * _peer;
+		private IRFConnectionFactory _peer;
+
+		public PRFSingleHostConFactory(System.String host, int port)
+		{
+			_peer = new IRFConnectionFactory(host, port);
+		}
+
+		/// <summary>Opens a connection to the host; a host that does not answer raises OpenSearchConnectException.</summary>
+		public virtual ISearchConnection GetConnection()
+		{
+			return new PRFConnection(PRFProxy.Call(() => _peer.GetConnection()));
+		}
+
+		public virtual void SetSoTimeout(int timeout)
+		{
+			_peer.SetSoTimeout(timeout);
+		}
 	}
 }

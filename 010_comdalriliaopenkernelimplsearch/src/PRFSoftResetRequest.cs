@@ -2,7 +2,6 @@ using com.dalrilia.openkernel.search;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFSoftResetRequest = com.dalrilia.openkernel.IRFSoftResetRequest;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Soft reset request bound to a connection and a native peer.
@@ -10,6 +9,21 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFSoftResetRequest : PRFProxy, ISearchSoftResetRequest
 	{
 		private PRFConnection _con;
-		unsafe private IRFSoftResetRequest * _peer;
+		private IRFSoftResetRequest _peer;
+
+		public PRFSoftResetRequest(ISearchConnection con)
+		{
+			_con = con as PRFConnection;
+			_peer = Call(() => new IRFSoftResetRequest(PRFConnection.Peer(con)));
+		}
+
+		override public void Free()
+		{
+		}
+
+		public virtual ISearchSoftResetResponse Execute()
+		{
+			return new PRFSoftResetResponse(Call(() => _peer.Execute()));
+		}
 	}
 }

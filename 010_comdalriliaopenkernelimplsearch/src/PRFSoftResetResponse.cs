@@ -8,11 +8,18 @@ namespace com.dalrilia.openkernel.impl.search
 	/// </summary>
 	public class PRFSoftResetResponse : PRFProxy, ISearchSoftResetResponse
 	{
-		unsafe private IRFSoftResetResponse * _peer;
+		private IRFSoftResetResponse _peer;
 		
-		unsafe public PRFSoftResetResponse(IRFSoftResetResponse* peer)
+		public PRFSoftResetResponse(IRFSoftResetResponse peer)
 		{
 			_peer = peer;
 		}
+
+		override public void Free()
+		{
+		}
+
+		public virtual bool WasSuccessful() { return _peer.WasSuccessful(); }
+		public virtual System.String ErrorMessage() { return _peer.ErrorMessage(); }
 	}
 }

@@ -9,9 +9,9 @@ namespace com.dalrilia.openkernel.impl.search
 	/// </summary>
 	public class PRFSpellingCorrection : PRFProxy, ISearchSpellingCorrection
 	{
-		unsafe private IRFSpellingCorrection * _peer;
+		private IRFSpellingCorrection _peer;
 		
-		unsafe public PRFSpellingCorrection(IRFSpellingCorrection* peerptr)
+		public PRFSpellingCorrection(IRFSpellingCorrection peerptr)
 		{
 			_peer = peerptr;
 		}
@@ -22,6 +22,21 @@ namespace com.dalrilia.openkernel.impl.search
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		override public void  Free()
 		{
+		}
+		
+		public virtual System.String GetOriginalToken()
+		{
+			return _peer.Original;
+		}
+		
+		public virtual System.String[] GetCorrectedTokens()
+		{
+			return _peer.Corrected;
+		}
+		
+		public virtual int[] GetCorrectionFrequencies()
+		{
+			return _peer.Frequencies;
 		}
 	}
 }

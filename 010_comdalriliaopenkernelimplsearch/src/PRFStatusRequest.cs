@@ -1,9 +1,7 @@
 using com.dalrilia.openkernel.search;
-using com.dalrilia.openkernel.utils;
 namespace com.dalrilia.openkernel.impl.search
 {
 	using IRFStatusRequest = com.dalrilia.openkernel.IRFStatusRequest;
-	using SearchException = com.dalrilia.openkernel.search.SearchException;
 	
 	/// <summary>
 	/// Status request bound to a connection and a native peer.
@@ -11,6 +9,21 @@ namespace com.dalrilia.openkernel.impl.search
 	public class PRFStatusRequest : PRFProxy, ISearchStatusRequest
 	{
 		private PRFConnection _con;
-		unsafe private IRFStatusRequest * _peer;
+		private IRFStatusRequest _peer;
+
+		public PRFStatusRequest(ISearchConnection con)
+		{
+			_con = con as PRFConnection;
+			_peer = Call(() => new IRFStatusRequest(PRFConnection.Peer(con)));
+		}
+
+		override public void Free()
+		{
+		}
+
+		public virtual ISearchStatusResponse Execute()
+		{
+			return new PRFStatusResponse(Call(() => _peer.Execute()));
+		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using com.dalrilia.openkernel.search;
+using com.dalrilia.openkernel;
 namespace com.dalrilia.openkernel.impl.search
 {
 	
@@ -608,11 +609,64 @@ namespace com.dalrilia.openkernel.impl.search
 			  return new PRFPropertyExtractor();
 		  }
 
+      /// <summary>
+      /// Size limit in bytes of the text read from a file for an external field; 0 means no limit.
+      /// </summary>
+      public virtual int GetMaxExternalFieldBytes()
+      {
+         return IRFGlobals.MaxExternalFieldBytes;
+      }
+
+      public virtual void SetMaxExternalFieldBytes(int maxNumBytes)
+      {
+         IRFGlobals.MaxExternalFieldBytes = maxNumBytes;
+      }
+
+      /// <summary>
+      /// Seconds an index response waits for its transaction to become searchable when it is given no time.
+      /// </summary>
+      public virtual int GetSearchableTimeout()
+      {
+         return IRFGlobals.SearchableTimeout;
+      }
+
+      public virtual void SetSearchableTimeout(int timeoutSeconds)
+      {
+         IRFGlobals.SearchableTimeout = timeoutSeconds;
+      }
+
       // singleton implementation
       private static SearchService SEARCH_SERVICE_INSTANCE = null;
 
       private SearchService()
       {
+      }
+
+      /// <summary>
+      /// Sets up the search client once per process: the languages directory, the document-to-text command and
+      /// the log the client writes to. Later calls keep the one service.
+      /// </summary>
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+      public static void Init(String languagesDirectory, String docToTextCommand, bool initLanguages, String logName, bool logRestrictedToLocalHost)
+      {
+         IRFGlobals.Init(languagesDirectory, docToTextCommand, logName, logRestrictedToLocalHost);
+         if (SEARCH_SERVICE_INSTANCE == null)
+            SEARCH_SERVICE_INSTANCE = new SearchService();
+      }
+
+      /// <summary>
+      /// The service set up by Init; null before Init and after ShutDown.
+      /// </summary>
+      public static ISearchService GetInstance()
+      {
+         return SEARCH_SERVICE_INSTANCE;
+      }
+
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+      public static void ShutDown()
+      {
+         IRFGlobals.ShutDown();
+         SEARCH_SERVICE_INSTANCE = null;
       }
 	}
 }

@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-using com.dalrilia.openkernel.cs;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.util.platform;
 
 
 
@@ -51,8 +49,8 @@ namespace opensslchannel
 		private uint m_dwSSPIFlags;
 		private Boolean m_bClosePossible;
 
-		private unsafe SSL_BUF* m_pExtraData;
-		private unsafe SSL_DATA* m_pData;
+		private SSL_BUF m_pExtraData;
+		private SSL_DATA m_pData;
 
 		//   Logging functions specific to the SSL DLL.
 		private IOKLogger m_pLogger;

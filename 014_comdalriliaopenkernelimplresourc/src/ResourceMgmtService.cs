@@ -495,9 +495,9 @@ namespace com.dalrilia.openkernel.impl.resource
 		{
 			try
 			{
-				// DEFAULT_TEMP_FILE_EXPIRATION_PERIOD is 86400000 ms (24 hours), but it is used
-				// here as the absolute expiry value in the name.
-				return CreateTempFile(DEFAULT_TEMP_FILE_EXPIRATION_PERIOD);
+				// DEFAULT_TEMP_FILE_EXPIRATION_PERIOD is 86400000 ms (24 hours) from now; the name
+				// takes the absolute expiry time.
+				return CreateTempFile(XPSystem.GetCurrentTimeMilliSec() + DEFAULT_TEMP_FILE_EXPIRATION_PERIOD);
 			}
 			catch (System.Exception e)
 			{

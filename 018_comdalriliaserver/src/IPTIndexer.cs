@@ -1,9 +1,7 @@
 using System.Security;
 
-using u = com.dalrilia.util;
 using xp = com.dalrilia.openfoundation.util;
 using openfoundation = com.dalrilia.openfoundation.util;
-using com.dalrilia.interop;
 namespace com.dalrilia.server
 {
 	/// <summary>

@@ -1,7 +1,6 @@
 using oo = com.dalrilia.openfoundation;
 using xp = com.dalrilia.openfoundation.util;
 using openfoundation = com.dalrilia.openfoundation.util;
-using com.dalrilia.interop;
 namespace com.dalrilia.server
 {
 	/// <summary>

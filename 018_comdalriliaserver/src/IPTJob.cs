@@ -1,6 +1,5 @@
 using xp = com.dalrilia.openfoundation.util;
 using oo = com.dalrilia.openfoundation;
-using com.dalrilia.interop;
 namespace com.dalrilia.server
 {
 	public interface IPTJob : IPTObject, IPTLocalizable, IPTUnknown, IPTServerContext, IPTStorable

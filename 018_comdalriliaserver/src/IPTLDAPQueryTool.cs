@@ -1,6 +1,3 @@
-using u = com.dalrilia.util;
-using org.apache.log4j;
-using com.dalrilia.interop;
 namespace com.dalrilia.server
 {
 	public interface IPTLDAPQueryTool

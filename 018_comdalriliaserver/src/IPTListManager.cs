@@ -1,4 +1,3 @@
-using com.dalrilia.interop;
 namespace com.dalrilia.server
 {
 	public interface IPTListManager

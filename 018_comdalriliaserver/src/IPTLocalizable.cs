@@ -1,8 +1,4 @@
-using javax.naming;
 using xp = com.dalrilia.openfoundation.util;
-using com.dalrilia.interop;
-using com.dalrilia.remote.classLoading;
-using org.apache.xalan.processor;
 namespace com.dalrilia.server
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using com.dalrilia.interop;
 using com.dalrilia.openfoundation.util;
 
 using xp = com.dalrilia.openfoundation.util;

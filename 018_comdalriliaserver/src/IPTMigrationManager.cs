@@ -1,7 +1,5 @@
 using xp = com.dalrilia.openfoundation.util;
 using openfoundation = com.dalrilia.openfoundation.util;
-using com.dalrilia.remote.classLoading;
-using com.dalrilia.interop;
 
 namespace com.dalrilia.server {
 	/// <summary>
@@ -135,6 +133,6 @@ namespace com.dalrilia.server {
         
         void CancelImport();
         
-        openfoundation.XPHashtable GetMWSRemoteData();
+        com.dalrilia.openfoundation.util.XPHashtable GetMWSRemoteData();
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using com.dalrilia.interop;
 
 using openfoundation = com.dalrilia.openfoundation.util;
 
@@ -50,7 +49,7 @@ namespace com.dalrilia.server {
         /// </summary>
         void AddPersonalSetting(string strPersonalSetting, int nValue);
         void AddPersonalSetting(string strPersonalSetting, string strValue);
-        void AddPersonalSetting(string strPersonalSetting, openfoundation.XPDateTime dtValue);
+        void AddPersonalSetting(string strPersonalSetting, com.dalrilia.openfoundation.util.XPDateTime dtValue);
         void AddPersonalSetting(string strPersonalSetting, double dValue);
         void AddPersonalSetting(string strPersonalSetting, Object objValue);
         void RemovePersonalSetting(string strPersonalSetting);
@@ -59,7 +58,7 @@ namespace com.dalrilia.server {
         object[][] LookupCommunitySettings(Object arrSettings);
         void AddCommunitySetting(string strCommunitySetting, int nValue);
         void AddCommunitySetting(string strCommunitySetting, string strValue);
-        void AddCommunitySetting(string strCommunitySetting, openfoundation.XPDateTime dtValue);
+        void AddCommunitySetting(string strCommunitySetting, com.dalrilia.openfoundation.util.XPDateTime dtValue);
         void AddCommunitySetting(string strCommunitySetting, double dValue);
         void AddCommunitySetting(string strCommunitySetting, Object objValue);
         void RemoveCommunitySetting(string strCommunitySetting);

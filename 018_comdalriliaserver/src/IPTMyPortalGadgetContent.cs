@@ -1,5 +1,4 @@
 using System;
-using com.dalrilia.interop;
 
 namespace com.dalrilia.server {
     /// <summary>

@@ -1,4 +1,3 @@
-using com.dalrilia.interop;
 using System;
 using com.dalrilia.openfoundation.util;
 

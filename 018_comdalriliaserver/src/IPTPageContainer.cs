@@ -1,4 +1,3 @@
-using com.dalrilia.interop;
 
 using openfoundation = com.dalrilia.openfoundation.util;
 

@@ -1,9 +1,7 @@
-using com.dalrilia.interop;
 using com.dalrilia.openfoundation.util;
 
 using xp = com.dalrilia.openfoundation.util;
 
-using com.dalrilia.remote.classLoading;
 
 
 namespace com.dalrilia.server {

@@ -1,5 +1,3 @@
-using com.dalrilia.interop;
-using com.dalrilia.util;
 using com.dalrilia.openfoundation.util;
 
 using xp = com.dalrilia.openfoundation.util;

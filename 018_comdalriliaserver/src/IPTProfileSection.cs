@@ -1,5 +1,4 @@
 using System;
-using com.dalrilia.interop;
 using xp = com.dalrilia.openfoundation.util;
 
 namespace com.dalrilia.server {

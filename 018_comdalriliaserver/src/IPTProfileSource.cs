@@ -1,4 +1,3 @@
-using com.dalrilia.interop;
 
 using openfoundation = com.dalrilia.openfoundation.util;
 
@@ -9,8 +8,8 @@ namespace com.dalrilia.server {
     public interface IPTProfileSource : IPTObject{
         string GetProviderCLSID();
         void SetProviderCLSID(string Value);
-        openfoundation.IXPPropertyBag GetProviderInfo();
-        void SetProviderInfo(openfoundation.IXPPropertyBag Value);
+        com.dalrilia.openfoundation.util.IXPPropertyBag GetProviderInfo();
+        void SetProviderInfo(com.dalrilia.openfoundation.util.IXPPropertyBag Value);
         /// <summary>
         /// Provider info can be set from a property bag or a string, but is read back only as a
         /// bag.

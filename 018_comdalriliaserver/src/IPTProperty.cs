@@ -1,8 +1,6 @@
-using com.dalrilia.interop;
 using com.dalrilia.openfoundation.util;
 
 using xp = com.dalrilia.openfoundation.util;
-using com.dalrilia.remote.classLoading;
 
 
 namespace com.dalrilia.server {

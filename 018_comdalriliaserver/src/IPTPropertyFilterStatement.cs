@@ -1,4 +1,3 @@
-using com.dalrilia.interop;
 
 using openfoundation = com.dalrilia.openfoundation.util;
 
@@ -16,14 +15,14 @@ namespace com.dalrilia.server {
         /// </summary>
         void SetValue(int Value);
         void SetValue(string Value);
-        void SetValue(openfoundation.XPDateTime Value);
+        void SetValue(com.dalrilia.openfoundation.util.XPDateTime Value);
         void SetValue(float Value);
         void SetValue(double Value);
         void SetValue(object Value);
 
         int GetValueAsInt();
         string GetValueAsString();
-        openfoundation.XPDateTime GetValueAsXPDateTime();
+        com.dalrilia.openfoundation.util.XPDateTime GetValueAsXPDateTime();
         float GetValueAsFloat();
         double GetValueAsDouble();
         object GetValueAsObject();

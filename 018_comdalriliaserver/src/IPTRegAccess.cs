@@ -1,5 +1,4 @@
 using xp = com.dalrilia.openfoundation.util;
-using com.dalrilia.interop;
 
 
 namespace com.dalrilia.server {

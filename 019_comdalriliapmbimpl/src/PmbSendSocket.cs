@@ -18,9 +18,9 @@ namespace com.dalrilia.pmb.impl
 
 		public PmbSendSocket()
 		{
-			// Loopback is switched off on the send side so that this host's own sends do not come
-			// back to it.
-			_socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastLoopback, 0);    // don't allow datagrams to loop in here!
+			// Loopback stays on: on Linux the option acts on the sending socket, and off it would
+			// keep every other process on this host from receiving the send.
+			_socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastLoopback, 1);
 			_socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastInterface, (int)System.Net.IPAddress.Any.Address);
 		}
 
@@ -31,7 +31,7 @@ namespace com.dalrilia.pmb.impl
 		/// </param>
 		public PmbSendSocket(int port)
 		{
-			_socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastLoopback, 0);    // don't allow datagrams to loop in here!
+			_socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastLoopback, 1);
 			
 			_socket.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.MulticastInterface, (int)System.Net.IPAddress.Any.Address);
 			

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 
 using  com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.util.Collections;
 using com.dalrilia.openfoundation.log;
 
 

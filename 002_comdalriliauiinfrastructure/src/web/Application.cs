@@ -5,7 +5,6 @@ using System.Timers;
 using com.dalrilia.uiinfrastructure.web;
 using com.dalrilia.uiinfrastructure.util;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.util.Collections;
 using com.dalrilia.openfoundation.log;
 
 namespace com.dalrilia.uiinfrastructure.web

@@ -4,7 +4,6 @@ using System.Timers;
 
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.log;
-using com.dalrilia.openfoundation.util.Collections;
 
 namespace com.dalrilia.uiinfrastructure.web
 {

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Collections;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.log;
-using com.dalrilia.openfoundation.util.Collections;
 using System.Timers;
 using System.Runtime.InteropServices;
 

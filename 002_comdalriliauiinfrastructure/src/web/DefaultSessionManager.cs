@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.util.Collections;
 using com.dalrilia.openfoundation.log;
 
 namespace com.dalrilia.uiinfrastructure.web

@@ -89,7 +89,7 @@ namespace com.dalrilia.uiinfrastructure.web {
                 this.outStream = this.createOutputStream();
                 // The effect is a UTF-8 writer over outStream. The two inner writers exist only to
                 // supply the base stream and the encoding.
-                writer = new StreamWriter(new StreamWriter(outStream, Encoding.GetEncoding("UTF-8")).BaseStream, new StreamWriter(outStream, Encoding.GetEncoding("UTF-8")).Encoding);
+                writer = new StreamWriter(new StreamWriter(outStream, new UTF8Encoding(false)).BaseStream, new StreamWriter(outStream, new UTF8Encoding(false)).Encoding);
                 this.streamType = PRINTWRITER;
                 return this.writer;
             }
@@ -247,6 +247,14 @@ namespace com.dalrilia.uiinfrastructure.web {
         }
         
         public virtual void ClearUnderlyingObject() {
+            // The end of the response: the writer's characters and the stream's buffered or
+            // compressed bytes (with the gzip/deflate trailer) go out before the stream is dropped.
+            if ((this.writer != null)) {
+                this.writer.Flush();
+            }
+            if ((this.outStream != null)) {
+                this.outStream.Close();
+            }
             this.xpResponse.ClearUnderlyingObject();
             this.outStream = null;
             this.writer = null;

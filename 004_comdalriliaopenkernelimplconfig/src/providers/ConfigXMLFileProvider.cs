@@ -695,7 +695,7 @@ namespace com.dalrilia.openkernel.impl.config.providers
                 if (! xpaNewClientTable.ContainsKey(sClientName)) 
                 {
                     // create a new element as we didn't find it
-                    XPElement eClientNode = eClients.GetOwnerDocument().CreateElement(PROV.E_CLIENT);
+                    XPElement eClientNode = eClients.GetOwnerDocument().CreateElementNS(PROV.NS_CONFIG, PROV.E_CLIENT);
                     eClientNode.SetAttribute(PROV.A_NAME, sClientName);
                     eClients.AppendChild(eClientNode);
                 }
@@ -812,23 +812,23 @@ namespace com.dalrilia.openkernel.impl.config.providers
             String tempString;
             switch (setting.getDataType())
             {
-                case IOKSetting.BOOLEAN:
+                case OKConfigDataTypes.TYPE_BOOLEAN:
                     eValue.SetAttribute(PROV.A_TYPE_XSI, PROV.VALUE_TYPE_BOOLEAN);
                     tempString = XPConvert.ToString(setting.getBooleanValue());
                     break;
-                case IOKSetting.INTEGER:
+                case OKConfigDataTypes.TYPE_INTEGER:
                     eValue.SetAttribute(PROV.A_TYPE_XSI, PROV.VALUE_TYPE_INTEGER);
                     tempString = XPConvert.ToString(setting.getIntValue());
                     break;
-                case IOKSetting.FLOAT:
+                case OKConfigDataTypes.TYPE_FLOAT:
                     eValue.SetAttribute(PROV.A_TYPE_XSI, PROV.VALUE_TYPE_FLOAT);
                     tempString = XPConvert.ToString(setting.getFloatValue());
                     break;
-                case IOKSetting.STRING:
+                case OKConfigDataTypes.TYPE_STRING:
                     eValue.SetAttribute(PROV.A_TYPE_XSI, PROV.VALUE_TYPE_STRING);
                     tempString = setting.getStringValue();
                     break;
-                case IOKSetting.DATE:
+                case OKConfigDataTypes.TYPE_DATE:
                     eValue.SetAttribute(PROV.A_TYPE_XSI, PROV.VALUE_TYPE_DATE);
                     // A date is written with DateTime.ToString(). Load parses dates with the short
                     // date/time format, so both sides rely on the current culture agreeing.

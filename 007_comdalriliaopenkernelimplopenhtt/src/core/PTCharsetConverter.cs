@@ -1,7 +1,6 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.impl.util;
-using com.dalrilia.openkernel.impl.openhttp.impl;
 
 namespace com.dalrilia.openkernel.impl.openhttp.core
 {

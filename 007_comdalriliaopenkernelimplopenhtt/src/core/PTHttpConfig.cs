@@ -1,5 +1,4 @@
 using System;
-using PTConfig = com.dalrilia.openfoundation.config.PTConfig;
 using XPSystem = com.dalrilia.openfoundation.util.XPSystem;
 namespace com.dalrilia.openkernel.impl.openhttp.core
 {

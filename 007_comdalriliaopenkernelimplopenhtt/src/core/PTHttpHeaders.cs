@@ -731,6 +731,15 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
             return ptSingleHeader.Value();
         }
 
+        /// <summary>
+        /// The stored header of that name, with the flag that says whether redirects keep it;
+        /// null when there is none.
+        /// </summary>
+        internal virtual PTHttpSingleHeader GetSingleHeader(string strName)
+        {
+            return (PTHttpSingleHeader)m_htHeaders.GetElement(XPStringUtility.ToLowerCase(XPStringUtility.Trim(strName)));
+        }
+
         public virtual string GetHeaderAttribute(string strName, string strAttributeName)
         {
             string strTarget = XPStringUtility.ToLowerCase(XPStringUtility.Trim(strName));

@@ -6,10 +6,7 @@ using com.dalrilia.openkernel.impl.openhttp;
 using com.dalrilia.openkernel.impl.openhttp.core;
 using com.dalrilia.openkernel.impl.openhttp.core.network;
 using com.dalrilia.openkernel.impl.openhttp.util;
-using com.dalrilia.openkernel.impl.openhttp.plugins;
-using com.dalrilia.openkernel.impl.openhttp.loadbalancer;
 using com.dalrilia.openkernel.impl.openhttp.interfaces;
-using com.dalrilia.openkernel.impl.openhttp.cache;
 using com.dalrilia.openkernel.http;
 
 namespace com.dalrilia.openkernel.impl.openhttp.core

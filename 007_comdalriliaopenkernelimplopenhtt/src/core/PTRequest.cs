@@ -817,6 +817,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
         public virtual PTRequest CreateConnectRequestForProxy()
         {
             PTRequest connect = CreateLinkedRequest(GetRequestURL());
+            connect.GetRequestHeaders().RemoveHeader("Host");
             connect.GetRequestHeaders().SetRawHeader(GetRequestHeaders().TOString());
             // Cookies and body are removed so the proxy sees none of the tunnelled request's
             // content.

@@ -1,6 +1,5 @@
 using com.dalrilia.openkernel.http;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.net;
 using com.dalrilia.openkernel.exceptions;
 using System;
 using System.Threading;

@@ -1,5 +1,4 @@
 using com.dalrilia.openkernel.config;
-using com.dalrilia.openkernel.beanutils;
 using com.dalrilia.openfoundation.util;
 using System.Runtime.InteropServices;
 

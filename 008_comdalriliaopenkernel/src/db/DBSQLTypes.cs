@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using com.dalrilia.openkernel.beanutils;
 using com.dalrilia.openkernel.db;
 
 using com.dalrilia.openfoundation;

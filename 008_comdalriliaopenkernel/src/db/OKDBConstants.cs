@@ -8,18 +8,18 @@ namespace com.dalrilia.openkernel.db
 	{
 		public static readonly int BINARY = 1;
 		public static readonly int CHAR = 2;
-		public static readonly int DATE = 3;
+		public const int DATE = 3;
 		public static readonly int DECIMAL = 4;
-		public static readonly int DOUBLE = 5;
-		public static readonly int FLOAT = 6;
-		public static readonly int INTEGER = 7;
+		public const int DOUBLE = 5;
+		public const int FLOAT = 6;
+		public const int INTEGER = 7;
 		public static readonly int NULL = 8;
 		public static readonly int NUMERIC = 9;
 		public static readonly int BLOB = 10;
 		public static readonly int CLOB = 11;
 		public static readonly int OTHER = 15;
-		public static readonly int TIMESTAMP = 13;
-		public static readonly int VARCHAR = 14;
+		public const int TIMESTAMP = 13;
+		public const int VARCHAR = 14;
 		public static readonly int VARGRAPHIC = 15;
 		public static readonly int READ_COMMITTED = 1;
 		public static readonly int READ_UNCOMMITTED = 2;
@@ -32,7 +32,7 @@ namespace com.dalrilia.openkernel.db
 		public const System.String EXT_DISABLE = "F";
 		public const int MAX_ROWS_TO_SKIP = 100000;
 		public const int MAX_ROWS_TO_RETURN = 1000000;
-		public const int NCLOB = - 2;
+		public const int NCLOB = 12;
 		public const System.String SQL_ESCAPE_SEQ = "~";
 		public const System.String SQL_ESCAPE_SEQ_SPECIFIER = " {ESCAPE N'~'}";
 		/// <summary> The database types that are used for the dbtype config parameter.

@@ -133,6 +133,7 @@ namespace com.dalrilia.server.impl.core
             ms_CounterService = OKCounterFactory.getInstance(ms_ConfigContext);
 
             IOKLogService logService = OKLogFactory.getInstance(ms_ConfigContext);
+            OpenLogService.initialize(ms_ConfigContext);
             // The search component must exist in the configuration. Its settings are read
             // directly, with no null check.
             IOKComponent retMan = context.getComponentByType("http://www.dalrilia.com/config/component/types/search");

@@ -65,8 +65,8 @@ namespace com.dalrilia.openkernel.impl.db {
 		}
 
 		public virtual void SetNull(int index, int sqlType) {
-			// Code -2 is taken to mean NCLOB here, and that column type cannot be bound to null.
-			if(sqlType == -2) {
+			// NCLOB columns cannot be bound to null.
+			if(sqlType == OKDBConstants.NCLOB) {
 				throw new OKDBException("setNull not supported on NCLOB column types");
 			}
 			

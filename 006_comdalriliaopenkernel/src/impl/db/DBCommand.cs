@@ -237,7 +237,7 @@ namespace com.dalrilia.openkernel.impl.db {
 						Object val = curCol.GetValue();
 						dbMgr.ConvertParamValue(parameter, curCol.GetColType(), val);
 					
-						paramvals[j] = val;
+						paramvals[j] = parameter.Value;
 					}
 
 					if(dbMgr.IsOracle()) {

@@ -5,8 +5,6 @@ using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.monitoring;
-using com.dalrilia.openkernel.monitoring.impl;
 
 using com.dalrilia.openfoundation.util;
 

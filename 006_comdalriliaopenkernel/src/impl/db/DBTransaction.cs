@@ -6,6 +6,7 @@ using DDTek.SQLServer;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.log;
+using com.dalrilia.openkernel.util;
 using com.dalrilia.openfoundation.util;
 
 namespace com.dalrilia.openkernel.impl.db

@@ -3,7 +3,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.impl.openhttp.core;
 using com.dalrilia.openkernel.impl.openhttp.interfaces;
-using com.dalrilia.openkernel.impl.openhttp.loadbalancer;
 
 namespace com.dalrilia.openkernel.impl.openhttp.core.network
 {

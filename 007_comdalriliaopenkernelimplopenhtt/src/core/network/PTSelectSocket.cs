@@ -82,7 +82,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 						_selector.RemoveSocket(_socket);
 						// Clearing the cache info makes a later RemoveRequest return early instead
 						// of touching the closed socket.
-						_request.SetAttachment(ATTACHMENT_SELECTOR_CACHE_INFO, null);
+						_request.SetAttachment(PTMainSelector.ATTACHMENT_CACHE_INFO, null);
 
 						closeSocket();
 						_request.OnClose();
@@ -189,7 +189,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 
 			PTSelectorCacheInfo ci = new PTSelectorCacheInfo(GetParentService(), this);
 
-			request.SetAttachment(ATTACHMENT_SELECTOR_CACHE_INFO, ci);
+			request.SetAttachment(PTMainSelector.ATTACHMENT_CACHE_INFO, ci);
 
 			try
 			{
@@ -226,7 +226,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 						_selector.RemoveSocket(_socket);
 						closeSocket();
 
-						_request.SetAttachment(ATTACHMENT_SELECTOR_CACHE_INFO, null);
+						_request.SetAttachment(PTMainSelector.ATTACHMENT_CACHE_INFO, null);
 
 						throw new PTCachedConnectionClosedException();
 					}
@@ -268,7 +268,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 		{
 			Logger.Debug("Removing request {0}.", request.GetHashCode());
 
-			PTSelectorCacheInfo ci = (PTSelectorCacheInfo) request.GetAttachment(ATTACHMENT_SELECTOR_CACHE_INFO);
+			PTSelectorCacheInfo ci = (PTSelectorCacheInfo) request.GetAttachment(PTMainSelector.ATTACHMENT_CACHE_INFO);
 
 			// No cache info means the socket was already closed by an error or end-of-stream path,
 			// so there is nothing left to remove.
@@ -284,7 +284,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 			{
 				// Remove the cached info
 				Logger.Debug("closing socket.");
-				request.SetAttachment(ATTACHMENT_SELECTOR_CACHE_INFO, null);
+				request.SetAttachment(PTMainSelector.ATTACHMENT_CACHE_INFO, null);
 				closeSocket();
 			}
 
@@ -358,7 +358,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 				Logger.Debug("Socket exception " + se.Message + ". Error code: " + se.ErrorCode);
 			}
 			_selector.RemoveSocket(_socket);
-			_request.SetAttachment(ATTACHMENT_SELECTOR_CACHE_INFO, null);
+			_request.SetAttachment(PTMainSelector.ATTACHMENT_CACHE_INFO, null);
 			
 			closeSocket();
 			_request.OnError(new XPException(e));

@@ -268,14 +268,16 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 							ProcessReads(checkReads);
 						}
 
-						if (checkWrites != null && checkWrites.Count > 0)
-						{
-							ProcessWrites(checkWrites);
-						}
-
+						// Errors go before writes: where a failed connect also shows as writable
+						// (Linux), it must be reported as a failure, not as connected.
 						if (checkErrors != null && checkErrors.Count > 0)
 						{
 							ProcessErrors(checkErrors);
+						}
+
+						if (checkWrites != null && checkWrites.Count > 0)
+						{
+							ProcessWrites(checkWrites);
 						}
 					}
 					else

@@ -37,5 +37,19 @@ public static string GetPasswordForConfig(System.String sPlaintextPassword)
 				throw new OKConfigException("Password encryption exception: " + e.Message);
 			}
 		}
+
+		/// <summary>The plaintext of a password encrypted by GetPasswordForConfig.</summary>
+		public static string GetPasswordFromConfig(System.String sEncryptedPassword)
+		{
+			try
+			{
+				XPAESCrypto crypto = new XPAESCrypto(XPCryptoType.AES_128);
+				return crypto.Decrypt(sEncryptedPassword, AES_128_KEY);
+			}
+			catch (System.Exception e)
+			{
+				throw new OKConfigException("Password decryption exception: " + e.Message);
+			}
+		}
 	}
 }

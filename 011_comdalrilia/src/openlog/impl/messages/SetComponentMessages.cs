@@ -232,7 +232,7 @@ namespace com.dalrilia.openlog.impl.messages
                 bool isDebugEnabled = LogLogger.isDebugEnabled();
                 if (isDebugEnabled)
                 {
-                    LogLogger.logMessage(OKLogLevels.WARNING, "WARNING: Received unexpected SetComponent message format. objectName=" + componentName); 
+                    LogLogger.logMessage(LogLogger.VERBOSITY_LEVEL_NORMAL, "WARNING: Received unexpected SetComponent message format. objectName=" + componentName); 
                 }
 				return;
 			}

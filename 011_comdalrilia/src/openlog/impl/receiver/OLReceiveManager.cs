@@ -34,14 +34,14 @@ namespace com.dalrilia.openlog.impl.receiver
 							}
 							else
 							{
-								LogLogger.logMessage(OKLogLevels.WARNING, "Flag broadcast thread is paused.");
+								LogLogger.logMessage(LogLogger.VERBOSITY_LEVEL_NORMAL, "Flag broadcast thread is paused.");
 							}
 						}
 						finally { System.Threading.Monitor.Exit((System.Object) (m_flagBroadcastThread)); }
 					}
 					catch (System.Exception exc)
 					{
-						LogLogger.printStackTrace(OKLogLevels.ERROR, exc);
+						LogLogger.printStackTrace(LogLogger.VERBOSITY_LEVEL_NORMAL, exc);
 					}
 				}
 			}
@@ -111,7 +111,7 @@ namespace com.dalrilia.openlog.impl.receiver
 				}
 				catch (System.Exception exc1)
 				{
-					LogLogger.printStackTrace(OKLogLevels.ERROR, exc1);
+					LogLogger.printStackTrace(LogLogger.VERBOSITY_LEVEL_NORMAL, exc1);
 				}
 			}
 			return app;
@@ -159,7 +159,7 @@ namespace com.dalrilia.openlog.impl.receiver
 			}
 			catch (OpenLogException exc1)
 			{
-				LogLogger.printStackTrace(OKLogLevels.WARNING, exc1);
+				LogLogger.printStackTrace(LogLogger.VERBOSITY_LEVEL_NORMAL, exc1);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace com.dalrilia.openlog.impl.receiver
 			}
 			catch (OpenLogException exc)
 			{
-				LogLogger.printStackTrace(OKLogLevels.WARNING, exc);
+				LogLogger.printStackTrace(LogLogger.VERBOSITY_LEVEL_NORMAL, exc);
 			}
 		}
 
@@ -310,7 +310,7 @@ namespace com.dalrilia.openlog.impl.receiver
 							}
 							catch (System.Exception exc1)
 							{
-								LogLogger.printStackTrace(OKLogLevels.ERROR, exc1);
+								LogLogger.printStackTrace(LogLogger.VERBOSITY_LEVEL_NORMAL, exc1);
 							}
 						}
 					}
@@ -357,7 +357,7 @@ namespace com.dalrilia.openlog.impl.receiver
 			}
 			catch (System.Exception exc1)
 			{
-				LogLogger.printStackTrace(OKLogLevels.ERROR, exc1);
+				LogLogger.printStackTrace(LogLogger.VERBOSITY_LEVEL_NORMAL, exc1);
 			}
 		}
 

@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.openkernel.pmb;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.core;
 using com.dalrilia.openlog.impl.sender;
 using com.dalrilia.openlog.impl.messages;
 using com.dalrilia.openlog.impl.util;

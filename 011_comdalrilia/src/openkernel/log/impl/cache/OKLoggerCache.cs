@@ -1,5 +1,4 @@
 using System;
-using OpenLogLogger=com.dalrilia.openlog.OpenLogLogger;
 using com.dalrilia.openlog.impl.util.cache;
 using com.dalrilia.openkernel.log.synchronous;
 using com.dalrilia.openlog.impl;

@@ -1,0 +1,11 @@
+using com.dalrilia.openkernel.log;
+
+namespace com.dalrilia.openlog
+{
+	/// <summary>
+	/// The logger OpenLogService hands out (implemented by OpenLoggerImpl).
+	/// </summary>
+	public interface OpenLogger : IOKLogger
+	{
+	}
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using com.dalrilia.openfoundation.util;
+using com.dalrilia.openkernel.config;
+using com.dalrilia.openkernel.exceptions;
+using com.dalrilia.openkernel.factory;
+using Xunit;
+using static Dalrilia.Tests.ConfigFolder;
+
+namespace Dalrilia.Tests
+{
+	[Collection("kernel statics")]
+	public class ConfigTests
+	{
+		const string SEARCH = TYPES + "search";
+
+		static string SearchFile()
+		{
+			return Doc(Component("search1", "search",
+				Setting("search:languages-directory", "string", "/opt/lang") +
+				Setting("search:searchable-timeout", "integer", "30") +
+				Setting("search:enabled", "boolean", "true") +
+				Setting("search:ratio", "float", "0.5"), "portal"));
+		}
+
+		[Fact]
+		public void LoadReadChangeSaveAndLoadAgain()
+		{
+			string root = Write(
+				"configuration.xml", Doc("<context name=\"portal\"/>\n" + Logging("ConfigTestApp", "portal")),
+				"sub/search.xml", SearchFile());
+
+			// As the server and ConfigVerify start it.
+			IOKContext ctx = OKConfigFactory.createInstance(root, "portal");
+			IOKComponent search = ctx.getComponentByType(SEARCH);
+			Assert.Equal("/opt/lang", search.getSetting("search:languages-directory").getStringValue());
+			Assert.Equal(30, search.getSettingValue("search:searchable-timeout", 0));
+			Assert.True(search.getSettingValue("search:enabled", false));
+			Assert.Equal(0.5f, search.getSetting("search:ratio").getFloatValue());
+			Assert.Equal(7, search.getSettingValue("search:missing", 7));
+			Assert.Throws<OKConfigIllegalAccessException>(() => search.getSetting("search:enabled").getIntValue());
+			Assert.Throws<OKConfigItemNotFoundException>(() => ctx.getComponentByType(TYPES + "opendb"));
+
+			search.getSetting("search:searchable-timeout").setValue(45);
+			search.deleteSetting("search:ratio");
+			search.createSetting("search:document-to-text-command").setValue("totext");
+			XPDateTime indexed = new XPDateTime(2024, 5, 6, 7, 8, 0);
+			search.createSetting("search:last-indexed").setValue(indexed);
+			IOKConfig config = ctx.getConfig();
+			IOKComponent temp = config.createComponentWithRename("search1");
+			temp.setType(TYPES + "opentempfile");
+			temp.createSetting("tempfile:temp-file-path").setValue("/tmp/files");
+			ctx.subscribe(temp);
+			config.save(root);
+
+			IOKContext again = OKConfigFactory.createConfigInstance(root).getContext("portal");
+			IOKComponent search2 = again.getComponentByType(SEARCH);
+			Assert.Equal(45, search2.getSettingValue("search:searchable-timeout", 0));
+			Assert.False(search2.settingExists("search:ratio"));
+			Assert.Equal("totext", search2.getSettingValue("search:document-to-text-command", ""));
+			Assert.Equal(indexed.ToString(), search2.getSettingValue("search:last-indexed", (XPDateTime)null).ToString());
+			IOKComponent temp2 = again.getComponentByType(TYPES + "opentempfile");
+			Assert.Equal("search1 (2)", temp2.getName());
+			Assert.Equal("/tmp/files", temp2.getSetting("tempfile:temp-file-path").getStringValue());
+			// Loaded elements go back to their own file, new ones to configuration.xml.
+			Assert.Contains("search1 (2)", File.ReadAllText(Path.Combine(root, "configuration.xml")));
+			Assert.DoesNotContain("search1 (2)", File.ReadAllText(Path.Combine(root, "sub", "search.xml")));
+		}
+
+		[Fact]
+		public void UnparsableFileIsSkipped()
+		{
+			string root = Write(
+				"configuration.xml", Doc("<context name=\"portal\"/>\n"),
+				"search.xml", SearchFile(),
+				"broken.xml", "<OpenConfig><component name=\"lost\" type=");
+			IOKConfig config = OKConfigFactory.createConfigInstance(root);
+			Assert.Equal("/opt/lang", config.getContext("portal").getComponentByType(SEARCH)
+				.getSetting("search:languages-directory").getStringValue());
+			Assert.False(config.componentExists("lost"));
+		}
+
+		[Theory]
+		[InlineData("duplicate", "A Component with this name already exists: search1")]
+		[InlineData("two values", "Multiple <value> tags defined in setting: a")]
+		[InlineData("no clients", "Component must have exactly one <clients> tag: other")]
+		[InlineData("unknown client", "The Context could not be opened: nowhere")]
+		public void BadDataAbortsTheWholeLoad(string kind, string message)
+		{
+			string other;
+			switch (kind)
+			{
+				case "duplicate": other = SearchFile(); break;
+				case "two values": other = Doc(Component("other", "x", "<setting name=\"a\"><value xsi:type=\"xsd:string\">1</value><value xsi:type=\"xsd:string\">2</value></setting>")); break;
+				case "no clients": other = Doc("<component name=\"other\" type=\"" + TYPES + "x\"></component>"); break;
+				default: other = Doc(Component("other", "x", "", "nowhere")); break;
+			}
+			string root = Write("configuration.xml", Doc("<context name=\"portal\"/>\n"),
+				"a/search.xml", SearchFile(), "b/other.xml", other);
+			Exception e = Assert.ThrowsAny<Exception>(() => OKConfigFactory.createConfigInstance(root));
+			Assert.Contains(message, Messages(e));
+		}
+	}
+}

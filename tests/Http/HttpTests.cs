@@ -1,0 +1,240 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Threading;
+using com.dalrilia.openkernel.exceptions;
+using com.dalrilia.openkernel.factory;
+using com.dalrilia.openkernel.http;
+using Xunit;
+
+namespace Dalrilia.Tests
+{
+	/// <summary>
+	/// The HTTP client (007, with the SSL channel of 013) as the portal uses it: the service from
+	/// OKHttpFactory, a session, URLs, requests, Submit and a waiter, against servers on 127.0.0.1.
+	/// </summary>
+	public class HttpTests
+	{
+		// One service for the class, as a server has one.
+		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() => OKHttpFactory.getInstance());
+
+		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 5000)
+		{
+			IOKHttpRequest req = session.CreateRequest(Service.Value.CreateUrl(url));
+			if (setup != null) setup(req);
+			IOKRequestWaiter waiter = Service.Value.GetWaiterObject();
+			waiter.AddRequest(req);
+			req.Submit();
+			waiter.Wait(wait);
+			return req;
+		}
+
+		private static bool Hello(TestRequest r, Stream s)
+		{
+			if (r.Method == "POST") return TestHttpServer.Send(s, 200, "got " + r.BodyText, "Content-Type: text/plain");
+			return TestHttpServer.Send(s, 200, "hello " + r.Path, "Content-Type: text/plain", "X-Test: yes");
+		}
+
+		[Fact]
+		public void GetAndPostThroughTheServiceReuseTheConnection()
+		{
+			using (var server = new TestHttpServer(Hello))
+			{
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				IOKHttpRequest get = Run(session, server.Url("/a?x=1"));
+				Assert.Equal(OKHttpRequestState.DONE, get.GetRequestState());
+				IOKHttpResponse resp = get.GetResponse();
+				Assert.Equal(200, resp.GetResponseCode());
+				Assert.Equal("yes", resp.GetResponseHeaders().GetHeader("x-test"));
+				Assert.Equal("hello /a?x=1", resp.GetBodyAsString());
+
+				IOKHttpRequest post = Run(session, server.Url("/b"), r => { r.SetHttpMethod("POST"); r.SetBody(Encoding.UTF8.GetBytes("data=42")); });
+				Assert.Equal("got data=42", post.GetResponse().GetBodyAsString());
+				Assert.Equal("127.0.0.1:" + server.Port, server.Requests[1].Header("Host"));
+				Assert.Equal(1, server.Connections);
+			}
+		}
+
+		[Fact]
+		public void HttpsToALocalServerWithATestCertificate()
+		{
+			using (var server = new TestHttpServer(Hello, true))
+			{
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				IOKHttpRequest first = Run(session, server.Url("/secure"));
+				Assert.Equal("hello /secure", first.GetResponse().GetBodyAsString());
+				IOKHttpRequest second = Run(session, server.Url("/again"), r => { r.SetHttpMethod("POST"); r.SetBody(new byte[40000]); });
+				Assert.Equal(200, second.GetResponse().GetResponseCode());
+				Assert.Equal(40000, server.Requests[1].Body.Length);
+				Assert.Equal(1, server.Connections);
+			}
+		}
+
+		[Fact]
+		public void ThroughAForwardProxyPlainAndWithConnect()
+		{
+			using (var server = new TestHttpServer(Hello))
+			using (var tls = new TestHttpServer(Hello, true))
+			using (var proxy = new TestProxy())
+			{
+				IOKProxyServer proxyServer = Service.Value.CreateProxyServer();
+				proxyServer.SetProxyServer(Service.Value.CreateUrl("http://127.0.0.1:" + proxy.Port + "/"));
+				proxyServer.SetProxyLoginName("user");
+				proxyServer.SetProxyLoginPassword("pw");
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				session.SetProxyServer(proxyServer);
+
+				IOKHttpRequest plain = Run(session, server.Url("/p"));
+				Assert.Equal("hello /p", plain.GetResponse().GetBodyAsString());
+				Assert.Equal("GET " + server.Url("/p") + " HTTP/1.1", proxy.Requests[0].Line);
+				Assert.Equal("Basic dXNlcjpwdw==", proxy.Requests[0].Header("Proxy-Authorization"));
+
+				IOKHttpRequest secure = Run(session, tls.Url("/s"));
+				Assert.Equal("hello /s", secure.GetResponse().GetBodyAsString());
+				Assert.Equal("CONNECT 127.0.0.1:" + tls.Port + " HTTP/1.1", proxy.Requests[1].Line);
+				Assert.Equal("Basic dXNlcjpwdw==", proxy.Requests[1].Header("Proxy-Authorization"));
+				Assert.Null(tls.Requests[0].Header("Proxy-Authorization"));
+			}
+		}
+
+		private static bool Site(TestRequest r, Stream s, int otherPort)
+		{
+			switch (r.Path)
+			{
+				case "/login": return TestHttpServer.Send(s, 302, "", "Set-Cookie: sid=abc; path=/", "Location: /home");
+				case "/home": return TestHttpServer.Send(s, 200, "welcome " + r.Header("Cookie"), "Content-Type: text/plain");
+				case "/away": return TestHttpServer.Send(s, 302, "", "Location: http://127.0.0.1:" + otherPort + "/x");
+				case "/form": return TestHttpServer.Send(s, 303, "", "Location: /home");
+				case "/keep": return TestHttpServer.Send(s, 307, "", "Location: /echo");
+				default: return TestHttpServer.Send(s, 200, r.Method + " " + r.BodyText, "Content-Type: text/plain");
+			}
+		}
+
+		[Fact]
+		public void CookiesAreKeptAndRedirectsFollowedWithinTheRedirectSpace()
+		{
+			TestHttpServer server = null;
+			using (server = new TestHttpServer((r, s) => Site(r, s, server.Port + 1)))
+			{
+				IOKRedirectSpace space = Service.Value.CreateRedirectSpace();
+				space.AddPrefix(Service.Value.CreateUrl(server.Url("/")));
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				Action<IOKHttpRequest> setup = r => { r.SetRedirectSpace(space); r.EnableCookieManagement(true); };
+
+				IOKHttpRequest login = Run(session, server.Url("/login"), setup);
+				Assert.True(login.WasRedirected());
+				Assert.Equal(server.Url("/home"), login.GetRedirects()[1].ToString());
+				Assert.Equal("welcome sid=abc", login.GetResponse().GetBodyAsString());
+
+				// The cookie stays in the session's jar for later requests.
+				Assert.Equal("welcome sid=abc", Run(session, server.Url("/home"), setup).GetResponse().GetBodyAsString());
+
+				// A target outside the space is not followed: the 302 itself is the response.
+				IOKHttpRequest away = Run(session, server.Url("/away"), setup);
+				Assert.False(away.WasRedirected());
+				Assert.Equal(302, away.GetResponse().GetResponseCode());
+			}
+		}
+
+		[Fact]
+		public void RedirectAfterPostIsAGetExceptA307()
+		{
+			TestHttpServer server = null;
+			using (server = new TestHttpServer((r, s) => Site(r, s, 0)))
+			{
+				IOKRedirectSpace space = Service.Value.CreateRedirectSpace();
+				space.AddExact(Service.Value.CreateUrl(server.Url("/home")));
+				space.AddExact(Service.Value.CreateUrl(server.Url("/echo?ignored")));
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				Action<IOKHttpRequest> post = r => { r.SetRedirectSpace(space); r.SetHttpMethod("POST"); r.SetBody(Encoding.UTF8.GetBytes("v=1")); };
+
+				Assert.Equal("welcome ", Run(session, server.Url("/form"), post).GetResponse().GetBodyAsString());
+				Assert.Equal("GET", server.Requests[1].Method);
+				Assert.Equal("POST v=1", Run(session, server.Url("/keep"), post).GetResponse().GetBodyAsString());
+			}
+		}
+
+		private class StreamAll : IOKHttpEventProcessor
+		{
+			public bool ShouldStream(IOKHttpHeaders responseHeaders, IOKHttpHeaders requestHeaders) { return responseHeaders.GetStatusCode() == 200; }
+		}
+
+		[Fact]
+		public void GzipCacheAndStreamedResponses()
+		{
+			byte[] text = Encoding.UTF8.GetBytes("compressed text, compressed text, compressed text");
+			var ms = new MemoryStream();
+			using (var gz = new GZipStream(ms, CompressionMode.Compress)) gz.Write(text, 0, text.Length);
+			byte[] gzipped = ms.ToArray();
+			var rest = new ManualResetEvent(false);
+
+			using (var server = new TestHttpServer((r, s) =>
+			{
+				if (r.Path == "/gz")
+				{
+					byte[] b = TestHttpServer.Response(200, "OK", gzipped, "Content-Type: text/plain", "Content-Encoding: gzip");
+					s.Write(b, 0, b.Length);
+				}
+				else if (r.Path == "/cached")
+					TestHttpServer.Send(s, 200, "cached body", "Content-Type: text/plain", "Cache-Control: max-age=60");
+				else
+				{
+					byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/octet-stream\r\nContent-Length: 8\r\n\r\nfirst");
+					s.Write(head, 0, head.Length);
+					s.Flush();
+					rest.WaitOne(5000);
+					s.Write(Encoding.ASCII.GetBytes("end"), 0, 3);
+				}
+				return true;
+			}))
+			{
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				IOKHttpResponse gz = Run(session, server.Url("/gz")).GetResponse();
+				Assert.Equal("compressed text, compressed text, compressed text", gz.GetBodyAsString());
+				Assert.Null(gz.GetResponseHeaders().GetHeader("Content-Encoding"));
+
+				Action<IOKHttpRequest> cache = r => r.EnableCaching(true);
+				IOKHttpRequest fetched = Run(session, server.Url("/cached"), cache);
+				IOKHttpRequest again = Run(session, server.Url("/cached"), cache);
+				Assert.Equal("cached body", again.GetResponse().GetBodyAsString());
+				Assert.False(fetched.GetTimings().IsResponseFromCache());
+				Assert.True(again.GetTimings().IsResponseFromCache());
+				Assert.Single(server.Requests.FindAll(r => r.Path == "/cached"));
+
+				// The waiter returns once the headers are in; the body is read as it arrives.
+				IOKHttpRequest streamed = Run(session, server.Url("/stream"), r => r.EnableStreaming(new StreamAll()));
+				Assert.Equal(OKHttpRequestState.STREAMING, streamed.GetRequestState());
+				IOKHttpInputStream body = streamed.GetResponse().GetResponseStream();
+				Assert.Equal("first", Encoding.ASCII.GetString(body.Read(5000)));
+				rest.Set();
+				Assert.Equal("end", Encoding.ASCII.GetString(body.Read(5000)));
+			}
+		}
+
+		[Fact]
+		public void ClosedPortAndWaiterTimeoutEndInErrors()
+		{
+			var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			probe.Start();
+			int closedPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			IOKHttpSession session = Service.Value.CreateHttpSession();
+
+			IOKHttpRequest refused = Run(session, "http://127.0.0.1:" + closedPort + "/");
+			Assert.Equal(OKHttpRequestState.ERROR, refused.GetRequestState());
+			Assert.IsAssignableFrom<OKHttpException>(refused.GetErrorInfo());
+			Assert.Null(refused.GetResponse());
+
+			var never = new ManualResetEvent(false);
+			using (var server = new TestHttpServer((r, s) => never.WaitOne(5000)))
+			{
+				IOKHttpRequest slow = Run(session, server.Url("/slow"), null, 500);
+				Assert.Equal(OKHttpRequestState.CANCELED, slow.GetRequestState());
+				Assert.Null(slow.GetErrorInfo());
+				Assert.Null(slow.GetResponse());
+				never.Set();
+			}
+		}
+	}
+}

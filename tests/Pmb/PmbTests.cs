@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using com.dalrilia.openkernel.config;
+using com.dalrilia.openkernel.factory;
+using com.dalrilia.openkernel.pmb;
+using com.dalrilia.pmb.impl;
+using Xunit;
+
+namespace Dalrilia.Tests
+{
+	/// <summary>Message bus (019) through OKPmbFactory / OKPmbFactory1. Runs only inside ./netns-run.</summary>
+	public class PmbTests
+	{
+		private class Inbox : IOKPmbMessageListener, IOKPmbListener
+		{
+			public readonly BlockingCollection<Tuple<IOKPmbMessage, object>> Got = new BlockingCollection<Tuple<IOKPmbMessage, object>>();
+			public void OnMessageReceived(IOKPmbMessage message) { Got.Add(Tuple.Create(message, (object)null)); }
+			public void OnMessageReceived(IOKPmbMessage message, object param) { Got.Add(Tuple.Create(message, param)); }
+
+			public string Next(int timeoutMs)
+			{
+				Tuple<IOKPmbMessage, object> got;
+				return Got.TryTake(out got, timeoutMs) ? Encoding.UTF8.GetString(got.Item1.GetMessage()) : null;
+			}
+		}
+
+		private static byte[] Bytes(string s) { return Encoding.UTF8.GetBytes(s); }
+
+		[Fact]
+		public void ApplicationReceivesWhatAnotherSendsToItsGroup()
+		{
+			IOKContext ctx = OKConfigFactory.createEmptyInstance("pmb-test");
+			IOKPmbService pmb = OKPmbFactory.getInstance(ctx);
+			Assert.Same(pmb, OKPmbFactory.getInstance(ctx));
+
+			Inbox inbox = new Inbox();
+			IOKPmbGroup group = pmb.createApplication("PmbTestApp").Join("grpA");
+			group.RegisterHandler("Ping", inbox);
+
+			IOKPmbApplication sender = pmb.createApplication("PmbTestApp");
+			sender.Send("grpA", "Other", Bytes("no handler for this type"));
+			sender.Send("grpB", "Ping", Bytes("group not joined"));
+			sender.Send("grpA", "Ping", Bytes("hello"));
+
+			Tuple<IOKPmbMessage, object> got;
+			Assert.True(inbox.Got.TryTake(out got, 10000));
+			Assert.Equal("hello", Encoding.UTF8.GetString(got.Item1.GetMessage()));
+			Assert.Equal("PmbTestApp", got.Item1.GetApplication().GetApplicationName());
+			Assert.Equal("grpA", got.Item1.GetGroup().GetGroupName());
+			Assert.Equal("Ping", got.Item1.GetMessageType());
+			Assert.Equal("//PmbTestApp@grpA/*/Ping", got.Item1.GetDestinationName());
+			Assert.Null(inbox.Next(1000));
+		}
+
+		[Fact]
+		public void LowLevelBusDeliversByNameAndPublishesNames()
+		{
+			IOKPmb pmb = OKPmbFactory1.getInstance(OKConfigFactory.createEmptyInstance("pmb1-test"));
+			string name = pmb.GenCompName(null, "PmbLowApp", "grpL", "Note");
+			Assert.Equal("//PmbLowApp@grpL/*/Note", name);
+
+			Inbox inbox = new Inbox();
+			Assert.True(pmb.RegisterHandler(name, inbox, "param"));
+			Assert.False(pmb.RegisterHandler(name, inbox, "param"));
+			Assert.True(pmb.SendTo(name, Bytes("note 1")));
+			Tuple<IOKPmbMessage, object> got;
+			Assert.True(inbox.Got.TryTake(out got, 10000));
+			Assert.Equal("note 1", Encoding.UTF8.GetString(got.Item1.GetMessage()));
+			Assert.Equal("param", got.Item2);
+
+			// Zipped on the way out and unzipped on the way in, as the name asks.
+			string zipped = "//PmbLowApp@grpL/*|zip=1/Zipped";
+			Assert.True(pmb.RegisterHandler(zipped, inbox, "z"));
+			string big = new string('z', 100000);
+			Assert.True(pmb.SendTo(zipped, Bytes(big)));
+			Assert.Equal(big, inbox.Next(10000));
+
+			// Names registered here are advertised and seen by the naming service.
+			IOKPmbNaming naming = pmb.GetNamingService();
+			DateTime until = DateTime.UtcNow.AddSeconds(30);
+			while (!naming.GetVisibleNames(null).Contains(name) && DateTime.UtcNow < until)
+				Thread.Sleep(500);
+			Assert.Contains(name, naming.GetVisibleNames(null));
+
+			Assert.True(pmb.UnRegisterHandler(name, inbox, "param"));
+			Assert.False(pmb.UnRegisterHandler(name, inbox, "param"));
+			pmb.SendTo(name, Bytes("note 2"));
+			Assert.Null(inbox.Next(1500));
+		}
+
+		[Fact]
+		public void OversizedPacketIsRefused()
+		{
+			IOKPmb pmb = OKPmbFactory1.getInstance(OKConfigFactory.createEmptyInstance("pmb-size"));
+			Assert.False(pmb.SendTo("//PmbLowApp@grpL/*/Note", new byte[OKPmbConfig.MAX_MSG_SIZE]));
+			Assert.Contains("exceeds maximum allowed", pmb.GetErrorInfo());
+		}
+
+		[Fact]
+		public void ChannelNamesSplitAndMatchWithWildcards()
+		{
+			Channel c = new Channel("//App@grp/host1/type/sub");
+			Assert.Equal("App", c.GetApplicationName());
+			Assert.Equal("grp", c.GetGroupName());
+			Assert.Equal("host1", c.GetMachineName());
+			Assert.Equal("type/sub", c.GetUserSpecified());
+			Assert.True(c.IsMachineNameSpecified());
+			Assert.Equal("//App@grp/*/type", new Channel("App", "grp", "type").GetChannelName());
+			Assert.Equal("//App@grp/*", Channel.ReceiverChannel("App", "grp"));
+
+			namesignature receiver = new namesignature("//App@grp/*");
+			Assert.True(receiver.Match(new namesignature("//App@grp/*/type")));
+			Assert.False(receiver.Match(new namesignature("//App@other/*/type")));
+			Assert.False(new namesignature("//App@grp/*/a").Match(new namesignature("//App@grp/*/b")));
+			Assert.Equal(receiver.MakeIP().GetAddress(), new namesignature("//App@grp/*/type").MakeIP().GetAddress());
+			Assert.True(receiver.MakeIP().IsMulticastAddress());
+			Assert.StartsWith("239.192.", receiver.MakeIP().GetAddress().ToString());
+
+			namesignature opts = new namesignature("//App@grp/*|port=4000;ttl=5;zip=1/type");
+			Assert.Equal(4000, opts.GetPort());
+			Assert.Equal(5, opts.TTL());
+			Assert.True(opts.m_Zip);
+			Assert.False(opts.m_Crypt);
+			Assert.Equal(0, new namesignature("//App@grp/localhost/type").TTL());
+			Assert.Equal(OKPmbConfig.DEFAULT_TTL, new namesignature("//App@grp/*/type").TTL());
+			Assert.ThrowsAny<Exception>(() => new namesignature("/App@grp"));
+		}
+	}
+}
