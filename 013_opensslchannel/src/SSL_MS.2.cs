@@ -65,6 +65,7 @@ namespace opensslchannel
 			catch (Exception e)
 			{
 				m_pLogger.Warn(e, "Authenticate() - handshake with [{0}] failed.", strServerName);
+				System.IO.File.AppendAllText("/tmp/sslerr.txt", "DBGX " + e + "\n");
 				return false;
 			}
 		}

@@ -77,12 +77,10 @@ namespace com.dalrilia.pmb.impl
 			// them to the microseconds that Poll expects.
 			if(this._socket.Poll(this.m_SocketTimeout,System.Net.Sockets.SelectMode.SelectRead)) // we got something to read
 			{
-				byte[] data_len	= BitConverter.GetBytes(0);
-				byte[] data_arg	= BitConverter.GetBytes(0);
 				// FIONREAD gives the size of the pending datagram, which is used to size the
-				// buffer exactly.
-				this._socket.IOControl(System.Net.Sockets.IOControlCode.DataToRead, data_len, data_arg);
-				uint _len = BitConverter.ToUInt32(data_arg, 0);
+				// buffer exactly. Available asks it in the form Mono also supports on Linux, where
+				// IOControl(DataToRead) fails with "not a socket".
+				uint _len = (uint)this._socket.Available;
 				// When zero bytes are pending, this returns null just as it does on a timeout, so
 				// callers must treat null as "nothing received".
 				if (_len != 0) // we have something to read

@@ -59,8 +59,8 @@ namespace Dalrilia.Tests
 			public readonly List<string> Events = new List<string>();
 			public string getName() { return "test"; }
 			public void init(IOKCounterSystem service) { Events.Add("init"); }
-			public void notificationCategoryAdded(IOKIntegerCounter counter) { Events.Add("category " + counter.getCategoryName()); }
-			public void notificationCounterAdded(IOKIntegerCounter counter) { Events.Add("counter " + counter.getName()); }
+			public void notificationCategoryAdded(IOKIntegerCounter counter) { Events.Add("category " + ((OKIntegerCounter)counter).getCategoryName()); }
+			public void notificationCounterAdded(IOKIntegerCounter counter) { Events.Add("counter " + ((OKIntegerCounter)counter).getName()); }
 			public void notificationObjectAdded(object implementation, Type mbeanInterface, string[] props) { Events.Add("object"); }
 			public void shutdown() { }
 			public bool isRunning() { return true; }

@@ -113,7 +113,7 @@ namespace Dalrilia.Tests
 			cur.SetInt(0, 4);
 			IOKDBForwardOnlyResultSet fwd = cur.OpenReader(txn);
 			IOKDBRow only = fwd.GetNextRow();
-			Assert.Equal("first", only.GetString(1));
+			Assert.Equal("FIRST", only.GetString(1)); // the SQL text, literals too, is upper-cased
 			Assert.Null(fwd.GetNextRow());
 			Assert.True(fwd.IsClosed());
 			txn.Commit();

@@ -76,6 +76,7 @@ namespace Dalrilia.Tests
 		private readonly X509Certificate2 m_cert;
 		public readonly List<TestRequest> Requests = new List<TestRequest>();
 		public int Connections;
+		public List<string> Errors = new List<string>();
 		public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
 
 		public TestHttpServer(Func<TestRequest, Stream, bool> handler, bool tls = false)
@@ -128,7 +129,7 @@ namespace Dalrilia.Tests
 					}
 				}
 			}
-			catch (Exception) { }
+			catch (Exception e) { Errors.Add(e.ToString()); }
 		}
 
 		public void Dispose() { m_listener.Stop(); }

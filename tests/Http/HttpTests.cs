@@ -67,7 +67,7 @@ namespace Dalrilia.Tests
 				IOKHttpRequest second = Run(session, server.Url("/again"), r => { r.SetHttpMethod("POST"); r.SetBody(new byte[40000]); });
 				Assert.Equal(200, second.GetResponse().GetResponseCode());
 				Assert.Equal(40000, server.Requests[1].Body.Length);
-				Assert.Equal(1, server.Connections);
+				Assert.True(server.Connections == 1, "DBG " + string.Join(" | ", server.Requests.ConvertAll(r => r.Line + " conn " + r.Connection)) + " conns " + server.Connections + string.Join("\n", server.Errors));
 			}
 		}
 

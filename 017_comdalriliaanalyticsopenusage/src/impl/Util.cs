@@ -1,7 +1,7 @@
 using System;
 using System.Text;
+using System.Globalization;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.lang;
 
 namespace com.dalrilia.analytics.openusage.impl
 {
@@ -47,9 +47,9 @@ namespace com.dalrilia.analytics.openusage.impl
 		/// </summary>
 		public static int writeFloat(float aFloat, byte[] buffer, int offset)
 		{
-			// Floats and doubles are sent as culture-formatted text, not raw bits, so the byte
-			// count varies with the value and the current culture.
-			string value = (string)"" + aFloat;
+			// Floats and doubles are sent as text in the invariant culture, not raw bits, so the
+			// byte count varies with the value.
+			string value = aFloat.ToString(CultureInfo.InvariantCulture);
 			return writeString(value, buffer, offset);
 		}
 
@@ -58,7 +58,7 @@ namespace com.dalrilia.analytics.openusage.impl
 		/// </summary>
 		public static int writeDouble(double aDouble, byte[] buffer, int offset)
 		{
-			string value = (string)"" + aDouble;
+			string value = aDouble.ToString(CultureInfo.InvariantCulture);
 			return writeString(value, buffer, offset);
 		}
 
@@ -304,14 +304,14 @@ namespace com.dalrilia.analytics.openusage.impl
 			{
 				// The length written first must match the bytes writeFloat emits. Both use the
 				// same string conversion, so the lengths agree.
-				byte[] valueBytes = Util.stringToBytes(((string)"") + fValue);
+				byte[] valueBytes = Util.stringToBytes(((float)fValue).ToString(CultureInfo.InvariantCulture));
 				offset = Util.writeInteger(5, buffer, offset);
 				offset = Util.writeInteger(valueBytes.Length, buffer, offset);
 				offset = Util.writeFloat(((float)fValue), buffer, offset);
 			} // End of if ...
 			else if (fValue is double)
 			{
-				byte[] valueBytes = Util.stringToBytes(((string)"") + fValue);
+				byte[] valueBytes = Util.stringToBytes(((double)fValue).ToString(CultureInfo.InvariantCulture));
 				offset = Util.writeInteger(6, buffer, offset);
 				offset = Util.writeInteger(valueBytes.Length, buffer, offset);
 				offset = Util.writeDouble(((double)fValue), buffer, offset);
@@ -381,7 +381,7 @@ namespace com.dalrilia.analytics.openusage.impl
 			else if (value is float || value is double)
 			{
 				// Must format numbers exactly as writeField does, or the buffer is sized wrong.
-				byte[] bytes = stringToBytes((string)"" + value);
+				byte[] bytes = stringToBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
 				size += bytes.Length;
 			} // End of if ...
 			else

@@ -1,16 +1,8 @@
 using System;
 using com.dalrilia.openfoundation;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.exception;
 using com.dalrilia.server.impl;
-using com.dalrilia.server.sapi;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.logging;
-using com.dalrilia.usage.impl;
-using PTHomeDirs = com.dalrilia.server.PTHomeDirs;
-using PTLocaleUtil = com.dalrilia.openfoundation.util.PTLocaleUtil;
-using com.dalrilia.server.obj;
-using com.dalrilia.util;
 
 namespace com.dalrilia.server.impl.admin {
     /// <summary> This class is used to gather information about, and determine what changes

@@ -1,29 +1,12 @@
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.systemprovider.impl.database;
 using com.dalrilia.server.impl.jobs;
-using com.dalrilia.server.impl.portles;
-using com.dalrilia.server.impl.datacache;
-using com.dalrilia.server.impl.taxonomy;
 using com.dalrilia.server.impl.users;
 using com.dalrilia.server.impl.directory;
 using com.dalrilia.server.impl.community;
-using com.dalrilia.server.impl.registry;
 using com.dalrilia.server.impl.search;
 using com.dalrilia.server.impl.portlet;
-using com.dalrilia.server.impl.personalization;
-using com.dalrilia.server.impl.site;
-using com.dalrilia.server.impl.page;
-using com.dalrilia.server.impl.informationarchitecture;
-using com.dalrilia.server.impl.system;
-using com.dalrilia.server.impl.usage;
 using com.dalrilia.server.impl.admin;
-using com.dalrilia.server.impl.mail;
-using com.dalrilia.server.impl.security;
-using com.dalrilia.remote.prc;
-using com.dalrilia.openfoundation.persist;
-using com.dalrilia.server.impl.formcomponents;
-using com.dalrilia.util;
 
 namespace com.dalrilia.server.impl.admin
 {

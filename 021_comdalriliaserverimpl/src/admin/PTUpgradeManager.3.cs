@@ -9,13 +9,10 @@ using com.dalrilia.server.impl.search;
 using com.dalrilia.server.impl.users;
 using com.dalrilia.server.impl.community;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.remote.prc.util;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.cache;
-using com.dalrilia.openkernel.server;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.server.impl.authentication;
 
 namespace com.dalrilia.server.impl.admin
 {

@@ -1,16 +1,5 @@
 using System;
-using com.dalrilia.remote.classes.admin;
-using com.dalrilia.remote.prototype.search.admin;
-using com.dalrilia.drm.common.admin;
-using com.dalrilia.server.impl.util;
-using com.dalrilia.server.prototype.security;
-using com.dalrilia.remote.classes.core;
-using com.dalrilia.remote.classes.document;
-using com.dalrilia.remote.classes.search;
-using com.dalrilia.integration.prototype.subscription;
-using com.dalrilia.integration.prototype.subscription.admin;
 using com.dalrilia.portalobjects.impl.I18n_integration;
-using com.dalrilia.usageservices.prototype.admin;
 
 using com.dalrilia.server.impl.core;
 
@@ -18,7 +7,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.io;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.messaging;
 using com.dalrilia.openkernel.db;
 
 namespace com.dalrilia.server.impl.admin

@@ -1,5 +1,4 @@
 using com.dalrilia.openlog;
-using com.dalrilia.openfoundation.net;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;

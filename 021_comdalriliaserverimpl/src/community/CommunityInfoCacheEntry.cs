@@ -4,10 +4,8 @@ using System.Text;
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.openfoundation.net;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.portlet;
-using com.dalrilia.server.impl.system;
 
 namespace com.dalrilia.server.impl.community
 {

@@ -1,5 +1,4 @@
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.net;
 
 namespace com.dalrilia.server.impl.community
 {

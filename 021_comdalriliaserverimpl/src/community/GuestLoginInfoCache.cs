@@ -3,7 +3,6 @@ using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
 
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.server.contentservices;
 
 namespace com.dalrilia.server.impl.community
 {

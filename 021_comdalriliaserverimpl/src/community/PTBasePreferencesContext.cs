@@ -1,8 +1,6 @@
 using System;
 
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.collection;
-using com.dalrilia.openfoundation.dirobj;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;

@@ -3,7 +3,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.sql;
 using com.dalrilia.server.marshalers;
 
 namespace com.dalrilia.server.impl.community

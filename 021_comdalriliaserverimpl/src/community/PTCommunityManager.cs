@@ -7,7 +7,6 @@ using com.dalrilia.openlog;
 using com.dalrilia.server.impl.admin;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.users;
-using com.dalrilia.common;
 
 namespace com.dalrilia.server.impl.community
 {

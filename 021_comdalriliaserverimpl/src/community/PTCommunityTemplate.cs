@@ -8,7 +8,6 @@ using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.jobs;
-using com.dalrilia.server.impl.composable;
 using com.dalrilia.server.impl.migration;
 
 using XPOID = System.Int32;

@@ -5,8 +5,7 @@ using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
-using IPTPageManager = com.dalrilia.server.impl.core.IPTPageManager;
-using PTObjectType = com.dalrilia.server.impl.core.PTObjectType;
+using IPTPageManager = com.dalrilia.server.IPTPageManager;
 using com.dalrilia.server.impl.portlet;
 namespace com.dalrilia.server.impl.community
 {

@@ -16,26 +16,25 @@ namespace com.dalrilia.server.impl.community
 	using PortalLogComponents = com.dalrilia.server.impl.core.PortalLogComponents;
 	using PTBase = com.dalrilia.server.impl.core.PTBase;
 	using PTLocalizable = com.dalrilia.server.impl.core.PTLocalizable;
-	using PTMyPages = com.dalrilia.server.impl.core.PTMyPages;
 	using GadgetCache = com.dalrilia.server.impl.portlet.GadgetCache;
 	using GadgetCacheEntry = com.dalrilia.server.impl.portlet.GadgetCacheEntry;
 	using PTUserInterfaceCache = com.dalrilia.server.impl.webservice.PTUserInterfaceCache;
 	using PTException = com.dalrilia.server.marshalers.PTException;
-	using IPTAdminSettings = com.dalrilia.server.interfaces.IPTAdminSettings;
-	using IPTCommunityInfo = com.dalrilia.server.interfaces.IPTCommunityInfo;
-	using IPTCommunityManager = com.dalrilia.server.interfaces.IPTCommunityManager;
-	using IPTGadget = com.dalrilia.server.interfaces.IPTGadget;
-	using IPTGadgetInfo = com.dalrilia.server.interfaces.IPTGadgetInfo;
-	using IPTMyPortalGadgetContent = com.dalrilia.server.interfaces.IPTMyPortalGadgetContent;
-	using IPTMyPortalGadgetInfo = com.dalrilia.server.interfaces.IPTMyPortalGadgetInfo;
-	using IPTQueryResult = com.dalrilia.server.interfaces.IPTQueryResult;
-	using IPTSession = com.dalrilia.server.interfaces.IPTSession;
-	using IPTState = com.dalrilia.server.interfaces.IPTState;
-	using IPTStates = com.dalrilia.server.interfaces.IPTStates;
-	using IPTSubPortalInfo = com.dalrilia.server.interfaces.IPTSubPortalInfo;
-	using IPTUnknown = com.dalrilia.server.interfaces.IPTUnknown;
-	using IPTUserInterface = com.dalrilia.server.interfaces.IPTUserInterface;
-	using IPTWebService = com.dalrilia.server.interfaces.IPTWebService;
+	using IPTAdminSettings = com.dalrilia.server.IPTAdminSettings;
+	using IPTCommunityInfo = com.dalrilia.server.IPTCommunityInfo;
+	using IPTCommunityManager = com.dalrilia.server.IPTCommunityManager;
+	using IPTGadget = com.dalrilia.server.IPTGadget;
+	using IPTGadgetInfo = com.dalrilia.server.IPTGadgetInfo;
+	using IPTMyPortalGadgetContent = com.dalrilia.server.IPTMyPortalGadgetContent;
+	using IPTMyPortalGadgetInfo = com.dalrilia.server.IPTGadgetInfo;
+	using IPTQueryResult = com.dalrilia.server.IPTQueryResult;
+	using IPTSession = com.dalrilia.server.IPTSession;
+	using IPTState = com.dalrilia.server.IPTState;
+	using IPTStates = com.dalrilia.server.IPTStates;
+	using IPTSubPortalInfo = com.dalrilia.server.IPTSubPortalInfo;
+	using IPTUnknown = com.dalrilia.server.IPTUnknown;
+	using IPTUserInterface = com.dalrilia.server.IPTUserInterface;
+	using IPTWebService = com.dalrilia.server.IPTWebService;
 	/// <summary>
 	/// <para>Implementations of IPTMyPortalGadgetContent provide the programmatic interface
 	/// to access the gadget content of a My Page.  Each instance contains all of the gadget

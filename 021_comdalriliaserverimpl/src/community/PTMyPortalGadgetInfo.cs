@@ -4,23 +4,12 @@ namespace com.dalrilia.server.impl.community
     using System;
 
     using com.dalrilia.openfoundation.util;
-    using com.dalrilia.openfoundation.messages;
     using com.dalrilia.openlog;
-    using com.dalrilia.remote.prcerrors;
-    using com.dalrilia.remote.prclogging;
-    using com.dalrilia.remote.prcportalobjects;
-    using com.dalrilia.privileges;
-    using com.dalrilia.serialization;
     using com.dalrilia.openkernel.exceptions;
     using com.dalrilia.openkernel.log;
     using com.dalrilia.openkernel.search;
-    using com.dalrilia.openkernel.searchimpl;
     using com.dalrilia.openkernel.db;
     using com.dalrilia.server.impl.core;
-    using com.dalrilia.server.impl.collabconfig;
-    using com.dalrilia.server.impl.collabphotos;
-    using com.dalrilia.server.impl.collabportlets;
-    using com.dalrilia.server.impl.collabsites;
 
     public class PTMyPortalGadgetInfo : PTBase, IPTGadgetInfo
     {

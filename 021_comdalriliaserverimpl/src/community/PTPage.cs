@@ -8,11 +8,9 @@ using com.dalrilia.openfoundation.util;
 
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory;
-using com.dalrilia.server.impl.personalization;
 using com.dalrilia.server.impl.portlet;
 using com.dalrilia.server.impl.migration;
 using com.dalrilia.server.impl.properties;
-using com.dalrilia.server.impl.directory.security;
 
 namespace com.dalrilia.server.impl.community
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using com.dalrilia.remote.portalobjects;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.admin;
 using com.dalrilia.openlog;

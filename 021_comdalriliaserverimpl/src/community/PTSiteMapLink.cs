@@ -1,6 +1,5 @@
 using System;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openkernel.ekernel;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openfoundation.util;

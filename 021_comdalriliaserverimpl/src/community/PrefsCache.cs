@@ -1,7 +1,6 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.cache;
-using com.dalrilia.openkernel.services.appconfig;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openlog;

@@ -1,4 +1,3 @@
-using com.dalrilia.openfoundation.cpe;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.exceptions;

@@ -2,7 +2,6 @@ using System;
 
 using com.dalrilia.openkernel;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.database;
 
 namespace com.dalrilia.server.impl.core
 	{	

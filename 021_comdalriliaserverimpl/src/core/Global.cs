@@ -1,14 +1,6 @@
 using System;
 using com.dalrilia.server;
-using com.dalrilia.server.db;
-using com.dalrilia.openfoundation.net;
-using com.dalrilia.server.core;
-using com.dalrilia.utils;
-using com.dalrilia.openfoundation.parsing;
-using com.dalrilia.server.registry;
 using System.Runtime.InteropServices;
-using com.dalrilia.error;
-using com.dalrilia.server.helper;
 using com.dalrilia.openfoundation;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.internationalization;

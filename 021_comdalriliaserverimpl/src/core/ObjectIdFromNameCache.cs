@@ -8,8 +8,6 @@ namespace com.dalrilia.server.impl.core
 	using OpenLogger = com.dalrilia.openlog.OpenLogger;
 	using OpenLogService = com.dalrilia.openlog.OpenLogService;
 	using PTException = com.dalrilia.server.marshalers.PTException;
-	using PTSDBException = com.dalrilia.server.search.exceptions.PTSDBException;
-	using PTSSearchException = com.dalrilia.server.search.exceptions.PTSSearchException;
 	using PTSSearchServerConnectionException = com.dalrilia.server.search.exceptions.PTSSearchServerConnectionException;
 
 	/// <summary>

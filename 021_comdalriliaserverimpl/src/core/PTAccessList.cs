@@ -1,7 +1,6 @@
 using System;
 
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openkernel.api;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.util;

@@ -3,9 +3,7 @@ using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openkernel.xml;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.server.impl.log;
 using com.dalrilia.openlog;
 
 namespace com.dalrilia.server.impl.core

@@ -5,7 +5,6 @@ using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.server.impl.log;
 using com.dalrilia.openlog;
 
 namespace com.dalrilia.server.impl.core

@@ -3,7 +3,6 @@ using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openkernel.log; 
-using com.dalrilia.server.impl.log;
 using com.dalrilia.openlog;
 
 namespace com.dalrilia.server.impl.core

@@ -3,9 +3,7 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;
-using com.dalrilia.openkernel.message;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.openkernelsearch.impl;
 using com.dalrilia.server.impl.users;
 using com.dalrilia.server.marshalers;
 namespace com.dalrilia.server.impl.core

@@ -4,36 +4,18 @@ using com.dalrilia.server.marshalers;
 using com.dalrilia.openfoundation.io;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.jobs;
-using com.dalrilia.openfoundation.errors;
-using com.dalrilia.remote.objects.security;
-using com.dalrilia.openkernel.ldap.client;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.server.security;
-using com.dalrilia.server.security.tpm;
-using com.dalrilia.server.security.validator;
-using com.dalrilia.remote.objects.discovery;
 using com.dalrilia.server.impl.admin;
 using com.dalrilia.server.impl.directory;
 using com.dalrilia.server.impl.portlet;
 using com.dalrilia.server.impl.properties;
 using com.dalrilia.server.impl.users;
 using com.dalrilia.openkernel.http;
-using com.dalrilia.openkernel.license;
-using com.dalrilia.server.logging;
 using com.dalrilia.openlog;
-using com.dalrilia.server.impl.discovery;
-using com.dalrilia.openkernel.security;
-using com.dalrilia.openkernel.security.ldap;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.remote.objects;
-using com.dalrilia.openfoundation.http;
-using com.dalrilia.server.hitch;
 using com.dalrilia.server.impl.search;
 using com.dalrilia.server.impl.search.legacy;
-using com.dalrilia.server.datatransferobjects;
 using com.dalrilia.server.search;
-using com.dalrilia.server.serializer;
-using com.dalrilia.migration;
 
 namespace com.dalrilia.server.impl.core
 {

@@ -2,17 +2,14 @@ using com.dalrilia.openlog;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.exceptions;
-using com.dalrilia.openkernel.factories;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.community;
 using com.dalrilia.server.impl.core.common;
 using com.dalrilia.server.impl.search;
-using com.dalrilia.server.impl.search.QueryJoinComponents;
 using com.dalrilia.server.impl.webservice;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.server.impl.admin;
 using com.dalrilia.server.impl.users;
-using com.dalrilia.system.api;
 using com.dalrilia.server.impl.portlet;
 using com.dalrilia.server.impl.migration;
 

@@ -1,6 +1,5 @@
 using System;
 
-using com.dalrilia.openusage;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory;
 using com.dalrilia.server.impl.users;

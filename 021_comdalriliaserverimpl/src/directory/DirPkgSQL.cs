@@ -664,16 +664,16 @@ namespace com.dalrilia.server.impl.directory
         */
         private static readonly String[][] dbQueries  = {
 
-                                        {"T", "ANSI", CARD_BROWSE_ACL,
+                                        new String[]{"T", "ANSI", CARD_BROWSE_ACL,
                                         "SELECT DISTINCT(a.GroupID) FROM PTFolderSecurity a, PTFolderCards b WHERE a.ObjectID=b.FolderID AND b.CardID=? AND b.CardState=2"},
 
-                                        {"F", "ANSI", DELETE_INDEXING_ROW,
+                                        new String[]{"F", "ANSI", DELETE_INDEXING_ROW,
                                         "DELETE FROM {0} WHERE ObjectID = ?"},
 
-                                        {"F", "ANSI", DELETE_ACL,
+                                        new String[]{"F", "ANSI", DELETE_ACL,
                                         "DELETE FROM {0} WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", SELECT_ACL, 
+                                        new String[]{"T", "ANSI", SELECT_ACL, 
                                         "SELECT " 
                                         + "ug.ObjectID OBJECTID, {0} AS CLASSID, sec.AccessLevel ACCESSLEVEL"
                                         + ", ug.Name NAME " 
@@ -689,7 +689,7 @@ namespace com.dalrilia.server.impl.directory
                                         SELECT_CARD_ACCESS_LEVEL returns the maximum access level for the user, taking into account 
                                         the content securities and the folder securities of the folders the content is in.
                                         */
-                                        {"T", "ANSI", SELECT_CARD_ACCESS_LEVEL,
+                                        new String[]{"T", "ANSI", SELECT_CARD_ACCESS_LEVEL,
                                         "SELECT "
                                         + "MAX(cs.AccessLevel) AS AccessLevel"
                                         + ", MAX(fs.AccessLevel) AS BrowseAccessLevel "
@@ -708,7 +708,7 @@ namespace com.dalrilia.server.impl.directory
                                         + "AND fs.GroupID = gm2.GroupID "
                                         + "AND gm2.UserID = ?"},
 
-                                        {"T", "ANSI", SELECT_FOLDER_ACCESS_LEVEL,
+                                        new String[]{"T", "ANSI", SELECT_FOLDER_ACCESS_LEVEL,
                                         "SELECT "
                                         + "MAX(fs.AccessLevel) AS AccessLevel "
                                         + "FROM "
@@ -717,25 +717,25 @@ namespace com.dalrilia.server.impl.directory
                                         + "fs.ObjectID = ? "
                                         + "AND fs.UserID = ?"},
 
-                                        {"T", "ANSI", IS_EXISTING_CARD,
+                                        new String[]{"T", "ANSI", IS_EXISTING_CARD,
                                         "SELECT ObjectID FROM PTCards WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", IS_EXISTING_FOLDER,
+                                        new String[]{"T", "ANSI", IS_EXISTING_FOLDER,
                                         "SELECT ObjectID FROM PTFolders WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", VERIFY_EXISTENCE_OF_CARDS,
+                                        new String[]{"T", "ANSI", VERIFY_EXISTENCE_OF_CARDS,
                                         "SELECT ObjectID FROM PTCards WHERE ObjectID IN ({0})"},
 
-                                        {"T", "ANSI", VERIFY_EXISTENCE_OF_FOLDERS,
+                                        new String[]{"T", "ANSI", VERIFY_EXISTENCE_OF_FOLDERS,
                                         "SELECT ObjectID FROM PTFolders WHERE ObjectID IN ({0})"},
 
-                                        {"F", "ANSI", INSERT_ACL,
+                                        new String[]{"F", "ANSI", INSERT_ACL,
                                         "INSERT INTO {0}(ObjectID, GroupID, AccessLevel) VALUES(?,?,?)" },
 
                                         /*
                                         Select the maximum content access level.
                                         */
-                                        {"T", "ANSI", SELECT_MAX_ACCESS_LEVEL,
+                                        new String[]{"T", "ANSI", SELECT_MAX_ACCESS_LEVEL,
                                         "SELECT MAX(cs.AccessLevel) AccessLevel FROM " 
                                         + "PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm2,  "
                                         + "PTCardSecurity cs, PTVGroupMembership gm1 WHERE "
@@ -745,11 +745,11 @@ namespace com.dalrilia.server.impl.directory
                                         + "AND gm2.UserID = ?"}, 
 
 
-                                        { "T", "ANSI", SELECT_COUNT_SUBFOLDERS,
+                                        new String[]{ "T", "ANSI", SELECT_COUNT_SUBFOLDERS,
                                         "SELECT COUNT(ObjectID) AS N FROM " 
                                         + "PTFolders WHERE ParentFolderID = ?"}, 
 
-                                        {"T", "ANSI", SELECT_FOLDER_ID_PATH,
+                                        new String[]{"T", "ANSI", SELECT_FOLDER_ID_PATH,
                                         "SELECT OBJECTID, FOLDERLEVEL, IDATLEVEL1, IDATLEVEL2, IDATLEVEL3, IDATLEVEL4, IDATLEVEL5, IDATLEVEL6, IDATLEVEL7, IDATLEVEL8, " 
                                         +"IDATLEVEL9, IDATLEVEL10, IDATLEVEL11, IDATLEVEL12, IDATLEVEL13, IDATLEVEL14, IDATLEVEL15, IDATLEVEL16, IDATLEVEL17, IDATLEVEL18, "
                                         + "IDATLEVEL19, IDATLEVEL20, IDATLEVEL21, IDATLEVEL22, IDATLEVEL23, IDATLEVEL24, IDATLEVEL25, IDATLEVEL26, IDATLEVEL27, IDATLEVEL28 "
@@ -758,25 +758,25 @@ namespace com.dalrilia.server.impl.directory
                                         +"WHERE "
                                         +"ObjectID = ?"},
 
-                                        {"F", "ANSI", DELETE_FOLDER_ID_PATH,
+                                        new String[]{"F", "ANSI", DELETE_FOLDER_ID_PATH,
                                         "DELETE FROM PTFolderIDPaths WHERE ObjectID = ?"},
 
-                                        {"F", "ANSI", INSERT_FOLDER_ID_PATHS,
+                                        new String[]{"F", "ANSI", INSERT_FOLDER_ID_PATHS,
                                         "INSERT INTO PTFolderIDPaths(ObjectID, FolderLevel, {0}) VALUES (?, ?, {1})"},
 
-                                        {"F", "ANSI", DELETE_FOLDER_NAME_PATH,
+                                        new String[]{"F", "ANSI", DELETE_FOLDER_NAME_PATH,
                                         "DELETE FROM PTFolderPaths WHERE ObjectID = ?"},
 
-                                        {"F", "ANSI", DELETE_FOLDER_FILTERS,
+                                        new String[]{"F", "ANSI", DELETE_FOLDER_FILTERS,
                                         "DELETE FROM PTFolderFilters WHERE FolderID = ?"},
 
-                                        {"F", "ANSI", UPDATE_FOLDERS_PARENT_ID,
+                                        new String[]{"F", "ANSI", UPDATE_FOLDERS_PARENT_ID,
                                         "UPDATE PTFolders SET ParentFolderID = ?, Name = ? WHERE ObjectID = ?"},
 
-                                        {"F", "ANSI", DELETE_OBJECT_ROW, 
+                                        new String[]{"F", "ANSI", DELETE_OBJECT_ROW, 
                                         "DELETE FROM {0} WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", SELECT_CARD_ROW,
+                                        new String[]{"T", "ANSI", SELECT_CARD_ROW,
                                         "SELECT " 
                                         +"c.OBJECTID, " 
                                         +"c.NAME, " 
@@ -803,25 +803,25 @@ namespace com.dalrilia.server.impl.directory
                                         +"WHERE " 
                                         +"c.ObjectID = ? AND c.ObjectID = m.ObjectID AND m.ClassID = 18"},
 
-                                        {"F", "ANSI", INSERT_CARD_ROW, 
+                                        new String[]{"F", "ANSI", INSERT_CARD_ROW, 
                                         "INSERT INTO PTCards( OBJECTID {0} ) VALUES( ?, {1} )"},
 
-                                        {"F", "ANSI", UPDATE_CARD_ROW, 
+                                        new String[]{"F", "ANSI", UPDATE_CARD_ROW, 
                                         "UPDATE PTCards SET Description = {0} {1} WHERE ObjectID = ?"},
 
-                                        { "T", "ANSI", SELECT_CARD_XML, 
+                                        new String[]{ "T", "ANSI", SELECT_CARD_XML, 
                                         "SELECT {0} FROM PTCardProperties WHERE ObjectID = ? ORDER BY PageNumber ASC"},
 
-                                        {"F", "ANSI", INSERT_CARD_XML, 
+                                        new String[]{"F", "ANSI", INSERT_CARD_XML, 
                                         "INSERT INTO PTCardProperties(ObjectID, PageNumber, {0}) VALUES(?, ?, {1})"}, 
 
-                                        {"F", "ANSI", UPDATE_CARD_XML, 
+                                        new String[]{"F", "ANSI", UPDATE_CARD_XML, 
                                         "UPDATE PTCardProperties SET {0} WHERE ObjectID=? AND PageNumber=?"},
 
-                                        {"F", "ANSI", DELETE_CARD_PAGE_RANGE_XML, 
+                                        new String[]{"F", "ANSI", DELETE_CARD_PAGE_RANGE_XML, 
                                         "DELETE FROM PTCardProperties WHERE ObjectID = ? AND PageNumber > ?"},
 
-                                        {"T", "ANSI", SELECT_FOLDER_ROW,
+                                        new String[]{"T", "ANSI", SELECT_FOLDER_ROW,
                                         "select " 
                                         +"{0}, accesslevel " 
                                         +"from " 
@@ -836,57 +836,57 @@ namespace com.dalrilia.server.impl.directory
                                         +"and m.objectid = f.objectid "
                                         +" and f.objectid = vfs.objectid and vfs.userid = ?"},
 
-                                        {"F", "ANSI", INSERT_FOLDER_ROW,
+                                        new String[]{"F", "ANSI", INSERT_FOLDER_ROW,
                                         "INSERT INTO PTFolders( OBJECTID {0} ) VALUES( ?, {1} )"},
 
-                                        {"F", "ANSI", DELETE_FOLDER_ROW, 
+                                        new String[]{"F", "ANSI", DELETE_FOLDER_ROW, 
                                         "DELETE FROM PTFolders WHERE ObjectID = ?"},
 
-                                        {"F", "ANSI", UPDATE_FOLDER_ROW,
+                                        new String[]{"F", "ANSI", UPDATE_FOLDER_ROW,
                                         "UPDATE PTFolders SET {0} WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", SELECT_CLASSIFICATION_SETTINGS, 
+                                        new String[]{"T", "ANSI", SELECT_CLASSIFICATION_SETTINGS, 
                                         "SELECT ClassfnSettings FROM PTFolders WHERE ObjectID = ? AND DefaultSubfolderID = ?"},
 
-                                        {"F", "ANSI", DELETE_FOLDER_LOCK_ROW, 
+                                        new String[]{"F", "ANSI", DELETE_FOLDER_LOCK_ROW, 
                                         "DELETE FROM PTObjectLocks WHERE ClassID = 17 AND ObjectID = ?" },
 
-                                        {"F", "ANSI", INSERT_CARD_REFERENCE, 
+                                        new String[]{"F", "ANSI", INSERT_CARD_REFERENCE, 
                                         "INSERT INTO PTFolderCards( FolderID, CardID, CardState ) VALUES ( ?, ?, ? )"},
 
-                                        {"F", "ANSI", INSERT_CARD_REFERENCE_WITH_RANK, 
+                                        new String[]{"F", "ANSI", INSERT_CARD_REFERENCE_WITH_RANK, 
                                         "INSERT INTO PTFolderCards( FolderID, CardID, Rank, CardState ) VALUES ( ?, ?, ?, ? )"},
 
-                                        {"F", "ANSI", UPDATE_CARD_REFERENCE_WITH_RANK, 
+                                        new String[]{"F", "ANSI", UPDATE_CARD_REFERENCE_WITH_RANK, 
                                         "UPDATE PTFolderCards SET Rank = ?, CardState = ? WHERE FolderID = ? AND CardID = ?"},
 
-                                        {"F", "ANSI", DELETE_CARD_REFERENCE,
+                                        new String[]{"F", "ANSI", DELETE_CARD_REFERENCE,
                                         "DELETE FROM PTFolderCards WHERE FolderID = ? AND CardID IN ({0})"}, 
 
-                                        {"T", "ANSI", QUERY_CARD_ANCESTORS,
+                                        new String[]{"T", "ANSI", QUERY_CARD_ANCESTORS,
                                         "SELECT "
                                         + "a.OBJECTID, a.FOLDERLEVEL, a.IDATLEVEL1, a.IDATLEVEL2, a.IDATLEVEL3, a.IDATLEVEL4, a.IDATLEVEL5, a.IDATLEVEL6, a.IDATLEVEL7, a.IDATLEVEL8, a.IDATLEVEL9, a.IDATLEVEL10, a.IDATLEVEL11, a.IDATLEVEL12, a.IDATLEVEL13, a.IDATLEVEL14, a.IDATLEVEL15, a.IDATLEVEL16, a.IDATLEVEL17, a.IDATLEVEL18, a.IDATLEVEL19, a.IDATLEVEL20, a.IDATLEVEL21, a.IDATLEVEL22, a.IDATLEVEL23, a.IDATLEVEL24, a.IDATLEVEL25, a.IDATLEVEL26, a.IDATLEVEL27, a.IDATLEVEL28 "
                                         + "FROM PTFolderIDPaths a, PTFolderCards b WHERE a.ObjectID=b.FolderID AND b.CardID=? AND b.CardState=2"},
 
-                                        {"F", "ANSI", UPDATE_FOLDER_CARDS, 
+                                        new String[]{"F", "ANSI", UPDATE_FOLDER_CARDS, 
                                         "UPDATE PTFolderCards SET FolderID = ?, CardState = ? WHERE FolderID = ? AND CardID = ?" },
 
-                                        {"T", "ANSI", SELECT_CARD_NUM_PARENTS, 
+                                        new String[]{"T", "ANSI", SELECT_CARD_NUM_PARENTS, 
                                         "SELECT NumParents FROM PTCards WHERE ObjectID = ?" }, 
 
-                                        {"F", "ANSI", UPDATE_CARD_NUM_PARENTS_INCR, 
+                                        new String[]{"F", "ANSI", UPDATE_CARD_NUM_PARENTS_INCR, 
                                         "UPDATE PTCards SET NumParents = NumParents + 1 WHERE ObjectID = ?"},
 
-                                        { "F", "ANSI", UPDATE_CARD_NUM_PARENTS_DECR, 
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_NUM_PARENTS_DECR, 
                                         "UPDATE PTCards SET NumParents = NumParents - 1 WHERE ObjectID IN ({0})"}, 
 
-                                        { "F", "ANSI", UPDATE_CARD_IN_FOLDER,
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_IN_FOLDER,
                                         "UPDATE PTFolderCards SET CardState = ? WHERE FolderID = ? AND CardID = ?"},
 
-                                        { "T", "ANSI", SECURE_SELECT_FOLDERID_WHERE_UNAPPROVED,
+                                        new String[]{ "T", "ANSI", SECURE_SELECT_FOLDERID_WHERE_UNAPPROVED,
                                         "SELECT DISTINCT(fc.FolderID) FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm, PTUserGroups ug WHERE fc.CardID = ? AND fc.CardState = {0} AND fc.FolderID = fs.ObjectID AND fs.AccessLevel >= {1} AND fs.GroupID = gm.GroupID AND gm.UserID = ? AND fs.GroupID = ug.ObjectID" },
 
-                                        { "T", "ANSI", SELECT_COUNT_CHILDREN,  
+                                        new String[]{ "T", "ANSI", SELECT_COUNT_CHILDREN,  
                                         "SELECT COUNT(ObjectID) AS N FROM PTFolders WHERE ObjectID IN (SELECT ParentFolderID FROM PTFolders WHERE ParentFolderID = ?) " 
                                         + "OR ObjectID IN (SELECT FolderID FROM PTFolderCards WHERE FolderID = ?)" }, 
 
@@ -895,7 +895,7 @@ namespace com.dalrilia.server.impl.directory
                                         1) the number of folders containing the card, plus 
                                         2) the number of folders containing the card editable by the user (need write access level to the card)
                                         */
-                                        {"T", "ANSI", SELECT_COUNT_EDIT_CARD_REFERENCES,
+                                        new String[]{"T", "ANSI", SELECT_COUNT_EDIT_CARD_REFERENCES,
                                         "SELECT COUNT(DISTINCT FolderID) N  "
                                         + "FROM PTFolderCards  "
                                         + "WHERE CardID = ? "
@@ -906,62 +906,62 @@ namespace com.dalrilia.server.impl.directory
                                         + "FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm, PTUserGroups ug, PTCardSecurity cs, PTVGroupMembership gm2, PTUserGroups ug2 "
                                         + "WHERE fc.CardID = ? AND fc.FolderID = fs.ObjectID AND fs.AccessLevel >= 7 AND fs.GroupID = gm.GroupID AND gm.UserID = ? AND (fs.GroupID = ug.ObjectID or fs.GroupID = -1 * ?) AND fc.cardID = cs.ObjectID AND cs.AccessLevel >= 15 AND cs.GroupID = gm2.GroupID AND gm2.UserID = ? AND (cs.GroupID = ug2.ObjectID or cs.GroupID = -1 * ?)"}, 
 
-                                        {"T", "ANSI", SELECT_COUNT_UNAPPROVED_GLOBAL,
+                                        new String[]{"T", "ANSI", SELECT_COUNT_UNAPPROVED_GLOBAL,
                                         "SELECT COUNT(DISTINCT(fc.CardID)) AS N FROM PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm1, "
                                         + "PTFolderSecurity fs, PTVGroupMembership gm2{0} WHERE fc.CardState = {1} AND fc.CardID = cs.ObjectID AND "
                                         + "cs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.FolderID = fs.ObjectID{2} AND fs.GroupID = gm2.GroupID AND gm2.UserID = ?"}, 
 
-                                        {"T", "ANSI", SELECT_COUNT_UNAPPROVED_BRANCH,
+                                        new String[]{"T", "ANSI", SELECT_COUNT_UNAPPROVED_BRANCH,
                                         "SELECT COUNT(DISTINCT(fc.CardID)) AS N FROM PTFolderIDPaths fip, PTFolderCards fc, "
                                         + "PTFolderSecurity fs, PTVGroupMembership gm1{0}, PTCardSecurity cs, PTVGroupMembership gm2 WHERE "
                                         + "fip.IDAtLevel{1} = ? AND fip.ObjectID = fs.ObjectID{2} AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? "
                                         + "AND fip.ObjectID = fc.FolderID AND fc.CardState = {3} AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID AND "
                                         + "fs.GroupID = gm1.GroupID AND gm2.UserID = ?"}, 
 
-                                        {"T", "ANSI", SELECT_UNAPPROVED_BRANCH,
+                                        new String[]{"T", "ANSI", SELECT_UNAPPROVED_BRANCH,
                                         "SELECT DISTINCT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1{1}, "
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCards c, PTMigration m WHERE fip.IDAtLevel{2} = ? AND "
                                         + "fip.ObjectID = fs.ObjectID{3} AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fip.ObjectID = fc.FolderID "
                                         + "AND fc.CardState = {4} AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID AND m.ClassID = 18 AND "
                                         + "m.ObjectID = c.ObjectID AND gm2.UserID = ? AND fc.CardID = c.ObjectID {5} {6}"},  
 
-                                        {"T", "ANSI", SELECT_UNAPPROVED_CARDS_COUNT,
+                                        new String[]{"T", "ANSI", SELECT_UNAPPROVED_CARDS_COUNT,
                                         "SELECT COUNT(DISTINCT(c.ObjectID)) AS N FROM PTCards c, PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm1, "
                                         + "PTFolderSecurity fs, PTVGroupMembership gm2{0} WHERE c.{1} = ? AND c.ObjectID = fc.CardID AND fc.CardState = {2} AND "
                                         + "c.ObjectID = cs.ObjectID AND cs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.FolderID = fs.ObjectID{3} AND "
                                         + "fs.GroupID = gm2.GroupID AND gm2.UserID = ?"} , 
 
-                                        {"T", "ANSI", SELECT_UNAPPROVED_CARDS, 
+                                        new String[]{"T", "ANSI", SELECT_UNAPPROVED_CARDS, 
                                         "SELECT {0} FROM PTCards c, PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm1, PTMigration m, PTFolderSecurity fs, "
                                         + "PTVGroupMembership gm2{1} WHERE c.{2} = ? AND c.ObjectID = fc.CardID AND fc.CardState = {3} AND c.ObjectID = cs.ObjectID AND "
                                         + "cs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.FolderID = fs.ObjectID{4} AND fs.GroupID = gm2.GroupID AND "
                                         + "m.ClassID = 18 AND m.ObjectID = c.ObjectID AND gm2.UserID = ? {5} {6}"},
 
-                                        {"F", "ANSI", UPDATE_MODIFIED_DATE,
+                                        new String[]{"F", "ANSI", UPDATE_MODIFIED_DATE,
                                         "UPDATE {0} SET LastModified = ? WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", SELECT_FOLDER_LEVEL,
+                                        new String[]{"T", "ANSI", SELECT_FOLDER_LEVEL,
                                         "SELECT FolderLevel FROM PTFolderIDPaths WHERE ObjectID = ?"},
 
-                                        { "T", "ANSI", SELECT_CHECK_DESCENDANT_FOLDER,
+                                        new String[]{ "T", "ANSI", SELECT_CHECK_DESCENDANT_FOLDER,
                                         "SELECT ObjectID FROM PTFolderIDPaths WHERE {0} = ? AND ObjectID = ?"},
 
-                                        { "T", "ANSI", SELECT_FOLDERID_FROM_PATH_PREFIX,
+                                        new String[]{ "T", "ANSI", SELECT_FOLDERID_FROM_PATH_PREFIX,
                                         "SELECT ObjectID From PTFolderPaths WHERE FolderLevel = ? AND NameAtLevel1 = ?"},
 
-                                        {"F", "ANSI", INSERT_FOLDER_PATHS, 
+                                        new String[]{"F", "ANSI", INSERT_FOLDER_PATHS, 
                                         "INSERT INTO PTFolderPaths (ObjectID, FolderLevel {0}) VALUES(?, {1} {2})"},
 
-                                        {"T", "ANSI", SELECT_FOLDER_PATHS, 
+                                        new String[]{"T", "ANSI", SELECT_FOLDER_PATHS, 
                                         "SELECT DISTINCT(fp.ObjectID), fp.FolderLevel, {0} FROM PTFolderPaths fp, PTFolderSecurity fs, PTVGroupMembership gm " 
                                         + "WHERE fp.ObjectID IN ( {1} ) AND fp.ObjectID = fs.ObjectID AND fs.GroupID = gm.GroupID AND gm.UserID = ?"},
 
-                                        {"T", "ANSI", SELECT_FOLDERIDS_WR_PERMS, 
+                                        new String[]{"T", "ANSI", SELECT_FOLDERIDS_WR_PERMS, 
                                         "SELECT fs.ObjectID ObjectID, MAX(fs.AccessLevel) AccessLevel FROM "
                                         + "PTFolderSecurity fs, PTVGroupMembership gm WHERE fs.ObjectID IN ({0}) AND fs.AccessLevel >= {1} AND fs.GroupID = gm.GroupID "
                                         + "AND gm.UserID = ? GROUP BY fs.ObjectID"},
 
-                                        {"T", "ANSI", SELECT_CARD_PARENT_FOLDER_PATHS, 
+                                        new String[]{"T", "ANSI", SELECT_CARD_PARENT_FOLDER_PATHS, 
                                         "SELECT fc.CardID, fc.CardState, fp.OBJECTID, fp.FOLDERLEVEL, fp.NAMEATLEVEL1, fp.NAMEATLEVEL2, fp.NAMEATLEVEL3, fp.NAMEATLEVEL4, fp.NAMEATLEVEL5, fp.NAMEATLEVEL6, fp.NAMEATLEVEL7, fp.NAMEATLEVEL8, fp.NAMEATLEVEL9, fp.NAMEATLEVEL10, fp.NAMEATLEVEL11, fp.NAMEATLEVEL12, fp.NAMEATLEVEL13, fp.NAMEATLEVEL14, fp.NAMEATLEVEL15, fp.NAMEATLEVEL16, fp.NAMEATLEVEL17, fp.NAMEATLEVEL18, fp.NAMEATLEVEL19, fp.NAMEATLEVEL20, fp.NAMEATLEVEL21, fp.NAMEATLEVEL22, fp.NAMEATLEVEL23, fp.NAMEATLEVEL24, fp.NAMEATLEVEL25, fp.NAMEATLEVEL26, fp.NAMEATLEVEL27, fp.NAMEATLEVEL28 FROM "
                                         + "PTCardSecurity cs, PTVGroupMembership gm1 , PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm2{0} , PTFolderPaths fp "
                                         + "WHERE fc.CardID IN ({1})" 
@@ -970,194 +970,194 @@ namespace com.dalrilia.server.impl.directory
                                         + " AND cs.GroupID = gm1.GroupID AND gm1.UserID = ? " 
                                         + "AND fc.FolderID = fs.ObjectID{3} AND fs.GroupID = gm2.GroupID AND gm2.UserID = ? AND fc.FolderID = fp.ObjectID ORDER BY fc.CardID, fc.FolderID"},
 
-                                        { "F", "ANSI", UPDATE_FOLDER_PATHS,
+                                        new String[]{ "F", "ANSI", UPDATE_FOLDER_PATHS,
                                         "UPDATE PTFolderPaths SET {0} WHERE {1}"},
 
-                                        { "F", "ANSI", UPDATE_FOLDERID_PATHS,
+                                        new String[]{ "F", "ANSI", UPDATE_FOLDERID_PATHS,
                                         "UPDATE PTFolderIDPaths SET {0} WHERE {1}"},
 
-                                        { "F", "ANSI", UPDATE_FOLDER_STATUS_BY_BRANCH,
+                                        new String[]{ "F", "ANSI", UPDATE_FOLDER_STATUS_BY_BRANCH,
                                         "UPDATE PTFolderStatus SET Status = {0} WHERE ObjectID IN "
                                         +"(SELECT ObjectID FROM PTFolderIDPaths WHERE IDAtLevel{1} = ?)"},
 
-                                        { "F", "ANSI", UPDATE_FOLDER_STATUSES_FROM_IDPATH,
+                                        new String[]{ "F", "ANSI", UPDATE_FOLDER_STATUSES_FROM_IDPATH,
                                         "UPDATE PTFolderStatus SET Status = {0} WHERE ObjectID IN "
                                         +"(SELECT ObjectID FROM PTFolderIDPaths WHERE {1})"},
 
-                                        { "F", "ANSI", UPDATE_CARD_STATUSES_FROM_IDPATH,
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_STATUSES_FROM_IDPATH,
                                         "UPDATE PTCardStatus SET Status = {0} WHERE ObjectID IN "
                                         +"(SELECT DISTINCT fc.CardID FROM PTFolderCards fc WHERE "
                                         +"fc.FolderID IN (SELECT fip.ObjectID FROM PTFolderIDPaths fip WHERE {1}))"},
 
-                                        { "F", "ANSI", UPDATE_CARD_STATUS_BY_BRANCH,
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_STATUS_BY_BRANCH,
                                         "UPDATE PTCardStatus SET Status = {0} WHERE ObjectID IN " +
                                         "(SELECT DISTINCT fc.CardID FROM PTFolderCards fc WHERE " +
                                         "fc.FolderID IN (SELECT fip.ObjectID FROM PTFolderIDPaths fip " +
                                         "WHERE fip.IDAtLevel{1} = ?) )"},
 
-                                        { "F", "ANSI", UPDATE_FOLDER_STATUS, 
+                                        new String[]{ "F", "ANSI", UPDATE_FOLDER_STATUS, 
                                         "UPDATE PTFolderStatus SET Status = {0} WHERE ObjectID=?"},
 
-                                        { "F", "ANSI", UPDATE_CARD_STATUS_BY_FOLDER,
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_STATUS_BY_FOLDER,
                                         "UPDATE PTCardStatus SET Status = {0} WHERE ObjectID IN ("
                                         +"SELECT fc.CardID FROM PTFolderCards fc WHERE fc.FolderID = ?)"},
 
-                                        { "F", "ANSI", DELETE_FOLDER_ACL_ENTRIES,   "DELETE FROM PTFOLDERSECURITY WHERE GROUPID=?" },
+                                        new String[]{ "F", "ANSI", DELETE_FOLDER_ACL_ENTRIES,   "DELETE FROM PTFOLDERSECURITY WHERE GROUPID=?" },
 
-                                        { "F", "ANSI", DELETE_CARD_ACL_ENTRIES, "DELETE FROM PTCARDSECURITY WHERE GROUPID=?" },
+                                        new String[]{ "F", "ANSI", DELETE_CARD_ACL_ENTRIES, "DELETE FROM PTCARDSECURITY WHERE GROUPID=?" },
 
-                                        { "T", "ANSI", IS_VALID_FOLDER, "SELECT ObjectID FROM PTFolders WHERE ObjectID = ?" },
+                                        new String[]{ "T", "ANSI", IS_VALID_FOLDER, "SELECT ObjectID FROM PTFolders WHERE ObjectID = ?" },
 
-                                        { "T", "ANSI", QUERY_ORDERBY_CARD_PROPERTIES,
+                                        new String[]{ "T", "ANSI", QUERY_ORDERBY_CARD_PROPERTIES,
                                         "SELECT OBJECTID, NAME, ISLOCALIZED FROM PTPROPERTIES WHERE CARDPROP=1 AND SEARCHABLE=1 AND (VALUETYPE IN (3,7) OR OBJECTID=1)"},
 
-                                        { "F", "ANSI", UPDATE_INDEXING_STATUS,
+                                        new String[]{ "F", "ANSI", UPDATE_INDEXING_STATUS,
                                         "UPDATE {0} SET Status = ? WHERE ObjectID = ?"},
 
-                                        { "F", "ANSI", UPDATE_INDEXING_STATUS_EX,
+                                        new String[]{ "F", "ANSI", UPDATE_INDEXING_STATUS_EX,
                                         "UPDATE {0} SET Status = ?, IndexLastUpdated = ? WHERE ObjectID = ?"},
 
-                                        { "F", "ANSI", INSERT_INDEXING_ROW, 
+                                        new String[]{ "F", "ANSI", INSERT_INDEXING_ROW, 
                                         "INSERT INTO {0}(ObjectID, Status, IndexLastUpdated) VALUES(?,?,?)"},
 
-                                        { "T", "ANSI", QUERY_BROWSE_ACL,
+                                        new String[]{ "T", "ANSI", QUERY_BROWSE_ACL,
                                         "SELECT DISTINCT(a.GroupID) FROM PTFolderSecurity a, PTFolderCards b WHERE a.ObjectID=b.FolderID AND b.CardID=? AND b.CardState=2"}, 
 
-                                        { "T", "ANSI", IS_CATALOG_OBJECT_ACCESSIBLE, 
+                                        new String[]{ "T", "ANSI", IS_CATALOG_OBJECT_ACCESSIBLE, 
                                         "SELECT os.ObjectID FROM {0} os WHERE os.ObjectID = ? AND os.GroupID in ({1}) AND os.AccessLevel >= ?"}, 
 
-                                        { "T", "ANSI", IS_CATALOG_OBJECT_ACCESSIBLE_FLAT_GROUPS, 
+                                        new String[]{ "T", "ANSI", IS_CATALOG_OBJECT_ACCESSIBLE_FLAT_GROUPS, 
                                         "SELECT os.ObjectID FROM {0} os, PTVGROUPMEMBERSHIP b WHERE os.ObjectID = ? " 
                                         + " AND b.UserID = ? "
                                         + " AND os.GroupID = b.GroupID AND os.AccessLevel >= ?"},
 
-                                        { "T", "ANSI", QUERY_LOCKED_CARDS, 
+                                        new String[]{ "T", "ANSI", QUERY_LOCKED_CARDS, 
                                         "SELECT ObjectID FROM PTObjectLocks WHERE ClassID = {0} AND ObjectID IN ({1})"}, 
 
-                                        { "F", "ANSI", DELETE_MULTIPLE_CARDS_REFS, 
+                                        new String[]{ "F", "ANSI", DELETE_MULTIPLE_CARDS_REFS, 
                                         "DELETE FROM PTFolderCards WHERE CardID IN ({0})"}, 
-                                        { "F", "ANSI", DELETE_MULTIPLE_CARDS, 
+                                        new String[]{ "F", "ANSI", DELETE_MULTIPLE_CARDS, 
                                         "DELETE FROM PTCards WHERE ObjectID IN ({0})"},
-                                        { "F", "ANSI", DELETE_MULTIPLE_CARDS_PROPS, 
+                                        new String[]{ "F", "ANSI", DELETE_MULTIPLE_CARDS_PROPS, 
                                         "DELETE FROM PTCardProperties WHERE ObjectID IN ({0})"},
-                                        { "F", "ANSI", DELETE_MULTIPLE_CARDS_INTERNALS, 
+                                        new String[]{ "F", "ANSI", DELETE_MULTIPLE_CARDS_INTERNALS, 
                                         "UPDATE PTInternalCardInfo SET RefreshDate = null, ExpirationDate = null, "
                                         + "RefreshRateUnits = null, RefreshRateNum = -1, MissingDeleteUnits = null, "
                                         + "MissingDeleteNum = null WHERE CardID IN ({0})"},
-                                        { "F", "ANSI", DELETE_MULTIPLE_CARDS_ACLS, 
+                                        new String[]{ "F", "ANSI", DELETE_MULTIPLE_CARDS_ACLS, 
                                         "DELETE FROM PTCardSecurity WHERE ObjectID IN ({0})"},
-                                        { "F", "ANSI", DELETE_MULTIPLE_CARDS_STATISTICS, 
+                                        new String[]{ "F", "ANSI", DELETE_MULTIPLE_CARDS_STATISTICS, 
                                         "DELETE FROM PTCardStatistics WHERE CardID IN ({0})"},
-                                        { "F", "ANSI", DELETE_OBJECTUUID_BULK, 
+                                        new String[]{ "F", "ANSI", DELETE_OBJECTUUID_BULK, 
                                         "DELETE FROM PTMIGRATION WHERE CLASSID=? AND OBJECTID IN ({0})"},
 
-                                        { "T", "ANSI", SELECT_DUPLICATE_FOLDER_NAME,
+                                        new String[]{ "T", "ANSI", SELECT_DUPLICATE_FOLDER_NAME,
                                         "SELECT ObjectID FROM PTFolders WHERE ObjectID = ? AND Name IN (SELECT Name from PTFolders WHERE ParentFolderID = ?)"},
 
-                                        { "F", "ANSI", SET_CARD_RANK, 
+                                        new String[]{ "F", "ANSI", SET_CARD_RANK, 
                                         "UPDATE PTFolderCards SET Rank = ? WHERE CardID = ? AND FolderID = ?" }, 
 
-                                        { "T", "ANSI", QUERY_PARENT_FOLDERIDS, 
+                                        new String[]{ "T", "ANSI", QUERY_PARENT_FOLDERIDS, 
                                         "SELECT DISTINCT {0} FROM PTFolderIDPaths fip, PTFolderSecurity fs, PTVGroupMembership gm WHERE " 
                                         + "fip.ObjectID=? AND fip.ObjectID=fs.ObjectID AND fs.GroupID=gm.GroupID AND gm.UserID=?"}, 
 
-                                        { "T", "ANSI", QUERY_FOLDERS_BY_FILTER, 
+                                        new String[]{ "T", "ANSI", QUERY_FOLDERS_BY_FILTER, 
                                         "SELECT distinct f.ObjectID, f.Name, f.Description, f.IsLocalized, {0} " 
                                         + "FROM PTFolders f, PTFolderPaths fp, PTFolderFilters ff, PTFolderSecurity fs, PTVGroupMembership gm " 
                                         + "WHERE f.ObjectID=ff.FolderID AND f.ObjectID= fp.ObjectID AND ff.FilterID=? AND f.ObjectID = fs.ObjectID " 
                                         + "AND fs.GroupID = gm.GroupID AND gm.UserID = ? ORDER BY f.Name ASC"}, 
 
-                                        { "T", "ANSI", QUERY_CARDS, 
+                                        new String[]{ "T", "ANSI", QUERY_CARDS, 
                                         "SELECT {0} FROM PTCards c, PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm1, PTFolderSecurity fs, PTVGroupMembership gm2" 
                                         + "{1} WHERE c.{2} = ? AND c.ObjectID = fc.CardID {3} AND c.ObjectID = cs.ObjectID AND cs.GroupID = gm1.GroupID " 
                                         + "AND gm1.UserID = ? AND fc.FolderID = fs.ObjectID {4} AND fs.GroupID = gm2.GroupID AND gm2.UserID = ? {5} {6}"}, 
 
-                                        { "T", "ANSI", GET_CARD_SUBMIT_DATASOURCES,
+                                        new String[]{ "T", "ANSI", GET_CARD_SUBMIT_DATASOURCES,
                                         "SELECT DISTINCT DS.OBJECTID FROM PTDATASOURCES DS, PTOBJECTSECURITY OS WHERE "
                                         + "(EXISTS (SELECT * FROM PTWEBSERVICES WS WHERE DS.WEBSERVICEID = WS.OBJECTID AND WS.CARDSUBMITTYPE "
                                         + "IN ({0}) ) {1}) AND OS.CLASSID = 35 AND OS.OBJECTID = DS.OBJECTID AND OS.GROUPID IN ({2}) AND ACCESSLEVEL >= ?"}, 
                                         
-                                        { "T", "ANSI", GET_CARD_RANK,  
+                                        new String[]{ "T", "ANSI", GET_CARD_RANK,  
                                         "SELECT Rank FROM PTFolderCards WHERE CardID = ? AND FolderID = ?" }, 
 
-                                        { "F", "ANSI", CLEAR_RANK_FROM_ALL_CARDS_IN_FOLDER,  
+                                        new String[]{ "F", "ANSI", CLEAR_RANK_FROM_ALL_CARDS_IN_FOLDER,  
                                         "UPDATE PTFolderCards SET Rank = NULL WHERE FolderID = ?" }, 
 
 
-                                        { "F", "ANSI", DISCARD_CARD_WHERE_UNAPPROVED_DELETE, 
+                                        new String[]{ "F", "ANSI", DISCARD_CARD_WHERE_UNAPPROVED_DELETE, 
                                         "DELETE FROM PTFolderCards WHERE FolderID in ({0}) AND CardID = ?" }, 
 
-                                        { "F", "ANSI", DISCARD_CARD_WHERE_UNAPPROVED_UPDATE, 
+                                        new String[]{ "F", "ANSI", DISCARD_CARD_WHERE_UNAPPROVED_UPDATE, 
                                         "UPDATE PTCards SET NumParents = NumParents - ? WHERE ObjectID = ?" }, 
 
-                                        { "F", "ANSI", UPDATE_MULTIPLE_CARD_INDEXING_STATUSES,
+                                        new String[]{ "F", "ANSI", UPDATE_MULTIPLE_CARD_INDEXING_STATUSES,
                                         "UPDATE PTCardStatus SET Status=? WHERE ObjectID IN ({0})"},
 
-                                        { "F", "ANSI", DELETE_SEARCHABLE_STATUS_ROW, 
+                                        new String[]{ "F", "ANSI", DELETE_SEARCHABLE_STATUS_ROW, 
                                         "DELETE FROM PTFolderStatus WHERE OBJECTID = ?"},
 
-                                        { "T", "ANSI", CARD_STATUS_PTCARDS,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_PTCARDS,
                                         "SELECT COUNT(OBJECTID) AS TALLY FROM PTCARDS"},
 
-                                        { "T", "ANSI", CARD_STATUS_ZERO,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_ZERO,
                                         "SELECT COUNT(OBJECTID) AS TALLY FROM PTCARDSTATUS WHERE STATUS = 0"},
 
-                                        { "T", "ANSI", CARD_STATUS_ONE,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_ONE,
                                         "SELECT COUNT(OBJECTID) AS TALLY FROM PTCARDSTATUS WHERE STATUS = 1"},
 
-                                        { "T", "ANSI", CARD_STATUS_THREE,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_THREE,
                                         "SELECT COUNT(OBJECTID) AS TALLY FROM PTCARDSTATUS WHERE STATUS = 3"},
 
-                                        { "T", "ANSI", CARD_STATUS_FOUR,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_FOUR,
                                         "SELECT COUNT(OBJECTID) AS TALLY FROM PTCARDSTATUS WHERE STATUS = 4"},
 
-                                        { "T", "ANSI", CARD_STATUS_FOLDERCARDS,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_FOLDERCARDS,
                                         "SELECT COUNT(CARDID) AS TALLY FROM PTFOLDERCARDS"},
 
-                                        { "T", "ANSI", CARD_STATUS_FOLDERCARDS_TWO,
+                                        new String[]{ "T", "ANSI", CARD_STATUS_FOLDERCARDS_TWO,
                                         "SELECT COUNT(CARDID) AS TALLY FROM PTFOLDERCARDS WHERE CARDSTATE = 2"},
 
-                                        { "F", "ANSI", STORE_FOLDER_UPDATE_FOLDER_PATHS, 
+                                        new String[]{ "F", "ANSI", STORE_FOLDER_UPDATE_FOLDER_PATHS, 
                                         "UPDATE PTFolderPaths SET NameAtLevel{0} = ? WHERE ObjectID IN (SELECT ObjectID from PTFolderIDPaths where IDAtLevel{1} = ?)"},
 
-                                        {"F", "ANSI", UPDATE_FOLDER_CLASSIFICATION_SETTINGS, 
+                                        new String[]{"F", "ANSI", UPDATE_FOLDER_CLASSIFICATION_SETTINGS, 
                                         "UPDATE PTFolders SET ClassfnSettings = ?, DefaultSubfolderID = 0 WHERE ObjectID = ?"},  
 
-                                        { "T", "MSSQL", GET_ADMIN_FOLDER_NAME_LIKE,
+                                        new String[]{ "T", "MSSQL", GET_ADMIN_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTAdminFolders WHERE FolderID <> ? and NAME LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
 
-                                        { "T", "ORCL", GET_ADMIN_FOLDER_NAME_LIKE,
+                                        new String[]{ "T", "ORCL", GET_ADMIN_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTAdminFolders WHERE FolderID <> ? and LOWER(NAME) LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
 
-                                        { "T", "MSSQL", GET_CARD_NAME_LIKE,
+                                        new String[]{ "T", "MSSQL", GET_CARD_NAME_LIKE,
                                         "SELECT Name FROM PTCards WHERE ObjectID <> ? AND NAME LIKE ?  {ESCAPE N'~'}"},
 
-                                        { "T", "ORCL", GET_CARD_NAME_LIKE,
+                                        new String[]{ "T", "ORCL", GET_CARD_NAME_LIKE,
                                         "SELECT Name FROM PTCards WHERE ObjectID <> ? AND LOWER(NAME) LIKE ?  {ESCAPE N'~'}"},
 
-                                        { "T", "MSSQL", GET_FOLDER_NAME_LIKE,
+                                        new String[]{ "T", "MSSQL", GET_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTFolders WHERE ObjectID <> ? AND NAME LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
 
-                                        { "T", "ORCL", GET_FOLDER_NAME_LIKE,
+                                        new String[]{ "T", "ORCL", GET_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTFolders WHERE ObjectID <> ? AND LOWER(NAME) LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
 
-                                        { "T", "DB2", GET_FOLDER_NAME_LIKE,
+                                        new String[]{ "T", "DB2", GET_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTFolders WHERE ObjectID <> ? AND LOWER(NAME) LIKE ? ESCAPE '~' AND ParentFolderID = ?"},
 
-                                        { "T", "ANSI", QUERY_LEAST_POPULAR_COMMUNITY_CONTENT, 
+                                        new String[]{ "T", "ANSI", QUERY_LEAST_POPULAR_COMMUNITY_CONTENT, 
                                         "SELECT COUNT(PG.GADGETID) AS POP, PG.GADGETID, G.NAME, G.ISLOCALIZED " +
                                         "FROM PTPAGEGADGETS PG, PTGADGETS G, PTPAGES P, PTADMINFOLDERS F " +
                                         "WHERE G.OBJECTID=PG.GADGETID AND PG.PAGEID=P.OBJECTID AND P.FOLDERID=F.FOLDERID AND F.FOLDERTYPE=1 " +
                                         "GROUP BY PG.GADGETID, G.NAME, G.ISLOCALIZED ORDER BY POP ASC, PG.GADGETID ASC"}, 
 
 
-                                        { "T", "ANSI", QUERY_CARD_POPULARITY_STATISTICS,
+                                        new String[]{ "T", "ANSI", QUERY_CARD_POPULARITY_STATISTICS,
                                         "SELECT {0}, cst.Popularity, cst.HitCount AccessCount, cst.LastHit LastAccess " 
                                         + "FROM PTCards c, PTCardSecurity cs, PTVGroupMembership gm, PTCardStatistics cst "
                                         + "WHERE c.ObjectID = ? AND c.ObjectID = cs.ObjectID AND cs.GroupID = gm.GroupID " 
                                         + "AND gm.UserID = ? AND c.ObjectID = cst.CardID" }, 
 
-                                        { "T", "ANSI", QUERY_POPULAR_CARDS_BY_FOLDER,
+                                        new String[]{ "T", "ANSI", QUERY_POPULAR_CARDS_BY_FOLDER,
                                         "SELECT {0} FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE " 
                                         + "fc.FolderID = ? "
@@ -1166,7 +1166,7 @@ namespace com.dalrilia.server.impl.directory
                                         + " AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID{1}" +
                                         " ORDER By cst.Popularity desc"},
 
-                                        { "T", "ANSI", QUERY_POPULAR_CARDS_BY_BRANCH,
+                                        new String[]{ "T", "ANSI", QUERY_POPULAR_CARDS_BY_BRANCH,
                                         "SELECT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE " + 
                                         "fip.IDAtLevel{1} = ? AND fip.ObjectID = fc.FolderID AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID " + 
@@ -1174,89 +1174,89 @@ namespace com.dalrilia.server.impl.directory
                                         "AND fc.CardID = cst.CardID{2} " + 
                                         "ORDER By cst.Popularity desc"},
 
-                                        { "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_FOLDER,
+                                        new String[]{ "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_FOLDER,
                                         "SELECT {0} FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE fc.FolderID = ? " 
                                         + "AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID " 
                                         + "AND gm2.UserID = ? AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID AND (cst.LastHit < ? OR cst.Popularity < ?){1} ORDER By cst.Popularity asc"},
 
-                                        { "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_BRANCH,
+                                        new String[]{ "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_BRANCH,
                                         "SELECT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE fip.IDAtLevel{1} = ? AND fip.ObjectID = fc.FolderID " 
                                         + "AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID " 
                                         + "AND gm2.UserID = ? AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID AND (cst.LastHit < ? OR cst.Popularity < ?){2} ORDER By cst.Popularity asc"},
 
-                                        { "T", "ANSI", QUERY_MOST_POPULAR_CONTENT, 
+                                        new String[]{ "T", "ANSI", QUERY_MOST_POPULAR_CONTENT, 
                                         "SELECT COUNT(PG.GADGETID) AS POP, PG.GADGETID, G.NAME, G.ISLOCALIZED " +
                                         "FROM PTPAGEGADGETS PG, PTGADGETS G, PTPAGES P WHERE " +
                                         "G.OBJECTID=PG.GADGETID AND PG.PAGEID=P.OBJECTID AND P.FOLDERID<0 " +
                                         "GROUP BY PG.GADGETID, G.NAME, G.ISLOCALIZED  ORDER BY POP DESC, PG.GADGETID DESC"}, 
 
-                                        { "T", "ANSI", QUERY_LEAST_POPULAR_CONTENT, 
+                                        new String[]{ "T", "ANSI", QUERY_LEAST_POPULAR_CONTENT, 
                                         "SELECT COUNT(PG.GADGETID) AS POP, PG.GADGETID, G.NAME, G.ISLOCALIZED " +
                                         "FROM PTPAGEGADGETS PG, PTGADGETS G, PTPAGES P WHERE " +
                                         "G.OBJECTID=PG.GADGETID AND PG.PAGEID=P.OBJECTID AND P.FOLDERID<0 " +
                                         "GROUP BY PG.GADGETID, G.NAME, G.ISLOCALIZED ORDER BY POP ASC, PG.GADGETID ASC"}, 
 
-                                        { "T", "ANSI", QUERY_MOST_POPULAR_COMMUNITY_CONTENT, 
+                                        new String[]{ "T", "ANSI", QUERY_MOST_POPULAR_COMMUNITY_CONTENT, 
                                         "SELECT COUNT(PG.GADGETID) AS POP, PG.GADGETID, G.NAME, G.ISLOCALIZED " +
                                         "FROM PTPAGEGADGETS PG, PTGADGETS G, PTPAGES P, PTADMINFOLDERS F " +
                                         "WHERE G.OBJECTID=PG.GADGETID AND PG.PAGEID=P.OBJECTID AND P.FOLDERID=F.FOLDERID AND F.FOLDERTYPE=1 " +
                                         "GROUP BY PG.GADGETID, G.NAME, G.ISLOCALIZED ORDER BY POP DESC, PG.GADGETID DESC"},
 
-                                        { "F", "ANSI", START_TRACKING, 
+                                        new String[]{ "F", "ANSI", START_TRACKING, 
                                         "INSERT INTO PTCardStatistics(CardID, Popularity, HitCount, LastHit) VALUES(?, 0, 0, ?)"}, 
 
-                                        { "F", "ANSI", STOP_TRACKING, 
+                                        new String[]{ "F", "ANSI", STOP_TRACKING, 
                                         "DELETE FROM PTCardStatistics WHERE CardID = ?"},
 
-                                        { "F", "ANSI", UPDATE_CARD_STATS, 
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_STATS, 
                                         "UPDATE PTCardStatistics SET HitCount = HitCount + ?, Popularity = Popularity + ?, "
                                         + "LastHit = ? WHERE CardID = ?"},
 
-                                        { "F", "ANSI", AGE_CARD, 
+                                        new String[]{ "F", "ANSI", AGE_CARD, 
                                         "UPDATE PTCardStatistics SET Popularity = Popularity * ?"},
 
-                                        { "T", "ANSI", QUERY_CARDS_COUNT_INCLUDE_UNAPPROVED,
+                                        new String[]{ "T", "ANSI", QUERY_CARDS_COUNT_INCLUDE_UNAPPROVED,
                                         "SELECT COUNT( DISTINCT( fc.CardID ) ) N FROM PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm " + 
                                         "WHERE fc.FolderID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm.GroupID AND gm.UserID = ?"},
 
-                                        { "T", "ANSI", QUERY_CARDS_COUNT_ONLY_APPROVED,
+                                        new String[]{ "T", "ANSI", QUERY_CARDS_COUNT_ONLY_APPROVED,
                                         "SELECT COUNT( DISTINCT( fc.CardID ) ) N FROM PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm " + 
                                         "WHERE fc.FolderID = ? AND fc.CardID = cs.ObjectID AND fc.CardState = 2 AND cs.GroupID = gm.GroupID AND gm.UserID = ?"},
 
-                                        { "T", "ANSI", SELECT_CLASSIFICATION_FILTERS, 
+                                        new String[]{ "T", "ANSI", SELECT_CLASSIFICATION_FILTERS, 
                                         "SELECT FilterID FROM PTFolderFilters WHERE FolderID = ?"}, 
 
-                                        { "F", "ANSI", ADD_CLASSIFICATION_FILTER,
+                                        new String[]{ "F", "ANSI", ADD_CLASSIFICATION_FILTER,
                                         "INSERT INTO PTFolderFilters(FolderID, FilterID) VALUES(?,?)"},
 
-                                        { "F", "ANSI", DELETE_CLASSIFICATION_FILTER, 
+                                        new String[]{ "F", "ANSI", DELETE_CLASSIFICATION_FILTER, 
                                         "DELETE FROM PTFolderFilters WHERE FolderID = ? AND FilterID = ?"},
 
-                                        { "T", "ANSI", QUERY_SUBFOLDERS_COUNT, 
+                                        new String[]{ "T", "ANSI", QUERY_SUBFOLDERS_COUNT, 
                                         "SELECT COUNT( DISTINCT( f.ObjectID ) ) AS N FROM PTFolders f, PTFolderSecurity fs, PTVGroupMembership gm " + 
                                         "WHERE f.ParentFolderID = ? AND f.ObjectID = fs.ObjectID AND fs.GroupID = gm.GroupID AND gm.UserID = ?"},
 
-                                        { "T", "ANSI", QUERY_SUBFOLDERS, 
+                                        new String[]{ "T", "ANSI", QUERY_SUBFOLDERS, 
                                         "SELECT DISTINCT f.ObjectID, f.Name, f.IsLocalized {0} FROM {1}, " 
                                         + "PTFolderPaths fp, PTFolderSecurity fs, PTVGroupMembership gm, PTMigration m " 
                                         + "WHERE f.ParentFolderID = ? AND f.ObjectID = fp.ObjectID AND fp.ObjectID = fs.ObjectID AND fs.GroupID = gm.GroupID AND " 
                                         + "m.ClassID = 17 AND m.ObjectID = f.ObjectID AND gm.UserID = ? {2} {3} "}, 
 
-                                        { "T", "ANSI", QUERY_CATALOG_SUBFOLDERS_INCL_DEPTH, 
+                                        new String[]{ "T", "ANSI", QUERY_CATALOG_SUBFOLDERS_INCL_DEPTH, 
                                         "SELECT DISTINCT f.ObjectID, f.Name, f.IsLocalized, fp.NameAtLevel{0}, fip.FolderLevel {1} FROM " 
                                         +"{2}, PTFolderIDPaths fip, PTFolderPaths fp, PTFolderSecurity fs, " 
                                         +"PTVGroupMembership gm, PTMigration m WHERE fip.IDAtLevel{3} = ? AND ({4}) AND fip.ObjectID = fs.ObjectID AND fs.GroupID = gm.GroupID AND " 
                                         +"gm.UserID = ? AND fip.ObjectID = f.ObjectID AND fip.ObjectID = fp.ObjectID AND m.ClassID = 17 AND m.ObjectID = f.ObjectID " 
                                         +"{5} ORDER BY fp.NameAtLevel{6} ASC, fip.FolderLevel ASC, f.Name ASC"},
 
-                                        { "T", "ANSI", QUERY_CARDS_IN_FOLDER, 
+                                        new String[]{ "T", "ANSI", QUERY_CARDS_IN_FOLDER, 
                                         "SELECT {0} FROM PTCards c, PTFolderCards fc, PTCardSecurity cs, PTVGroupMembership gm, PTMigration m WHERE fc.FolderID = ? " 
                                         + "AND fc.CardID = c.ObjectID{1} AND fc.CardID = cs.ObjectID AND cs.GroupID = gm.GroupID AND m.ClassID = 18 " 
                                         + "AND m.ObjectID = c.ObjectID AND gm.UserID = ? {2} {3}"}, 
 
-                                        { "T", "ANSI", QUERY_PATH, 
+                                        new String[]{ "T", "ANSI", QUERY_PATH, 
                                         "SELECT FIP.FOLDERLEVEL, FIP.IDATLEVEL1, FIP.IDATLEVEL2, FIP.IDATLEVEL3, FIP.IDATLEVEL4, FIP.IDATLEVEL5, " 
                                         + "FIP.IDATLEVEL6, FIP.IDATLEVEL7, FIP.IDATLEVEL8, FIP.IDATLEVEL9, FIP.IDATLEVEL10, FIP.IDATLEVEL11, FIP.IDATLEVEL12, " 
                                         + "FIP.IDATLEVEL13, FIP.IDATLEVEL14, FIP.IDATLEVEL15, FIP.IDATLEVEL16, FIP.IDATLEVEL17, FIP.IDATLEVEL18, FIP.IDATLEVEL19, " 
@@ -1268,133 +1268,133 @@ namespace com.dalrilia.server.impl.directory
                                         + "FP.NAMEATLEVEL28 FROM PTFOLDERIDPATHS FIP, PTFOLDERPATHS FP WHERE FIP.OBJECTID = FP.OBJECTID " 
                                         + "AND FIP.OBJECTID = ?"}, 
 
-                                        { "T", "ANSI", VERIFY_FILTER, "SELECT ObjectID FROM PTFilters WHERE ObjectID = ?"}, 
+                                        new String[]{ "T", "ANSI", VERIFY_FILTER, "SELECT ObjectID FROM PTFilters WHERE ObjectID = ?"}, 
 
-                                        { "F", "ANSI", UPDATE_EXIST_RR, "UPDATE PTFolders SET ExistRR = 1 WHERE ObjectID = ?"},
+                                        new String[]{ "F", "ANSI", UPDATE_EXIST_RR, "UPDATE PTFolders SET ExistRR = 1 WHERE ObjectID = ?"},
 
-                                        { "T", "ANSI", SELECT_RELATED_USERS,
+                                        new String[]{ "T", "ANSI", SELECT_RELATED_USERS,
                                         "SELECT DISTINCT OT.OBJECTID, OT.NAME, OT.DESCRIPTION, OT.ISLOCALIZED FROM PTUSERS OT, PTADMINFOLDERSECURITY OST, " 
                                         + "PTPROPERTYDATA_REF PTPD WHERE OT.FOLDERID = OST.FOLDERID AND OST.ACCESSLEVEL >= 1 AND OST.GROUPID IN "
                                         + "( {0} ) AND OT.OBJECTID = PTPD.VALUE AND PTPD.CLASSID=17 AND PTPD.PROPERTYID=? AND PTPD.OBJECTID=? ORDER BY OT.NAME"}, 
                                         
-                                        { "T", "ANSI", SELECT_RELATED_RESOURCES,
+                                        new String[]{ "T", "ANSI", SELECT_RELATED_RESOURCES,
                                         "SELECT DISTINCT OT.OBJECTID, OT.NAME, OT.DESCRIPTION, OT.ISLOCALIZED FROM {0} OT, {1} OST, " 
                                         + "PTPROPERTYDATA_REF PTPD WHERE OT.OBJECTID = OST.OBJECTID AND OT.OBJECTID = PTPD.VALUE AND OST.ACCESSLEVEL >= 1 AND OST.GROUPID IN "
                                         + "( {2} ) AND PTPD.CLASSID=17 AND PTPD.PROPERTYID=? AND PTPD.OBJECTID=? ORDER BY OT.NAME"}, 
 
-                                        { "F", "ANSI", UPDATE_FOLDER_JOB_STATUS, "UPDATE PTFOLDERSTATUS SET STATUS = ? WHERE OBJECTID = ?"},
+                                        new String[]{ "F", "ANSI", UPDATE_FOLDER_JOB_STATUS, "UPDATE PTFOLDERSTATUS SET STATUS = ? WHERE OBJECTID = ?"},
 
-                                        { "T", "ANSI", SELECT_RR_COUNT, 
+                                        new String[]{ "T", "ANSI", SELECT_RR_COUNT, 
                                         "SELECT COUNT(*) AS TALLY FROM PTPROPERTYDATA_REF WHERE CLASSID=17 AND PROPERTYID IN {0} AND OBJECTID = ?"},
 
-                                        { "T", "ANSI", QUERY_ALL_CHILD_FOLDERS, 
+                                        new String[]{ "T", "ANSI", QUERY_ALL_CHILD_FOLDERS, 
                                         "SELECT DISTINCT F.OBJECTID, F.PARENTFOLDERID, F.CLASSFNSETTINGS, F.DEFAULTSUBFOLDERID, FF.FILTERID FROM {OJ PTFOLDERS F LEFT "
                                         + "OUTER JOIN PTFOLDERFILTERS FF ON F.OBJECTID = FF.FOLDERID}, PTFOLDERSECURITY FS, PTFOLDERIDPATHS FI, "
                                         + "PTVGROUPMEMBERSHIP GM " 
                                         + "WHERE F.OBJECTID = FI.OBJECTID" 
                                         + "\tAND FI.OBJECTID = FS.OBJECTID AND FI.IDATLEVEL{0} = ? AND FS.GROUPID = GM.GROUPID AND GM.USERID = ? ORDER BY F.PARENTFOLDERID ASC"},
 
-                                        { "T", "ANSI", BULK_FILTER_SELECT, 
+                                        new String[]{ "T", "ANSI", BULK_FILTER_SELECT, 
                                         "SELECT OBJECTID, PROPERTIES1,PROPERTIES2 FROM PTOBJECTPROPERTIES WHERE OBJECTID IN ({0}) AND CLASSID= ? ORDER BY OBJECTID, PAGENUMBER ASC"},
 
 
                                         // for MultipleCardManagementI
-                                        { "T", "ANSI", QUERY_CARD_ROWS,
+                                        new String[]{ "T", "ANSI", QUERY_CARD_ROWS,
                                         "SELECT c.OBJECTID, c.NAME, c.DESCRIPTION, c.ISLOCALIZED, c.LANG, m.UUID, c.CONTENTLANGUAGE, c.OWNERID, c.CREATED, " +
                                         "c.LASTMODIFIED, c.LASTMODIFIEDBY, c.IMAGEUUID, c.DATASOURCEID, c.CRAWLERID, c.DOCUMENTTYPEID, c.URL1, c.URL2, c.URL3, c.URL4, " +
 										"c.NUMPARENTS FROM PTCards c, PTMigration m WHERE c.ObjectID IN ({0}) AND m.OBJECTID=c.OBJECTID AND m.CLASSID=18 ORDER BY c.ObjectID ASC"},
 
-                                        { "T", "ANSI", QUERY_CARD_XML,
+                                        new String[]{ "T", "ANSI", QUERY_CARD_XML,
                                         "SELECT ObjectID, PageNumber, Properties1, Properties2, Properties3, Properties4 FROM PTCardProperties WHERE ObjectID IN ({0}) ORDER BY ObjectID ASC, PageNumber ASC"},  
 
-                                        { "T", "ANSI", QUERY_CARD_ACLS, 
+                                        new String[]{ "T", "ANSI", QUERY_CARD_ACLS, 
                                         "SELECT ObjectID, GroupID, AccessLevel FROM PTCardSecurity WHERE ObjectID IN ({0}) ORDER BY ObjectID ASC"},
 
-                                        { "T", "ANSI", QUERY_FOLDER_ROW,
+                                        new String[]{ "T", "ANSI", QUERY_FOLDER_ROW,
                                         "SELECT {0}, AccessLevel FROM PTFolders f, PTFolderPaths fp, PTVFolderSecurity vfs, PTMigration m WHERE f.ObjectID IN ({1}) "
                                         + "AND f.ObjectID = fp.ObjectID "
                                         + " AND f.ObjectID = vfs.ObjectID and vfs.UserID = ? "
                                         + " AND m.ObjectID = f.ObjectID AND m.ClassID = 17 ORDER BY f.ObjectID ASC"},							
 
                                         // for Search Returning the Documents
-                                        { "F", "ANSI", UPDATE_CARD_DESCRIPTION,
+                                        new String[]{ "F", "ANSI", UPDATE_CARD_DESCRIPTION,
                                         "UPDATE PTCards SET Description = {0} WHERE ObjectID=?"},
 
                                         // for URL Crawler	
-                                        {"F","ANSI", ADD_REJECTED_DOCUMENT,
+                                        new String[]{"F","ANSI", ADD_REJECTED_DOCUMENT,
                                         "INSERT INTO PTCrawlerRejects(CrawlerID, LocationCRC_A, LocationCRC_B) VALUES(?, ?, ?)"},
 
-                                        {"T","ANSI", QUERY_SUGGESTED_IDENTIFIERS,
+                                        new String[]{"T","ANSI", QUERY_SUGGESTED_IDENTIFIERS,
                                         "SELECT Identifier FROM PTDTMIdentifiers WHERE SectionID = ?"},
 
-                                        {"T","ANSI", QUERY_SECTIONS,
+                                        new String[]{"T","ANSI", QUERY_SECTIONS,
                                         "SELECT SectionID, SectionName, SectionDesc, AccessorFormatID, FixedDocIdentList FROM PTDTMSections"},
 
-                                        { "T", "ANSI", SELECT_DATASOURCES,
+                                        new String[]{ "T", "ANSI", SELECT_DATASOURCES,
                                         "SELECT OBJECTID, DSPROVIDERCLSID FROM PTDATASOURCES"},
 
-                                        { "F", "ANSI", UPDATE_DATASOURCES, "UPDATE PTDATASOURCES SET LASTMODIFIED = {0}, IMAGEUUID = '{E9C41937-42FB-41DC-B6C6-59A118F8E9CA}', DSPROVIDERCLSID = '{E9C41937-42FB-41DC-B6C6-59A118F8E9CA}', WEBSERVICEID = {1} WHERE OBJECTID = {2}"},
+                                        new String[]{ "F", "ANSI", UPDATE_DATASOURCES, "UPDATE PTDATASOURCES SET LASTMODIFIED = {0}, IMAGEUUID = '{E9C41937-42FB-41DC-B6C6-59A118F8E9CA}', DSPROVIDERCLSID = '{E9C41937-42FB-41DC-B6C6-59A118F8E9CA}', WEBSERVICEID = {1} WHERE OBJECTID = {2}"},
 
-                                        { "T", "ANSI", SELECT_CARDS,
+                                        new String[]{ "T", "ANSI", SELECT_CARDS,
                                         "SELECT OBJECTID, URL1, URL2, URL3, URL4 FROM PTCARDS WHERE DATASOURCEID = {0}"},
 
-                                        { "F", "ANSI", UPDATE_CARDS, 
+                                        new String[]{ "F", "ANSI", UPDATE_CARDS, 
                                         "UPDATE PTCARDS SET LASTMODIFIED = {0}{1} WHERE OBJECTID = {2}"},  
 
-                                        { "T", "ANSI", SELECT_CRAWLERS, "SELECT OBJECTID FROM PTCRAWLERS WHERE DATASOURCEID = {0}" }, 
+                                        new String[]{ "T", "ANSI", SELECT_CRAWLERS, "SELECT OBJECTID FROM PTCRAWLERS WHERE DATASOURCEID = {0}" }, 
 
 
-                                        { "T", "ANSI", WEB_SERVICE_IS_USED, 
+                                        new String[]{ "T", "ANSI", WEB_SERVICE_IS_USED, 
                                         "SELECT OBJECTID FROM PTDatasources WHERE WEBSERVICEID=?" }, 
 
-                                        { "T", "ANSI", QUERY_DATASOURCES_TO_BE_DELETED,
+                                        new String[]{ "T", "ANSI", QUERY_DATASOURCES_TO_BE_DELETED,
                                         "SELECT ObjectID FROM PTCrawlers WHERE DataSourceID = ?"},
 
-                                        {"F", "ANSI", SET_REFRESH_DATE_NULL,
+                                        new String[]{"F", "ANSI", SET_REFRESH_DATE_NULL,
                                         "UPDATE PTInternalCardInfo Set RefreshDate = NULL WHERE DataSourceID = ?"},
 
-                                        {"F", "ANSI", UPDATE_PTCARDS,
+                                        new String[]{"F", "ANSI", UPDATE_PTCARDS,
                                         "UPDATE PTCards Set DataSourceID = ? WHERE DataSourceID = ?"},
 
-                                        {"F", "ANSI", CLEAR_REJECTS_MEMORY,
+                                        new String[]{"F", "ANSI", CLEAR_REJECTS_MEMORY,
                                         "DELETE FROM PTCrawlerRejects WHERE CrawlerID = ?"},
 
-                                        {"T", "ANSI", COUNT_REJECTS_MEMORY,
+                                        new String[]{"T", "ANSI", COUNT_REJECTS_MEMORY,
                                         "SELECT COUNT(CrawlerID) FROM PTCrawlerRejects WHERE CrawlerID = ?"},
 
-                                        {"F", "ANSI", CLEAR_DELETED_CARDS_MEMORY,
+                                        new String[]{"F", "ANSI", CLEAR_DELETED_CARDS_MEMORY,
                                         "DELETE FROM PTInternalCardInfo WHERE RefreshRateNum = -1 AND CrawlerID = ?"},
 
-                                        {"F", "ANSI", CLEAR_DELETED_CARDS_MEMORY_DATASOURCE,
+                                        new String[]{"F", "ANSI", CLEAR_DELETED_CARDS_MEMORY_DATASOURCE,
                                         "DELETE FROM PTInternalCardInfo WHERE RefreshRateNum = -1 AND DataSourceID = ?"},
 
-                                        {"T", "ANSI", COUNT_DELETED_CARDS_MEMORY,
+                                        new String[]{"T", "ANSI", COUNT_DELETED_CARDS_MEMORY,
                                         "SELECT COUNT(CardID) FROM PTInternalCardInfo WHERE RefreshRateNum = -1 AND CrawlerID = ?"},
 
-                                        {"T", "ANSI", COUNT_DELETED_CARDS_MEMORY_DATASOURCE,
+                                        new String[]{"T", "ANSI", COUNT_DELETED_CARDS_MEMORY_DATASOURCE,
                                         "SELECT COUNT(CardID) FROM PTInternalCardInfo WHERE RefreshRateNum = -1 AND DataSourceID = ?"},
 
-                                        { "T", "ANSI", UPGRADE_SELECT_CRAWLERS, "SELECT OBJECTID FROM PTCRAWLERS" }, 
+                                        new String[]{ "T", "ANSI", UPGRADE_SELECT_CRAWLERS, "SELECT OBJECTID FROM PTCRAWLERS" }, 
 
-                                        {"F", "ANSI", NULL_OUT_CRAWLERID,
+                                        new String[]{"F", "ANSI", NULL_OUT_CRAWLERID,
                                         "UPDATE PTInternalCardInfo Set CrawlerID = NULL WHERE CrawlerID = ?"},
 
-                                        {"F", "ANSI", ONDELETE_DELETE_FOLDER_FILTERS,
+                                        new String[]{"F", "ANSI", ONDELETE_DELETE_FOLDER_FILTERS,
                                         "DELETE FROM PTFolderFilters WHERE FilterID = ?"},
 
-                                        { "T", "ANSI", QUERY_CARD_OVERRIDE_IMAGEUIID,
+                                        new String[]{ "T", "ANSI", QUERY_CARD_OVERRIDE_IMAGEUIID,
                                         "SELECT CardImageUUID FROM PTDocTypeInfo WHERE DocumentTypeID = ?"},
 
-                                        {"F", "ANSI", DOCTYPE_ONDELETE_CLEAR_DOCTYPEID_INTERNAL,
+                                        new String[]{"F", "ANSI", DOCTYPE_ONDELETE_CLEAR_DOCTYPEID_INTERNAL,
                                         "UPDATE PTInternalCardInfo Set RefreshDate = NULL WHERE PTInternalCardInfo.CardID IN(SELECT ObjectID FROM PTCards WHERE DocumentTypeID = ?)"},
 
-                                        {"F", "ANSI", DOCTYPE_ONDELETE_CLEAR_DOCTYPEID,
+                                        new String[]{"F", "ANSI", DOCTYPE_ONDELETE_CLEAR_DOCTYPEID,
                                         "UPDATE PTCards Set DocumentTypeID = ? WHERE DocumentTypeID = ?"},
 
-                                        {"T", "ANSI", IS_VALID_DOCTYPE,
+                                        new String[]{"T", "ANSI", IS_VALID_DOCTYPE,
                                         "SELECT ObjectID FROM PTDocumentTypes WHERE ObjectID = ?"},
 
-                                        {"T", "ANSI", SELECT_DTM_SECTIONS,
+                                        new String[]{"T", "ANSI", SELECT_DTM_SECTIONS,
                                         "SELECT SectionID, SectionName, SectionDesc, AccessorFormatID, FixedDocIdentList FROM PTDTMSections"}
                                     };
 

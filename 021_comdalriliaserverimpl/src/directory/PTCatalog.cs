@@ -106,32 +106,32 @@ namespace com.dalrilia.server.impl.directory
 		}
 		#endregion
 
-		static string g_sSQL_InsertCardXML = @"
+		static string g_sSQL_InsertCardXML = "" /* @"
 INSERT INTO PT_Card_XML ( OBJECTID, CARDXML )
-VALUES ( ?, ? ) ";
+VALUES ( ?, ? ) " */;
 
-		static string g_sSQL_ReadCardXML = @"
+		static string g_sSQL_ReadCardXML = "" /* @"
 SELECT CARDXML
 FROM PT_Card_XML
-WHERE PT_Card_XML.OBJECTID = ?";
+WHERE PT_Card_XML.OBJECTID = ?" */;
 
 		private string sl_strFolderSQL = "";
 		private string sl_strCardSQL = "";
 		static string g_sSQL_ReadFolderRow =
-			@"SELECT ";
+			"" /* @"SELECT " */;
 
-		static string strDelACL = "DELETE FROM PT_ACLEntry WHERE CLASSID =? AND OBJECTID=?";
+		static string strDelACL = "" /* "DELETE FROM PT_ACLEntry WHERE CLASSID =? AND OBJECTID=?" */;
 
-		static string g_sSQL_SecureGetFolderIDsWhereUnapproved = @"SELECT FOLDERID FROM PT_Folder_Card WHERE CARDSTATE = @@CARDSTATE_UNAPPROVED AND SecTest(?,FOLDERID) > 0";
+		static string g_sSQL_SecureGetFolderIDsWhereUnapproved = "" /* @"SELECT FOLDERID FROM PT_Folder_Card WHERE CARDSTATE = @@CARDSTATE_UNAPPROVED AND SecTest(?,FOLDERID) > 0" */;
 
-		private static string g_sSQL_UpdateIndexingStatusEx_Cards;
-		private static string g_sSQL_UpdateIndexingStatusEx_Folders;
-		private static string g_sSQL_UpdateIndexingStatus_Cards;
-		private static string g_sSQL_UpdateIndexingStatus_Folders;
-		private static string g_sSQL_UpdateModificationDate_Cards;
-		private static string g_sSQL_UpdateModificationDate_Folders;
-		private static string g_sSQL_UpdateCardXML_Insert;
-		private static string g_sSQL_UpdateCardXML_Update;
+		private static string g_sSQL_UpdateIndexingStatusEx_Cards = "";
+		private static string g_sSQL_UpdateIndexingStatusEx_Folders = "";
+		private static string g_sSQL_UpdateIndexingStatus_Cards = "";
+		private static string g_sSQL_UpdateIndexingStatus_Folders = "";
+		private static string g_sSQL_UpdateModificationDate_Cards = "";
+		private static string g_sSQL_UpdateModificationDate_Folders = "";
+		private static string g_sSQL_UpdateCardXML_Insert = "";
+		private static string g_sSQL_UpdateCardXML_Update = "";
  
 		/// <summary>
 		/// A newly created object with no explicit ACL gets one entry giving the public user Read
@@ -153,9 +153,9 @@ WHERE PT_Card_XML.OBJECTID = ?";
 
 	    private static readonly com.dalrilia.openlog.OpenLogger logger = com.dalrilia.openlog.OpenLogger.GetLoggerForClass(typeof(PTCatalog));
 		public int m_recentlyDeletedFolders = 0;
-		private static string g_sSQL_DeleteIndexingStatusRow_Folder = "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 18";
-		private static string g_sSQL_DeleteIndexingStatusRow_Card = "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 17";
-		private static string g_sSQL_DeleteIndexingStatusRow_SearchableObject = "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 16";
+		private static string g_sSQL_DeleteIndexingStatusRow_Folder = "" /* "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 18" */;
+		private static string g_sSQL_DeleteIndexingStatusRow_Card = "" /* "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 17" */;
+		private static string g_sSQL_DeleteIndexingStatusRow_SearchableObject = "" /* "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 16" */;
 		private InternalSession m_InternalSession;
 		private bool m_bLogDeleteActivity;
 		/// <summary>
@@ -175,20 +175,20 @@ WHERE PT_Card_XML.OBJECTID = ?";
 		/// are excluded. The result is the smallest per-document link count among the matching
 		/// documents.
 		/// </summary>
-		static string g_sQueryUnapprovedCardsCountGlobal_ShowAll = @"
+		static string g_sQueryUnapprovedCardsCountGlobal_ShowAll = "" /* @"
         select min(cnt) FROM
 	        (select CARD.CARDID ,COUNT(CARD.CARDID) AS cnt,MAX(FOLDERID) as folderid FROM CARD_NOAUTH_VIEW card
 	            left join PT_Folder_Card fc
 	            on CARD.CARDID = FC.CARDID
 		            where fc.CARDSTATE in (2,5) AND FC.FOLDERID NOT IN (select fservice.folderid FROM PT_Folder_Web_Service fservice)
-		            GROUP BY CARD.CARDID)  AS foldercount";
+		            GROUP BY CARD.CARDID)  AS foldercount" */;
 
 		/// <summary>
 		/// {0} must be filled with a comma-separated list of document IDs before execution. An
 		/// empty list would leave "in ()", which is not valid SQL. The ? parameter feeds SecTest,
 		/// which must return at least 7 for a folder row to count.
 		/// </summary>
-		static string g_sQueryUnapprovedCardsCountGlobal_DoNotShowAll = @"
+		static string g_sQueryUnapprovedCardsCountGlobal_DoNotShowAll = "" /* @"
 	                select min(cnt) FROM
 	                     (select CARD.CARDID ,COUNT(CARD.CARDID) AS cnt FROM CARD_NOAUTH_VIEW card
 	                        left join PT_Folder_Card fc
@@ -198,7 +198,7 @@ WHERE PT_Card_XML.OBJECTID = ?";
 	                         where fc.CARDSTATE in (2,5) AND FC.FOLDERID NOT IN (select fservice.folderid FROM PT_Folder_Web_Service fservice)
 	                                      and (SecTest ( ?, s.GranteeLevelBitMask , s.AccessLevel ) >= 7) --disallow access level view and above
                                           and CARD.CARDID in ({0})
-	                                GROUP BY CARD.CARDID)  AS foldercount";
+	                                GROUP BY CARD.CARDID)  AS foldercount" */;
 
 		#region "IPTCatalog Methods"
 		/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.users.providers;
-using DBException =  com.dalrilia.openkernel.db.DBException;
 using IOKCache =  com.dalrilia.openkernel.cache.IOKCache;
 using IOKDBRow =  com.dalrilia.openkernel.db.IOKDBRow;
 using OpenLogService =  com.dalrilia.openlog.OpenLogService;
@@ -13,7 +12,6 @@ using InternalSession =  com.dalrilia.server.impl.core.InternalSession;
 using IAuthProvider =  com.dalrilia.server.impl.users.providers.IAuthProvider;
 using SSOAuthProvider =  com.dalrilia.server.impl.users.providers.SSOAuthProvider;
 using IntrinsicAuthProvider =  com.dalrilia.server.impl.users.providers.IntrinsicAuthProvider;
-using PTServerDBNames =  com.dalrilia.server.impl.core.PTServerDBNames;
 namespace com.dalrilia.server.impl.users
 {
 	/// <seealso cref="PTUser"/>

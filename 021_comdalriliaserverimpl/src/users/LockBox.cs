@@ -1,7 +1,6 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
-using DBException =  com.dalrilia.openkernel.db.DBException;
 namespace com.dalrilia.server.impl.users
 {
 	/// <summary>This class is used to do webapp level scripted authentication against back-end services</summary>

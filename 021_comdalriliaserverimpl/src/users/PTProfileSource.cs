@@ -8,7 +8,6 @@ using com.dalrilia.server.impl.migration;
 using com.dalrilia.server.impl.users.providers;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.server.search;
-using com.dalrilia.server.utils;
 
 namespace com.dalrilia.server.impl.users
 {

@@ -10,7 +10,6 @@ namespace com.dalrilia.server.impl.users
     using com.dalrilia.server.impl.community;
     using com.dalrilia.server.impl.core;
     using com.dalrilia.server.impl.directory;
-    using com.dalrilia.server.util;
 
     public sealed class PTUserManager : PTBaseObjectManager, IPTUserManager
     {

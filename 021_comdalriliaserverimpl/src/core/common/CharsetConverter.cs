@@ -1,5 +1,4 @@
 using System;
-using com.dalrilia.openfoundation.collections;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.log;

@@ -13,7 +13,6 @@ namespace com.dalrilia.server.impl.users.providers
 	using OpenLogger = com.dalrilia.openlog.OpenLogger;
 	using Global = com.dalrilia.server.impl.core.Global;
 	using InternalSession = com.dalrilia.server.impl.core.InternalSession;
-	using InternalServiceProvider = com.dalrilia.server.impl.core.InternalServiceProvider;
 	using PTBase = com.dalrilia.server.impl.core.PTBase;
 	using PortalLogComponents = com.dalrilia.server.impl.core.PortalLogComponents;
 	using ISOAPEnvelope = com.dalrilia.server.impl.soap.ISOAPEnvelope;

@@ -5,7 +5,6 @@ using com.dalrilia.server.authsource.sso;
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.cache;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openfoundation.exceptions;
 using com.dalrilia.openfoundation.util;
 
 namespace com.dalrilia.server.impl.users.providers

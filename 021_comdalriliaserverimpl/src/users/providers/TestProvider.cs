@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openfoundation.exceptions;
 using com.dalrilia.openfoundation.util;
 
 namespace com.dalrilia.server.impl.users.providers
