@@ -65,7 +65,6 @@ namespace opensslchannel
 			catch (Exception e)
 			{
 				m_pLogger.Warn(e, "Authenticate() - handshake with [{0}] failed.", strServerName);
-				System.IO.File.AppendAllText("/tmp/sslerr.txt", "DBGX " + e + "\n");
 				return false;
 			}
 		}
@@ -163,7 +162,9 @@ namespace opensslchannel
 		/// <summary>
 		/// Releases the state of the current socket (called by hh and before each handshake).
 		/// </summary>
+#pragma warning disable 465
 		private void Finalize()
+#pragma warning restore 465
 		{
 			m_bClosePossible = false;
 			m_pExtraData = null;

@@ -31,6 +31,15 @@ namespace com.dalrilia.server
    public const int PT_FILTEROP_RELATIVE_LT = 17;
    public const int PT_FILTEROP_RELATIVE_GTE = 18;
    public const int PT_FILTEROP_RELATIVE_LTE = 19;
+   /// <summary>
+   /// Names the server implementation uses: ISNULL/ISNOTNULL are the SQL names of ISEMPTY/ISNOTEMPTY,
+   /// DOESNOTCONTAINS is DOESNOTCONTAIN, EQWC/NEWC are EQ/NE with wildcards in the value.
+   /// </summary>
+   public const int PT_FILTEROP_ISNULL = 9;
+   public const int PT_FILTEROP_ISNOTNULL = 10;
+   public const int PT_FILTEROP_DOESNOTCONTAINS = 8;
+   public const int PT_FILTEROP_EQWC = 20;
+   public const int PT_FILTEROP_NEWC = 21;
 } // PT_FILTEROPS
 
 }

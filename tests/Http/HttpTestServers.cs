@@ -76,7 +76,6 @@ namespace Dalrilia.Tests
 		private readonly X509Certificate2 m_cert;
 		public readonly List<TestRequest> Requests = new List<TestRequest>();
 		public int Connections;
-		public List<string> Errors = new List<string>();
 		public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
 
 		public TestHttpServer(Func<TestRequest, Stream, bool> handler, bool tls = false)
@@ -129,7 +128,7 @@ namespace Dalrilia.Tests
 					}
 				}
 			}
-			catch (Exception e) { Errors.Add(e.ToString()); }
+			catch (Exception) { }
 		}
 
 		public void Dispose() { m_listener.Stop(); }

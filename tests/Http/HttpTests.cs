@@ -67,7 +67,7 @@ namespace Dalrilia.Tests
 				IOKHttpRequest second = Run(session, server.Url("/again"), r => { r.SetHttpMethod("POST"); r.SetBody(new byte[40000]); });
 				Assert.Equal(200, second.GetResponse().GetResponseCode());
 				Assert.Equal(40000, server.Requests[1].Body.Length);
-				Assert.True(server.Connections == 1, "DBG " + string.Join(" | ", server.Requests.ConvertAll(r => r.Line + " conn " + r.Connection)) + " conns " + server.Connections + string.Join("\n", server.Errors));
+				Assert.Equal(1, server.Connections);
 			}
 		}
 
@@ -153,6 +153,65 @@ namespace Dalrilia.Tests
 				Assert.Equal("GET", server.Requests[1].Method);
 				Assert.Equal("POST v=1", Run(session, server.Url("/keep"), post).GetResponse().GetBodyAsString());
 			}
+		}
+
+		[Fact]
+		public void FormLoginPostsTheLoginDataWhenTheLoginFormComesBack()
+		{
+			using (var server = new TestHttpServer((r, s) => r.Path == "/app"
+				? TestHttpServer.Send(s, 302, "", "Location: /loginform")
+				: TestHttpServer.Send(s, 200, r.Method + " " + r.Path + " " + r.BodyText, "Content-Type: text/plain")))
+			{
+				IOKRedirectSpace space = Service.Value.CreateRedirectSpace();
+				space.AddPrefix(Service.Value.CreateUrl(server.Url("/")));
+				IOKHttpSession session = Service.Value.CreateHttpSession();
+				session.SetFormLoginUrl(Service.Value.CreateUrl(server.Url("/loginform")), Service.Value.CreateUrl(server.Url("/dologin")));
+				session.AddFormLoginVariable("user", "a b", true);
+				session.AddFormLoginVariable("pw", "x", true);
+
+				IOKHttpRequest req = Run(session, server.Url("/app"), r => r.SetRedirectSpace(space));
+				Assert.Equal("POST /dologin user=a%20b&pw=x", req.GetResponse().GetBodyAsString());
+				Assert.Equal("application/x-www-form-urlencoded", server.Requests[2].Header("Content-Type"));
+			}
+		}
+
+		[Fact]
+		public void SettingsCollectionsGoOutAsHeadersAndComeBackChanged()
+		{
+			using (var server = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200, r.Header("CSP-User-Pref"), "Content-Type: text/plain", "CSP-Set-User-Pref: color=red")))
+			{
+				var prefs = new com.dalrilia.openfoundation.util.XPHashtable();
+				prefs.PutElement("size", "2");
+				prefs.PutElement("color", "blue");
+				IOKHttpRequest req = Run(Service.Value.CreateHttpSession(), server.Url("/p"),
+					r => r.AddSettingsCollection("CSP-User-Pref", "CSP-Set-User-Pref", prefs));
+				Assert.Equal("color=blue,size=2", req.GetResponse().GetBodyAsString());
+				Assert.Equal("red", req.GetNewSettings("CSP-User-Pref").GetElement("color"));
+				Assert.Null(req.GetNewSettings("CSP-User-Pref").GetElement("size"));
+			}
+		}
+
+		[Fact]
+		public void UrlsResolveLikeLinksOnAPage()
+		{
+			IOKHttpService svc = Service.Value;
+			IOKUrl url = svc.CreateUrl("HTTP://Host.Example/dir/page.jsp?a=b#top");
+			Assert.Equal("host.example:80", url.GetAuthority());
+			Assert.Equal("/dir/page.jsp?a=b", url.GetUrlPath());
+			Assert.Equal("/dir/", url.GetPath());
+			Assert.Equal("/dir/page.jsp", url.GetFullPath());
+			Assert.Equal("http://host.example", url.GetProtocolAndAuthority());
+			Assert.Equal("http://host.example:80/dir/page.jsp?a=b", url.GetCanonicalForm());
+			Assert.Equal(443, svc.CreateUrl("https://h/").GetPort());
+
+			string page = "http://h:8080/a/b/c.html";
+			Assert.Equal("http://h:8080/a/b/d.html", svc.CreateUrl(page, "d.html").ToString());
+			Assert.Equal("http://h:8080/a/x?q=1", svc.CreateUrl(page, "../x?q=1").ToString());
+			Assert.Equal("http://h:8080/root", svc.CreateUrl(page, "/root").ToString());
+			Assert.Equal("http://h:8080/a/b/c.html?z", svc.CreateUrl(page, "?z").ToString());
+			Assert.Equal("https://other/", svc.CreateUrl(page, "https://other/").ToString());
+			Assert.Throws<OKInvalidParamException>(() => svc.CreateUrl("ftp://h/x"));
+			Assert.Throws<OKInvalidParamException>(() => svc.CreateUrl("/relative/only"));
 		}
 
 		private class StreamAll : IOKHttpEventProcessor

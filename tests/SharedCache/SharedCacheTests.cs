@@ -53,9 +53,8 @@ namespace Dalrilia.Tests
 
 		private static SharedCachePeer Peer(string name, ArrayList domains)
 		{
-			AppDomainSetup setup = new AppDomainSetup();
-			setup.ApplicationBase = System.IO.Path.GetDirectoryName(typeof(SharedCachePeer).Assembly.Location);
-			AppDomain domain = AppDomain.CreateDomain(name, null, setup);
+			// Same base folder (and shadow copying) as the test runner's own domain.
+			AppDomain domain = AppDomain.CreateDomain(name, null, AppDomain.CurrentDomain.SetupInformation);
 			domains.Add(domain);
 			SharedCachePeer peer = (SharedCachePeer)domain.CreateInstanceAndUnwrap(
 				typeof(SharedCachePeer).Assembly.FullName, typeof(SharedCachePeer).FullName);

@@ -61,7 +61,7 @@ namespace com.dalrilia.server.impl.community
 			{
 				if(null == ptIS)
 				{
-					ThrowException("Invalid Session.",PTException.PT_E_INVALID_INTERNAL_SESSION);
+					ThrowException("Invalid Session.",PT_RESULTCODES.PT_E_SESSIONNOTCONNECTED);
 				}
 
 				IOKDBCommand cmd = ptIS.CreateCommand(
@@ -82,7 +82,7 @@ namespace com.dalrilia.server.impl.community
 						"Could not update the last modified date for the community with ID"
 						+ nCommunityID
 						+ ". The community could not be found."
-						, PTException.PT_E_OBJECTDOESNOTEXIST);
+						, PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 				}
 
 				// After the db is updated, remove the object from the cache
@@ -167,7 +167,7 @@ namespace com.dalrilia.server.impl.community
                 logger.Debug("CPTCommunityInfoCache.FindSecuredCommunity : User " +
                     internalsession.GetSessionInfo().GetCurrentUserID() +
                     " does not have sufficient access to Community " + nObjectID + ".");
-                ThrowException("Error in retrieving Community cache: User doesn't have sufficient access to the Community.", PTException.PT_E_NO_ACL_PERM);
+                ThrowException("Error in retrieving Community cache: User doesn't have sufficient access to the Community.", PT_RESULTCODES.PT_E_ACCESSDENIED);
                 
             }
 

@@ -173,7 +173,7 @@ namespace com.dalrilia.server.impl.community
                     default:
                         // An unknown level aborts the whole load, so Initialize leaves the entry
                         // partial.
-                        ThrowException("Invalid community level when querying for subcommunities, peers, and parent.", PTException.PT_E_FAIL);
+                        ThrowException("Invalid community level when querying for subcommunities, peers, and parent.", PT_RESULTCODES.PT_E_FAIL);
                         break;
                 }
 
@@ -351,7 +351,7 @@ namespace com.dalrilia.server.impl.community
         {
             if (null == ptIS)
             {
-                PTBase.ThrowExceptionStatic("PTCommunityInfo.CacheCommunityPrefs: Invalid session.", PTException.PT_E_INVALID_INTERNAL_SESSION);
+                PTBase.ThrowExceptionStatic("PTCommunityInfo.CacheCommunityPrefs: Invalid session.", PT_RESULTCODES.PT_E_SESSIONNOTCONNECTED);
             }
 
             //Read Community Prefs from the DB

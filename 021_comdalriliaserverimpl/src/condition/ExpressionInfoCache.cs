@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.server;
 using com.dalrilia.server.condition;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.systemservice;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.openkernel.cache;
 using com.dalrilia.openfoundation.util;

@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.server;
 using com.dalrilia.server.condition;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.systemservice;
 namespace com.dalrilia.server.impl.condition
 {
 	

@@ -1,6 +1,5 @@
 using System.Text;
 
-using com.dalrilia.openkernel.tools;
 using com.dalrilia.openfoundation.util;
 
 namespace com.dalrilia.server.impl.condition

@@ -1,10 +1,8 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.remote.portalobjects;
 using com.dalrilia.server.condition;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.proxy.core;
 using com.dalrilia.openlog;
 namespace com.dalrilia.server.impl.condition
 {

@@ -7,6 +7,7 @@ using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.db;
+using QueryFilter = com.dalrilia.server.PT_FILTEROPS;
 
 namespace com.dalrilia.server.impl.core
 {

@@ -215,7 +215,7 @@ namespace com.dalrilia.server.impl.core
             IOKDBResultSet results = pCursor.Open(-1);
             if (results.IsEmpty())
             {
-                ThrowException("InternalSession.Connect(): UserID (" + nUserID + ") not found.", PTOKCoreErrors.PT_UDB_USER_NOT_FOUND_ERROR);
+                ThrowException("InternalSession.Connect(): UserID (" + nUserID + ") not found.", PT_RESULTCODES.PT_E_USERNAMENOTFOUND);
             }
 
             InternalConnect(results, strPassword, oSecurityProviderInfo, bAuthenticate, bCheckAccountIsLocked);
@@ -240,7 +240,7 @@ namespace com.dalrilia.server.impl.core
 
             if (results.IsEmpty())
             {
-                ThrowException("InternalSession.Connect(): User '" + strUserName + "' not found.", PTOKCoreErrors.PT_UDB_USER_NOT_FOUND_ERROR);
+                ThrowException("InternalSession.Connect(): User '" + strUserName + "' not found.", PT_RESULTCODES.PT_E_USERNAMENOTFOUND);
             }
 
             InternalConnect(results, strPassword, oSecurityProviderInfo, bAuthenticate, bCheckAccountIsLocked);
@@ -290,13 +290,13 @@ namespace com.dalrilia.server.impl.core
                         {
                             logger.Info("UserID {0} failed to be authenticated against the remote provider, leaving account locked.", nUserID);
                             ThrowException("InternalSession.InternalConnect(): This user account is locked. Please contact your system administrator.",
-                                PTOKCoreErrors.PT_USER_LOGIN_ACCOUNT_IS_LOCKED_ERROR);
+                                PT_RESULTCODES.PT_E_ACCOUNTLOCKED);
                         }
                     }
                     else
                     {
                         ThrowException("InternalSession.InternalConnect(): This user account is locked. Please contact your system administrator.",
-                            PTOKCoreErrors.PT_USER_LOGIN_ACCOUNT_IS_LOCKED_ERROR);
+                            PT_RESULTCODES.PT_E_ACCOUNTLOCKED);
                     }
                 }
             }
@@ -306,7 +306,7 @@ namespace com.dalrilia.server.impl.core
             {
                 if (!Authenticator.Authenticate(row, strPassword, securityProviderInfo, this, true))
                 {
-                    ThrowException("InternalSession.InternalConnect(): Invalid password.", PTOKCoreErrors.PT_UDB_USER_INVALID_PASSWORD_ERROR);
+                    ThrowException("InternalSession.InternalConnect(): Invalid password.", PT_RESULTCODES.PT_E_PASSWORDINVALID);
                 }
             }
 
@@ -336,7 +336,7 @@ namespace com.dalrilia.server.impl.core
         public virtual void NumericConnect(String strNumericUserName, String strNumericPassword, Object oSecurityProviderInfo)
         {
             GlobalSysInfo.InitServerConfigInfo(this, GlobalSysInfo.GetMachineName());
-            int iUnameAllowed = XPConvert.ToInteger(GetServerConfigParameter((int)PTSRVCONFIG_PARAMS.ALLOW_NUMERIC_PASSWORDS));
+            int iUnameAllowed = XPConvert.ToInteger(GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_NUMERIC_AUTH));
             if (0 == iUnameAllowed)
             {
                 ThrowException("NumericConnect: Numeric Authentication is not allowed.", -2147199997);
@@ -400,7 +400,7 @@ namespace com.dalrilia.server.impl.core
             if (null == xpdtLockCreated)
             return false; 
 
-            int nLockExpirationMinutes = XPConvert.ToInteger(GetServerConfigParameter((int)PTSRVCONFIG_PARAMS.LOGIN_LOCK_EXPIRATION));
+            int nLockExpirationMinutes = XPConvert.ToInteger(GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_USERACCOUNT_LOCKMINUTES));
 
             if (nLockExpirationMinutes < 0)
                 return false;
@@ -995,7 +995,7 @@ namespace com.dalrilia.server.impl.core
             {
                 if (0 == ms_nJobInstanceID)
                 {
-                    ms_nJobInstanceID = GenerateObjectID((int)PTOBJECTCLASSIDS.CLASS_JOB_LOG);
+                    ms_nJobInstanceID = GenerateObjectID((int)PT_CLASSIDS.PT_JOBLOGINSTANCE_ID);
                 }
                 return ms_nJobInstanceID;
             }
@@ -1060,7 +1060,7 @@ namespace com.dalrilia.server.impl.core
             // Counts outside 1 to 10000 throw before any database work is done.
             if (nCount < 1 || nCount > 10000)
             {
-                ThrowException("Error: invalid # of object ids requested.  Must be between 1 and 10000, inclusive.", PTOKCoreErrors.PT_INVALID_PARAMETER);
+                ThrowException("Error: invalid # of object ids requested.  Must be between 1 and 10000, inclusive.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             int nFirstObjectID = 0;
@@ -1082,7 +1082,7 @@ namespace com.dalrilia.server.impl.core
                 // Every class needs a row in PTObjectCounters. A missing row is a fatal error.
                 if (results == null || results.IsEmpty())
                 {
-                    ThrowException("Error: PTObjectCounters table missing ClassID " + nClassID, PTOKCoreErrors.PT_FATAL_ERROR);
+                    ThrowException("Error: PTObjectCounters table missing ClassID " + nClassID, PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 nFirstObjectID = results.GetRow(0).GetInt("NextObjectID");
@@ -1092,7 +1092,7 @@ namespace com.dalrilia.server.impl.core
                 // catch below, which rolls back the counter increment.
                 if (nFirstObjectID < 100 || nFirstObjectID > 2147483632)
                 {
-                    ThrowException("Invalid objectID (" + nFirstObjectID + ") generated for class (" + nClassID + ").", PTOKCoreErrors.PT_FATAL_ERROR);
+                    ThrowException("Invalid objectID (" + nFirstObjectID + ") generated for class (" + nClassID + ").", PT_RESULTCODES.PT_E_FAIL);
                 }
 
             }
@@ -1121,7 +1121,7 @@ namespace com.dalrilia.server.impl.core
         public virtual void AuditMsg(int nClassID, int nObjectID, String strObjectName, int nAuditType, String strAuditMsg)
         {
             // AUDIT_LEVEL is a bit mask. An event is recorded only when its type bit is set in it.
-            int nAuditLevel = XPConvert.ToInteger(GetServerConfigParameter((int)PTSRVCONFIG_PARAMS.AUDIT_LEVEL));
+            int nAuditLevel = XPConvert.ToInteger(GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_AUDIT_CONFIG));
 
             if (0 == (nAuditLevel & nAuditType))
             {
@@ -1216,9 +1216,9 @@ namespace com.dalrilia.server.impl.core
         public virtual IPTStates GetStates()
         {
             IPTStates states = new PTStates();
-            states.Add((int)PTSTATESIDS.STATE_SERVER, GetStateInternal((int)PTSTATESIDS.STATE_SERVER));
-            states.Add((int)PTSTATESIDS.STATE_SESSION, GetStateInternal((int)PTSTATESIDS.STATE_SESSION));
-            states.Add((int)PTSTATESIDS.STATE_REQUEST, GetStateInternal((int)PTSTATESIDS.STATE_REQUEST));
+            states.Add((int)PT_STATEMODES.PT_STATEMODES_APPLICATION, GetStateInternal((int)PT_STATEMODES.PT_STATEMODES_APPLICATION));
+            states.Add((int)PT_STATEMODES.PT_STATEMODES_SESSION, GetStateInternal((int)PT_STATEMODES.PT_STATEMODES_SESSION));
+            states.Add((int)PT_STATEMODES.PT_STATEMODES_REQUEST, GetStateInternal((int)PT_STATEMODES.PT_STATEMODES_REQUEST));
             return states;
         }
 
@@ -1231,15 +1231,15 @@ namespace com.dalrilia.server.impl.core
         {
             switch (nMode)
             {
-                case (int)PTSTATESIDS.STATE_SERVER:
+                case (int)PT_STATEMODES.PT_STATEMODES_APPLICATION:
                     {
                         return GlobalSysInfo.GetAppState();
                     }
-                case (int)PTSTATESIDS.STATE_SESSION:
+                case (int)PT_STATEMODES.PT_STATEMODES_SESSION:
                     {
                         return m_SessionState;
                     }
-                case (int)PTSTATESIDS.STATE_REQUEST:
+                case (int)PT_STATEMODES.PT_STATEMODES_REQUEST:
                     {
                         return new PTState();
                     }
@@ -1265,12 +1265,12 @@ namespace com.dalrilia.server.impl.core
             {
                 if (null == m_strRelativeDocURLPrefix || 0 == m_strRelativeDocURLPrefix.Length)
                 {
-                    String strRelativeDocURLPrefix = (String)GetServerConfigParameter((int)PTSRVCONFIG_PARAMS.RELATIVE_DOC_URL_PREFIX);
+                    String strRelativeDocURLPrefix = (String)GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL);
                     if (null == strRelativeDocURLPrefix || 0 == strRelativeDocURLPrefix.Length)
                     {
                         // abort request entirely since this is unexpected
                         ThrowException("InternalSession.GetRelativeDocURLPrefix(): Display Files URL not set in the server configuration.",
-                            PTOKCoreErrors.PT_UDB_ILLEGAL_IMAGE_FILE_PREFIX_ERROR);
+                            PT_RESULTCODES.PT_E_BADSERVERCONFIG);
                     }
                     SetRelativeDocURLPrefix(strRelativeDocURLPrefix);
                 }
@@ -1291,7 +1291,7 @@ namespace com.dalrilia.server.impl.core
             if (null == strPrefix || 0 == strPrefix.Length)
             {
                 ThrowException("InternalSession.SetRelativeDocURLPrefix(): empty relative document URL prefix not allowed.",
-                    PTOKCoreErrors.PT_UDB_ILLEGAL_IMAGE_FILE_PREFIX_ERROR);
+                    PT_RESULTCODES.PT_E_BADSERVERCONFIG);
             }
 
             lock (GetSynchronizeLock())

@@ -97,13 +97,13 @@ namespace com.dalrilia.server.impl.core
 		// Null name or session is rejected; emptiness is checked earlier by FindObjectSecure.
 		if (null == objectName || null == internalsession)
 		{
-		  throw new PTException("Parameters cannot be null.", PTException.PT_DIRECTORY_INVALID_ARGUMENT);
+		  throw new PTException("Parameters cannot be null.", PT_RESULTCODES.PT_E_INVALIDARG);
 		}
 
 		// *** NOTE *** Based on current need, we only lookup by name for ObjectId of documents and document folders.
 		// *** If there is need to support lookup by name for other objects, modify below code accordingly.
 
-		if (PortalSQLRepository.LIBRARY_CLASS_DOC_FOLDER == classId)
+		if (PT_CLASSIDS.PT_CATALOGFOLDER_ID == classId)
 		{
 		  // Document folders take a separate path with root folder handling and no database
 		  // fallback.
@@ -153,7 +153,7 @@ namespace com.dalrilia.server.impl.core
 			// With no hits a no-matches error is raised and nothing is cached.
 			if (0 == numResults)
 			{
-			  ThrowException("No object with name: " + objectName + " of classid:" + classId + " was found.", PTException.PT_DB_NO_MATCHES);
+			  ThrowException("No object with name: " + objectName + " of classid:" + classId + " was found.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 			}
 
 			ids = new int[numResults];
@@ -210,7 +210,7 @@ namespace com.dalrilia.server.impl.core
 
 			if (0 == numResults)
 			{
-			  ThrowException("No object with name: " + objectName + " of classid:" + classId + " was found.", PTException.PT_DB_NO_MATCHES);
+			  ThrowException("No object with name: " + objectName + " of classid:" + classId + " was found.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 			}
 
 			// always do a search with the name selection, only return one. This shouldn't fail since we throw exception if 0 rows are returned..
@@ -280,7 +280,7 @@ namespace com.dalrilia.server.impl.core
 		catch (PTSSearchServerConnectionException)
 		{
 		  //this case is more common than you think..but for direct SQL lookups the WAN case is rare and hard to get right with URL AOP. so we punt..
-		  ThrowException("Unable to contact Search service. Search service must be on when using document folder friendly urls without id.", PTException.PT_PORTAL_CONTENT_NOT_FOUND);
+		  ThrowException("Unable to contact Search service. Search service must be on when using document folder friendly urls without id.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 		}
 		int numResults = results.GetTotalMatches();
 
@@ -292,7 +292,7 @@ namespace com.dalrilia.server.impl.core
 		// With no matches a no-matches error is raised and nothing is cached.
 		if (0 == numResults)
 		{
-		  ThrowException("No object with name: " + objectName + " of classid: " + classId + " was found.", PTException.PT_DB_NO_MATCHES);
+		  ThrowException("No object with name: " + objectName + " of classid: " + classId + " was found.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 		}
 		int[] ids = new int[numResults];
 		for (int i = 0; i < numResults; ++i)
@@ -332,14 +332,14 @@ namespace com.dalrilia.server.impl.core
 		  IPTFolder rootfolder = catalog.GetRootFolder();
 
 		  ObjectIdFromNameCacheEntry newEntry = new ObjectIdFromNameCacheEntry();
-		  newEntry.Initialize(CreateCacheKey(((IPTLocalizable)rootfolder).GetName(), PortalSQLRepository.LIBRARY_CLASS_DOC_FOLDER + ""), new int[]{1}); //use catalog's.getRootFolder /getName to support trans
+		  newEntry.Initialize(CreateCacheKey(((IPTLocalizable)rootfolder).GetName(), PT_CLASSIDS.PT_CATALOGFOLDER_ID + ""), new int[]{1}); //use catalog's.getRootFolder /getName to support trans
 		  m_UnderlyingCache.InsertNew(KDROOTFOLDER_CACHENAME, newEntry, -1);
 		  cacheObj = newEntry;
 		}
 
 		ObjectIdFromNameCacheEntry rootFolderEntry = (ObjectIdFromNameCacheEntry) cacheObj;
 		// Compared case-insensitively, so "RootFolder" and "rootfolder" both resolve to id 1.
-		if (XPStringUtility.EqualsIgnoreCase(CreateCacheKey(objectName, PortalSQLRepository.LIBRARY_CLASS_DOC_FOLDER + ""), rootFolderEntry.GetName()))
+		if (XPStringUtility.EqualsIgnoreCase(CreateCacheKey(objectName, PT_CLASSIDS.PT_CATALOGFOLDER_ID + ""), rootFolderEntry.GetName()))
 		{
 		  entry = rootFolderEntry;
 		}

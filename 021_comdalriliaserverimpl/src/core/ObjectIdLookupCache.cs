@@ -59,12 +59,12 @@ namespace com.dalrilia.server.impl.core
 		// A null or empty name is rejected before any cache access.
 		if (null == objectName || "".Equals(objectName))
 		{
-		  ThrowException("Invalid object name argument, cannot be null or empty.", PTException.PT_DIRECTORY_INVALID_ARGUMENT);
+		  ThrowException("Invalid object name argument, cannot be null or empty.", PT_RESULTCODES.PT_E_INVALIDARG);
 		}
 
 		if (null == m_UnderlyingCache)
 		{
-		  ThrowException("Object Id cache has not been initialized.", PTException.PT_INTERNAL_ERROR);
+		  ThrowException("Object Id cache has not been initialized.", PT_RESULTCODES.PT_E_UNEXPECTED);
 		}
 
 		// The cached entry holds every id found for the name; access is checked on each call, so
@@ -109,18 +109,18 @@ namespace com.dalrilia.server.impl.core
 		  {
 			// For communities, access denial and a missing object are logged and the id dropped;
 			// any other error ends the whole lookup.
-			case PortalSQLRepository.LIBRARY_CLASS_COMMUNITY:
+			case PT_CLASSIDS.PT_COMMUNITY_ID:
 			  try
 			  {
 				  objEntry = CommunityInfoCache.CACHE_INSTANCE.FindCommunitySecured(objectid, internalsession, null);
 			  }
 			  catch (PTException se)
 			  {
-				if (se.GetErrorCode() == PTException.PT_ACCESSDENIED)
+				if (se.GetErrorCode() == PT_RESULTCODES.PT_E_ACCESSDENIED)
 				{
 				  logger.Info("Friendly Url security check for community with id: " + objectid + " failed for user with id: " + internalsession.GetSessionInfo().GetCurrentUserID());
 				}
-				else if (se.GetErrorCode() == PTException.PT_DB_NO_MATCHES)
+				else if (se.GetErrorCode() == PT_RESULTCODES.PT_E_OBJECTNOTFOUND)
 				{
 				  logger.Info("Object with id:" + objectid + " not found while performing security check. Assuming the object was removed.");
 				}
@@ -133,15 +133,15 @@ namespace com.dalrilia.server.impl.core
 
 			// For documents and folders only access denial is tolerated; a missing object
 			// propagates.
-			case PortalSQLRepository.LIBRARY_CLASS_DOCUMENT :
-			case PortalSQLRepository.LIBRARY_CLASS_DOCUMENT_FOLDER :
+			case PT_CLASSIDS.PT_CATALOGCARD_ID :
+			case PT_CLASSIDS.PT_CATALOGFOLDER_ID :
 			  try
 			  {
 				  objEntry = Global.GetCache(classId).FindOrCreateObjectCheckSecurity(objectid, internalsession);
 			  }
 			  catch (PTException se)
 			  {
-				if (se.GetErrorCode() == PTException.PT_ACCESSDENIED)
+				if (se.GetErrorCode() == PT_RESULTCODES.PT_E_ACCESSDENIED)
 				{
 				  logger.Info("Friendly Url security check for object with classid " + classId + " and objectid " + objectid + " failed for user with id: " + internalsession.GetSessionInfo().GetCurrentUserID());
 				}
@@ -158,7 +158,7 @@ namespace com.dalrilia.server.impl.core
 			  }
 			  catch (PTException se)
 			  {
-				if (se.GetErrorCode() == PTException.PT_ACCESSDENIED)
+				if (se.GetErrorCode() == PT_RESULTCODES.PT_E_ACCESSDENIED)
 				{
 				  logger.Info("Friendly Url security check for object with classid " + classId + " and objectid " + objectid + " failed for user with id: " + internalsession.GetSessionInfo().GetCurrentUserID());
 				}
@@ -187,7 +187,7 @@ namespace com.dalrilia.server.impl.core
 		// would refuse anyway.
 		if (0 == accessibleObjectIds.GetSize())
 		{
-		  ThrowException("No accessible PTObject ids were found for the specified PTObject name.", PTException.PT_ACCESSDENIED);
+		  ThrowException("No accessible PTObject ids were found for the specified PTObject name.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 		}
 
 

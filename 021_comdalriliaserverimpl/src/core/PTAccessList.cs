@@ -251,7 +251,7 @@ namespace com.dalrilia.server.impl.core
                 lock (GetSynchronizeLock())
                 {
                     // only users and user groups can be part of an ACL
-                    if (classID != PTObjectTypes.PTUSER && classID != PTObjectTypes.PTUSERGROUP)
+                    if (classID != PT_CLASSIDS.PT_USER_ID && classID != PT_CLASSIDS.PT_USERGROUP_ID)
                     {
                         this.ThrowException("Error in PTAccessList::Add. ACL can only contain users or user groups.", unchecked((int)0x80070057));
                     }
@@ -263,8 +263,8 @@ namespace com.dalrilia.server.impl.core
                     }
 
                     // valid permission levels?
-                    if (accessLevel < (int)PTACEAccessLevel.ACCESSLEVEL_ACL_READ
-                        || accessLevel > (int)PTACEAccessLevel.ACCESSLEVEL_ACL_ADMIN)
+                    if (accessLevel < (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ
+                        || accessLevel > (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
                     {
                         this.ThrowException("Error in PTAccessList::Add.  Invalid access level.", unchecked((int)0x80070057));
                     }
@@ -720,13 +720,13 @@ namespace com.dalrilia.server.impl.core
                     for (int i = 0; i < spACL.GetCount(); ++i)
                     {
                         IPTAccessListEntry spACLE = spACL.GetItem(i);
-                        if ((int)PTACEAccessLevel.ACCESSLEVEL_ACL_ADMIN == spACLE.GetAccessLevel())
+                        if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN == spACLE.GetAccessLevel())
                         {
                             // Ok, this is an admin ACE -- is it in the spOldACL?
                             IPTAccessListEntry spOldACLE = spOldACL.Find(spACLE.GetClassID(), spACLE.GetObjectID());
                             if (null == spOldACLE)
                                 return true;
-                            if ((int)PTACEAccessLevel.ACCESSLEVEL_ACL_ADMIN != spOldACLE.GetAccessLevel())
+                            if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN != spOldACLE.GetAccessLevel())
                                 return true;
                         }
                     }
@@ -754,7 +754,7 @@ namespace com.dalrilia.server.impl.core
                     for (int i = 0; i < m_ACLEntriesList.GetSize(); ++i)
                     {
                         PTAccessListEntry spACLEntry = (PTAccessListEntry)m_ACLEntriesList.GetElement(i);
-                        if ((int)PTACEAccessLevel.ACCESSLEVEL_ACL_ADMIN == spACLEntry.GetAccessLevel())
+                        if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN == spACLEntry.GetAccessLevel())
                         {
                             spRetAccessList.Add(spACLEntry.GetClassID(), spACLEntry.GetObjectID(), spACLEntry.GetAccessLevel(),
                                 spACLEntry.GetName(), -1, spACLEntry.GetReadOnly());
@@ -838,7 +838,7 @@ namespace com.dalrilia.server.impl.core
                 int nAccessLevel = spACLE.GetAccessLevel();
 
                 String strAccessLevel = GetAccessLevelString(nAccessLevel);
-                if (PTObjectTypes.PTUSER == nClassID)
+                if (PT_CLASSIDS.PT_USER_ID == nClassID)
                 {
                     if (0 == spUserBuf.GetLength())
                     {
@@ -852,7 +852,7 @@ namespace com.dalrilia.server.impl.core
                 else
                 {
                     // Any entry that is not a user is written to the group list.
-                    OpenCode.Assert(PTObjectTypes.PTUSERGROUP == nClassID);
+                    OpenCode.Assert(PT_CLASSIDS.PT_USERGROUP_ID == nClassID);
                     if (0 == spGroupBuf.GetLength())
                     {
                         spGroupBuf.Append(strName2).Append(":").Append(strAccessLevel);
@@ -893,14 +893,14 @@ namespace com.dalrilia.server.impl.core
             // Any level other than read, select or edit is labelled "Admin".
             switch (nAccessLevel)
             {
-                case ((int)PTACEAccessLevel.ACCESSLEVEL_ACL_READ):
+                case ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ):
                     return "Read";
-                case ((int)PTACEAccessLevel.ACCESSLEVEL_ACL_SELECT):
+                case ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT):
                     return "Select";
-                case ((int)PTACEAccessLevel.ACCESSLEVEL_ACL_EDIT):
+                case ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT):
                     return "Edit";
                 default:
-                    OpenCode.Assert(((int)PTACEAccessLevel.ACCESSLEVEL_ACL_ADMIN) == nAccessLevel);
+                    OpenCode.Assert(((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN) == nAccessLevel);
                     return "Admin";
             }
         }
@@ -926,10 +926,10 @@ namespace com.dalrilia.server.impl.core
             int maxAccessLevel)
         {
             OpenCode.Assert(
-                (int)PTACEAccessLevel.ACCESSLEVEL_ACL_READ == maxAccessLevel ||
-                (int)PTACEAccessLevel.ACCESSLEVEL_ACL_SELECT == maxAccessLevel ||
-                (int)PTACEAccessLevel.ACCESSLEVEL_ACL_EDIT == maxAccessLevel ||
-                (int)PTACEAccessLevel.ACCESSLEVEL_ACL_ADMIN == maxAccessLevel);
+                (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ == maxAccessLevel ||
+                (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT == maxAccessLevel ||
+                (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT == maxAccessLevel ||
+                (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN == maxAccessLevel);
 
             int kCount = acl.GetCount();
             for (int k = 0; k < kCount; k++)

@@ -11,6 +11,9 @@ namespace com.dalrilia.server.impl.core
 	/// </summary>
 	public class PTBase : IPTUnknown 
 	{
+		/// <summary>General failure, as thrown by the server objects.</summary>
+		public const int PT_E_GENERIC = PT_RESULTCODES.PT_E_FAIL;
+
 		// default constructor
 		public PTBase()
 		{

@@ -23,9 +23,21 @@ namespace com.dalrilia.server.impl.core
 	 * instantiating objects that they manage. You must subclass this
 	 * class to create your own object manager.
 	 *******************************************************************/
+	using PTOK = com.dalrilia.openfoundation.util.FoundationHResults;
+
 	public abstract class PTBaseObjectManager : PTBase, IPTObjectManager, IPTUnknown
 	{
 		static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.Core, typeof(PTBaseObjectManager));
+
+		// The result codes the object managers throw, by their PT_RESULTCODES names.
+		protected const int PT_E_INVALIDARG = PT_RESULTCODES.PT_E_INVALIDARG;
+		protected const int PT_E_INVALID_ARGUMENT = PT_RESULTCODES.PT_E_INVALIDARGUMENT;
+		protected const int PT_E_NOACCESS = PT_RESULTCODES.PT_E_ACCESSDENIED;
+		protected const int PT_E_NOTFOUND = PT_RESULTCODES.PT_E_OBJECTNOTFOUND;
+		protected const int PT_E_LOCK_ERROR = PT_RESULTCODES.PT_E_OBJECTLOCKED;
+		protected const int PT_E_ADMIN_BUILTIN_OBJECT = PT_RESULTCODES.PT_E_CANTDELETEINTRINSICS;
+		protected const int PT_E_CONSTRAINT_VIOLATION = PT_RESULTCODES.PT_E_NAMENOTUNIQUE;
+		protected const int PT_E_OBJECTMGR_NO_DBDECL = PT_RESULTCODES.PT_E_NOTINITIALIZED;
 		
 		/// <summary>
 		/// Default ACL template. Entries are read in order until the one whose group id is 0, which
@@ -1238,7 +1250,7 @@ namespace com.dalrilia.server.impl.core
 				// This sentinel ID clears every cache instead of deleting data.
 				if (objId == -19760313)
 				{
-					IPTCachingService cachingService = InternalSession.GetCachingService();
+					com.dalrilia.openkernel.cache.IOKCachingService cachingService = InternalSession.GetCachingService();
 					cachingService.ClearAllCaches();
 					return;
 				}

@@ -107,7 +107,7 @@ namespace com.dalrilia.server.impl.core
 			cursor.SetInt(1, itemID);	// ItemID
 			cursor.SetInt(2, stringID);	// StringID
 
-			IOKDBResultSet results = cursor.Open(-1L);
+			IOKDBResultSet results = cursor.Open(-1);
 			return Global.InvertToPortalResultSet(results);
 		}
 
@@ -227,7 +227,7 @@ namespace com.dalrilia.server.impl.core
 			{
 				IOKDBCursor cursor = internalSession.CreateCursor(CorePkgSQL.GetQuery("SELECT_LOCALIZATIONS_ALL_NOT_DELETED"));
 
-				IOKDBResultSet results = cursor.Open(-1L);
+				IOKDBResultSet results = cursor.Open(-1);
 				bool retVal = InsertFromCursor(results);
 
                 // The sync time is recorded after a full load so the sync task measures later

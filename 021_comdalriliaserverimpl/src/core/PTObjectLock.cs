@@ -141,7 +141,7 @@ namespace com.dalrilia.server.impl.core
 			{
 				if (null == m_internalSession)
 				{
-					throw ThrowException("Error in PTObjectLock::UnlockObject. The internal session was null.", HRESULT.E_FAIL);
+					throw ThrowException("Error in PTObjectLock::UnlockObject. The internal session was null.", PT_RESULTCODES.PT_E_FAIL);
 				}
 				UnlockObject(m_internalSession, m_classID, m_objectID, m_dtAcquired);
 				// The session is cleared after unlocking, so a second UnlockObject throws and

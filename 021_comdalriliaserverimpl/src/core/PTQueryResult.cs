@@ -90,7 +90,7 @@ namespace com.dalrilia.server.impl.core
 			try
 			{
 				//..eg,  convert from Double to int or from String to Int
-				return(com.dalrilia.openkernel.core.Global.GetAPIMethodValueAsInt(ItemAsObject(rowNum,propID)));
+				return(Global.GetAPIMethodValueAsInt(ItemAsObject(rowNum,propID)));
 			}
 			catch(System.Exception ex)
 			{
@@ -105,7 +105,7 @@ namespace com.dalrilia.server.impl.core
 			try
 			{
 				object oItem = ItemAsObject(rowNum,propID);
-				return(com.dalrilia.openkernel.core.Global.GetAPIMethodValueAsString(oItem));
+				return(Global.GetAPIMethodValueAsString(oItem));
 			}
 			catch(System.Exception ex)
 			{
@@ -120,7 +120,7 @@ namespace com.dalrilia.server.impl.core
 			try
 			{
 				object oItem = ItemAsObject(rowNum,propID);
-				return(com.dalrilia.openkernel.core.Global.GetAPIMethodValueAsXPDateTime(oItem));
+				return(Global.GetAPIMethodValueAsXPDateTime(oItem));
 			}
 			catch(System.Exception ex)
 			{
@@ -134,7 +134,7 @@ namespace com.dalrilia.server.impl.core
 		{
 			try
 			{
-				return(com.dalrilia.openkernel.core.Global.GetAPIMethodValueAsFloat(ItemAsObject(rowNum,propID)));
+				return(Global.GetAPIMethodValueAsFloat(ItemAsObject(rowNum,propID)));
 			}
 			catch(System.Exception ex)
 			{
@@ -148,7 +148,7 @@ namespace com.dalrilia.server.impl.core
 		{
 			try
 			{
-				return(com.dalrilia.openkernel.core.Global.GetAPIMethodValueAsDouble(ItemAsObject(rowNum,propID)));
+				return(Global.GetAPIMethodValueAsDouble(ItemAsObject(rowNum,propID)));
 			}
 			catch(System.Exception ex)
 			{
@@ -357,7 +357,7 @@ namespace com.dalrilia.server.impl.core
 				//..confirm resultSetData has same number of columns as propIDs
 				if (propIDs.Length > resultSetData.Length)
 				{
-					throw ThrowException(com.dalrilia.openkernel.miscinterfaces.Global.ReplaceTokens("Number of property ids ({0}) > number of result set columns {{1})", propIDs.Length, resultSetData.Length),
+					throw ThrowException(Global.ReplaceTokens("Number of property ids ({0}) > number of result set columns {{1})", propIDs.Length, resultSetData.Length),
 							com.dalrilia.openfoundation.util.FoundationHResults.E_INVALIDARG);
 				}
 

@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.openfoundation;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.services;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openlog;
 using com.dalrilia.server;

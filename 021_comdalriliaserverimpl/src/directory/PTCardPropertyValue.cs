@@ -1,6 +1,4 @@
 using System;
-using com.dalrilia.openfoundation.extensibility;
-using com.dalrilia.openfoundation.reflection;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;

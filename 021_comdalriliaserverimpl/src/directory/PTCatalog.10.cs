@@ -1,21 +1,10 @@
 using System;
-using com.dalrilia.partitioner;
-using com.dalrilia.openkernel.xcs;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.openkernel.debug;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.io;
-using com.dalrilia.openkernel.xml;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openfoundation.indexserver;
-using com.dalrilia.openfoundation.indexserver.util;
-using com.dalrilia.openfoundation.configurationservice;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.interop;
-using com.dalrilia.server.km.search;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
-using com.dalrilia.server.impl.usage;
 using com.dalrilia.openlog;
 namespace com.dalrilia.server.impl.directory
 {

@@ -1,15 +1,9 @@
-using com.dalrilia.db;
-using com.dalrilia.openfoundation.ipc;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.smartstream;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.openkernelsearch;
-using com.dalrilia.openkernelsearch.types;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
-using com.dalrilia.server.types;
 using System;
 
 namespace com.dalrilia.server.impl.directory

@@ -2,7 +2,6 @@ using System;
 
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.search.query;
 using com.dalrilia.openlog;
 
 using db = com.dalrilia.openkernel.db;
@@ -10,7 +9,6 @@ using com.dalrilia.openkernel.util;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.users;
-using com.dalrilia.server.impl.utils;
 
 namespace com.dalrilia.server.impl.directory
 {

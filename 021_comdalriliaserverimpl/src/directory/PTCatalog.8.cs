@@ -3,18 +3,12 @@ namespace com.dalrilia.server.impl.directory
 	using System;
 	using com.dalrilia.openfoundation.util;
 	using com.dalrilia.openkernel.db;
-	using com.dalrilia.openkernel.exception;
 	using com.dalrilia.openkernel.log;
-	using com.dalrilia.openkernel.dalriliasearch.document;
-	using com.dalrilia.openkernel.security;
 	using com.dalrilia.openkernel.util;
 	using com.dalrilia.openlog;
-	using com.dalrilia.server.datatypes;
 	using com.dalrilia.server.impl.core;
 	using com.dalrilia.server.impl.migration;
 	using com.dalrilia.server.impl.properties;
-	using com.dalrilia.server.impl.security;
-	using com.dalrilia.server.impl.user;
 	using com.dalrilia.server.marshalers;
 
 	public partial class PTCatalog : com.dalrilia.server.impl.core.PTBase, IPTCatalog

@@ -1,32 +1,19 @@
 using System;
 
-using com.dalrilia.openfoundation.directory;
-using com.dalrilia.openfoundation.directory.card;
-using com.dalrilia.openfoundation.directory.folder;
-using com.dalrilia.openfoundation.directory.searching;
-using com.dalrilia.openfoundation.directory.utils;
 using com.dalrilia.openfoundation.security;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.util;
-using com.dalrilia.openkernel.search.marshalers;
 using com.dalrilia.openkernel.search;
-using com.dalrilia.openkernel.search.table;
 
-using com.dalrilia.openfoundation.specialconstants;
 
 using com.dalrilia.openfoundation;
-using com.dalrilia.openfoundation.exceptions;
-using com.dalrilia.server.exceptions;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory.utils;
 using com.dalrilia.server.impl.migration;
-using com.dalrilia.server.@internal;
 using com.dalrilia.server.marshalers;
-using com.dalrilia.openfoundation.localization;
-using com.dalrilia.openfoundation.launcher;
 namespace com.dalrilia.server.impl.directory
 {
  

@@ -4,15 +4,9 @@ using com.dalrilia.server.impl.directory.utils;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.search;
-using com.dalrilia.openkernel.search.impl;
-using opensearchsdk.search.api;
-using openstorage.utils.api;
-using openstorage.utils.api.exceptions;
-using com.dalrilia.openkernel.generic;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.server.api.portalsearch;
 using com.dalrilia.openkernel.log.impl;
 
 namespace com.dalrilia.server.impl.directory

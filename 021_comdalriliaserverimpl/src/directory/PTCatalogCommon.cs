@@ -2,17 +2,11 @@ using System;
 using System.IO;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
-using com.dalrilia.server.types;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation;
-using com.dalrilia.openfoundation.ipc;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernelsearch;
-using com.dalrilia.openkernelsearch.types;
-using com.dalrilia.openkernel.smartstream;
 using com.dalrilia.openlog;
-using com.dalrilia.db;
 using com.dalrilia.openkernel.db;
 
 namespace com.dalrilia.server.impl.directory

@@ -3,7 +3,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.events;
 using com.dalrilia.server.impl.migration;
 
 namespace com.dalrilia.server.impl.directory

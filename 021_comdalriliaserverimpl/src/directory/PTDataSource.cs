@@ -3,7 +3,6 @@ using System.Text;
 
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory.utils;
-using com.dalrilia.server.impl.util;
 using com.dalrilia.openfoundation.util;
 
 using com.dalrilia.openkernel.util;

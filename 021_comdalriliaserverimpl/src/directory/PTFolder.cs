@@ -5,7 +5,6 @@ using com.dalrilia.server.impl.admin;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.jobs;
 using com.dalrilia.server.impl.properties;
-using com.dalrilia.server.impl.security;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.util;

@@ -3,13 +3,10 @@ using com.dalrilia.openkernel.factory;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.server.impl;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.repository;
 using com.dalrilia.openlog;
 
-using com.dalrilia.osapi.repository;
 using com.dalrilia.openfoundation.util;
 
-using com.dalrilia.ManagedConnector;
 
 namespace com.dalrilia.server.impl.directory {
 	/// <summary>

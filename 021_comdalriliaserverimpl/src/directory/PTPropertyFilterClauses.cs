@@ -9,7 +9,6 @@ using com.dalrilia.openlog;
 
 using com.dalrilia.openfoundation.util;
 
-using com.dalrilia.remote.prce;
 
 using com.dalrilia.server.marshalers;
 

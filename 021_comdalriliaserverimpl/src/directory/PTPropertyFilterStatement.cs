@@ -2,8 +2,6 @@ using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openkernel.internalutil;
-using com.dalrilia.openkernel.tracing;
 using com.dalrilia.openlog;
 
 namespace com.dalrilia.server.impl.directory

@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openkernel.tracing;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.openlog;
 

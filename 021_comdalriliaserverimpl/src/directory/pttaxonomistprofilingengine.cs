@@ -1,7 +1,6 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel;
-using com.dalrilia.openkernel.kernelsearch;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;

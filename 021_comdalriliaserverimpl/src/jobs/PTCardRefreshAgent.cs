@@ -2,7 +2,6 @@
 using System;
 using com.dalrilia.server;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.util;
 using com.dalrilia.server.impl.users;
 using com.dalrilia.server.impl.directory;
 using com.dalrilia.openkernel.util;

@@ -4,7 +4,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.server.impl.users;
-using com.dalrilia.server.api;
 using com.dalrilia.server.impl.admin;
 using com.dalrilia.openkernel.log;
 namespace com.dalrilia.server.impl.jobs

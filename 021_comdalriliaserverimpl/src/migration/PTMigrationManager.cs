@@ -1,16 +1,10 @@
 using System;
-using com.dalrilia.openfoundation.core;
 using com.dalrilia.openfoundation.io;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.xml.dom;
-using com.dalrilia.openkernel.core;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.server.api.interfaces;
-using com.dalrilia.server.api.portlet;
-using com.dalrilia.server.impl.db.def;
 using com.dalrilia.server.impl.migration.providers;
-using com.dalrilia.server.impl.util;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.users;
 using com.dalrilia.server.impl.condition;

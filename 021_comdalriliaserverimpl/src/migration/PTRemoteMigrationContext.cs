@@ -35,11 +35,11 @@ namespace com.dalrilia.server.impl.migration
     /// it at the destination. Every call writes its parameters into the shared envelope, invokes
     /// the service and reads the named response.
     /// </summary>
-    public class PTRemoteMigrationContext : com.dalrilia.server.impl.migration.IPTRemoteMigrationContext
+    public class PTRemoteMigrationContext : com.dalrilia.server.IPTRemoteMigrationContext
     {
         private static readonly com.dalrilia.openlog.OpenLogger logger = com.dalrilia.openlog.OpenLogService.GetLogger(com.dalrilia.server.impl.core.PortalLogComponents.Migration, typeof(com.dalrilia.server.impl.migration.PTRemoteMigrationContext));
 
-        public PTRemoteMigrationContext(com.dalrilia.server.impl.migration.IPTWebService ptWebService) {
+        public PTRemoteMigrationContext(com.dalrilia.server.IPTWebService ptWebService) {
             // Each context opens one HTTP session and reuses it for every call made through this
             // instance.
             this.m_pHttpSession = com.dalrilia.server.impl.core.InternalSession.GetHttpService().CreateHttpSession();

@@ -1,7 +1,6 @@
 using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
-using com.dalrilia.openschemacontracts.constants;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.community;
 using com.dalrilia.server.impl.migration;

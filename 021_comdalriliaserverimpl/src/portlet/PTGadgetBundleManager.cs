@@ -2,8 +2,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.community;
-using com.dalrilia.openfoundation.perf;
-using com.dalrilia.openschemacontracts.constants;
 using com.dalrilia.openkernel;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openkernel.impl.db;

@@ -2,12 +2,9 @@ using System;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
-using com.dalrilia.openschemacontracts.constants;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.community;
 using com.dalrilia.openkernel;
-using com.dalrilia.artemis.impl.pof.basicsecurity;
-using com.dalrilia.artemis.pofextensions;
 
 namespace com.dalrilia.server.impl.portlet
 {

@@ -6,7 +6,6 @@ using com.dalrilia.openfoundation.security;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.migration;
 using com.dalrilia.server.treeiterator;
-using com.dalrilia.api;
 using com.dalrilia.openlog;
 
 namespace com.dalrilia.server.impl.properties 

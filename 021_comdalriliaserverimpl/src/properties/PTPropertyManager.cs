@@ -1,6 +1,5 @@
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openkernelsearch;
 using com.dalrilia.openfoundation;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.marshalers;
@@ -21,7 +20,6 @@ namespace com.dalrilia.server.impl.properties
     
     using com.dalrilia.openlog;
     using com.dalrilia.openkernel.db;
-    using com.dalrilia.openkernelsearch;
     using com.dalrilia.openfoundation;
     using com.dalrilia.server.marshalers;
     using com.dalrilia.server.impl.core;

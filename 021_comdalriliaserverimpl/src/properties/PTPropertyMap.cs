@@ -3,7 +3,6 @@ using System;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
-using com.dalrilia.openkernel.internationalization;
 using com.dalrilia.openkernel.util;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.migration;

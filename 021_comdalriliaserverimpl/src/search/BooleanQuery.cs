@@ -1,21 +1,13 @@
 using System;
 
-using com.dalrilia.openfoundation.@base;
-using com.dalrilia.openfoundation.encoding;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.data;
-using com.dalrilia.openfoundation.debug;
-using com.dalrilia.openfoundation.logging;
 using com.dalrilia.openfoundation.io;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openkernel.metadata;
 using com.dalrilia.openkernel.search;
-using com.dalrilia.openkernelsearchimpl.impl;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.database;
 using com.dalrilia.server.impl.search;
 using com.dalrilia.server.search;
 using com.dalrilia.server.search.exceptions;

@@ -1,29 +1,17 @@
 using System;
 
-using com.dalrilia.openfoundation.@base;
-using com.dalrilia.openfoundation.encoding;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openfoundation.logging;
 using com.dalrilia.openkernel.db;
-using com.dalrilia.openkernel.metadata;
 using com.dalrilia.openkernel.search;
-using com.dalrilia.openkernelsearchimpl.impl;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.database;
 using com.dalrilia.server.impl.search;
 using com.dalrilia.server.search;
 using com.dalrilia.server.search.exceptions;
 using com.dalrilia.server.search.ptapps;
 using com.dalrilia.openfoundation.security;
 using com.dalrilia.openfoundation.io;
-using com.dalrilia.openfoundation.data;
-using com.dalrilia.openfoundation.debug;
-using com.dalrilia.openkernel.data;
-using com.dalrilia.openkernel.messaging;
-using com.dalrilia.openkernel.security;
-using com.dalrilia.openkernel.provider;
 
 namespace com.dalrilia.server.impl.search
 {

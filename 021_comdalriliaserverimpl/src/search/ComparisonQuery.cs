@@ -5,7 +5,6 @@ using com.dalrilia.openkernel.search;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.search;
 using com.dalrilia.server.search.exceptions;
-using com.dalrilia.server.search.internalsearch;
 using com.dalrilia.openfoundation;
 using com.dalrilia.openlog;
 

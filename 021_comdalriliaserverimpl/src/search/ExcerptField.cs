@@ -2,12 +2,7 @@ using System;
 using com.dalrilia.openkernel.search;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.search;
-using com.dalrilia.openkernel.web.tagging;
-using com.dalrilia.openkernel.search.utils;
 using com.dalrilia.server.search.ptapps;
-using com.dalrilia.server.impl.utils;
-using com.dalrilia.openkernel.utils;
-using com.dalrilia.openkernel.processes.utils;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
 

@@ -1,14 +1,9 @@
 using System;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
-using com.dalrilia.server.protocols.beans;
 using com.dalrilia.openkernel.search;
-using com.dalrilia.openalt;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
-using com.dalrilia.openkernel.core.acl;
-using com.dalrilia.server.impl.acl;
-using com.dalrilia.server.connector.searchsvc;
 using com.dalrilia.server.search;
 
 namespace com.dalrilia.server.impl.search

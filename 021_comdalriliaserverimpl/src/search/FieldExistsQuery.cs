@@ -1,11 +1,8 @@
 using System;
 using com.dalrilia.openkernel.search;
 using com.dalrilia.server.search;
-using com.dalrilia.server.impl.utils;
 using com.dalrilia.openlog;
-using com.dalrilia.openkernel.utils;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openkernel.PTCFoundation.xml;
 using com.dalrilia.server.impl.core;
 
 namespace com.dalrilia.server.impl.search

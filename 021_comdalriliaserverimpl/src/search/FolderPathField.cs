@@ -1,9 +1,7 @@
 using System;
 using com.dalrilia.openkernel.search;
 using com.dalrilia.server.search;
-using com.dalrilia.server.impl.utils;
 using com.dalrilia.openlog;
-using com.dalrilia.openkernel.utils;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.search.ptapps;
 using com.dalrilia.server.impl.core;

@@ -1,8 +1,6 @@
 using com.dalrilia.openkernel.search;
 using com.dalrilia.server.search;
-using com.dalrilia.server.impl.utils;
 using com.dalrilia.openlog;
-using com.dalrilia.openkernel.utils;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
 

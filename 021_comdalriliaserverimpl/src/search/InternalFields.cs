@@ -2,7 +2,6 @@ using com.dalrilia.server.search;
 using com.dalrilia.server.search.exceptions;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.search.ptapps;
-using com.dalrilia.openfoundation.util.search;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openkernel.search;

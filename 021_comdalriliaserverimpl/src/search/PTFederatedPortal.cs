@@ -13,9 +13,7 @@ using com.dalrilia.openlog;
 
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.admin;
-using com.dalrilia.server.impl.communities;
 using com.dalrilia.server.impl.migration;
-using com.dalrilia.server.impl.util;
 using com.dalrilia.server.impl.users;
 
 namespace com.dalrilia.server.impl.search

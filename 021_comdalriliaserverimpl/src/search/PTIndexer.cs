@@ -1,10 +1,6 @@
 using System;
 
-using com.dalrilia.openfoundation.concurrent;
-using com.dalrilia.openfoundation.config;
-using com.dalrilia.openfoundation.exceptions;
 using com.dalrilia.openfoundation.internationalization;
-using com.dalrilia.openfoundation.systemobjects;
 using com.dalrilia.openfoundation.util;
 
 using com.dalrilia.server.impl.core;
@@ -18,7 +14,6 @@ using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openlog;
 using com.dalrilia.server.marshalers;
 using System.Threading;
-using com.dalrilia.openkernelconfig;
 
 namespace com.dalrilia.server.impl.search 
 {

@@ -6,7 +6,6 @@ using com.dalrilia.openkernel.search;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.search;
 using com.dalrilia.server.search.exceptions;
-using com.dalrilia.server.core;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.openkernel.exceptions;
 

@@ -11,13 +11,13 @@ namespace com.dalrilia.server.impl.search
 	/// delegate unchanged to the wrapped response. Every member logs a failure at warning level,
 	/// then rethrows it as an XPException. The message names the method and its arguments.
 	/// </summary>
-	public class PTSnapshotQueryWrapper : com.dalrilia.server.impl.search.IPTSearchResponse, IPTUnknown
+	public class PTSnapshotQueryWrapper : com.dalrilia.server.IPTSearchResponse, IPTUnknown
 	{
 		/// <summary>
 		/// The wrapped response is consulted for every field lookup after the rank has been mapped
 		/// through m_arSecuredResultIndex. Group-level and spelling queries reach it directly.
 		/// </summary>
-		internal com.dalrilia.server.impl.search.IPTSearchResponse m_spUnsecuredResponse;
+		internal com.dalrilia.server.IPTSearchResponse m_spUnsecuredResponse;
 		/// <summary>
 		/// Each element is a position in m_spUnsecuredResponse, and the element's own index is the
 		/// rank that callers of this wrapper use. The list order therefore sets the order in which
@@ -29,7 +29,7 @@ namespace com.dalrilia.server.impl.search
 		/// Both references are stored as given, with no null check. A null argument only surfaces
 		/// later, as a logged and rethrown failure from the first method that uses it.
 		/// </summary>
-		public PTSnapshotQueryWrapper(com.dalrilia.server.impl.search.IPTSearchResponse spResponse, com.dalrilia.openfoundation.util.XPArrayList arSecured)
+		public PTSnapshotQueryWrapper(com.dalrilia.server.IPTSearchResponse spResponse, com.dalrilia.openfoundation.util.XPArrayList arSecured)
 		{
 			m_spUnsecuredResponse = spResponse;
 			m_arSecuredResultIndex = arSecured;
@@ -226,7 +226,7 @@ namespace com.dalrilia.server.impl.search
 			}
 		}
 
-		public virtual com.dalrilia.server.impl.search.IPTSearchQuery GetQueryForGroup(int nGroupIndex)
+		public virtual com.dalrilia.server.IPTSearchQuery GetQueryForGroup(int nGroupIndex)
 		{
 			try
 			{
@@ -271,7 +271,7 @@ namespace com.dalrilia.server.impl.search
 			}
 		}
 
-		public virtual com.dalrilia.server.impl.search.IPTSearchQuery GetQueryForAllOthers()
+		public virtual com.dalrilia.server.IPTSearchQuery GetQueryForAllOthers()
 		{
 			try
 			{

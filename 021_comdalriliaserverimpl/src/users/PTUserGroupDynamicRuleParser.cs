@@ -452,48 +452,48 @@ namespace com.dalrilia.server.impl.users {
             }
 
             switch(nFilterOperator){
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_CONTAINS:
+                case PT_FILTEROPS.PT_FILTEROP_CONTAINS:
                     if(nNormalizedOperandTypeValue != NODE_TYPE_STRING)
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_CONTAINS).  Value is not a String.", -2147199477);
                     break;
 
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_DOESNOTCONTAINS:
+                case PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAINS:
                     if(nNormalizedOperandTypeValue != NODE_TYPE_STRING)
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_DOESNOTCONTAINS).  Value is not a String.", -2147199477);
                     break;
 
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISEMPTY:
+                case PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
                     if(nNormalizedOperandTypeValue != NODE_TYPE_STRING)
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_ISEMPTY).  Value is not a String.", -2147199477);
                     break;
 
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISNOTEMPTY:
+                case PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
                     if(nNormalizedOperandTypeValue != NODE_TYPE_STRING)
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_ISNOTEMPTY).  Value is not a String.", -2147199477);
                     break;
 
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_REGEXPMATCH:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_REGEXPNOTMATCH:
+                case PT_FILTEROPS.PT_FILTEROP_REGEXPMATCH:
+                case PT_FILTEROPS.PT_FILTEROP_REGEXPNOTMATCH:
                     ThrowException("Dynamic Membership Rules do not support the REGEXPMATCH and REGEXPNOTMATCH filter operators.  Use a query with CONTAINS instead.", -2147199477);
                     break;
 
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_IN:
+                case PT_FILTEROPS.PT_FILTEROP_IN:
                     ThrowException("Dynamic Membership Rules do not support the IN filter operator.", -2147199477);
                     break;
 
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQ:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQWC:
+                case PT_FILTEROPS.PT_FILTEROP_EQ:
+                case PT_FILTEROPS.PT_FILTEROP_EQWC:
                     // The normalized type is 0 only if the NODE_TYPE_NONE case above did not
                     // throw, so this test only matters if that case is changed.
                     if(0 == nNormalizedOperandTypeValue) // empty/null
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_EQ). Cannot be empty.", -2147199477);
                     break;
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NE:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NEWC:
+                case PT_FILTEROPS.PT_FILTEROP_NE:
+                case PT_FILTEROPS.PT_FILTEROP_NEWC:
                     if(0 == nNormalizedOperandTypeValue) // empty/null
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_NE). Cannot be empty.", -2147199477);
                     break;
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LT:
+                case PT_FILTEROPS.PT_FILTEROP_LT:
                     // Ordering operators are allowed only for int, float and date; strings and
                     // membership are rejected here.
                     if((nNormalizedOperandTypeValue == 0) // empty/null
@@ -502,21 +502,21 @@ namespace com.dalrilia.server.impl.users {
                         || (nNormalizedOperandTypeValue == NODE_TYPE_REFERENCE))
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_LT). Cannot be empty, String or Member Of.", -2147199477);
                     break;
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GT:
+                case PT_FILTEROPS.PT_FILTEROP_GT:
                     if((nNormalizedOperandTypeValue == 0) // empty/null
                         || (nNormalizedOperandTypeValue == NODE_TYPE_MEMBERSHIP)  // this is isMemberOf
                         || (nNormalizedOperandTypeValue == NODE_TYPE_STRING)
                         || (nNormalizedOperandTypeValue == NODE_TYPE_REFERENCE))
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_GT). Cannot be empty, String or Member Of.", -2147199477);
                     break;
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LTE:
+                case PT_FILTEROPS.PT_FILTEROP_LTE:
                     if((nNormalizedOperandTypeValue == 0) // empty/null
                         || (nNormalizedOperandTypeValue == NODE_TYPE_MEMBERSHIP)  // this is isMemberOf
                         || (nNormalizedOperandTypeValue == NODE_TYPE_STRING)
                         || (nNormalizedOperandTypeValue == NODE_TYPE_REFERENCE))
                         ThrowException("Invalid comparison in property filter (PT_FILTEROP_LTE). Cannot be empty, String or Member Of.", -2147199477);
                     break;
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GTE:
+                case PT_FILTEROPS.PT_FILTEROP_GTE:
                     if((nNormalizedOperandTypeValue == 0) // empty/null
                         || (nNormalizedOperandTypeValue == NODE_TYPE_MEMBERSHIP)  // this is isMemberOf
                         || (nNormalizedOperandTypeValue == NODE_TYPE_STRING)
@@ -1049,7 +1049,7 @@ namespace com.dalrilia.server.impl.users {
                 strBind[0] = sOperator;
 			    string sClause;
 			    if(nValueType == PTUserGroupDynamicRuleParser.NODE_TYPE_STRING){ // switch on operator only
-				    if(nOp != com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISEMPTY && nOp != com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISNOTEMPTY){
+				    if(nOp != PT_FILTEROPS.PT_FILTEROP_ISEMPTY && nOp != PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY){
 					    int dbType = InternalSession.GetDatabaseService().GetDatabaseType();
 					    if(bIsNegative){
 						    // DB2 casts the bound text to VARGRAPHIC(1333) before UPPER, and every
@@ -1095,7 +1095,7 @@ namespace com.dalrilia.server.impl.users {
 			    // Each bound value must line up with a "?" in the clause text, so the count added
 			    // here has to match the template chosen above: one bind for the exists templates,
 			    // two for the value templates.
-			    if(!(nOp == com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISEMPTY || nOp == com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISNOTEMPTY))
+			    if(!(nOp == PT_FILTEROPS.PT_FILTEROP_ISEMPTY || nOp == PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY))
 				    m_alVarBinds.Add(oValue);
 		    } else {
 			    PTBase.ThrowExceptionStatic("Unable to generate SQL Search from given Search Filter due to invalid comparison types.", -2147205114);
@@ -1111,26 +1111,26 @@ namespace com.dalrilia.server.impl.users {
 		/// <param name="nOp"></param>
 		private string ProcessOperator(int nOp){
             switch(nOp){
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQ:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NE:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQWC:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NEWC:
+                case PT_FILTEROPS.PT_FILTEROP_EQ:
+                case PT_FILTEROPS.PT_FILTEROP_NE:
+                case PT_FILTEROPS.PT_FILTEROP_EQWC:
+                case PT_FILTEROPS.PT_FILTEROP_NEWC:
                     // EQ and NE share "=", because NE's negation comes from the NOT template
                     // chosen by ProcessOperatorIsNegative.
                     return " = ";
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LT:
+                case PT_FILTEROPS.PT_FILTEROP_LT:
                     return " < ";
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GT:
+                case PT_FILTEROPS.PT_FILTEROP_GT:
                     return " > ";
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LTE:
+                case PT_FILTEROPS.PT_FILTEROP_LTE:
                     return " <= ";
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GTE:
+                case PT_FILTEROPS.PT_FILTEROP_GTE:
                     return " >= ";
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_CONTAINS:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_DOESNOTCONTAINS:
+                case PT_FILTEROPS.PT_FILTEROP_CONTAINS:
+                case PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAINS:
                     return " LIKE ";
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISEMPTY:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISNOTEMPTY:
+                case PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
+                case PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
                     // ISEMPTY and ISNOTEMPTY have no SQL operator; their templates contain no {0}
                     // token to fill.
                     return null;
@@ -1151,22 +1151,22 @@ namespace com.dalrilia.server.impl.users {
 		/// <returns></returns>
 		private bool ProcessOperatorIsNegative(int nOp) {
 			switch(nOp){
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQ:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQWC:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GTE:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GT:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LT:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LTE:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_CONTAINS:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISNOTEMPTY:
+				case PT_FILTEROPS.PT_FILTEROP_EQ:
+				case PT_FILTEROPS.PT_FILTEROP_EQWC:
+				case PT_FILTEROPS.PT_FILTEROP_GTE:
+				case PT_FILTEROPS.PT_FILTEROP_GT:
+				case PT_FILTEROPS.PT_FILTEROP_LT:
+				case PT_FILTEROPS.PT_FILTEROP_LTE:
+				case PT_FILTEROPS.PT_FILTEROP_CONTAINS:
+				case PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
 					return false;
 
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NE:
+				case PT_FILTEROPS.PT_FILTEROP_NE:
 				// NEWC and DOESNOTCONTAINS are handled as negations: the positive operator is
 				// built and the subquery is wrapped in NOT or NOT EXISTS.
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NEWC:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_DOESNOTCONTAINS:
-				case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISEMPTY:
+				case PT_FILTEROPS.PT_FILTEROP_NEWC:
+				case PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAINS:
+				case PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
 					return true;
 			}
 			throw PTBase.ThrowExceptionStatic("Invalid operator specified in Search filter when constructing SQL Search query",
@@ -1188,18 +1188,18 @@ namespace com.dalrilia.server.impl.users {
 		private object ProcessValue(int nOp, object oValue) {
 			string sVal = null;
             switch(nOp){
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LT:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GT:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_LTE:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_GTE:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISEMPTY:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_ISNOTEMPTY:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQWC:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NEWC:
+                case PT_FILTEROPS.PT_FILTEROP_LT:
+                case PT_FILTEROPS.PT_FILTEROP_GT:
+                case PT_FILTEROPS.PT_FILTEROP_LTE:
+                case PT_FILTEROPS.PT_FILTEROP_GTE:
+                case PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
+                case PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
+                case PT_FILTEROPS.PT_FILTEROP_EQWC:
+                case PT_FILTEROPS.PT_FILTEROP_NEWC:
                     // Return value unchanged for these operators
                     return oValue;
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_CONTAINS:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_DOESNOTCONTAINS:
+                case PT_FILTEROPS.PT_FILTEROP_CONTAINS:
+                case PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAINS:
                 {
                     string sTmp = XPConvert.ToString(oValue);
                     int nTempValueLen = (null == sTmp) ? 0 : sTmp.Length;
@@ -1218,8 +1218,8 @@ namespace com.dalrilia.server.impl.users {
                     oValue = sTmp;
                     break;
                 }
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_EQ:
-                case com.dalrilia.openkernel.search.PTSSearchProperties.PT_FILTEROP_NE:
+                case PT_FILTEROPS.PT_FILTEROP_EQ:
+                case PT_FILTEROPS.PT_FILTEROP_NE:
                     break;
                 default:
                     throw PTBase.ThrowExceptionStatic("Invalid operator specified in Search filter when constructing SQL Search query",

@@ -3,28 +3,17 @@ using com.dalrilia.server.impl.core;
 
 namespace com.dalrilia.server.impl.webservice
 {
-	using DirtyTrackerException = com.dalrilia.openfoundation.util.DirtyTrackerException;
-	using IXPDataProvider = com.dalrilia.openfoundation.util.IXPDataProvider;
 	using IXPPropertyBag = com.dalrilia.openfoundation.util.IXPPropertyBag;
-	using PTDebugException = com.dalrilia.openfoundation.util.PTDebugException;
-	using PTIllegalArgException = com.dalrilia.openfoundation.util.PTIllegalArgException;
-	using PropertyType = com.dalrilia.openfoundation.util.PropertyType;
 	using XPAssert = com.dalrilia.openfoundation.util.XPAssert;
-	using XPBag = com.dalrilia.openfoundation.util.XPBag;
-	using XPDataMgr = com.dalrilia.openfoundation.util.XPDataMgr;
 	using XPEvalException = com.dalrilia.openfoundation.util.XPEvalException;
 	using XPIOException = com.dalrilia.openfoundation.util.XPIOException;
 	using XPNumberFormatException = com.dalrilia.openfoundation.util.XPNumberFormatException;
 	using XPRuntimeException = com.dalrilia.openfoundation.util.XPRuntimeException;
-	using XPStringReader = com.dalrilia.openfoundation.util.XPStringReader;
-	using XPStringWriter = com.dalrilia.openfoundation.util.XPStringWriter;
 	using XPXMLLexException = com.dalrilia.openfoundation.util.XPXMLLexException;
 	using XPXMLParseException = com.dalrilia.openfoundation.util.XPXMLParseException;
 	using XPXMLSchemaComplianceException = com.dalrilia.openfoundation.util.XPXMLSchemaComplianceException;
 	using XPXMLSchemaDefException = com.dalrilia.openfoundation.util.XPXMLSchemaDefException;
-	using IOKDBModelRule = com.dalrilia.openkernel.db.IOKDBModelRule;
 	using IOKDBTransaction = com.dalrilia.openkernel.db.IOKDBTransaction;
-	using OKDBException = com.dalrilia.openkernel.db.OKDBException;
 	using IOKLogger = com.dalrilia.openkernel.log.IOKLogger;
 	using OpenLogService = com.dalrilia.openlog.OpenLogService;
 	using OpenLogger = com.dalrilia.openlog.OpenLogger;

@@ -6,7 +6,6 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openfoundation.xml.dom;
 using com.dalrilia.openfoundation.xml.xsl;
 using com.dalrilia.openlog;
-using com.dalrilia.openlog.utility;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory.providers;
 using com.dalrilia.server.impl.soap;

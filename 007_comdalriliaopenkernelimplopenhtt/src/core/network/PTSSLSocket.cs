@@ -295,7 +295,6 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
                     Logger.Debug("creating a new SSL socket.");
                     _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     _socket.Blocking = false;
-                    _selector.AddConnect(_socket, this);
 
                     OKIPAddress ipaddr = _request.GetRemoteIPAddress();
                     string[] ipl = ipaddr.ToString().Split(':');
@@ -304,7 +303,16 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
                     Logger.Debug("connecting to {0}:{1} request {2} socket {3}.",
                         ipaddr, _request.GetRemotePort(), _requestHashCode, _socket.Handle);
                     // We want to throw an exception if it's impossible to contact the given server.
-                    _socket.Connect(sockaddr);
+                    try
+                    {
+                        _socket.Connect(sockaddr);
+                    }
+                    finally
+                    {
+                        // Registered once Connect has started: a socket polled before that shows
+                        // as failed on Linux.
+                        _selector.AddConnect(_socket, this);
+                    }
                 }
                 else
                 {

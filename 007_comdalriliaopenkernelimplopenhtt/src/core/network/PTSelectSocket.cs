@@ -203,10 +203,6 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 					_socket.Blocking = false;
 					_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, Config.TCPWindow());
 
-					// Registered for connect before Connect is called so that completion, which
-					// shows up as writability, is not missed.
-					_selector.AddConnect(_socket, this);
-
 					// Session requests don't have an IP address take care of it.
 					string [] ipAddressSplitStrings = _request.GetRemoteIPAddress().ToString().Split(':');
 
@@ -215,7 +211,16 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 
 					Logger.Debug("connecting to {0}:{1}.", _request.GetRemoteIPAddress(), _request.GetRemotePort());
 
-					_socket.Connect(endPoint);
+					try
+					{
+						_socket.Connect(endPoint);
+					}
+					finally
+					{
+						// Registered once Connect has started: a socket polled before that shows
+						// as failed on Linux. Select still reports the completion, as writability.
+						_selector.AddConnect(_socket, this);
+					}
 				}
 				else
 				{

@@ -1,9 +1,6 @@
 namespace com.dalrilia.server.impl.directory.accessors
 {
 	using System;
-	using IOKRuntimeRemotingSurrogate = com.dalrilia.openkernel.api.IOKRuntimeRemotingSurrogate;
-	using IOKServiceBroker = com.dalrilia.openkernel.api.IOKServiceBroker;
-	using IOKClassBroker = com.dalrilia.openkernel.api.IOKClassBroker;
 	using OpenLogger = com.dalrilia.openlog.OpenLogger;
 	using OpenLogService = com.dalrilia.openlog.OpenLogService;
 	using XPFile = com.dalrilia.openfoundation.io.XPFile;
@@ -17,12 +14,11 @@ namespace com.dalrilia.server.impl.directory.accessors
 	using XPStringUtility = com.dalrilia.openfoundation.util.XPStringUtility;
 	using IOKLogger = com.dalrilia.openkernel.log.IOKLogger;
 
-    using IPTSession = com.dalrilia.server.impl.db.IPTSession;
+    using IPTSession = com.dalrilia.server.IPTSession;
 	using Global = com.dalrilia.server.impl.core.Global;
-	using IPTBase = com.dalrilia.server.impl.core.IPTBase;
 	using PTBase = com.dalrilia.server.impl.core.PTBase;
 	using PortalLogComponents = com.dalrilia.server.impl.core.PortalLogComponents;
-	using IPTTempfile = com.dalrilia.server.impl.directory.db.IPTTempfile;
+	using IPTTempfile = com.dalrilia.server.IPTTempfile;
 	using ProviderUtilities = com.dalrilia.server.impl.directory.providers.ProviderUtilities;
 
     /// <summary> 

@@ -1,7 +1,5 @@
 using System;
 using com.dalrilia.openfoundation;
-using com.dalrilia.openfoundation.data;
-using com.dalrilia.openfoundation.integration;
 using com.dalrilia.openfoundation.io;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.log;
@@ -10,9 +8,6 @@ using com.dalrilia.openlog;
 
 using com.dalrilia.server.impl;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.config;
-using com.dalrilia.server.impl.document.database;
-using com.dalrilia.server.impl.document.publisher;
 using com.dalrilia.server.impl.directory.accessors;
 
 

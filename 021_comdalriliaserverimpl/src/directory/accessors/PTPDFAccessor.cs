@@ -5,7 +5,6 @@ using com.dalrilia.server.impl.core;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openlog;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.server.api.directory;
 using com.dalrilia.server.impl.directory.providers;
 using com.dalrilia.openfoundation;
 

@@ -2,7 +2,6 @@ using System;
 
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory.providers;
-using com.dalrilia.server.impl.utilities;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;

@@ -1,8 +1,6 @@
 using System;
 
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.api;
-using com.dalrilia.server.impl.utilities;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;

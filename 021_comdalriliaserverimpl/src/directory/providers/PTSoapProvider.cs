@@ -15,7 +15,7 @@ namespace com.dalrilia.server.impl.directory.providers
 	using PortalLogComponents               =  com.dalrilia.server.impl.core.PortalLogComponents        ;
 	using Global                            =  com.dalrilia.server.impl.core.Global                     ;
 	using URIComparator                     =  com.dalrilia.server.impl.core.common.URIComparator       ;
-	using PortalObjectsFactory              =  com.dalrilia.server.impl.directory.PortalObjectsFactory  ;
+	using PortalObjectsFactory              =  com.dalrilia.server.PortalObjectsFactory  ;
 	using PTAccessorRegistry                =  com.dalrilia.server.impl.directory.accessors.PTAccessorRegistry;
 	using SOAPEnvelope                      =  com.dalrilia.server.impl.soap.SOAPEnvelope               ;
 	using PTWebService                      =  com.dalrilia.server.impl.webservice.PTWebService         ;

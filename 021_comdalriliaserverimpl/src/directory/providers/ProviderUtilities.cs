@@ -3,7 +3,6 @@ using com.dalrilia.server.impl.core;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.soap;
 using com.dalrilia.openfoundation.io;
-using com.dalrilia.openusage.xmlbase;
 using com.dalrilia.server.impl.webservice;
 using com.dalrilia.openkernel.http;
 

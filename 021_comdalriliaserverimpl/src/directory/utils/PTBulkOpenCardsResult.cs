@@ -1,6 +1,6 @@
 namespace com.dalrilia.server.impl.directory.utils
 {
-	using IPTAccessList = com.dalrilia.openkernel.IPTAccessList;
+	using IPTAccessList = com.dalrilia.server.IPTAccessList;
 	
 	/// <summary>
 	/// Plain holder for one card opened in bulk with its access lists and folder-approval flag.

@@ -1,6 +1,6 @@
 namespace com.dalrilia.server.impl.directory.utils
 {
-	using IPTAccessList = com.dalrilia.openkernel.IPTAccessList;
+	using IPTAccessList = com.dalrilia.server.IPTAccessList;
 	
 	/// <summary>
 	/// Plain holder for one folder opened in bulk with its access list.

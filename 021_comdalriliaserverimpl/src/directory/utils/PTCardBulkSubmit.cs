@@ -1,7 +1,5 @@
 using System;
 using com.dalrilia.openfoundation.util;
-using TransactedException = com.dalrilia.openfoundation.system.TransactedException;
-using IPTDistilledQuery = com.dalrilia.openkernel.search.IPTDistilledQuery;
 using PTException = com.dalrilia.server.marshalers.PTException;
 using PTBase = com.dalrilia.server.impl.core.PTBase;
 using InternalSession = com.dalrilia.server.impl.core.InternalSession;

@@ -10,13 +10,8 @@ using com.dalrilia.openkernel.log;
 using com.dalrilia.server;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory;
-using com.dalrilia.server.impl.directory.doks;
-using com.dalrilia.server.impl.directory.doks.portal;
 using com.dalrilia.server.impl.migration;
 using com.dalrilia.server.impl.search;
-using com.dalrilia.server.impl.search.core;
-using com.dalrilia.server.impl.search.doks;
-using com.dalrilia.server.impl.search.doks.portal;
 using com.dalrilia.server.crawlers;
 
 namespace com.dalrilia.server.impl.directory.utils

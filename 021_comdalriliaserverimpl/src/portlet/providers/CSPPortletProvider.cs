@@ -1,11 +1,8 @@
 using System;
 using com.dalrilia.openlog;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openkernel.security.lockbox;
 using com.dalrilia.openkernel.http;
-using com.dalrilia.remote.portlet;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.core.caching;
 using com.dalrilia.server.impl.core.common;
 using com.dalrilia.server.impl.portlet.transformers;
 using com.dalrilia.server.impl.users;

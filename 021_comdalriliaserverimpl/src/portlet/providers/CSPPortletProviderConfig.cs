@@ -1,5 +1,4 @@
 using System;
-using com.dalrilia.openfoundation.util.core;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.http;
 using com.dalrilia.openlog;

@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.openlog;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.openschemas.portal.portal820;
 
 namespace com.dalrilia.server.impl.portlet.providers
 {

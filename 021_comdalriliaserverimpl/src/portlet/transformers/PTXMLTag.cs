@@ -1,12 +1,8 @@
 using System;
 using System.Resources;
 using System.Runtime.CompilerServices;
-using com.dalrilia.local;
-using com.dalrilia.openfoundation.cache;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openkernel.exception;
 using com.dalrilia.openkernel.log;
-using com.dalrilia.openutil;
 
 namespace com.dalrilia.server.impl.portlet.transformers {
 

@@ -1,16 +1,10 @@
 using System;
 using System.Resources;
 using System.Runtime.CompilerServices;
-using com.dalrilia.local;
-using com.dalrilia.openfoundation.http;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openkernel.exception;
 using com.dalrilia.openkernel.http;
 using com.dalrilia.openkernel.log;
 using com.dalrilia.openlog;
-using com.dalrilia.remote;
-using com.dalrilia.remote.portlet;
-using com.dalrilia.server.impl.convert;
 using com.dalrilia.server.impl.core;
 
 namespace com.dalrilia.server.impl.portlet.transformers {

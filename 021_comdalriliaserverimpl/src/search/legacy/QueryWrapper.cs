@@ -6,9 +6,6 @@ using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.server.search;
-using com.dalrilia.server.search.query;
-using com.dalrilia.server.search.query.operation;
-using com.dalrilia.server.search.query.cursor;
 
 namespace com.dalrilia.server.impl.search.legacy
 {

@@ -1,6 +1,5 @@
 using System;
 
-using com.dalrilia.openfoundation.collections;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.http;
 using com.dalrilia.openkernel.log;
@@ -9,12 +8,8 @@ using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.directory;
 using com.dalrilia.server.impl.directory.providers;
 using com.dalrilia.server.impl.soap;
-using com.dalrilia.server.dml;
 using com.dalrilia.server.marshalers;
 using com.dalrilia.server.search;
-using com.dalrilia.server.search.query;
-using com.dalrilia.server.search.query.cursor;
-using com.dalrilia.server.search.query.federate;
 
 namespace com.dalrilia.server.impl.search.providers
 {

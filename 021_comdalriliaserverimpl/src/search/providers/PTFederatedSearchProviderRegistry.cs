@@ -1,14 +1,10 @@
 using System;
 
-using com.dalrilia.openfoundation.collections;
 using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.dml;
 using com.dalrilia.server.marshalers;
-using com.dalrilia.server.search.fpush;
-using com.dalrilia.server.search.query.cursor;
 
 namespace com.dalrilia.server.impl.search.providers
 {

@@ -2,7 +2,6 @@ using System;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.server.impl.core;
-using com.dalrilia.server.impl.search.api;
 using com.dalrilia.openlog;
 
 namespace com.dalrilia.server.impl.search.spi
