@@ -44,8 +44,10 @@ namespace Dalrilia.Tests
 			return home;
 		}
 
+		// 015 has no port key: the bus name's port option goes with the address. A port of its own: of the
+		// sockets sharing a port only the last one opened gets a unicast datagram, and other tests open some.
 		static readonly string UtHome = Home("<UT_MODE>YES</UT_MODE><UNICAST_MODE>YES</UNICAST_MODE>" +
-			"<UNICAST_IP>127.0.0.1</UNICAST_IP><CONSOLE_LOGGING>YES</CONSOLE_LOGGING>");
+			"<UNICAST_IP>127.0.0.1|port=31342</UNICAST_IP><CONSOLE_LOGGING>YES</CONSOLE_LOGGING>");
 
 		static string Captured(Action run)
 		{
@@ -118,7 +120,7 @@ namespace Dalrilia.Tests
 			Environment.SetEnvironmentVariable("PT_HOME", UtHome);
 			Collector collector = new Collector();
 			IOKPmb pmb = OKPmbFactory1.getInstance();
-			Assert.True(pmb.RegisterHandler("//UsageTracking@openusage/127.0.0.1/BYTEARR", collector, null));
+			Assert.True(pmb.RegisterHandler("//UsageTracking@openusage/127.0.0.1|port=31342/BYTEARR", collector, null));
 
 			SearchEvent evt = new SearchEvent();
 			evt.setUserId(5);

@@ -749,7 +749,7 @@ namespace com.dalrilia.server.impl.community
 
 					// With a SERVERONLY_LOCK, both the GID conversion and the link creation are
 					// skipped.
-					if (!( (int)LockingState.ServerOnly == GetServerContext().GetLockState() )) // ignore if we are doing SERVERONLY_LOCK
+					if (!( PT_LOCKSTATES.PT_NOLOCKINGREQUIRED == GetServerContext().GetLockState() )) // ignore if we are doing SERVERONLY_LOCK
 					{
 						// GID is complex - IMPORT m_strGID
 						String strGID			= MigrationHelpers.PXSTRING_LOAD(spME, "GID", "");

@@ -452,9 +452,9 @@ namespace com.dalrilia.server.impl.core
 			// Passes when the lock state is Locked. When bTreatNewAsLocked is true, a state of
 			// Local also passes. Anything else throws the given error code. The lock state is read
 			// up to twice without holding the synchronize lock.
-			if (((IPTServerContext) m_PTServerContext).GetLockState () != (int)LockingState.Locked &&
+			if (((IPTServerContext) m_PTServerContext).GetLockState () != PT_LOCKSTATES.PT_LOCKED &&
 				(!bTreatNewAsLocked ||
-				 ((IPTServerContext) m_PTServerContext).GetLockState () != (int)LockingState.Local))
+				 ((IPTServerContext) m_PTServerContext).GetLockState () != PT_LOCKSTATES.PT_NEWLYCREATED))
 				ThrowException ("Access denied: invalid action without an object lock.", -2147205112);
 		}
 
@@ -466,7 +466,7 @@ namespace com.dalrilia.server.impl.core
 		{
 			// Rejects objects in the Local lock state. CheckForNoWriteLock(true) also uses that
 			// state to stand for a newly created object.
-			if (((IPTServerContext) m_PTServerContext).GetLockState () == (int)LockingState.Local)
+			if (((IPTServerContext) m_PTServerContext).GetLockState () == PT_LOCKSTATES.PT_NEWLYCREATED)
 				ThrowException ("Access denied: invalid action for a newly created object.", -2147024891);
 		}
 		#endregion
