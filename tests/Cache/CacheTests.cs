@@ -6,7 +6,13 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
+	// The caching services share one process-wide list of caches for the clean-up thread, and a new service
+	// starts that list anew: these tests run alone, so that no other test's service takes their caches off it.
+	[CollectionDefinition("CachingService", DisableParallelization = true)]
+	public class CachingServiceCollection { }
+
 	/// <summary>Object cache (003) as the server gets it: OKCacheFactory over a config context.</summary>
+	[Collection("CachingService")]
 	public class CacheTests
 	{
 		// One caching service for the class, as a server has one per context.

@@ -25,6 +25,12 @@ namespace com.dalrilia.server.impl.core
         /// </summary>
         private const long g_EndUserObjectCacheTimeoutMS = 20 * 60000; // # of milliseconds until all caches are considered expired
 
+        // The object tables keep no offline or pluggable flag: the flag filters below read as
+        // "OBJECTID <> 0", every stored object. No access check returns "undecided".
+        private const int PTOBJFLAG_IsOffline = 0;
+        private const int PTPAGEFLAG_IsPluggable = 0;
+        private const int SECURITY_DENIEDUNDECIDED = -1;
+
         /// <summary>
         /// The limit is in bytes, counted at two bytes per character. 200000 bytes leaves room for
         /// about 100,000 characters of names and values together for a regular user.
@@ -41,7 +47,7 @@ namespace com.dalrilia.server.impl.core
         private string m_strAuthUniqueName;
         /// <summary>
         /// GetSessionPrefsLimit chooses the guest or regular limit by comparing this field against
-        /// PTConstServ.PTUSERHELPER_Type_Guest.
+        /// PT_USER_TYPES.PT_USER_TYPE_GUEST.
         /// </summary>
         private int m_nCurrentUserType;		// 0 = regular user, 1 = guest user, 2 = admin
         private int m_nCurrentUserAdminFolderID;
@@ -176,15 +182,15 @@ namespace com.dalrilia.server.impl.core
                         filterProperties.SetOperand(0, 131072);
                         filterProperties.SetOperator(0, 4);
                         filterProperties.SetValue(0, 0);
-                        filterProperties.SetOperand(1, PTGlobalConstants.PTOBJ_ProtogenFlags);
-                        filterProperties.SetOperator(1, IPTGlobalConstants_Property.PTQUERYOP_BIT_AND);
-                        filterProperties.SetValue(1, PTGlobalConstants.PTOBJFLAG_IsOffline);
+                        filterProperties.SetOperand(1, PT_PROPIDS.PT_PROPID_OBJECTID);
+                        filterProperties.SetOperator(1, PT_FILTEROPS.PT_FILTEROP_NE);
+                        filterProperties.SetValue(1, PTOBJFLAG_IsOffline);
                         IPTObjectManager theManager = m_InternalSession.GetSession().GetProperties();
-                        IPTQueryResult theResult = theManager.Query(1, -1, PT_QUERY_FLAG.PTQUERYFLAG_IncludeOffline_NO, 0, -1, filterProperties.ToArray());
+                        IPTQueryResult theResult = theManager.Query(1, -1, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, filterProperties.ToArray());
                         XPArrayList theList = new XPArrayList();
                         for (int loop = 0; loop < theResult.RowCount(); loop++)
                         {
-                            int nGotPropertyID = theResult.ItemAsInt(loop, PTGlobalConstants.PTOBJ_ID);
+                            int nGotPropertyID = theResult.ItemAsInt(loop, PT_PROPIDS.PT_PROPID_OBJECTID);
                             theList.Add(nGotPropertyID);
                             // The id is matched during the build so that the first call needs no
                             // second pass over the new array.
@@ -369,7 +375,7 @@ namespace com.dalrilia.server.impl.core
                         // Membership is tested against the flattened group list, so a user who is
                         // in the administrators role only through nested groups also counts as
                         // admin.
-                        if (PTConstServ.ROLEID_Administrators == m_arrCurrentUserGroupIDs[loop])
+                        if (PT_INTRINSICS.PT_USERGROUP_SYSADMINS == m_arrCurrentUserGroupIDs[loop])
                         {
                             return true;
                         }
@@ -389,7 +395,7 @@ namespace com.dalrilia.server.impl.core
         {
             try
             {
-                return (PTConstServ.PTUSERHELPER_Type_Guest == m_nCurrentUserType);
+                return (PT_USER_TYPES.PT_USER_TYPE_GUEST == m_nCurrentUserType);
             }
             catch (System.Exception exc)
             {
@@ -423,7 +429,7 @@ namespace com.dalrilia.server.impl.core
 
                     // Two threads that miss at the same time may both run the check. The later
                     // PutElement simply overwrites the earlier one with the same kind of value.
-                    if (PTConstServ.SECURITY_DENIEDUNDECIDED != nCurrentAccessLevel)
+                    if (SECURITY_DENIEDUNDECIDED != nCurrentAccessLevel)
                     {
                         lock (GetSynchronizeLock())
                         {
@@ -567,14 +573,14 @@ namespace com.dalrilia.server.impl.core
                     if (null == m_qrCurrentPluggablePages)
                     {
                         PTQueryFilter theFilter_ = new PTQueryFilter(2);
-                        theFilter_.SetOperand(0, PTGlobalConstants.PTOBJ_WebFlags);
-                        theFilter_.SetOperator(0, IPTGlobalConstants_Property.PTQUERYOP_BIT_AND);
-                        theFilter_.SetValue(0, PTGlobalConstants.PTPAGEFLAG_IsPluggable);
-                        theFilter_.SetOperand(1, PTGlobalConstants.PTOBJ_ProtogenFlags);
+                        theFilter_.SetOperand(0, PT_PROPIDS.PT_PROPID_OBJECTID);
+                        theFilter_.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_NE);
+                        theFilter_.SetValue(0, PTPAGEFLAG_IsPluggable);
+                        theFilter_.SetOperand(1, PT_PROPIDS.PT_PROPID_OBJECTID);
                         theFilter_.SetOperator(1, 6);
-                        theFilter_.SetValue(1, PTGlobalConstants.PTOBJFLAG_IsOffline);
+                        theFilter_.SetValue(1, PTOBJFLAG_IsOffline);
 
-                        IPTQueryResult theResult = m_InternalSession.GetSession().GetWebServices().Query(262193, -1, PT_QUERY_FLAG.PTQUERYFLAG_IncludeOffline_NO, 0, -1, theFilter_.ToArray());
+                        IPTQueryResult theResult = m_InternalSession.GetSession().GetWebServices().Query(262193, -1, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, theFilter_.ToArray());
 
                         m_qrCurrentPluggablePages = theResult;
                     }
@@ -668,12 +674,12 @@ namespace com.dalrilia.server.impl.core
                 CheckCacheExpiration();
                 lock (GetSynchronizeLock())
                 {
-                    if (PTPageSecurityManager.MY_PAGE_ID == nPageID)
+                    if (PT_INTRINSICS.PT_PAGE_GLOBAL == nPageID)
                     {
                         GlobalPageInfo theGlobalPageI = (GlobalPageInfo)((IPTPageManager)m_InternalSession.GetSession().GetPages()).CachedOpenPageInfo(nPageID, false, false);
                         // The container is set to this user so that the page is resolved as this
                         // user's page.
-                        theGlobalPageI.SetContainer(CONST_SEARCH.PT_CONTAINERENTITY_USER, m_nCurrentUserID);
+                        theGlobalPageI.SetContainer(PT_CLASSIDS.PT_MYPAGESCONTAINER_ID, m_nCurrentUserID);
                         return theGlobalPageI;
                     }
 
@@ -690,7 +696,7 @@ namespace com.dalrilia.server.impl.core
                             int nPages = qrMyPages.RowCount();
                             for (int loop = 0; loop < nPages; ++loop)
                             {
-                                if (nPageID == qrMyPages.ItemAsInt(loop, PTGlobalConstants.PTOBJ_ID))
+                                if (nPageID == qrMyPages.ItemAsInt(loop, PT_PROPIDS.PT_PROPID_OBJECTID))
                                 {
                                     bFoundPage = true;
                                     break;
@@ -701,7 +707,7 @@ namespace com.dalrilia.server.impl.core
                         {
                             // Row 0 of the cached result is taken as the first page. The order is
                             // whatever QueryPages(0) returned.
-                            nPageID = qrMyPages.ItemAsInt(0, PTGlobalConstants.PTOBJ_ID);
+                            nPageID = qrMyPages.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID);
                             bFoundPage = true;
                         }
                     }
@@ -772,7 +778,7 @@ namespace com.dalrilia.server.impl.core
                 PTGadgetManager theManager = new PTGadgetManager(m_InternalSession);
                 int nCurrentAccessLevel = theManager.CheckUserAccessToSingleObject(m_InternalSession, nGadgetID);
 
-                if (PTConstServ.SECURITY_DENIEDUNDECIDED != nCurrentAccessLevel)
+                if (SECURITY_DENIEDUNDECIDED != nCurrentAccessLevel)
                 {
                     lock (GetSynchronizeLock())
                     {
@@ -984,13 +990,13 @@ namespace com.dalrilia.server.impl.core
                     if (0 == nPortletID)
                     {
                         PrefsCache.INSTANCE.AddUserPref(m_nCurrentUserID, strPreferenceName,
-                            XPConvert.ToString(dPreferenceValue), IPTGlobalConstants_DataType.OKDB_DOUBLE,
+                            XPConvert.ToString(dPreferenceValue), Global.VARIANT_TYPE_DOUBLE,
                             true, m_InternalSession, null);
                     }
                     else
                     {
                         PrefsCache.INSTANCE.AddUserGadgetPref(m_nCurrentUserID, nPortletID, strPreferenceName,
-                            XPConvert.ToString(dPreferenceValue), IPTGlobalConstants_DataType.OKDB_DOUBLE,
+                            XPConvert.ToString(dPreferenceValue), Global.VARIANT_TYPE_DOUBLE,
                             true, m_InternalSession, null);
                     }
                 }
@@ -1013,13 +1019,13 @@ namespace com.dalrilia.server.impl.core
                     if (0 == nPortletID)
                     {
                         PrefsCache.INSTANCE.AddUserPref(m_nCurrentUserID, strPreferenceName,
-                            XPConvert.ToString(nPreferenceValue), PTGlobalConstants.OKDB_INT,
+                            XPConvert.ToString(nPreferenceValue), Global.VARIANT_TYPE_INT,
                             true, m_InternalSession, null);
                     }
                     else
                     {
                         PrefsCache.INSTANCE.AddUserGadgetPref(m_nCurrentUserID, nPortletID, strPreferenceName,
-                            XPConvert.ToString(nPreferenceValue), PTGlobalConstants.OKDB_INT,
+                            XPConvert.ToString(nPreferenceValue), Global.VARIANT_TYPE_INT,
                             true, m_InternalSession, null);
                     }
                 }
@@ -1042,13 +1048,13 @@ namespace com.dalrilia.server.impl.core
                     if (0 == nPortletID)
                     {
                         PrefsCache.INSTANCE.AddUserPref(m_nCurrentUserID, strPreferenceName,
-                            strPreferenceValue, PTGlobalConstants.OKDB_VARCHAR,
+                            strPreferenceValue, Global.VARIANT_TYPE_STRING,
                             true, m_InternalSession, null);
                     }
                     else
                     {
                         PrefsCache.INSTANCE.AddUserGadgetPref(m_nCurrentUserID, nPortletID, strPreferenceName,
-                            strPreferenceValue, PTGlobalConstants.OKDB_VARCHAR,
+                            strPreferenceValue, Global.VARIANT_TYPE_STRING,
                             true, m_InternalSession, null);
                     }
                 }
@@ -1071,13 +1077,13 @@ namespace com.dalrilia.server.impl.core
                     if (0 == nPortletID)
                     {
                         PrefsCache.INSTANCE.AddUserPref(m_nCurrentUserID, strPreferenceName,
-                            XPConvert.ToString(xpdtPreferenceValue), PTGlobalConstants.OKDB_DATE,
+                            XPConvert.ToString(xpdtPreferenceValue), Global.VARIANT_TYPE_XPDATETIME,
                             true, m_InternalSession, null);
                     }
                     else
                     {
                         PrefsCache.INSTANCE.AddUserGadgetPref(m_nCurrentUserID, nPortletID, strPreferenceName,
-                            XPConvert.ToString(xpdtPreferenceValue), PTGlobalConstants.OKDB_DATE,
+                            XPConvert.ToString(xpdtPreferenceValue), Global.VARIANT_TYPE_XPDATETIME,
                             true, m_InternalSession, null);
                     }
                 }
@@ -1342,7 +1348,7 @@ namespace com.dalrilia.server.impl.core
                     {
                         if (mapPrefs.ContainsKey(strPref))
                         {
-                            strPrefValue = XPConvert.ToString(((Object[])mapPrefs.GetElement(strPref))[0]) + strPrefValue;
+                            strPrefValue = XPConvert.ToString(((object[])mapPrefs.GetElement(strPref))[0]) + strPrefValue;
                         }
                         else
                         {
@@ -1382,7 +1388,7 @@ namespace com.dalrilia.server.impl.core
                 IXPEnumerator eNames = mapPortletPrefs.GetKeys();
                 while (eNames.MoveNext())
                 {
-                    Object portletKey = eNames.GetCurrent();
+                    object portletKey = eNames.GetCurrent();
                     XPHashtable mapPrefs = (XPHashtable)mapPortletPrefs.GetElement(eNames.GetCurrent());
                     IXPEnumerator eForNames = mapPrefs.GetKeys();
                     while (eForNames.MoveNext())
@@ -1445,7 +1451,7 @@ namespace com.dalrilia.server.impl.core
                         // Values are written one at a time, with no transaction. An exception
                         // partway leaves the earlier rows stored.
                         PrefsCache.INSTANCE.AddPref(m_nCurrentUserID, nPortlet,
-                            0, PTConstServ.PT_PREFERENCE_USER, prefName, prefValue,
+                            0, PrefsCache.EMPTY_PREF_OBJECT_ID, prefName, prefValue,
                             nPrefType, true, m_InternalSession, null);
                     }
                 }
@@ -1479,12 +1485,12 @@ namespace com.dalrilia.server.impl.core
                 {
                     if (!m_bCurrentActivityRightsInitialized)
                     {
-                        IPTQueryResult theRights = PTActivitySecurityManager.QueryUserActivityRights(PTConstServ.PT_ACTIVITYFLAG_ActivityURI | PTConstServ.PT_ACTIVITYFLAG_ActivityID, m_InternalSession);
+                        IPTQueryResult theRights = PTActivitySecurityManager.QueryUserActivityRights(PT_PROPIDS.PT_PROPID_ACTIVITY_URI | PT_PROPIDS.PT_PROPID_OBJECTID, m_InternalSession);
 
                         for (int nLoop = 0; nLoop < theRights.RowCount(); nLoop++)
                         {
-                            int nActivityID = theRights.ItemAsInt(nLoop, IPTGlobalConstants_Property.PTOBJ_ID);
-                            string strActivityURI_Local = theRights.ItemAsString(nLoop, IPTGlobalConstants_Property.PTOBJ_Property0);
+                            int nActivityID = theRights.ItemAsInt(nLoop, PT_PROPIDS.PT_PROPID_OBJECTID);
+                            string strActivityURI_Local = theRights.ItemAsString(nLoop, PT_PROPIDS.PT_PROPID_ACTIVITY_URI);
 
                             // Build a hash of each right keyed by activityID
                             m_mapCurrentActivityIDs.PutElement(nActivityID, true);
@@ -1523,13 +1529,13 @@ namespace com.dalrilia.server.impl.core
                     // init the activity cache if it's not already been initialized
                     if (m_mapCurrentActivityIDs.IsEmpty())
                     {
-                        IPTQueryResult theRights = PTActivitySecurityManager.QueryUserActivityRights(PTConstServ.PT_ACTIVITYFLAG_ActivityURI | PTConstServ.PT_ACTIVITYFLAG_ActivityID, m_InternalSession);
+                        IPTQueryResult theRights = PTActivitySecurityManager.QueryUserActivityRights(PT_PROPIDS.PT_PROPID_ACTIVITY_URI | PT_PROPIDS.PT_PROPID_OBJECTID, m_InternalSession);
 
                         for (int nLoop = 0; nLoop < theRights.RowCount(); nLoop++)
                         {
-                            int nActivityID = theRights.ItemAsInt(nLoop, IPTGlobalConstants_Property.PTOBJ_ID);
+                            int nActivityID = theRights.ItemAsInt(nLoop, PT_PROPIDS.PT_PROPID_OBJECTID);
                             string strActivityURI_Local = theRights.ItemAsString(
-                                nLoop, IPTGlobalConstants_Property.PTOBJ_Property0);
+                                nLoop, PT_PROPIDS.PT_PROPID_ACTIVITY_URI);
 
                             // Build a hash of each right keyed by activityID
                             m_mapCurrentActivityIDs.PutElement(nActivityID, true);
@@ -1554,22 +1560,22 @@ namespace com.dalrilia.server.impl.core
         }
 
         // the community ID / page ID is now embedded in the app data state object
-        public virtual IPTMyPortalGadgetContent QueryHeaderAndFooter(Object AppDataStateObject,
+        public virtual IPTMyPortalGadgetContent QueryHeaderAndFooter(object AppDataStateObject,
             string strUserInterfaceID, int lMode, bool bReturnAllGadgets)
         {
             try
             {
                 PTMyPortalGadgetContent theContent = new PTMyPortalGadgetContent();
-                int nCommunity = ((IPTState)AppDataStateObject).GetAsInt(ApplicationStateKeys.COMMUNITY_ID);
-                int nPage = ((IPTState)AppDataStateObject).GetAsInt(ApplicationStateKeys.PAGE_ID);
+                int nCommunity = ((IPTState)AppDataStateObject).GetAsInt(DalriliaExtensibility.PT_COMMUNITY_ID_KEY);
+                int nPage = ((IPTState)AppDataStateObject).GetAsInt(DalriliaExtensibility.PT_PAGE_ID_KEY);
                 if (nCommunity > 0)
                 {
-                    theContent.Init(m_InternalSession, nPage, CONST_SEARCH.PT_CONTAINERENTITY_COMMUNITY,
+                    theContent.Init(m_InternalSession, nPage, PT_CLASSIDS.PT_COMMUNITY_ID,
                         nCommunity, false, null, AppDataStateObject, strUserInterfaceID, lMode);
                 }
                 else if (nPage > 0)
                 {
-                    theContent.Init(m_InternalSession, nPage, CONST_SEARCH.PT_CONTAINERENTITY_USER,
+                    theContent.Init(m_InternalSession, nPage, PT_CLASSIDS.PT_MYPAGESCONTAINER_ID,
                         m_nCurrentUserID, false, null, AppDataStateObject, strUserInterfaceID, lMode);
                 }
                 else
@@ -2029,7 +2035,7 @@ namespace com.dalrilia.server.impl.core
 
                 // Subportal 0 and the home-page subportal are not accepted as the user's own. Both
                 // fall back to SubPortals_MyPortal below.
-                if (0 != m_nDefaultUserSubPortalID && PTConstServ.SubPortals_Home_Page != m_nDefaultUserSubPortalID)
+                if (0 != m_nDefaultUserSubPortalID && PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER != m_nDefaultUserSubPortalID)
                 {
                     bSubPortalFound = true;
                 }
@@ -2041,7 +2047,7 @@ namespace com.dalrilia.server.impl.core
 
             if (!bSubPortalFound)
             {
-                m_nDefaultUserSubPortalID = PTConstServ.SubPortals_MyPortal;
+                m_nDefaultUserSubPortalID = PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_DEFAULTSUBPORTALFOLDER;
             }
         }
 
@@ -2061,7 +2067,7 @@ namespace com.dalrilia.server.impl.core
 
                     for (int loop = 0; loop < resultFlattenedGroups.RowCount(); loop++)
                     {
-                        theList.Add(resultFlattenedGroups.ItemAsObject(loop, PTGlobalConstants.PTOBJ_ID));
+                        theList.Add(resultFlattenedGroups.ItemAsObject(loop, PT_PROPIDS.PT_PROPID_OBJECTID));
                     }
 
                     m_arrCurrentUserGroupIDs = Global.ConvertToIntArray(theList);

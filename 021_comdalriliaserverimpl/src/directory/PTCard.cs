@@ -266,7 +266,7 @@ namespace com.dalrilia.server.impl.directory
 				{
 					switch (setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_TEMPORARY_OBJECTID:
+						case (int)PT_CARD_SETTINGS.PT_CARD_TEMPORARYCARDID:
 
 							// The temporary ID is reported only while the card has no real object
 							// ID. Otherwise the result stays 0 (null for the object form).
@@ -275,50 +275,50 @@ namespace com.dalrilia.server.impl.directory
 									result = m_lTemporaryObjectID;
 
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_FORCEREINDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_SEARCHENGINE:
 							result = (m_bForceReindex)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_INHERITPARENTFOLDERPERMS:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS:
 							result = (m_bInheritParentFolderPermissions)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_APPROVED:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED:
 							result = (m_bAddToParentsApproved)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_UPDATE_FULL_TEXT_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_UPDATEFULLTEXTINDEX:
 							result = (m_bUpdateFullTextIndex)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_NEVER_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_NEVERFULLTEXTINDEX:
 							result = (m_bNEVERUpdateFullTextIndex)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_USER_SETDESCRIPTION:
+						case (int)PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION:
 							result = (m_bOverwriteDescription)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_USER_SETNAME:
+						case (int)PT_CARD_SETTINGS.PT_CARD_OVERWRITENAME:
 							result = (m_bOverwriteName)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_COMPLETE_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_COMPLETEURLONSTORE:
 							result = (m_bCompleteURLOnStore)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_UNCLASSIFIED:
+						case (int)PT_CARD_SETTINGS.PT_CARD_UNCLASSIFIEDCARD:
 							result = (m_bUnclassifiedCard)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_DESCRIPTIONALREADYSET:
+						case (int)PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET:
 							result = (m_bDescriptionAlreadySet)?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INDEXONSTORE:
 							result = m_nIndexOnStore;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_RELATIVE_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_HASRELATIVEDOCUMENTURL:
 							result = (IsRelativeDocURL(m_strURL))?1:0;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_EXISTING_CARD:
+						case (int)PT_CARD_SETTINGS.PT_CARD_EXISTINGCARD:
 							result = (m_bExistingCard)?1:0;
 							break;
 						case PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_OPTIONS:
                             result = m_nSubmitOptions;
 							break;
 						default:
-							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PortalError.PT_E_INVALIDARG);
+							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 
 					}
 
@@ -345,66 +345,66 @@ namespace com.dalrilia.server.impl.directory
 				{
 					switch (setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_TEMPORARY_OBJECTID:
+						case (int)PT_CARD_SETTINGS.PT_CARD_TEMPORARYCARDID:
 
 							if (0 == m_lObjectID)
 								if (0 != m_lTemporaryObjectID)
 									result = (System.Int32) m_lTemporaryObjectID;
 
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_FORCEREINDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_SEARCHENGINE:
 							result = ((m_bForceReindex)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_PARENTFOLDERIDS:
+						case (int)PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS:
 							result = m_arParentFolderIDs.ToArray();
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_INHERITPARENTFOLDERPERMS:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS:
 							result = ((m_bInheritParentFolderPermissions)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_APPROVED:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED:
 							result = ((m_bAddToParentsApproved)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_UPDATE_FULL_TEXT_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_UPDATEFULLTEXTINDEX:
 							result = ((m_bUpdateFullTextIndex)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_NEVER_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_NEVERFULLTEXTINDEX:
 							result = ((m_bNEVERUpdateFullTextIndex)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_USER_SETDESCRIPTION:
+						case (int)PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION:
 							result = ((m_bOverwriteDescription)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_USER_SETNAME:
+						case (int)PT_CARD_SETTINGS.PT_CARD_OVERWRITENAME:
 							result = ((m_bOverwriteName)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_COMPLETE_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_COMPLETEURLONSTORE:
 							result = ((m_bCompleteURLOnStore)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_PROVIDERURLINFO:
+						case (int)PT_CARD_SETTINGS.PT_CARD_PROVIDERURLINFO:
 							result = m_bstrProviderURLInfo;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_UNCLASSIFIED:
+						case (int)PT_CARD_SETTINGS.PT_CARD_UNCLASSIFIEDCARD:
 							result = ((m_bUnclassifiedCard)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_DESCRIPTIONALREADYSET:
+						case (int)PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET:
 							result = ((m_bDescriptionAlreadySet)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INDEXONSTORE:
 							result = m_nIndexOnStore;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_RAWDOCUMENTURL:
 							result = m_strURL;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_RELATIVE_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_HASRELATIVEDOCUMENTURL:
 							result = ((IsRelativeDocURL(m_strURL))?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_EXISTING_CARD:
+						case (int)PT_CARD_SETTINGS.PT_CARD_EXISTINGCARD:
 							result = ((m_bExistingCard)?1:0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_XML:
+						case (int)PT_CARD_SETTINGS.PT_CARD_ORIG_XML:
 							result = m_strOldXML;
 							break;
 						default:
-							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PortalError.PT_E_INVALIDARG);
+							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 
 					}
 
@@ -428,11 +428,11 @@ namespace com.dalrilia.server.impl.directory
 				{
 					switch (setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_PARENTFOLDERIDS: 
+						case (int)PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS: 
 							result = m_arParentFolderIDs.ToArray();
 							break;
 						default: 
-							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PortalError.PT_E_INVALIDARG);
+							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					return result;
 				}
@@ -455,17 +455,17 @@ namespace com.dalrilia.server.impl.directory
 				{
 					switch (setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_PROVIDERURLINFO:
+						case (int)PT_CARD_SETTINGS.PT_CARD_PROVIDERURLINFO:
 							result = m_bstrProviderURLInfo;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_RAWDOCUMENTURL:
 							result = m_strURL;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_XML:
+						case (int)PT_CARD_SETTINGS.PT_CARD_ORIG_XML:
 							result = m_strOldXML;
 							break;
 						default:
-							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PortalError.PT_E_INVALIDARG);
+							throw ThrowException("Card::get_Cardsettings: Unsupported card setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 
 					}
 					return result;
@@ -662,14 +662,14 @@ namespace com.dalrilia.server.impl.directory
 
 					switch (Setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_PROVIDERURLINFO:
+						case (int)PT_CARD_SETTINGS.PT_CARD_PROVIDERURLINFO:
 							m_bstrProviderURLInfo = newValue;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_XML:
+						case (int)PT_CARD_SETTINGS.PT_CARD_ORIG_XML:
                         m_strOldXML = newValue;
                             break;
 						default:
-							ThrowException("Card::put_CardSettings: Unsupported server context setting.", PortalError.PT_E_INVALIDARG);
+							ThrowException("Card::put_CardSettings: Unsupported server context setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 							break;
 					}
 
@@ -696,62 +696,62 @@ namespace com.dalrilia.server.impl.directory
 
 					switch (Setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_TEMPORARY_OBJECTID:
+						case (int)PT_CARD_SETTINGS.PT_CARD_TEMPORARYCARDID:
 							// The temporary ID can be set only once and only on a card without an
 							// object ID.
 							OpenCode.Assert(0 == m_lObjectID);
 							OpenCode.Assert(0 == m_lTemporaryObjectID);
 							m_lTemporaryObjectID = newValue;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_FORCEREINDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_SEARCHENGINE:
 							m_bForceReindex = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_PARENTFOLDERIDS:
+						case (int)PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS:
 							// The integer form replaces the whole parent list with that single
 							// folder.
 							m_arParentFolderIDs.Clear();
 							m_arParentFolderIDs.Add(newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_INHERITPARENTFOLDERPERMS:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS:
 							m_bInheritParentFolderPermissions = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_APPROVED:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED:
 							m_bAddToParentsApproved = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_UPDATE_FULL_TEXT_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_UPDATEFULLTEXTINDEX:
 							// only set, if card is generally allowed to be indexed.
 							if (!m_bNEVERUpdateFullTextIndex)
 								m_bUpdateFullTextIndex = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_NEVER_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_NEVERFULLTEXTINDEX:
 							m_bNEVERUpdateFullTextIndex = (0 != newValue);
 							// set update index to false as well!
 							if (m_bNEVERUpdateFullTextIndex)
 								m_bUpdateFullTextIndex = false;
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_USER_SETDESCRIPTION:
+						case (int)PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION:
 							m_bOverwriteDescription = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_USER_SETNAME:
+						case (int)PT_CARD_SETTINGS.PT_CARD_OVERWRITENAME:
 							m_bOverwriteName = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_COMPLETE_URL:
+						case (int)PT_CARD_SETTINGS.PT_CARD_COMPLETEURLONSTORE:
 							m_bCompleteURLOnStore = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_UNCLASSIFIED:
+						case (int)PT_CARD_SETTINGS.PT_CARD_UNCLASSIFIEDCARD:
 							m_bUnclassifiedCard = (0 != newValue);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_DESCRIPTIONALREADYSET:
+						case (int)PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET:
 							m_bDescriptionAlreadySet = (newValue != 0);
 							break;
-						case (int)PTCARDSETTINGS.PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_INDEX:
+						case (int)PT_CARD_SETTINGS.PT_CARD_INDEXONSTORE:
 							m_nIndexOnStore = newValue;
 							break;
 						case PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_OPTIONS:
 							m_nSubmitOptions = newValue;
 							break;
 						default:
-							ThrowException("Card::put_CardSettings: Unsupported server context setting.", PortalError.PT_E_INVALIDARG);
+							ThrowException("Card::put_CardSettings: Unsupported server context setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 							break;
 					}
 
@@ -776,12 +776,12 @@ namespace com.dalrilia.server.impl.directory
 
 					switch (Setting)
 					{
-						case (int)PTCARDSETTINGS.PT_CARD_PARENTFOLDERIDS:
+						case (int)PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS:
 							// An empty array is refused, so a card always keeps at least one
 							// parent. The old list is cleared only after this check passes.
 							if (0 == (System.Int32) newValue.Length)
 							{
-								throw ThrowException("Cards must be given at least one parent folder", PortalError.PT_E_INVALIDARG);
+								throw ThrowException("Cards must be given at least one parent folder", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							m_arParentFolderIDs.Clear();
 							for (int i = 0; i < (System.Int32) newValue.Length; ++i)
@@ -790,7 +790,7 @@ namespace com.dalrilia.server.impl.directory
 							}
 							break;
 						default:
-							ThrowException("Card::put_CardSettings: Unsupported server context setting.", PortalError.PT_E_INVALIDARG);
+							ThrowException("Card::put_CardSettings: Unsupported server context setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 							break;
 					}
 
@@ -824,7 +824,7 @@ namespace com.dalrilia.server.impl.directory
 				// A change of language on a card that already has an ID forces a full-text
 				// reindex. New cards skip this because they will be indexed on first store anyway.
 				// The comparison ignores case, so "EN" to "en" does not trigger a reindex.
-				if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW != LockState() && 0 != XPStringUtility.CompareIgnoreCase(bstrNewLanguage, m_bstrLanguage))
+				if ((int)PT_LOCKSTATES.PT_NEWLYCREATED != LockState() && 0 != XPStringUtility.CompareIgnoreCase(bstrNewLanguage, m_bstrLanguage))
 				{
 					logger.Info("PTCard::put_ContentLanguage changing card status for full text indexing");
 					m_bForceReindex = true;
@@ -872,7 +872,7 @@ namespace com.dalrilia.server.impl.directory
 
 				// Same rule as the content language: changing the tag on a stored card forces a
 				// reindex, and case-only changes do not.
-				if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW != GetLockState() && 0 != XPStringUtility.CompareIgnoreCase(strCrawlerTag, m_bstrCrawlerTag))
+				if ((int)PT_LOCKSTATES.PT_NEWLYCREATED != GetLockState() && 0 != XPStringUtility.CompareIgnoreCase(strCrawlerTag, m_bstrCrawlerTag))
 				{
 					logger.Info("CPTCard::put_CrawlerTag changing card status for full text indexing");
 					m_bForceReindex = true;
@@ -961,9 +961,9 @@ namespace com.dalrilia.server.impl.directory
 			{
 				// The ID must lie between the crawler minimum and the overall maximum document
 				// type IDs.
-				if ((int)PTDOCTYPEIDCONSTANTS.PT_MIN_CRAWLER_DOCUMENT_TYPEID > lDocumentTypeID || (int)PTDOCTYPEIDCONSTANTS.PT_MAX_DOCUMENT_TYPEID < lDocumentTypeID)
+				if ((int)PT_SERVERCONSTANTS.PT_MIN_INTRINSIC_OBJECTID > lDocumentTypeID || (int)PT_SERVERCONSTANTS.PT_MAX_OBJECTID < lDocumentTypeID)
 				{
-					ThrowException("Invalid Document Type ID", PortalError.PT_E_INVALIDARG);
+					ThrowException("Invalid Document Type ID", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				// Setting the same ID again is a logged no-op and does not mark the card dirty.
 				if (m_lDocumentTypeID == lDocumentTypeID)
@@ -975,7 +975,7 @@ namespace com.dalrilia.server.impl.directory
 				// Once a non-zero type is set, it can never be changed to another one.
 				if (0 != m_lDocumentTypeID)
 				{
-					ThrowException("This Card already has a Document Type ID", PortalError.PT_E_INVALIDARG);
+					ThrowException("This Card already has a Document Type ID", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 
 				m_lDocumentTypeID = lDocumentTypeID;
@@ -997,7 +997,7 @@ namespace com.dalrilia.server.impl.directory
 				// URLs longer than 1020 characters are refused. Exactly 1020 is allowed.
 				if (1020 < bstrDocumentURL.Length)
 				{
-					ThrowException("URL exceeds maximum permitted length (" + 1020 + ").", PortalError.PT_E_INVALIDARG);
+					ThrowException("URL exceeds maximum permitted length (" + 1020 + ").", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 
 				// assumed that sanity checks are done somewhere else and that it is safe to
@@ -1018,7 +1018,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1030,7 +1030,7 @@ namespace com.dalrilia.server.impl.directory
 
 		public virtual int GetClassID()
 		{
-			return (int)PTOBJECTCLASSIDS.PT_CLASS_CARD;
+			return (int)PT_CLASSIDS.PT_CATALOGCARD_ID;
 		}
 
 		public virtual com.dalrilia.openfoundation.util.XPDateTime GetCreated()
@@ -1093,7 +1093,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1129,7 +1129,7 @@ namespace com.dalrilia.server.impl.directory
 				// the created date.
 				if (m_dtCreated.GetTimeInMilliSeconds() > newDate.GetTimeInMilliSeconds())
 				{
-					ThrowException("Trying to set an older date", PortalError.PT_E_INVALIDARG);
+					ThrowException("Trying to set an older date", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				m_dtLastModified = newDate;
 				
@@ -1189,7 +1189,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1217,7 +1217,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1303,7 +1303,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1317,7 +1317,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1331,7 +1331,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("PTCard does not support this method.", PortalError.E_NOTIMPL);
+				throw ThrowException("PTCard does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (System.Exception pERr)
 			{
@@ -1402,7 +1402,7 @@ namespace com.dalrilia.server.impl.directory
 				// The ACL is loaded on first use from the catalog under the card's current object
 				// ID and then cached.
 				if (null == m_spACL)
-					m_spACL = m_pCatalog.GetACL((int)PTOBJECTCLASSIDS.PT_CLASS_CARD, m_lObjectID);
+					m_spACL = m_pCatalog.GetACL((int)PT_CLASSIDS.PT_CATALOGCARD_ID, m_lObjectID);
 				return m_spACL;
 			}
 			catch (System.Exception pERr)
@@ -1510,13 +1510,13 @@ namespace com.dalrilia.server.impl.directory
 				{
 					switch (setting)
 					{
-						case (int)PTCARDSERVERCONTEXTSETTINGS.PT_CARD_SERVERCONTEXT_UNIQUE_NAME:
+						case (int)PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING:
 							return m_bUniqueNaming?1:0;
-						case (int)PTCARDSERVERCONTEXTSETTINGS.PT_CARD_SERVERCONTEXT_ACL_DIRTY:
+						case (int)PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_DIRTYACL:
 							// ACL dirtiness reads 0 when no ACL has been loaded.
 							return (null != m_spACL) ? ((((IPTPersist)m_spACL).GetDirty())?1:0) : (0);
 						default:
-							throw ThrowException("Unsupported server context setting.", PortalError.PT_E_INVALIDARG);
+							throw ThrowException("Unsupported server context setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 				}
 			}
@@ -1535,22 +1535,22 @@ namespace com.dalrilia.server.impl.directory
 				// Locking is refused when the card is already locked, still new or held with less
 				// than edit rights. A null lock from the lock service returns false instead of
 				// throwing.
-				if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED == LockState())
+				if ((int)PT_LOCKSTATES.PT_LOCKED == LockState())
 				{
-                    throw ThrowException("Object already locked.", PortalError.PT_E_CARD_ALREADY_LOCKED);
+                    throw ThrowException("Object already locked.", PT_RESULTCODES.PT_E_OBJECTLOCKED);
 				}
 
-				if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW == LockState())
+				if ((int)PT_LOCKSTATES.PT_NEWLYCREATED == LockState())
 				{
-                    throw ThrowException("New object can be locked only after storing.", PortalError.PT_E_CARD_ALREADY_LOCKED);
+                    throw ThrowException("New object can be locked only after storing.", PT_RESULTCODES.PT_E_OBJECTLOCKED);
 				}
 
-				if (m_lAccessLevel < (int)PTACLRIGHTS.PT_CARD_RIGHT_EDIT)
+				if (m_lAccessLevel < (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT)
 				{
-					throw ThrowException("No permission to modify this object.", PortalError.PT_E_ACCESS_DENIED);
+					throw ThrowException("No permission to modify this object.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 
-                m_spLock = PTObjectLock.LockObject(m_InternalSession, (int)PTOBJECTCLASSIDS.PT_CLASS_CARD, m_lObjectID);
+                m_spLock = PTObjectLock.LockObject(m_InternalSession, (int)PT_CLASSIDS.PT_CATALOGCARD_ID, m_lObjectID);
 
                 if (null == m_spLock)
 					return false;
@@ -1593,7 +1593,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				else
 				{
-					ThrowException("Already set", PortalError.PT_E_ACCESS_DENIED);
+					ThrowException("Already set", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 			}
 			catch (System.Exception pERr)
@@ -1610,9 +1610,9 @@ namespace com.dalrilia.server.impl.directory
 			{
 				// Changing the owner needs edit rights at the access level the card was opened
 				// with.
-				if (GetAccessLevel() < (int)PTACLRIGHTS.PT_CARD_RIGHT_EDIT)
+				if (GetAccessLevel() < (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT)
 				{
-					throw ThrowException("Card::put_OwnerIDL: Must have edit access to change owner", PortalError.PT_E_ACCESS_DENIED);
+					throw ThrowException("Card::put_OwnerIDL: Must have edit access to change owner", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 				m_lOwnerID = lOwner;
 
@@ -1638,11 +1638,11 @@ namespace com.dalrilia.server.impl.directory
 				{
 					switch (setting)
 					{
-						case (int)PTCARDSERVERCONTEXTSETTINGS.PT_CARD_SERVERCONTEXT_UNIQUE_NAME:
+						case (int)PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING:
 							m_bUniqueNaming = (0 != vValue);
 							break;
 						default:
-							ThrowException("Unsupported server context setting.", PortalError.PT_E_INVALIDARG);
+							ThrowException("Unsupported server context setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 							break;
 					}
 
@@ -1661,10 +1661,10 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED != LockState())
+				if ((int)PT_LOCKSTATES.PT_LOCKED != LockState())
 				{
 					ThrowException("Object not in locked state.",
-						PortalError.PT_E_CARD_NOT_LOCKED);
+						PT_RESULTCODES.PT_E_OBJECTNOTLOCKED);
 				}
 
 				// The lock is released and dropped, so LockState reports unlocked again.
@@ -1696,9 +1696,9 @@ namespace com.dalrilia.server.impl.directory
 					IPTServerContext spContext = GetServerContext();
 					// Export needs the lock held, which also guarantees the card has an object ID
 					// for the path and refresh-info queries below.
-					if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED != spContext.GetLockState())
+					if ((int)PT_LOCKSTATES.PT_LOCKED != spContext.GetLockState())
 					{
-						ThrowException("PTCard.Export(): Please lock the object before exporting it.", PortalError.PT_E_ACCESS_DENIED);
+						ThrowException("PTCard.Export(): Please lock the object before exporting it.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 					}
 
 					spME.BeginComplexElement("BASE", bBaseUseCDATA);
@@ -1827,7 +1827,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				return (int)PTOBJECTCLASSIDS.PT_CLASS_CARD;
+				return (int)PT_CLASSIDS.PT_CATALOGCARD_ID;
 			}
 			catch (System.Exception pERr)
 			{
@@ -1865,9 +1865,9 @@ namespace com.dalrilia.server.impl.directory
 					IPTServerContext spContext = GetServerContext();
 					// Import accepts a new card as well as a locked one, unlike Export, which
 					// requires a lock.
-					if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED != spContext.GetLockState() && (int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW != spContext.GetLockState())
+					if ((int)PT_LOCKSTATES.PT_LOCKED != spContext.GetLockState() && (int)PT_LOCKSTATES.PT_NEWLYCREATED != spContext.GetLockState())
 					{
-						ThrowException("PTCard.Import(): Please lock the object before importing it.", PortalError.PT_E_ACCESS_DENIED);
+						ThrowException("PTCard.Import(): Please lock the object before importing it.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 					}
 
 					// Importing ACLs needs admin rights on the card. The check runs before
@@ -1875,9 +1875,9 @@ namespace com.dalrilia.server.impl.directory
 					if (bImportAcls)
 					{
 						int nAccessLevel = spContext.GetAccessLevel();
-						if (nAccessLevel < (int)PTACLRIGHTS.PT_CARD_RIGHT_ADMIN)
+						if (nAccessLevel < (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 						{
-							ThrowException("PTCard.Import(): User does not have admin access on card id = " + GetObjectID() + " to import ACLs.", PortalError.PT_E_ACCESS_DENIED);
+							ThrowException("PTCard.Import(): User does not have admin access on card id = " + GetObjectID() + " to import ACLs.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 						}
 					}
 
@@ -2010,7 +2010,7 @@ namespace com.dalrilia.server.impl.directory
 					// if the server is currently in the process of storing a card
 					// then the approval info has been migrated already via the
 					// catalog.import method and is in the database.
-					else if (bApprovals && (int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW != spContext.GetLockState())
+					else if (bApprovals && (int)PT_LOCKSTATES.PT_NEWLYCREATED != spContext.GetLockState())
 					{
 						PTCatalog spCat = new PTCatalog(GetInternalSession());
 						int xserverID = spContext.GetObjectID();
@@ -2030,7 +2030,7 @@ namespace com.dalrilia.server.impl.directory
 					m_nIndexOnStore = 1;
 					// Refresh settings are keyed by object ID, so they are only applied when the
 					// card already has one.
-					if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW != spContext.GetLockState())
+					if ((int)PT_LOCKSTATES.PT_NEWLYCREATED != spContext.GetLockState())
 					{
 						IXPPropertyBag pBag = PortalObjectsFactory.CreatePropertyBag();
 						pBag = MigrationHelpers.PXPROPERTYBAG_LOAD(spME, "REFRESHINFO", pBag);
@@ -2078,7 +2078,7 @@ namespace com.dalrilia.server.impl.directory
 					// Only an unlocked card is locked here. A new card is stored without a lock,
 					// and a card the caller has already locked keeps that lock until the
 					// UnlockObject below.
-					if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_UNLOCKED == spContext.GetLockState())
+					if ((int)PT_LOCKSTATES.PT_UNLOCKED == spContext.GetLockState())
 					{
 						spContext.LockObject();
 					}
@@ -2101,14 +2101,14 @@ namespace com.dalrilia.server.impl.directory
                 int state = LockState();
                 // Only new or locked cards may be stored. An unlocked stored card must call
                 // LockObject first, or use StoreObject, which does it.
-                if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW != state && (int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED != state)
+                if ((int)PT_LOCKSTATES.PT_NEWLYCREATED != state && (int)PT_LOCKSTATES.PT_LOCKED != state)
                 {
-                    ThrowException( "Card not locked.", PortalError.PT_E_CARD_NOT_LOCKED);
+                    ThrowException( "Card not locked.", PT_RESULTCODES.PT_E_OBJECTNOTLOCKED);
                 } 
 
                 // New cards must have at least one parent folder. Stored cards already have their
                 // folders in the catalog and are not checked.
-                if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW == state)
+                if ((int)PT_LOCKSTATES.PT_NEWLYCREATED == state)
 				{
                     int n_Parent_Folder_Ids = m_arParentFolderIDs.GetSize();
                     if( !( n_Parent_Folder_Ids > 0 ) )
@@ -2132,7 +2132,7 @@ namespace com.dalrilia.server.impl.directory
 						// If the catalog store fails, a held lock is released before rethrowing so
 						// the card is not left locked. A new card holds no lock and skips this.
 						IPTServerContext spContext = GetServerContext();
-						if ((int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED == spContext.GetLockState())
+						if ((int)PT_LOCKSTATES.PT_LOCKED == spContext.GetLockState())
 						{
 							spContext.UnlockObject();
 						}
@@ -2175,7 +2175,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			if (null == GetInternalSession())
 			{
-				ThrowException("Session not available.", PortalError.PT_E_SESSION_NOT_AVAILABLE);
+				ThrowException("Session not available.", PT_RESULTCODES.PT_E_SESSIONNOTAVAILABLE);
 			}
 		}
 
@@ -2187,10 +2187,10 @@ namespace com.dalrilia.server.impl.directory
 		public virtual int LockState()
 		{
 			if (0 == m_lObjectID)
-				return (int)PTCARDSAVESTATUS.PT_CARD_SAVE_NEW;
+				return (int)PT_LOCKSTATES.PT_NEWLYCREATED;
 			if (null == m_spLock)
-				return (int)PTCARDSAVESTATUS.PT_CARD_SAVE_UNLOCKED;
-			return (int)PTCARDSAVESTATUS.PT_CARD_SAVE_LOCKED;
+				return (int)PT_LOCKSTATES.PT_UNLOCKED;
+			return (int)PT_LOCKSTATES.PT_LOCKED;
 		}
 
 		public virtual bool GetReadOnly()
@@ -2207,15 +2207,15 @@ namespace com.dalrilia.server.impl.directory
 		/// </summary>
 		public virtual void GetMappedPropertyIDs(com.dalrilia.openfoundation.util.XPArrayList arPropertyIDs)
 		{
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedName);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedDescription);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedCreated);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedLastModified);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedImageUUID);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentTypeID);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentURL);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedContentLanguage);
-			arPropertyIDs.Add((int) PTCARD_PROPERTY_MAPPING.PtCardMappedCrawlerTag);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_OBJECTNAME);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_OBJECTIMAGEUUID);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_DOCUMENTTYPEID);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_DOCUMENTURL);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE);
+			arPropertyIDs.Add((int) PT_INTRINSICS.PT_PROPERTY_CRAWLERTAG);
 		}
 		
 		public virtual bool IsMappedProperty(int nPropertyID)
@@ -2233,18 +2233,18 @@ namespace com.dalrilia.server.impl.directory
 
 			switch (nPropertyID)
 			{
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedName:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDescription:  
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTNAME:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY:  
 					bIsReadOnly = false;
 					bIsMapped = true;
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedCreated:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedLastModified:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedImageUUID:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentURL:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentTypeID:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedContentLanguage:  
-                case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedCrawlerTag:  
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTIMAGEUUID:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_DOCUMENTURL:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_DOCUMENTTYPEID:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE:  
+                case (int)PT_INTRINSICS.PT_PROPERTY_CRAWLERTAG:  
 					bIsMapped = true;
 					break;
 				default:
@@ -2267,38 +2267,38 @@ namespace com.dalrilia.server.impl.directory
 
 			switch (nPropertyID)
 			{
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedName:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTNAME:
 					vValue = GetName();
 					break;
-                    case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDescription:
+                    case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY:
 					vValue = GetDescription();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedCreated:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED:
 					vValue = GetCreated();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedLastModified:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED:
 					vValue = GetLastModified();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedImageUUID:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTIMAGEUUID:
 					vValue = GetImageUUID();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentURL:
+				case (int)PT_INTRINSICS.PT_PROPERTY_DOCUMENTURL:
 					vValue = GetDocumentURL();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentTypeID:
+				case (int)PT_INTRINSICS.PT_PROPERTY_DOCUMENTTYPEID:
 					vValue = GetDocumentTypeID();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedContentLanguage:
+				case (int)PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE:
 					vValue = GetContentLanguage();
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedCrawlerTag:
+				case (int)PT_INTRINSICS.PT_PROPERTY_CRAWLERTAG:
 					vValue = GetCrawlerTag();
 					break;
 				default:
 					// Reaching the default case means the ID is not in the mapped list. The assert
 					// checks that both switches agree.
 					OpenCode.Assert(!IsMappedProperty(nPropertyID));
-					throw ThrowException("Not a mapped property.", PortalError.PT_E_INVALIDARG);
+					throw ThrowException("Not a mapped property.", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 			return vValue;
 		}
@@ -2309,7 +2309,7 @@ namespace com.dalrilia.server.impl.directory
 
 			switch (nPropertyID)
 			{
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedName:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTNAME:
 					// SetName clears m_bOverwriteName, the mark of a user edit. The flag is put
 					// back to true afterwards, so a mapped value set by the system does not lock
 					// out later mapped updates.
@@ -2330,7 +2330,7 @@ namespace com.dalrilia.server.impl.directory
 						logger.Info("PTCard::SetMappedPropertyValue, not changing card name (of card with name: {1} and objectid: {0}) because the name has been user edited.", (long) m_lObjectID, GetName()); //@cor(81)
 					}
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDescription:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY:
 					// SetDescription also clears the overwrite flag, so it is restored for the
 					// same reason as for the name.
 					if (m_bOverwriteDescription)
@@ -2344,27 +2344,27 @@ namespace com.dalrilia.server.impl.directory
 						logger.Info("PTCard::SetMappedPropertyValue, not changing card description (of card with name: {1} and objectid: {0}) because the description has been user edited.", (long) m_lObjectID, GetName()); //@cor(82)
 					}
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentURL:
+				case (int)PT_INTRINSICS.PT_PROPERTY_DOCUMENTURL:
 					SetDocumentURL((System.String)newValue);
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedContentLanguage:
+				case (int)PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE:
 					SetContentLanguage((System.String)newValue);
 					break;
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedCrawlerTag:
+				case (int)PT_INTRINSICS.PT_PROPERTY_CRAWLERTAG:
 					SetCrawlerTag((System.String)newValue);
 					break;
 				// These four mapped properties can be read through GetMappedPropertyValue but
 				// never written here.
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedCreated:
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedLastModified:
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedDocumentTypeID:
-				case (int)PTCARD_PROPERTY_MAPPING.PtCardMappedImageUUID:
-					throw ThrowException("Cannot modify read only property.", PortalError.PT_E_ACCESS_DENIED);
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED:
+				case (int)PT_INTRINSICS.PT_PROPERTY_DOCUMENTTYPEID:
+				case (int)PT_INTRINSICS.PT_PROPERTY_OBJECTIMAGEUUID:
+					throw ThrowException("Cannot modify read only property.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				default:
 					// This switch and IsMappedProperty must list the same IDs. If a new mapping is
 					// added to one, add it to the other and to GetMappedPropertyIDs.
 					OpenCode.Assert(!IsMappedProperty(nPropertyID));
-					throw ThrowException("Not a mapped property.", PortalError.PT_E_INVALIDARG);
+					throw ThrowException("Not a mapped property.", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 		}
 

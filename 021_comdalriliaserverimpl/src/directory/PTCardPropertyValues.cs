@@ -125,7 +125,7 @@ namespace com.dalrilia.server.impl.directory
             {
                 // Any failure to find or access the property is logged at debug level, and the
                 // method returns null.
-                spProperty = (((PTPropertyCacheEntry)(Global.GetCache((int)ObjectType.Property).FindOrCreateObjectCheckSecurity(propertyID, m_isn))).getUnderlyingObject());
+                spProperty = (((PTPropertyCacheEntry)(Global.GetCache((int)PT_CLASSIDS.PT_PROPERTY_ID).FindOrCreateObjectCheckSecurity(propertyID, m_isn))).getUnderlyingObject());
             }
             catch (System.Exception e)
             {
@@ -306,8 +306,8 @@ namespace com.dalrilia.server.impl.directory
                         object vOverride = spValue.GetOverrideValueAsObject();
 
                         rgProps[i] = new MigrationReference();
-                        rgProps[i].SetDependencyType((byte)DependencyType.Property);
-                        rgProps[i].SetClassID((int)ObjectType.Property);
+                        rgProps[i].SetDependencyType((byte)(PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_BY_UUID | PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_OPTIONAL));
+                        rgProps[i].SetClassID((int)PT_CLASSIDS.PT_PROPERTY_ID);
                         rgProps[i].SetObjectID(spValue.GetPropertyID());
 
                         // When mapping is on, field values of mapped properties are not exported,

@@ -361,7 +361,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         // entirely.
         if (PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), 1))
         {
-            if (IsExistentObject((int)PTObjectClass.CLASS_FOLDER, lFolderID))
+            if (IsExistentObject((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, lFolderID))
             {
                 // In this special case, it is an admin and it is trying to get the access level
                 // of an existing folder, so he should have full access to that folder.
@@ -415,7 +415,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
     {
         if (PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), 1))
         {
-            if (IsExistentObject((int)PTObjectClass.CLASS_CARD, lObjectID))
+            if (IsExistentObject((int)PT_CLASSIDS.PT_CATALOGCARD_ID, lObjectID))
             {
                 // In this special case, it is an admin and it is trying to get the access level
                 // of an existing card, so it should having full access to that card. 15 =
@@ -473,17 +473,17 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         string sSQL;
         switch (lClassID)
         {
-            case (int)PTObjectClass.CLASS_CARD:
+            case (int)PT_CLASSIDS.PT_CATALOGCARD_ID:
                 sSQL = DirPkgSQL.GetQuery("IS_EXISTING_CARD");
                 spCatalogCardCheckCursor = m_InternalSession.CreateCursor(sSQL);
                 break;
-            case (int)PTObjectClass.CLASS_FOLDER:
+            case (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID:
                 sSQL = DirPkgSQL.GetQuery("IS_EXISTING_FOLDER");
                 spCatalogCardCheckCursor = m_InternalSession.CreateCursor(sSQL);
                 break;
             // Only cards and folders can be checked; any other class raises E_INVALIDARG.
             default:
-                ThrowException("Error: unsupported argument passed to CPTCatalog::IsExistentObject.", PTResultCodes.E_INVALIDARG);
+                ThrowException("Error: unsupported argument passed to CPTCatalog::IsExistentObject.", PT_RESULTCODES.PT_E_INVALIDARG);
                 break;
         }
 
@@ -539,20 +539,20 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
             string sSQL = "";
             switch (lClassID)
             {
-                case (int)PTObjectClass.CLASS_CARD:
+                case (int)PT_CLASSIDS.PT_CATALOGCARD_ID:
                     {
                         string sTemplateSQL = DirPkgSQL.GetQuery("VERIFY_EXISTENCE_OF_CARDS");
 						sSQL = Global.ReplaceTokens(sTemplateSQL, sParameters.ToString());
                         break;
                     }
-                case (int)PTObjectClass.CLASS_FOLDER:
+                case (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID:
                     {
                         string sTemplateSQL = DirPkgSQL.GetQuery("VERIFY_EXISTENCE_OF_FOLDERS");
 						sSQL = Global.ReplaceTokens(sTemplateSQL, sParameters.ToString());
                         break;
                     }
                 default:
-                    ThrowException("Error: unsupported argument passed to CPTCatalog::VerifyExistenceOfObjects.", PTResultCodes.E_INVALIDARG);
+                    ThrowException("Error: unsupported argument passed to CPTCatalog::VerifyExistenceOfObjects.", PT_RESULTCODES.PT_E_INVALIDARG);
                     break;
             }
 
@@ -596,7 +596,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
         CAT_ACLEntry[] aclEntries;
 
-        if (lClassID == (int)PTObjectClass.CLASS_FOLDER)
+        if (lClassID == (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID)
         {
             aclEntries = sx_arFolderDefaultSecurity;
         }
@@ -609,7 +609,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         // the loop would read past the end of the array.
         for (int i = 0; 0 != aclEntries[i].nGroupID; i++)
         {
-            spIPTAccessList.Add((int)PTACLEntryType.dalrilia_acl_entry_group_type,
+            spIPTAccessList.Add((int)PT_CLASSIDS.PT_USERGROUP_ID,
                 aclEntries[i].nGroupID, aclEntries[i].nAccessLevel,
                 aclEntries[i].pszName, -1, aclEntries[i].bReadOnly);
         }
@@ -623,10 +623,10 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
         // The creator gets its own full-access entry unless it has both the catalog override right
         // and admin status; lacking either one adds the entry.
-        if (!m_InternalSession.GetSessionInfo().CheckForActivityRight((int)PTPrivilegeType.CATALOG_OVERRIDE) ||
+        if (!m_InternalSession.GetSessionInfo().CheckForActivityRight((int)PT_ACTIVITY_RIGHTS.PT_ACTIVITY_RIGHT_EDIT_DOCUMENT_DIRECTORY) ||
             !m_InternalSession.GetSessionInfo().CheckCurrentUserIsAdmin())
         {
-            spIPTAccessList.Add((int)PTACLEntryType.dalrilia_acl_entry_user_type,
+            spIPTAccessList.Add((int)PT_CLASSIDS.PT_USER_ID,
                 m_InternalSession.GetSessionInfo().GetCurrentUserID(), access_level,
                 m_InternalSession.GetSessionInfo().GetCurrentUserName(), -1, false);
         }
@@ -639,7 +639,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         int access_right;
 
         // Every class other than folder is checked as a card.
-        if ((int)PTObjectClass.CLASS_FOLDER == classid)
+        if ((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID == classid)
         {
             access_right = GetFolderAccessLevel(objectid);
         }
@@ -652,8 +652,8 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         if (lMinAccessLevel > access_right)
         {
             ThrowException("Current User does not have sufficient permission (" + lMinAccessLevel
-                + ") to catalog " + (((int)PTObjectClass.CLASS_FOLDER == classid) ? "folder" : "card")
-                + " with id = " + objectid, PTResultCodes.E_ACCESSDENIED);
+                + ") to catalog " + (((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID == classid) ? "folder" : "card")
+                + " with id = " + objectid, PT_RESULTCODES.PT_E_ACCESSDENIED);
         }
     }
 
@@ -712,36 +712,36 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         //
         //-- obey the settings of the original folder
         //
-        if (0 != spFolderToCopy.GetSettings((int)PTFolderProperty.DEFAULT_HERE))
+        if (0 != spFolderToCopy.GetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE))
         {
-            spNewFolder.SetSettings((int)PTFolderProperty.DEFAULT_HERE, 1);
+            spNewFolder.SetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE, 1);
             logger.Info("InternalCopyFolder: Folder [" + strName + "] is set to \"Default Here\". Copy will have the same settings");
         }
-        else if (0 != spFolderToCopy.GetSettings((int)PTFolderProperty.PASS_ALL_DOCS))
+        else if (0 != spFolderToCopy.GetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS))
         {
-            spNewFolder.SetSettings((int)PTFolderProperty.PASS_ALL_DOCS, 1);
+            spNewFolder.SetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS, 1);
             logger.Info("InternalCopyFolder: Folder [" + strName + "] is set to \"Pass All Cards\". Copy will have the same settings");
         }
-        else if (0 != spFolderToCopy.GetSettings((int)PTFolderProperty.PASS_NO_DOCS))
+        else if (0 != spFolderToCopy.GetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS))
         {
-            spNewFolder.SetSettings((int)PTFolderProperty.PASS_NO_DOCS, 1);
+            spNewFolder.SetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS, 1);
             logger.Info("InternalCopyFolder: Folder [" + strName + "] is set to \"Pass No Cards\". Copy will have the same settings");
         }
 
         // don't want to copy default subfolder yet, because it's ID could change when copied recursively.
         // instead, copy it after all subfolders are copied
-        spNewFolder.SetSettings((int)PTFolderProperty.DEFAULT_SUBFOLDER, 0);
+        spNewFolder.SetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_DEFAULT_SUBFOLDERID, 0);
 
         //
         // localized lname/description
         //
         lFolderID = spFolderToCopy.GetObjectID();
-        object[][] pExtraPropGroup = PTLocalizedStrings.g_cacheLocalizedStrings.LookupAllStrings(m_InternalSession, (int)PTObjectClass.CLASS_FOLDER, lFolderID, (int)PTLocalizedStrings.ELocMapType.LOC_MAP_LNAME);
+        object[][] pExtraPropGroup = PTLocalizedStrings.g_cacheLocalizedStrings.LookupAllStrings(m_InternalSession, (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, lFolderID, (int)0);
         if (null != pExtraPropGroup)
         {
             spNewFolder.SetLocalizedNames(pExtraPropGroup);
         }
-        pExtraPropGroup = PTLocalizedStrings.g_cacheLocalizedStrings.LookupAllStrings(m_InternalSession, (int)PTObjectClass.CLASS_FOLDER, lFolderID, (int)PTLocalizedStrings.ELocMapType.LOC_MAP_DESCRIPTION);
+        pExtraPropGroup = PTLocalizedStrings.g_cacheLocalizedStrings.LookupAllStrings(m_InternalSession, (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, lFolderID, (int)1);
         if (pExtraPropGroup != null)
         {
             spNewFolder.SetLocalizedDescriptions(pExtraPropGroup);
@@ -757,7 +757,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
         IPTObjectProperties srcprops = ((IPTObject)spFolderToCopy).GetObjectProperties();
         IPTObjectProperties dstprops = ((IPTObject)spNewFolder).GetObjectProperties();
 
-        IPTQueryResult sSQLQueryStr = srcprops.GetPropertyData((int)PTPropertyType.PDT_FOLDER_EXTENDEDDATA);
+        IPTQueryResult sSQLQueryStr = srcprops.GetPropertyData((int)PT_PROPIDS.PT_PROPID_ALL);
         int nExtPropCount = sSQLQueryStr.RowCount();
 
         if (0 != nExtPropCount)
@@ -779,7 +779,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
             dstprops.SetPropertyData(ary);
         }
 
-        sSQLQueryStr = srcprops.GetPropertyRefData((int)PTPropertyType.PDT_FOLDER_EXTENDEDDATA);
+        sSQLQueryStr = srcprops.GetPropertyRefData((int)PT_PROPIDS.PT_PROPID_ALL);
         nExtPropCount = sSQLQueryStr.RowCount();
 
         if (0 != nExtPropCount)
@@ -827,7 +827,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
                 // Cards are linked to the copy as already approved, whatever their state was in
                 // the source.
-                AddMultipleCardsToFolder(cardIDs, new_folderid, (int)PTApprovalState.LINK_APPROVED, false);
+                AddMultipleCardsToFolder(cardIDs, new_folderid, (int)PT_CARDREF_STATES.PT_APPROVED, false);
             }
         }
 
@@ -846,7 +846,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
             }
 
             // copy the default subfolder setting, now that we have the name in the destination
-            int  default_folderid = spFolderToCopy.GetSettings((int)PTFolderProperty.DEFAULT_SUBFOLDER);
+            int  default_folderid = spFolderToCopy.GetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_DEFAULT_SUBFOLDERID);
             // A default subfolder of 0, or one that points at the source folder itself, is not
             // remapped, so the copy keeps the 0 set earlier.
             if (0 != default_folderid && ((IPTServerContext)spFolderToCopy).GetObjectID() != default_folderid)
@@ -854,10 +854,10 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
                 // query the name of the defaultsubfolder. Rather than get all the folders and search for the
                 // folder we want, we just ask for the one we want and grab it's objectid
                 PTQueryFilter filter = new PTQueryFilter(1);
-                filter.SetOperand(0, PTQueryFilter.PTQueryFilterOperands.OBJECT_ID);
-                filter.SetOperator(0, PTQueryFilter.PTQueryFilterOperators.EQUALS);
+                filter.SetOperand(0, PT_PROPIDS.PT_PROPID_OBJECTID);
+                filter.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_EQ);
                 filter.SetValue(0, default_folderid);
-                IPTQueryResult subfolders = spFolderToCopy.QuerySubfolders((int)PTObjectClass.CLASS_FOLDER, 0, null, 0, -1, filter.ToArray());
+                IPTQueryResult subfolders = spFolderToCopy.QuerySubfolders((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, 0, null, 0, -1, filter.ToArray());
                 OpenCode.Assert(1 == subfolders.RowCount());
                 // our catalog userinterface jsp caches the name, but it ought to work for other clients as well.
                 string defaultsubfoldername = subfolders.ItemAsString(0, 16);
@@ -865,7 +865,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
                 logger.Info("InternalCopyFolder: Folder [{0} has default subfolder [{1}] (objectid={2})", strName, defaultsubfoldername, XPConvert.ToString(folderid));
                 // now we have the name, look for that name in the destination folder
-                filter.SetOperand(0, PTQueryFilter.PTQueryFilterOperands.NAME);
+                filter.SetOperand(0, PT_PROPIDS.PT_PROPID_NAME);
                 filter.SetValue(0, defaultsubfoldername);
                 subfolders = spNewFolder.QuerySubfolders(1, 0, null, 0, -1, filter.ToArray());
                 // The name must match exactly one subfolder of the copy; sibling names are unique,
@@ -873,7 +873,7 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
                 OpenCode.Assert(1 == subfolders.RowCount());
                 int defaultfolderid = subfolders.ItemAsInt(0, 1);
                 // set the default subfolder of the new folder to be teh correct objectid
-                spNewFolder.SetSettings((int)PTFolderProperty.DEFAULT_SUBFOLDER, defaultfolderid);
+                spNewFolder.SetSettings((int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_DEFAULT_SUBFOLDERID, defaultfolderid);
                 logger.Info("InternalCopyFolder: Folder [" + strName + "] default subfolder [" + defaultsubfoldername + "] (objectid=" + folderid + "). Copy has default subfolder [" + defaultsubfoldername + "] (objectid=" + defaultfolderid + ")");
             }
             else

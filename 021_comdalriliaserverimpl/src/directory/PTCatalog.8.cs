@@ -89,7 +89,7 @@ namespace com.dalrilia.server.impl.directory
 					"' cannot be deleted as it has cards that the current user does not have access to.", unchecked((int)0x80070005));
 			}
 
-			m_InternalSession.AuditMsg((int)EnumPortalObjectType.TYPE_FOLDER, lFolderID, spFolder.GetName(), (int)EnumPortalActionType.DELETE, "Folder '" + spFolder.GetName() + "' is being deleted.");
+			m_InternalSession.AuditMsg((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, lFolderID, spFolder.GetName(), (int)PT_AUDIT_TYPES.PT_AUDIT_OBJECT_DELETION, "Folder '" + spFolder.GetName() + "' is being deleted.");
 
 			logger.Info("RecursiveDeleteFolder: Deleting folder with id " + lFolderID);
 
@@ -151,11 +151,11 @@ namespace com.dalrilia.server.impl.directory
 
 				spCommand = null;
 
-				PTMigrationManager.DeleteObjectUUID(m_InternalSession, txn, (int)EnumPortalObjectType.TYPE_FOLDER, lFolderID);
+				PTMigrationManager.DeleteObjectUUID(m_InternalSession, txn, (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, lFolderID);
 
-				PTObjectProperties.DeleteObjectPropertyData(m_InternalSession, (int)lFolderID, (int)EnumPortalObjectType.TYPE_FOLDER, txn);
+				PTObjectProperties.DeleteObjectPropertyData(m_InternalSession, (int)lFolderID, (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, txn);
 
-				UpdateIndexingStatus(m_InternalSession, (int)EnumPortalObjectType.TYPE_FOLDER, (int)lFolderID, (int)EnumIndexingState.STATUS_UNKNOWN, txn);
+				UpdateIndexingStatus(m_InternalSession, (int)PT_CLASSIDS.PT_CATALOGFOLDER_ID, (int)lFolderID, (int)PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DELETED, txn);
 
 				logger.Debug(Global.ReplaceTokens("RecursiveDeleteFolder is committing the transaction for deleting folder '{0}'", spFolder.GetName()));
 
@@ -172,14 +172,14 @@ namespace com.dalrilia.server.impl.directory
 
 			// also un-index folder if search enabled
 			if (0 != (XPConvert.ToInteger(m_InternalSession.GetServerConfigParameter
-				(PTServerConfigParams.NOTIF_SEARCH_ENABLED))))
+				(PT_SERVER_CONFIG_SETTINGNAME.PT_ADMIN_SYNCHRONOUS_INDEXING))))
 			{
 				bool unindexOK = false;
 				int[] deletedItems = { lFolderID };
 				try
 				{
 					logger.Info("Attempting to delete objectID " + lFolderID + ", classid " +
-						(int)EnumPortalObjectType.TYPE_FOLDER + ", from search index");
+						(int)PT_CLASSIDS.PT_CATALOGFOLDER_ID + ", from search index");
 					IPTIndexer spIdex = m_InternalSession.GetSession().GetSearchFactory().createIndexer();
 					spIdex.UnindexFolders(deletedItems);
 					spIdex.CommitAll();
@@ -231,7 +231,7 @@ namespace com.dalrilia.server.impl.directory
 			IOKDBRow spRow = spRS.GetRow(0);
 			int lCurSettings = spRow.GetInt("ClassfnSettings");
 			// OR keeps every other flag already set in the settings value.
-			lCurSettings |= (int)PTFolderClassificationSettings.FCS_CLASSIFIED_FOLDERS_PRESENT;
+			lCurSettings |= (int)PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE;
 			sql = DirPkgSQL.GetQuery("UPDATE_FOLDER_CLASSIFICATION_SETTINGS");
 			IOKDBCommand spCmd = spInternalSession.CreateCommand(sql);
 			spCmd.SetInt(0, lCurSettings);
@@ -260,8 +260,8 @@ namespace com.dalrilia.server.impl.directory
 				{
 					// Object ID and ranking are not columns of the folder row, so both are skipped
 					// here and again when reading.
-					if ((int)PropertyIDs.PROPID_OBJECTID == arlSchema[i].nPropID ||
-						(int)PropertyIDs.PROPID_RANKING == arlSchema[i].nPropID)
+					if ((int)PT_PROPIDS.PT_PROPID_OBJECTID == arlSchema[i].nPropID ||
+						(int)PT_PROPIDS.PT_PROPID_FOLDER_CARDRANK == arlSchema[i].nPropID)
 					{
 						continue;
 					}
@@ -302,7 +302,7 @@ namespace com.dalrilia.server.impl.directory
 			if (0 == numRows)
 			{
 				// no access to folder
-				spPropertyBag.Write("AccessLevel", (int)EnumPortalAccessLevel.DENIED);
+				spPropertyBag.Write("AccessLevel", (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_NONE);
 			}
 			else
 
@@ -311,8 +311,8 @@ namespace com.dalrilia.server.impl.directory
 				String strFolderName = "";
 				for (int i = 0; i < arlSchema.Length; ++i)
 				{
-					if ((int)PropertyIDs.PROPID_OBJECTID == arlSchema[i].nPropID ||
-						(int)PropertyIDs.PROPID_RANKING == arlSchema[i].nPropID)
+					if ((int)PT_PROPIDS.PT_PROPID_OBJECTID == arlSchema[i].nPropID ||
+						(int)PT_PROPIDS.PT_PROPID_FOLDER_CARDRANK == arlSchema[i].nPropID)
 					{
 						continue;
 					}
@@ -323,7 +323,7 @@ namespace com.dalrilia.server.impl.directory
 						if (null != pvRetVal)
 						{
 							spPropertyBag.Write(arlSchema[i].strPropName, pvRetVal);
-							if ((int)PropertyIDs.PROPID_NAME == arlSchema[i].nPropID)
+							if ((int)PT_PROPIDS.PT_PROPID_NAME == arlSchema[i].nPropID)
 							{
 								strFolderName = XPConvert.ToString(pvRetVal);
 							}
@@ -354,7 +354,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				// The query can return one row per matching security entry; the highest level
 				// among them wins, starting from READ.
-				int lAccessLevel = (int)EnumPortalAccessLevel.READ; //start with read at worst access level
+				int lAccessLevel = (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ; //start with read at worst access level
 
 				for (int i = 0; i < numRows; ++i)
 				{
@@ -389,7 +389,7 @@ namespace com.dalrilia.server.impl.directory
 			{ // consider making this readers requirement that it will handle
 				// '\pathiscool' as a path, but that '\ path' won't make it; for now
 				// we'll use the first char
-				ThrowException("No '\\' at the beginning. Invalid Path: " + strPath, PTServerError.PT_INVALID_ARGUMENT);
+				ThrowException("No '\\' at the beginning. Invalid Path: " + strPath, PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 			XPArrayList spPath = new XPArrayList();
 			PTCatalogCommon.ParseFolderPath(strPath, spPath);
@@ -403,7 +403,7 @@ namespace com.dalrilia.server.impl.directory
 			{
 				ThrowException("Too many folders. Invalid path: " + strPath +
 					", The maximum allowed depth of folders is "
-					+ 28 + ".", PTServerError.PT_INVALID_ARGUMENT);
+					+ 28 + ".", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 			// The base query already matches level 1, so extra conditions begin at level 2;
 			// parameter 0 is the depth and parameters 1..N are the names.
@@ -423,7 +423,7 @@ namespace com.dalrilia.server.impl.directory
 				(int)IOKDBCursor_Fields.FO_SINGLE_ROW);
 			if (((IOKDBResultSet)spRS).IsEmpty())
 			{
-				ThrowException("Catalog::FolderIDFromPath: No folder found with path " + strPath, PTServerError.PT_INVALID_ARGUMENT);
+				ThrowException("Catalog::FolderIDFromPath: No folder found with path " + strPath, PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 
 			IOKDBRow spRow = ((IOKDBResultSet)spRS).GetRow(0);
@@ -442,7 +442,7 @@ namespace com.dalrilia.server.impl.directory
 			CatalogObjPropInfo[] arSchema = PTCatalog.GetCardSchema();
 			for (int i = 0; i < arSchema.Length; i++)
 			{
-				if (arSchema[i].bAllowIns || (int)PropertyIDs.PROPID_CONTENTTYPE == arSchema[i].nPropID)
+				if (arSchema[i].bAllowIns || (int)PT_PROPIDS.PT_PROPID_CARD_DOCUMENTTYPEID == arSchema[i].nPropID)
 				{
 					if (typeof(String) == arSchema[i].vtPropType && arSchema[i].nMaxSize > 255)
 					{
@@ -488,7 +488,7 @@ namespace com.dalrilia.server.impl.directory
 			IOKDBResultSet spRS = spCursor.Open((int)IOKDBCursor_Fields.FO_SINGLE_ROW);
 			if (spRS.IsEmpty())
 			{
-				ThrowException("CPTCatalog::ReadCardRow failed - card with id " + lCardID + " does not exist", PTServerError.PT_INVALID_ARGUMENT);
+				ThrowException("CPTCatalog::ReadCardRow failed - card with id " + lCardID + " does not exist", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 
 			IOKDBRow spRow = spRS.GetRow(0);
@@ -560,7 +560,7 @@ namespace com.dalrilia.server.impl.directory
 
 				String bstrXML = strProps.ToString();
 				spPropertyBag.LoadFromXML(bstrXML);
-				spCard.SetCardSettings((int)PropertyIDs.PROPID_CARDXML, strProps.ToString());
+				spCard.SetCardSettings((int)PT_CARD_SETTINGS.PT_CARD_ORIG_XML, strProps.ToString());
 			}
 
 		} // ReadCardXML
@@ -754,13 +754,13 @@ namespace com.dalrilia.server.impl.directory
 			}
 			// start with the parent path.
 			XPStringBuilder spFolderPath = new XPStringBuilder();
-			spFolderPath.Append(spIPTQueryResult.ItemAsString(0, (int)PTFolderVars.info_FolderPath));
+			spFolderPath.Append(spIPTQueryResult.ItemAsString(0, (int)PT_PROPIDS.PT_PROPID_FOLDER_PATH));
 			spFolderPath.Append("\\").Append(bstrFolderName); // adjust path with new folder
 
 			XPArrayList spFolderNamePath = new XPArrayList();
 			PTCatalogCommon.ParseFolderPath(spFolderPath.ToString(), spFolderNamePath);
 
-			int nLink = spIPTQueryResult.ItemAsInt(0, (int)PTFolderVars.info_Link); // get root folder of path
+			int nLink = spIPTQueryResult.ItemAsInt(0, (int)PT_PROPIDS.PT_PROPID_FOLDER_LEVEL); // get root folder of path
 			XPStringBuilder spColNameList = new XPStringBuilder();
 			XPStringBuilder spParamList = new XPStringBuilder();
 			int nCnt = spFolderNamePath.GetSize();
@@ -801,7 +801,7 @@ namespace com.dalrilia.server.impl.directory
 			IOKDBRow spRow = spRS.GetRow(0);
 			if (null == spRow)
 			{
-				ThrowException("Catalog::InsertFolderIDPathsRow: Failed to fetch ID path for folder " + lParentFolderID, PTServerError.PT_FAIL);
+				ThrowException("Catalog::InsertFolderIDPathsRow: Failed to fetch ID path for folder " + lParentFolderID, PT_RESULTCODES.PT_E_FAIL);
 			}
 			int nLink = spRow.GetInt("FolderLevel"); // get the root path for this folder
 			// get all the parent instances out of the parent row

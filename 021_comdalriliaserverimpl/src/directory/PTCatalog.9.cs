@@ -28,22 +28,22 @@ namespace com.dalrilia.server.impl.directory
 		/// <returns></returns>
 		public virtual IPTAccessList GetACL(int lClassID, int lObjectID)
 		{
-			OpenCode.Assert(lClassID == (int) PTObjectClassType.Card || lClassID == (int) PTObjectClassType.Folder);
+			OpenCode.Assert(lClassID == (int) PT_CLASSIDS.PT_CATALOGCARD_ID || lClassID == (int) PT_CLASSIDS.PT_CATALOGFOLDER_ID);
 			// Both ACL queries are built once, from the same SELECT_ACL template, and differ only
 			// in the security table token.
 			if (0 == sl_strFolderSQL.Length)
 			{
 				
-				string[] arReplaceToken = new string[] {XPConvert.ToString(2), "PTFolderSecurity", XPConvert.ToString((int) (PTAccessRight.READ)), "PTFolderSecurity"};
+				string[] arReplaceToken = new string[] {XPConvert.ToString(2), "PTFolderSecurity", XPConvert.ToString((int) (PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ)), "PTFolderSecurity"};
 				string sBaseFolderSQL = DirPkgSQL.GetQuery("SELECT_ACL");
 				sl_strFolderSQL = Global.ReplaceTokens(sBaseFolderSQL, arReplaceToken);
 				
-				arReplaceToken = new string[] {XPConvert.ToString(2), "PTCardSecurity", XPConvert.ToString((int) (PTAccessRight.READ)), "PTCardSecurity"};
+				arReplaceToken = new string[] {XPConvert.ToString(2), "PTCardSecurity", XPConvert.ToString((int) (PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ)), "PTCardSecurity"};
 				sl_strCardSQL = Global.ReplaceTokens(sBaseFolderSQL, arReplaceToken);
 			}
 
 			IOKDBCursor spCursor;
-			if ((int) PTObjectClassType.Card == lClassID)
+			if ((int) PT_CLASSIDS.PT_CATALOGCARD_ID == lClassID)
 			{
 				spCursor = m_InternalSession.CreateCursor(sl_strCardSQL);
 			}
@@ -84,7 +84,7 @@ namespace com.dalrilia.server.impl.directory
 									
 		public static void  InsertACL(InternalSession spInternalSession, int lClassID, int lObjectID, IPTAccessList spACL, IOKDBTransaction vTransContext)
 		{
-			OpenCode.Assert((int) PTObjectClassType.Card == lClassID || (int) PTObjectClassType.Folder == lClassID);
+			OpenCode.Assert((int) PT_CLASSIDS.PT_CATALOGCARD_ID == lClassID || (int) PT_CLASSIDS.PT_CATALOGFOLDER_ID == lClassID);
 
 			string sBaseSQL = DirPkgSQL.GetQuery("INSERT_ACL");
 			string szCardSQL = Global.ReplaceTokens(sBaseSQL, "PTCardSecurity");
@@ -103,13 +103,13 @@ namespace com.dalrilia.server.impl.directory
 				// negative number.  This saves us from having to query the Users or UserGroups
 				// table to figure out if what class a given object id is.
 
-				if ((int) PTObjectClassType.Group == lAClassID)
+				if ((int) PT_CLASSIDS.PT_USERGROUP_ID == lAClassID)
 					lAObjectID = - lAObjectID;
 				
 				// One command is created per entry, and all of them run in the caller's
 				// transaction.
 				IOKDBCommand dbStmt;
-				if ((int) PTObjectClassType.Folder == lClassID)
+				if ((int) PT_CLASSIDS.PT_CATALOGFOLDER_ID == lClassID)
 				{
 					dbStmt = spInternalSession.CreateCommand(szFolderSQL);
 				}
@@ -178,7 +178,7 @@ namespace com.dalrilia.server.impl.directory
 								substr = XPStringUtility.Substring(data, n1, n2);
 							}
 							vecParams.Add(substr);
-							vecTypes.Add((int) PTParameterType.String);
+							vecTypes.Add((int) DBSQLTypes.VARCHAR);
 						}
 					}
 					else
@@ -190,7 +190,7 @@ namespace com.dalrilia.server.impl.directory
 							count++;
 							// Add the data to the parameter collection.
 							vecParams.Add(value);
-							vecTypes.Add((int) PTParameterType.Date);
+							vecTypes.Add((int) DBSQLTypes.DATE);
 						}
 						else
 						{
@@ -199,7 +199,7 @@ namespace com.dalrilia.server.impl.directory
 							count++;
 							// Add the data to the parameter collection.
 							vecParams.Add(value);
-							vecTypes.Add((int) PTParameterType.String);
+							vecTypes.Add((int) DBSQLTypes.VARCHAR);
 						}
 					}
 					// Done with property
@@ -225,7 +225,7 @@ namespace com.dalrilia.server.impl.directory
 				object param = vecParams.GetElement(i);
 				int    type = XPConvert.ToInteger(vecTypes.GetElement(i));
 				
-				if ((int) PTParameterType.Date == type)
+				if ((int) DBSQLTypes.DATE == type)
 				{
 					spDBStmt.SetDate(n++, (XPDateTime) param);
 				}
@@ -305,7 +305,7 @@ namespace com.dalrilia.server.impl.directory
 								substr = XPStringUtility.Substring(data, n1, n2);
 							}
 							vecParams.Add(substr);
-							vecTypes.Add((int) PTParameterType.String);
+							vecTypes.Add((int) DBSQLTypes.VARCHAR);
 						}
 						// Columns past the new length up to the schema maximum are set to null, so
 						// a shorter value does not leave chunks of the earlier, longer one; a
@@ -316,7 +316,7 @@ namespace com.dalrilia.server.impl.directory
 							strbCols.Append(", ").Append(propinfoArray[i].strDBColumn).Append(j).Append(" = null");
 						}
 					}
-					else if (propinfoArray[i].nPropID == PTProperty.NAME)
+					else if (propinfoArray[i].nPropID == PT_PROPIDS.PT_PROPID_NAME)
 					{
 						// if the card name is empty, we just need to ignore it and proceed.
 						if (value == null || 0 == XPConvert.ToString(value).Length)
@@ -339,7 +339,7 @@ namespace com.dalrilia.server.impl.directory
 						strbCols.Append(",").Append(propinfoArray[i].strDBColumn).Append("=?");
 						// Add the data to the parameter collection.
 						vecParams.Add(value);
-						vecTypes.Add((int) PTParameterType.Date);
+						vecTypes.Add((int) DBSQLTypes.DATE);
 					}
 					else
 					{
@@ -347,7 +347,7 @@ namespace com.dalrilia.server.impl.directory
 						strbCols.Append(",").Append(propinfoArray[i].strDBColumn).Append("=?");
 						// Add the data to the parameter collection.
 						vecParams.Add(value);
-						vecTypes.Add((int) PTParameterType.String);
+						vecTypes.Add((int) DBSQLTypes.VARCHAR);
 
 					}
 					// Done with this property, remove it.
@@ -383,7 +383,7 @@ namespace com.dalrilia.server.impl.directory
 				object param = vecParams.GetElement(i);
 				int    type = XPConvert.ToInteger(vecTypes.GetElement(i));
 				
-				if ((int) PTParameterType.Date == type){
+				if ((int) DBSQLTypes.DATE == type){
 					
 					spDBStmt.SetDate(n++, (XPDateTime) param);
 				}
@@ -671,13 +671,13 @@ namespace com.dalrilia.server.impl.directory
 
 			// The folder must be locked before it is stored; the SY_LOCKED state means a new
 			// folder that needs an id.
-			OpenCode.Assert((int) PTContextLockState.UNLOCKED != nLockState);
-			if ((int)PTContextLockState.SY_LOCKED == nLockState)
+			OpenCode.Assert((int) PT_LOCKSTATES.PT_UNLOCKED != nLockState);
+			if ((int)PT_LOCKSTATES.PT_NEWLYCREATED == nLockState)
 			{
 				lObjectID = spIPTServerContext.GetObjectID();
 				if (lObjectID == 0)
 				{
-					lObjectID = m_InternalSession.GenerateObjectID(PTObjectClassType.Folder);
+					lObjectID = m_InternalSession.GenerateObjectID(PT_CLASSIDS.PT_CATALOGFOLDER_ID);
 					spIPTServerContext.SetObjectID(lObjectID);
 				}
 				PTCatalogCommon.LockAndVerify(spIPTServerContext);
@@ -733,7 +733,7 @@ namespace com.dalrilia.server.impl.directory
 			}
 			
 			// These are the FolderIDPath operations
-			m_InternalSession.AuditMsg(PTObjectClassType.Folder, lObjectID, sFolderName, (int) PTActionType.SAVE, "Folder '" + sFolderName + "' is being stored.");
+			m_InternalSession.AuditMsg(PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, sFolderName, (int) PT_AUDIT_TYPES.PT_AUDIT_OBJECT_CHANGE, "Folder '" + sFolderName + "' is being stored.");
 			IOKDBTransaction vTransContext = null;
 			try
 			{
@@ -791,7 +791,7 @@ namespace com.dalrilia.server.impl.directory
 				// put folder into index-queue
 				if (!bAncestorPermissionRemoved)
 				{	
-					InsertIndexingStatusRow(m_InternalSession, PTObjectClassType.Folder, lObjectID, (int) PTIndexingStates.DOCUMENT_NEEDSINDEXING, vTransContext);
+					InsertIndexingStatusRow(m_InternalSession, PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, (int) PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY, vTransContext);
 				}
 			}
 
@@ -859,10 +859,10 @@ namespace com.dalrilia.server.impl.directory
 			// An existing folder has its ACL replaced by deleting and reinserting it; a new folder
 			// only gets an insert.
 			if (bACLChanged && false == bNewCopy)
-				DeleteACL(m_InternalSession, PTObjectClassType.Folder, lObjectID, vTransContext);
+				DeleteACL(m_InternalSession, PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, vTransContext);
 			if (bACLChanged || bNewCopy)
-				InsertACL(m_InternalSession, PTObjectClassType.Folder, lObjectID, spIPTCardACL, vTransContext);
-			PTAccessList.AuditACL(m_InternalSession, spIPTCardACL, PTObjectClassType.Folder, lObjectID, sFolderName);
+				InsertACL(m_InternalSession, PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, spIPTCardACL, vTransContext);
+			PTAccessList.AuditACL(m_InternalSession, spIPTCardACL, PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, sFolderName);
 
 				
 			if (false == bAncestorPermissionRemoved && false == bNewCopy)
@@ -872,7 +872,7 @@ namespace com.dalrilia.server.impl.directory
 				{
 					// A renamed folder marks its whole branch for reindexing, because the paths of
 					// descendants change.
-					SetBranchIndexingStatus(lObjectID, lLevel, (int) PTIndexingStates.DOCUMENT_NEEDSINDEXING, vTransContext);
+					SetBranchIndexingStatus(lObjectID, lLevel, (int) PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY, vTransContext);
 				}
 				else if (bACLChanged)
 				{
@@ -883,7 +883,7 @@ namespace com.dalrilia.server.impl.directory
 
 
 			IPTMigratable spIPTMigratable = (IPTMigratable) spIPTFolder;
-			PTMigrationManager.AddObjectUUID(m_InternalSession, vTransContext, PTObjectClassType.Folder, lObjectID, spIPTMigratable.GetObjectUUID(), bNewCopy);
+			PTMigrationManager.AddObjectUUID(m_InternalSession, vTransContext, PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, spIPTMigratable.GetObjectUUID(), bNewCopy);
 			}//try block
 			catch(Exception e)
 			{
@@ -914,7 +914,7 @@ namespace com.dalrilia.server.impl.directory
 				
 				// The status is set to up to date after the direct index, so the queue does not
 				// index the folder again.
-				UpdateIndexingStatusEx(m_InternalSession, PTObjectClassType.Folder, lObjectID, (int) PTIndexingStates.UP_TO_DATE, lastIndexed, null);
+				UpdateIndexingStatusEx(m_InternalSession, PT_CLASSIDS.PT_CATALOGFOLDER_ID, lObjectID, (int) PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_CLEAN, lastIndexed, null);
 
 			}
 			spIPTPersist.SetDirty(false);
@@ -961,11 +961,11 @@ namespace com.dalrilia.server.impl.directory
 					int lAccessLevel = (int) spRow.GetInt("AccessLevel");
 					
 					// Only WRITE and APPROVE rows are expected; anything else fails the assert.
-					if (lAccessLevel == (int) PTAccessRight.WRITE)
+					if (lAccessLevel == (int) PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT)
 						arFolderIDsAllowWrite.Add(lTempFolderID);
 					else
 					{
-						OpenCode.Assert(lAccessLevel == (int) PTAccessRight.APPROVE);
+						OpenCode.Assert(lAccessLevel == (int) PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN);
 						arFolderIDsAllowApprove.Add(lTempFolderID);
 					}
 				}
@@ -1021,7 +1021,7 @@ namespace com.dalrilia.server.impl.directory
 			// auditing
 			IPTServerContext spIPTServerContext = spCard;
 			if (null != spIPTServerContext)
-				m_InternalSession.AuditMsg(PTObjectClassType.Card, spIPTServerContext.GetObjectID(), spCard.GetName(), (int) PTActionType.SAVE, "Card '" + spCard.GetName() + "' is being stored.");
+				m_InternalSession.AuditMsg(PT_CLASSIDS.PT_CATALOGCARD_ID, spIPTServerContext.GetObjectID(), spCard.GetName(), (int) PT_AUDIT_TYPES.PT_AUDIT_OBJECT_CHANGE, "Card '" + spCard.GetName() + "' is being stored.");
 
 			// process the returned status
 			if (1 != result.Code())

@@ -131,8 +131,8 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 		/// A newly created object with no explicit ACL gets one entry giving the public user Read
 		/// access.
 		/// </summary>
-		private static readonly CAT_ACLEntry[] sx_arCardDefaultSecurity = new CAT_ACLEntry[1] { new CAT_ACLEntry ( PTValue.CLASSID_USER , PTUserCommon.PUBLIC_USER_ID , Authorization.ACCESSLEVEL_READ ) } ;
-		private static readonly CAT_ACLEntry[] sx_arFolderDefaultSecurity = new CAT_ACLEntry[1] { new CAT_ACLEntry ( PTValue.CLASSID_USER , PTUserCommon.PUBLIC_USER_ID , Authorization.ACCESSLEVEL_READ ) } ;
+		private static readonly CAT_ACLEntry[] sx_arCardDefaultSecurity = new CAT_ACLEntry[2] { new CAT_ACLEntry ( PT_INTRINSICS.PT_USERGROUP_EVERYONE , PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ , "" , false ) , new CAT_ACLEntry ( 0 , 0 , null , false ) } ;
+		private static readonly CAT_ACLEntry[] sx_arFolderDefaultSecurity = new CAT_ACLEntry[2] { new CAT_ACLEntry ( PT_INTRINSICS.PT_USERGROUP_EVERYONE , PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ , "" , false ) , new CAT_ACLEntry ( 0 , 0 , null , false ) } ;
 		#region "Class Constants"
 		public const int gx_lNumCardPropertiesColumns = 4 ;
 		public const int gx_lMaxNameRetries = 10 ;
@@ -145,7 +145,7 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 
 		#endregion
 
-	    private static readonly com.dalrilia.openlog.OpenLogger logger = com.dalrilia.openlog.OpenLogger.GetLoggerForClass(typeof(PTCatalog));
+	    private static readonly com.dalrilia.openlog.OpenLogger logger = com.dalrilia.openlog.OpenLogService.GetLogger(PortalLogComponents.Directory, typeof(PTCatalog));
 		public int m_recentlyDeletedFolders = 0;
 		private static string g_sSQL_DeleteIndexingStatusRow_Folder = "" /* "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 18" */;
 		private static string g_sSQL_DeleteIndexingStatusRow_Card = "" /* "DELETE FROM PT_Index_Data_Changed WHERE OBJECTTYPE = 17" */;
@@ -227,9 +227,9 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 		{
 			try
 			{
-				if ( !IsExistentObject ( PTValue.CLASSID_CARD , lCardID ) )
+				if ( !IsExistentObject ( PT_CLASSIDS.PT_CATALOGCARD_ID , lCardID ) )
 				{
-					m_InternalSession.JobLogMsg ( JOBTAG_INT_ERROR , "AddCardToMultipleFolders: card " + lCardID + " does not exist" ) ;
+					m_InternalSession.JobLogMsg ( PT_MSGTYPES.PT_HIGH_PRIORITY_MSG , "AddCardToMultipleFolders: card " + lCardID + " does not exist" ) ;
 					ThrowException ( "Error: AddCardToMultipleFolders: card " + lCardID + " does not exist" , -2147205120 ) ;
 				}
 				// An empty folder array files nothing and returns an empty result. The document is
@@ -244,11 +244,11 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 					// Contribute and Publish it refuses only when the caller asks for the approved
 					// state and also insists on getting exactly that state. Without the insist
 					// flag, the same caller falls through and the document is filed as unapproved.
-					if ( lFolderAccessLevel < Authorization.ACCESSLEVEL_CONTRIBUTE || ( lFolderAccessLevel < Authorization.ACCESSLEVEL_PUBLISH && lRequestedApprovalState == Globals.CARDSTATE_APPROVED && bAddOnlyAtSpecifiedApprovalState ) )
+					if ( lFolderAccessLevel < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT || ( lFolderAccessLevel < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN && lRequestedApprovalState == PT_CARDREF_STATES.PT_APPROVED && bAddOnlyAtSpecifiedApprovalState ) )
 					{
 						lReturnCode = -2147024891 ;
 						logger.Error ( "AddCardToMultipleFolders: access denied, folderid = " + vsaTargetFolderIDs[nTargetIdx] + ", cardid = " + lCardID + " userid = " + m_InternalSession.GetSessionInfo ( ).GetCurrentUserID ( ) + ", AccessLevel = " + lFolderAccessLevel ) ;
-						m_InternalSession.JobLogMsg ( JOBTAG_INT_ERROR , "AddCardToMultipleFolders: access denied, folderid = " + vsaTargetFolderIDs[nTargetIdx]
+						m_InternalSession.JobLogMsg ( PT_MSGTYPES.PT_HIGH_PRIORITY_MSG , "AddCardToMultipleFolders: access denied, folderid = " + vsaTargetFolderIDs[nTargetIdx]
 																															+ ", cardid = " + lCardID
 																															+ " userid = " + m_InternalSession.GetSessionInfo ( ).GetCurrentUserID ( )
 																															+ ", AccessLevel = " + lFolderAccessLevel ) ;
@@ -259,10 +259,10 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 						// past the check above always files the document as unapproved, whatever
 						// was requested.
 						int lApprovalState;
-						if ( lFolderAccessLevel >= Authorization.ACCESSLEVEL_PUBLISH )
+						if ( lFolderAccessLevel >= PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN )
 							lApprovalState = lRequestedApprovalState ;
 						else
-							lApprovalState = Globals.CARDSTATE_UNAPPROVED ;
+							lApprovalState = PT_CARDREF_STATES.PT_PENDING_APPROVAL ;
 						try
 						{
 							// Each folder gets its own transaction. A failure in one folder rolls
@@ -280,7 +280,7 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 								{
 									IncrNumParents ( lCardID , t ) ;
 									// propagate folder ACLs to the card
-									IPTAccessList thaclCardACL = GetACL ( PTValue.CLASSID_CARD , lCardID ) ;
+									IPTAccessList thaclCardACL = GetACL ( PT_CLASSIDS.PT_CATALOGCARD_ID , lCardID ) ;
 									if ( null != thaclCardACL )
 									{
 										// Folder entries are merged in, never overwritten. A
@@ -291,7 +291,7 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 										IPTAccessList theNewACL = PTCatalogCommon.CreateBlankACL ( ) ;
 										// for each ACL on the folder, see if there's an equivalent ACL on the card.  if there isn't,
 										// then add the folder ACL to the ACL clause we'll use to insert rows into ACLEntries
-										IPTAccessList thaclFolderACL = GetACL ( PTValue.CLASSID_FOLDER , vsaTargetFolderIDs[nTargetIdx] ) ;
+										IPTAccessList thaclFolderACL = GetACL ( PT_CLASSIDS.PT_CATALOGFOLDER_ID , vsaTargetFolderIDs[nTargetIdx] ) ;
 										for ( int i = 0 ; i < thaclFolderACL.GetCount ( ) ; i++ )
 										{
 											IPTAccessListEntry folderEntry = thaclFolderACL.GetItem ( i ) ;
@@ -305,7 +305,7 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 										// folder adds no new grantees.
 										if ( theNewACL.GetCount ( ) > 0 )
 										{
-											InsertACL ( m_InternalSession , PTValue.CLASSID_CARD , lCardID , theNewACL , t ) ;
+											InsertACL ( m_InternalSession , PT_CLASSIDS.PT_CATALOGCARD_ID , lCardID , theNewACL , t ) ;
 										}
 									}
 								}
@@ -343,7 +343,7 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 				}
 
 				// now that everything is successfull, update the status of the card in the index queue
-				UpdateIndexingStatus ( m_InternalSession , PTValue.CLASSID_CARD , lCardID , PTValue.TRUE , null ) ;
+				UpdateIndexingStatus ( m_InternalSession , PT_CLASSIDS.PT_CATALOGCARD_ID , lCardID , PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY , null ) ;
 				return arResults.ToArray ( ) ;
 			}
 			catch ( Exception e )
@@ -427,9 +427,9 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 		{
 			try
 			{
-				if ( !IsExistentObject ( PTValue.CLASSID_CARD , lCardID ) )
+				if ( !IsExistentObject ( PT_CLASSIDS.PT_CATALOGCARD_ID , lCardID ) )
 				{
-					m_InternalSession.JobLogMsg ( JOBTAG_INT_ERROR , "AddCardToMultipleFoldersWithRank: card " + lCardID + " does not exist" ) ;
+					m_InternalSession.JobLogMsg ( PT_MSGTYPES.PT_HIGH_PRIORITY_MSG , "AddCardToMultipleFoldersWithRank: card " + lCardID + " does not exist" ) ;
 					ThrowException ( "Error: AddCardToMultipleFoldersWithRank: card " + lCardID + " does not exist" , -2147205120 ) ;
 				}
 				int nTargetFoldersCount = vsaTargetFolderIDs.Length ;
@@ -445,11 +445,11 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 				{
 					int lReturnCode = 0 ;
 					int lFolderAccessLevel = GetFolderAccessLevel ( vsaTargetFolderIDs[nTargetIdx] ) ;
-					if ( lFolderAccessLevel < Authorization.ACCESSLEVEL_CONTRIBUTE || ( lFolderAccessLevel < Authorization.ACCESSLEVEL_PUBLISH && lRequestedApprovalState == Globals.CARDSTATE_APPROVED && bAddOnlyAtSpecifiedApprovalState ) )
+					if ( lFolderAccessLevel < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT || ( lFolderAccessLevel < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN && lRequestedApprovalState == PT_CARDREF_STATES.PT_APPROVED && bAddOnlyAtSpecifiedApprovalState ) )
 					{
 						lReturnCode = -2147024891 ;
 						logger.Error ( "AddCardToMultipleFoldersWithRank: access denied, folderid = " + vsaTargetFolderIDs[nTargetIdx] + ", cardid = " + lCardID + ", userid = " + m_InternalSession.GetSessionInfo ( ).GetCurrentUserID ( ) + ", AccessLevel = " + lFolderAccessLevel ) ;
-						m_InternalSession.JobLogMsg ( JOBTAG_INT_ERROR , "AddCardToMultipleFoldersWithRank: access denied, folderid = " + vsaTargetFolderIDs[nTargetIdx]
+						m_InternalSession.JobLogMsg ( PT_MSGTYPES.PT_HIGH_PRIORITY_MSG , "AddCardToMultipleFoldersWithRank: access denied, folderid = " + vsaTargetFolderIDs[nTargetIdx]
 																															+ ", cardid = " + lCardID
 																															+ ", userid = " + m_InternalSession.GetSessionInfo ( ).GetCurrentUserID ( )
 																															+ ", AccessLevel = " + lFolderAccessLevel ) ;
@@ -457,10 +457,10 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 					else
 					{
 						int lApprovalState;
-						if ( lFolderAccessLevel >= Authorization.ACCESSLEVEL_PUBLISH )
+						if ( lFolderAccessLevel >= PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN )
 							lApprovalState = lRequestedApprovalState ;
 						else
-							lApprovalState = Globals.CARDSTATE_UNAPPROVED ;
+							lApprovalState = PT_CARDREF_STATES.PT_PENDING_APPROVAL ;
 						try
 						{
 							IOKDBTransaction t = null ;
@@ -499,7 +499,7 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 				}
 
 				// now that everything is successfull, update the status of the card in the index queue
-				UpdateIndexingStatus ( m_InternalSession , PTValue.CLASSID_CARD , lCardID , PTValue.TRUE , null ) ;
+				UpdateIndexingStatus ( m_InternalSession , PT_CLASSIDS.PT_CATALOGCARD_ID , lCardID , PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY , null ) ;
 				return arResults.ToArray ( ) ;
 			}
 			catch ( Exception e )

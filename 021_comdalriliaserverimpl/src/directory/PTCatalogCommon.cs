@@ -202,35 +202,35 @@ namespace com.dalrilia.server.impl.directory
 			string strOperator;
 			switch (lFilterOp)
 			{
-				case (int)FilterTypes.PT_FILTEROP_EQ_NOCASE:
-				case (int)FilterTypes.PT_FILTEROP_EQ:
+				case (int)PT_FILTEROPS.PT_FILTEROP_EQ_NOCASE:
+				case (int)PT_FILTEROPS.PT_FILTEROP_EQ:
 					strOperator = "=";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_NE:
+				case (int)PT_FILTEROPS.PT_FILTEROP_NE:
 					strOperator = "<>";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_LT:
+				case (int)PT_FILTEROPS.PT_FILTEROP_LT:
 					strOperator = "<";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_GT:
+				case (int)PT_FILTEROPS.PT_FILTEROP_GT:
 					strOperator = ">";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_LTE:
+				case (int)PT_FILTEROPS.PT_FILTEROP_LTE:
 					strOperator = "<=";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_GTE:
+				case (int)PT_FILTEROPS.PT_FILTEROP_GTE:
 					strOperator = ">=";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_CONTAINS:
+				case (int)PT_FILTEROPS.PT_FILTEROP_CONTAINS:
 					strOperator = "LIKE";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_DOESNOTCONTAIN:
+				case (int)PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN:
 					strOperator = "NOT LIKE";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_EMPTY:
+				case (int)PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
 					strOperator = "IS NULL";
 					break;
-				case (int)FilterTypes.PT_FILTEROP_NOTEMPTY:
+				case (int)PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
 					strOperator = "IS NOT NULL";
 					break;
 				default:
@@ -241,61 +241,61 @@ namespace com.dalrilia.server.impl.directory
 		//-------------
 		public static void ValidateQueryFilterOp(int nValueType, int Op)
 		{
-			OpenCode.Assert( (int)PTObjectDefs.PROPTYPE_STRING == nValueType || 
-				(int)PTObjectDefs.PROPTYPE_DATETIME == nValueType || 
-				(int)PTObjectDefs.PROPTYPE_FLOAT == nValueType || 
-				(int)PTObjectDefs.PROPTYPE_INT == nValueType );
+			OpenCode.Assert( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING == nValueType || 
+				(int)PT_PROPERTY_TYPES.PT_PROPTYPE_DATE == nValueType || 
+				(int)PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE == nValueType || 
+				(int)PT_PROPERTY_TYPES.PT_PROPTYPE_LONG == nValueType );
 
-			bool itisempty = ((int)PTObjectDefs.PROPTYPE_STRING != nValueType) &&  ((int)PTObjectDefs.PROPTYPE_DATETIME != nValueType) && ((int)PTObjectDefs.PROPTYPE_INT != nValueType) && ((int)PTObjectDefs.PROPTYPE_FLOAT != nValueType) ;
+			bool itisempty = ((int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING != nValueType) &&  ((int)PT_PROPERTY_TYPES.PT_PROPTYPE_DATE != nValueType) && ((int)PT_PROPERTY_TYPES.PT_PROPTYPE_LONG != nValueType) && ((int)PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE != nValueType) ;
 	
 			switch (Op)
 			{
-				case (int)FilterTypes.PT_FILTEROP_CONTAINS: 
-					if( (int)PTObjectDefs.PROPTYPE_STRING != nValueType )
+				case (int)PT_FILTEROPS.PT_FILTEROP_CONTAINS: 
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING != nValueType )
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_CONTAINS). Not a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_DOESNOTCONTAIN: 
-					if( (int)PTObjectDefs.PROPTYPE_STRING != nValueType )
+				case (int)PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN: 
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING != nValueType )
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_DOESNOTCONTAIN). Not a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_LT: 
-					if( (int)PTObjectDefs.PROPTYPE_STRING == nValueType || itisempty)
+				case (int)PT_FILTEROPS.PT_FILTEROP_LT: 
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING == nValueType || itisempty)
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_LT). Cannot be empty or a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_GT: 
-					if( (int)PTObjectDefs.PROPTYPE_STRING == nValueType || itisempty)
+				case (int)PT_FILTEROPS.PT_FILTEROP_GT: 
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING == nValueType || itisempty)
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_GT). Cannot be empty or a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_LTE:
-					if( (int)PTObjectDefs.PROPTYPE_STRING == nValueType || itisempty)
+				case (int)PT_FILTEROPS.PT_FILTEROP_LTE:
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING == nValueType || itisempty)
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_LTE). Cannot be empty or a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_GTE:
-					if( (int)PTObjectDefs.PROPTYPE_STRING == nValueType || itisempty)
+				case (int)PT_FILTEROPS.PT_FILTEROP_GTE:
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING == nValueType || itisempty)
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_GTE). Cannot be empty or a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_EQ_NOCASE: 
-					if( (int)PTObjectDefs.PROPTYPE_STRING != nValueType)
+				case (int)PT_FILTEROPS.PT_FILTEROP_EQ_NOCASE: 
+					if( (int)PT_PROPERTY_TYPES.PT_PROPTYPE_STRING != nValueType)
 					{
 						throw new PTException("Invalid value comparison in property filter (PT_FILTEROP_EQ_NOCASE). Not a PT_PROPERTY_TYPES.PT_PROPTYPE_STRING.", PT_E_CAT_INVALID_FILTER);
 					}
 					break;
-				case (int)FilterTypes.PT_FILTEROP_EQ:
-				case (int)FilterTypes.PT_FILTEROP_NE:
-				case (int)FilterTypes.PT_FILTEROP_EMPTY:
-				case (int)FilterTypes.PT_FILTEROP_NOTEMPTY:
+				case (int)PT_FILTEROPS.PT_FILTEROP_EQ:
+				case (int)PT_FILTEROPS.PT_FILTEROP_NE:
+				case (int)PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
+				case (int)PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
 				// The reserved count value passes validation here, but GetOperatorString has no
 				// mapping for it.
 				case (int)FilterTypes.PT_FILTEROP_RESERVED_NUM_FILTEROPS:

@@ -43,7 +43,7 @@ namespace com.dalrilia.server.impl.directory
 			m_bInitialized = false;
 			
 			m_bstrImageUUID = "";
-			m_URLType = TIEXPConstants.URL_TYPE_GENERATED;
+			m_URLType = PT_URL_TYPES.PT_URL_TYPE_DATASOURCE_GENERATED;
 			
 			SetReadOnly(false);
 		}
@@ -83,7 +83,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				else
 				{
-					m_URLType = PTBasePersist.PXINT_LOAD(spBag, D.DIR_PROP_URLTYPE, (int) TIEXPConstants.URL_TYPE_GENERATED);
+					m_URLType = PTBasePersist.PXINT_LOAD(spBag, D.DIR_PROP_URLTYPE, (int) PT_URL_TYPES.PT_URL_TYPE_DATASOURCE_GENERATED);
 					m_lWebServiceID = PTBasePersist.PXINT_LOAD(spBag, D.DIR_PROP_WEBSERVICEID, m_lWebServiceID);
 					m_bstrDSBrowserCLSID = PTBasePersist.PXSTRING_LOAD(spBag, D.DIR_PROP_DSBROWSERCLSID, "");
 					m_bstrDSProviderCLSID = PTBasePersist.PXSTRING_LOAD(spBag, D.DIR_PROP_DSPROVIDERCLSID, "");
@@ -108,7 +108,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				return PT.PT_CLASSID_PTDATASOURCE;
+				return PT_CLASSIDS.PT_DATASOURCE_ID;
 			}
 			catch (Exception t)
 			{
@@ -161,7 +161,7 @@ namespace com.dalrilia.server.impl.directory
 			{
 				IXPPropertyBag spDocLocationBag = pCard.GetDocumentLocation();
 				int nDocumentType = pCard.GetDocumentTypeID();
-				string vAccessorCLSID = ((PTDocumentTypeCacheEntry)Global.GetCache(PT.PT_CLASSID_PTDOCUMENTTYPE).FindOrCreateObjectInsecure(nDocumentType, GetInternalSession())).GetAccessorCLSID();
+				string vAccessorCLSID = ((PTDocumentTypeCacheEntry)Global.GetCache(PT_CLASSIDS.PT_DOCUMENTTYPE_ID).FindOrCreateObjectInsecure(nDocumentType, GetInternalSession())).GetAccessorCLSID();
 				
 				pProvider.AttachToDocument(spDocLocationBag, vAccessorCLSID);
 			}
@@ -195,7 +195,7 @@ namespace com.dalrilia.server.impl.directory
 				{
 					// This exception is wrapped again by the catch below, like every other failure
 					// in this method.
-					ThrowException("Error in CPTDataSource::DownloadDocument, no need to download document since we're not doing full-text indexing.", PT.PT_E_FAIL);
+					ThrowException("Error in CPTDataSource::DownloadDocument, no need to download document since we're not doing full-text indexing.", PT_RESULTCODES.PT_E_FAIL);
 				}
 			}
 			catch (Exception t)
@@ -391,10 +391,10 @@ namespace com.dalrilia.server.impl.directory
 					
 					// All values are read from row 0; the registry is expected to return exactly
 					// one row for a provider CLSID.
-					string browserCLSID = spQueryResultSingle.ItemAsString(0, DirPackage.RPT_DSBROWSERCLSID);
-					string vImageIcon = spQueryResultSingle.ItemAsString(0, DirPackage.RPT_DEFAULTIMAGEICON);
+					string browserCLSID = spQueryResultSingle.ItemAsString(0, PT_PROPIDS.PT_PROPID_DMPREG_BROWSERCLSID);
+					string vImageIcon = spQueryResultSingle.ItemAsString(0, PT_PROPIDS.PT_PROPID_DMPREG_IMAGEUUID);
 					
-					string vbstrURLPrefix = spQueryResultSingle.ItemAsString(0, DirPackage.RPT_DEFAULTURLPREFIX);
+					string vbstrURLPrefix = spQueryResultSingle.ItemAsString(0, PT_PROPIDS.PT_PROPID_PREG_DISPLAYFILENAME);
 					
 					m_bstrDSProviderCLSID = dataSourceProviderCLSID;
 					m_bstrDSBrowserCLSID = browserCLSID;
@@ -435,7 +435,7 @@ namespace com.dalrilia.server.impl.directory
 				if (null == spCard)
 				{
 					logger.Warn("Error in CPTDataSource::RefreshCard, unable to restore the Card to refresh; probably a bad lCardID (" + lCardID + "), returning PT_E_INVALIDARG");
-					ThrowException("Not able to restore the card to be refreshed, the card may have been deleted.", PT.PT_E_INVALIDARG);
+					ThrowException("Not able to restore the card to be refreshed, the card may have been deleted.", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				
 				//Since they passed in null as the pointer - they clearly mean to just create one - honor that
@@ -449,7 +449,7 @@ namespace com.dalrilia.server.impl.directory
 				//--Since its a different Provider object, we need to re-attach it to the document
 				IXPPropertyBag spDocLocationBag = spCard.GetDocumentLocation();
 				int nDocumentType = spCard.GetDocumentTypeID();
-				string vAccessorCLSID = ((PTDocumentTypeCacheEntry)Global.GetCache(PT.PT_CLASSID_PTDOCUMENTTYPE).FindOrCreateObjectInsecure(nDocumentType, GetInternalSession())).GetAccessorCLSID();
+				string vAccessorCLSID = ((PTDocumentTypeCacheEntry)Global.GetCache(PT_CLASSIDS.PT_DOCUMENTTYPE_ID).FindOrCreateObjectInsecure(nDocumentType, GetInternalSession())).GetAccessorCLSID();
 				
 				pProvider.AttachToDocument(spDocLocationBag, vAccessorCLSID);
 				
@@ -481,7 +481,7 @@ namespace com.dalrilia.server.impl.directory
 				else
 				{
 					logger.Warn("Error in CPTDataSource::RefreshCard, Card cannot be Refreshed because it is Locked, returning PT_E_OBJECTLOCKED.");
-					ThrowException("Error in CPTDataSource::RefreshCard, Card cannot be Refreshed because it is Locked, returning PT_E_OBJECTLOCKED.", PT.PT_E_OBJECTLOCKED);
+					ThrowException("Error in CPTDataSource::RefreshCard, Card cannot be Refreshed because it is Locked, returning PT_E_OBJECTLOCKED.", PT_RESULTCODES.PT_E_OBJECTLOCKED);
 				}
 			}
 			catch (Exception t)
@@ -508,15 +508,15 @@ namespace com.dalrilia.server.impl.directory
 				if (null == pCard)
 				{
 					logger.Warn("Error in CPTDataSource::RefreshCardInMemory, null Card object, returning PT_E_INVALIDARG");
-					ThrowException("DataSource cannot refresh a null card.", PT.PT_E_INVALIDARG);
+					ThrowException("DataSource cannot refresh a null card.", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				IPTServerContext spCardStorable = pCard;
 				
 				// we need the card to be locked for refresh
-				if (PT.PT_LOCK_HARD != spCardStorable.GetLockState() && PT.PT_LOCK_SOFT != spCardStorable.GetLockState())
+				if (PT_LOCKSTATES.PT_LOCKED != spCardStorable.GetLockState() && PT_LOCKSTATES.PT_NEWLYCREATED != spCardStorable.GetLockState())
 				{
 					logger.Warn("Error in CPTDataSource::RefreshCardInMemory, Card was not locked, returning PT_E_INVALIDARG");
-					ThrowException("DataSource can not refresh an unlocked card.", PT.PT_E_INVALIDARG);
+					ThrowException("DataSource can not refresh an unlocked card.", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				if (null == pProvider)
 				{
@@ -529,12 +529,12 @@ namespace com.dalrilia.server.impl.directory
 				bstrDocSig2 = pCard.GetDocumentSignature();
 				// The card's current signature is copied into the location bag before the provider
 				// attaches, so the provider receives it along with the location.
-				spDocLocationBag.Write(D.DIR_PROP_PTC_SIGNATURE, bstrDocSig2);
+				spDocLocationBag.Write(DalriliaExtensibility.PT_PROPBAG_SIGNATURE, bstrDocSig2);
 
 				//--Since its a different Provider object, we need to re-attach it to the document
 				int nDocumentType = pCard.GetDocumentTypeID();
 				
-				string vAccessorCLSID = ((PTDocumentTypeCacheEntry)Global.GetCache(PT.PT_CLASSID_PTDOCUMENTTYPE).FindOrCreateObjectInsecure(nDocumentType, GetInternalSession())).GetAccessorCLSID();
+				string vAccessorCLSID = ((PTDocumentTypeCacheEntry)Global.GetCache(PT_CLASSIDS.PT_DOCUMENTTYPE_ID).FindOrCreateObjectInsecure(nDocumentType, GetInternalSession())).GetAccessorCLSID();
 				
 				pProvider.AttachToDocument(spDocLocationBag, vAccessorCLSID);
 				
@@ -692,7 +692,7 @@ namespace com.dalrilia.server.impl.directory
 			// naming that CLSID.
 			if (null == spProvider)
 			{
-				ThrowException("Data Source not able to instantiate the Provider " + m_bstrDSProviderCLSID + ".", PT.PT_E_FAIL);
+				ThrowException("Data Source not able to instantiate the Provider " + m_bstrDSProviderCLSID + ".", PT_RESULTCODES.PT_E_FAIL);
 			}
 			if (bInitialize)
 			{
@@ -721,14 +721,14 @@ namespace com.dalrilia.server.impl.directory
 		{
 			InternalSession spSession = GetInternalSession();
 			//--This should be asked of the card
-			bool bUseSuggestedName = (TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT.PT_CARDSETTING_EXPLICIT_TITLE));
+			bool bUseSuggestedName = (TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT_CARD_SETTINGS.PT_CARD_OVERWRITENAME));
 
 			if (bUseSuggestedName)
 			{
 				string bstrCardName = spProvider.GetSuggestedCardName();
-				spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP FOUR : Generated the name, '{1}' from the document", XPThread.GetCurrentThread().GetName(), bstrCardName));
+				spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP FOUR : Generated the name, '{1}' from the document", XPThread.GetCurrentThread().GetName(), bstrCardName));
 				((IPTLocalizable)spCard).SetName(bstrCardName);
-				spCard.SetCardSettings(PT.PT_CARDSETTING_EXPLICIT_TITLE, TIEXPConstants.USE_GIVEN_VALUE);
+				spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_OVERWRITENAME, TIEXPConstants.USE_GIVEN_VALUE);
 			}
 
 			string bstrCardDescription = "";
@@ -745,22 +745,22 @@ namespace com.dalrilia.server.impl.directory
 			logger.Info("CPTDataSource::PutCardProperties, description '" + bstrCardDescription + "' returned by the provider.");
 
 			// check for returned description
-			if (null != (System.Object) bstrCardDescription && bstrCardDescription.Length > 0 && (TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT.PT_CARDSETTING_EXPLICIT_DESCRIPTION)))
+			if (null != (System.Object) bstrCardDescription && bstrCardDescription.Length > 0 && (TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION)))
 			{
-				spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Card Import : STEP FIVE : Retrieved a description from the document connection: '{0}' from the document", bstrCardDescription));
+				spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Card Import : STEP FIVE : Retrieved a description from the document connection: '{0}' from the document", bstrCardDescription));
 				logger.Info("CPTDataSource::PutCardProperties, setting description from the provider on the Card: " + bstrCardDescription);
 				((IPTLocalizable)spCard).SetDescription(bstrCardDescription);
-				spCard.SetCardSettings(PT.PT_CARDSETTING_EXPLICIT_DESCRIPTION, TIEXPConstants.USE_GIVEN_VALUE);
-				spCard.SetCardSettings(PT.PT_CARDSETTING_DESCRIPTION_FROM_INDEXING, TIEXPConstants.USE_GIVEN_VALUE);
+				spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION, TIEXPConstants.USE_GIVEN_VALUE);
+				spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET, TIEXPConstants.USE_GIVEN_VALUE);
             }
 			else
 			{
-				spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP FIVE : Determined description for document needs to be generated from other fields or indexing.", XPThread.GetCurrentThread().GetName()));
+				spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP FIVE : Determined description for document needs to be generated from other fields or indexing.", XPThread.GetCurrentThread().GetName()));
 			}
 			if (spDocumentType.GetFullTextIndex())
 			{
 				// the language is left to the indexer
-				spCard.SetCardSettings(PT.PT_CARDSETTING_NO_LLI, TIEXPConstants.USE_GIVEN_VALUE);
+				spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_UPDATEFULLTEXTINDEX, TIEXPConstants.USE_GIVEN_VALUE);
 			}
 			else
 			{
@@ -768,17 +768,17 @@ namespace com.dalrilia.server.impl.directory
 			}
 			// The indexer summary runs only for full-text types, and only when no description has
 			// come from indexing or from the provider yet.
-			if (spDocumentType.GetFullTextIndex() && 0 == spCard.GetCardSettingsAsInt(PT.PT_CARDSETTING_DESCRIPTION_FROM_INDEXING))
+			if (spDocumentType.GetFullTextIndex() && 0 == spCard.GetCardSettingsAsInt(PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET))
 			{
-				if (bSummarize && (TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT.PT_CARDSETTING_EXPLICIT_DESCRIPTION)))
+				if (bSummarize && (TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION)))
 				{
 					logger.Info("CPTDataSource::PutCardProperties, attempting to pre-generate a summary for this Card's document.");
 					try
 					{
 						//put language in indexer
-						m_spIndexer.SetSettings(IPTFileIndexerConstants.pteLANGUAGEPREFERRED, spCard.GetContentLanguage());
+						m_spIndexer.SetSettings(PT_SEARCHCOLLECTION_SETTINGS.PT_SEARCHCOLLECTION_LANGUAGE, spCard.GetContentLanguage());
 						((IPTLocalizable)spCard).SetDescription(m_spIndexer.SummarizeDocument(bstrFilePath));
-						spCard.SetCardSettings(PT.PT_CARDSETTING_EXPLICIT_DESCRIPTION, TIEXPConstants.USE_GIVEN_VALUE);
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION, TIEXPConstants.USE_GIVEN_VALUE);
 					}
 					catch (com.dalrilia.server.marshalers.PTException spException)
 					{
@@ -786,14 +786,14 @@ namespace com.dalrilia.server.impl.directory
 						logger.Info("CPTDataSource::PutCardProperties, caught Server exception while summarizing indexing file.  This document will not be full text indexed.");
 						// If summarizing fails, the card is marked to skip indexing; the import
 						// itself does not fail.
-						spCard.SetCardSettings(PT.PT_CARDSETTING_NO_INDEX, TIEXPConstants.USE_GIVEN_VALUE);
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_NEVERFULLTEXTINDEX, TIEXPConstants.USE_GIVEN_VALUE);
 					}
 				}
 			}
 			//
 			//  Get the document metadata with the document provider
 			//
-			spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP SIX : Retrieving metadata from connected document", XPThread.GetCurrentThread().GetName()));
+			spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP SIX : Retrieving metadata from connected document", XPThread.GetCurrentThread().GetName()));
 			
 			// GetFields returns two parallel rows: row 0 holds field names and row 1 holds their
 			// values.
@@ -888,7 +888,7 @@ namespace com.dalrilia.server.impl.directory
 			{
 				OpenCode.Assert(2 == xFields.Length);
 			}
-			spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP SEVEN : Mapping document metadata to card properties", XPThread.GetCurrentThread().GetName()));
+			spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP SEVEN : Mapping document metadata to card properties", XPThread.GetCurrentThread().GetName()));
 
 			for (int nField = 0; nField < nMapsListRows; nField++)
 			{
@@ -909,9 +909,9 @@ namespace com.dalrilia.server.impl.directory
 						spPropValue.SetFieldValue(vValue);
 						// When a mapping sets the description, DESCRIPTION_FROM_INDEXING is set so
 						// later summaries do not replace it.
-						if (PT.PT_PROP_DESCRIPTION == lPropertyID && TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT.PT_CARDSETTING_EXPLICIT_DESCRIPTION))
+						if (PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY == lPropertyID && TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION))
 						{
-							spCard.SetCardSettings(PT.PT_CARDSETTING_DESCRIPTION_FROM_INDEXING, TIEXPConstants.USE_GIVEN_VALUE);
+							spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET, TIEXPConstants.USE_GIVEN_VALUE);
 						}
 						//set set the value, record we did it
 						spPtcPropertiesHandled.PutElement(lPropertyID, PTCPROPERTIESHANDLED_VALUE);
@@ -920,7 +920,7 @@ namespace com.dalrilia.server.impl.directory
 					else
 					{
 						string bstrLogMessage = Global.ReplaceTokens("Document Import Worker '{0}' : STEP SEVEN : MAPPING : Card with id '{1}' had \"null\" value for property ID {2}.", XPThread.GetCurrentThread().GetName(), ((IPTServerContext) spCard).GetObjectID(), lPropertyID);
-						spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_ERROR, bstrLogMessage);
+						spSession.JobLogMsg(PT_MSGTYPES.PT_HIGH_PRIORITY_MSG, bstrLogMessage);
 						logger.Error(bstrLogMessage);
 					}
 				}
@@ -953,9 +953,9 @@ namespace com.dalrilia.server.impl.directory
 						spPropValue = spPropValues.Add(lPropertyID);
 					}
 					spPropValue.SetFieldValue(vValue);
-					if (PT.PT_PROP_DESCRIPTION == lPropertyID && TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT.PT_CARDSETTING_EXPLICIT_DESCRIPTION))
+					if (PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY == lPropertyID && TIEXPConstants.USE_GIVEN_VALUE == spCard.GetCardSettingsAsInt(PT_CARD_SETTINGS.PT_CARD_OVERWRITEDESCRIPTION))
 					{
-						spCard.SetCardSettings(PT.PT_CARDSETTING_DESCRIPTION_FROM_INDEXING, TIEXPConstants.USE_GIVEN_VALUE);
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_DESCRIPTIONALREADYSET, TIEXPConstants.USE_GIVEN_VALUE);
 					}
 					logger.Info("CPTDataSource::PutCardProperties, value for Property " + lPropertyID + " provided by a Default from the Document Type.");
 				}
@@ -964,7 +964,7 @@ namespace com.dalrilia.server.impl.directory
 			//
 			//  Set the URL for the card based on the URL type attribute
 			//
-			if (TIEXPConstants.URL_TYPE_GENERATED == m_URLType)
+			if (PT_URL_TYPES.PT_URL_TYPE_DATASOURCE_GENERATED == m_URLType)
 			{
 				// A '#' in the provider URL is escaped to %23 so it stays part of the gateway
 				// target instead of starting a fragment.
@@ -975,33 +975,33 @@ namespace com.dalrilia.server.impl.directory
 					
 					// Portal-class gateways use the escaped URL as an inbound link and do not set
 					// the document URL.
-					case PT.PT_CLASSID_PTPORTAL: 
-						spCard.SetCardSettings(PT.PT_CARDSETTING_INBOUND, 1);
-						spCard.SetCardSettings(PT.PT_CARDSETTING_INBOUND_URL, bstrEscapedURL);
+					case PT_CLASSIDS.PT_FEDERATEDPORTAL_ID: 
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_COMPLETEURLONSTORE, 1);
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PROVIDERURLINFO, bstrEscapedURL);
 						break;
 					
 					// Data-source-class gateways are routed through this data source's own object
 					// ID.
-					case PT.PT_CLASSID_PTDATASOURCE: 
+					case PT_CLASSIDS.PT_DATASOURCE_ID: 
 						int lObjectID = ((IPTServerContext) GetServerContext()).GetObjectID();
 						string bstrGatewayURL = Global.AssembleGatewayURI(TIEXPConstants.RELATIVE_GATEWAY_URL_PREFIX, lObjectID, lGatewayClassID, 0, 0, bstrEscapedURL);
 						
 						spCard.SetDocumentURL(bstrGatewayURL);
-						spCard.SetCardSettings(PT.PT_CARDSETTING_INBOUND, 0);
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_COMPLETEURLONSTORE, 0);
 						break;
 					
 					// Web-service-class gateways are routed through the stored web service ID
 					// instead of this object's ID.
-					case PT.PT_CLASSID_PTWEBSERVICE: 
+					case PT_CLASSIDS.PT_WEBSERVICE_ID: 
 						bstrGatewayURL = Global.AssembleGatewayURI(TIEXPConstants.RELATIVE_GATEWAY_URL_PREFIX, m_lWebServiceID, lGatewayClassID, 0, 0, bstrEscapedURL);
 						
 						spCard.SetDocumentURL(bstrGatewayURL);
-						spCard.SetCardSettings(PT.PT_CARDSETTING_INBOUND, 0);
+						spCard.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_COMPLETEURLONSTORE, 0);
 						break;
 					
 					// Any other gateway class fails the import with PT_E_INVALIDARG.
 					default: 
-						ThrowException("Error in CPTDataSource::PutCardProperties, GetGatewayClassID returned unsupported class id " + lGatewayClassID, PT.PT_E_INVALIDARG);
+						ThrowException("Error in CPTDataSource::PutCardProperties, GetGatewayClassID returned unsupported class id " + lGatewayClassID, PT_RESULTCODES.PT_E_INVALIDARG);
 						break;
 					}
 			}
@@ -1015,7 +1015,7 @@ namespace com.dalrilia.server.impl.directory
 			{
 				((IPTObject)spCard).SetImageUUID(bstrImageUUID);
 			}
-			spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP EIGHT : Finished! Open document URL and image completed", XPThread.GetCurrentThread().GetName()));
+			spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP EIGHT : Finished! Open document URL and image completed", XPThread.GetCurrentThread().GetName()));
 		}
 		
 		/// <summary>
@@ -1047,7 +1047,7 @@ namespace com.dalrilia.server.impl.directory
 
 				if (null == spDocumentType)
 				{
-					ThrowException("Error in CPTDataSource::ImportCard, unable to restore the Card's Document Type.", PT.PT_E_FAIL);
+					ThrowException("Error in CPTDataSource::ImportCard, unable to restore the Card's Document Type.", PT_RESULTCODES.PT_E_FAIL);
 				}
 				
 				bool bProviderNeededForWrite = false;
@@ -1061,7 +1061,7 @@ namespace com.dalrilia.server.impl.directory
 				{
 					
 					// we can't determine the document's signature, just download the document and be done.
-					spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP TWO : Downloading local copy of file", XPThread.GetCurrentThread().GetName()));
+					spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP TWO : Downloading local copy of file", XPThread.GetCurrentThread().GetName()));
 					
 					
 					bstrFilePath = WriteIndexingFile(spCard, spProvider);
@@ -1070,7 +1070,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				else
 				{
-					spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP TWO : Successfully examined the document's signature.", XPThread.GetCurrentThread().GetName()));
+					spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP TWO : Successfully examined the document's signature.", XPThread.GetCurrentThread().GetName()));
 				}
 
 				// A forced refresh skips the signature comparison and leaves bSignatureChanged
@@ -1087,7 +1087,7 @@ namespace com.dalrilia.server.impl.directory
 					if (bSignatureChanged || bForceRefresh)
 					{
 						// we still need the file downloaded since signature has changed and this is full text index
-						spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP THREE : Downloading local copy of file", XPThread.GetCurrentThread().GetName()));
+						spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP THREE : Downloading local copy of file", XPThread.GetCurrentThread().GetName()));
 						
 						bstrFilePath = WriteIndexingFile(spCard, spProvider);
 						
@@ -1099,11 +1099,11 @@ namespace com.dalrilia.server.impl.directory
 					//just log something
 					if (bProviderNeededForWrite)
 					{
-						spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP THREE : Preparing for document property collection.", XPThread.GetCurrentThread().GetName()));
+						spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP THREE : Preparing for document property collection.", XPThread.GetCurrentThread().GetName()));
 					}
 					else
 					{
-						spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP THREE : Avoid fulltext indexing in accordance with document type.", XPThread.GetCurrentThread().GetName()));
+						spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP THREE : Avoid fulltext indexing in accordance with document type.", XPThread.GetCurrentThread().GetName()));
 					}
 				}
 				
@@ -1278,7 +1278,7 @@ namespace com.dalrilia.server.impl.directory
 					if (null == spQueryResultSingle || spQueryResultSingle.RowCount() == 0)
 					{
 						logger.Warn("Error in CPTDataSource::ImportDocument, invalid Document Type ID (" + lDocumentTypeID + "), returning PT_E_INVALIDARG");
-						ThrowException("Document Type suggested for importing this document has been deleted.", PT.PT_E_INVALIDARG);
+						ThrowException("Document Type suggested for importing this document has been deleted.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 				}
 
@@ -1291,7 +1291,7 @@ namespace com.dalrilia.server.impl.directory
 				
 				if (null==spDocumentType)
 				{
-					bstrAccessorCLSID = spQueryResultSingle.ItemAsString(0, DirPackage.RPT_DOCTYPEACCESSORCLSID);
+					bstrAccessorCLSID = spQueryResultSingle.ItemAsString(0, PT_PROPIDS.PT_PROPID_DOCTYPE_ACCESSORCLSID);
 				}
 				else
 				{
@@ -1300,17 +1300,17 @@ namespace com.dalrilia.server.impl.directory
 
 				InternalSession spSession = GetInternalSession();
 
-				string bstrUniqueID = vDocumentLocationBagAsXML.ReadAsString(PT.PTC_UNIQUE);
+				string bstrUniqueID = vDocumentLocationBagAsXML.ReadAsString(DalriliaExtensibility.PT_PROPBAG_UNIQUE_ID);
 				string bstrDocTypeName = "UNDEFINED";
 				if (null!=spQueryResultSingle)
 				{
-					bstrDocTypeName = spQueryResultSingle.ItemAsString(0, DirPackage.RPT_NAME);
+					bstrDocTypeName = spQueryResultSingle.ItemAsString(0, PT_PROPIDS.PT_PROPID_NAME);
 				}
 				else if (null!=spDocumentType)
 				{
 					bstrDocTypeName=((IPTLocalizable)spDocumentType).GetName();
 				}
-				spSession.JobLogMsg(IPTJobLogger_Fields.eLOG_INFORMATION, Global.ReplaceTokens("Document Import Worker '{0}' : STEP ONE : Attaching to {1}. (Will use document type, '{2}' for mapping values)", XPThread.GetCurrentThread().GetName(), bstrUniqueID, bstrDocTypeName));
+				spSession.JobLogMsg(PT_MSGTYPES.PT_LOW_PRIORITY_MSG, Global.ReplaceTokens("Document Import Worker '{0}' : STEP ONE : Attaching to {1}. (Will use document type, '{2}' for mapping values)", XPThread.GetCurrentThread().GetName(), bstrUniqueID, bstrDocTypeName));
 
 				pProvider.AttachToDocument(vDocumentLocationBagAsXML, bstrAccessorCLSID);
 				
@@ -1384,8 +1384,8 @@ namespace com.dalrilia.server.impl.directory
 						
 						//object reference web server
 						MigrationReference pWOR = new MigrationReference();
-						pWOR.SetDependencyType(PT.PT_DEPENDENCY_TYPE_COMPOSITION);
-						pWOR.SetClassID(PT.PT_CLASSID_PTWEBSERVICE);
+						pWOR.SetDependencyType(PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_BY_UUID);
+						pWOR.SetClassID(PT_CLASSIDS.PT_WEBSERVICE_ID);
 						pWOR.SetObjectID(m_lWebServiceID);
 						MigrationHelpers.PXOBJECTREFERENCE_SAVE(pME, D.DIR_PROP_WEBSERVICEID, pWOR);
 						
@@ -1419,7 +1419,7 @@ namespace com.dalrilia.server.impl.directory
 					ImportBasic(spME, pMigrationConfigBag);
 					spME.BeginComplexElement(MigrationHelpers.MIGRATION_ELEM_PTDATASOURCE, bLoadAsXML);
 					{
-						m_URLType = MigrationHelpers.PXINT_LOAD(spME, D.DIR_PROP_URLTYPE, TIEXPConstants.URL_TYPE_GENERATED);
+						m_URLType = MigrationHelpers.PXINT_LOAD(spME, D.DIR_PROP_URLTYPE, PT_URL_TYPES.PT_URL_TYPE_DATASOURCE_GENERATED);
 						m_bstrDSProviderCLSID = spME.ReadSimpleElementAsString(D.DIR_PROP_DSPROVIDERCLSID);
 						m_bstrDSBrowserCLSID = spME.ReadSimpleElementAsString(D.DIR_PROP_DSBROWSERCLSID);
 						m_bstrImageUUID = spME.ReadSimpleElementAsString(D.DIR_PROP_IMAGEUUID);
@@ -1601,7 +1601,7 @@ namespace com.dalrilia.server.impl.directory
 						{
 							//retrieve the repositoryinfo to investigate further
 							//retrieve the whole object
-							IXPPropertyBag spObjBag = pUpgradeManager.LoadObjectProperties(PT.PT_CLASSID_PTDATASOURCE, lDataSourceID);
+							IXPPropertyBag spObjBag = pUpgradeManager.LoadObjectProperties(PT_CLASSIDS.PT_DATASOURCE_ID, lDataSourceID);
 							
 							IXPPropertyBag srcBag = null;
 							srcBag = PTBasePersist.PXPROPERTYBAG_LOAD(spObjBag, "DSREPOSITORYINFO", srcBag);
@@ -1687,7 +1687,7 @@ namespace com.dalrilia.server.impl.directory
 						// This prompt text is shown to whoever supplies the parameter, and
 						// arrchPackageName is the key that PerformUpgrade reads back later.
 						string paramName = XPFormat.Format("Full path to the XML package for the {0}. This file is usually called {1}.", new string[]{ptrCurrentProvider.arrchFriendlyName, ptrCurrentProvider.arrchPTEFileName});
-						pUpgradeManager.AddToParametersRequiredForUpgrade(ptrCurrentProvider.arrchPackageName, paramName, (int) PT.PT_VALUE_TYPE_XMLPATH);
+						pUpgradeManager.AddToParametersRequiredForUpgrade(ptrCurrentProvider.arrchPackageName, paramName, (int) PT_UPGRADE_DATATYPES.PT_UPGRADE_DATATYPES_FILEPATH);
 					}
 				}
 			}
@@ -1753,7 +1753,7 @@ namespace com.dalrilia.server.impl.directory
 							//which CWS is it really using?
 							//retrieve the repositoryinfo to investigate further
 							//retrieve the whole object
-							spObjBag = pUpgradeManager.LoadObjectProperties(PT.PT_CLASSID_PTDATASOURCE, lDataSourceID);
+							spObjBag = pUpgradeManager.LoadObjectProperties(PT_CLASSIDS.PT_DATASOURCE_ID, lDataSourceID);
 							srcBag = PTBasePersist.PXPROPERTYBAG_LOAD(spObjBag, "DSREPOSITORYINFO", null);
 							int nFormat = PTBasePersist.PXINT_LOAD(srcBag, PT_PROPBAG_FORMAT, 0);
 							
@@ -1846,12 +1846,12 @@ namespace com.dalrilia.server.impl.directory
 							string pteToImportFrom = pUpgradeManager.RetrieveParameterRequiredForUpgrade(Providers[nIndex].arrchPackageName);
 							logger.Info("Upgrading Data Sources, import the {0} from {1}.", Providers[nIndex].arrchFriendlyName, pteToImportFrom);
 							
-							IPTMigrationManager spMigrationManager = (IPTMigrationManager) pIS.GetSession().OpenGlobalObject(PT.PT_CLASSID_PTMIGRATIONMANAGER, false);
+							IPTMigrationManager spMigrationManager = (IPTMigrationManager) pIS.GetSession().OpenGlobalObject(PT_GLOBALOBJECTS.PT_GLOBAL_MIGRATION_MANAGER, false);
 							spMigrationManager.InitializeForImport(pteToImportFrom);
 							
 							//there should only be one remote server and one webservice to import
 							XPArrayList idsFound = new XPArrayList();
-							pUpgradeManager.ImportAllObjectsOfClassFromPackage(spMigrationManager, PT.PT_CLASSID_PTREMOTESERVER, idsFound);
+							pUpgradeManager.ImportAllObjectsOfClassFromPackage(spMigrationManager, PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID, idsFound);
 							if (1 != idsFound.GetSize())
 							{
 								string temp = "Warning: upgrading Data Sources, expected 1 remote server but found " + idsFound.GetSize() + " in package: " + pteToImportFrom;
@@ -1859,7 +1859,7 @@ namespace com.dalrilia.server.impl.directory
 								pUpgradeManager.RecordErrorAndContinue(temp);
 							}
 							
-							pUpgradeManager.ImportAllObjectsOfClassFromPackage(spMigrationManager, PT.PT_CLASSID_PTWEBSERVICE, idsFound);
+							pUpgradeManager.ImportAllObjectsOfClassFromPackage(spMigrationManager, PT_CLASSIDS.PT_WEBSERVICE_ID, idsFound);
 							if (1 != idsFound.GetSize())
 							{
 								string temp = "Warning: upgrading Data Sources, expected 1 web service but found" + idsFound.GetSize() + " in package: " + pteToImportFrom;
@@ -1880,7 +1880,7 @@ namespace com.dalrilia.server.impl.directory
 						
 						if (null == spObjBag)
 						{
-							spObjBag = pUpgradeManager.LoadObjectProperties(PT.PT_CLASSID_PTDATASOURCE, lDataSourceID);
+							spObjBag = pUpgradeManager.LoadObjectProperties(PT_CLASSIDS.PT_DATASOURCE_ID, lDataSourceID);
 							//bag within bag
 							IXPPropertyBag spPBagRepositoryInfo = null;
 							srcBag = PTBasePersist.PXPROPERTYBAG_LOAD(spObjBag, "DSREPOSITORYINFO", spPBagRepositoryInfo);
@@ -1893,7 +1893,7 @@ namespace com.dalrilia.server.impl.directory
 						}
 
 						PTBasePersist.PXPROPERTYBAG_SAVE(spObjBag, "DSREPOSITORYINFO", srcBag);
-						pUpgradeManager.StoreObjectProperties(PT.PT_CLASSID_PTDATASOURCE, lDataSourceID, spObjBag);
+						pUpgradeManager.StoreObjectProperties(PT_CLASSIDS.PT_DATASOURCE_ID, lDataSourceID, spObjBag);
 						
 						//QUERY2
 						myQuery = DirPkgSQL.GetQuery("UPDATE_DATASOURCES");
@@ -1967,7 +1967,7 @@ namespace com.dalrilia.server.impl.directory
 							
 							//we need to upgrade the urls.
 							//escape the gateway-URL and save it in the right slots.
-							String gatewayURL = Global.StringReplace(Global.AssembleGatewayURI("_", nCardID, PT.PT_CLASSID_PTCARD, 0, 0, bstrFilePath), "'", "''");
+							String gatewayURL = Global.StringReplace(Global.AssembleGatewayURI("_", nCardID, PT_CLASSIDS.PT_CATALOGCARD_ID, 0, 0, bstrFilePath), "'", "''");
 							StringBuilder updateURLFields = new StringBuilder();
 							int totalLength = gatewayURL.Length;
 							// The URL must fit in the four 255-character URL columns, which gives
@@ -2016,7 +2016,7 @@ namespace com.dalrilia.server.impl.directory
 							int nCrawlerID = crawlerRow.GetInt("OBJECTID");
 							
 							//load the property bag
-							spObjBag = pUpgradeManager.LoadObjectProperties(PT.PT_CLASSID_PTCRAWLER, nCrawlerID);
+							spObjBag = pUpgradeManager.LoadObjectProperties(PT_CLASSIDS.PT_CRAWLER_ID, nCrawlerID);
 
 							//only for notes
 							if (PT_PROPBAG_FORMAT_NOTES_PROVIDER_INIT_2 == lFormatFromArray)
@@ -2031,7 +2031,7 @@ namespace com.dalrilia.server.impl.directory
 							
 							const string spiderCWSProvider = "{F8C6B034-44D4-11D5-A61B-00105AC8B6C3}";
 							PTBasePersist.PXSTRING_SAVE(spObjBag, "DSCRAWLPROVIDERCLSID", spiderCWSProvider);
-							pUpgradeManager.StoreObjectProperties(PT.PT_CLASSID_PTCRAWLER, nCrawlerID, spObjBag);
+							pUpgradeManager.StoreObjectProperties(PT_CLASSIDS.PT_CRAWLER_ID, nCrawlerID, spObjBag);
                         }
 					}
 				}

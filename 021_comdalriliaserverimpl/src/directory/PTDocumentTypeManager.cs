@@ -119,7 +119,7 @@ namespace com.dalrilia.server.impl.directory
                 {
                     ThrowException(
                         "Could not obtain a server context for the document type map.",
-                        H.E._E_FAIL);
+                        PT_RESULTCODES.PT_E_FAIL);
                 }
                 // While the map is stored, IsValidDocumentType reports this ID as invalid, so the
                 // map can drop entries that refer to it. This is a single static value shared by

@@ -246,7 +246,7 @@ namespace com.dalrilia.server.impl.directory
 				// sorted ascending by the order column.
 				PTQueryFilter filter = new PTQueryFilter(1);
 				filter.SetOperand(0, cDocTypeFilterColumn);
-				filter.SetOperator(0, PTQueryOperator.PT_OP_EQUAL);
+				filter.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_EQ);
 				filter.SetValue(0, dtmSectionInfo.lAccessorFormatID );
 
 				return m_spDocumentTypes.Query(-1 , -1, cDocTypeOrderColumn, 0 /*ascending q order*/, -1, filter.ToArray());

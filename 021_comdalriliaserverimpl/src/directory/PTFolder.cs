@@ -118,7 +118,7 @@ namespace com.dalrilia.server.impl.directory
             m_strPresentationHint = "";
             m_lClassificationFlags
             =
-            PTFolderClassificationSettings.PASS_NO_CARD;
+            PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS;
             m_lDefaultSubfolderID = 0;
             // These defaults match those used when loading: order 16, search order 1 and no folder
             // level.
@@ -183,7 +183,7 @@ namespace com.dalrilia.server.impl.directory
                     m_lLastModifiedByUserID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_LastModifiedBy, m_lLastModifiedByUserID);
                     m_lFolderLevel = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_FolderLevel, 0);
                     m_strPresentationHint = PTBasePersist.PXSTRING_LOAD(spBag, gx_bstrFolder_Prop_PresentationHint, "");
-                    m_lClassificationFlags = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_ClassificationSettings, PTFolderClassificationSettings.PASS_NO_CARD);
+                    m_lClassificationFlags = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_ClassificationSettings, PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS);
                     m_lParentFolderID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_ParentFolderID, 0);
                     m_lDefaultSubfolderID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_DefaultSubfolderID, 0);
                     m_strPath = PTBasePersist.PXSTRING_LOAD(spBag, gx_bstrFolder_Prop_Path, "");
@@ -290,19 +290,19 @@ namespace com.dalrilia.server.impl.directory
             {
                 if (IsNewFolder())
                 {
-                    ThrowException("Related Experts can only set after the folder is stored.", OpenErrorCodes.E_ACCESSDENIED);
+                    ThrowException("Related Experts can only set after the folder is stored.", PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 // Adding oneself needs the activity right and at least SELECT access, and the
                 // folder must already be stored.
-                if (!m_InternalSession.GetSessionInfo().CheckForActivityRight(PTPrivileges.MANAGE_MY_REL_EXP))
+                if (!m_InternalSession.GetSessionInfo().CheckForActivityRight(PT_ACTIVITY_RIGHTS.PT_ACTIVITY_RIGHT_SELFSELECTING_EXPERTS))
                 {
-                    ThrowException("Error: Current user does not have the right to add themselves as a Related Expert.", OpenErrorCodes.E_ACCESSDENIED);
+                    ThrowException("Error: Current user does not have the right to add themselves as a Related Expert.", PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
-                if (GetAccessLevel() < SecurityAccessLevel.E_SELECT)
+                if (GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT)
                 {
-                    ThrowException("Error: Current user does not have SELECT access to this folder.", OpenErrorCodes.E_ACCESSDENIED);
+                    ThrowException("Error: Current user does not have SELECT access to this folder.", PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 int nCurrentUserID = m_InternalSession.GetSessionInfo().GetCurrentUserID();
@@ -310,7 +310,7 @@ namespace com.dalrilia.server.impl.directory
                 // Get existing experts.
                 int[] puaResources;
                 puaResources = new int[1];
-                puaResources[0] = PTDisplayColumns.RELATED_EXPERTS;
+                puaResources[0] = PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS;
                 object[] exps = GetRelatedResources(puaResources);
 
                 object exp;
@@ -348,7 +348,7 @@ namespace com.dalrilia.server.impl.directory
 
                     for (int i = 0; i < nExpertCount; ++i)
                     {
-                        int nExpertID = spQRExperts.ItemAsInt(i, PTProperties.ID);
+                        int nExpertID = spQRExperts.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
 
                         // If the user is already an expert, the method returns before writing
                         // anything, so repeated calls store nothing.
@@ -357,18 +357,18 @@ namespace com.dalrilia.server.impl.directory
                             logger.Info("CPTFolder::AddUserAsRelatedExpert Current user already a Related Expert on this folder.");
                             return;
                         }
-                        arExperts[0][i] = PTDisplayColumns.RELATED_EXPERTS;
+                        arExperts[0][i] = PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS;
                         arExperts[1][i] = nExpertID;
                     }
                 }
 
                 // Append existing resources array with new resource.
-                arExperts[0][nExpertCount] = PTDisplayColumns.RELATED_EXPERTS;
+                arExperts[0][nExpertCount] = PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS;
                 arExperts[1][nExpertCount] = nCurrentUserID;
 
                 //store the value as PT(REF)PROPERTYDATA
                 PTObjectProperties.InternalSetData
-                (m_InternalSession, m_lObjectID, PTProperties.RELATED_RESOURCES, "PTPROPERTYDATA_REF", arExperts, PTObjectProperties.PROPERTY_VALUE_COUNT_SINGLE);
+                (m_InternalSession, m_lObjectID, PT_CLASSIDS.PT_CATALOGFOLDER_ID, "PTPROPERTYDATA_REF", arExperts, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ);
 
                 // Store this update in PTFolder for quicker access to the existing resource tally.
                 String strSqlX = DirPkgSQL.GetQuery("UPDATE_EXIST_RR");
@@ -411,24 +411,23 @@ namespace com.dalrilia.server.impl.directory
                     // set, the flags are treated as corrupt and an error is thrown.
                     if (0 !=
                         (m_lClassificationFlags
-                         & PTFolderClassificationSettings.PASS_NO_CARD))
+                         & PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS))
                     {
                         nOperator
                         =
-                            PTFolderClassificationFilterOperator.
-                            BOOLEAN_AND;
+                            PT_BOOLOPS.PT_BOOLOP_AND;
                     }
                     else if (0 !=
                              (m_lClassificationFlags
-                              & PTFolderClassificationSettings.PASS_ALL_CARD))
+                              & PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS))
                     {
                         nOperator
                         =
-                            PTFolderClassificationFilterOperator.BOOLEAN_OR;
+                            PT_BOOLOPS.PT_BOOLOP_OR;
                     }
                     else
                     {
-                        ThrowException("PTFolder:GetClassificationFiltersOperator: Internal Folder settings error", OpenErrorCodes.E_FAIL);
+                        ThrowException("PTFolder:GetClassificationFiltersOperator: Internal Folder settings error", PT_RESULTCODES.PT_E_FAIL);
                     } // else
 
                     return nOperator;
@@ -461,7 +460,7 @@ namespace com.dalrilia.server.impl.directory
                     IPTQueryResult spQR
                     =
                     spobjprop.GetSinglePropertyRefData(
-                        PTDirectoryFolderProperties.UDC,
+                        PT_INTRINSICS.PT_PROPERTY_DEFAULTDATASOURCE,
                         0);
 
                     int playCount = spQR.RowCount();
@@ -470,7 +469,7 @@ namespace com.dalrilia.server.impl.directory
                     OpenCode.Assert(1 == playCount);
 
                     object vItem = spQR.ItemAsObject(0,
-                                                     PTPropertyDataColumns.REF);
+                                                     PT_PROPIDS.PT_PROPID_PROP_VALUE);
                     if (null != vItem)
                     {
                         int nRef = XPConvert.ToInteger(vItem);
@@ -621,7 +620,7 @@ namespace com.dalrilia.server.impl.directory
                         ThrowException("Error in CPTFolder::get_PathAsQueryResult- no rows returned for Folder " +
                                        m_lObjectID
                                        +
-                                       "- folder may not exist", OpenErrorCodes.E_FAIL);
+                                       "- folder may not exist", PT_RESULTCODES.PT_E_FAIL);
                     }
 
                     // Decompose into a PTQueryResult with columns: ID, Path Level, Name
@@ -652,7 +651,7 @@ namespace com.dalrilia.server.impl.directory
                         // A localized name in the session language replaces the stored name when
                         // one exists.
                         String strLocName = PTLocalizedStrings.g_cacheLocalizedStrings.LookupString(m_InternalSession,
-                                                                                                    ClassTypeID.FOLDER,
+                                                                                                    PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                                                                                                     lID,
                                                                                                     0,
                                                                                                     tstrLanguage);
@@ -672,9 +671,9 @@ namespace com.dalrilia.server.impl.directory
 
                     int[] arColumnIDs
                     = {
-                          PTProperties.BREADCRUMB,
-                          PTProperties.ID,
-                          PTProperties.NAME
+                          PT_PROPIDS.PT_PROPID_FOLDER_PATH,
+                          PT_PROPIDS.PT_PROPID_OBJECTID,
+                          PT_PROPIDS.PT_PROPID_NAME
                       };
 
                     IPTQueryResult spQRPath = new PTQueryResult(arColumnIDs,
@@ -748,11 +747,11 @@ namespace com.dalrilia.server.impl.directory
                     // of the five supported kinds.
                     if (m_lExistRR == 0
                         ||
-                        (PTDisplayColumns.FLD_RELATED_COMMUNITIES != nPropID &&
-                         PTDisplayColumns.FLD_RELATED_FOLDERS != nPropID &&
-                         PTDisplayColumns.FLD_RELATED_GADGETS != nPropID &&
-                         PTDisplayColumns.RELATED_EXPERTS != nPropID &&
-                         PTDisplayColumns.BROADCAST_TO != nPropID))
+                        (PT_INTRINSICS.PT_RELATED_RESOURCE_COMMUNITIES != nPropID &&
+                         PT_INTRINSICS.PT_RELATED_RESOURCE_FOLDERS != nPropID &&
+                         PT_INTRINSICS.PT_RELATED_RESOURCE_GADGETS != nPropID &&
+                         PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS != nPropID &&
+                         PT_INTRINSICS.PT_RELATED_RESOURCE_CONTENT_MANAGERS != nPropID))
                     {
                         varPropData[i] = null;
                     }
@@ -790,8 +789,8 @@ namespace com.dalrilia.server.impl.directory
 
                         // Experts and broadcast targets share one user query. The other three
                         // kinds choose their resource and security tables below.
-                        if (PTDisplayColumns.RELATED_EXPERTS == nPropID ||
-                            PTDisplayColumns.BROADCAST_TO == nPropID)
+                        if (PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS == nPropID ||
+                            PT_INTRINSICS.PT_RELATED_RESOURCE_CONTENT_MANAGERS == nPropID)
                         {
                             String strSqlSelectRelatedUsers
                             =
@@ -814,15 +813,15 @@ namespace com.dalrilia.server.impl.directory
                             String tstrSecurityTable;
                             switch (nPropID)
                             {
-                                case PTDisplayColumns.FLD_RELATED_COMMUNITIES:
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_COMMUNITIES:
                                     tstrResourceTable = "PTCOMMUNITIES";
                                     tstrSecurityTable = "PTCOMMSECURITY";
                                     break;
-                                case PTDisplayColumns.FLD_RELATED_FOLDERS:
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_FOLDERS:
                                     tstrResourceTable = "PTFOLDERS";
                                     tstrSecurityTable = "PTFOLDERSECURITY";
                                     break;
-                                case PTDisplayColumns.FLD_RELATED_GADGETS:
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_GADGETS:
                                     tstrResourceTable = "PTGADGETS";
                                     tstrSecurityTable = "PTGADGETSECURITY";
                                     break;
@@ -869,18 +868,18 @@ namespace com.dalrilia.server.impl.directory
                             // localized-string cache for each kind of resource.
                             switch (nPropID)
                             {
-                                case PTDisplayColumns.FLD_RELATED_COMMUNITIES:
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_COMMUNITIES:
                                     nWidthErr = 512;
                                     break;
-                                case PTDisplayColumns.FLD_RELATED_FOLDERS:
-                                    nWidthErr = ClassTypeID.FOLDER;
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_FOLDERS:
+                                    nWidthErr = PT_CLASSIDS.PT_CATALOGFOLDER_ID;
                                     break;
-                                case PTDisplayColumns.FLD_RELATED_GADGETS:
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_GADGETS:
                                     nWidthErr = 43;
                                     break;
-                                case PTDisplayColumns.RELATED_EXPERTS:
-                                case PTDisplayColumns.BROADCAST_TO:
-                                    nWidthErr = ClassTypeID.OPENMASTER_USER;
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS:
+                                case PT_INTRINSICS.PT_RELATED_RESOURCE_CONTENT_MANAGERS:
+                                    nWidthErr = PT_CLASSIDS.PT_USER_ID;
                                     break;
                             }
 
@@ -912,10 +911,10 @@ namespace com.dalrilia.server.impl.directory
                         int[] cols
                         =
                         {
-                            PTProperties.ID,
-                            PTProperties.NAME,
-                            P3Directory.PTPropDescription,
-                            PTDisplayColumns.ICON
+                            PT_PROPIDS.PT_PROPID_OBJECTID,
+                            PT_PROPIDS.PT_PROPID_NAME,
+                            PT_PROPIDS.PT_PROPID_DESCRIPTION,
+                            PT_PROPIDS.PT_PROPID_IMAGEUUID
                         };
                         spQR
                         = new PTQueryResult(cols, data);
@@ -941,24 +940,22 @@ namespace com.dalrilia.server.impl.directory
                 {
                     switch (lSettingID)
                     {
-                        case PTFolderSettings.DEFAULT_SUB_FOLDER:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_DEFAULT_SUBFOLDERID:
                             return m_lDefaultSubfolderID;
 
                         // Flag-backed settings are reported as 0 or 1, not as the raw masked bit
                         // value.
-                        case PTFolderSettings.PASS_NO_CARD:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS:
                             return (0 == (m_lClassificationFlags
                                           &
-                                          PTFolderSettings.
-                                          PASS_NO_CARD))
+                                          PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS))
                                        ? 0
                                        : 1;
 
-                        case PTFolderSettings.PASS_ALL_CARD:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS:
                             return (0 == (m_lClassificationFlags
                                           &
-                                          PTFolderSettings.
-                                          PASS_ALL_CARD))
+                                          PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS))
                                        ? 0
                                        : 1;
 
@@ -992,14 +989,14 @@ namespace com.dalrilia.server.impl.directory
                                     ? 0
                                     : 1;
 
-                        case PTFolderSettings.FOLDER_INDEX_ON_STORE:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE:
                             return m_nIndexOnStore;
 
                         default:
                             throw
                                 ThrowException(
                                     "PTFolder:GetSettings: setting " +
-                                    lSettingID + " is unknown", OpenErrorCodes.E_INVALIDARG);
+                                    lSettingID + " is unknown", PT_RESULTCODES.PT_E_INVALIDARG);
                     } // switch
                 } // lock
             }
@@ -1019,10 +1016,10 @@ namespace com.dalrilia.server.impl.directory
                 {
                     switch (lSettingID)
                     {
-                        case PTServerContextSettings.UNIQUE_NAMING:
+                        case PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING:
                             return (true == m_bUniqueNaming) ? 1 : 0;
 
-                        case PTServerContextSettings.SECURITY_DIRTY:
+                        case PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_DIRTYACL:
                             // objectRights doesn't necessarily exist
                             return (null != (object)m_spACL)
                                        ? ((IPTPersist)m_spACL).GetDirty()
@@ -1031,9 +1028,9 @@ namespace com.dalrilia.server.impl.directory
                                        : 0;
                         // Index-on-store can only be read through GetSettings. The server-context
                         // path rejects it like any unknown ID.
-                        case PTServerContextSettings.FOLDER_INDEX_ON_STORE: // not supported for member
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE: // not supported for member
                         default:
-                            throw ThrowException("Unsupported server context setting.", OpenErrorCodes.E_INVALIDARG);
+                            throw ThrowException("Unsupported server context setting.", PT_RESULTCODES.PT_E_INVALIDARG);
                     } // switch
                 } // lock
             }
@@ -1057,19 +1054,19 @@ namespace com.dalrilia.server.impl.directory
                 // throws.
                 switch (m_lAccessLevel)
                 {
-                    case SecurityAccessLevel.E_NONE:
-                    case SecurityAccessLevel.E_SELECT:
-                    case SecurityAccessLevel.E_CRT_ON_OBJ:
-                        return TypeAccessLevel.E_NONE;
-                    case SecurityAccessLevel.E_UPDATE:
-                        return TypeAccessLevel.E_EDIT;
-                    case SecurityAccessLevel.E_ADMIN:
-                        return TypeAccessLevel.E_ADMIN;
+                    case PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_NONE:
+                    case PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT:
+                    case PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ:
+                        return PT_FOLDER_SUBMITACCESSLEVELS.PT_SUBMITACCESSLEVEL_NONE;
+                    case PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT:
+                        return PT_FOLDER_SUBMITACCESSLEVELS.PT_SUBMITACCESSLEVEL_UNAPPROVED;
+                    case PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN:
+                        return PT_FOLDER_SUBMITACCESSLEVELS.PT_SUBMITACCESSLEVEL_APPROVED;
                     default:
                         throw new
                             com.dalrilia.server.marshalers.PTException(
                                 "Unkown access level",
-                                (OpenErrorCodes.E_FAIL));
+                                (PT_RESULTCODES.PT_E_FAIL));
                 } // switch
             }
             catch (Exception e)
@@ -1094,7 +1091,7 @@ namespace com.dalrilia.server.impl.directory
                     throw
                         ThrowException(
                             "Folders can have cards in them only after the folder is stored.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
                 // Edit access is checked before the lock and only when unapproved cards are
                 // included.
@@ -1170,7 +1167,7 @@ namespace com.dalrilia.server.impl.directory
                     throw
                         ThrowException(
                             "Folders can have cards in them only after the folder is stored.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
                 if (nIncludeUnapproved)
                 {
@@ -1229,7 +1226,7 @@ namespace com.dalrilia.server.impl.directory
             {
                 if (IsNewFolder())
                 {
-                    ThrowException("PTFolder:QueryClassificationFilters: This query can be performed only after the folder is stored.", OpenErrorCodes.E_FAIL);
+                    ThrowException("PTFolder:QueryClassificationFilters: This query can be performed only after the folder is stored.", PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 // Reading classification filters requires edit access, so Export also fails for
@@ -1252,7 +1249,7 @@ namespace com.dalrilia.server.impl.directory
                     // data returned by the select query
                     int[] faArColumns =
                     {
-                        PTDisplayColumns.FLD_CLASSIFICATION_FILTER_INT_COL
+                        PT_PROPIDS.PT_PROPID_FOLDER_CLASSIFICATIONFILTERID
                     };
 
                     IPTQueryResult spQRFilters
@@ -1284,7 +1281,7 @@ namespace com.dalrilia.server.impl.directory
                     throw
                         ThrowException(
                             "Subfolders can only exist after the folder is stored.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 lock (GetSynchronizeLock())
@@ -1353,7 +1350,7 @@ namespace com.dalrilia.server.impl.directory
                     throw
                         ThrowException(
                             "Subfolders can only exist after the folder is stored.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 lock (GetSynchronizeLock())
@@ -1423,7 +1420,7 @@ namespace com.dalrilia.server.impl.directory
             {
                 // Only admins schedule anything. For other users this returns 0 without touching
                 // the job status or raising an error.
-                if (SecurityAccessLevel.E_ADMIN == m_lAccessLevel)
+                if (PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN == m_lAccessLevel)
                 {
                     IOKDBTransaction tspTrans = null;
                     try
@@ -1471,29 +1468,29 @@ namespace com.dalrilia.server.impl.directory
                 {
                     switch (lOperator)
                     {
-                        case PTFolderClassificationFilterOperator.BOOLEAN_AND:
+                        case PT_BOOLOPS.PT_BOOLOP_AND:
                             // Each branch clears the opposite bit before setting its own, so
                             // exactly one of the two pass bits is set afterwards and
                             // GetClassificationFiltersOperator can decode it.
                             m_lClassificationFlags
                             &=
-                            ~PTFolderClassificationSettings.PASS_ALL_CARD;
+                            ~PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS;
                             m_lClassificationFlags
                             |=
-                            PTFolderClassificationSettings.PASS_NO_CARD;
+                            PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS;
                             break;
 
-                        case PTFolderClassificationFilterOperator.BOOLEAN_OR:
+                        case PT_BOOLOPS.PT_BOOLOP_OR:
                             m_lClassificationFlags
                             &=
-                            ~PTFolderClassificationSettings.PASS_NO_CARD;
+                            ~PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS;
                             m_lClassificationFlags
                             |=
-                            PTFolderClassificationSettings.PASS_ALL_CARD;
+                            PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS;
                             break;
 
                         default:
-                            ThrowException("PTFolder:SetClassificationFiltersOperator: Invalid Operator: the filters in a Folder must be joined by either an AND or an OR.", OpenErrorCodes.E_INVALIDARG);
+                            ThrowException("PTFolder:SetClassificationFiltersOperator: Invalid Operator: the filters in a Folder must be joined by either an AND or an OR.", PT_RESULTCODES.PT_E_INVALIDARG);
                             break;
                     } // switch
 
@@ -1550,7 +1547,7 @@ namespace com.dalrilia.server.impl.directory
                     {
                         ThrowException(
                             "PTFolder:SetDefaultOrderBy: Error: " + lNewVal +
-                            " is not a valid value for the DefaultOrderBy property of folders", OpenErrorCodes.E_INVALIDARG);
+                            " is not a valid value for the DefaultOrderBy property of folders", PT_RESULTCODES.PT_E_INVALIDARG);
                     }
 
                     m_lDefaultOrderBy = lNewVal;
@@ -1588,7 +1585,7 @@ namespace com.dalrilia.server.impl.directory
                     // against the folder and card schemas used for the default order.
                     for (int i = 0; i < rows && !found; i++)
                     {
-                        int id = orderByProperties.ItemAsInt(i, PTSortPropertyColumns.ID);
+                        int id = orderByProperties.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
                         if (id == defaultSearchOrderBy)
                         {
                             found = true;
@@ -1599,7 +1596,7 @@ namespace com.dalrilia.server.impl.directory
                     if (!found)
                     {
                         ThrowException("Error: " + defaultSearchOrderBy +
-                                       " is not a valid value for the DefaultOrderBy property of folders", OpenErrorCodes.E_INVALIDARG);
+                                       " is not a valid value for the DefaultOrderBy property of folders", PT_RESULTCODES.PT_E_INVALIDARG);
                     }
 
                     m_lDefaultSearchOrderBy = defaultSearchOrderBy;
@@ -1628,7 +1625,7 @@ namespace com.dalrilia.server.impl.directory
                     if (255 < nLen)
                     {
                         ThrowException("PTFolder:SetPresentationHint: " +
-                                       IDS_ERR_STRINGLENGTH + 255, OpenErrorCodes.E_INVALIDARG);
+                                       IDS_ERR_STRINGLENGTH + 255, PT_RESULTCODES.PT_E_INVALIDARG);
                     }
 
                     m_strPresentationHint = strPresentationHint;
@@ -1659,12 +1656,12 @@ namespace com.dalrilia.server.impl.directory
                 {
                     switch (lSettingID)
                     {
-                        case PTFolderSettings.DEFAULT_SUB_FOLDER:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_DEFAULT_SUBFOLDERID:
                             m_lDefaultSubfolderID = XPConvert.ToInteger(vValue
                             );
                             break;
 
-                        case PTFolderSettings.PASS_NO_CARD:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS:
                         {
                             int lValue = XPConvert.ToInteger(vValue);
                             // PASS_NO_CARD and PASS_ALL_CARD are mutually exclusive. Setting one
@@ -1674,29 +1671,28 @@ namespace com.dalrilia.server.impl.directory
                                 (0 !=
                                  (m_lClassificationFlags
                                   &
-                                  PTFolderSettings.
-                                  PASS_ALL_CARD)))
+                                  PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS)))
                             {
-                                ThrowException("PTFolder:SetSettings: Folder in pass no cards mode. Please clear the no-pass mode setting first.", OpenErrorCodes.E_ACCESSDENIED);
+                                ThrowException("PTFolder:SetSettings: Folder in pass no cards mode. Please clear the no-pass mode setting first.", PT_RESULTCODES.PT_E_ACCESSDENIED);
                             }
 
                             if (1 == lValue)
                             {
                                 m_lClassificationFlags
                                     |=
-                                    PTFolderSettings.PASS_NO_CARD;
+                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS;
                             }
                             else
                             {
                                 m_lClassificationFlags
                                     &=
                                     ~
-                                    PTFolderSettings.PASS_NO_CARD;
+                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS;
                             }
                         }
                             break;
 
-                        case PTFolderSettings.PASS_ALL_CARD:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS:
                         {
                             int lValue
                             = XPConvert.ToInteger(vValue);
@@ -1704,25 +1700,23 @@ namespace com.dalrilia.server.impl.directory
                                 (0 !=
                                  (m_lClassificationFlags
                                   &
-                                  PTFolderSettings.
-                                  PASS_NO_CARD)))
+                                  PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS)))
                             {
-                                ThrowException("PTFolder:SetSettings: Folder in pass all cards mode. Please clear the all-pass mode setting first.", OpenErrorCodes.E_ACCESSDENIED);
+                                ThrowException("PTFolder:SetSettings: Folder in pass all cards mode. Please clear the all-pass mode setting first.", PT_RESULTCODES.PT_E_ACCESSDENIED);
                             }
 
                             if (1 == lValue)
                             {
                                 m_lClassificationFlags
                                     |=
-                                    PTFolderSettings.PASS_ALL_CARD;
+                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS;
                             }
                             else
                             {
                                 m_lClassificationFlags
                                     &=
                                     ~
-                                    PTFolderSettings.
-                                        PASS_ALL_CARD;
+                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS;
                             }
                         }
                             break;
@@ -1793,7 +1787,7 @@ namespace com.dalrilia.server.impl.directory
                         }
                             break;
 
-                        case PTFolderSettings.FOLDER_INDEX_ON_STORE:
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE:
                         {
                             int lValue
                             = XPConvert.ToInteger(vValue);
@@ -1819,7 +1813,7 @@ namespace com.dalrilia.server.impl.directory
                         default:
                             ThrowException(
                                 "PTFolder:SetSettings: setting " + lSettingID +
-                                " is unknown", OpenErrorCodes.E_INVALIDARG);
+                                " is unknown", PT_RESULTCODES.PT_E_INVALIDARG);
                             break;
                     } // switch
 
@@ -1847,7 +1841,7 @@ namespace com.dalrilia.server.impl.directory
                     throw
                         ThrowException(
                             "Folders can have cards in them only after the folder is stored.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 lock (GetSynchronizeLock())
@@ -1903,7 +1897,7 @@ namespace com.dalrilia.server.impl.directory
                     throw
                         ThrowException(
                             "Subfolders can only exist after the folder is stored.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 lock (GetSynchronizeLock())
@@ -1957,7 +1951,7 @@ namespace com.dalrilia.server.impl.directory
         {
             try
             {
-                throw ThrowException("PTFolder does not support this method.", OpenErrorCodes.E_NOTIMPL);
+                throw ThrowException("PTFolder does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch (Exception e)
             {
@@ -1971,7 +1965,7 @@ namespace com.dalrilia.server.impl.directory
         {
             try
             {
-                return ClassTypeID.FOLDER;
+                return PT_CLASSIDS.PT_CATALOGFOLDER_ID;
             }
             catch (Exception e)
             {
@@ -1999,7 +1993,7 @@ namespace com.dalrilia.server.impl.directory
         {
             try
             {
-                throw ThrowException("PTFolder does not support this method.", OpenErrorCodes.E_NOTIMPL);
+                throw ThrowException("PTFolder does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch (Exception e)
             {
@@ -2060,7 +2054,7 @@ namespace com.dalrilia.server.impl.directory
         {
             try
             {
-                throw ThrowException("PTFolder does not support this method.", OpenErrorCodes.E_NOTIMPL);
+                throw ThrowException("PTFolder does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch (Exception e)
             {
@@ -2074,7 +2068,7 @@ namespace com.dalrilia.server.impl.directory
         {
             try
             {
-                throw ThrowException("PTFolder does not support this method.", OpenErrorCodes.E_NOTIMPL);
+                throw ThrowException("PTFolder does not support this method.", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch (Exception e)
             {
@@ -2098,7 +2092,7 @@ namespace com.dalrilia.server.impl.directory
                     if (!(dtLastModified.GetTimeInMilliSeconds()
                           > Global.INVALID_DATE.GetTimeInMilliSeconds()))
                     {
-                        ThrowException("Invalid date value: " + dtLastModified, OpenErrorCodes.E_INVALIDARG);
+                        ThrowException("Invalid date value: " + dtLastModified, PT_RESULTCODES.PT_E_INVALIDARG);
                     }
 
                     m_dtLastModified = dtLastModified;
@@ -2363,7 +2357,7 @@ namespace com.dalrilia.server.impl.directory
                     // tab and backslash are the excluded characters; backslash is also the path
                     // delimiter.
                     Global.VerifyValidName(strName,
-                                           (int)PTDirectoryFolderColumnWidthConstants.NAME,
+                                           (int)PT_SERVERCONSTANTS.PT_MAX_FOLDERNAMELENGTH,
                                            "\n\t\\");
                     // If the trimmed name matches the current one, the folder is not marked dirty
                     // and the path is left untouched.
@@ -2441,7 +2435,7 @@ namespace com.dalrilia.server.impl.directory
                     // constructor.
                     if (null == m_spACL)
                     {
-                        m_spACL = m_pCatalog.GetACL(ClassTypeID.FOLDER,
+                        m_spACL = m_pCatalog.GetACL(PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                                                     m_lObjectID);
                     }
 
@@ -2492,10 +2486,10 @@ namespace com.dalrilia.server.impl.directory
                 // one, a folder with no ID, or one flagged for early ID assignment, reports
                 // NEWLY_CREATED. Only a stored, unflagged, unlocked folder reports UNLOCKED.
                 return (null != m_spLock)
-                           ? (int)Locking.LockState.LOCKED_BY_ME
+                           ? (int)PT_LOCKSTATES.PT_LOCKED
                            : (0 == GetObjectID() || m_EarlyIdAssignment)
-                                 ? (int)Locking.LockState.NEWLY_CREATED
-                                 : (int)Locking.LockState.UNLOCKED;
+                                 ? (int)PT_LOCKSTATES.PT_NEWLYCREATED
+                                 : (int)PT_LOCKSTATES.PT_UNLOCKED;
             }
             catch (Exception e)
             {
@@ -2556,7 +2550,7 @@ namespace com.dalrilia.server.impl.directory
                 lock (GetSynchronizeLock())
                 {
                     // Locking twice in the same object is an error rather than a no-op.
-                    if ((int)Locking.LockState.LOCKED_BY_ME == GetLockState())
+                    if ((int)PT_LOCKSTATES.PT_LOCKED == GetLockState())
                     {
                         // already locked!
                         ThrowException("Folder already locked.", -2147205113);
@@ -2565,7 +2559,7 @@ namespace com.dalrilia.server.impl.directory
                     // A newly created folder counts as locked by its creator and reports success
                     // without taking a lock object. m_spLock stays null, so a later UnlockObject
                     // on such a folder fails its null assertion.
-                    if ((int)Locking.LockState.NEWLY_CREATED == GetLockState())
+                    if ((int)PT_LOCKSTATES.PT_NEWLYCREATED == GetLockState())
                     {
                         // just created folder is automatically locked by
                         // creator
@@ -2581,7 +2575,7 @@ namespace com.dalrilia.server.impl.directory
                     m_spLock
                     =
                         PTObjectLock.LockObject(GetInternalSession(),
-                                                ClassTypeID.FOLDER,
+                                                PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                                                 GetObjectID());
                     // A null lock object means the lock could not be taken. This is reported as
                     // false, not as an exception.
@@ -2636,7 +2630,7 @@ namespace com.dalrilia.server.impl.directory
                     }
                     else // m_lObjectID != 0
                     {
-                        ThrowException("Cannot set the object ID more than once.", OpenErrorCodes.E_FAIL);
+                        ThrowException("Cannot set the object ID more than once.", PT_RESULTCODES.PT_E_FAIL);
                     }
                     SetDirty(true);
                 }
@@ -2680,7 +2674,7 @@ namespace com.dalrilia.server.impl.directory
                 {
                     switch (lSettingID)
                     {
-                        case PTServerContextSettings.UNIQUE_NAMING:
+                        case PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING:
                             // Only exactly 1 enables unique naming; every other value disables it.
                             m_bUniqueNaming
                                 = (1 == vValue) ? true : false;
@@ -2689,7 +2683,7 @@ namespace com.dalrilia.server.impl.directory
                         default:
                             ThrowException(
                                 "PTFolder:SetServerContextSettings: setting " +
-                                lSettingID + " is unknown", OpenErrorCodes.E_INVALIDARG);
+                                lSettingID + " is unknown", PT_RESULTCODES.PT_E_INVALIDARG);
                             break;
                     } // switch
                     SetDirty(true);
@@ -2760,23 +2754,23 @@ namespace com.dalrilia.server.impl.directory
                     =
                         "("
                         +
-                        PTDisplayColumns.FLD_RELATED_COMMUNITIES
+                        PT_INTRINSICS.PT_RELATED_RESOURCE_COMMUNITIES
                         +
                         ","
                         +
-                        PTDisplayColumns.FLD_RELATED_FOLDERS
+                        PT_INTRINSICS.PT_RELATED_RESOURCE_FOLDERS
                         +
                         ","
                         +
-                        PTDisplayColumns.FLD_RELATED_GADGETS
+                        PT_INTRINSICS.PT_RELATED_RESOURCE_GADGETS
                         +
                         ","
                         +
-                        PTDisplayColumns.RELATED_EXPERTS
+                        PT_INTRINSICS.PT_RELATED_RESOURCE_EXPERTS
                         +
                         ","
                         +
-                        PTDisplayColumns.BROADCAST_TO
+                        PT_INTRINSICS.PT_RELATED_RESOURCE_CONTENT_MANAGERS
                         +
                         ")";
 
@@ -2810,7 +2804,7 @@ namespace com.dalrilia.server.impl.directory
                         // before the error is rethrown, so a failed store does not leave the
                         // folder locked.
                         IPTServerContext spMe = GetServerContext();
-                        if ((int)Locking.LockState.LOCKED_BY_ME == spMe.GetLockState())
+                        if ((int)PT_LOCKSTATES.PT_LOCKED == spMe.GetLockState())
                         {
                             spMe.UnlockObject();
                         }
@@ -2864,11 +2858,11 @@ namespace com.dalrilia.server.impl.directory
 
                     // Export requires a lock held by this object. A newly created folder does not
                     // count as locked here.
-                    if ((int)Locking.LockState.LOCKED_BY_ME != spContext.GetLockState())
+                    if ((int)PT_LOCKSTATES.PT_LOCKED != spContext.GetLockState())
                     {
                         ThrowException(
                             "PTFolder.Export(): Please lock the object before exporting it.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                     }
 
                     // Folder Base
@@ -2909,7 +2903,7 @@ namespace com.dalrilia.server.impl.directory
                     MigrationReference spOwner = new MigrationReference();
                     spOwner.SetDependencyType(
                         (int)MigrationClassDependency.USER_VIA_SYSOBJOWNERID);
-                    spOwner.SetClassID(ClassTypeID.OPENMASTER_USER);
+                    spOwner.SetClassID(PT_CLASSIDS.PT_USER_ID);
                     spOwner.SetObjectID(lOwnerObjectID);
 
                     MigrationHelpers.PXOBJECTREFERENCE_SAVE(spElementRoot,
@@ -3004,7 +2998,7 @@ namespace com.dalrilia.server.impl.directory
                     defaultSubfolderIDReference.SetDependencyType(
                         (int)MigrationClassDependency.FOLDER_EXTRAS);
                     defaultSubfolderIDReference.SetClassID(
-                        ClassTypeID.FOLDER);
+                        PT_CLASSIDS.PT_CATALOGFOLDER_ID);
                     defaultSubfolderIDReference.SetObjectID(
                         m_lDefaultSubfolderID);
 
@@ -3051,10 +3045,9 @@ namespace com.dalrilia.server.impl.directory
                                 MigrationClassDependency.
                                 CLASSIFICATION_FILTER_FOLDER);
                             rgFolders[i].SetClassID(
-                                ClassTypeID.
-                                    PTFOLDERS_CLASSIFICATION_FILTERS_OBJECT);
+                                PT_CLASSIDS.PT_FILTER_ID);
                             rgFolders[i].SetObjectID(
-                                spClassificationFilters.ItemAsInt(i, PTDisplayColumns.FLD_CLASSIFICATION_FILTER_INT_COL));
+                                spClassificationFilters.ItemAsInt(i, PT_PROPIDS.PT_PROPID_FOLDER_CLASSIFICATIONFILTERID));
                         }
 
                         MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(
@@ -3086,7 +3079,7 @@ namespace com.dalrilia.server.impl.directory
             {
                 lock (GetSynchronizeLock())
                 {
-                    return ClassTypeID.FOLDER;
+                    return PT_CLASSIDS.PT_CATALOGFOLDER_ID;
                 }
             }
             catch (Exception e)
@@ -3148,13 +3141,13 @@ namespace com.dalrilia.server.impl.directory
 
                     // Import accepts a folder locked by this object or a newly created one. Export
                     // below accepts only a held lock.
-                    if ((int)Locking.LockState.LOCKED_BY_ME != spContext.GetLockState() &&
-                        (int)Locking.LockState.NEWLY_CREATED != spContext.GetLockState()
+                    if ((int)PT_LOCKSTATES.PT_LOCKED != spContext.GetLockState() &&
+                        (int)PT_LOCKSTATES.PT_NEWLYCREATED != spContext.GetLockState()
                         )
                     {
                         ThrowException(
                             "CPTFolder::Import(): Please lock the object before importing it.",
-                            OpenErrorCodes.E_ACCESSDENIED);
+                            PT_RESULTCODES.PT_E_ACCESSDENIED);
                     } // if
 
                     if (bImportAcls)
@@ -3164,13 +3157,13 @@ namespace com.dalrilia.server.impl.directory
                             = spContext.GetAccessLevel();
                         // Importing ACLs requires admin access. It is checked before any field is
                         // changed, so a refused import leaves the folder untouched.
-                        if (SecurityAccessLevel.E_ADMIN >
+                        if (PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN >
                             lCurrentUsersAccessLevel)
                         {
                             ThrowException(
                                 "Error in CPTFolder::Import. User does not have admin access on folder id = " +
                                 GetObjectID() +
-                                " to import ACLs.)", OpenErrorCodes.E_ACCESSDENIED);
+                                " to import ACLs.)", PT_RESULTCODES.PT_E_ACCESSDENIED);
                         } // if
                     } // if
 
@@ -3180,7 +3173,7 @@ namespace com.dalrilia.server.impl.directory
 
                     // The UUID is taken from the import only for new folders, so an existing
                     // folder keeps its own identity.
-                    if ((int)Locking.LockState.NEWLY_CREATED == spContext.GetLockState())
+                    if ((int)PT_LOCKSTATES.PT_NEWLYCREATED == spContext.GetLockState())
                     {
                         m_strObjectUUID
                             =
@@ -3198,7 +3191,7 @@ namespace com.dalrilia.server.impl.directory
                     if (lClassID != spME.GetClassID())
                     {
                         ThrowException(
-                            "CPTFolder::Import(): ClassID of instantiated object does not match persisted value!", OpenErrorCodes.E_FAIL);
+                            "CPTFolder::Import(): ClassID of instantiated object does not match persisted value!", PT_RESULTCODES.PT_E_FAIL);
                     }
 
                     String strName;
@@ -3358,8 +3351,7 @@ namespace com.dalrilia.server.impl.directory
                         MigrationHelpers.PXINT_LOAD(spME,
                                                     PTSerializeTagNames.
                                                         PTFOLDER_CLASSIFICATION_SETTINGS,
-                                                    PTFolderClassificationSettings.
-                                                        PASS_NO_CARD);
+                                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_NO_CARDS);
                     m_lClassificationFlags = lClassificationSettings;
 
                     MigrationReference spDefaultSubfolderID;
@@ -3400,14 +3392,14 @@ namespace com.dalrilia.server.impl.directory
 
                     // Remove the existing classification filters of an existing folder
                     // before adding the imported ones, so that old filters are not kept.
-                    if ((int)Locking.LockState.LOCKED_BY_ME == spContext.GetLockState())
+                    if ((int)PT_LOCKSTATES.PT_LOCKED == spContext.GetLockState())
                     {
                         IPTQueryResult spOldFilters
                             = QueryClassificationFilters();
                         int lQueryCount = spOldFilters.RowCount();
                         for (int i = 0; i < lQueryCount; i++)
                         {
-                            int lItem = spOldFilters.ItemAsInt(i, PTDisplayColumns.FLD_CLASSIFICATION_FILTER_INT_COL);
+                            int lItem = spOldFilters.ItemAsInt(i, PT_PROPIDS.PT_PROPID_FOLDER_CLASSIFICATIONFILTERID);
                             RemoveClassificationFilter(lItem);
                         }
 
@@ -3483,7 +3475,7 @@ namespace com.dalrilia.server.impl.directory
                     IPTServerContext spMe = this;
                     // Only an UNLOCKED folder is locked here. A folder already LOCKED_BY_ME or
                     // NEWLY_CREATED goes straight to Store.
-                    if ((int)Locking.LockState.UNLOCKED == spMe.GetLockState())
+                    if ((int)PT_LOCKSTATES.PT_UNLOCKED == spMe.GetLockState())
                     {
                         spMe.LockObject();
                     }
@@ -3520,7 +3512,7 @@ namespace com.dalrilia.server.impl.directory
             // supported; any other depth is rejected.
             if (0 != lDepth && 1 != lDepth)
             {
-                ThrowException("PTFolder::QuerySubfolders: querying subfolders is allowed only at depths 0 and 1", OpenErrorCodes.E_INVALIDARG);
+                ThrowException("PTFolder::QuerySubfolders: querying subfolders is allowed only at depths 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             int lPropMaskCopy = lPropIDMask;
@@ -3551,13 +3543,13 @@ namespace com.dalrilia.server.impl.directory
             // Clear the bits of the columns that are always included
             lPropMaskCopy
                 &=
-                ~(PTDisplayColumns.ID | PTDisplayColumns.NAME |
-                  PTDisplayColumns.ICON);
+                ~(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME |
+                  PT_PROPIDS.PT_PROPID_IMAGEUUID);
 
             // ForceInclusion
-            arPropIDs.Add(PTDisplayColumns.ID);
-            arPropIDs.Add(PTDisplayColumns.NAME);
-            arPropIDs.Add(PTDisplayColumns.ICON);
+            arPropIDs.Add(PT_PROPIDS.PT_PROPID_OBJECTID);
+            arPropIDs.Add(PT_PROPIDS.PT_PROPID_NAME);
+            arPropIDs.Add(PT_PROPIDS.PT_PROPID_IMAGEUUID);
 
 
             // For depth 1, two extra prop IDs are registered and the parent column is forced in.
@@ -3572,7 +3564,7 @@ namespace com.dalrilia.server.impl.directory
                 arPropIDs.Add(131072);
 
                 // also need to force the parent ids.
-                lPropMaskCopy |= P3Directory.PTPropParent;
+                lPropMaskCopy |= PT_PROPIDS.PT_PROPID_FOLDER_PARENTFOLDERID;
             }
 
             // Run the filter and compose the escape clause
@@ -3598,7 +3590,7 @@ namespace com.dalrilia.server.impl.directory
             // Turn off classification if there aren't any
             if (false == bParsedClassificationFilters)
             {
-                lPropMaskCopy &= ~PTProperties.FLD_HAS_CLASSIFICATION_FILTERS;
+                lPropMaskCopy &= ~PT_PROPIDS.PT_PROPID_FOLDER_HASFILTERS;
             }
 
             // Parse the propIDMask
@@ -3616,7 +3608,7 @@ namespace com.dalrilia.server.impl.directory
                     XPConvert.ToInteger(arPropIDs.GetElement(i + 2));
                 // The classification-filter column is emitted as the constant 3 instead of a table
                 // column.
-                if (PTProperties.FLD_HAS_CLASSIFICATION_FILTERS ==
+                if (PT_PROPIDS.PT_PROPID_FOLDER_HASFILTERS ==
                     nBogus)
                 {
                     strBufColumns.Append(", 3");
@@ -3748,12 +3740,12 @@ namespace com.dalrilia.server.impl.directory
             } // If lDepth
 
             // Localize
-            if (0 != (P3Directory.PTPropDescription & lPropMaskCopy))
+            if (0 != (PT_PROPIDS.PT_PROPID_DESCRIPTION & lPropMaskCopy))
             {
                 int descCol = -1;
                 for (int i = 0; i <= arPropIDs.GetSize(); i++)
                 {
-                    if (P3Directory.PTPropDescription ==
+                    if (PT_PROPIDS.PT_PROPID_DESCRIPTION ==
                         XPConvert.ToInteger(arPropIDs.GetElement(i)))
                     {
                         descCol = i;
@@ -3767,7 +3759,7 @@ namespace com.dalrilia.server.impl.directory
                     // Names are localized even when the description column is absent.
                     PTLocalizedStrings.LocalizeColumnInArray(
                         pieces,
-                        ClassTypeID.FOLDER,
+                        PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                         0,
                         2,
                         1,
@@ -3777,7 +3769,7 @@ namespace com.dalrilia.server.impl.directory
                 {
                     PTLocalizedStrings.LocalizeColumnInArray(
                         pieces,
-                        ClassTypeID.FOLDER,
+                        PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                         0,
                         2,
                         1,
@@ -3789,7 +3781,7 @@ namespace com.dalrilia.server.impl.directory
             {
                 PTLocalizedStrings.LocalizeColumnInArray(
                     pieces,
-                    ClassTypeID.FOLDER,
+                    PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                     0,
                     2,
                     1,
@@ -3927,11 +3919,11 @@ namespace com.dalrilia.server.impl.directory
             int nFolderParentColID = -1;
             for (int i = 0; i < plaPropIDs.GetSize(); ++i)
             {
-                if (PTDisplayColumns.ID == XPConvert.ToInteger(plaPropIDs.GetElement(i)))
+                if (PT_PROPIDS.PT_PROPID_OBJECTID == XPConvert.ToInteger(plaPropIDs.GetElement(i)))
                 {
                     nNonDynColFolderID = i;
                 }
-                else if (P3Directory.PTPropParent == XPConvert.ToInteger(plaPropIDs.GetElement(i)))
+                else if (PT_PROPIDS.PT_PROPID_FOLDER_PARENTFOLDERID == XPConvert.ToInteger(plaPropIDs.GetElement(i)))
                 {
                     nFolderParentColID = i;
                 }
@@ -3941,12 +3933,12 @@ namespace com.dalrilia.server.impl.directory
             // InternalQuerySubfolders forces the parent column in for depth 1 for this reason.
             if (-1 == nNonDynColFolderID)
             {
-                throw new com.dalrilia.server.marshalers.PTException("ERROR in CheckForInvalidSubfoldersinQR, Folder ID Col not found!", OpenErrorCodes.E_FAIL);
+                throw new com.dalrilia.server.marshalers.PTException("ERROR in CheckForInvalidSubfoldersinQR, Folder ID Col not found!", PT_RESULTCODES.PT_E_FAIL);
             }
 
             if (-1 == nFolderParentColID)
             {
-                throw new com.dalrilia.server.marshalers.PTException("ERROR in CPTFolder::CheckForInvalidSubfoldersinQR, Parent ID Col not found!", OpenErrorCodes.E_FAIL);
+                throw new com.dalrilia.server.marshalers.PTException("ERROR in CPTFolder::CheckForInvalidSubfoldersinQR, Parent ID Col not found!", PT_RESULTCODES.PT_E_FAIL);
             }
 
 
@@ -4010,23 +4002,23 @@ namespace com.dalrilia.server.impl.directory
 
         public virtual void CheckForEditAccess()
         {
-            if (m_lAccessLevel < SecurityAccessLevel.E_UPDATE)
+            if (m_lAccessLevel < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT)
             {
                 ThrowException(
                     "Access denied: User does not have Edit access level to this Folder.",
-                    OpenErrorCodes.E_ACCESSDENIED);
+                    PT_RESULTCODES.PT_E_ACCESSDENIED);
             }
         } // CheckForEditAccess
 
         private void CheckLocked()
         {
             int nLockState = GetLockState();
-            if ((int)Locking.LockState.LOCKED_BY_ME != nLockState
+            if ((int)PT_LOCKSTATES.PT_LOCKED != nLockState
                 )
             {
                 ThrowException(
                     "Access denied: need to lock the folder for this operation",
-                    OpenErrorCodes.E_ACCESSDENIED);
+                    PT_RESULTCODES.PT_E_ACCESSDENIED);
             }
         } // CheckLocked
 
@@ -4043,7 +4035,7 @@ namespace com.dalrilia.server.impl.directory
             if (0 == spRows.GetNumRows())
             {
                 ThrowException("The objectid " + lObjectID +
-                               " does not belong to a valid Filter", OpenErrorCodes.E_FAIL);
+                               " does not belong to a valid Filter", PT_RESULTCODES.PT_E_FAIL);
             }
         } // VerifyValidFilter
 
@@ -4080,13 +4072,12 @@ namespace com.dalrilia.server.impl.directory
                             ThrowException("Internal Error: parent folder with id " +
                                            m_lParentFolderID +
                                            " not found.",
-                                           OpenErrorCodes.E_FAIL);
+                                           PT_RESULTCODES.PT_E_FAIL);
                         }
                         m_strPath = spQRPath.ItemAsString(0,
-                                                          PTDisplayColumns.FLD_PATH);
+                                                          PT_PROPIDS.PT_PROPID_FOLDER_PATH);
                         m_lFolderLevel = spQRPath.ItemAsInt(0,
-                                                            PTDisplayColumns.
-                                                                FLD_PATH_LEVEL);
+                                                            PT_PROPIDS.PT_PROPID_FOLDER_LEVEL);
                     }
 
                     // For a child, this appends to the parent's path and level. For example, a
@@ -4201,14 +4192,14 @@ namespace com.dalrilia.server.impl.directory
                 // we can't pass this object directly, or the recursive query will take
                 // considerable time
                 IPTSession impersonateSession =
-                    m_InternalSession.ImpersonateUser(PortalConstants.PT_ADMIN_USER_ID);
+                    m_InternalSession.ImpersonateUser(PT_INTRINSICS.PT_USER_SYSADMIN);
 
                 // The job is scheduled under the admin session while nUserID keeps the real
                 // requester, which was captured before impersonating.
                 InternalSession impersonateInternalSession = ((PTSession)impersonateSession).GetInternalSession();
 
                 return PTScheduler.ScheduleImmediateJob(impersonateInternalSession,
-                                                        ClassTypeID.FOLDER,
+                                                        PT_CLASSIDS.PT_CATALOGFOLDER_ID,
                                                         m_lObjectID, nUserID);
             } // try
             catch (Exception e)

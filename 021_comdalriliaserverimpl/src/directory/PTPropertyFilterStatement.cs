@@ -78,7 +78,7 @@ namespace com.dalrilia.server.impl.directory
 				if( lOperator < 1 ||
 					lOperator > 19)
 				{
-					ThrowException("Invalid Filter Statement Operator.", IntegrationConstants.E_INVALIDARG);
+					ThrowException("Invalid Filter Statement Operator.", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				else
 				{
@@ -331,7 +331,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			try
 			{
-				throw ThrowException("Not implemented", IntegrationConstants.E_NOTIMPL);
+				throw ThrowException("Not implemented", PT_RESULTCODES.PT_E_NOTIMPL);
 			} 
 			catch (Exception apEx) 
 			{

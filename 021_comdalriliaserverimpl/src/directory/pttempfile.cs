@@ -87,7 +87,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			ThrowException(
 				"PTTempfile.GetTempDirectory is not supported",
-				PTHRTerminology.E_NOIMPL
+				PT_RESULTCODES.PT_E_NOTIMPL
 			);
 			return null;
 		}
@@ -96,7 +96,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			ThrowException(
 				"PTTempfile.SetTempDirectory is not supported",
-				PTHRTerminology.E_NOIMPL
+				PT_RESULTCODES.PT_E_NOTIMPL
 			);
 		}
 
@@ -104,7 +104,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			ThrowException(
 				"PTTempfile.GetDeleteWhenDone is not supported",
-				PTHRTerminology.E_NOIMPL
+				PT_RESULTCODES.PT_E_NOTIMPL
 			);
 			return false;
 		}
@@ -113,7 +113,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			ThrowException(
 				"PTTempfile.SetDeleteWhenDone is not supported",
-				PTHRTerminology.E_NOIMPL
+				PT_RESULTCODES.PT_E_NOTIMPL
 			);
 		}
 

@@ -59,16 +59,16 @@ namespace com.dalrilia.server.impl.directory.utils
 	        // without checks.
 	        switch (((IPTServerContext)card).GetLockState())
 	        {
-	            case IPTServerContext.LS_UNLOCKED_EXISTING:
+	            case PT_LOCKSTATES.PT_UNLOCKED:
 	                // ThrowException is expected to abort; the break is reached only if it
 	                // returns.
 	                ThrowException("Storing a Card is allowed only after locking it", unchecked((int) 0x80044008));
 	                break;
 
-	            case IPTServerContext.LS_LOCKED_EXISTING:
+	            case PT_LOCKSTATES.PT_LOCKED:
 	                break;
 
-	            case IPTServerContext.LS_LOCKED_NEW:
+	            case PT_LOCKSTATES.PT_NEWLYCREATED:
 	                m_objectIDsNeeded++;
 	                ((IPTServerContext)card).SetOwnerID(m_session.GetSessionInfo().GetCurrentUserID());
 	                m_utils.SetCreatedProperty(card);
@@ -106,7 +106,7 @@ namespace com.dalrilia.server.impl.directory.utils
 	            {
 	                if (null != m_internalSession)
 	                {
-	                    m_internalSession.JobLogMsg(IPTJobLogMessageCategoryConstants.MSG_CATEGORY_WARN, "No cards in this batch were available for storage.");
+	                    m_internalSession.JobLogMsg(PT_MSGTYPES.PT_MEDIUM_PRIORITY_MSG, "No cards in this batch were available for storage.");
 	                }
 
 	                // An empty batch still returns SUCCESS with zero counts.
@@ -154,7 +154,7 @@ namespace com.dalrilia.server.impl.directory.utils
 	                {
 	                    IPTServerContext serverContext = ( IPTServerContext )cardsToCommit[i];
 	                    // Only existing cards that were locked are unlocked here.
-	                    if (serverContext.GetLockState() == IPTServerContext.LS_LOCKED_EXISTING)
+	                    if (serverContext.GetLockState() == PT_LOCKSTATES.PT_LOCKED)
 	                        serverContext.UnlockObject();
 
 	                    // (don't need to explicitly release new objects that aren't locked)

@@ -28,7 +28,7 @@ namespace com.dalrilia.server.impl.directory.utils
 			if (card == null)
 				return false;
 
-			int mirrorstate = card.GetCardSettingsAsInt(IPTCard.CS_MIRRORING_STATE);
+			int mirrorstate = card.GetCardSettingsAsInt(com.dalrilia.server.impl.directory.PTCard.PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_OPTIONS);
 			// Inversion is applied after comparing, so an inverted chooser returns true for null
 			// cards.
 			bool match = ((mirrorstate) & m_mask) == value;
@@ -104,13 +104,13 @@ namespace com.dalrilia.server.impl.directory.utils
 		{
 			if (card != null)
 			{
-				int mirrorstate = card.GetCardSettingsAsInt(IPTCard.CS_MIRRORING_STATE);
+				int mirrorstate = card.GetCardSettingsAsInt(com.dalrilia.server.impl.directory.PTCard.PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_OPTIONS);
 
 				// Only the masked bits change; bits outside the mask stay as they were.
 				mirrorstate &= ~m_mask;
 				mirrorstate |= value & m_mask;
 
-				card.SetCardSettings(IPTCard.CS_MIRRORING_STATE, mirrorstate);
+				card.SetCardSettings(com.dalrilia.server.impl.directory.PTCard.PT_CARD_SETTINGS_dot_PT_CARD_SUBMIT_OPTIONS, mirrorstate);
 			}
 		}
 
