@@ -23,17 +23,21 @@ namespace com.dalrilia.openkernel.impl.search
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		override public void  Free()
 		{
-			// Clears the cached current item first so nothing still points into the list after it is
-			// released.
-			Reset();
-			
-			com.dalrilia.openkernel.IRFKWICList peer = _peer;
-			if (peer != null)
+			unsafe
 			{
-				//  Free all resources associated with this 
-				peer.Clear();
-				// Nulling the peer stops a later Free from releasing the same list twice.
-				_peer = null;
+				// Clears the cached current item first so nothing still points into the
+				// list after it is released.
+				Reset();
+				
+				com.dalrilia.openkernel.IRFKWICList peer = _peer;
+				if (peer != null)
+				{
+					//  Free all resources associated with this 
+					peer.Clear();
+					// Nulling the peer stops a later Free from releasing the same list
+					// twice.
+					_peer = null;
+				}
 			}
 		}
 		

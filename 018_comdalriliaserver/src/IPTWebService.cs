@@ -40,5 +40,11 @@ namespace com.dalrilia.server
         string GetAbsoluteURL(string bstrSettingName);
         bool GetSupportsUserInterface(string bstrUserInterfaceName);
         object CreateHTTPRequest(object pHttpSession, object pURL);
+        /// <summary>
+        /// Posts the SOAP envelope (an ISOAPEnvelope of the server implementation, untyped here like
+        /// the request arguments above) to sURL with the SOAP action and waits up to nTimeoutInMS
+        /// for the reply, which is read back into the same envelope.
+        /// </summary>
+        bool Invoke(object pEnv, string sURL, string sAction, com.dalrilia.openkernel.http.IOKHttpSession pHttpSession, int nTimeoutInMS);
     }
 }

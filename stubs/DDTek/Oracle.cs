@@ -23,7 +23,6 @@ namespace DDTek.Oracle
 	public class OracleCommand : BridgeCommand
 	{
 		public OracleCommand() { }
-		public OracleCommand(string commandText, OracleConnection connection) : base(commandText, connection) { }
 
 		protected override BridgeParameter NewParameter() { return new OracleParameter(); }
 	}

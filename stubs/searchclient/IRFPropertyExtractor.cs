@@ -17,7 +17,7 @@ namespace com.dalrilia.openkernel
 	public static class IRFPropertyExtractor
 	{
 		// property ids, as the server numbers them
-		private const int DOCCOMMENT = 1, KEYWORD = 2, PRIMARYAUTHOR = 4, SUBJECT = 5, TITLE = 6, CREATIONDATE = 23,
+		private const int KEYWORD = 2, PRIMARYAUTHOR = 4, SUBJECT = 5, TITLE = 6, CREATIONDATE = 23,
 			OWNER = 38, PUBLISHER = 40, REVISIONDATE = 46, COUNTBYTES = 64;
 		private const int HEAD_BYTES = 256 * 1024;
 

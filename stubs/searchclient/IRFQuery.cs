@@ -57,16 +57,6 @@ namespace com.dalrilia.openkernel
 				"loex", lowerExclusive ? "1" : "0", "hi", upper.HasValue ? upper.Value.ToString("R", CultureInfo.InvariantCulture) : null, "hiex", upperExclusive ? "1" : "0");
 		}
 
-		public string Kind { get { return _kind; } }
-
-		public string Attr(string name)
-		{
-			foreach (KeyValuePair<string, string> a in _attrs)
-				if (a.Key == name)
-					return a.Value;
-			return null;
-		}
-
 		public virtual void AddClause(IRFQuery q)
 		{
 			AddClause(q, null);

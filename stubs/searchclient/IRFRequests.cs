@@ -344,12 +344,6 @@ namespace com.dalrilia.openkernel
 			XElement a = Analysis(index);
 			return a != null && (string)a.Attribute("partial") == "1";
 		}
-
-		public int[] GetDocsNotInAnyGroup(int index)
-		{
-			XElement a = Analysis(index);
-			return a == null || a.Element("nogroup") == null ? new int[0] : IRFAnalysisGroup.Ints(a.Element("nogroup").Value);
-		}
 	}
 
 	public class IRFQueryRequest : IRFRequest

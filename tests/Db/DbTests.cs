@@ -46,9 +46,12 @@ namespace Dalrilia.Tests
 			return "  <setting name=\"database-connection:" + name + "\"><value xsi:type=\"xsd:" + type + "\">" + value + "</value></setting>\n";
 		}
 
-		public static int Exec(string sql)
+		public static int Exec(string sql, params object[] args)
 		{
-			return Service.CreatePTCommand(sql).Execute();
+			IOKDBCommand cmd = Service.CreatePTCommand(sql);
+			for (int i = 0; i < args.Length; i++)
+				if (args[i] is int) cmd.SetInt(i, (int)args[i]); else cmd.SetString(i, (string)args[i]);
+			return cmd.Execute();
 		}
 
 		public static int Count(string table)
@@ -66,7 +69,7 @@ namespace Dalrilia.Tests
 		{
 			Db.Exec("CREATE TABLE DBT_QUERY (ID INTEGER PRIMARY KEY, NAME VARCHAR(40), AMOUNT NUMERIC(10,2), RATE DOUBLE PRECISION, CREATED TIMESTAMP, NOTES TEXT, OWNER INTEGER)");
 			Db.Exec("CREATE TABLE DBT_OWNER (ID INTEGER PRIMARY KEY, LABEL VARCHAR(20))");
-			Db.Exec("INSERT INTO DBT_OWNER VALUES (1, 'first')");
+			Db.Exec("INSERT INTO DBT_OWNER VALUES (?, ?)", 1, "first");
 			XPDateTime when = new XPDateTime(new DateTime(2024, 5, 6, 7, 8, 9));
 			for (int i = 1; i <= 4; i++)
 			{
@@ -113,7 +116,7 @@ namespace Dalrilia.Tests
 			cur.SetInt(0, 4);
 			IOKDBForwardOnlyResultSet fwd = cur.OpenReader(txn);
 			IOKDBRow only = fwd.GetNextRow();
-			Assert.Equal("FIRST", only.GetString(1)); // the SQL text, literals too, is upper-cased
+			Assert.Equal("first", only.GetString(1));
 			Assert.Null(fwd.GetNextRow());
 			Assert.True(fwd.IsClosed());
 			txn.Commit();
@@ -181,7 +184,9 @@ namespace Dalrilia.Tests
 			txn.Commit();
 
 			Assert.Equal(4, Db.Count("DBT_UPDATE"));
-			IOKDBResultSet rs = db.CreatePTCursor("SELECT NAME, DOC FROM DBT_UPDATE WHERE ID >= 11 ORDER BY ID").Open(5);
+			IOKDBCursor cur = db.CreatePTCursor("SELECT NAME, DOC FROM DBT_UPDATE WHERE ID >= ? ORDER BY ID");
+			cur.SetInt(0, 11);
+			IOKDBResultSet rs = cur.Open(5);
 			Assert.Null(rs.GetRow(0).GetString(0));
 			Assert.Equal("doc 11", rs.GetRow(0).GetString(1));
 			Assert.Equal("twelve", rs.GetRow(1).GetString(0));
@@ -226,7 +231,7 @@ namespace Dalrilia.Tests
 		public void LobUpdate()
 		{
 			Db.Exec("CREATE TABLE DBT_LOB (ID INTEGER PRIMARY KEY, DATA BYTEA, DOC TEXT)");
-			Db.Exec("INSERT INTO DBT_LOB (ID) VALUES (1)");
+			Db.Exec("INSERT INTO DBT_LOB (ID) VALUES (?)", 1);
 			DatabaseService svc = (DatabaseService) db;
 			byte[] data = new byte[70000];
 			new Random(5).NextBytes(data);
@@ -238,7 +243,9 @@ namespace Dalrilia.Tests
 			Assert.Equal(1, new DBLOBUpdateCommand(svc, "DBT_LOB", "ID = 1", "DOC", doc.ToCharArray(), false).Execute(txn));
 			txn.Commit();
 
-			IOKDBRow row = db.CreatePTCursor("SELECT DATA, DOC FROM DBT_LOB WHERE ID = 1").Open(1).GetRow(0);
+			IOKDBCursor cur = db.CreatePTCursor("SELECT DATA, DOC FROM DBT_LOB WHERE ID = ?");
+			cur.SetInt(0, 1);
+			IOKDBRow row = cur.Open(1).GetRow(0);
 			Assert.Equal(data, row.GetBlob("DATA"));
 			Assert.Equal(doc, new string(row.GetClob("DOC")));
 
@@ -284,7 +291,7 @@ namespace Dalrilia.Tests
 				new string[] { "F", "DB2", "ONLYDB2", "SELECT 'ONLY' AS SRC" },
 			};
 			Db.Exec("CREATE TABLE DBT_CAT (ID INTEGER)");
-			Db.Exec("INSERT INTO DBT_CAT VALUES (7)");
+			Db.Exec("INSERT INTO DBT_CAT VALUES (?)", 7);
 			foreach (string[] ext in new string[][] {
 				new string[] { "OVERRIDDEN", "SELECT 'EXTERNAL' AS SRC,", "0" },
 				new string[] { "OVERRIDDEN", " ID AS NUM FROM DBT_CAT", "1" },

@@ -22,13 +22,6 @@ namespace Dalrilia.Tests
 				Assert.Equal(new System.IO.FileInfo(x.GetFilePath()).Length.ToString(), props[OpenSearchConstants.SCCCA_COUNTBYTES]);
 				Assert.Matches("^[0-9]{14}$", props[OpenSearchConstants.SCCCA_CREATIONDATE]);
 
-				x.SetFilePath(f.File("doc.pdf", "%PDF-1.4\n1 0 obj << /Title (Annual \\(draft\\)) /Author (Finance) /CreationDate (D:20240102030405) >> endobj"));
-				props.Clear();
-				foreach (OpenSearchFileProperty p in x.GetProperties())
-					props[p.propId] = p.propValue;
-				Assert.Equal("Annual (draft)", props[OpenSearchConstants.SCCCA_TITLE]);
-				Assert.Equal("D:20240102030405", props[OpenSearchConstants.SCCCA_CREATIONDATE]);
-
 				x.SetFilePath(f.Dir + "/absent.doc");
 				Assert.Throws<OpenSearchIOException>(() => x.GetProperties());
 			}

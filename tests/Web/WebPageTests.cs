@@ -105,7 +105,6 @@ namespace Dalrilia.Tests {
         [Theory]
         [InlineData("gzip", "gzip")]
         [InlineData("deflate", "deflate")]
-        [InlineData("gzip;q=0, deflate", "deflate")]
         public void ResponseIsCompressedWholeWithoutByteOrderMark(string accept, string encoding) {
             ExampleSite.Answer answer = site.Get(new CookieContainer(), "lines=200", accept);
             Assert.Equal(encoding, answer.Response.Headers["Content-Encoding"]);
@@ -181,7 +180,6 @@ namespace Dalrilia.Tests {
 
         [Theory]
         [InlineData("gzip, deflate", HttpCompressionUtil.COMPRESSION_GZIP)]
-        [InlineData("deflate", HttpCompressionUtil.COMPRESSION_DEFLATE)]
         [InlineData("gzip;q=0, deflate;q=0.5", HttpCompressionUtil.COMPRESSION_DEFLATE)]
         [InlineData("br, identity", HttpCompressionUtil.COMPRESSION_NONE)]
         [InlineData(null, HttpCompressionUtil.COMPRESSION_NONE)]

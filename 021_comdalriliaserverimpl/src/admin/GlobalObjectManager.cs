@@ -151,11 +151,11 @@
 				OpenCode.Assert(null != bag);
 				int iClassId = bag.ReadAsInt("CLASSID");
 				switch (iClassId) {
-					case (int) GlobalSysInfo.PT_CLASS_TYPE.PTDOCTYPEMAP: 
+					case (int) PT_CLASSIDS.PT_DOCUMENTTYPEMAP_ID: 
 						return new PTDocumentTypeMap(serverContext, session);
-					case (int) GlobalSysInfo.PT_CLASS_TYPE.PTPROPERTYMAP:
+					case (int) PT_CLASSIDS.PT_PROPERTYMAP_ID:
 						return new PTPropertyMap(serverContext, session);
-					case (int) GlobalSysInfo.PT_CLASS_TYPE.PTACLSYNCMAP:
+					case (int) PT_CLASSIDS.PT_ACLSYNCMAP_ID:
 						return new PTACLSyncMap(serverContext, session);
 					default:
 						throw ThrowException("Internal error in GlobalObjectManager::OnCreate: cannot create object with ClassID " + 

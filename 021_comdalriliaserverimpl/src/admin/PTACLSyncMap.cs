@@ -83,24 +83,24 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 			cvProps=new com.dalrilia.openfoundation.util.XPArrayList();
 			lock(GetSynchronizeLock()) {
 				switch(lACLItemType) {
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_DOMAIN_INTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_FROMSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_AUTHSOURCECATEGORY : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_FROMSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrQuery);
 						// The EXTERNAL item types bind the INTERNAL enum value as well; the item
 						// type only chooses which query is run and which property column is
 						// returned.
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN);
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_DOMAIN_EXTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_TOSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_EXTERNALDOMAIN : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_TOSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrTwoQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN);
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_GROUP_INTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_FROMSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_USERGROUP : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_FROMSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP);
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_GROUP_EXTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_TOSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_EXTERNALGROUP : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_TOSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrTwoQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP);
 						break;
 					default : throw ThrowException("Unknown ACL Sync Item requested.", unchecked((int)0x80070057));
 				}
@@ -136,21 +136,21 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 			cvProps=new com.dalrilia.openfoundation.util.XPArrayList();
 			lock(GetSynchronizeLock()) {
 				switch(lACLItemType) {
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_DOMAIN_INTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_TOSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_AUTHSOURCECATEGORY : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_TOSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN);
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_DOMAIN_EXTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_FROMSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_EXTERNALDOMAIN : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_FROMSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrTwoQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN);
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_GROUP_INTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_TOSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_USERGROUP : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_TOSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP);
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_ACLSYNCMAPTYPE_GROUP_EXTERNAL : cvProps.Add(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCMAPPED_FROMSTRINGS);
+					case PT_ACLSYNC_ITEMTYPES.PT_ACLSYNCITEM_EXTERNALGROUP : cvProps.Add(PT_PROPIDS.PT_PROPID_ACLSYNC_FROMSTRING);
 						pCursor=m_InternalSession.CreateCursor(cstrTwoQuery);
-						pCursor.SetInt(0, PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL);
+						pCursor.SetInt(0, PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP);
 						break;
 					default : throw ThrowException("Unknown ACL Sync Item requested.", unchecked((int)0x80070057));
 				}
@@ -198,7 +198,7 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 					throw ThrowException("This mapping already exists in the ACL Sync Map.", unchecked((int)0x80004005));
 				}
 				// If this is for a domain, then remove any existing automatic mappings
-				if((int)PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL==lACLMappingType) {
+				if((int)PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN==lACLMappingType) {
 					string cstrDeleteQuery=AdminPkgSQL.GetQuery("ACLSYNCMAP_DELETE_FROM_UNMAPPED");
 					com.dalrilia.openkernel.db.IOKDBCommand pDeleteCommand=m_InternalSession.CreateCommand(cstrDeleteQuery);
 					pDeleteCommand.SetString(0, bstrFromString);
@@ -284,11 +284,11 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 				String cstrGroupName=com.dalrilia.openfoundation.util.XPStringUtility.ToUpperCase(com.dalrilia.openfoundation.util.XPConvert.ToString(saACL[1][i]));
 				int nACLType=com.dalrilia.openfoundation.util.XPConvert.ToInteger(saACL[2][i]);
 				// If the return type isn't a User or a Group then need to return an exception.
-				if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDUSER==nACLType) {
-					nACLType=(int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDUSER;
+				if((int)PT_CLASSIDS.PT_USER_ID==nACLType) {
+					nACLType=(int)PT_CLASSIDS.PT_USER_ID;
 				}
-				else if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDGROUP==nACLType) {
-					nACLType=(int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDGROUP;
+				else if((int)PT_CLASSIDS.PT_USERGROUP_ID==nACLType) {
+					nACLType=(int)PT_CLASSIDS.PT_USERGROUP_ID;
 				}
 				else {
 					throw ThrowException("ACL Sync Map received an unknown ACL Import Type %ld from the provider.", nACLType);
@@ -312,7 +312,7 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 					// There's a mapping for this domain, so get the corresponding user or group list.
 					vDomains=(com.dalrilia.openfoundation.util.XPArrayList)m_mapACLSyncDomains.GetElement(cstrDomainName);
 				}
-				if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDGROUP==nACLType) {
+				if((int)PT_CLASSIDS.PT_USERGROUP_ID==nACLType) {
 					// Is there a group in the portal that maps to this group
 					bMappingFound=m_mapACLSyncGroups.ContainsKey(cstrGroupName);
 					if(false==bMappingFound) {
@@ -324,7 +324,7 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 						vGroups=(com.dalrilia.openfoundation.util.XPArrayList)m_mapACLSyncGroups.GetElement(cstrGroupName);
 					}
 				}
-				else if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDUSER==nACLType) {
+				else if((int)PT_CLASSIDS.PT_USER_ID==nACLType) {
 					// There's no need to check individual groups
 					vGroups=new com.dalrilia.openfoundation.util.XPArrayList();
 				}
@@ -384,12 +384,12 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 						//add the user or group to the access list
 						if(0<lPTID) {
 							bDomainMatch=true;
-							if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDUSER==nACLType) {
-								m_InternalSession.JobLogMsg((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_JOBLOG_LEVEL_INFO,
+							if((int)PT_CLASSIDS.PT_USER_ID==nACLType) {
+								m_InternalSession.JobLogMsg((int)PTJOBLOGMsgTypes.INFO,
                                     "ACLSyncMap::GetACL: Mapped user " + cstrConcatenation + " to Dalrilia user " + lPTID + ".  Will add this user to the ACL.");
 							}
 							else {
-								m_InternalSession.JobLogMsg((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_JOBLOG_LEVEL_INFO,
+								m_InternalSession.JobLogMsg((int)PTJOBLOGMsgTypes.INFO,
                                     "ACLSyncMap::GetACL: Mapped user group " + cstrConcatenation + " to Dalrilia user group " + lPTID + ".  Will add this group to the ACL.");
 							}
 							// The same portal user or group can be reached by several domain/group
@@ -501,13 +501,13 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 			// of 0 matches no case, so nothing is bound.
 			if(0<=(int)cstrQueryFilterString.Length) {
 				switch(nValueType) {
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPESTRING : pCursor.SetString(0, com.dalrilia.openfoundation.util.XPConvert.ToString(vFilterValue));
+					case PT_PROPERTY_TYPES.PT_PROPTYPE_STRING : pCursor.SetString(0, com.dalrilia.openfoundation.util.XPConvert.ToString(vFilterValue));
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPEINT : pCursor.SetInt(0, com.dalrilia.openfoundation.util.XPConvert.ToInteger(vFilterValue));
+					case PT_PROPERTY_TYPES.PT_PROPTYPE_LONG : pCursor.SetInt(0, com.dalrilia.openfoundation.util.XPConvert.ToInteger(vFilterValue));
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPEDOUBLE : pCursor.SetFloat(0, com.dalrilia.openfoundation.util.XPConvert.ToFloat(vFilterValue));
+					case PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE : pCursor.SetFloat(0, com.dalrilia.openfoundation.util.XPConvert.ToFloat(vFilterValue));
 						break;
-					case com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPEDATE : pCursor.SetDate(0, (com.dalrilia.openfoundation.util.XPDateTime)vFilterValue);
+					case PT_PROPERTY_TYPES.PT_PROPTYPE_DATE : pCursor.SetDate(0, (com.dalrilia.openfoundation.util.XPDateTime)vFilterValue);
 						break;
 				}
 			}
@@ -519,7 +519,7 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 			}
 			// Construct return object
 			int[] lvProps=new int[1];
-			lvProps[0]=(int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCUNMAPPED_EXTERNAL_DOMAIN;
+			lvProps[0]=(int)PT_PROPIDS.PT_PROPID_ACLSYNCUNMAPPED_EXTERNALDOMAIN;
 			IPTQueryResult ptResult=new PTQueryResult(lvProps, tbdRes);
 			return ptResult;
 		}
@@ -538,9 +538,9 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 				switch(lACLMappingType) {
 					// Mapping types are passed to the clear query as 0 for domains and 1 for
 					// groups, not as the enum values.
-					case PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL : pCommand.SetInt(0, 0);
+					case PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN : pCommand.SetInt(0, 0);
 						break;
-					case PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL : pCommand.SetInt(0, 1);
+					case PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP : pCommand.SetInt(0, 1);
 						break;
 					default : throw ThrowException("CPTACLSyncMap::ClearMappings, invalid ACL Sync Mapping Type", unchecked((int)0x80070057));
 				}
@@ -749,21 +749,21 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 		int nNextOperator=pQueryFilter.GetOperator((int)0);
 		retVals.vFilterValue=pQueryFilter.GetValue((int)0);
 		//Only PT_PROPID_ACLSYNCUNMAPPED_DATASOURCEID is allowed in this context
-		if(com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_ACLSYNCUNMAPPED_DATASOURCEID!=nNextOperand) {
+		if(PT_PROPIDS.PT_PROPID_ACLSYNCUNMAPPED_DATASOURCEID!=nNextOperand) {
 			throw ThrowException("Invalid query filter.  The only allowed operand for this query filter is PT_PROPID_ACLSYNCUNMAPPED_DATASOURCEID.", unchecked((int)0x80070057));
 		}
 		//Validate type of value
 		if(retVals.vFilterValue is string) {
-			retVals.nValueType=com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPESTRING;
+			retVals.nValueType=PT_PROPERTY_TYPES.PT_PROPTYPE_STRING;
 		}
 		else if(retVals.vFilterValue is int) {
-			retVals.nValueType=com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPEINT;
+			retVals.nValueType=PT_PROPERTY_TYPES.PT_PROPTYPE_LONG;
 		}
 		else if(retVals.vFilterValue is double) {
-			retVals.nValueType=com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPEDOUBLE;
+			retVals.nValueType=PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE;
 		}
 		else if(retVals.vFilterValue is com.dalrilia.openfoundation.util.XPDateTime) {
-			retVals.nValueType=com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_PROPTYPEDATE;
+			retVals.nValueType=PT_PROPERTY_TYPES.PT_PROPTYPE_DATE;
 		}
 		//Validate operand/operator combination
 		com.dalrilia.server.impl.directory.PTCatalogCommon.ValidateQueryFilterOp(retVals.nValueType, nNextOperator);
@@ -818,10 +818,10 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 					// add entry to our map
 					if(lPrevMappingType>=0) {
 						// Add to the appropriate list
-						if(PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL==lPrevMappingType) {
+						if(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN==lPrevMappingType) {
 							m_mapACLSyncDomains.PutElement(cstrPrevFromString, vToStrings);
 						}
-						else if(PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL==lPrevMappingType) {
+						else if(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP==lPrevMappingType) {
 							m_mapACLSyncGroups.PutElement(cstrPrevFromString, vToStrings);
 						}
 						else {
@@ -838,10 +838,10 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 			// Flushes the last group. With zero rows lMappingType stays -1 and nothing is added.
 			if(lMappingType>= 0) {
 				// then it's the last row
-				if(PTBrokerConst.OMENUM_ACLSYNCMAP_DOMAIN_INTERNAL==lMappingType) {
+				if(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_DOMAIN==lMappingType) {
 					m_mapACLSyncDomains.PutElement(cstrFromString, vToStrings);
 				}
-				else if(PTBrokerConst.OMENUM_ACLSYNCMAP_GROUP_INTERNAL==lMappingType) {
+				else if(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP==lMappingType) {
 					m_mapACLSyncGroups.PutElement(cstrFromString, vToStrings);
 				}
 				else {
@@ -908,12 +908,12 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 		// Make Uppercase
 		cstrConcatenation=com.dalrilia.openfoundation.util.XPStringUtility.ToUpperCase(cstrConcatenation);
 		// Only user and group class IDs reach here; GetACL rejects the others.
-		com.dalrilia.openkernel.util.OpenCode.Assert((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDUSER==lUserOrGroup ||
-			(int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDGROUP==lUserOrGroup);
+		com.dalrilia.openkernel.util.OpenCode.Assert((int)PT_CLASSIDS.PT_USER_ID==lUserOrGroup ||
+			(int)PT_CLASSIDS.PT_USERGROUP_ID==lUserOrGroup);
 		int lPTID=-1;
 		bool bFound;
 		lock(m_csACLSyncCache) {
-			if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDUSER==lUserOrGroup) {
+			if((int)PT_CLASSIDS.PT_USER_ID==lUserOrGroup) {
 				bFound=m_mapUserIDs.ContainsKey(cstrConcatenation);
 				if(bFound) {
 					lPTID=com.dalrilia.openfoundation.util.XPConvert.ToInteger(m_mapUserIDs.GetElement(cstrConcatenation));
@@ -928,13 +928,13 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 			if(false==bFound) {
 				// Groups are resolved only from the group-ID cache and never queried, so a missing
 				// group stays missing until the next rebuild.
-				if((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_CONSTANTS.PT_CLASSIDGROUP==lUserOrGroup) {
-					m_InternalSession.JobLogMsg((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_JOBLOG_LEVEL_INFO,
+				if((int)PT_CLASSIDS.PT_USERGROUP_ID==lUserOrGroup) {
+					m_InternalSession.JobLogMsg((int)PTJOBLOGMsgTypes.INFO,
                         "ACLSyncMap::LookupID: Could not find a Dalrilia user group that " + cstrConcatenation + " maps to.");
 					return lPTID;
 				}
 				else if(m_mapNotFound.ContainsKey(cstrConcatenation)) {
-					m_InternalSession.JobLogMsg((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_JOBLOG_LEVEL_INFO,
+					m_InternalSession.JobLogMsg((int)PTJOBLOGMsgTypes.INFO,
                         "ACLSyncMap::LookupID: Could not find a Dalrilia user that " + cstrConcatenation + " maps to (encountered this user earlier in the synchronization).");
 					return lPTID;
 				}
@@ -948,12 +948,12 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 					0==pQueryResult.RowCount())) {
 					// Records a negative result; the value stored is never read, only the key.
 					m_mapNotFound.PutElement(cstrConcatenation, 0);
-					m_InternalSession.JobLogMsg((int)com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_JOBLOG_LEVEL_WARNING,
+					m_InternalSession.JobLogMsg((int)PTJOBLOGMsgTypes.WARN,
                         "ACLSyncMap::LookupID: Could not find a Dalrilia user that " + cstrConcatenation + " maps to.");
 					return lPTID;
 				}
 				else {
-					lPTID=pQueryResult.ItemAsInt(0, com.dalrilia.remote.portalobjects.ptobjectconstants.PT_PROPID_CONSTANTS.PT_PROPID_USER_USER_ID);
+					lPTID=pQueryResult.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID);
 					m_mapUserIDs.PutElement(cstrConcatenation, lPTID);
 				}
 			}

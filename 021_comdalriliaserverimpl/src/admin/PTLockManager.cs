@@ -121,7 +121,7 @@ namespace com.dalrilia.server.impl.admin {
                 {
                     // The thrown error is caught below and rewrapped, so callers see an
                     // XPException carrying this text.
-                    this.ThrowException("Invalid object ID: " + objectID + " (class ID=" + classID + ").", PTErrors.InvalidArg);
+                    this.ThrowException("Invalid object ID: " + objectID + " (class ID=" + classID + ").", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
 
                 IPTQueryResult result = InternalQueryObjects(classID, objectID);

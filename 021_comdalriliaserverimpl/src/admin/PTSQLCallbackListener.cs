@@ -32,7 +32,7 @@ namespace com.dalrilia.server.impl.admin {
 				    // If the database is oracle then write start out the
 				    // sql with a couple of commands that set options
 				    // such as echo and define.
-				    if(DatabaseTypes.Type_Oracle == dbType) 
+				    if(OKDBConstants.DB_TYPE_ORACLE == dbType) 
                     {
 					    // The Oracle script is written in UTF-8 and starts with options that
 					    // disable substitution variables and stop the script at the first error.
@@ -45,7 +45,7 @@ namespace com.dalrilia.server.impl.admin {
 					    this.m_fileSQLLog.WriteLine("SPOOL UpgradeScript.log");
 					    this.m_fileSQLLog.WriteLine("WHENEVER oserror exit");
 					    this.m_fileSQLLog.WriteLine("WHENEVER sqlerror exit");
-				    } else if(DatabaseTypes.Type_MicrosoftSQLServer == dbType) 
+				    } else if(OKDBConstants.DB_TYPE_SQL_SERVER == dbType) 
                     {
 					    this.m_fileSQLLog = logFile.CreateText();
 					    this.m_fileSQLLog.WriteLine("SET DATEFORMAT DMY");
@@ -58,7 +58,7 @@ namespace com.dalrilia.server.impl.admin {
 			    } catch(XPException e) {
 				    this.m_fileSQLLog = null;
 				    throw this.ThrowException(Global.ReplaceTokens("Error in PTSQLCallbackListener::PTSQLCallbackListener opening SQL log file {0}: {1}", sSQLLogFile,
-						    XPException.ExceptionToString(e)), PTErrors.InvalidArg);
+						    XPException.ExceptionToString(e)), PT_RESULTCODES.PT_E_INVALIDARG);
 			    }
 		    }
 	    }

@@ -82,7 +82,7 @@ namespace com.dalrilia.server.impl.admin {
                 }
                 else
                 {
-                    ThrowException("Empty Settings List", PTErrors.InvalidArg);
+                    ThrowException("Empty Settings List", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
 
                 return result;
@@ -169,7 +169,7 @@ namespace com.dalrilia.server.impl.admin {
                 // rights error even for a null value.
                 if (null == vValue)
                 {
-                    this.ThrowException("Value is NULL", PTErrors.InvalidArg);
+                    this.ThrowException("Value is NULL", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
 
                 // Every value is stored as its string form; the typed getters convert back on

@@ -225,7 +225,7 @@ namespace com.dalrilia.server.impl.admin {
                 fAlteredInDalriliaVersion = fAlteredInDalriliaVersionArg;
                 // Views built with this constructor are tagged as Oracle. Use the overload that
                 // takes nDBType for any other database.
-                nDBType = (int) PTSupportedDBType.ORACLE;
+                nDBType = com.dalrilia.openkernel.db.OKDBConstants.DB_TYPE_ORACLE;
             }
 
 

@@ -1,5 +1,4 @@
 using System;
-using com.dalrilia.portalobjects.impl.I18n_integration;
 
 using com.dalrilia.server.impl.core;
 
@@ -29,7 +28,7 @@ namespace com.dalrilia.server.impl.admin
 					{
 						throw ThrowException(Global.ReplaceTokens(
 							"Error retrieving path to Collaboration upgrade PTE file- parameter required, but not supplied (parameter ID is {0})", 
-							COLLAB_UPGRADE_XML_KEY), PTResultCode.InvalidXML);
+							COLLAB_UPGRADE_XML_KEY), PT_RESULTCODES.PT_E_INVALIDFORMAT);
 					}
 
 					logger.Info(Global.ReplaceTokens("Upgrading Collaboration, import from file {0}", sXMLPackagePath));
@@ -37,7 +36,7 @@ namespace com.dalrilia.server.impl.admin
 					// Step #2: import the package file
 					InternalSession pISession = pUpgradeManager.GetInternalSession();
 					IPTMigrationManager pMigrationMgr = (IPTMigrationManager)pISession.GetSession().OpenGlobalObject(
-							(int)PT_OBJECTS.PT_MIGRATION_MANAGER, false);
+							PT_GLOBALOBJECTS.PT_GLOBAL_MIGRATION_MANAGER, false);
 
 					pMigrationMgr.InitializeForImport(sXMLPackagePath);
 
@@ -46,7 +45,7 @@ namespace com.dalrilia.server.impl.admin
 					XPArrayList privoMexObjectIds = new XPArrayList();
 
 					int iNumActivitiesImported = pUpgradeManager.ImportAllObjectsOfClassFromPackage(
-						pMigrationMgr, (int)(PT_OBJECTS.PT_ACTIVITY), privoMexObjectIds);
+						pMigrationMgr, PT_CLASSIDS.PT_ACTIVITY_ID, privoMexObjectIds);
 					// Every import check treats zero or fewer objects as a fatal gap: it logs a
 					// warning, ends the import and returns, so nothing after this point runs and
 					// no existing gadget or data source is touched.
@@ -61,7 +60,7 @@ namespace com.dalrilia.server.impl.admin
 					XPArrayList privoMexObjectIds2 = new XPArrayList();
 
 					iNumActivitiesImported = pUpgradeManager.ImportAllObjectsOfClassFromPackage(
-						pMigrationMgr, (int)(PT_OBJECTS.PT_WEBSERVICE), privoMexObjectIds2);
+						pMigrationMgr, PT_CLASSIDS.PT_WEBSERVICE_ID, privoMexObjectIds2);
 					if (0 >= iNumActivitiesImported)
 					{
 						pUpgradeManager.RecordErrorAndContinue(Global.ReplaceTokens(
@@ -73,7 +72,7 @@ namespace com.dalrilia.server.impl.admin
 					XPArrayList pUserGroupIds = new XPArrayList();
 
 					iNumActivitiesImported = pUpgradeManager.ImportAllObjectsOfClassFromPackage(
-						pMigrationMgr, (int)(PT_OBJECTS.PT_USERGROUP), pUserGroupIds);
+						pMigrationMgr, PT_CLASSIDS.PT_USERGROUP_ID, pUserGroupIds);
 					if (0 >= iNumActivitiesImported)
 					{
 						pUpgradeManager.RecordErrorAndContinue(Global.ReplaceTokens(
@@ -85,7 +84,7 @@ namespace com.dalrilia.server.impl.admin
 					XPArrayList pNewAdminFolders = new XPArrayList();
 
 					iNumActivitiesImported = pUpgradeManager.ImportAllObjectsOfClassFromPackage(
-						pMigrationMgr, (int)(PT_OBJECTS.PT_ADMINFOLDER), pNewAdminFolders);
+						pMigrationMgr, PT_CLASSIDS.PT_ADMIN_FOLDER_ID, pNewAdminFolders);
 					if (0 >= iNumActivitiesImported)
 					{
 						pUpgradeManager.RecordErrorAndContinue(Global.ReplaceTokens(
@@ -114,11 +113,11 @@ namespace com.dalrilia.server.impl.admin
 						return;
 					}
 
-					IPTObjectManager pGadgetMgrOM = pISession.GetSession().GetObjectManagers((int)PT_OBJECTS.PT_GADGET);
+					IPTObjectManager pGadgetMgrOM = pISession.GetSession().GetObjectManagers(PT_CLASSIDS.PT_GADGET_ID);
 					IPTGadget pExistingPS = (IPTGadget) pGadgetMgrOM.Open(iProjSelGadgetObjID, false);
 					int iProjSelWSObjID = pExistingPS.GetWebServiceID();
 
-					IPTObjectManager privoMexMgrOM = pISession.GetSession().GetObjectManagers((int)PT_OBJECTS.PT_WEBSERVICE);
+					IPTObjectManager privoMexMgrOM = pISession.GetSession().GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID);
 					IPTWebService pTheWS = (IPTWebService)privoMexMgrOM.Open(iProjSelWSObjID, false);
 					int iRSObjID = pTheWS.GetRemoteServerID();
 
@@ -165,7 +164,7 @@ namespace com.dalrilia.server.impl.admin
 
 					//      STEP 2.5:  REPUNT COLLABORATION DATASOURCE
 
-					IPTObjectManager pDSOM = pISession.GetSession().GetObjectManagers((int)PT_OBJECTS.PT_DATASOURCE);
+					IPTObjectManager pDSOM = pISession.GetSession().GetObjectManagers(PT_CLASSIDS.PT_DATASOURCE_ID);
 					IPTDataSource pDS = (IPTDataSource) pDSOM.Open(COLLAB_INTRINSIC_DATASOURCE_ID, true);
 
 					// The intrinsic data source is repointed to the web service behind the
@@ -216,17 +215,17 @@ namespace com.dalrilia.server.impl.admin
 						iIndex++;
 					}
 
-					vQueryFilter[0][0] = (int)F_CLASSID.PT_WEBSERVICE;
-					vQueryFilter[1][0] = (int)PT_ATTRIBUTE_TYPE.PT_CLASS;
+					vQueryFilter[0][0] = PT_PROPIDS.PT_PROPID_WEBSERVICE_REMOTESERVERID;
+					vQueryFilter[1][0] = PT_FILTEROPS.PT_FILTEROP_EQ;
 					vQueryFilter[2][0] = iRSObjID;
-					int iSortOrder = (int)PT_ATTRIBUTE_TYPE.PT_ATTR_ID;
+					int iSortOrder = PT_PROPIDS.PT_PROPID_OBJECTID;
 					// This query runs after the relinking loop above, so it also returns the web
 					// services just imported.
-					IPTQueryResult pRs = privoMexMgrOM.Query((int)PT_COMPARE_OP.PT_OBJECT_EQUALS, -1, iSortOrder, 0, -1, vQueryFilter);
+					IPTQueryResult pRs = privoMexMgrOM.Query(PT_PROPIDS.PT_PROPID_ALL, -1, iSortOrder, 0, -1, vQueryFilter);
 
 					for (int i = 0; i < pRs.RowCount(); i++)
 					{
-						int iWSObjId = pRs.ItemAsInt(i, (int)WHS_FIELDS.PT_ID);
+						int iWSObjId = pRs.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
 						IPTWebService pTmpWS1 = (IPTWebService) privoMexMgrOM.Open(iWSObjId, true);
 
 						IXPPropertyBag pProviderInfo = pTmpWS1.GetProviderInfo();
@@ -276,7 +275,7 @@ namespace com.dalrilia.server.impl.admin
 						sUISettings[1] = "Email";
 
 						pProviderInfo.Write("PTC_HTTPGADGET_USERINFOSETTINGS", sUISettings);
-						int iPostCache = (int)PT_POST_CACHE_SIGNATURE.PT_SEND_SIGN;
+						int iPostCache = 1;
 						pProviderInfo.Write("PTC_HTTPGADGET_SENDLOGINTOKEN", iPostCache);
 						// The login token lifetime is set to 5 for every matched web service.
 						int iLoginTokenValid = 5;
@@ -332,7 +331,7 @@ namespace com.dalrilia.server.impl.admin
 			{
 				logger.Error("ERROR in CPTUpgradeCollab::IsCollabInstalled, no rows retrieved when counting rows in PTDataSources table");
 				throw ThrowException("No rows retrieved from database when counting rows in PTDataSources table", 
-					PTResultCode.DatabaseError);
+					PT_RESULTCODES.PT_E_DBERROR);
 			}
 
 			IOKDBRow pFirstRow = pResult.GetRow(0);
@@ -379,7 +378,7 @@ namespace com.dalrilia.server.impl.admin
 				int iObjectID = pFirstRow.GetInt(0);
 					
 				IXPPropertyBag pOurPropbag = pUpgradeManager.LoadObjectProperties(
-					(int)PT_OBJECTS.PT_GADGET, iObjectID);
+					PT_CLASSIDS.PT_GADGET_ID, iObjectID);
 				
 				IXPPropertyBag pProviderInfo = pOurPropbag.ReadAsIXPPropertyBag(
 					"PROVIDERINFO");

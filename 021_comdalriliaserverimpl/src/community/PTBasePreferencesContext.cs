@@ -86,7 +86,7 @@ namespace com.dalrilia.server.impl.community
 					// a double. Passing true and a null transaction makes the cache commit the
 					// change on its own.
 					PrefsCache.INSTANCE.AddPref(nUserID, nPortletID, GetClassID(), GetObjectID(), sPreferenceName,
-						XPConvert.ToString(dPreferenceValue), PrefsCache.PT_PREFERENCE_TYPE_DOUBLE, true, GetInternalSession(), null );
+						XPConvert.ToString(dPreferenceValue), Global.VARIANT_TYPE_DOUBLE, true, GetInternalSession(), null );
 				}
 			}
 			catch(Exception e)
@@ -111,7 +111,7 @@ namespace com.dalrilia.server.impl.community
 				lock(GetSynchronizeLock())
 				{
 					PrefsCache.INSTANCE.AddPref(nUserID, nPortletID, GetClassID(), GetObjectID(), sPreferenceName,
-						XPConvert.ToString(nPreferenceValue), PrefsCache.PT_PREFERENCE_TYPE_INT, true, GetInternalSession(), null );
+						XPConvert.ToString(nPreferenceValue), Global.VARIANT_TYPE_INT, true, GetInternalSession(), null );
 				}
 			}
 			catch(Exception e)
@@ -136,7 +136,7 @@ namespace com.dalrilia.server.impl.community
 				lock(GetSynchronizeLock())
 				{
 					PrefsCache.INSTANCE.AddPref(nUserID, nPortletID, GetClassID(), GetObjectID(), sPreferenceName,
-						sPreferenceValue, PrefsCache.PT_PREFERENCE_TYPE_STRING, true, GetInternalSession(), null );
+						sPreferenceValue, Global.VARIANT_TYPE_STRING, true, GetInternalSession(), null );
 				}
 			}
 			catch(Exception e)
@@ -161,7 +161,7 @@ namespace com.dalrilia.server.impl.community
 				lock(GetSynchronizeLock())
 				{
 					PrefsCache.INSTANCE.AddPref(nUserID, nPortletID, GetClassID(), GetObjectID(), sPreferenceName,
-						XPConvert.ToString(xpdtPreferenceValue), PrefsCache.PT_PREFERENCE_TYPE_DATETIME, true, GetInternalSession(), null );
+						XPConvert.ToString(xpdtPreferenceValue), Global.VARIANT_TYPE_XPDATETIME, true, GetInternalSession(), null );
 				}
 			}
 			catch(Exception e)

@@ -1897,7 +1897,7 @@ namespace com.dalrilia.server.impl.community
                                     pagesToDelete.Remove(pageRefID);
                                 }
                             }
-                            IPTPageManager pageManager = new PTPageManager(GetInternalSession());
+                            PTPageManager pageManager = new PTPageManager(GetInternalSession());
                             for (int i = 0; i < pagesToDelete.GetSize(); i++)
                             {
                                 pageManager.Delete(XPConvert.ToInteger(pagesToDelete.GetElement(i)));
@@ -1909,7 +1909,7 @@ namespace com.dalrilia.server.impl.community
                             int commPageCount = MigrationHelpers.PXINT_LOAD(element, "COMMPAGECOUNT", 0);
                             IPTQueryResult currentPages = QueryPages(0);
                             int currentPageCount = currentPages.RowCount();
-                            IPTPageManager commPageManager = new PTPageManager(GetInternalSession());
+                            PTPageManager commPageManager = new PTPageManager(GetInternalSession());
                             // When the community has more pages than the export, the surplus is
                             // removed by walking downward from index commPageCount. Pages whose
                             // dynamic-page column is nonzero are skipped. The loop stops before

@@ -85,7 +85,7 @@ namespace com.dalrilia.server.impl.community
 
             DeleteAllConceptOfCommunity(nCommunityID, GetInternalSession(), ptTransContext);
 
-            PTBasePreferencesContext.DeleteAllConceptOfObject(PTBaseObject.SECURITY_COMMUNITY, nCommunityID, GetInternalSession(), ptTransContext);
+            PTBasePreferencesContext.DeleteAllConceptOfObject(PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, GetInternalSession(), ptTransContext);
 
             // We need to clear the membership cache in session info for current user.
             GetInternalSession().GetSessionInfo().ClearCurrentCommunityMembershipCache();
@@ -107,55 +107,55 @@ namespace com.dalrilia.server.impl.community
         {
             IPTAdminCatalog ptAdmin = GetInternalSession().GetSession().GetAdminCatalog();
 
-            int nAdminFolderID = spBag.ReadAsInt(PTCommunityConstants.BAG_FOLDERID);
-            string strCommName = spBag.ReadAsString(PTCommunityConstants.BAG_NAME);
-            string strDesc = spBag.ReadAsString(PTCommunityConstants.BAG_DESCRIPTION);
+            int nAdminFolderID = spBag.ReadAsInt("FOLDERID");
+            string strCommName = spBag.ReadAsString("NAME");
+            string strDesc = spBag.ReadAsString("DESCRIPTION");
 
             if (null==strDesc)
                 strDesc = "";
 
             // Template and flag values are kept in fields so that OnStore and OnAfterStore, which
             // run after this hook, can use them.
-            m_nCommunityTemplateID = spBag.ReadAsInt(PTCommunityConstants.BAG_COMMTEMPID);
-            m_bCommTempIDChanged = (spBag.ReadAsInt(PTCommunityConstants.BAG_COMMTEMPCHANGED) != 0);
+            m_nCommunityTemplateID = spBag.ReadAsInt("COMMTEMPID");
+            m_bCommTempIDChanged = (spBag.ReadAsInt("COMMTEMPCHANGED") != 0);
             // The change and migration flags are only signals to this hook. They are removed from
             // the bag so they are not stored as properties.
-            spBag.Remove(PTCommunityConstants.BAG_COMMTEMPCHANGED);
-            m_bInheritCommunityTemplate = (spBag.ReadAsInt(PTCommunityConstants.BAG_INHERITCOMMTEMP) != 0);
+            spBag.Remove("COMMTEMPCHANGED");
+            m_bInheritCommunityTemplate = (spBag.ReadAsInt("INHERITCOMMTEMP") != 0);
 
             m_nAdminFolderID = nAdminFolderID;
 
-            int nNewlyCreatedByMigration = spBag.ReadAsInt(PTCommunityConstants.BAG_NEWLYCREATEDBYMIGRATION);
+            int nNewlyCreatedByMigration = spBag.ReadAsInt("NEWLYCREATEDBYMIGRATION");
 
-            spBag.Remove(PTCommunityConstants.BAG_NEWLYCREATEDBYMIGRATION);
+            spBag.Remove("NEWLYCREATEDBYMIGRATION");
 
             if (bNewObject)
             {
-                m_nCommunityTemplateID = spBag.ReadAsInt(PTCommunityConstants.BAG_COMMTEMPID);
+                m_nCommunityTemplateID = spBag.ReadAsInt("COMMTEMPID");
 
                 //create an "invisible" admin folder corresponding to this community
                 if (nNewlyCreatedByMigration == 0)
                 {
                     IPTAdminFolder ptFolder = ptAdmin.CreateAdminFolder(
                         nAdminFolderID,
-                        PTAdminFolder.ADMINFOLDER_TYPE_COMMUNITY);
+                        PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER);
 
                     ((IPTLocalizable)ptFolder).SetName(strCommName);
                     ((IPTLocalizable)ptFolder).SetDescription(strDesc);
-                    ptFolder.SetFolderType(PTAdminFolder.ADMINFOLDER_TYPE_COMMUNITY);
+                    ptFolder.SetFolderType(PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER);
                     IPTStorable ptxtFolder = (IPTStorable)ptFolder;
                     ptxtFolder.Store();
-                    ptxtFolder.UnlockObject();
+                    ((IPTServerContext)ptxtFolder).UnlockObject();
 
                     // The bag is rewritten with the folder's stored name, so the community and its
                     // folder names match.
-                    spBag.Write(PTCommunityConstants.BAG_NAME, ((IPTLocalizable)ptFolder).GetName());
+                    spBag.Write("NAME", ((IPTLocalizable)ptFolder).GetName());
 
                     // From here on, m_nAdminFolderID is the new folder's ID, not the parent ID
                     // read from the bag. Later steps, such as the site map root and page creation,
                     // must use this folder.
-                    m_nAdminFolderID = ptxtFolder.GetObjectID();
-                    spBag.Write(PTCommunityConstants.BAG_FOLDERID, m_nAdminFolderID);
+                    m_nAdminFolderID = ((IPTServerContext)ptxtFolder).GetObjectID();
+                    spBag.Write("FOLDERID", m_nAdminFolderID);
                 }
 
                 // Clones and migrated communities keep the site map root given in the bag, so a
@@ -171,12 +171,12 @@ namespace com.dalrilia.server.impl.community
                     ptFolder.UnlockObject();
 
                     int nFolderID = ptFolder.GetObjectID();
-                    spBag.Write(PTCommunityConstants.BAG_SITEMAPROOTID, nFolderID);
+                    spBag.Write("SITEMAPROOTID", nFolderID);
                     m_nSiteMapRootID = nFolderID;
                 }
                 else // The site map root folder is a part of the community's core tab
                 {
-                    m_nSiteMapRootID = spBag.ReadAsInt(PTCommunityConstants.BAG_SITEMAPROOTID);
+                    m_nSiteMapRootID = spBag.ReadAsInt("SITEMAPROOTID");
                 }
             }
             else
@@ -185,7 +185,7 @@ namespace com.dalrilia.server.impl.community
                 IPTAdminFolder ptFolder = ptAdmin.OpenAdminFolder(nAdminFolderID, false);
 
                 //what happens if this is a non-comm folder?
-                OpenCode.Assert(PTAdminFolder.ADMINFOLDER_TYPE_COMMUNITY == ptFolder.GetFolderType());
+                OpenCode.Assert(PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER == ptFolder.GetFolderType());
 
                 string strFolderDesc = ((IPTLocalizable)ptFolder).GetDescription();
                 if (null == strFolderDesc)
@@ -200,24 +200,24 @@ namespace com.dalrilia.server.impl.community
                     ((IPTLocalizable)ptFolder).SetDescription(strDesc);
                     IPTStorable ptxtFolder = (IPTStorable)ptFolder;
                     // The lock is always released by the finally block, even when Store throws.
-                    ptxtFolder.LockObject();
+                    ((IPTServerContext)ptxtFolder).LockObject();
                     try
                     {
                         ptxtFolder.Store();
                     }
                     finally
                     {
-                        ptxtFolder.UnlockObject();
+                        ((IPTServerContext)ptxtFolder).UnlockObject();
                     }
-                    spBag.Write(PTCommunityConstants.BAG_NAME, ((IPTLocalizable)ptFolder).GetName());
+                    spBag.Write("NAME", ((IPTLocalizable)ptFolder).GetName());
                 }
 
-                int nSiteMapRootID = spBag.ReadAsInt(PTCommunityConstants.BAG_SITEMAPROOTID);
+                int nSiteMapRootID = spBag.ReadAsInt("SITEMAPROOTID");
                 // If the bag carries no site map root (0), the known value is written back so an
                 // update cannot clear it.
                 if (nSiteMapRootID == 0 && m_nSiteMapRootID != 0)
                 {
-                    spBag.Write(PTCommunityConstants.BAG_SITEMAPROOTID, m_nSiteMapRootID);
+                    spBag.Write("SITEMAPROOTID", m_nSiteMapRootID);
                 }
                 else
                 {
@@ -238,12 +238,12 @@ namespace com.dalrilia.server.impl.community
                 // store.
                 if (m_nCommunityTemplateID == 0)
                 {
-                    ThrowException("PTCommunityManager::OnStore: Community Template ID cannot be 0.", PTResultCodes.INVALID_ARGUMENT);
+                    ThrowException("PTCommunityManager::OnStore: Community Template ID cannot be 0.", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
                 // The creator joins as a single member. Member IDs are negated user IDs; the same
                 // sign is used in JoinCommunity and in the membership deletes.
                 PTCommunity.InternalJoinCommunity(
-                    -GetInternalSession().GetSessionInfo().GetCurrentUserID(), nObjectID, PTCommunity.MEMBERSHIPTYPE_SINGLE, GetInternalSession()
+                    -GetInternalSession().GetSessionInfo().GetCurrentUserID(), nObjectID, PT_COMMUNITY_MEMBERSHIPTYPE.PT_COMMUNITYMEMBER_FREE, GetInternalSession()
                     );
             }
             // The membership cache is cleared on every store, so the session sees the new or
@@ -331,12 +331,12 @@ namespace com.dalrilia.server.impl.community
                 for ( int iRow = 0; iRow < numRows; iRow++ )
                 {
                     // Get class id and object id from result set object.
-                    int nClassID = ptResults.ItemAsInt(iRow, PTObject.OM_CLASSID);
+                    int nClassID = ptResults.ItemAsInt(iRow, PT_PROPIDS.PT_PROPID_CLASSID);
 
                     // Don't touch Communities or events. Communities are handled separately.
                     // Event notifications aren't cloned right.
-                    if (PTObject.OM_COMMUNITYCLASSID == nClassID ||
-                        PTObject.OM_EVENTCLASSID == nClassID)
+                    if (PT_CLASSIDS.PT_COMMUNITY_ID == nClassID ||
+                        PT_CLASSIDS.PT_GLOBALOBJECT_ID == nClassID)
                     {
                         continue;
                     }
@@ -352,7 +352,7 @@ namespace com.dalrilia.server.impl.community
                         }
 
                         // Get id of object to copy.
-                        nThingToCopyID = ptResults.ItemAsInt(iRow, PTObject.OM_IDENTIFIER);
+                        nThingToCopyID = ptResults.ItemAsInt(iRow, PT_PROPIDS.PT_PROPID_OBJECTID);
                         if (SkipClone(nClassID, nThingToCopyID, nTargetFolderID))
                         {
                             continue;
@@ -395,7 +395,7 @@ namespace com.dalrilia.server.impl.community
                         (PTAdminFolder)GetSession().GetAdminCatalog().OpenAdminFolder(nSubFolderID, false);
                     // A community-type subfolder is cloned as a community, found by its folder ID.
                     // Any other folder is copied directly.
-                    if (ptSubFolder.GetFolderType() != PTAdminFolder.ADMINFOLDER_TYPE_COMMUNITY)
+                    if (ptSubFolder.GetFolderType() != PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER)
                     {
                         ((PTAdminCatalog) GetSession().GetAdminCatalog()).InternalCopyAdminFolder(nTargetFolderID, ptSubFolder);
                     }
@@ -403,9 +403,9 @@ namespace com.dalrilia.server.impl.community
                     {
                         IPTObjectManager ptppOM = GetSession().GetCommunities();
                         IPTQueryResult ptpp = ptppOM.Query(
-                            PTObject.OM_IDENTIFIER,
+                            PT_PROPIDS.PT_PROPID_OBJECTID,
                             nSubFolderID,
-                            PTObject.OM_EXPLICITELEMENT,
+                            PT_PROPIDS.PT_PROPID_OBJECTID,
                             0,
                             1,
                             null);
@@ -446,7 +446,7 @@ namespace com.dalrilia.server.impl.community
         {
             // Do not make a new copy of the community template pages.
             // Search for a copy of page in target folder and set the target folder's copy's settings to match the source.
-            if (PTObject.OM_PAGECLASSID == nClassID)
+            if (PT_CLASSIDS.PT_PAGE_ID == nClassID)
             {
                 IPTObjectManager ptOM = GetSession().GetObjectManagers(nClassID);
                 IPTPage ptPage = (IPTPage) ptOM.Open(nObjectToCopyID, false);
@@ -472,17 +472,17 @@ namespace com.dalrilia.server.impl.community
 
         private void OnAfterClone(int nClassID, int nObjectToCopyID, int nNewObjectID)
         {
-            if (PTObject.OM_PORTLETCLASSID == nClassID)
+            if (PT_CLASSIDS.PT_GADGET_ID == nClassID)
             {
                 // Only these three classes need ID fix-ups afterwards; other classes are not
                 // recorded.
                 m_htPortlets.PutElement(nObjectToCopyID, nNewObjectID);
             }
-            else if (PTObject.OM_PERSONALGROUPS == nClassID)
+            else if (PT_CLASSIDS.PT_USERGROUP_ID == nClassID)
             {
                 m_htGroups.PutElement(nObjectToCopyID, nNewObjectID);
             }
-            else if (PTObject.OM_SITEMAP_FOLDER_CLASSID == nClassID)
+            else if (PT_CLASSIDS.PT_SITEMAPFOLDER_ID == nClassID)
             {
                 m_htSiteMapFolders.PutElement(nObjectToCopyID, nNewObjectID);
             }
@@ -504,9 +504,9 @@ namespace com.dalrilia.server.impl.community
 			    
                     // No row means the community is missing or cannot be seen by this user.
                     if ( null == ptQResult || ptQResult.RowCount() < 1)
-                        ThrowException("*** ERROR *** Could not access the community.", PTResultCodes.INTERNAL_ERROR);
+                        ThrowException("*** ERROR *** Could not access the community.", PT_RESULTCODES.PT_E_UNEXPECTED);
 
-                    ptDTLastModified = ptQResult.ItemAsXPDateTime(0, PTObject.OM_LASTMODIFIED);
+                    ptDTLastModified = ptQResult.ItemAsXPDateTime(0, PT_PROPIDS.PT_PROPID_LASTMODIFIED);
                 }
                 else
                 {
@@ -539,7 +539,7 @@ namespace com.dalrilia.server.impl.community
             
             // make sure we got a non-null value for the page name
             if (pageName == null || "".Equals(pageName)) {
-                ThrowException("Invalid page name argument provided, null or empty.", PTResultCodes.INVALID_ARGUMENT);
+                ThrowException("Invalid page name argument provided, null or empty.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             
             // open the community via the community information object
@@ -555,10 +555,10 @@ namespace com.dalrilia.server.impl.community
             
             // now actually lookup the page matching the specified page name.
             for (int i = 0; i < ptRes.RowCount(); i++) {
-                string rowPageName = ptRes.ItemAsString(i, PTObject.OM_NAME);
+                string rowPageName = ptRes.ItemAsString(i, PT_PROPIDS.PT_PROPID_NAME);
                 if(XPStringUtility.EqualsIgnoreCase(pageName, ObjectIdFromNameCache.DeNormalizeObjectName(rowPageName)))
                 {
-                    pageId = ptRes.ItemAsInt(i, PTObject.OM_IDENTIFIER);
+                    pageId = ptRes.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
                     // This call only loads the page into the cache with security applied. Its
                     // result is not used, but any access error it raises stops the lookup.
                     PageInfoCache.CACHE_INSTANCE.FindPageSecured(pageId, GetInternalSession(), new XPDateTime());
@@ -568,7 +568,7 @@ namespace com.dalrilia.server.impl.community
             // if the id is still 0 at the bottom of the list, then we know that we didn't
             // find the page we want, so throw the not found exception.
             if (pageId == 0) {
-                ThrowException("No page with the specified name was found.", PTResultCodes.PAGE_NOTFOUND);
+                ThrowException("No page with the specified name was found.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
             }
             
             return pageId;
@@ -586,10 +586,10 @@ namespace com.dalrilia.server.impl.community
                 int nUserID = GetInternalSession().GetSessionInfo().GetCurrentUserID();
 				// The read right on the portlet is checked first, so the list cannot reveal where
 				// a portlet the user cannot read is used.
-				bool bAccessible = GetInternalSession().GetSession().GetGadgets().IsObjectAccessible(lGadgetID, nUserID, PTRights.READ_RIGHT);
+				bool bAccessible = GetInternalSession().GetSession().GetGadgets().IsObjectAccessible(lGadgetID, nUserID, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ);
 				if(!bAccessible)
 				{
-					ThrowException("User does not have read access on gadget " + lGadgetID, PTResultCodes.OPERATION_ACCESS);
+					ThrowException("User does not have read access on gadget " + lGadgetID, PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 
 				IOKDBCursor dbCursor = GetInternalSession().CreateCursor(CommPkgSQL.GetQuery(CommPkgSQL.COMMUNITYMANSQL_QUERY_COMMUNITIES_FOR_GADGET));
@@ -604,7 +604,7 @@ namespace com.dalrilia.server.impl.community
 				dbCursor.SetInt(6,nUserID);   // Predicate: User ID
 
 				IOKDBResultSet dbResultSet = dbCursor.Open(-1);
-				PTQueryResult retResults = new PTQueryResult(new int[] {PTObject.OM_IDENTIFIER, PTObject.OM_NAME}, Global.InvertToPortalResultSet (dbResultSet));
+				PTQueryResult retResults = new PTQueryResult(new int[] {PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME}, Global.InvertToPortalResultSet (dbResultSet));
 				return retResults;
 			}
 			catch(Exception e)
@@ -630,7 +630,7 @@ namespace com.dalrilia.server.impl.community
                 // ThrowException is assumed to throw, so nCommunityID is not returned as 0.
                 if(ptResultSet.IsEmpty())
                 {
-                    ThrowException ("Invalid Page ID.  Page does not exist or has been deleted.", PTResultCodes.XP_ERROR);
+                    ThrowException ("Invalid Page ID.  Page does not exist or has been deleted.", PT_RESULTCODES.PT_E_FAIL);
                 }
                 else
                 {
@@ -665,10 +665,10 @@ namespace com.dalrilia.server.impl.community
 
                     object[][] objArr = Global.InvertToPortalResultSet(dbResultSet);
 
-                    int[] intCols = new int[]{PTObject.OM_IDENTIFIER, PTObject.OM_NAME, PTObject.OM_DESCRIPTION, PTObject.OM_ISLOCALIZED, PTMyCommunities.OM_COMM_OWNERCOUNT};
+                    int[] intCols = new int[]{PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_DESCRIPTION, PT_PROPIDS.PT_PROPID_ISLOCALIZED, PT_PROPIDS.PT_PROPID_MEMBERSHIP_TYPE};
                     // Arguments are the ID, localized-flag, name and description column indexes in
                     // the inverted array.
-                    PTLocalizedStrings.LocalizeColumnInArray(objArr, PTObject.SECURITY_COMMUNITY, 0, 3, 1, 2, GetInternalSession());
+                    PTLocalizedStrings.LocalizeColumnInArray(objArr, PT_CLASSIDS.PT_COMMUNITY_ID, 0, 3, 1, 2, GetInternalSession());
                     return new PTQueryResult(intCols, objArr);
                 }
             }
@@ -701,8 +701,8 @@ namespace com.dalrilia.server.impl.community
                     dbCursor.SetInt(3, nCurrentUid);
                     IOKDBResultSet dbResultSet = dbCursor.Open(-1);
                     object[][] objArr = Global.InvertToPortalResultSet(dbResultSet);
-                    PTLocalizedStrings.LocalizeColumnInArray(objArr, PTObject.SECURITY_COMMUNITY, 2, 1, 0, spIS);
-                    int[] intCols = new int[] { PTObject.OM_NAME, PTObject.OM_ISLOCALIZED, PTObject.OM_IDENTIFIER };
+                    PTLocalizedStrings.LocalizeColumnInArray(objArr, PT_CLASSIDS.PT_COMMUNITY_ID, 2, 1, 0, spIS);
+                    int[] intCols = new int[] { PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_ISLOCALIZED, PT_PROPIDS.PT_PROPID_OBJECTID };
                     return new PTQueryResult(intCols, objArr);
                 }
             }
@@ -724,7 +724,7 @@ namespace com.dalrilia.server.impl.community
 					PTCommunity.CheckIndividualCanJoinCommunity(communityID, GetInternalSession());
 					// membershipType is ignored here; the join is always a single membership. It
 					// is only logged when an error occurs.
-					PTCommunity.InternalJoinCommunity(-GetInternalSession().GetSessionInfo().GetCurrentUserID(), communityID, PTCommunity.MEMBERSHIPTYPE_SINGLE, GetInternalSession());
+					PTCommunity.InternalJoinCommunity(-GetInternalSession().GetSessionInfo().GetCurrentUserID(), communityID, PT_COMMUNITY_MEMBERSHIPTYPE.PT_COMMUNITYMEMBER_FREE, GetInternalSession());
 				}
 			}
 			catch(Exception e)
@@ -792,7 +792,7 @@ namespace com.dalrilia.server.impl.community
                     BuildMandatoryTabsMap();
                 }
 
-                int[] arrGroupsOfUser = GetInternalSession().GetSessionInfo().GetCurrentUserGroupIDs();
+                int[] arrGroupsOfUser = (int[])GetInternalSession().GetSessionInfo().GetCurrentUserGroupIDs();
 
                 int i = arrGroupsOfUser.Length;
 
@@ -925,8 +925,8 @@ namespace com.dalrilia.server.impl.community
                     z++;
                 }
 
-                int[] intCols = new int[] { PTObject.OM_IDENTIFIER, PTObject.OM_NAME, PTObject.OM_ISLOCALIZED };
-                PTLocalizedStrings.LocalizeColumnInArray(objResult, PTObject.SECURITY_COMMUNITY, 0, 2, 1, GetInternalSession());
+                int[] intCols = new int[] { PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_ISLOCALIZED };
+                PTLocalizedStrings.LocalizeColumnInArray(objResult, PT_CLASSIDS.PT_COMMUNITY_ID, 0, 2, 1, GetInternalSession());
                 return new PTQueryResult(intCols, objResult);
             }
             catch(Exception tx)
@@ -945,10 +945,10 @@ namespace com.dalrilia.server.impl.community
                 // reload.
                 if (!PTUser.IsUserInGroupHierarchical(GetInternalSession(),
                     GetInternalSession().GetSessionInfo().GetCurrentUserID(),
-                    PTCommunity.PUBLIC_SYSTEM_ADMIN_GROUP_ID))
+                    PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
                 {
                     ThrowException("PTCommunityManager.FlushMandatoryTabsCache: FlushMandatoryTabsCache is restricted to members of the Administrators Group.",
-                        PTResultCodes.ACCESS_DENIED);
+                        PT_RESULTCODES.PT_E_ACCESSDENIED);
                 }
 
                 lock (s_objMandatoryTabsCache)
@@ -1081,27 +1081,27 @@ namespace com.dalrilia.server.impl.community
 		{
 			public OMCommunitySchema()
 			{
-				OMCLASS_BEGIN( PTObject.OM_COMMUNITYCLASSID,	"PTCOMMUNITIES",		"PTVCOMMUNITIES",	"PTCOMMSECURITY");
-					OM_SCHEMAPROP_LONG(		PTObject.OM_OWNERID,			"OWNERID"				);
-					OM_SCHEMAPROP_STRING(	PTObject.OM_NAME,				"NAME"					);
-					OM_SCHEMAPROP_STRING(	PTObject.OM_DESCRIPTION,		"DESCRIPTION"			);
-					OM_SCHEMAPROP_DATE(		PTObject.OM_CREATED,			"CREATED"				);
-					OM_SCHEMAPROP_DATE(		PTObject.OM_LASTMODIFIED,		"LASTMODIFIED"			);
-					OM_SCHEMAPROP_LONG(		PTObject.OM_LASTMODIFIEDBY,		"LASTMODIFIEDBY"		); 
-					OM_SCHEMAPROP_LONG(		PTObject.OM_FOLDERID,			"FOLDERID"				);
-					OM_SCHEMAPROP_LONG(		PTObject.OM_ISLOCALIZED,		"ISLOCALIZED"			);
-					OM_SCHEMAPROP_STRING(	PTObject.OM_LANGUAGET,			"LANG"					);
-					OM_SCHEMAPROP_STRING(	PTObject.OM_UUID,				"UUID", 38				); 
-					OM_SCHEMAPROP_STRING(	PTObject.OM_COMM_OWNERINFO,    "OWNERINFO"				);
-					OM_SCHEMAPROP_LONG(		PTObject.OM_COMM_COMMTEMPID,	"COMMTEMPID"			);
-                    OM_SCHEMAPROP_LONG(		PTObject.OM_COMM_INHERITCOMMTEMP, "INHERITCOMMTEMP"		);
-					OM_SCHEMAPROP_LONG(		PTObject.OM_COMM_DELETINGFOLDER,"DELETINGFOLDER"		);
-                    OM_SCHEMAPROP_LONG(     PTObject.OM_COMM_MANDATORYTABORDER, "MANDATORYTABORDER"	);
-                    OM_SCHEMAPROP_LONG(     PTObject.OM_COMM_SITEMAPROOTID, "SITEMAPROOTID"			);
+				OMCLASS_BEGIN( PT_CLASSIDS.PT_COMMUNITY_ID,	"PTCOMMUNITIES",		"PTVCOMMUNITIES",	"PTCOMMSECURITY");
+					OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_OWNERID,			"OWNERID"				);
+					OM_SCHEMAPROP_STRING(	PT_PROPIDS.PT_PROPID_NAME,				"NAME"					);
+					OM_SCHEMAPROP_STRING(	PT_PROPIDS.PT_PROPID_DESCRIPTION,		"DESCRIPTION"			);
+					OM_SCHEMAPROP_DATE(		PT_PROPIDS.PT_PROPID_CREATED,			"CREATED"				);
+					OM_SCHEMAPROP_DATE(		PT_PROPIDS.PT_PROPID_LASTMODIFIED,		"LASTMODIFIED"			);
+					OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_LASTMODIFIEDBY,		"LASTMODIFIEDBY"		); 
+					OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_FOLDERID,			"FOLDERID"				);
+					OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_ISLOCALIZED,		"ISLOCALIZED"			);
+					OM_SCHEMAPROP_STRING(	PT_PROPIDS.PT_PROPID_LANG,			"LANG"					);
+					OM_SCHEMAPROP_STRING(	PT_PROPIDS.PT_PROPID_UUID,				"UUID", 38				); 
+					OM_SCHEMAPROP_STRING(	PT_PROPIDS.PT_PROPID_COMMUNITY_OWNERINFO,    "OWNERINFO"				);
+					OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_COMMUNITY_COMMUNITYTEMPLATEID,	"COMMTEMPID"			);
+                    OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_COMMUNITY_INHERITCOMMUNITYTEMPLATE, "INHERITCOMMTEMP"		);
+					OM_SCHEMAPROP_LONG(		PT_PROPIDS.PT_PROPID_COMMUNITY_DELETINGFOLDER,"DELETINGFOLDER"		);
+                    OM_SCHEMAPROP_LONG(     PT_PROPIDS.PT_PROPID_COMMUNITY_MANDATORYTABORDER, "MANDATORYTABORDER"	);
+                    OM_SCHEMAPROP_LONG(     PT_PROPIDS.PT_PROPID_COMMUNITY_SITEMAPROOTID, "SITEMAPROOTID"			);
 
                     // Additional properities that map directly to core communitiy pages
-                    OM_SCHEMAPROP_LONG(     PTObject.OM_COMM_FOOTERID,      "FOOTERID"				);
-                    OM_SCHEMAPROP_LONG(     PTObject.OM_COMM_HEADERID,      "HEADERID"				);
+                    OM_SCHEMAPROP_LONG(     PT_PROPIDS.PT_PROPID_COMMUNITY_FOOTERID,      "FOOTERID"				);
+                    OM_SCHEMAPROP_LONG(     PT_PROPIDS.PT_PROPID_COMMUNITY_HEADERID,      "HEADERID"				);
 				OMCLASS_END();
 			}
 		}
@@ -1136,7 +1136,7 @@ namespace com.dalrilia.server.impl.community
             // values.
             if(( ( "Portal%u002dStyle".Equals(strPreferenceName) ) || 
                 ( "Portal%u002dDisallowCommunityStyleSheetOverride".Equals(strPreferenceName) ) ) && 
-                ( ptPortlet.GetAlignment() == PTHeaderGadget.ALIGNMENT ) )
+                ( ptPortlet.GetAlignment() == PT_GADGET_ALIGNMENTS.PT_GADGETALIGN_HEADER ) )
             {
                 IOKDBCursor ptCursor = spIS.CreateCursor(CommPkgSQL.GetQuery(CommPkgSQL.COMMUNITYMANSQL_QUERY_COMMUNITIES_FOR_HEADER_GADGET));
                 ptCursor.SetInt(0, ptPortlet.GetObjectID());

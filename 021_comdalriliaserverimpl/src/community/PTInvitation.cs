@@ -141,9 +141,9 @@ namespace com.dalrilia.server.impl.community
 					int access = userManager.CheckUserAccessToSingleObject(GetInternalSession(), nDefaultProfile);
 					// Anyone the caller can at least select may be the default profile, whose
 					// pages are copied to each new user.
-					if(IPTAccess.PT_SELECT > access)
+					if(PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT > access)
 					{
-						ThrowException("Invalid default profile ID for invitation.  You do not have select access to user " + nDefaultProfile + ".", PortalExceptions.PT_INVALID_ARGUMENT);
+						ThrowException("Invalid default profile ID for invitation.  You do not have select access to user " + nDefaultProfile + ".", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 
 					m_nDefaultProfileID = nDefaultProfile;
@@ -167,9 +167,9 @@ namespace com.dalrilia.server.impl.community
 					IPTAdminFolder ptFolder = GetInternalSession().GetSession().GetAdminCatalog().OpenAdminFolder(nUserFolderID, false);
 					int access = ptFolder.GetAccessLevel();
 					// The caller needs EDIT on the folder that new users will be created in.
-					if(IPTAccess.PT_EDIT > access)
+					if(PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT > access)
 					{
-						ThrowException("You do not have permission to edit this admin folder.", PortalExceptions.PT_BROWSE_AUTHORIZATION_FAILURE);
+						ThrowException("You do not have permission to edit this admin folder.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 					}
 					m_nUserFolderID = nUserFolderID;
 				}
@@ -209,9 +209,9 @@ namespace com.dalrilia.server.impl.community
 						// The anonymous internet group is exempt from the EDIT check, so it may be
 						// assigned without edit rights. Any other group without EDIT access fails
 						// the whole call.
-						if(IPTAccess.PT_EDIT > access && PTUserGroup.PT_USER_GROUP_ANONYMOUS_INTERNET_ID != ugID )
+						if(PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT > access && PT_INTRINSICS.PT_USERGROUP_EVERYONE != ugID )
 						{
-							ThrowException("Invalid list of groups for invitation.  The current user does not have EDIT access to group " + ugID + ".", PortalExceptions.PT_INVALID_ARGUMENT);
+							ThrowException("Invalid list of groups for invitation.  The current user does not have EDIT access to group " + ugID + ".", PT_RESULTCODES.PT_E_INVALIDARG);
 						}
 						m_arUserGroupsIDs[i] = ugID;
 					}
@@ -249,9 +249,9 @@ namespace com.dalrilia.server.impl.community
                         //userGroupIDs can be passed in as integers or Strings.
                         ugID = XPConvert.ToInteger(arUserGroups[i]);
                         int access = ugMgr.CheckUserAccessToSingleObject(GetInternalSession(), ugID);
-                        if (IPTAccess.PT_EDIT > access && PTUserGroup.PT_USER_GROUP_ANONYMOUS_INTERNET_ID != ugID)
+                        if (PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT > access && PT_INTRINSICS.PT_USERGROUP_EVERYONE != ugID)
                         {
-                            ThrowException("Invalid list of groups for invitation.  The current user does not have EDIT access to group " + ugID + ".", PortalExceptions.PT_INVALID_ARGUMENT);
+                            ThrowException("Invalid list of groups for invitation.  The current user does not have EDIT access to group " + ugID + ".", PT_RESULTCODES.PT_E_INVALIDARG);
                         }
                         m_arUserGroupsIDs[i] = ugID;
 
@@ -271,7 +271,7 @@ namespace com.dalrilia.server.impl.community
 		{
 			try
 			{
-    			return PTPortalBaseClasses.PT_BASE_CLASS_INVITE;
+    			return PT_CLASSIDS.PT_INVITATION_ID;
 			}
 			catch(Exception ex)
 			{
@@ -313,14 +313,14 @@ namespace com.dalrilia.server.impl.community
 				{
 					PTInvitationManager invitationManager = new PTInvitationManager(GetInternalSession());
 					int access = invitationManager.CheckUserAccessToSingleObject(GetInternalSession(), GetServerContext().GetObjectID());
-					if(IPTAccess.PT_EDIT > access)
+					if(PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT > access)
 					{
-						ThrowException("You do not have permission to edit this invitation.", PortalExceptions.PT_BROWSE_AUTHORIZATION_FAILURE);
+						ThrowException("You do not have permission to edit this invitation.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 					}
 
 					if(nInvitations < 1)
 					{
-						ThrowException("Cannot create an invitation that invites fewer than one person.", PortalExceptions.PT_INVALID_ARGUMENT);
+						ThrowException("Cannot create an invitation that invites fewer than one person.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 
 					// The name is checked for null, empty and over 512 characters before trimming,
@@ -328,12 +328,12 @@ namespace com.dalrilia.server.impl.community
 					// rejected.
 					if(null == strInviteName || "".Equals(strInviteName) || strInviteName.Length > 512)
 					{
-						ThrowException("Invalid Invitation name.", PortalExceptions.PT_INVALID_ARGUMENT);
+						ThrowException("Invalid Invitation name.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
                     string trimmedInviteName = XPStringUtility.Trim(strInviteName);
                     if (trimmedInviteName.Length <= 0)
                     {
-                        ThrowException("Invalid Invitation name.", PortalExceptions.PT_INVALID_ARGUMENT);
+                        ThrowException("Invalid Invitation name.", PT_RESULTCODES.PT_E_INVALIDARG);
                     }
 
                     bool bCreated = false;
@@ -391,10 +391,10 @@ namespace com.dalrilia.server.impl.community
 
 					if(!bCreated)
 					{
-						ThrowException("Could not create an invitation code that does not already exist (tried several times). Please try again.", PortalExceptions.PT_DATABASE_CORRUPTED);
+						ThrowException("Could not create an invitation code that does not already exist (tried several times). Please try again.", PT_RESULTCODES.PT_E_DBERROR);
 					}
 
-					bool bAuditingEnabled = PTAuditManager.ShouldAuditMessageOfType(intSession, AuditType.PT_AUDIT_ADMIN_OBJECT_CHANGES_ENABLED);
+					bool bAuditingEnabled = PTAuditManager.ShouldAuditMessageOfType(intSession, PT_AUDIT_TYPES.PT_AUDIT_OBJECT_CHANGE);
 					if(bAuditingEnabled)
 					{
 						string strProfileName = "";
@@ -430,7 +430,7 @@ namespace com.dalrilia.server.impl.community
             // Enable AutoRegistration AND create user
             // Where strInvitationCode is encrypted "PTInternalCreateUser" string
             bool bCreateUpdateOnlyInvitation = false;
-            string sKey = (string)ptIS.GetServerConfigParameter(ServerConfig.PTCOMMUNITYINVICODEKEY);
+            string sKey = (string)ptIS.GetServerConfigParameter(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_INVITE_CIPHER_KEY);
             string sDecryptedInvitationCode = "";
             try
             {
@@ -484,7 +484,7 @@ namespace com.dalrilia.server.impl.community
                 IOKDBRow rowNextInvNum = rsNextInvNum.GetRow(0);
 				if(null == rowNextInvNum)
 				{
-					PTBase.ThrowExceptionStatic("PTCurrentInvites table is corrupt.",PortalExceptions.PT_DATABASE_CORRUPTED); // invitation code is NOT in public.PTCurrentInvites
+					PTBase.ThrowExceptionStatic("PTCurrentInvites table is corrupt.",PT_RESULTCODES.PT_E_DBERROR); // invitation code is NOT in public.PTCurrentInvites
 				}
 
 				numInvitations   = rowNextInvNum.GetInt("NumInvites");
@@ -516,7 +516,7 @@ namespace com.dalrilia.server.impl.community
 			if(expiration.Before(new XPDateTime()))
 			{
 				logger.Info("Invitation code " + strInvitationCode + " has expired.");
-                PTBase.ThrowExceptionStatic("Invitation code " + strInvitationCode + " has expired.", PortalExceptions.PT_INVITATION_HAS_EXPIRED);
+                PTBase.ThrowExceptionStatic("Invitation code " + strInvitationCode + " has expired.", PT_RESULTCODES.PT_E_INVITATIONEXPIRED);
 			}
 
 			//<local machine administrator>  
@@ -530,7 +530,7 @@ namespace com.dalrilia.server.impl.community
 			if(null == invite)
 			{
 				UndoAcceptOfInvitation(strInvitationCode, ptISAdmin);
-				PTBase.ThrowExceptionStatic("Could not open invitation " + invitationID + ".", PortalExceptions.PT_INVITATION_DOES_NOT_EXIST);
+				PTBase.ThrowExceptionStatic("Could not open invitation " + invitationID + ".", PT_RESULTCODES.PT_E_INVITATIONINVALID);
 			}
 
 			int userID = 0;
@@ -543,12 +543,12 @@ namespace com.dalrilia.server.impl.community
 				IPTUser user = (IPTUser)uMgr.Create(invite.GetUserFolderID());
 				user.SetName(strProposedUserName);
                 user.SetPassword(strProposedPassword);
-                user.SetServerContextSettings(IPTServerContext.PT_OBJSETTING_DEFAULT, 0);
+                user.SetServerContextSettings(PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING, 0);
 				user.Store();
 				userID = user.GetObjectID();
                 user.UnlockObject();
 
-                if (PTAuditManager.ShouldAuditMessageOfType(ptISAdmin, AuditType.PT_AUDIT_ADMIN_OBJECT_CHANGES_ENABLED) && !bCreateUpdateOnlyInvitation)
+                if (PTAuditManager.ShouldAuditMessageOfType(ptISAdmin, PT_AUDIT_TYPES.PT_AUDIT_OBJECT_CHANGE) && !bCreateUpdateOnlyInvitation)
 				{
                     ptISAdmin.AuditMsg(44, invitationID, invite.GetName(), 1, "New user ' " + strProposedUserName + " ' is accepting this invitation using code " + strInvitationCode + ".");
 				}
@@ -619,7 +619,7 @@ namespace com.dalrilia.server.impl.community
 			if(1 != numRows)
 			{
 				logger.Warn("There are no invitations left for invitation code " + strInvitationCode + ".");
-                PTBase.ThrowExceptionStatic("There are no invitations left for invitation code " + strInvitationCode + ".", PortalExceptions.PT_INVALID_ARGUMENT); //# invites left < 1
+                PTBase.ThrowExceptionStatic("There are no invitations left for invitation code " + strInvitationCode + ".", PT_RESULTCODES.PT_E_INVALIDARG); //# invites left < 1
 			}
             logger.Info("CPTInvitation.UndoAcceptOfInvitation : Undoing the accept of the invitation by re-incrementing the number of invitations left for this invitation code in the database.");
 		}
@@ -675,7 +675,7 @@ namespace com.dalrilia.server.impl.community
 					pEMO.BeginComplexElement("PTINVITATION", bIsComplexElement);
 
 					//PTStoreBase.PXINT_SAVE to store an INT type to your Migration element Object
-					MigrationReference RefDefaultProfileID = new MigrationReference(MigrationReference.PT_MIGRATION_REF_VER, PortalConstants.PT_OBJECTTYPE_USER, m_nDefaultProfileID);
+					MigrationReference RefDefaultProfileID = new MigrationReference(1, PT_CLASSIDS.PT_USER_ID, m_nDefaultProfileID);
 					MigrationHelpers.PXOBJECTREFERENCE_SAVE(pEMO, "DEFAULTPROFILEID", RefDefaultProfileID);
 
 					//PXINT_SAVE to store an INT type to your Migration element Object
@@ -685,13 +685,13 @@ namespace com.dalrilia.server.impl.community
 						MigrationReference[] aID = new MigrationReference[numIDs];
 						for(int i=0; i<numIDs; i++)
 						{
-							aID[i] = new MigrationReference(MigrationReference.PT_MIGRATION_REF_VER, PortalConstants.PT_OBJECTTYPE_USERGROUP, m_arUserGroupsIDs[i]);
+							aID[i] = new MigrationReference(1, PT_CLASSIDS.PT_USERGROUP_ID, m_arUserGroupsIDs[i]);
 						}
 
 						MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(pEMO, "USERGROUPIDS", aID);
 					}
 
-					MigrationReference RefUserFolderID = new MigrationReference(MigrationReference.PT_MIGRATION_REF_VER, PortalConstants.PT_OBJECTTYPE_ADMINFOLDER, m_nUserFolderID);
+					MigrationReference RefUserFolderID = new MigrationReference(1, PT_CLASSIDS.PT_ADMIN_FOLDER_ID, m_nUserFolderID);
 					MigrationHelpers.PXOBJECTREFERENCE_SAVE(pEMO, "USERFOLDERID", RefUserFolderID);
 
 					//When finished with your Migration element object

@@ -390,7 +390,7 @@ namespace com.dalrilia.server.impl.community
 
                     PTGadgetManager objGadgetManager = new PTGadgetManager(GetInternalSession());
                     int nAccess = objGadgetManager.CheckUserAccessToSingleObject(GetInternalSession(), nPortletID);
-                    if (nAccess < PT_OBJ_OP.PT_OP_SELECT)
+                    if (nAccess < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT)
                         ThrowException("PTCommunityPage.AddPortlet: cannot add Portlet " + nPortletID + " because this user does not have select access to the Portlet.", unchecked((int)0x80070005)); //$NON-NLS-1$
 
                     IOKDBTransaction objTransContext = null;
@@ -672,7 +672,7 @@ namespace com.dalrilia.server.impl.community
                             int nAccess = objGadgetManager.CheckUserAccessToSingleObject(GetInternalSession(), nPortletID);
                             rgAccess[i] = nAccess;
 
-                            if (nAccess < PT_OBJ_OP.PT_OP_SELECT)
+                            if (nAccess < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT)
                             {
                                 if (sbNoAccessPortletIDs.GetLength() < 1)
                                     sbNoAccessPortletIDs.Append(nPortletID);
@@ -715,7 +715,7 @@ namespace com.dalrilia.server.impl.community
                             // Position is the array index i, so the column order follows
                             // arrPortletIDs. Skipped entries still use up their index, which
                             // leaves gaps such as 0, 2, 3.
-                            if (rgAccess[i] >= PT_OBJ_OP.PT_OP_SELECT)
+                            if (rgAccess[i] >= PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT)
                             {
                                 j = 0;
                                 IOKDBCommand spCommand = GetInternalSession().CreateCommand((String)CommPkgSQL.GetQuery("PAGESQL_INSERT_GADGET")); //$NON-NLS-1$

@@ -65,7 +65,7 @@ namespace com.dalrilia.server.impl.community
 		{
 			try
 			{
-				return PortalConstants.CLASSID_PTSITEMAPFOLDER;
+				return PT_CLASSIDS.PT_SITEMAPFOLDER_ID;
 			} 
 			catch (Exception e) 
 			{
@@ -90,7 +90,7 @@ namespace com.dalrilia.server.impl.community
 					CheckForEditAccess(ptOldIS, lSiteMapFolderID);
 
 					// generate the object id for our new link
-					int lObjectID				= ptOldIS.GenerateObjectID(PortalConstants.CLASSID_PTSITEMAPLINK);
+					int lObjectID				= ptOldIS.GenerateObjectID(PT_CLASSIDS.PT_SITEMAPLINK_ID);
 
 					// create the link
 					PTSiteMapLink spSiteMapLink		= new PTSiteMapLink();
@@ -169,7 +169,7 @@ namespace com.dalrilia.server.impl.community
 			// 15 is the full rights level granted to the creator, and this entry is read-only. It
 			// is merged in where the inherited entry is full but editable, or is read-only but
 			// lower.
-			spCurrentUserEntry.Add(PortalConstants.CLASSID_USERSANDGROUPS, nCurrentUserID, 15, cstrCurrentUserName, -1, true);
+			spCurrentUserEntry.Add(PT_CLASSIDS.PT_USER_ID, nCurrentUserID, 15, cstrCurrentUserName, -1, true);
 
 			bool fFoundIt = false;
 			// Only the first entry for the current user is adjusted; the loop breaks after it, so
@@ -177,7 +177,7 @@ namespace com.dalrilia.server.impl.community
 			for (int i = 0; i < spNewACL.GetCount(); i++)
 			{
 				IPTAccessListEntry spEntry				= spNewACL.GetItem(i);
-				if (PortalConstants.CLASSID_USERSANDGROUPS == spEntry.GetClassID() && nCurrentUserID == spEntry.GetObjectID())
+				if (PT_CLASSIDS.PT_USER_ID == spEntry.GetClassID() && nCurrentUserID == spEntry.GetObjectID())
 				{
 					//
 					// Does the parent's ACL already give this user UWR rights?
@@ -209,7 +209,7 @@ namespace com.dalrilia.server.impl.community
 							spNewACL.Remove(i);
 							// A lower-level entry that is editable is replaced by a full-rights
 							// entry that is not read-only.
-							spNewACL.Add(PortalConstants.CLASSID_USERSANDGROUPS, nCurrentUserID, 15, cstrCurrentUserName, -1, false);
+							spNewACL.Add(PT_CLASSIDS.PT_USER_ID, nCurrentUserID, 15, cstrCurrentUserName, -1, false);
 						}
 						else
 						{
@@ -225,7 +225,7 @@ namespace com.dalrilia.server.impl.community
 			if (!fFoundIt)
 			{
 				// insert the one we just made to give the current user UWR permission.
-				spNewACL.Add(PortalConstants.CLASSID_USERSANDGROUPS, nCurrentUserID, 15, cstrCurrentUserName, -1, false);
+				spNewACL.Add(PT_CLASSIDS.PT_USER_ID, nCurrentUserID, 15, cstrCurrentUserName, -1, false);
 			}
 		}
 		// remove a link from this folder
@@ -258,7 +258,7 @@ namespace com.dalrilia.server.impl.community
 					catch (Exception)
 					{
 						ptIS.RollbackTrans( vContext );
-						this.ThrowException("PTSiteMapFolder.DeleteLink: Unable to Delete Link.", PortalConstants.E_FAIL);
+						this.ThrowException("PTSiteMapFolder.DeleteLink: Unable to Delete Link.", PT_RESULTCODES.PT_E_FAIL);
 					}
 
 					SiteMapFolderInfoCache.CACHE_INSTANCE.RemoveObject(lSiteMapFolderID);
@@ -516,10 +516,10 @@ namespace com.dalrilia.server.impl.community
 
 					// Both checks test the same null value; neither adds a context check.
 					if (null == spParentFolder)
-						this.ThrowException("Invalid parent folder.", PortalConstants.E_FAIL);
+						this.ThrowException("Invalid parent folder.", PT_RESULTCODES.PT_E_FAIL);
 
 					if (null == spParentFolder)
-						this.ThrowException("Invalid parent folder. Unable to get the server context", PortalConstants.E_FAIL);
+						this.ThrowException("Invalid parent folder. Unable to get the server context", PT_RESULTCODES.PT_E_FAIL);
 
 					m_lParentFolderID			= spParentFolder.GetObjectID();
 
@@ -600,7 +600,7 @@ namespace com.dalrilia.server.impl.community
 					spME.BeginComplexElement("PTSITEMAPFOLDER",fMustLoadChildren);
 
 					// FILL IN m_lParentFolderID
-					MigrationReference omParentFolderRef = new MigrationReference(1, PortalConstants.CLASSID_PTSITEMAPFOLDER, m_lParentFolderID);
+					MigrationReference omParentFolderRef = new MigrationReference(1, PT_CLASSIDS.PT_SITEMAPFOLDER_ID, m_lParentFolderID);
 					MigrationHelpers.PXOBJECTREFERENCE_SAVE(spME, "PARENTFOLDERID", omParentFolderRef);
 
 					// FILL IN m_strGID
@@ -615,13 +615,13 @@ namespace com.dalrilia.server.impl.community
 					{
 						String strTok		= cTok.GetNextToken();
 						int lID				= XPConvert.ToInteger(strTok);
-						String strUUID		= PTMigrationManager.RetrieveObjectUUID(GetInternalSession(), PortalConstants.CLASSID_PTSITEMAPFOLDER, lID);
+						String strUUID		= PTMigrationManager.RetrieveObjectUUID(GetInternalSession(), PT_CLASSIDS.PT_SITEMAPFOLDER_ID, lID);
 
 						if (null == strUUID)
 						{
 							// A segment with no UUID fails the whole export, so a partly converted
 							// GID is never written.
-							this.ThrowException("PTSiteMapFolder.Export(): found invalid entry while trying to migrate GID.", PortalConstants.E_OPERATION_ERROR);
+							this.ThrowException("PTSiteMapFolder.Export(): found invalid entry while trying to migrate GID.", PT_RESULTCODES.PT_E_UNEXPECTED);
 						}
 
 						sbNew.Append( strUUID );
@@ -638,7 +638,7 @@ namespace com.dalrilia.server.impl.community
 					{
 						// Column 1 of the subfolder result is the object ID, after the rights
 						// column at 0.
-						refArray[i] = new MigrationReference(33, PortalConstants.CLASSID_PTSITEMAPFOLDER, spSubFolderList.ItemAsInt(i, 1));
+						refArray[i] = new MigrationReference(33, PT_CLASSIDS.PT_SITEMAPFOLDER_ID, spSubFolderList.ItemAsInt(i, 1));
 					}
 					MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(spME, "SITEMAPSUBFOLDERS", refArray);
 
@@ -660,8 +660,8 @@ namespace com.dalrilia.server.impl.community
 						
 						// Save the fields to the nested element
 						int marClass=1;
-						int linkClass=PortalConstants.CLASSID_PTSITEMAPFOLDER;
-						int pageLinkClass=PortalConstants.CLASSID_PTPAGE;
+						int linkClass=PT_CLASSIDS.PT_SITEMAPFOLDER_ID;
+						int pageLinkClass=PT_CLASSIDS.PT_PAGE_ID;
 
 						String cstrName			= "";
 						String cstrDescription	= "";
@@ -743,7 +743,7 @@ namespace com.dalrilia.server.impl.community
 						}
 						else
 						{
-							ThrowException("Invalid parent folder ID. Unable to open the specified sitemap folder from the sitemap folder manager.", PortalConstants.E_FAIL);
+							ThrowException("Invalid parent folder ID. Unable to open the specified sitemap folder from the sitemap folder manager.", PT_RESULTCODES.PT_E_FAIL);
 						}
 					}
 
@@ -805,9 +805,9 @@ namespace com.dalrilia.server.impl.community
 						
 								// Open the nested element
 								int marClass=1;
-								int linkClass=PortalConstants.CLASSID_PTSITEMAPFOLDER;
-								int objectLinkClass=PortalConstants.CLASSID_PTSITEMAPLINK;
-								int pageLinkClass=PortalConstants.CLASSID_PTPAGE;
+								int linkClass=PT_CLASSIDS.PT_SITEMAPFOLDER_ID;
+								int objectLinkClass=PT_CLASSIDS.PT_SITEMAPLINK_ID;
+								int pageLinkClass=PT_CLASSIDS.PT_PAGE_ID;
 
 								String cstrName			= "";
 								String cstrDescription	= "";
@@ -893,7 +893,7 @@ namespace com.dalrilia.server.impl.community
 		{
 			if (0 == GetObjectID())
 			{
-				ThrowException("The site map folder must be stored before taking this action.", PortalConstants.E_FAIL);
+				ThrowException("The site map folder must be stored before taking this action.", PT_RESULTCODES.PT_E_FAIL);
 			}
 
 			// A GID without a trailing '/' does not yet hold this folder's own object ID,
@@ -910,7 +910,7 @@ namespace com.dalrilia.server.impl.community
 		{
 			if (m_lParentFolderID > 0)
 			{
-				this.ThrowException("Attempting to initialize a site map folder that has already been initialized.", PortalConstants.E_FAIL);
+				this.ThrowException("Attempting to initialize a site map folder that has already been initialized.", PT_RESULTCODES.PT_E_FAIL);
 			}
 		}
 
@@ -949,7 +949,7 @@ namespace com.dalrilia.server.impl.community
 			if ( 7 <= accessLevel )
 				return true;
 			else
-				throw PTBase.ThrowExceptionStatic("You do not have permission to edit this site map folder.", PortalConstants.E_ACCESSDENIED);
+				throw PTBase.ThrowExceptionStatic("You do not have permission to edit this site map folder.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 		}
 		private static bool CheckForReadAccess(InternalSession spInternalSession, int lSiteMapFolderID)
 		{
@@ -958,20 +958,20 @@ namespace com.dalrilia.server.impl.community
 			if ( 1 <= accessLevel )
 				return true;
 			else
-				throw PTBase.ThrowExceptionStatic("You do not have permission to read this site map folder.", PortalConstants.E_ACCESSDENIED);
+				throw PTBase.ThrowExceptionStatic("You do not have permission to read this site map folder.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 		}
 
 		// internal method to do the actual query for subfolders
 		public static IPTQueryResult InternalQuerySubfolders(InternalSession spIS, String cstrGID, bool bGetSubSub, IOKDBTransaction vTransContext)
 		{
-			int[] columnRules	= {PortalConstants.SELECTRULE_READORSUBTREEWRITERIGHTS
-									 ,PortalConstants.SELECTRULE_OBJECTID
-									  ,PortalConstants.SELECTRULE_OBJECTNAME
-										,PortalConstants.SELECTRULE_OBJECTDESCRIPTION
-										  ,PortalConstants.SELECTRULE_USERID
-											,PortalConstants.SELECTRULE_ADMINFOLDERID
-											 ,PortalConstants.SELECTRULE_GID
-											  ,PortalConstants.SELECTRULE_CLASSID};
+			int[] columnRules	= {PT_PROPIDS.PT_PROPID_ACCESSLEVEL
+									 ,PT_PROPIDS.PT_PROPID_OBJECTID
+									  ,PT_PROPIDS.PT_PROPID_NAME
+										,PT_PROPIDS.PT_PROPID_DESCRIPTION
+										  ,PT_PROPIDS.PT_PROPID_OWNERID
+											,PT_PROPIDS.PT_PROPID_FOLDERID
+											 ,PT_PROPIDS.PT_PROPID_SITEMAP_GID
+											  ,PT_PROPIDS.PT_PROPID_CLASSID};
 			XPStringBuilder sbLIKE			= new XPStringBuilder();
 			// The first pattern matches GIDs at least one level below the base, and the second
 			// pattern is used to exclude GIDs deeper than one level, or deeper than two levels
@@ -1011,12 +1011,12 @@ namespace com.dalrilia.server.impl.community
 					} 
 					else 
 					{
-						throw PTBase.ThrowExceptionStatic("PTSiteMapFolder::InternalQuerySubfolders: Invalid GID value - either null or empty.", PortalConstants.E_FAIL);
+						throw PTBase.ThrowExceptionStatic("PTSiteMapFolder::InternalQuerySubfolders: Invalid GID value - either null or empty.", PT_RESULTCODES.PT_E_FAIL);
 					}
 				}
 
 			}
-			PTLocalizedStrings.LocalizeColumnInArray(arResults, PortalConstants.CLASSID_PTSITEMAPFOLDER, 
+			PTLocalizedStrings.LocalizeColumnInArray(arResults, PT_CLASSIDS.PT_SITEMAPFOLDER_ID, 
 				1 /*ObjectName*/, 4 /*ADMINFOLDERID*/, 2 /*ObjectDesc*/, 3 /*UserID*/, spIS);
 			IPTQueryResult tRes		= new PTQueryResult(columnRules, arResults);
 			return tRes;
@@ -1037,7 +1037,7 @@ namespace com.dalrilia.server.impl.community
 			IOKDBResultSet resultSet= cursor.Open(objTransContext, -1);
 			Object[][] arResults	= Global.InvertToPortalResultSet(resultSet);
 
-			int[] columnRules		= {PortalConstants.SELECTRULE_OBJECTID};
+			int[] columnRules		= {PT_PROPIDS.PT_PROPID_OBJECTID};
 			IPTQueryResult tRes		= new PTQueryResult(columnRules, arResults);
 			return tRes;
 		}
@@ -1120,7 +1120,7 @@ namespace com.dalrilia.server.impl.community
 						{
 							// localize!
 							String strLocName = PTLocalizedStrings.g_cacheLocalizedStrings.LookupString(
-								ptIS, PortalConstants.CLASSID_PTSITEMAPFOLDER, lResGID, 0, strLocale);
+								ptIS, PT_CLASSIDS.PT_SITEMAPFOLDER_ID, lResGID, 0, strLocale);
 							if(null != strLocName && strLocName.Length != 0)
 								strCurName = strLocName;
 
@@ -1143,7 +1143,7 @@ namespace com.dalrilia.server.impl.community
 					{
 						// Any row with an empty name or a zero ID aborts the whole path build,
 						// even if it belongs to an ancestor that is not being matched right now.
-						this.ThrowException("PTSiteMapFolder.QueryPath: Invalid parent folder name or id - either null or empty.", PortalConstants.E_FAIL);
+						this.ThrowException("PTSiteMapFolder.QueryPath: Invalid parent folder name or id - either null or empty.", PT_RESULTCODES.PT_E_FAIL);
 					}
 				}
 			}
@@ -1151,7 +1151,7 @@ namespace com.dalrilia.server.impl.community
 			// Add our own name to the tail.
 			String strName2				= base.GetName();
 			String strLocName2			= PTLocalizedStrings.g_cacheLocalizedStrings.LookupString(
-				ptIS, PortalConstants.CLASSID_PTSITEMAPFOLDER, base.GetObjectID(), 0, strLocale);
+				ptIS, PT_CLASSIDS.PT_SITEMAPFOLDER_ID, base.GetObjectID(), 0, strLocale);
 			if (null != strLocName2 && strLocName2.Length != 0)
 				strName2				= strLocName2;
 

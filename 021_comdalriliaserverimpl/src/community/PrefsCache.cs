@@ -88,15 +88,15 @@ namespace com.dalrilia.server.impl.community
 		}
 		public virtual void AddUserGadgetCommPref(int nUserID, int nGadgetID, int nCommunityID, String strPrefName, String strPrefValue, int nPrefValueType, bool bDeleteRow, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			AddPref(nUserID, nGadgetID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, strPrefName, strPrefValue, nPrefValueType, bDeleteRow, ptIS, objTransContext);
+			AddPref(nUserID, nGadgetID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, strPrefName, strPrefValue, nPrefValueType, bDeleteRow, ptIS, objTransContext);
 		}
 		public virtual void AddCommPref(int nCommunityID, String strPrefName, String strPrefValue, int nPrefValueType, bool bDeleteRow, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			AddPref(EMPTY_USER_ID, EMPTY_GADGET_ID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, strPrefName, strPrefValue, nPrefValueType, bDeleteRow, ptIS, objTransContext);
+			AddPref(EMPTY_USER_ID, EMPTY_GADGET_ID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, strPrefName, strPrefValue, nPrefValueType, bDeleteRow, ptIS, objTransContext);
 		}
 		public virtual void AddCommGadgetPref(int nGadgetID, int nCommunityID, String strPrefName, String strPrefValue, int nPrefValueType, bool bDeleteRow, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			AddPref(EMPTY_USER_ID, nGadgetID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, strPrefName, strPrefValue, nPrefValueType, bDeleteRow, ptIS, objTransContext);
+			AddPref(EMPTY_USER_ID, nGadgetID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, strPrefName, strPrefValue, nPrefValueType, bDeleteRow, ptIS, objTransContext);
 		}
 		/// <summary>
 		/// Writes one pref row, or several paginated rows for values over 255 characters, inside
@@ -214,7 +214,7 @@ namespace com.dalrilia.server.impl.community
 					PTUser.UpdateLastModified(nUserID, ptIS, trans);
 
 				// CMS - We need to update the community lastModified date if this is a community pref.
-				if (CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID == nPageContainerClassID)
+				if (PT_CLASSIDS.PT_COMMUNITY_ID == nPageContainerClassID)
 				{
 					// Bumps the community's last-modified date so cached community prefs elsewhere
 					// are seen as stale.
@@ -241,7 +241,7 @@ namespace com.dalrilia.server.impl.community
 				}
 				else 
 				{
-					throw new PTException("Error trying to add pref.", Errors.XPS_E_FAIL);
+					throw new PTException("Error trying to add pref.", PT_RESULTCODES.PT_E_FAIL);
 				}
 			}
 		}
@@ -256,15 +256,15 @@ namespace com.dalrilia.server.impl.community
 		}
 		public virtual void DeleteUserGadgetCommPref(int nUserID, int nGadgetID, int nCommunityID, String strPrefName, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			DeletePref(nUserID, nGadgetID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, strPrefName, ptIS, objTransContext);
+			DeletePref(nUserID, nGadgetID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, strPrefName, ptIS, objTransContext);
 		}
 		public virtual void DeleteCommPref(int nCommunityID, String strPrefName, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			DeletePref(EMPTY_USER_ID, EMPTY_GADGET_ID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, strPrefName, ptIS, objTransContext);
+			DeletePref(EMPTY_USER_ID, EMPTY_GADGET_ID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, strPrefName, ptIS, objTransContext);
 		}
 		public virtual void DeleteCommGadgetPref(int nGadgetID, int nCommunityID, String strPrefName, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			DeletePref(EMPTY_USER_ID, nGadgetID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, strPrefName, ptIS, objTransContext);
+			DeletePref(EMPTY_USER_ID, nGadgetID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, strPrefName, ptIS, objTransContext);
 		}
 		/// <summary>
 		/// Removes all rows, including every page, of the named pref for this key, with the same
@@ -288,7 +288,7 @@ namespace com.dalrilia.server.impl.community
 				pobjCmd.Execute(trans);
 
 				// CMS - We need to update the community lastModified date if this is a community pref.
-				if (CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID == nPageContainerClassID)
+				if (PT_CLASSIDS.PT_COMMUNITY_ID == nPageContainerClassID)
 				{
 					CheckAndUpdateCommunity(nPageContainerObjectID, nUserID, ptIS, trans);
 				}
@@ -312,7 +312,7 @@ namespace com.dalrilia.server.impl.community
 				}
 				else 
 				{
-					throw new PTException("Error trying to add pref.", Errors.XPS_E_FAIL);
+					throw new PTException("Error trying to add pref.", PT_RESULTCODES.PT_E_FAIL);
 				}
 			}
 		}
@@ -327,15 +327,15 @@ namespace com.dalrilia.server.impl.community
 		}
 		public virtual PrefsCacheObj FindUserGadgetCommPrefs(int nUserID, int nGadgetID, int nCommunityID, InternalSession ptIS)
 		{
-			return FindPrefs(nUserID, nGadgetID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, ptIS);
+			return FindPrefs(nUserID, nGadgetID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, ptIS);
 		}
 		public virtual PrefsCacheObj FindCommPrefs(int nCommunityID, InternalSession ptIS)
 		{
-			return FindPrefs(EMPTY_USER_ID, EMPTY_GADGET_ID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, ptIS);
+			return FindPrefs(EMPTY_USER_ID, EMPTY_GADGET_ID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, ptIS);
 		}
 		public virtual PrefsCacheObj FindCommGadgetPrefs(int nGadgetID, int nCommunityID, InternalSession ptIS)
 		{
-			return FindPrefs(EMPTY_USER_ID, nGadgetID, CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, ptIS);
+			return FindPrefs(EMPTY_USER_ID, nGadgetID, PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, ptIS);
 		}
 		/// <summary>
 		/// Returns cached prefs for the key, rebuilding from the database or the community cache
@@ -376,7 +376,7 @@ namespace com.dalrilia.server.impl.community
 						    IPTQueryResult commInfo = ptIS.GetSession().GetCommunities().QuerySingleObject(nPageContainerObjectID);
 						    if (null == commInfo || commInfo.RowCount() < 1)
 						    {
-							    throw new PTException("*** ERROR *** Could not access the community.", Errors.XPS_E_FAIL);
+							    throw new PTException("*** ERROR *** Could not access the community.", PT_RESULTCODES.PT_E_FAIL);
 						    }
 						    dtLastModified = commInfo.ItemAsXPDateTime(0, COMMUNITY_COL_LASTMODIFIED);
 					    }
@@ -412,7 +412,7 @@ namespace com.dalrilia.server.impl.community
 					    commInfoCacheEntry = CommunityInfoCache.CACHE_INSTANCE.FindCommunitySecured(nPageContainerObjectID, ptIS, dtLastModified);
 					    if (commInfoCacheEntry == null)
 					    {			
-						    throw new PTException("*** ERROR *** Could not access the community's preferences.", Errors.XPS_E_FAIL);			
+						    throw new PTException("*** ERROR *** Could not access the community's preferences.", PT_RESULTCODES.PT_E_FAIL);			
 					    }
 					    commPrefsQR = commInfoCacheEntry.GetCommunityPrefs(ptIS);
 
@@ -633,7 +633,7 @@ namespace com.dalrilia.server.impl.community
 	 /// </summary>
 	 private static void CheckAndUpdateCommunity(int nCommunityID, int nUserID, InternalSession ptIS, IOKDBTransaction objTransContext)
 		{
-			if (IsCommunityLevelPref(CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID, nCommunityID, nUserID))
+			if (IsCommunityLevelPref(PT_CLASSIDS.PT_COMMUNITY_ID, nCommunityID, nUserID))
 			{
 				IOKDBCommand pobjCmd = ptIS.CreateCommand(CommPkgSQL.GetQuery("UPDATE_COMMUNITY_LAST_MODIFIED"));
 				pobjCmd.SetDate(0, new XPDateTime());
@@ -647,7 +647,7 @@ namespace com.dalrilia.server.impl.community
 		private static bool IsCommunityLevelPref(int nPageContainerClassID, int nPageContainerObjectID, int nUserID)
 		{
 			// A community level pref has the community container class, a non-zero container object id and a zero user id.
-			return (CommunitySchema.PTCOMMUNITY_CONTAINER_CLASS_ID == nPageContainerClassID)
+			return (PT_CLASSIDS.PT_COMMUNITY_ID == nPageContainerClassID)
 				&& (0 != nPageContainerObjectID)			
 				&& (0 == nUserID);
 		}

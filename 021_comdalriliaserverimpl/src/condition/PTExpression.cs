@@ -466,7 +466,7 @@ namespace com.dalrilia.server.impl.condition
         {
             try
             {
-                return ClassIDs.PT_EXPRESSION;
+                return PT_CLASSIDS.PT_EXPRESSION_ID;
             }
             catch (Exception e)
             {
@@ -537,7 +537,7 @@ namespace com.dalrilia.server.impl.condition
 							// Sub-expression links use a different source from the condition and
 							// action references.
 							int nRepositoryAccessDefaultID = 32;
-							arMReferences[i] = new MigrationReference( nRepositoryAccessDefaultID, ClassIDs.PT_EXPRESSION, arSubExpressionIDs[i] );
+							arMReferences[i] = new MigrationReference( nRepositoryAccessDefaultID, PT_CLASSIDS.PT_EXPRESSION_ID, arSubExpressionIDs[i] );
 						}
 						MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE( spME, "SUBEXPRESSIONS", arMReferences );
 

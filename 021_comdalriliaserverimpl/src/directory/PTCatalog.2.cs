@@ -259,7 +259,7 @@ namespace com.dalrilia.server.impl.directory
         // least one approval happened.
         if (bApprovals)
         {
-          this.UpdateIndexingStatus(m_InternalSession, 18, lCardID, 1, null);
+          UpdateIndexingStatus(m_InternalSession, 18, lCardID, 1, null);
         }
       }
       catch (Exception error)
@@ -312,7 +312,7 @@ namespace com.dalrilia.server.impl.directory
         this.VerifyPermissions(17, lTargetFolderID, 7);
         this.UpdateModificationDate(17, lTargetFolderID);
         // The target is marked for reindexing because its contents change.
-        this.UpdateIndexingStatus(m_InternalSession, 17, lTargetFolderID, 1, null);
+        UpdateIndexingStatus(m_InternalSession, 17, lTargetFolderID, 1, null);
         this.InternalCopyFolder(targetFolder, sourceFolder, bCopyCards, bRecursive);
       }
       catch (Exception error)
@@ -496,7 +496,7 @@ namespace com.dalrilia.server.impl.directory
           }
           m_InternalSession.CommitTrans(spTran);
           // We've deleted 1 or more references to the card, so mark it as dirty to have it re-indexed.
-          this.UpdateIndexingStatus(m_InternalSession, 18, lCardID, 1, null);
+          UpdateIndexingStatus(m_InternalSession, 18, lCardID, 1, null);
         }
         // A simple delete operation will suffice.
         else

@@ -13,7 +13,6 @@ namespace com.dalrilia.server.impl.directory
 	using XPDateTime                              = com.dalrilia.openfoundation.util.XPDateTime;
 	using XPException                             = com.dalrilia.openfoundation.util.XPException;
 	using XPStringBuilder                         = com.dalrilia.openfoundation.util.XPStringBuilder;
-	using PTMarshalersConst                       = com.dalrilia.server.marshalers.PTMarshalersConst;
 	using PTException                             = com.dalrilia.server.marshalers.PTException;
 	using Global                                  = com.dalrilia.server.impl.core.Global;
 	using PTBase                                  = com.dalrilia.server.impl.core.PTBase;
@@ -47,13 +46,13 @@ namespace com.dalrilia.server.impl.directory
 				// join pieces empty.
 				if (bShowAll)
 				{
-					paramsArrObj = new object[] {"", XPConvert.ToString(GetFolderLevel(lFolderID)), "", XPConvert.ToString((int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_READ)};
+					paramsArrObj = new object[] {"", XPConvert.ToString(GetFolderLevel(lFolderID)), "", XPConvert.ToString((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ)};
 				}
 				else
 				{
 					//	Then only those folders are counted which the user has access to
 					//	(or acc access to, or access to via a group membership).
-					paramsArrObj = new object[] {", PTUserGroups ug", XPConvert.ToString(GetFolderLevel(lFolderID)), " AND fs.AccessLevel >= 15 AND fs.GroupID = ug.ObjectID", XPConvert.ToString((int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_READ)};
+					paramsArrObj = new object[] {", PTUserGroups ug", XPConvert.ToString(GetFolderLevel(lFolderID)), " AND fs.AccessLevel >= 15 AND fs.GroupID = ug.ObjectID", XPConvert.ToString((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ)};
 				}
 				sSQL = Global.ReplaceTokens(sSQL, paramsArrObj);
 
@@ -69,7 +68,7 @@ namespace com.dalrilia.server.impl.directory
             vCursor.SetInt(2, lUserID);
 
 				IOKDBResultSet vResultSet;
-				vResultSet = vCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+				vResultSet = vCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 				OpenCode.Assert(1 == vResultSet.GetNumRows());
 
 				IOKDBRow vRow;
@@ -108,7 +107,7 @@ namespace com.dalrilia.server.impl.directory
 					// show-all mode, so later calls reuse the same text.
 					if (0 == g_sQueryUnapprovedCardsCountGlobal_ShowAll.Length)
 					{
-						object[] paramsArrObj = new object[] {"", XPConvert.ToString((int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_READ), ""};
+						object[] paramsArrObj = new object[] {"", XPConvert.ToString((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ), ""};
 						g_sQueryUnapprovedCardsCountGlobal_ShowAll = Global.ReplaceTokens(sSQL, paramsArrObj);
 					}
 					vCursor = m_InternalSession.CreateCursor(g_sQueryUnapprovedCardsCountGlobal_ShowAll);
@@ -117,7 +116,7 @@ namespace com.dalrilia.server.impl.directory
 				{
           if (0 == g_sQueryUnapprovedCardsCountGlobal_DoNotShowAll.Length)
           {
-            object[] paramsArrObj = new object[] { ", PTUserGroups ug", XPConvert.ToString((int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_READ), " AND fs.AccessLevel >= 15 AND fs.GroupID = ug.ObjectID" };
+            object[] paramsArrObj = new object[] { ", PTUserGroups ug", XPConvert.ToString((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ), " AND fs.AccessLevel >= 15 AND fs.GroupID = ug.ObjectID" };
             g_sQueryUnapprovedCardsCountGlobal_DoNotShowAll = Global.ReplaceTokens(sSQL, paramsArrObj);
           }
           vCursor = m_InternalSession.CreateCursor(g_sQueryUnapprovedCardsCountGlobal_DoNotShowAll);
@@ -129,7 +128,7 @@ namespace com.dalrilia.server.impl.directory
             vCursor.SetInt(1, lUserID);
 
 				IOKDBResultSet vResultSet;
-				vResultSet = vCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+				vResultSet = vCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 				OpenCode.Assert(null != vResultSet);
 				OpenCode.Assert(1 == vResultSet.GetNumRows());
 
@@ -186,7 +185,7 @@ namespace com.dalrilia.server.impl.directory
 				// Removing cards needs at least edit access on the source folder; otherwise the
 				// denial is logged to both the server log and the job log before throwing access
 				// denied.
-				if((int) PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT > lFolderAccessLevel)
+				if((int) PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT > lFolderAccessLevel)
 				{
 					logger.Error("RemoveCards: access denied: source folderid = " + lFromFolderID + ", userid = " + m_InternalSession.GetSessionInfo().GetCurrentUserID() + ", AccessLevel = " + lFolderAccessLevel);
 					m_InternalSession.JobLogMsg(1, "RemoveCards: access denied: source folderid = " + lFromFolderID + ", userid = " + m_InternalSession.GetSessionInfo().GetCurrentUserID() + ", AccessLevel = " + lFolderAccessLevel);
@@ -239,7 +238,7 @@ namespace com.dalrilia.server.impl.directory
 				{
 					nResult = 0;
 					nClearanceLevel = GetFolderAccessLevel(vFIDs[iPos]);
-					if ((int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN <= nClearanceLevel)
+					if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN <= nClearanceLevel)
 					{
 						nResult = SetApprovalState(vFIDs[iPos], lCardID, nApprovalState);
 						//mark card index as dirty only once even if we need to
@@ -257,7 +256,7 @@ namespace com.dalrilia.server.impl.directory
 
 				//mark card index as dirty
 				if (bIndexUpdated)
-					UpdateIndexingStatus(m_InternalSession, (int)PTMarshalersConst.INDEXOBJECTTYPE.INDEXOBJECTTYPE_CARDS, lCardID, (int)PTMarshalersConst.INDEXSTATUS.INDEXSTATUS_UPDATE, null);
+					UpdateIndexingStatus(m_InternalSession, (int)PT_CLASSIDS.PT_CATALOGCARD_ID, lCardID, (int)PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY, null);
 
 				return arReturn.ToArray();
 			}
@@ -286,7 +285,7 @@ namespace com.dalrilia.server.impl.directory
 				nClearanceLevel = GetFolderAccessLevel(lFolderID);
 				// Admin access on the folder is required before any card state changes; the check
 				// is done once for the whole batch.
-				if((int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN > nClearanceLevel)
+				if((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN > nClearanceLevel)
 					ThrowException("Error in CPTCatalog::SetApprovalStateByFolder. User does not have access to this folder", unchecked((int) 0x80070005));
 
 				vCardIDs = (int[]) vsaCards;
@@ -297,7 +296,7 @@ namespace com.dalrilia.server.impl.directory
 				{
 					nResult = SetApprovalState(lFolderID, vCardIDs[iPos], nApprovalState);
 					//mark card index as dirty
-					UpdateIndexingStatus(m_InternalSession, (int)PTMarshalersConst.INDEXOBJECTTYPE.INDEXOBJECTTYPE_CARDS, vCardIDs[iPos], (int)PTMarshalersConst.INDEXSTATUS.INDEXSTATUS_UPDATE, null);
+					UpdateIndexingStatus(m_InternalSession, (int)PT_CLASSIDS.PT_CATALOGCARD_ID, vCardIDs[iPos], (int)PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY, null);
 					//set result in the array
 					arReturn.Add(nResult);
 				}
@@ -382,11 +381,11 @@ namespace com.dalrilia.server.impl.directory
 				if(2 != lParentFolderID)
 				{
 					// check parent access rights
-					VerifyPermissions((int) PTMarshalersConst.OBJECT_TYPES.OBJECT_TYPE_FOLDER, lParentFolderID, (int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT);
+					VerifyPermissions((int) PT_CLASSIDS.PT_CATALOGFOLDER_ID, lParentFolderID, (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT);
 				}
 
 				// The new folder takes the parent's ACL and the creator gets admin level on it.
-				PTFolder vFolder = CreateBlankFolder(this, (int) PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN, GetACL((int) PTMarshalersConst.OBJECT_TYPES.OBJECT_TYPE_FOLDER, lParentFolderID), lParentFolderID);
+				PTFolder vFolder = CreateBlankFolder(this, (int) PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN, GetACL((int) PT_CLASSIDS.PT_CATALOGFOLDER_ID, lParentFolderID), lParentFolderID);
 
 				// set the UUID
 				String sFolderUUID = Global.PTGenerateObjectUUID();
@@ -407,7 +406,7 @@ namespace com.dalrilia.server.impl.directory
 		/// <summary>see interface </summary>
 		public virtual IPTCard CreateCard()
 		{
-			PTCard vCard = CreateBlankCard((int) PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN, GetNewObjectSecurityProfile((int) PTMarshalersConst.OBJECT_TYPES.OBJECT_TYPE_CARD));
+			PTCard vCard = CreateBlankCard((int) PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN, GetNewObjectSecurityProfile((int) PT_CLASSIDS.PT_CATALOGCARD_ID));
 
 			// set the UUID
 			String sCardUUID = Global.PTGenerateObjectUUID();
@@ -459,7 +458,7 @@ namespace com.dalrilia.server.impl.directory
 			string sQuery = DirPkgSQL.GetQuery("IS_VALID_FOLDER");
 			IOKDBCursor spCursor = spInternalSession.CreateCursor(sQuery);
 			spCursor.SetInt(0, lFolderID);
-			IOKDBResultSet spResultSet = spCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+			IOKDBResultSet spResultSet = spCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 			// A folder is valid when the lookup returns any row; an empty result means it does not
 			// exist.
 			if (spResultSet.IsEmpty())
@@ -518,14 +517,14 @@ namespace com.dalrilia.server.impl.directory
 
 				// NULL and NOTNULL take no comparison value, so the third column is not read for
 				// them and oFilterVal stays null.
-				if((nFilterOp != ((int)PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_NOTNULL)) && (nFilterOp != ((int)PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_NULL)))
+				if((nFilterOp != ((int)PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY)) && (nFilterOp != ((int)PT_FILTEROPS.PT_FILTEROP_ISEMPTY)))
 				{
 					oFilterVal = vsaQueryFilter[2][iClause];
 
 					// IN is exempt from the type check because its value is an array of values;
 					// every other operator must supply a value whose runtime type matches the
 					// schema property type, for example an integer column needs an int value.
-					if((nFilterOp != (int)PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_IN) && (oFilterVal != (object) pSchema[iSchema].vtPropType) && (oFilterVal.GetType() != pSchema[iSchema].vtPropType))
+					if((nFilterOp != (int)PT_FILTEROPS.PT_FILTEROP_IN) && (oFilterVal != (object) pSchema[iSchema].vtPropType) && (oFilterVal.GetType() != pSchema[iSchema].vtPropType))
 					{
 						throw new PTException("QueryFilter Error: incompatible comparison value (vt=" + oFilterVal + ") in filter statement with property ID " + nPropID + " (vt="+pSchema[iSchema].vtPropType+").", unchecked((int) 0x80044305));
 					}
@@ -537,7 +536,7 @@ namespace com.dalrilia.server.impl.directory
 				if(8192 == pSchema[iSchema].nPropID)
 				{
 					bAccessLevelAllowed = true;
-					if((nFilterOp != (int)PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_GE) || (XPConvert.ToInteger(oFilterVal) < (int) PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT))
+					if((nFilterOp != (int)PT_FILTEROPS.PT_FILTEROP_GTE) || (XPConvert.ToInteger(oFilterVal) < (int) PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT))
 						throw new PTException("The AccessLevel property is allowed in queries only in the special case of AccessLevel >=PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT", unchecked((int) 0x80070057));
 				}
 
@@ -546,20 +545,20 @@ namespace com.dalrilia.server.impl.directory
 				//Now append this clause
 				switch(nFilterOp)
 				{
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_EQUAL:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_NOTEQUAL:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_GT:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_GE:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_LT:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_LE:
+					case (int) PT_FILTEROPS.PT_FILTEROP_EQ:
+					case (int) PT_FILTEROPS.PT_FILTEROP_NE:
+					case (int) PT_FILTEROPS.PT_FILTEROP_GT:
+					case (int) PT_FILTEROPS.PT_FILTEROP_GTE:
+					case (int) PT_FILTEROPS.PT_FILTEROP_LT:
+					case (int) PT_FILTEROPS.PT_FILTEROP_LTE:
 						strClause.Append(pSchema[iSchema].strTableColumn).Append(" ").Append(Global.GetOperatorString(nFilterOp)).Append(" ?");
 						// Parameters are appended in clause order, which must match the order of
 						// "?" placeholders in the where clause.
 						arADOParams.Add(oFilterVal);
 						break;
 
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_CONTAINS:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_NOTCONTAINS:
+					case (int) PT_FILTEROPS.PT_FILTEROP_CONTAINS:
+					case (int) PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN:
 						OpenCode.Assert(oFilterVal is String);
 						XPStringBuilder strFilterVal = new XPStringBuilder();
 						// CONTAINS wraps the value in wildcards, so "abc" is bound as "%abc%" and
@@ -570,11 +569,11 @@ namespace com.dalrilia.server.impl.directory
 						arADOParams.Add(((Object)strFilterVal).ToString());
 						break;
 
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_NULL:
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_NOTNULL:
+					case (int) PT_FILTEROPS.PT_FILTEROP_ISEMPTY:
+					case (int) PT_FILTEROPS.PT_FILTEROP_ISNOTEMPTY:
 						strClause.Append(pSchema[iSchema].strTableColumn).Append(" ").Append(Global.GetOperatorString(nFilterOp));
 						break;
-					case (int) PTMarshalersConst.QUERY_FILTER_OP.QUERY_FILTER_OP_IN:
+					case (int) PT_FILTEROPS.PT_FILTEROP_IN:
 					{
 						if(!(oFilterVal is object[]))
 							throw new PTException("Invalid value for IN operations. Must be a 1D SAFEARRAY.", unchecked((int) 0x80004005));
@@ -714,7 +713,7 @@ namespace com.dalrilia.server.impl.directory
 		{
 			//Update the doctype folder
 			string sql = DirPkgSQL.GetQuery("UPDATE_FOLDER_STATUS");
-			string sQuery = Global.ReplaceTokens(sql, (int)PTMarshalersConst.INDEXSTATUS.INDEXSTATUS_UPDATE);
+			string sQuery = Global.ReplaceTokens(sql, (int)PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY);
 			IOKDBCommand vCommand = m_InternalSession.CreateCommand(sQuery);
 			vCommand.SetInt(0, lFolderID);
 			vCommand.Execute(vTransContext);
@@ -722,7 +721,7 @@ namespace com.dalrilia.server.impl.directory
 
 			//Update all the cards under this folder
 			sql = DirPkgSQL.GetQuery("UPDATE_CARD_STATUS_BY_FOLDER");
-			sQuery = Global.ReplaceTokens(sql, (int)PTMarshalersConst.INDEXSTATUS.INDEXSTATUS_UPDATE);
+			sQuery = Global.ReplaceTokens(sql, (int)PT_CATALOGOBJ_STATUS.PT_CATALOGOBJ_DIRTY);
 			vCommand = m_InternalSession.CreateCommand(sQuery);
 			vCommand.SetInt(0, lFolderID);
 			vCommand.Execute(vTransContext);
@@ -735,7 +734,7 @@ namespace com.dalrilia.server.impl.directory
 			string sQuery = DirPkgSQL.GetQuery("SELECT_FOLDER_LEVEL");  
 			IOKDBCursor spCursor = m_InternalSession.CreateCursor(sQuery);
 			spCursor.SetInt(0, lFolderID);
-			IOKDBResultSet spResultSet = spCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+			IOKDBResultSet spResultSet = spCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 			// The assertion expects exactly one row, so the empty-result check below is what
 			// reports a missing folder when assertions do not stop execution.
 			OpenCode.Assert(1 == spResultSet.GetNumRows());
@@ -762,7 +761,7 @@ namespace com.dalrilia.server.impl.directory
 			IOKDBCursor spCursor = m_InternalSession.CreateCursor(sSQL);
 			spCursor.SetInt(0, lFolderID);
 			spCursor.SetInt(1, lNonDescendantFolderID);
-			IOKDBResultSet spResultSet = spCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+			IOKDBResultSet spResultSet = spCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 			bool bNotEmpty = !spResultSet.IsEmpty();
 
 			if (bNotEmpty)
@@ -779,7 +778,7 @@ namespace com.dalrilia.server.impl.directory
 			IOKDBCursor spCursor = m_InternalSession.CreateCursor(sQuery);
 			spCursor.SetInt(0, lFolderID);
 			spCursor.SetInt(1, lTargetID);
-			IOKDBResultSet spResultSet = spCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+			IOKDBResultSet spResultSet = spCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 			bool bNotEmpty = !spResultSet.IsEmpty();
 
 			if (bNotEmpty)
@@ -794,7 +793,7 @@ namespace com.dalrilia.server.impl.directory
 			string sQuery = DirPkgSQL.GetQuery("SELECT_COUNT_SUBFOLDERS");
 			IOKDBCursor spCursor = m_InternalSession.CreateCursor(sQuery);
 			spCursor.SetInt(0, lFolderID);
-			IOKDBResultSet spResultSet = spCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_SINGLE);
+			IOKDBResultSet spResultSet = spCursor.Open((int) IOKDBCursor_Fields.FO_SINGLE_ROW);
 			// The count query always returns one row, so row 0 is read directly; any count above
 			// zero counts as having subfolders.
 			IOKDBRow spRow = spResultSet.GetRow(0);
@@ -817,8 +816,8 @@ namespace com.dalrilia.server.impl.directory
 				g_sSQL_SecureGetFolderIDsWhereUnapproved =
 					Global.ReplaceTokens(
 					  sSQL,
-					  (int)PTMarshalersConst.APPROVALSTATES.APPROVALSTATES_PUBLISHED,
-					  (int)PTMarshalersConst.ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN);
+					  (int)PT_CARDREF_STATES.PT_APPROVED,
+					  (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN);
 			}
 
 			IOKDBCursor vCursor = m_InternalSession.CreateCursor(g_sSQL_SecureGetFolderIDsWhereUnapproved);
@@ -827,7 +826,7 @@ namespace com.dalrilia.server.impl.directory
 
 			// All rows are retrieved because a card can be unapproved in several folders; each
 			// first column is a folder ID appended to arFolders.
-			IOKDBResultSet vResultSet = vCursor.Open((int) PTMarshalersConst.DBROWSETSIZE.ROWSET_ALL_RETRIEVE);
+			IOKDBResultSet vResultSet = vCursor.Open((int) IOKDBCursor_Fields.FO_STATIC);
 
 			int nRows = vResultSet.GetNumRows();
 			for(int iPos = 0; iPos < nRows; ++iPos)
@@ -844,13 +843,13 @@ namespace com.dalrilia.server.impl.directory
 		{
 			// Only folders and cards have ACL tables; the class ID picks PTFolderSecurity or
 			// PTCardSecurity as the table in the same DELETE statement.
-			OpenCode.Assert((int) PTMarshalersConst.OBJECT_TYPES.OBJECT_TYPE_FOLDER == lClassID || (int) PTMarshalersConst.OBJECT_TYPES.OBJECT_TYPE_CARD == lClassID);
+			OpenCode.Assert((int) PT_CLASSIDS.PT_CATALOGFOLDER_ID == lClassID || (int) PT_CLASSIDS.PT_CATALOGCARD_ID == lClassID);
 			string sSQL = DirPkgSQL.GetQuery("DELETE_ACL");
 			string sCardSQL = Global.ReplaceTokens(sSQL, "PTCardSecurity");
 			string sFolderSQL = Global.ReplaceTokens(sSQL, "PTFolderSecurity");
 
 			IOKDBCommand vCommand;
-			if ((int) PTMarshalersConst.OBJECT_TYPES.OBJECT_TYPE_FOLDER == lClassID)
+			if ((int) PT_CLASSIDS.PT_CATALOGFOLDER_ID == lClassID)
 			{
 				vCommand = spInternalSession.CreateCommand(sFolderSQL);
 			}

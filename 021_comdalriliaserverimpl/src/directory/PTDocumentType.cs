@@ -233,7 +233,7 @@ namespace com.dalrilia.server.impl.directory
 				try
 				{
 					m_bstrImageUUID = bstrImageUUID;
-					SetDirty(bDirty: true);
+					SetDirty(true);
 				}
 				finally
 				{
@@ -312,7 +312,7 @@ namespace com.dalrilia.server.impl.directory
 				m_lAccessorFormatID = num;
 				m_bstrImageUUID = bstrImageUUID;
 				m_bstrAccessorCLSID = bstrAccessorCLSID;
-				SetDirty(bDirty: true);
+				SetDirty(true);
 			}
 			catch (Exception innerException)
 			{
@@ -406,7 +406,7 @@ namespace com.dalrilia.server.impl.directory
 			try
 			{
 				m_mapDefaultList.Clear();
-				SetDirty(bDirty: true);
+				SetDirty(true);
 			}
 			catch (Exception innerException)
 			{
@@ -745,7 +745,7 @@ namespace com.dalrilia.server.impl.directory
                         }
                         m_mapDefaultList.PutElement(lPropertyID, vNewValue);
                     }
-                    SetDirty(bDirty: true);
+                    SetDirty(true);
                 }
                 finally
                 {
@@ -805,7 +805,7 @@ namespace com.dalrilia.server.impl.directory
 			try
 			{
 				m_mapOverridesList.Clear();
-				SetDirty(bDirty: true);
+				SetDirty(true);
 			}
 			catch (Exception innerException)
 			{
@@ -1147,7 +1147,7 @@ namespace com.dalrilia.server.impl.directory
 					// above.
 					m_mapOverridesList.PutElement(lPropertyID, vNewValue);
 				}
-				SetDirty(bDirty: true);
+				SetDirty(true);
 			}
 			finally
 			{
@@ -1458,7 +1458,7 @@ namespace com.dalrilia.server.impl.directory
 				try
 				{
 					m_bFullTextIndex = bFullTextIndex;
-					SetDirty(bDirty: true);
+					SetDirty(true);
 				}
 				finally
 				{
@@ -1555,7 +1555,7 @@ namespace com.dalrilia.server.impl.directory
 						m_varRequiredPropIDs.Add(saReqProps[0][i]);
 					}
 				}
-				SetDirty(bDirty: true);
+				SetDirty(true);
 			}
 			catch (Exception innerException)
 			{
@@ -1595,7 +1595,7 @@ namespace com.dalrilia.server.impl.directory
 				try
 				{
 					m_lApprovalSettings = lApprovalSettings;
-					SetDirty(bDirty: true);
+					SetDirty(true);
 				}
 				finally
 				{

@@ -1795,9 +1795,9 @@ namespace com.dalrilia.server.impl.directory
                             // input never reaches m_nIndexOnStore.
                             m_nIndexOnStore
                             =
-                            (FolderIndexOnStoreSettings.ENABLE == lValue)
-                                ? FolderIndexOnStoreSettings.ENABLE
-                                : FolderIndexOnStoreSettings.DISABLE;
+                            (XPBOOL.XPB_TRUE == lValue)
+                                ? XPBOOL.XPB_TRUE
+                                : XPBOOL.XPB_FALSE;
                         }
                             break;
 

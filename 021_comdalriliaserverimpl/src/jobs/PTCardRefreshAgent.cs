@@ -148,14 +148,14 @@ public class PTCardRefreshAgent : PTBase, IPTCardRefreshAgent, IPTCardRefreshAdm
         {
             if (null == arCardIDs)
             {
-                ThrowException("Invalid variant type passed into SetCardRefreshInfo", PRStatus.PT_E_INVALIDARG);
+                ThrowException("Invalid variant type passed into SetCardRefreshInfo", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             int nCardIDQty = arCardIDs.Length;
 
             if (null == (Object)vRefreshInfoAsXML)
             {
-                ThrowException("Invalid Refresh Info String passed into SetCardRefreshInfo", PRStatus.PT_E_INVALIDARG);
+                ThrowException("Invalid Refresh Info String passed into SetCardRefreshInfo", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             PTCardRefreshInfo sipCardRefInfo = new PTCardRefreshInfo();
@@ -308,18 +308,18 @@ public class PTCardRefreshAgent : PTBase, IPTCardRefreshAgent, IPTCardRefreshAdm
                 m_InternalSession.GetSessionInfo().GetCurrentUserID(),
                 Global.ADMINISTRATORS_GROUP_ID))
             {
-                ThrowException("Error in CPTCardRefreshAgent::SetRefreshInfo. Must be a member of the Administrators group to call SetRefreshInfo.", PRStatus.PT_E_ACCESSDENIED);
+                ThrowException("Error in CPTCardRefreshAgent::SetRefreshInfo. Must be a member of the Administrators group to call SetRefreshInfo.", PT_RESULTCODES.PT_E_ACCESSDENIED);
             }
 
             // Parameter checking
-            if ((int)PTObjectClassID.PT_CATALOGCARD_ID != nClassID && (int)PTObjectClassID.PT_CRAWLER_ID != nClassID && (int)PTObjectClassID.PT_DATASOURCE_ID != nClassID)
+            if ((int)PT_CLASSIDS.PT_CATALOGCARD_ID != nClassID && (int)PT_CLASSIDS.PT_CRAWLER_ID != nClassID && (int)PT_CLASSIDS.PT_DATASOURCE_ID != nClassID)
             {
-                ThrowException("Invalid parameter lClassID. Allowed values are PT_CATALOGCARD_ID, PT_CRAWLER_ID and PT_DATASOURCE_ID.", PRStatus.PT_E_INVALIDARG);
+                ThrowException("Invalid parameter lClassID. Allowed values are PT_CATALOGCARD_ID, PT_CRAWLER_ID and PT_DATASOURCE_ID.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             if (null == vsaObjectIDs)
             {
-                ThrowException("Invalid variant type for vsaObjectIDs parameter", PRStatus.PT_E_INVALIDARG);
+                ThrowException("Invalid variant type for vsaObjectIDs parameter", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             // Returning here skips the batching loop below, which would not run anyway for zero
@@ -399,7 +399,7 @@ public class PTCardRefreshAgent : PTBase, IPTCardRefreshAgent, IPTCardRefreshAdm
             String vSQLText = Global.ReplaceTokens(vsInitialSQLText, slSQLText.ToString());
 
             // For a card, we have to tack on the where clause for the card ids
-            if ((int)PTObjectClassID.PT_CATALOGCARD_ID == nClassID)
+            if ((int)PT_CLASSIDS.PT_CATALOGCARD_ID == nClassID)
             {
                 int nTotalCards;
                 int nCurrentPos;
@@ -480,9 +480,9 @@ public class PTCardRefreshAgent : PTBase, IPTCardRefreshAgent, IPTCardRefreshAdm
                 // String to use for command passed into DBIMPL
                 String vSQLQuery = vSQLText;
 
-                OpenCode.Assert(((int)PTObjectClassID.PT_CRAWLER_ID == nClassID) || ((int)PTObjectClassID.PT_DATASOURCE_ID == nClassID));
+                OpenCode.Assert(((int)PT_CLASSIDS.PT_CRAWLER_ID == nClassID) || ((int)PT_CLASSIDS.PT_DATASOURCE_ID == nClassID));
 
-                if ((int)PTObjectClassID.PT_CRAWLER_ID == nClassID)
+                if ((int)PT_CLASSIDS.PT_CRAWLER_ID == nClassID)
                 {
                     vSQLQuery += sx_lszCrawler;
                 }

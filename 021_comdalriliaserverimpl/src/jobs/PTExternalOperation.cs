@@ -203,7 +203,7 @@ public class PTExternalOperation : PTBaseObject, IPTExternalOperation
     }
     override public Int32 GetClassID()
     {
-        return (Int32)PTObjectClassID.PT_EXTERNALOPERATION_ID;
+        return (Int32)PT_CLASSIDS.PT_EXTOPERATION_ID;
     }
 
     #endregion
@@ -220,20 +220,20 @@ public class PTExternalOperation : PTBaseObject, IPTExternalOperation
 
         public OMExternalOperationSchema()
         {
-            OMCLASS_BEGIN((int)PTObjectClassID.PT_EXTERNALOPERATION_ID, "PTEXTOPERATIONS", "PTVEXTOPERATIONS", "PTOBJECTSECURITY");
+            OMCLASS_BEGIN((int)PT_CLASSIDS.PT_EXTOPERATION_ID, "PTEXTOPERATIONS", "PTVEXTOPERATIONS", "PTOBJECTSECURITY");
             {
-                OM_SCHEMAPROP_LONG((int)PTProperty.PT_OWNERID, "OWNERID");
-                OM_SCHEMAPROP_STRING((int)PTProperty.PT_NAME, "NAME");
-                OM_SCHEMAPROP_STRING((int)PTProperty.PT_DESCRIPTION, "DESCRIPTION");
-                OM_SCHEMAPROP_DATE((int)PTProperty.PT_CREATED, "CREATED");
-                OM_SCHEMAPROP_DATE((int)PTProperty.PT_LASTMODIFIED, "LASTMODIFIED");
-                OM_SCHEMAPROP_LONG((int)PTProperty.PT_LASTMODIFIEDBY, "LASTMODIFIEDBY");
-                OM_SCHEMAPROP_LONG((int)PTProperty.PT_FOLDERID, "FOLDERID");
-                OM_SCHEMAPROP_LONG((int)PTProperty.PT_ISLOCALIZED, "ISLOCALIZED");
-                OM_SCHEMAPROP_STRING((int)PTProperty.PT_LANG, "LANG");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_OWNERID, "OWNERID");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_NAME, "NAME");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_DESCRIPTION, "DESCRIPTION");
+                OM_SCHEMAPROP_DATE((int)PT_PROPIDS.PT_PROPID_CREATED, "CREATED");
+                OM_SCHEMAPROP_DATE((int)PT_PROPIDS.PT_PROPID_LASTMODIFIED, "LASTMODIFIED");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_LASTMODIFIEDBY, "LASTMODIFIEDBY");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_FOLDERID, "FOLDERID");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_ISLOCALIZED, "ISLOCALIZED");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_LANG, "LANG");
                 // The UUID columns hold 38 characters.
-                OM_SCHEMAPROP_STRING((int)PTProperty.PT_UUID, "UUID", 38);
-                OM_SCHEMAPROP_STRING((int)PTProperty.PT_IMAGEUUID, "IMAGEUUID", 38);
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_UUID, "UUID", 38);
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_IMAGEUUID, "IMAGEUUID", 38);
                 // New columns for the jobs
                 OM_SCHEMAPROP_STRING(
                     65536,

@@ -46,7 +46,7 @@ namespace com.dalrilia.server.impl.jobs
 			m_Schedule			= new PTSchedule();
 
 			m_Timeout			= 0;
-			m_TimeoutUnits		= PTTimeoutUnits.Hours;
+			m_TimeoutUnits		= PT_SCHEDULETYPES.PT_SCHEDULETYPE_HOURLY;
 			
 			m_ContinueOnErrors	= 0;
 		}
@@ -73,9 +73,9 @@ namespace com.dalrilia.server.impl.jobs
 				IOKDBCursor spCursor = GetInternalSession().CreateCursor(sQuery);
 				spCursor.SetInt(0, nJobID);
 				IOKDBResultSet spRS = spCursor.Open(-1);
-				int[] anColumns = { PTObjectParams.PARAM_INDEX,
-									PTObjectParams.PARAM_CLASSID,
-									PTObjectParams.PARAM_OBJECTID };
+				int[] anColumns = { PT_PROPIDS.PT_PROPID_JOB_LISTINDEX,
+									PT_PROPIDS.PT_PROPID_JOB_OPERATIONCLASSID,
+									PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID };
 				IPTQueryResult spQR = new PTQueryResult(anColumns, Global.InvertToPortalResultSet(spRS));
 				return spQR;
                 }
@@ -108,7 +108,7 @@ namespace com.dalrilia.server.impl.jobs
 				if (nJobID <= 99)
 				{
 					ThrowException("Error: built-in job operation lists cannot be modified.",
-										Errors.E_ACCESS_DENIED);
+										PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
                 
 				InternalSession spIS = GetInternalSession();
@@ -130,7 +130,7 @@ namespace com.dalrilia.server.impl.jobs
 					{
 						ThrowException("Error: Invalid index specified ("
 									   + nIndex + " is not between 0 and " + nRows + ")",
-										Errors.E_INVALIDARG);
+										PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 				}
 
@@ -196,7 +196,7 @@ namespace com.dalrilia.server.impl.jobs
 				if (nJobID <= 99)
 				{
 					ThrowException("Error: built-in job operation lists cannot be modified.",
-									Errors.E_ACCESS_DENIED);
+									PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 
 				InternalSession spIS = GetInternalSession();
@@ -205,7 +205,7 @@ namespace com.dalrilia.server.impl.jobs
 				if (nIndex < 0)
 				{
 					ThrowException("Invalid index.",
-						Errors.E_INVALIDARG);
+						PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 
 				// Delete the row from the JobList table + decrement other indexes
@@ -229,7 +229,7 @@ namespace com.dalrilia.server.impl.jobs
 					if (0 == nRowsAffected)
 					{
 						ThrowException("Invalid index.",
-							Errors.E_INVALIDARG);
+							PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 
 					sQuery = JobsPkgSQL.GetQuery("DECREMENT_JOB_LIST_INDEXES");
@@ -322,7 +322,7 @@ namespace com.dalrilia.server.impl.jobs
 					if (nJobID <= 99)
 					{
 						ThrowException("Error: built-in jobs cannot be set to delete when done.",
-										Errors.E_ACCESS_DENIED);
+										PT_RESULTCODES.PT_E_ACCESSDENIED);
 					}
 				}
 
@@ -360,7 +360,7 @@ namespace com.dalrilia.server.impl.jobs
 			    if (1 == jobListEntryCount)
 			    {
                     throw ThrowException("Method obselete. No IPTScheduledOperation with new Automation server.",
-                                        Errors.E_NOTIMPL);
+                                        PT_RESULTCODES.PT_E_NOTIMPL);
 			    }
             return result;
             }
@@ -378,7 +378,7 @@ namespace com.dalrilia.server.impl.jobs
 			try
 			{
                 throw ThrowException("Method obselete. No IPTScheduledOperation with new Automation server.",
-                                    Errors.E_NOTIMPL);
+                                    PT_RESULTCODES.PT_E_NOTIMPL);
             }
 			catch (Exception ex)
 			{
@@ -395,7 +395,7 @@ namespace com.dalrilia.server.impl.jobs
 			try
 			{
                 throw ThrowException("Method obselete. No IPTScheduledOperation with new Automation server.",
-                                    Errors.E_NOTIMPL);
+                                    PT_RESULTCODES.PT_E_NOTIMPL);
             }
 			catch (Exception ex)
 			{
@@ -412,7 +412,7 @@ namespace com.dalrilia.server.impl.jobs
 			try
 			{
                 throw ThrowException("Method obselete. No IPTScheduledOperation with new Automation server.",
-                                    Errors.E_NOTIMPL);
+                                    PT_RESULTCODES.PT_E_NOTIMPL);
             }
 			catch (Exception ex)
 			{
@@ -428,7 +428,7 @@ namespace com.dalrilia.server.impl.jobs
 			try
 			{
                 throw ThrowException("Method obselete. No IPTScheduledOperation with new Automation server.",
-                                    Errors.E_NOTIMPL);
+                                    PT_RESULTCODES.PT_E_NOTIMPL);
             }
 			catch (Exception ex)
 			{
@@ -444,7 +444,7 @@ namespace com.dalrilia.server.impl.jobs
 			try
 			{
                 throw ThrowException("Method obselete. No IPTScheduledOperation with new Automation server.",
-                                    Errors.E_NOTIMPL);
+                                    PT_RESULTCODES.PT_E_NOTIMPL);
             }
 			catch (Exception ex)
 			{
@@ -494,25 +494,25 @@ namespace com.dalrilia.server.impl.jobs
                 {
 				switch (Setting)
 				{
-				case JobSetting.LOGLEVEL :
+				case PT_JOB_SETTINGS.PT_JOB_LOGLEVEL :
 				{
 					return m_LogLevel;
 				}
-				case JobSetting.CONTINUEONERRORS :
+				case PT_JOB_SETTINGS.PT_JOB_CONTINUEONERRORS :
 				{
 					return m_ContinueOnErrors;
 				}
-				case JobSetting.TIMEOUT :
+				case PT_JOB_SETTINGS.PT_JOB_TIMEOUT :
 				{
 					return m_Timeout;
 				}
-				case JobSetting.TIMEOUTUNITS :
+				case PT_JOB_SETTINGS.PT_JOB_TIMEOUT_UNITS :
 				{
 					return m_TimeoutUnits;
 				}
 				default :
 				{
-					throw ThrowException("Unsupported job setting.", Errors.E_NOTIMPL);
+					throw ThrowException("Unsupported job setting.", PT_RESULTCODES.PT_E_NOTIMPL);
 				}
                 }
 				}
@@ -545,17 +545,17 @@ namespace com.dalrilia.server.impl.jobs
 				{
 				switch (Setting)
 				{
-				case JobSetting.LASTRUNTIME :
+				case PT_JOB_SETTINGS.PT_JOB_LASTRUNTIME :
 				{
 					return m_LastRuntime;
 				}
-				case JobSetting.NEXTRUNTIME :
+				case PT_JOB_SETTINGS.PT_JOB_NEXTRUNTIME :
 				{
 					return m_NextRuntime;
 				}
 				default :
 				{
-					throw ThrowException("Unsupported job setting.", Errors.E_NOTIMPL);
+					throw ThrowException("Unsupported job setting.", PT_RESULTCODES.PT_E_NOTIMPL);
 				}
 				}
             }
@@ -643,33 +643,33 @@ namespace com.dalrilia.server.impl.jobs
                 {
 				switch (setting)
 				{
-				case JobSetting.NEXTRUNTIME :
+				case PT_JOB_SETTINGS.PT_JOB_NEXTRUNTIME :
 				{
 					// this can accept an invalid XPDateTime value
 					m_NextRuntime = Global.INVALID_DATE;
 					break;
 				}
-				case JobSetting.LOGLEVEL :
+				case PT_JOB_SETTINGS.PT_JOB_LOGLEVEL :
 				{
 					switch (value)
 					{
-					case PTLogLevel.None :
-					case PTLogLevel.Short :
-					case PTLogLevel.Long :
-					case PTLogLevel.Debug :
+					case PT_LOGLEVELS.PT_LOG_SILENT :
+					case PT_LOGLEVELS.PT_LOG_LOW :
+					case PT_LOGLEVELS.PT_LOG_NORMAL :
+					case PT_LOGLEVELS.PT_LOG_VERBOSE :
 						// OK
 						break;
 					default :
 						// A rejected value never reaches the assignment below, on the assumption
 						// that ThrowException throws. The same holds for every check in this
 						// method.
-						ThrowException("Invalid log level setting.", Errors.E_INVALIDARG);
+						ThrowException("Invalid log level setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 						break;
 					}
 					m_LogLevel = value;
 					break;
 				}
-				case JobSetting.CONTINUEONERRORS :
+				case PT_JOB_SETTINGS.PT_JOB_CONTINUEONERRORS :
 				{
 					switch (value)
 					{
@@ -678,38 +678,38 @@ namespace com.dalrilia.server.impl.jobs
 						// OK
 						break;
 					default :
-						ThrowException("Invalid value. 0/1 only.", Errors.E_INVALIDARG);
+						ThrowException("Invalid value. 0/1 only.", PT_RESULTCODES.PT_E_INVALIDARG);
 						break;
 					}
 					m_ContinueOnErrors = value;
 					break;
 				}
-				case JobSetting.TIMEOUT :
+				case PT_JOB_SETTINGS.PT_JOB_TIMEOUT :
 				{
 					if (value < 0)
 					{
-						ThrowException("Invalid timeout. Must be >= 0.", Errors.E_INVALIDARG);
+						ThrowException("Invalid timeout. Must be >= 0.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					m_Timeout = value;
 					break;
 				}
-				case JobSetting.TIMEOUTUNITS :
+				case PT_JOB_SETTINGS.PT_JOB_TIMEOUT_UNITS :
 				{
 					switch (value)
 					{
-					case PTTimeoutUnits.Minutes :
-					case PTTimeoutUnits.Hours :
+					case PT_SCHEDULETYPES.PT_SCHEDULETYPE_MINUTELY :
+					case PT_SCHEDULETYPES.PT_SCHEDULETYPE_HOURLY :
 						// OK
 						break;
 					default :
-						ThrowException("Invalid timeout unit type. Only minutes and hours are supported.", Errors.E_INVALIDARG);
+						ThrowException("Invalid timeout unit type. Only minutes and hours are supported.", PT_RESULTCODES.PT_E_INVALIDARG);
 						break;
 					}
 					m_TimeoutUnits = value;
 					break;
 				}
 				default :
-					ThrowException("Unsupported job setting.", Errors.E_INVALIDARG);
+					ThrowException("Unsupported job setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 					break;
 				}
 				// SetDirty runs only after the switch succeeds, so a rejected value leaves the
@@ -745,29 +745,29 @@ namespace com.dalrilia.server.impl.jobs
 				dateValue = value;
 				switch (setting)
 				{
-				case JobSetting.LASTRUNTIME :
+				case PT_JOB_SETTINGS.PT_JOB_LASTRUNTIME :
 				{
 					// Any time at or after INVALID_DATE is accepted, including INVALID_DATE
 					// itself. This lets a caller clear the run time.
 					if (dateValue.GetTimeInMilliSeconds() < Global.INVALID_DATE.GetTimeInMilliSeconds())
 					{
-						ThrowException("LASTRUNTIME is invalid.", Errors.E_INVALIDARG);
+						ThrowException("LASTRUNTIME is invalid.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					m_LastRuntime = dateValue;
 					break;
 				}
-				case JobSetting.NEXTRUNTIME :
+				case PT_JOB_SETTINGS.PT_JOB_NEXTRUNTIME :
 				{
 					if (dateValue.GetTimeInMilliSeconds() < Global.INVALID_DATE.GetTimeInMilliSeconds())
 					{
-						ThrowException("NEXTRUNTIME is invalid.", Errors.E_INVALIDARG);
+						ThrowException("NEXTRUNTIME is invalid.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					m_NextRuntime = dateValue;
 					break;
 				}
 				default:
 				{
-					ThrowException("Unsupported job setting.", Errors.E_INVALIDARG);
+					ThrowException("Unsupported job setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 					break;
 				}
 				}
@@ -841,8 +841,8 @@ namespace com.dalrilia.server.impl.jobs
 				Int32 nOpType = 5;
 				for (Int32 iRow = 0; iRow < nRows; iRow++)
 				{
-					Int32 nObjectId = spQR.ItemAsInt(iRow, PTObjectParams.PARAM_OBJECTID);
-					Int32 nClassId = spQR.ItemAsInt(iRow, PTObjectParams.PARAM_CLASSID);
+					Int32 nObjectId = spQR.ItemAsInt(iRow, PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID);
+					Int32 nClassId = spQR.ItemAsInt(iRow, PT_PROPIDS.PT_PROPID_JOB_OPERATIONCLASSID);
 					arrRefs[iRow] = new MigrationReference(nOpType, nObjectId, nClassId);
 				}
 				MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE( spME, "JOBOPERATIONS", arrRefs );
@@ -903,7 +903,7 @@ namespace com.dalrilia.server.impl.jobs
                         int nRows = spQR.RowCount();
                         for (int i = 0; i < nRows; i++)
                         {
-                            int nIndex = spQR.ItemAsInt(i, PTObjectParams.PARAM_INDEX);
+                            int nIndex = spQR.ItemAsInt(i, PT_PROPIDS.PT_PROPID_JOB_LISTINDEX);
                             try
                             {
                                 //ignore status.

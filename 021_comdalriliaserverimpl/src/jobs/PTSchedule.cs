@@ -33,11 +33,11 @@ namespace com.dalrilia.server.impl.jobs
 		private static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.Job, typeof(PTSchedule));
 		
 		internal int m_nBlockedTimes = blockNone;
-		internal int m_nScheduleType = PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_ONCE;
+		internal int m_nScheduleType = PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE;
 		internal int m_nRecurrenceInterval = 1;
 		internal XPDateTime m_dtStartTimeStamp = null;
 		internal XPDateTime m_dtStopTimeStamp = null;
-		internal int m_nSuspendMode = PTPortalConstants_Fields.JOB_SUSPEND_MODE_NONE;
+		internal int m_nSuspendMode = PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_WORK_CONTINUOUSLY;
 		internal int m_nSuspendWeekdayBeginTime = 0;
 		internal int m_nSuspendWeekdayEndTime = 0;
 		internal int m_nSuspendWeekendBeginTime = 0;
@@ -124,12 +124,12 @@ namespace com.dalrilia.server.impl.jobs
 				{
 					// Only the six known types are accepted. CalculateNextRuntime relies on this
 					// to pick a step length.
-					if (nScheduleType != PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_ONCE
-						&& nScheduleType != PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_NONE
-						&& nScheduleType != PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_MIN
-						&& nScheduleType != PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_HOUR
-						&& nScheduleType != PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_DAY
-						&& nScheduleType != PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_WEEK)
+					if (nScheduleType != PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE
+						&& nScheduleType != PT_SCHEDULETYPES.PT_SCHEDULETYPE_NEVER
+						&& nScheduleType != PT_SCHEDULETYPES.PT_SCHEDULETYPE_MINUTELY
+						&& nScheduleType != PT_SCHEDULETYPES.PT_SCHEDULETYPE_HOURLY
+						&& nScheduleType != PT_SCHEDULETYPES.PT_SCHEDULETYPE_DAILY
+						&& nScheduleType != PT_SCHEDULETYPES.PT_SCHEDULETYPE_WEEKLY)
 					{
 						ThrowException("Invalid schedule type.",
 							E_FAIL);
@@ -187,7 +187,7 @@ namespace com.dalrilia.server.impl.jobs
 					if (nInterval <= 0)
 					{
 						ThrowException("Invalid recurrence interval. Must be greater than 0.",
-							PTPortalConstants_Fields.E_INVALIDARG);
+							PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					m_nRecurrenceInterval = nInterval;
 					SetDirty(true);
@@ -240,7 +240,7 @@ namespace com.dalrilia.server.impl.jobs
 					if (dtStart.GetTimeInMilliSeconds() <= 0)
 					{
 						ThrowException("Invalid start date.",
-							PTPortalConstants_Fields.E_INVALIDARG);
+							PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					// See comment in constructor about precision hack.
 					lNow = dtStart.GetTimeInMilliSeconds();
@@ -315,7 +315,7 @@ namespace com.dalrilia.server.impl.jobs
 					if (lUntil < m_dtStartTimeStamp.GetTimeInMilliSeconds())
 					{
 						ThrowException("Stop date must be equal to or later than the start date.",
-							PTPortalConstants_Fields.E_INVALIDARG);
+							PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					m_dtStopTimeStamp = new XPDateTime(lUntil);
 					SetDirty(true);
@@ -372,7 +372,7 @@ namespace com.dalrilia.server.impl.jobs
 					// The order of these checks matters. ONCE never repeats, even when "after"
 					// lies before the start. NONE can still return the start time once, because
 					// its check comes after the start-time check.
-					if (PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_ONCE == m_nScheduleType)
+					if (PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE == m_nScheduleType)
 					{
 						return Global.INVALID_DATE;
 					}
@@ -386,7 +386,7 @@ namespace com.dalrilia.server.impl.jobs
 					{
 						return m_dtStartTimeStamp;
 					}
-					if (PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_NONE == m_nScheduleType)
+					if (PT_SCHEDULETYPES.PT_SCHEDULETYPE_NEVER == m_nScheduleType)
 					{
 						return Global.INVALID_DATE;
 					}
@@ -404,16 +404,16 @@ namespace com.dalrilia.server.impl.jobs
 					lInterval = 0;
 					switch (m_nScheduleType)
 					{
-						case PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_MIN:
+						case PT_SCHEDULETYPES.PT_SCHEDULETYPE_MINUTELY:
 							lInterval = 60000;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_HOUR:
+						case PT_SCHEDULETYPES.PT_SCHEDULETYPE_HOURLY:
 							lInterval = 3600000;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_DAY:
+						case PT_SCHEDULETYPES.PT_SCHEDULETYPE_DAILY:
 							lInterval = 86400000;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_INTERVAL_WEEK:
+						case PT_SCHEDULETYPES.PT_SCHEDULETYPE_WEEKLY:
 							lInterval = 604800000;
 							break;
 						default:
@@ -636,19 +636,19 @@ namespace com.dalrilia.server.impl.jobs
 					// is.
 					switch (setting)
 					{
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_BLOCKED:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_BLOCKEDTIMES:
 							return m_nBlockedTimes;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_MODE:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_MODE:
 							return m_nSuspendMode;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_BEGIN:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_BEGIN_TIME:
 							return FormatTime(m_nSuspendWeekdayBeginTime);
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_END_TIME:
 							return FormatTime(m_nSuspendWeekdayEndTime);
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_BEGIN:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_BEGIN_TIME:
 							return FormatTime(m_nSuspendWeekendBeginTime);
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_END_TIME:
 							return FormatTime(m_nSuspendWeekendEndTime);
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_CHKPT_INTERVAL:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_CHECKPOINT_INTERVAL:
 							return m_nSuspendCheckpointInterval;
 						default:
 							ThrowException("Unsupported schedule setting.", E_NOTIMPL);
@@ -693,27 +693,27 @@ namespace com.dalrilia.server.impl.jobs
 					{
 						// Unlike the other int settings, blocked times are range-checked against 0
 						// to 2.
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_BLOCKED:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_BLOCKEDTIMES:
 							// validate value
 							blockedVal = XPConvert.ToInteger(value);
 							if (blockedVal < blockNone || blockedVal > blockNoWeekends)
 							{
-								ThrowException("Invalid schedule setting value for blocked-out times.", PTPortalConstants_Fields.E_INVALIDARG);
+								ThrowException("Invalid schedule setting value for blocked-out times.", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							m_nBlockedTimes = blockedVal;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_MODE:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_MODE:
 							m_nSuspendMode = XPConvert.ToInteger(value);
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_BEGIN:
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_END:
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_BEGIN:
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_BEGIN_TIME:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_END_TIME:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_BEGIN_TIME:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_END_TIME:
 							// The time settings require a string. Any other type fails the cast
 							// and is reported through the catch below.
 							SetSettings(setting, (string) value);
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_CHKPT_INTERVAL:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_CHECKPOINT_INTERVAL:
 							m_nSuspendCheckpointInterval = XPConvert.ToInteger(value);
 							break;
 						default:
@@ -749,37 +749,37 @@ namespace com.dalrilia.server.impl.jobs
 					{
 						// This overload stores suspend times as raw hour*100+minute ints, with no
 						// parsing or range check. For example, 1430 means 14:30.
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_BLOCKED:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_BLOCKEDTIMES:
 							// validate value
 							blockedVal = value;
 							if (blockedVal < blockNone || blockedVal > blockNoWeekends)
 							{
-								ThrowException("Invalid schedule setting value for blocked-out times.", PTPortalConstants_Fields.E_INVALIDARG);
+								ThrowException("Invalid schedule setting value for blocked-out times.", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							m_nBlockedTimes = blockedVal;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_MODE:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_MODE:
 							m_nSuspendMode = value;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_BEGIN:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_BEGIN_TIME:
 							m_nSuspendWeekdayBeginTime = value;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_END_TIME:
 							m_nSuspendWeekdayEndTime = value;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_BEGIN:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_BEGIN_TIME:
 							m_nSuspendWeekendBeginTime = value;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_END_TIME:
 							m_nSuspendWeekendEndTime = value;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_CHKPT_INTERVAL:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_CHECKPOINT_INTERVAL:
 							m_nSuspendCheckpointInterval = value;
 							break;
 						default:
 							// This overload reports an unknown setting as E_INVALIDARG, while the
 							// object overload uses E_NOTIMPL.
-							ThrowException("Unsupported schedule setting.", PTPortalConstants_Fields.E_INVALIDARG);
+							ThrowException("Unsupported schedule setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 							break;
 					}
 				}
@@ -824,26 +824,26 @@ namespace com.dalrilia.server.impl.jobs
 					}
 					catch (XPException)
 					{
-						ThrowException("Cannot parse date string, either invalid or in wrong format.", PTPortalConstants_Fields.E_INVALIDARG);
+						ThrowException("Cannot parse date string, either invalid or in wrong format.", PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					// Only the four time settings are valid for string input. Any other setting is
 					// rejected after the value has been parsed.
 					switch (setting)
 					{
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_BEGIN:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_BEGIN_TIME:
 							m_nSuspendWeekdayBeginTime = blockedVal;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKDAY_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKDAY_END_TIME:
 							m_nSuspendWeekdayEndTime = blockedVal;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_BEGIN:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_BEGIN_TIME:
 							m_nSuspendWeekendBeginTime = blockedVal;
 							break;
-						case PTPortalConstants_Fields.JOB_SCHEDULE_SETTING_SUSPEND_WEEKEND_END:
+						case PT_SCHEDULE_SETTINGS.PT_SCHEDULE_SUSPEND_WEEKEND_END_TIME:
 							m_nSuspendWeekendEndTime = blockedVal;
 							break;
 						default:
-							ThrowException("Unsupported schedule setting.", PTPortalConstants_Fields.E_INVALIDARG);
+							ThrowException("Unsupported schedule setting.", PT_RESULTCODES.PT_E_INVALIDARG);
 							break;
 					}
 				}
@@ -875,14 +875,14 @@ namespace com.dalrilia.server.impl.jobs
 
 			switch (m_nSuspendMode)
 			{
-				case PTPortalConstants_Fields.JOB_SUSPEND_MODE_NONE:
+				case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_WORK_CONTINUOUSLY:
 					break;
 				// RUN_BETWEEN_TIMES shares the window test with DONT_RUN, but the result is
 				// negated. This suspends outside the window instead of inside it.
-				case PTPortalConstants_Fields.JOB_SUSPEND_MODE_RUN_BETWEEN_TIMES:
+				case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_WORK_ON:
 					isInvertedLogic = true;
-					goto case PTPortalConstants_Fields.JOB_SUSPEND_MODE_DONT_RUN_BETWEEN_TIMES;
-				case PTPortalConstants_Fields.JOB_SUSPEND_MODE_DONT_RUN_BETWEEN_TIMES:
+					goto case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_SUSPEND_ON;
+				case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_SUSPEND_ON:
 				{
 					// The weekday/weekend choice comes from a fresh calendar instance, while the
 					// time of day comes from dtNow.
@@ -1001,9 +1001,9 @@ namespace com.dalrilia.server.impl.jobs
 				// Recurring schedules follow the normal calculation from now. The suspend windows
 				// below apply only to ONCE and NONE schedules.
 				if (m_nScheduleType
-					!= PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_ONCE
+					!= PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE
 					&& m_nScheduleType
-					!= PTPortalConstants_Fields.JOB_SCHEDULE_TYPE_NONE)
+					!= PT_SCHEDULETYPES.PT_SCHEDULETYPE_NEVER)
 				{
 					return CalculateNextRuntime(new XPDateTime());
 				}
@@ -1011,14 +1011,14 @@ namespace com.dalrilia.server.impl.jobs
 				bool isInvertedLogic = false;
 				switch (m_nSuspendMode)
 				{
-					case PTPortalConstants_Fields.JOB_SUSPEND_MODE_NONE:
+					case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_WORK_CONTINUOUSLY:
 						break;
 					// The inversion here is the opposite of IsTimeToSuspend. DONT_RUN resumes at
 					// the window's end time, and RUN_BETWEEN resumes at its begin time.
-					case PTPortalConstants_Fields.JOB_SUSPEND_MODE_DONT_RUN_BETWEEN_TIMES:
+					case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_SUSPEND_ON:
 						isInvertedLogic = true;
-						goto case PTPortalConstants_Fields.JOB_SUSPEND_MODE_RUN_BETWEEN_TIMES;
-					case PTPortalConstants_Fields.JOB_SUSPEND_MODE_RUN_BETWEEN_TIMES:
+						goto case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_WORK_ON;
+					case PT_SCHEDULE_SUSPEND_MODES.PT_SCHEDULE_WORK_ON:
 					{
 						// The search starts from the current time, in the default time zone.
 						XPCalendar cal = XPCalendar.GetInstance();

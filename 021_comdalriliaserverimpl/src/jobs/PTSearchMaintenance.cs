@@ -17,9 +17,9 @@ namespace com.dalrilia.server.impl.jobs
 		/// and length; each ID here should also appear in exactly one of the DATE or INT lists
 		/// below.
 		/// </summary>
-		private static readonly int[] g_arSUAConfigSettings	    = { PT_SUA_CONFIG_SETTINGID.PT_SUA_NEXT_CLASSID, PT_SUA_CONFIG_SETTINGID.PT_SUA_NEXT_OBJECTID, PT_SUA_CONFIG_SETTINGID.PT_SUA_STATUS_BEGIN_TIME, PT_SUA_CONFIG_SETTINGID.PT_SUA_NEXT_REPAIR_TIME, PT_SUA_CONFIG_SETTINGID.PT_SUA_LAST_REPAIR_TIME, PT_SUA_CONFIG_SETTINGID.PT_SUA_REPAIR_DAYS };
-		private static readonly int[] g_arSUAConfigSettingsDATE	  = { PT_SUA_CONFIG_SETTINGID.PT_SUA_STATUS_BEGIN_TIME, PT_SUA_CONFIG_SETTINGID.PT_SUA_NEXT_REPAIR_TIME, PT_SUA_CONFIG_SETTINGID.PT_SUA_LAST_REPAIR_TIME };
-		private static readonly int[] g_arSUAConfigSettingsINT	  = { PT_SUA_CONFIG_SETTINGID.PT_SUA_NEXT_CLASSID, PT_SUA_CONFIG_SETTINGID.PT_SUA_NEXT_OBJECTID, PT_SUA_CONFIG_SETTINGID.PT_SUA_REPAIR_DAYS };
+		private static readonly int[] g_arSUAConfigSettings	    = { PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_NEXTCLASSID, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_NEXTOBJECTID, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_BEGINTIME, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_NEXTREPAIRDATE, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_LASTREPAIRDATE, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_REPAIRRATE };
+		private static readonly int[] g_arSUAConfigSettingsDATE	  = { PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_BEGINTIME, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_NEXTREPAIRDATE, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_LASTREPAIRDATE };
+		private static readonly int[] g_arSUAConfigSettingsINT	  = { PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_NEXTCLASSID, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_NEXTOBJECTID, PT_SEARCHUPDATE_SETTINGS.PT_SUACONFIG_REPAIRRATE };
 		/// <summary>
 		/// Stored setting names, matched case-insensitively by callers; position i names the ID at
 		/// position i of g_arSUAConfigSettings.
@@ -189,7 +189,7 @@ namespace com.dalrilia.server.impl.jobs
 		{
 			try
 			{
-				if (!PTUser.IsUserInGroupHierarchical(m_InternalSession,m_InternalSession.GetSessionInfo().GetCurrentUserID(),PT_USER_GROUP.PT_ADMINISTRATORS))
+				if (!PTUser.IsUserInGroupHierarchical(m_InternalSession,m_InternalSession.GetSessionInfo().GetCurrentUserID(),PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
 				{
 					// 0x80070005 is the HRESULT for access denied.
 					ThrowException("User is not allowed to check search update status.",unchecked((int)0x80070005));
@@ -206,7 +206,7 @@ namespace com.dalrilia.server.impl.jobs
 				// A count query always returns exactly one row.
 				OpenCode.Assert(1 == cResult.GetNumRows());
 				int nCount = cResult.GetRow(0).GetInt("N");
-				oXPPropBag.Write( XPConvert.ToString(PT_CLASS_ID.PT_CARD), nCount);
+				oXPPropBag.Write( XPConvert.ToString(PT_CLASSIDS.PT_CATALOGCARD_ID), nCount);
 
 						//get number of updated folders		
 				if( 4 != lStatus)
@@ -217,7 +217,7 @@ namespace com.dalrilia.server.impl.jobs
 					cResult = cCount.Open(1);
 					OpenCode.Assert(1 == cResult.GetNumRows());
 					nCount = cResult.GetRow(0).GetInt("N");
-					oXPPropBag.Write( XPConvert.ToString(PT_CLASS_ID.PT_FOLDER), nCount);
+					oXPPropBag.Write( XPConvert.ToString(PT_CLASSIDS.PT_CATALOGFOLDER_ID), nCount);
 
 					//get number of objects (non-jobs) with statuses		
 					sSQL = JobsPkgSQL.GetQuery("GET_SEARCH_STATUS_COUNT");
@@ -273,7 +273,7 @@ namespace com.dalrilia.server.impl.jobs
 
 				// The token picks the column that holds the value: VALUE_TIME for date settings
 				// and VALUE_INT for everything else. Read and write must pick the same column.
-				if (PT_DATA_TYPE.PT_DATE == nSettingType)
+				if (DBSQLTypes.DATE == nSettingType)
 				{
 					sSQLEx = Global.ReplaceTokens(sSQL, "VALUE_TIME");
 					cCount = m_InternalSession.CreateCursor(sSQLEx);
@@ -291,7 +291,7 @@ namespace com.dalrilia.server.impl.jobs
 				IOKDBRow row = cResult.GetRow(0);
 
 				object oTemp = null;
-				if (PT_DATA_TYPE.PT_DATE == nSettingType)
+				if (DBSQLTypes.DATE == nSettingType)
 					oTemp = row.GetDate("VALUE_TIME");
 				else
 					oTemp = row.GetInt("VALUE_INT");
@@ -376,7 +376,7 @@ namespace com.dalrilia.server.impl.jobs
 		{
 			try
 			{
-				if (!PTUser.IsUserInGroupHierarchical(m_InternalSession,m_InternalSession.GetSessionInfo().GetCurrentUserID(),PT_USER_GROUP.PT_ADMINISTRATORS))
+				if (!PTUser.IsUserInGroupHierarchical(m_InternalSession,m_InternalSession.GetSessionInfo().GetCurrentUserID(),PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
 				{
 				    throw ThrowException("Error in PTSearchMaintenance.SetSetting. You must be a member of the Administrators group to set settings.",unchecked((int)0x80070005));
 				}
@@ -397,7 +397,7 @@ namespace com.dalrilia.server.impl.jobs
 				String sSQL = JobsPkgSQL.GetQuery("SET_SETTING");
 				String sSQLEx;
 
-				if (PT_DATA_TYPE.PT_DATE == nSettingType)
+				if (DBSQLTypes.DATE == nSettingType)
 				{
 					sSQLEx = Global.ReplaceTokens(sSQL, "VALUE_TIME");
 					cSetSettings = m_InternalSession.CreateCommand(sSQLEx);
@@ -408,7 +408,7 @@ namespace com.dalrilia.server.impl.jobs
 					cSetSettings = m_InternalSession.CreateCommand(sSQLEx);
 				}
 				
-				if (PT_DATA_TYPE.PT_DATE == nSettingType)
+				if (DBSQLTypes.DATE == nSettingType)
 					cSetSettings.SetDate(0, (XPDateTime)oValue);
 				else
 					cSetSettings.SetInt(0, XPConvert.ToInteger(oValue));
@@ -494,7 +494,7 @@ namespace com.dalrilia.server.impl.jobs
 		/// </summary>
 		public static void DirtySearchStatus(InternalSession spIS, int nClassID, int nObjectID)
 		{			
-			if( PT_CLASS_ID.PT_CARD != nClassID && PT_CLASS_ID.PT_FOLDER != nClassID)
+			if( PT_CLASSIDS.PT_CATALOGCARD_ID != nClassID && PT_CLASSIDS.PT_CATALOGFOLDER_ID != nClassID)
 			{
 				String sSQL = JobsPkgSQL.GetQuery("DIRTY_SEARCH_STATUS");
 				IOKDBCommand cUpdateSearchStatusCommand =	spIS.CreateCommand(sSQL);
@@ -510,14 +510,14 @@ namespace com.dalrilia.server.impl.jobs
 			else
 			{
 				String strCardsOrFolders = "";
-				if( PT_CLASS_ID.PT_CARD == nClassID)
+				if( PT_CLASSIDS.PT_CATALOGCARD_ID == nClassID)
 					strCardsOrFolders = "PTCardStatus";
-				else if(PT_CLASS_ID.PT_FOLDER == nClassID)
+				else if(PT_CLASSIDS.PT_CATALOGFOLDER_ID == nClassID)
 					strCardsOrFolders = "PTFolderStatus";
 
 				//check to determine if this card/folder is 'deleted'.
 				int nSearchStatus;
-				if(PT_CLASS_ID.PT_CARD == nClassID)
+				if(PT_CLASSIDS.PT_CATALOGCARD_ID == nClassID)
 				{
 					nSearchStatus = PTSearchMaintenance.GetSearchStatus(spIS,nClassID,nObjectID);
 					// A card with status 4 is left alone so that its deleted state is not
@@ -548,7 +548,7 @@ namespace com.dalrilia.server.impl.jobs
 			{
 				int nSearchStatus = -1;
 
-				if( PT_CLASS_ID.PT_CARD != nClassID && PT_CLASS_ID.PT_FOLDER != nClassID)
+				if( PT_CLASSIDS.PT_CATALOGCARD_ID != nClassID && PT_CLASSIDS.PT_CATALOGFOLDER_ID != nClassID)
 				{
 					String sSQL = JobsPkgSQL.GetQuery("GET_SEARCH_STATUS");
 					IOKDBCursor cSearchStatus = spIS.CreateCursor(sSQL);
@@ -560,9 +560,9 @@ namespace com.dalrilia.server.impl.jobs
 				else
 				{
 					String sCardsOrFolders = "";
-					if( PT_CLASS_ID.PT_CARD == nClassID)
+					if( PT_CLASSIDS.PT_CATALOGCARD_ID == nClassID)
 						sCardsOrFolders = "PTCardStatus";
-					else if(PT_CLASS_ID.PT_FOLDER == nClassID)
+					else if(PT_CLASSIDS.PT_CATALOGFOLDER_ID == nClassID)
 						sCardsOrFolders = "PTFolderStatus";
 
 					String sSQL = JobsPkgSQL.GetQuery("GET_CARD_OR_FOLDER_STATUS");
@@ -644,13 +644,13 @@ namespace com.dalrilia.server.impl.jobs
 			for (int i = 0; i < g_arSUAConfigSettingsINT.Length; i++)
 			{
 				if (nSettingID == g_arSUAConfigSettingsINT[i]) 
-					return PT_DATA_TYPE.PT_INTEGER;
+					return DBSQLTypes.INTEGER;
 			}
 
 			for (int i = 0; i < g_arSUAConfigSettingsDATE.Length; i++)
 			{
 				if (nSettingID == g_arSUAConfigSettingsDATE[i]) 
-					return PT_DATA_TYPE.PT_DATE;
+					return DBSQLTypes.DATE;
 			}
 			return nSettingType;
 		}

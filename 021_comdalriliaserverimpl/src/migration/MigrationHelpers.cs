@@ -12,6 +12,8 @@ namespace com.dalrilia.server.impl.migration
 	public class MigrationHelpers
 	{
 		private static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.Migration, typeof(MigrationHelpers));
+		/// <summary> Element that holds a data source's own settings in its migration element. </summary>
+		public const System.String MIGRATION_ELEM_PTDATASOURCE = "PTDATASOURCE";
 
 		/// <summary> Returns a new, empty migration element. </summary>
 		public static IPTMigrationElement PTCreateEmptyMigrationElement(InternalSession spIS)

@@ -286,6 +286,12 @@ namespace com.dalrilia.server.impl.migration
         /// <summary>Test remote data for null string object.  null will mean the same as UNKNOWN</summary>
         /// <since> Portal 6.1.3 </since>
         public const System.String MWS_REMOTEDATA_UNKNOWN = "UNKNOWN";
+        /// <summary>Names of the migration configuration bag flags that select whether ACLs and extended
+        /// object data (EOD) are exported and imported; the objects read them with PXINT_LOAD, default 1.</summary>
+        public const System.String PT_MIGRATEFLAG_EXPORT_ACLS = "PT_MIGRATEFLAG_EXPORT_ACLS";
+        public const System.String PT_MIGRATEFLAG_EXPORT_EOD = "PT_MIGRATEFLAG_EXPORT_EOD";
+        public const System.String PT_MIGRATEFLAG_IMPORT_ACLS = "PT_MIGRATEFLAG_IMPORT_ACLS";
+        public const System.String PT_MIGRATEFLAG_IMPORT_EOD = "PT_MIGRATEFLAG_IMPORT_EOD";
     }
 
 

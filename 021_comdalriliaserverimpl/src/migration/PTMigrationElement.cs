@@ -218,7 +218,7 @@ namespace com.dalrilia.server.impl.migration
                         {
                             int[] retArray = PTMigrationManager.UUIDToObjectIDHelper(this.m_InternalSession, strMappedUUID);
                             if (null == retArray)
-                                this.ThrowException(Global.ReplaceTokens("PTMigrationElement.ApplyDependencyMapping(): Could not find object with UUID {0}", strMappedUUID), PTHRESULTCodes.PTH_INVALIDARG);
+                                this.ThrowException(Global.ReplaceTokens("PTMigrationElement.ApplyDependencyMapping(): Could not find object with UUID {0}", strMappedUUID), PT_RESULTCODES.PT_E_INVALIDARG);
 
                             int nClassID = retArray[0];
                             int nObjectID = retArray[1];
@@ -283,7 +283,7 @@ namespace com.dalrilia.server.impl.migration
             {
                 if (this.m_bClassIDSet)
                 {
-                    this.ThrowException("PTMigrationElement.SetClassID(): ClassID has already been set and cannot be modified.", PTHRESULTCodes.PTH_FAIL);
+                    this.ThrowException("PTMigrationElement.SetClassID(): ClassID has already been set and cannot be modified.", PT_RESULTCODES.PT_E_FAIL);
                 }
                 PTMigrationElement.WriteSimpleElementInternal(this.m_xDERootElement, "CLASSID", nClassID);
                 this.m_nClassID = nClassID;
@@ -317,7 +317,7 @@ namespace com.dalrilia.server.impl.migration
                     if (null==xDEFolderID)
                     {
                         // A missing FOLDERID element throws PTH_NOT_FOUND instead of returning 0.
-                        this.ThrowException("PTMigrationElement.GetFolderID(): Folder not yet set.", PTHRESULTCodes.PTH_NOT_FOUND);
+                        this.ThrowException("PTMigrationElement.GetFolderID(): Folder not yet set.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
                     }
 
                     int nIndex = XPConvert.ToInteger(PTMigrationElement.ReadSimpleElementInternal(xDEFolderID, "INDEX"));
@@ -830,7 +830,7 @@ namespace com.dalrilia.server.impl.migration
                 // inner array.
                 if (null == oArray || !(oArray is object [])) 
                 {
-                    this.ThrowException(Global.ReplaceTokens("PTMigrationElement.ReadArrayAsObject1DArray(): element '{0}' is not a 1-D array.", strArrayName), PTHRESULTCodes.OBJECT_NULL);
+                    this.ThrowException(Global.ReplaceTokens("PTMigrationElement.ReadArrayAsObject1DArray(): element '{0}' is not a 1-D array.", strArrayName), PT_RESULTCODES.PT_E_INVALIDFORMAT);
                 } else if(oArray is object[][]) 
                 {
                     retArray = Read2DArrayWith1RowAsObject1DArray((object[][])oArray);
@@ -857,13 +857,13 @@ namespace com.dalrilia.server.impl.migration
 
             if (null == ao2D || 1 != ao2D.Length)
             {
-                this.ThrowException(Global.ReplaceTokens("PTMigrationElement.Read2DArrayWith1RowAsObject1DArray(): element '{0}' is not a 2-D array with 1 row.", ao2D), PTHRESULTCodes.OBJECT_NULL);
+                this.ThrowException(Global.ReplaceTokens("PTMigrationElement.Read2DArrayWith1RowAsObject1DArray(): element '{0}' is not a 2-D array with 1 row.", ao2D), PT_RESULTCODES.PT_E_INVALIDFORMAT);
             }
 
             Object o = ao2D[0];
             if (null == o || !(o is object[]) || o is object[][]) 
             {
-                this.ThrowException(Global.ReplaceTokens("PTMigrationElement.Read2DArrayWith1RowAsObject1DArray(): element '{0}' is not a 2-D array with 1 column.", ao2D), PTHRESULTCodes.OBJECT_NULL);
+                this.ThrowException(Global.ReplaceTokens("PTMigrationElement.Read2DArrayWith1RowAsObject1DArray(): element '{0}' is not a 2-D array with 1 column.", ao2D), PT_RESULTCODES.PT_E_INVALIDFORMAT);
             }
 
             Object[] ao = (Object[])o;
@@ -884,7 +884,7 @@ namespace com.dalrilia.server.impl.migration
                 
                 if (null == oArray || !(oArray is object [][])) 
                 {
-                    this.ThrowException(Global.ReplaceTokens("PTMigrationElement.ReadArrayAsObject2DArray(): element '{0}' is not a 2-D array.", strArrayName), PTHRESULTCodes.OBJECT_NULL);
+                    this.ThrowException(Global.ReplaceTokens("PTMigrationElement.ReadArrayAsObject2DArray(): element '{0}' is not a 2-D array.", strArrayName), PT_RESULTCODES.PT_E_INVALIDFORMAT);
                 }
                 object[][] ret = (object[][])oArray;
                 return ret;
@@ -938,7 +938,7 @@ namespace com.dalrilia.server.impl.migration
             // Always throws PTH_NOT_IMPLEMENTED, which is wrapped by the catch below.
             try
             {
-                this.ThrowException("IPTMigrationElement.RestoreFromXML() is deprecated and is no longer implemented.", PTHRESULTCodes.PTH_NOT_IMPLEMENTED);
+                this.ThrowException("IPTMigrationElement.RestoreFromXML() is deprecated and is no longer implemented.", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch(Exception ex)
             {
@@ -996,7 +996,7 @@ namespace com.dalrilia.server.impl.migration
                 if (null == xDBase)
                 {
                     this.ThrowException(Global.ReplaceTokens("PTMigrationElement.GetUUID(): Element {0} not found.","BASE")
-                        , PTHRESULTCodes.PTH_FAIL);
+                        , PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 return XPConvert.ToString(PTMigrationElement.ReadSimpleElementInternal(xDBase, "UUID"));
@@ -1019,7 +1019,7 @@ namespace com.dalrilia.server.impl.migration
                 XPElement xDBase = (XPElement)PTDomHelper.GetChildNodeXPath(this.m_xDERootElement, "BASE");
                 if (null == xDBase) 
                 {
-                    this.ThrowException("PTMigrationElement.SetUUID(): element must be populated first!", PTHRESULTCodes.PTH_FAIL);
+                    this.ThrowException("PTMigrationElement.SetUUID(): element must be populated first!", PT_RESULTCODES.PT_E_FAIL);
                 }
                 XPNode xpNode = PTDomHelper.GetChildNodeXPath(xDBase, "UUID");
                 if (null!=xpNode) 
@@ -1046,7 +1046,7 @@ namespace com.dalrilia.server.impl.migration
                 if (null == xDBase)
                 {
                     this.ThrowException(Global.ReplaceTokens("PTMigrationElement.GetName(): Element '{0}' not found.","BASE")
-                        , PTHRESULTCodes.PTH_FAIL);
+                        , PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 return XPConvert.ToString(PTMigrationElement.ReadSimpleElementInternal(xDBase, "NAME"));
@@ -1069,7 +1069,7 @@ namespace com.dalrilia.server.impl.migration
                 
                 if (null == xDBase)
                 {
-                    this.ThrowException(Global.ReplaceTokens("PTMigrationElement.GetDescription(): Element '{0}' not found.","BASE"), PTHRESULTCodes.PTH_FAIL);
+                    this.ThrowException(Global.ReplaceTokens("PTMigrationElement.GetDescription(): Element '{0}' not found.","BASE"), PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 return XPConvert.ToString(PTMigrationElement.ReadSimpleElementInternal(xDBase, "DESCRIPTION"));
@@ -1091,7 +1091,7 @@ namespace com.dalrilia.server.impl.migration
                 XPElement xDEFolderID = (XPElement)PTDomHelper.GetChildNodeXPath(this.m_xDERootElement, "FOLDERID");
                 if (null == xDEFolderID)
                 {
-                    this.ThrowException("PTMigrationElement.GetFolderPath(): folder not yet set.", PTHRESULTCodes.PTH_NOT_FOUND);
+                    this.ThrowException("PTMigrationElement.GetFolderPath(): folder not yet set.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
                 }
                 // The folder path is the stored name of the FOLDERID dependency. No lookup in this
                 // portal is made.
@@ -1158,7 +1158,7 @@ namespace com.dalrilia.server.impl.migration
         {
             if (null == oValue)
             {
-                PTBase.ThrowExceptionStatic("PTMigrationElement.GetTypeString(): cannot pass null value.", PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic("PTMigrationElement.GetTypeString(): cannot pass null value.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             if (oValue is object[][])
             {
@@ -1181,7 +1181,7 @@ namespace com.dalrilia.server.impl.migration
             } else if (oValue is float) {
                 return "xsd:float";
             } else {
-                PTBase.ThrowExceptionStatic("PTMigrationElement.GetTypeString(): Invalid object type.", PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic("PTMigrationElement.GetTypeString(): Invalid object type.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             return "";
@@ -1196,7 +1196,7 @@ namespace com.dalrilia.server.impl.migration
         {
             if (null == (object)strValue)
             {
-                throw PTBase.ThrowExceptionStatic("PTMigrationElement.GetObjectOfType(): cannot pass null value.", PTHRESULTCodes.PTH_INVALIDARG);
+                throw PTBase.ThrowExceptionStatic("PTMigrationElement.GetObjectOfType(): cannot pass null value.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             Object oValue;
@@ -1242,7 +1242,7 @@ namespace com.dalrilia.server.impl.migration
                         catch (XPException) 
                         {
                             logger.Warn("Could not parse time string {0} with XPDateFormat.MEDIUM timetype.", strValue);
-                            throw PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.GetObjectOfType(): Could not parse date string {0}: unknown format.", strValue), PTHRESULTCodes.PTH_INVALIDARG);
+                            throw PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.GetObjectOfType(): Could not parse date string {0}: unknown format.", strValue), PT_RESULTCODES.PT_E_INVALIDARG);
                         }
                     }
                 }
@@ -1257,7 +1257,7 @@ namespace com.dalrilia.server.impl.migration
             }
             else
             {
-                throw PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.GetObjectOfType(): Invalid object type string '{0}'.", strType), PTHRESULTCodes.PTH_INVALIDARG);
+                throw PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.GetObjectOfType(): Invalid object type string '{0}'.", strType), PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             return oValue;
@@ -1277,7 +1277,7 @@ namespace com.dalrilia.server.impl.migration
 
             if (-1 == nBracketLeft) 
             {
-                throw PTBase.ThrowExceptionStatic(Global.ReplaceTokens("Warning in PTMigrationElement.GetArrayDims: couldn't find dimensions in '{0}', ignoring.", strDims) , PTHRESULTCodes.PTH_FAIL);
+                throw PTBase.ThrowExceptionStatic(Global.ReplaceTokens("Warning in PTMigrationElement.GetArrayDims: couldn't find dimensions in '{0}', ignoring.", strDims) , PT_RESULTCODES.PT_E_FAIL);
             }
 
             int nComma = XPStringUtility.IndexOf(strDims, ',', nBracketLeft);
@@ -1321,12 +1321,12 @@ namespace com.dalrilia.server.impl.migration
             XPElement xDESimpleElement = (XPElement)PTDomHelper.GetChildNodeXPath(xDEActiveElement, strElementName);
             if (null == xDESimpleElement)
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadSimpleElementInternal(): Element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strElementName), PTHRESULTCodes.PTH_NOT_FOUND);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadSimpleElementInternal(): Element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strElementName), PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
             }
             String strType = PTDomHelper.GetChildValueXPath(xDESimpleElement, "@xsi:type");
             if (strType == null || strType.Equals("")) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadSimpleElement(): no type specified for element \"{0}\"", strElementName), PTHRESULTCodes.PTH_NOT_FOUND);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadSimpleElement(): no type specified for element \"{0}\"", strElementName), PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
             }
             Object oParsedData=null;    
             if (strType.Equals("PT:PropertyBag")) 
@@ -1362,7 +1362,7 @@ namespace com.dalrilia.server.impl.migration
         {
             if (null == oValue)
             {
-                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteSimpleElementInternal(): cannot pass null value.", PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteSimpleElementInternal(): cannot pass null value.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             strElementName = PTMigrationElement.EncodeXMLTag(strElementName);
             String strType = PTMigrationElement.GetTypeString(oValue);
@@ -1396,7 +1396,7 @@ namespace com.dalrilia.server.impl.migration
             XPElement xDESimpleElement = (XPElement)PTDomHelper.GetChildNodeXPath(xDEActiveElement, strElementName);
             if (null == xDESimpleElement) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.RemoveElementInternal(): element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strElementName),PTHRESULTCodes.PTH_NOT_FOUND);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.RemoveElementInternal(): element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strElementName),PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
             }
             xDEActiveElement.RemoveChild(xDESimpleElement);
         }
@@ -1418,7 +1418,7 @@ namespace com.dalrilia.server.impl.migration
                 xpNode = PTDomHelper.GetChildNodeXPath(xDEActiveElement, strElementName);
                 if (null==xpNode) 
                 {
-                    PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.BeginComplexElement(): element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strElementName), PTHRESULTCodes.PTH_NOT_FOUND);
+                    PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.BeginComplexElement(): element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strElementName), PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
                 }
             }
             return (XPElement)xpNode;
@@ -1433,11 +1433,11 @@ namespace com.dalrilia.server.impl.migration
             XPElement xDEParentElement = (XPElement) xDEActiveElement.GetParentNode();
             if (null == xDEParentElement) 
             {
-                PTBase.ThrowExceptionStatic("MigrationElement.EndComplexElement(): Unmatched Begin/End statements.", PTHRESULTCodes.PTH_FAIL);
+                PTBase.ThrowExceptionStatic("MigrationElement.EndComplexElement(): Unmatched Begin/End statements.", PT_RESULTCODES.PT_E_FAIL);
             }
             if (!xDEActiveElement.GetTagName().Equals(strElementName)) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.EndComplexElement(): Unmatched End statement, element was begun as \"{0}\"", xDEParentElement.GetTagName()), PTHRESULTCodes.PTH_FAIL);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.EndComplexElement(): Unmatched End statement, element was begun as \"{0}\"", xDEParentElement.GetTagName()), PT_RESULTCODES.PT_E_FAIL);
             }
             return xDEParentElement;
         }
@@ -1603,17 +1603,17 @@ namespace com.dalrilia.server.impl.migration
             
             if (null == xDEArray) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): active element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strArrayName), PTHRESULTCodes.PTH_NOT_FOUND);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): active element \"{0}\" has no child named \"{1}\"", xDEActiveElement.GetTagName(), strArrayName), PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
             }
             String strIsArray = (String) PTDomHelper.GetChildValueXPath(xDEArray, "@PT:Array");
             if (null == strIsArray) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): element \"{0}\" is not an array.", strArrayName), PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): element \"{0}\" is not an array.", strArrayName), PT_RESULTCODES.PT_E_INVALIDARG);
             }
             String strDims = (String) PTDomHelper.GetChildValueXPath(xDEArray, "@PT:ArrayDims");
             if (null == strDims) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): array element \"{0}\" has no array dimensions specified", strArrayName), PTHRESULTCodes.PTH_FAIL);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): array element \"{0}\" has no array dimensions specified", strArrayName), PT_RESULTCODES.PT_E_FAIL);
             }
 
             PTArrayDims pads = PTMigrationElement.GetArrayDims(strDims);
@@ -1627,7 +1627,7 @@ namespace com.dalrilia.server.impl.migration
                 // to find it.
                 if (1 != asColumnNames.Length) 
                 {
-                    PTBase.ThrowExceptionStatic("PTMigrationElement.ReadArrayInternal(): Array of column names must be of size 1 for a 1-D array.", PTHRESULTCodes.PTH_INVALIDARG);
+                    PTBase.ThrowExceptionStatic("PTMigrationElement.ReadArrayInternal(): Array of column names must be of size 1 for a 1-D array.", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
             } else {
                 retSingle = new object[pads.GetNumColumns()][];
@@ -1646,7 +1646,7 @@ namespace com.dalrilia.server.impl.migration
                 {
                     if (0 < nRowsRead && nRowsRead >= pads.GetNumRows()) 
                     {
-                        PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): number of elements of '{0}' exceeded stated dimensions.", strArrayName), PTHRESULTCodes.PTH_FAIL);
+                        PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayInternal(): number of elements of '{0}' exceeded stated dimensions.", strArrayName), PT_RESULTCODES.PT_E_FAIL);
                     }
                     for (int nColumnsRead = 0; nColumnsRead < asColumnNames.Length; nColumnsRead++) 
                     {
@@ -1660,7 +1660,7 @@ namespace com.dalrilia.server.impl.migration
                         {
                             // A cell missing from a row becomes null, which mirrors the writer
                             // skipping null cells. Any other read error is rethrown.
-                            if(PTHRESULTCodes.PTH_NOT_FOUND == ptex.GetErrorCode()) 
+                            if(PT_RESULTCODES.PT_E_OBJECTNOTFOUND == ptex.GetErrorCode()) 
                             {
                                 oCell = null;
                             } 
@@ -1695,7 +1695,7 @@ namespace com.dalrilia.server.impl.migration
             
             if ((null != oaValues) && !(oaValues is object[][]) && !(oaValues is Object[])) 
             {
-                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteArray(): data values must be passed as a 1-D or 2-D array.", PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteArray(): data values must be passed as a 1-D or 2-D array.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             int nDims;
@@ -1716,7 +1716,7 @@ namespace com.dalrilia.server.impl.migration
 
             if (asColumnNames.Length != nColumns) 
             {
-                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteArray(): column names and value array have different numbers of columns.", PTHRESULTCodes.PTH_FAIL);
+                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteArray(): column names and value array have different numbers of columns.", PT_RESULTCODES.PT_E_FAIL);
             }
             strArrayName = PTMigrationElement.EncodeXMLTag(strArrayName);
             strElementName = PTMigrationElement.EncodeXMLTag(strElementName);
@@ -1778,7 +1778,7 @@ namespace com.dalrilia.server.impl.migration
             String strDims = (String) PTDomHelper.GetChildValueXPath(xDEObjectReferenceArray, "@PT:ArrayDims");
             if (null == strDims) 
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayOfObjectReferencesInternal(): array element \"{0}\" has no array dimensions specified",strElementName), PTHRESULTCodes.PTH_FAIL);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayOfObjectReferencesInternal(): array element \"{0}\" has no array dimensions specified",strElementName), PT_RESULTCODES.PT_E_FAIL);
             }
             PTArrayDims pads = PTMigrationElement.GetArrayDims(strDims);
             int[][] rgObjectReferenceInfo = new int[pads.GetNumColumns()][];
@@ -1795,7 +1795,7 @@ namespace com.dalrilia.server.impl.migration
                     XPElement xDEDependencyRef = (XPElement) xpNodeDepRef;
                     if (0 < nRowsRead && nRowsRead >= pads.GetNumRows()) 
                     {
-                        PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayOfObjectReferencesInternal(): number of elements of '{0}' exceeded stated dimensions.", strElementName), PTHRESULTCodes.PTH_FAIL);
+                        PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.ReadArrayOfObjectReferencesInternal(): number of elements of '{0}' exceeded stated dimensions.", strElementName), PT_RESULTCODES.PT_E_FAIL);
                     }
 
                     // Read INDEX of dependency from PTOBJECT
@@ -1857,7 +1857,7 @@ namespace com.dalrilia.server.impl.migration
 
             if (null == iaObjects) 
             {
-                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteArrayOfObjectReferencesInternal(): Cannot pass null object array", PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic("PTMigrationElement.WriteArrayOfObjectReferencesInternal(): Cannot pass null object array", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             strElementName = PTMigrationElement.EncodeXMLTag(strElementName);
             XPElement xDEObjectReferenceArray = xDEActiveElement.GetOwnerDocument().CreateElement(strElementName);
@@ -2347,7 +2347,7 @@ namespace com.dalrilia.server.impl.migration
                     int nRows = spResult.RowCount();
                     if (nRows > 1) 
                     {
-                        ThrowExceptionStatic("PTMigrationManager.CreateFolderAtPath(): two folders with same name!", PTHRESULTCodes.PTH_FAIL);
+                        ThrowExceptionStatic("PTMigrationManager.CreateFolderAtPath(): two folders with same name!", PT_RESULTCODES.PT_E_FAIL);
                     } 
                     else if(1 == nRows) 
                     {
@@ -2375,7 +2375,7 @@ namespace com.dalrilia.server.impl.migration
             char ch = XPStringUtility.CharAt(strName, 0);
             if (!PTMigrationElement.IsValidTagStartChar(ch))
             {
-                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.CheckForInvalidXMLCharacters(): Invalid first character in tag name '{0}'.  Tag names must start with either a letter or underscore.", strName), PTHRESULTCodes.PTH_INVALIDARG);
+                PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.CheckForInvalidXMLCharacters(): Invalid first character in tag name '{0}'.  Tag names must start with either a letter or underscore.", strName), PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             for (int i = 1; i < strName.Length; i++)
@@ -2383,7 +2383,7 @@ namespace com.dalrilia.server.impl.migration
                 ch = XPStringUtility.CharAt(strName, i);
                 if (!PTMigrationElement.IsValidTagMiddleChar(ch))
                 {
-                    PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.CheckForInvalidXMLCharacters(): Invalid character in tag name '{0}'.  Must use only alphanumeric characters, underscore or colon.", strName), PTHRESULTCodes.PTH_INVALIDARG);
+                    PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.CheckForInvalidXMLCharacters(): Invalid character in tag name '{0}'.  Must use only alphanumeric characters, underscore or colon.", strName), PT_RESULTCODES.PT_E_INVALIDARG);
                 }
             }
         }
@@ -2509,7 +2509,7 @@ namespace com.dalrilia.server.impl.migration
 
                 if (nNextUnderscore < 0) 
                 {
-                    PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.DecodeXMLTag(): could not decode invalid XML tag name '{0}'", strEncodedTagName), PTHRESULTCodes.PTH_INVALIDARG);
+                    PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTMigrationElement.DecodeXMLTag(): could not decode invalid XML tag name '{0}'", strEncodedTagName), PT_RESULTCODES.PT_E_INVALIDARG);
                 }
                 String strIntegerRep = XPStringUtility.Substring(strEncodedTagName, nTokenIndex + "_PTENC".Length, nNextUnderscore);
                 int nInteger = XPConvert.ToInteger(strIntegerRep);
@@ -2551,7 +2551,7 @@ namespace com.dalrilia.server.impl.migration
         {
 		    if (null==this.m_InternalSession)
             {
-                ThrowException("MigrationElement has not been initialized properly.", PTHRESULTCodes.PTH_NOT_INITIALIZED);
+                ThrowException("MigrationElement has not been initialized properly.", PT_RESULTCODES.PT_E_NOTINITIALIZED);
             }
         }
 	}

@@ -158,7 +158,7 @@ namespace com.dalrilia.server.impl.migration
 				{
 					this.ThrowException(Global.ReplaceTokens("PTMigrationManager.QueryObjectsByStatus(): invalid nMaxRows '{0}'", nMaxRows), -2147024809);
 				}
-				if (PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_NONE == nStatus)
+				if (PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_NONE == nStatus)
 				{
 					this.ThrowException("PTMigrationManager.QueryObjectsByStatus(): Cannot query for objects with status NONE.", -2147024809);
 				}
@@ -186,7 +186,7 @@ namespace com.dalrilia.server.impl.migration
 					// For cards, the filter may use the f.FOLDERID column, so PTFOLDERCARDS f is
 					// added to the FROM list. The trailing comma is needed because strTables
 					// follows it in the query text.
-					if (PortalObjectSubType.PTSUBTYPE_CARD_CARD == nClassID)
+					if (PT_CLASSIDS.PT_CATALOGCARD_ID == nClassID)
 					{
 						strFromTable = "PTFOLDERCARDS f,";
 					}
@@ -417,7 +417,7 @@ namespace com.dalrilia.server.impl.migration
 					}
 					int nPropID = OKQueryFilter.GetOperand(0);
 					int nFilterOp = OKQueryFilter.GetOperator(0);
-                    if ((PT_PROPIDS.PT_PROPID_MIGRATION_DOCFOLDERID != nPropID) && (PT_PROPIDS.PT_PROPID_FOLDERID != nPropID))
+                    if ((PT_PROPIDS.PT_PROPID_MIGRATION_CATALOGFOLDER_ID != nPropID) && (PT_PROPIDS.PT_PROPID_FOLDERID != nPropID))
                     {
 						this.ThrowException("PTMigrationManager.QueryObjectsByStatusCount(): PT_PROPID_MIGRATION_DOCFOLDERID and PT_PROPID_FOLDERID the only valid propids for the queryfilter of this function.", -2147024809);
                     }
@@ -432,18 +432,18 @@ namespace com.dalrilia.server.impl.migration
 					{
                         this.ThrowException(Global.ReplaceTokens("PTMigrationManager.QueryObjectsByStatusCount(): QueryFilter Error: non-integer comparison value in filter statement with property ID {0}.", nPropID), -2147024809);
 					}
-					if (PT_FILTEROP.PT_FILTEROP_EQ != nFilterOp)
+					if (PT_FILTEROPS.PT_FILTEROP_EQ != nFilterOp)
 					{
                         this.ThrowException("PTMigrationManager.QueryObjectsByStatusCount(): PT_FILTEROP_EQ is the only valid operator for queryfilters in this function.", -2147024809);
 					}
-                    if (PT_PROPIDS.PT_PROPID_MIGRATION_DOCFOLDERID == nPropID)
+                    if (PT_PROPIDS.PT_PROPID_MIGRATION_CATALOGFOLDER_ID == nPropID)
                     {
-                        joinRequired = PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER;
+                        joinRequired = PT_CLASSIDS.PT_CATALOGFOLDER_ID;
                         strWhereClause = " AND b.OBJECTID = f.CARDID AND f.FOLDERID=?";
                     }
                     else
                     {
-                        joinRequired = PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT;
+                        joinRequired = PT_CLASSIDS.PT_ADMIN_FOLDER_ID;
                         strWhereClause = " AND b.OBJECTID = f.OBJECTID AND b.CLASSID = f.CLASSID AND f.FOLDERID=?";
                     }
 					arQueryFilterParams.Add(filterValue);
@@ -453,7 +453,7 @@ namespace com.dalrilia.server.impl.migration
 				{
 					// Which table f names depends on the property: DOCFOLDERID joins
 					// PTFOLDERCARDS, FOLDERID joins PTADMINFOLDEROBJECTS.
-					if (PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER == joinRequired)
+					if (PT_CLASSIDS.PT_CATALOGFOLDER_ID == joinRequired)
 					{
 						strFromTable = ", PTFOLDERCARDS f";
 					}
@@ -991,7 +991,7 @@ namespace com.dalrilia.server.impl.migration
                 bool bRight = true;
                 // Administrators skip the per-class checks. For everyone else, only classes with
                 // objects in the package are checked, and the first missing right ends the loop.
-                if (PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PTGroup.ADMINS_GROUP_ID))
+                if (PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
                 {
                     return true;
                 }
@@ -1005,15 +1005,15 @@ namespace com.dalrilia.server.impl.migration
                     {
                         switch (nClassID)
                         {
-                            case PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT:
+                            case PT_CLASSIDS.PT_ADMIN_FOLDER_ID:
                                 // No unique access policy for these objects
                                 nCreationRight = 2;
                                 break;
-                            case PortalObjectSubType.PTSUBTYPE_CARD_CARD:
+                            case PT_CLASSIDS.PT_CATALOGCARD_ID:
                                 // No creation policy
                                 nCreationRight = 0;
                                 break;
-                            case PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER:
+                            case PT_CLASSIDS.PT_CATALOGFOLDER_ID:
                                 // No creation policy
                                 nCreationRight = 0;
                                 break;
@@ -1191,7 +1191,7 @@ namespace com.dalrilia.server.impl.migration
 
                 // First check permissions:
                 // If the current user is an administrator, has full access.
-                if (!PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PTGroup.ADMINS_GROUP_ID))
+                if (!PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
                 {
                     // Callers outside the Administrators group may only clear their own pending
                     // requests (NONE) or request migration (REQUESTED). Every other status
@@ -1199,7 +1199,7 @@ namespace com.dalrilia.server.impl.migration
                     // changed by them.
                     switch (nMigrationStatus)
                     {
-                        case PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_NONE:
+                        case PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_NONE:
                             {
                                 // All objects must be requested by this user and not yet accepted.
                                 object[] arTokens = new object[]{com.dalrilia.server.impl.core.Global.CommaSeparatedParamList(lenTotal)};
@@ -1227,14 +1227,14 @@ namespace com.dalrilia.server.impl.migration
 								    int nMigrationStatus1 = 0;
                                     nRequestor = row.GetInt("MIGRATIONREQUESTOR");
                                     nMigrationStatus1 = row.GetInt("MIGRATIONSTATUS");
-                                    if ((nRequestor != m_InternalSession.GetSessionInfo().GetCurrentUserID()) || (nMigrationStatus1 == PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_ACCEPTED))
+                                    if ((nRequestor != m_InternalSession.GetSessionInfo().GetCurrentUserID()) || (nMigrationStatus1 == PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_APPROVED))
                                     {
                                         this.ThrowException("Current user does not have access to reset migration status.", -2147024891);
                                     }
                                 }
                             }
                             break;
-                        case PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_REQUESTED:
+                        case PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_APPROVAL_REQUESTED:
                             {
                                 // All objects must be editable by the user.
                                 // The objects can not have the "accepted" status
@@ -1262,14 +1262,14 @@ namespace com.dalrilia.server.impl.migration
                                     IOKDBRow row = rs.GetRow(iter1);
 								    int nMigrationStatus1 = 0;
                                     nMigrationStatus1 = row.GetInt("MIGRATIONSTATUS");
-                                    if (nMigrationStatus1 == PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_ACCEPTED)
+                                    if (nMigrationStatus1 == PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_APPROVED)
                                     {
                                         this.ThrowException("Current user does not have access to reset migration status.", -2147024891);
                                     }
                                 }
                             }
                             break;
-                        case PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_MIGRATED:
+                        case PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_MIGRATED:
                         default:
                             this.ThrowException("Setting migration status to Approved, Denied, or Migrated requires administrative privileges.", -2147024891);
                             break;
@@ -1288,10 +1288,10 @@ namespace com.dalrilia.server.impl.migration
 			    XPDateTime dateAccess = new XPDateTime();
                 // For NONE the requestor is written as 0, which clears it. For REQUESTED the
                 // current user becomes the requestor.
-                if ((PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_REQUESTED == nMigrationStatus) || (PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_NONE == nMigrationStatus))
+                if ((PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_APPROVAL_REQUESTED == nMigrationStatus) || (PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_NONE == nMigrationStatus))
 			    {
 				    int nUserNum = 0;
-                    if (PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_REQUESTED == nMigrationStatus)
+                    if (PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_APPROVAL_REQUESTED == nMigrationStatus)
 				    {
 					    nUserNum = m_InternalSession.GetSessionInfo().GetCurrentUserID();
 				    }
@@ -1330,7 +1330,7 @@ namespace com.dalrilia.server.impl.migration
 					    vCommand.Execute();
 				    }
 			    }
-			    else if (PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_MIGRATED == nMigrationStatus)
+			    else if (PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_MIGRATED == nMigrationStatus)
 			    {
 				    // don't reset the comment
 				    for (int iter = 0; iter < iaObjectIDs.Length; iter += SQL_PARAMETER_MAX)
@@ -1834,7 +1834,7 @@ namespace com.dalrilia.server.impl.migration
         private void CheckAdminAccess()
         {
             // this function should only be used from the administrative interface
-            if (!PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PTGroup.ADMINS_GROUP_ID))
+            if (!PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
             {
                 this.ThrowException("Error: Current user is not a member of the Administrators group.", -2147024891);
             }
@@ -1953,11 +1953,11 @@ namespace com.dalrilia.server.impl.migration
                 // DOCFOLDERID refers to the f alias, which QueryObjectsByStatus joins only for
                 // cards. FOLDERID refers to a.FOLDERID, which the join tables of cards and both
                 // folder kinds do not supply.
-                if ((PT_PROPIDS.PT_PROPID_MIGRATION_DOCFOLDERID == nPropID) && (PortalObjectSubType.PTSUBTYPE_CARD_CARD != nClassID))
+                if ((PT_PROPIDS.PT_PROPID_MIGRATION_CATALOGFOLDER_ID == nPropID) && (PT_CLASSIDS.PT_CATALOGCARD_ID != nClassID))
 				{
 					com.dalrilia.server.impl.core.PTBase.ThrowExceptionStatic("PT_PROPID_MIGRATION_CATALOGFOLDERID is valid queryfilter argument only for Cards.", -2147024809);
 				}
-                if ((PT_PROPIDS.PT_PROPID_FOLDERID == nPropID) && ((PortalObjectSubType.PTSUBTYPE_CARD_CARD == nClassID) || (PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER == nClassID) || (PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT == nClassID)))
+                if ((PT_PROPIDS.PT_PROPID_FOLDERID == nPropID) && ((PT_CLASSIDS.PT_CATALOGCARD_ID == nClassID) || (PT_CLASSIDS.PT_CATALOGFOLDER_ID == nClassID) || (PT_CLASSIDS.PT_ADMIN_FOLDER_ID == nClassID)))
                 {
                     com.dalrilia.server.impl.core.PTBase.ThrowExceptionStatic("PT_PROPID_FOLDERID is not a valid queryfilter argument for Cards, Folders, or Admin Folders.", -2147024809);
                 }
@@ -2027,9 +2027,9 @@ namespace com.dalrilia.server.impl.migration
 			{
 				// Activities have no standard join table, so a subquery supplies matching columns,
 				// with ISLOCALIZED always 0.
-				case PortalObjectSubType.PTSUBTYPE_ACTIVITYGROUP_ACTIVITY:
+				case PT_CLASSIDS.PT_ACTIVITY_ID:
 					return "(SELECT NAME, DESCRIPTION, OBJECTID, 0 AS ISLOCALIZED FROM PTACTIVITIES)";
-				case PortalObjectSubType.PTSUBTYPE_GLOBAL_GLOBALOBJECT:
+				case PT_CLASSIDS.PT_GLOBALOBJECT_ID:
 					return MigrationPkgSQL.GetQuery("GLOBAL_OBJECTS_SIMULATION");
 				default:
 					return com.dalrilia.server.impl.core.Global.GetJoinTable(nClassID);
@@ -2096,7 +2096,7 @@ namespace com.dalrilia.server.impl.migration
                     int nClassID = XPConvert.ToInteger(PTMigrationElement.ReadSimpleElementInternal(curElem, "CLASSID"));
                     string strAltName = "";
                     // if this is a group or a user, there will be an alternate id
-                    if ((PortalObjectSubType.PTSUBTYPE_USER_USERGROUP == nClassID) || (PortalObjectSubType.PTSUBTYPE_USER_USER == nClassID))
+                    if ((PT_CLASSIDS.PT_USERGROUP_ID == nClassID) || (PT_CLASSIDS.PT_USER_ID == nClassID))
                     {
                         try
                         {
@@ -2284,7 +2284,7 @@ namespace com.dalrilia.server.impl.migration
 				string strAlternateID;
 
                 // if the current object is either a group or a user, store the alternate ID
-                if ((PortalObjectSubType.PTSUBTYPE_USER_USERGROUP == nClassID) || (PortalObjectSubType.PTSUBTYPE_USER_USER == nClassID))
+                if ((PT_CLASSIDS.PT_USERGROUP_ID == nClassID) || (PT_CLASSIDS.PT_USER_ID == nClassID))
                 {
                     strAlternateID = Global.ReplaceTokens("<ALTERNATEID xsi:type=\"xsd:string\">{0}</ALTERNATEID>", Global.XMLEncode(curDependency.GetAlternateID(), false));
                 }
@@ -2376,7 +2376,7 @@ namespace com.dalrilia.server.impl.migration
 			bool result = false;
 			switch (nClassID)
 			{
-				case PortalObjectSubType.PTSUBTYPE_ACTIVITYGROUP_ACTIVITY:
+				case PT_CLASSIDS.PT_ACTIVITY_ID:
 					// For activities, levels 1 and 3 need only the activity right itself. Higher
 					// levels also need activity right 1.
 					switch (nMinAccessLevel)
@@ -2400,12 +2400,12 @@ namespace com.dalrilia.server.impl.migration
 							break;
 					}
 					break;
-				case PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT:
+				case PT_CLASSIDS.PT_ADMIN_FOLDER_ID:
 					// if current user has access, return true; otherwise, return false
 					IPTAdminCatalog adminCat = m_InternalSession.GetSession().GetAdminCatalog();
 					result = adminCat.IsAdminFolderAccessible(nObjectID, nMinAccessLevel);
 					break;
-				case PortalObjectSubType.PTSUBTYPE_CARD_CARD:
+				case PT_CLASSIDS.PT_CATALOGCARD_ID:
 					// see if the user can load the card; if so, they have access
 					IPTCard objCard = null;
 					bool fail = false;
@@ -2428,7 +2428,7 @@ namespace com.dalrilia.server.impl.migration
 						}
 					}
 					break;
-				case PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER:
+				case PT_CLASSIDS.PT_CATALOGFOLDER_ID:
 					// see if user can load the folder; if so, they have access
 					IPTFolder objFolder = null;
 					fail = false;
@@ -2449,7 +2449,7 @@ namespace com.dalrilia.server.impl.migration
 						}
 					}
 					break;
-				case PortalObjectSubType.PTSUBTYPE_GLOBAL_GLOBALOBJECT:
+				case PT_CLASSIDS.PT_GLOBALOBJECT_ID:
 					switch (nMinAccessLevel)
 					{
 						// Every user passes levels 1 and 3 on global objects. Higher levels need
@@ -2461,7 +2461,7 @@ namespace com.dalrilia.server.impl.migration
 							break;
 						default:
 							// return true if current user is an administrator
-							if (PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PTGroup.ADMINS_GROUP_ID))
+							if (PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), PT_INTRINSICS.PT_USERGROUP_SYSADMINS))
 							{
 								result = true;
 							}
@@ -2484,8 +2484,8 @@ namespace com.dalrilia.server.impl.migration
 		/// and the PTADMINFOLDER class.
 		/// </summary>
 		/// <param name="nClassID">the class id of the type of object that must be 
-        /// created; must be either a PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT 
-        /// or a PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER.
+        /// created; must be either a PT_CLASSIDS.PT_ADMIN_FOLDER_ID 
+        /// or a PT_CLASSIDS.PT_CATALOGFOLDER_ID.
 		/// For the current implementation, this parameter causes the function to decide
         /// whether to create a catalog folder or an admin folder</param>
 		/// <param name="strPath">in the format:
@@ -2497,7 +2497,7 @@ namespace com.dalrilia.server.impl.migration
 		private int CreateFolderAtPath(int nClassID, string strPath)
 		{
 			int lRetID = 0;
-			if (PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER == nClassID)
+			if (PT_CLASSIDS.PT_CATALOGFOLDER_ID == nClassID)
 			{
 				IPTCatalog vCat = m_InternalSession.GetSession().GetCatalog();
 				IPTFolder vFolder = vCat.GetRootFolder();
@@ -2521,7 +2521,7 @@ namespace com.dalrilia.server.impl.migration
                     strPath = arrPaths[1];
 					com.dalrilia.server.impl.core.PTQueryFilter qfFindMatchingFolder = new com.dalrilia.server.impl.core.PTQueryFilter(1);
 					qfFindMatchingFolder.SetOperand(0, PT_PROPIDS.PT_PROPID_NAME);
-					qfFindMatchingFolder.SetOperator(0, PT_FILTEROP.PT_FILTEROP_EQ);
+					qfFindMatchingFolder.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_EQ);
 					qfFindMatchingFolder.SetValue(0, strFolderName);
 					IPTQueryResult qrFound = vFolder.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, null, 0, -1, qfFindMatchingFolder.ToArray());
 					int nRowCount = qrFound.RowCount();
@@ -2576,7 +2576,7 @@ namespace com.dalrilia.server.impl.migration
                     strPath = arrPaths[1];
 					com.dalrilia.server.impl.core.PTQueryFilter qfFindMatchingFolder = new com.dalrilia.server.impl.core.PTQueryFilter(1);
 					qfFindMatchingFolder.SetOperand(0, PT_PROPIDS.PT_PROPID_NAME);
-					qfFindMatchingFolder.SetOperator(0, PT_FILTEROP.PT_FILTEROP_EQ);
+					qfFindMatchingFolder.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_EQ);
 					qfFindMatchingFolder.SetValue(0, strFolderName);
 					IPTQueryResult qrFound = vFolder.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, null, 0, -1, qfFindMatchingFolder.ToArray());
 					int nRowCount = qrFound.RowCount();
@@ -2622,16 +2622,16 @@ namespace com.dalrilia.server.impl.migration
 			IPTMigratable spRetVal = null;
 			switch (nClassID)
 			{
-				case PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT:
+				case PT_CLASSIDS.PT_ADMIN_FOLDER_ID:
 					spRetVal = (IPTMigratable) m_InternalSession.GetSession().GetAdminCatalog().CreateAdminFolder(nFolderID, 0);
 					break;
-				case PortalObjectSubType.PTSUBTYPE_CARD_CARD:
+				case PT_CLASSIDS.PT_CATALOGCARD_ID:
 					spRetVal = (IPTMigratable) m_InternalSession.GetSession().GetCatalog().CreateCard();
 					break;
-				case PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER:
+				case PT_CLASSIDS.PT_CATALOGFOLDER_ID:
 					spRetVal = (IPTMigratable) m_InternalSession.GetSession().GetCatalog().CreateFolder(nFolderID);
 					break;
-				case PortalObjectSubType.PTSUBTYPE_ACTIVITYGROUP_ACTIVITY:
+				case PT_CLASSIDS.PT_ACTIVITY_ID:
 					PTActivityRight vCreateParamObj = new PTActivityRight(m_InternalSession, "", "", "", 0, true);
                     spRetVal = vCreateParamObj;
 					break;
@@ -2675,7 +2675,7 @@ namespace com.dalrilia.server.impl.migration
 				{
 					switch (nClassID)
 					{
-						case PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER:
+						case PT_CLASSIDS.PT_CATALOGFOLDER_ID:
 							IPTCatalog vCat = m_InternalSession.GetSession().GetCatalog();
 							// Folders match by their stored PATH. Groups and users match by
 							// authentication source plus alternate unique name, and only for
@@ -2691,13 +2691,13 @@ namespace com.dalrilia.server.impl.migration
 								nObjectID = iptServerContext.GetObjectID();
 							}
 							break;
-						case PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT:
+						case PT_CLASSIDS.PT_ADMIN_FOLDER_ID:
 							spME.SetRootAsActiveElement();
 							spME.BeginComplexElement("PTADMINFOLDER", false);
 							strPath = spME.ReadSimpleElementAsString("PATH");
 							nObjectID = PTMigrationElement.OpenAdminFolderByPath(strPath, m_InternalSession);
 							break;
-						case PortalObjectSubType.PTSUBTYPE_USER_USERGROUP:
+						case PT_CLASSIDS.PT_USERGROUP_ID:
 							spME.SetRootAsActiveElement();
 							spME.BeginComplexElement("PTUSERGROUP", false);
 							MigrationReference mrefAuthSource = MigrationHelpers.PXOBJECTREFERENCE_LOAD(spME, "AUTHSOURCEID");
@@ -2707,11 +2707,11 @@ namespace com.dalrilia.server.impl.migration
 								// Lookup via alternate unique name for groups in other auth sources.
 								string strAltUniqueName = MigrationHelpers.PXSTRING_LOAD(spME, "AUTHUNIQUENAME", "");
 								com.dalrilia.server.impl.core.PTQueryFilter qfLookupGroup = new com.dalrilia.server.impl.core.PTQueryFilter(2);
-								qfLookupGroup.SetOperand(0, PT_PROPIDS.PT_PROPID_AUTHSOURCEID);
-								qfLookupGroup.SetOperator(0, PT_FILTEROP.PT_FILTEROP_EQ);
+								qfLookupGroup.SetOperand(0, PT_PROPIDS.PT_PROPID_USERGROUP_AUTHSOURCE);
+								qfLookupGroup.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_EQ);
 								qfLookupGroup.SetValue(0, mrefAuthSource.GetObjectID());
-								qfLookupGroup.SetOperand(1, PT_PROPIDS.PT_PROPID_ALTERNATE_UNIQUE_NAME);
-								qfLookupGroup.SetOperator(1, PT_FILTEROP.PT_FILTEROP_EQ);
+								qfLookupGroup.SetOperand(1, PT_PROPIDS.PT_PROPID_USER_UNIQUENAME);
+								qfLookupGroup.SetOperator(1, PT_FILTEROPS.PT_FILTEROP_EQ);
 								qfLookupGroup.SetValue(1, strAltUniqueName);
 								IPTObjectManager mgrUserGroups = m_InternalSession.GetSession().GetUserGroups();
                                 IPTQueryResult qrFoundEntity = mgrUserGroups.Query(PT_PROPIDS.PT_PROPID_OBJECTID, -1, PT_PROPIDS.PT_PROPID_NAME, 0, -1, qfLookupGroup.ToArray());
@@ -2725,7 +2725,7 @@ namespace com.dalrilia.server.impl.migration
 								}
 							}
 							break;
-						case PortalObjectSubType.PTSUBTYPE_USER_USER:
+						case PT_CLASSIDS.PT_USER_ID:
 							spME.SetRootAsActiveElement();
 							spME.BeginComplexElement("PTUSER", false);
 							// Use alternate unique name for local and remote authentication.
@@ -2734,11 +2734,11 @@ namespace com.dalrilia.server.impl.migration
 							{
 								string strAltUniqueName = MigrationHelpers.PXSTRING_LOAD(spME, "AUTHUNIQUENAME", "");
 								com.dalrilia.server.impl.core.PTQueryFilter qfLookupUser = new com.dalrilia.server.impl.core.PTQueryFilter(2);
-								qfLookupUser.SetOperand(0, PT_PROPIDS.PT_PROPID_USER_AUTHSOURCEID);
-								qfLookupUser.SetOperator(0, PT_FILTEROP.PT_FILTEROP_EQ);
+								qfLookupUser.SetOperand(0, PT_PROPIDS.PT_PROPID_USER_AUTHSOURCE);
+								qfLookupUser.SetOperator(0, PT_FILTEROPS.PT_FILTEROP_EQ);
 								qfLookupUser.SetValue(0, mrefAuthSource.GetObjectID());
-								qfLookupUser.SetOperand(1, PT_PROPIDS.PT_PROPID_ALTERNATE_UNIQUE_NAME);
-								qfLookupUser.SetOperator(1, PT_FILTEROP.PT_FILTEROP_EQ);
+								qfLookupUser.SetOperand(1, PT_PROPIDS.PT_PROPID_USER_UNIQUENAME);
+								qfLookupUser.SetOperator(1, PT_FILTEROPS.PT_FILTEROP_EQ);
 								qfLookupUser.SetValue(1, strAltUniqueName);
 								IPTObjectManager mgrUsers = m_InternalSession.GetSession().GetUsers();
                                 IPTQueryResult qrFoundEntity = mgrUsers.Query(PT_PROPIDS.PT_PROPID_OBJECTID, -1, PT_PROPIDS.PT_PROPID_NAME, 0, -1, qfLookupUser.ToArray());
@@ -2811,16 +2811,16 @@ namespace com.dalrilia.server.impl.migration
 			IPTMigratable spRetVal = null;
 			switch (nClassID)
 			{
-				case PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT:
+				case PT_CLASSIDS.PT_ADMIN_FOLDER_ID:
 					spRetVal = (IPTMigratable) m_InternalSession.GetSession().GetAdminCatalog().OpenAdminFolder(nObjectID, true);
 					break;
-				case PortalObjectSubType.PTSUBTYPE_CARD_CARD:
+				case PT_CLASSIDS.PT_CATALOGCARD_ID:
 					spRetVal = (IPTMigratable) m_InternalSession.GetSession().GetCatalog().OpenCard(nObjectID, true);
 					break;
-				case PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER:
+				case PT_CLASSIDS.PT_CATALOGFOLDER_ID:
 					spRetVal = (IPTMigratable) m_InternalSession.GetSession().GetCatalog().OpenFolder(nObjectID, true);
 					break;
-				case PortalObjectSubType.PTSUBTYPE_GLOBAL_GLOBALOBJECT:
+				case PT_CLASSIDS.PT_GLOBALOBJECT_ID:
 					// Global objects that cannot be migrated are unlocked before the error is
 					// thrown, because they were opened locked. An unlock failure is only logged.
 					object spPTO = m_InternalSession.GetSession().OpenGlobalObject(nObjectID, true);
@@ -2840,7 +2840,7 @@ namespace com.dalrilia.server.impl.migration
 					}
 					spRetVal = (IPTMigratable) spPTO;
 					break;
-				case PortalObjectSubType.PTSUBTYPE_ACTIVITYGROUP_ACTIVITY:
+				case PT_CLASSIDS.PT_ACTIVITY_ID:
 					// global object 55 holds the activity groups
 					IPTActivityGroups vParent = (IPTActivityGroups)m_InternalSession.GetSession().OpenGlobalObject(55, false);
 					spRetVal = vParent.GetActivityRight(nObjectID);
@@ -3014,7 +3014,7 @@ namespace com.dalrilia.server.impl.migration
 		/// <param name="iaUUIDs">Array of string UUIDs.</param>		
 		public virtual void BulkSetMigratedStatusByUUID(object[] iaUUIDs)
 		{
-			int nMigrationStatus = PT_MIGRATION_STATUS.PT_MIGRATIONSTATUS_MIGRATED;
+			int nMigrationStatus = PT_MIGRATION_STATUS_TYPES.PT_MIGRATION_STATUS_MIGRATED;
 			int lenTotal = iaUUIDs.Length;
 			XPDateTime dateAccess = new XPDateTime();
 			// Same chunking as BulkSetMigrationStatus: two leading parameters, then up to 50 UUIDs
@@ -3075,8 +3075,8 @@ namespace com.dalrilia.server.impl.migration
                 return false;
             }
             int classId = ptME.GetClassID();
-            if(classId == PortalObjectSubType.PTSUBTYPE_GLOBAL_GLOBALOBJECT ||
-                    classId == PortalObjectSubType.PTSUBTYPE_ACTIVITYGROUP_ACTIVITY )
+            if(classId == PT_CLASSIDS.PT_GLOBALOBJECT_ID ||
+                    classId == PT_CLASSIDS.PT_ACTIVITY_ID )
             {
                 return true;
             }
@@ -3218,7 +3218,7 @@ namespace com.dalrilia.server.impl.migration
                             // overwriting. That decision is recorded by UUID so the second pass
                             // repeats it. A remote server that was not stored stays open and is
                             // unlocked further down.
-                            if (PortalObjectSubType.PTSUBTYPE_USER_REMOTESERVER == nClassID)
+                            if (PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID == nClassID)
                             {
                                 // remote servers is a global object.  Mostly, we don't want to overwrite
                                 // it, but if a user calls it out, we should overwrite it.
@@ -3242,7 +3242,7 @@ namespace com.dalrilia.server.impl.migration
                                     }
                                 }
                             }
-                            else if (PortalObjectSubType.PTSUBTYPE_WS_WEBSERVICE == nClassID)
+                            else if (PT_CLASSIDS.PT_WEBSERVICE_ID == nClassID)
                             {
                                 // web services are global objects.  By default, we shouldn't
                                 // overwrite them, but if the user calls it out, we should overwrite 
@@ -3279,7 +3279,7 @@ namespace com.dalrilia.server.impl.migration
                                     }
                                 }
                             }
-                            else if (PortalObjectSubType.PTSUBTYPE_EXPRESSION_EXPRESSION == nClassID)
+                            else if (PT_CLASSIDS.PT_EXPRESSION_ID == nClassID)
                             {
                                 // make sure to turn migration mode on so that the expression engine updates sub-expressions
                                 // correctly
@@ -3302,11 +3302,11 @@ namespace com.dalrilia.server.impl.migration
                             // second pass without updating history or the count.
                             if (1 == i)
                             {
-                                if (PortalObjectSubType.PTSUBTYPE_USER_REMOTESERVER == nClassID && (null == xRemoteServersImported.GetElement(strUUID)))
+                                if (PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID == nClassID && (null == xRemoteServersImported.GetElement(strUUID)))
                                 {
                                     logger.Info("Will not overwrite existing remote server '" + spME.GetName() + "'.");
                                 }
-                                else if (PortalObjectSubType.PTSUBTYPE_WS_WEBSERVICE == nClassID && (null != xMWsImported.GetElement(strUUID)
+                                else if (PT_CLASSIDS.PT_WEBSERVICE_ID == nClassID && (null != xMWsImported.GetElement(strUUID)
                                         && !XPConvert.ToBoolean(xMWsImported.GetElement(strUUID))))
                                 {
                                     logger.Info("Will not overwrite existing Branding web service '" + spME.GetName() + "'.");
@@ -3439,7 +3439,7 @@ namespace com.dalrilia.server.impl.migration
                 {
                     int classId = XPConvert.ToInteger(list[0][iter]);
                     // scope dependencies are not remapped.
-                    if(classId != PortalObjectSubType.PTSUBTYPE_USER_SUBPORTAL)
+                    if(classId != PT_CLASSIDS.PT_SUBPORTAL_ID)
                     {
                         string uuid = XPConvert.ToString(list[1][iter]);
                         // UUIDs that are not in the map, such as objects outside the package or
@@ -3453,7 +3453,7 @@ namespace com.dalrilia.server.impl.migration
                 }
             }
         }
-		private static readonly com.dalrilia.server.impl.migration.MigrationPropInfo[] g_PTMigrationSchema = new com.dalrilia.server.impl.migration.MigrationPropInfo[]{new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_NAME, "a.NAME"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_DESCRIPTION, "a.DESCRIPTION"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_OBJECTID, "a.OBJECTID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_UUID, "b.UUID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_CLASSID, "b.CLASSID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_STATUSDATE, "b.MIGRATIONSTATUSDATE"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_COMMENT, "b.MIGRATIONCOMMENT"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_AUTHSOURCENAME, "c.NAME"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_FOLDERID, "a.FOLDERID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_DOCFOLDERID, "f.FOLDERID")};
+		private static readonly com.dalrilia.server.impl.migration.MigrationPropInfo[] g_PTMigrationSchema = new com.dalrilia.server.impl.migration.MigrationPropInfo[]{new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_NAME, "a.NAME"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_DESCRIPTION, "a.DESCRIPTION"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_OBJECTID, "a.OBJECTID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_UUID, "b.UUID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_CLASSID, "b.CLASSID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_DATE, "b.MIGRATIONSTATUSDATE"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_COMMENT, "b.MIGRATIONCOMMENT"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_USER_AUTHSOURCE, "c.NAME"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_FOLDERID, "a.FOLDERID"), new com.dalrilia.server.impl.migration.MigrationPropInfo(PT_PROPIDS.PT_PROPID_MIGRATION_CATALOGFOLDER_ID, "f.FOLDERID")};
 
 		/// <summary>
 		/// The order of this table fixes each class's slot in m_arObjectArray, the order of the
@@ -3465,6 +3465,6 @@ namespace com.dalrilia.server.impl.migration
 		/// the package, so renaming one makes older packages load that class as empty. The boolean
 		/// tells ObjectClassHasFolder whether new objects of the class are created inside a folder.
 		/// </summary>
-		private static readonly com.dalrilia.server.impl.migration.MigrationClassInfo[] g_MigrationClassInfo = new com.dalrilia.server.impl.migration.MigrationClassInfo[]{ new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_ACTIVITYGROUP_ACTIVITY, "PTACTIVITYRIGHTARRAY", false), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_ADMINFOLDER_FOLDEROBJECT, "PTADMINFOLDERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PROPERTYSET_PROPERTYSET, "PTPROPERTYARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_AUTHCONSUMER_AUTHSOURCE, "PTAUTHSOURCEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PROFILESECTION_PROFILESECTION, "PTPROFILESECTIONARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PROFILE_PAGE, "PTPROFILEPAGEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PAGEDEFINITION_PAGEDEFINITION, "PTPAGETEMPLATEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_COMMUNITYMGR_COMMUNITYTEMPLATE, "PTCOMMUNITYTEMPLATEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_FOLDERGROUP_SITEMAPFOLDER, "PTSITEMAPFOLDERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_USER_USERGROUP, "PTUSERGROUPARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_USER_USER, "PTUSERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_USER_REMOTESERVER, "PTREMOTESERVERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_WS_WEBSERVICE, "PTWEBSERVICEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PORTLETTEMPLATE_PORTLETTEMPLATE, "PTPORTLETTEMPLATEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PORTLET_PORTLET, "PTPORTLETARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PORTLETCOLLECTION_PORTLETCOLLECTION, "PTPORTLETBUNDLEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PAGE_PAGE, "PTPAGEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_COMMUNITY_COMMUNITY, "PTCOMMUNITYARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_CATALOGFOLDER_FOLDER, "PTCATALOGFOLDERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_CATALOG_FILTER, "PTFILTERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_DOCUMENTTYPE_DOCTYPE, "PTDOCUMENTTYPEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_GLOBAL_GLOBALOBJECT, "PTGLOBALOBJECTARRAY", false), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_PROFILESOURCE_PROFILESOURCE, "PTPROFILESOURCEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_DATASOURCE_DATASOURCE, "PTDATASOURCEARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_TAGGER_TAGGER, "PTTAXONOMISTARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_CRAWLER_CRAWLER, "PTCRAWLERARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_JOB_JOB, "PTJOBARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_EXECUTEEXTERNALOPERATION, "PTEXTERNALOPERATIONARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_CARD_CARD, "PTCARDARRAY", false), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_INVITATION_INVITATION, "PTINVITATIONARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_FEDERATION_REPOSITORY, "PTFEDERATEDPORTALARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_SEARCH_SAVEDSEARCH, "PTSAVEDSEARCHARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_USER_SUBPORTAL, "PTSUBPORTALARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_GUEST_LOGIN, "PTGUESTLOGINARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_EXPRESSION_EXPRESSION, "PTEXPRESSIONARRAY", true), new MigrationClassInfo(PortalObjectSubType.PTSUBTYPE_USER_INTERFACE, "PTUSERINTERFACEARRAY", true)};
+		private static readonly com.dalrilia.server.impl.migration.MigrationClassInfo[] g_MigrationClassInfo = new com.dalrilia.server.impl.migration.MigrationClassInfo[]{ new MigrationClassInfo(PT_CLASSIDS.PT_ACTIVITY_ID, "PTACTIVITYRIGHTARRAY", false), new MigrationClassInfo(PT_CLASSIDS.PT_ADMIN_FOLDER_ID, "PTADMINFOLDERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_PROPERTY_ID, "PTPROPERTYARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_AUTHSOURCE_ID, "PTAUTHSOURCEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_PROFILESECTION_ID, "PTPROFILESECTIONARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_PROFILEPAGE_ID, "PTPROFILEPAGEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_PAGETEMPLATE_ID, "PTPAGETEMPLATEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_COMMUNITYTEMPLATE_ID, "PTCOMMUNITYTEMPLATEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_SITEMAPFOLDER_ID, "PTSITEMAPFOLDERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_USERGROUP_ID, "PTUSERGROUPARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_USER_ID, "PTUSERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID, "PTREMOTESERVERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_WEBSERVICE_ID, "PTWEBSERVICEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_GADGETTEMPLATE_ID, "PTPORTLETTEMPLATEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_GADGET_ID, "PTPORTLETARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_GADGETBUNDLE_ID, "PTPORTLETBUNDLEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_PAGE_ID, "PTPAGEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_COMMUNITY_ID, "PTCOMMUNITYARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_CATALOGFOLDER_ID, "PTCATALOGFOLDERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_FILTER_ID, "PTFILTERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_DOCUMENTTYPE_ID, "PTDOCUMENTTYPEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_GLOBALOBJECT_ID, "PTGLOBALOBJECTARRAY", false), new MigrationClassInfo(PT_CLASSIDS.PT_PROFILESOURCE_ID, "PTPROFILESOURCEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_DATASOURCE_ID, "PTDATASOURCEARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_TAXONOMIST_ID, "PTTAXONOMISTARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_CRAWLER_ID, "PTCRAWLERARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_JOB_ID, "PTJOBARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_EXTOPERATION_ID, "PTEXTERNALOPERATIONARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_CATALOGCARD_ID, "PTCARDARRAY", false), new MigrationClassInfo(PT_CLASSIDS.PT_INVITATION_ID, "PTINVITATIONARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_FEDERATEDPORTAL_ID, "PTFEDERATEDPORTALARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_SAVEDSEARCH_ID, "PTSAVEDSEARCHARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_SUBPORTAL_ID, "PTSUBPORTALARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_GUESTLOGIN_ID, "PTGUESTLOGINARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_EXPRESSION_ID, "PTEXPRESSIONARRAY", true), new MigrationClassInfo(PT_CLASSIDS.PT_USERINTERFACE_ID, "PTUSERINTERFACEARRAY", true)};
 	}
 }

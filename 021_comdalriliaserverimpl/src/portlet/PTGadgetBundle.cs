@@ -38,7 +38,7 @@ namespace com.dalrilia.server.impl.portlet
         // Overridden
         public override int GetClassID()
         {
-            return (int)OMSchemaConstants.OMCLASS.OM_CLASS_GADGETBUNDLE; 
+            return (int)PT_CLASSIDS.PT_GADGETBUNDLE_ID; 
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace com.dalrilia.server.impl.portlet
                         nDupCheck = cmdA.Execute(otTransContext);
                         if (1 != nDupCheck)
                         {               
-                            this.ThrowException("Error executing SQL command.", OPENPTOBJECTIDL.ID_E_FAIL);
+                            this.ThrowException("Error executing SQL command.", PT_RESULTCODES.PT_E_FAIL);
                         }
                     }
                     catch (Exception ex)
@@ -97,7 +97,7 @@ namespace com.dalrilia.server.impl.portlet
                             // The gadget name is read only for the error text. ptContentObject
                             // cannot be null here because of the earlier check.
                             String strName = ptContentObject.GetName();
-                            this.ThrowException("Invalid request. Gadget " + strName + " already in this gadget bundle.", OPENPTOBJECTIDL.ID_E_PORTLETALREADYINBUNDLE);
+                            this.ThrowException("Invalid request. Gadget " + strName + " already in this gadget bundle.", PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
                         }
                         else
                         {
@@ -309,24 +309,24 @@ namespace com.dalrilia.server.impl.portlet
 
                     int[] arPropIDs = new int[] {
 		                // Props
-		                OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_ID, // ID
-                        OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_NAME, // Name
-                        OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_DESCRIPTION, // Description
-                        OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_ISLOCALIZED, // IsLocalized
-                        OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_FOLDERID, // FolderID
-                        OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_ALIGNMENT, // Alignment
-                        OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_GADGETTYPE, // GadgetType
+		                PT_PROPIDS.PT_PROPID_OBJECTID, // ID
+                        PT_PROPIDS.PT_PROPID_NAME, // Name
+                        PT_PROPIDS.PT_PROPID_DESCRIPTION, // Description
+                        PT_PROPIDS.PT_PROPID_ISLOCALIZED, // IsLocalized
+                        PT_PROPIDS.PT_PROPID_FOLDERID, // FolderID
+                        PT_PROPIDS.PT_PROPID_GADGET_ALIGNMENT, // Alignment
+                        PT_PROPIDS.PT_PROPID_GADGET_GADGETTYPE, // GadgetType
                         8192
 	                };
 
                     // Localizes the name and description columns of the result. The numeric
                     // arguments are column positions in arQueryContentObjects, so they must stay
                     // in line with the column order of the stored query.
-                    PTLocalizedStrings.LocalizeColumnInArray(arQueryContentObjects, OMSchemaConstants.OMCLASS.OM_CLASS_GADGET, 
+                    PTLocalizedStrings.LocalizeColumnInArray(arQueryContentObjects, PT_CLASSIDS.PT_GADGET_ID, 
                         0, 3, 1, 2, GetInternalSession());
 
                     // Return the result set - we don't detect overflow, so return that we've detected it.
-                    return (IPTQueryResult)new PTQueryResult(arPropIDs, (int)OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_USERINTERFACES, 
+                    return (IPTQueryResult)new PTQueryResult(arPropIDs, (int)PT_PROPIDS.PT_PROPID_GADGET_USERINTERFACES, 
                         arQueryContentObjects, true);
                 }
             }
@@ -380,7 +380,7 @@ namespace com.dalrilia.server.impl.portlet
             }
             else
             {
-                throw ThrowExceptionStatic("You do not have permission to edit this GadgetBundle.", OPENPTOBJECTIDL.ID_E_ACCESSDENIED);
+                throw ThrowExceptionStatic("You do not have permission to edit this GadgetBundle.", PT_RESULTCODES.PT_E_ACCESSDENIED);
             }
         }
 
@@ -433,8 +433,8 @@ namespace com.dalrilia.server.impl.portlet
                         int i;
                         for (i = 0; i < arGadgetReferences.Length; i++)
                         {
-                            int nGadgetID = pGadgets.ItemAsInt(i, (int)OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_ID);
-                            arGadgetReferences[i] = new MigrationReference(1, (int)OMSchemaConstants.OMCLASS.OM_CLASS_GADGET,
+                            int nGadgetID = pGadgets.ItemAsInt(i, (int)PT_PROPIDS.PT_PROPID_OBJECTID);
+                            arGadgetReferences[i] = new MigrationReference(1, (int)PT_CLASSIDS.PT_GADGET_ID,
                                           nGadgetID);
                         }
                         MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(pElement, "PORTLETIDS", arGadgetReferences);
@@ -483,7 +483,7 @@ namespace com.dalrilia.server.impl.portlet
                         int nPortletCount = pQueryResult.RowCount();
                         for (i = 0; i < nPortletCount; i++)
                         {
-                            int nPortletID = pQueryResult.ItemAsInt(i, (int)OMSchemaConstants.PTSchemaConstants.OM_SCHEMAPROP_ID);
+                            int nPortletID = pQueryResult.ItemAsInt(i, (int)PT_PROPIDS.PT_PROPID_OBJECTID);
                             pObject.RemoveGadget(nPortletID);
                         }
 

@@ -24,7 +24,7 @@ namespace com.dalrilia.server.impl.portlet
 		{
 			try
 			{
-				return IPTDBConstsConst.CLASSID_PTGADGETTEMPLATE;
+				return PT_CLASSIDS.PT_GADGETTEMPLATE_ID;
 			}
 			catch (Exception e)
 			{
@@ -79,7 +79,7 @@ namespace com.dalrilia.server.impl.portlet
 				{
 					// Community folder must be created under a community admin folder.
 					IPTAdminFolder spAdminFolder = spCatalog.OpenAdminFolder(lFolderID, false);
-					if (spAdminFolder.GetFolderType() != IPTDBConstsConst.PTFOLDER_TYPE_COMMUNITY)
+					if (spAdminFolder.GetFolderType() != PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER)
 					{
 						ThrowException("Error: trying to create a portlet in a non-community folder on a community", unchecked((int) 0x80070005));
 					}
@@ -98,7 +98,7 @@ namespace com.dalrilia.server.impl.portlet
 
 				// The ID comes from the PTGADGET counter because the result is a portlet instance,
 				// not another template.
-				int nID = ise.GenerateObjectID(IPTDBConstsConst.CLASSID_PTGADGET);
+				int nID = ise.GenerateObjectID(PT_CLASSIDS.PT_GADGET_ID);
 
 				PTAccessList spACLCatalog = spPTAdminCatalog.GetACL(lFolderID);
 
@@ -123,7 +123,7 @@ namespace com.dalrilia.server.impl.portlet
 				// The template's own CLASSID and OBJECTID are still in the bag at this point, so
 				// these writes must stay after Save and before Load or the instance would carry
 				// the template's identity.
-				spBag.Write("CLASSID", IPTDBConstsConst.CLASSID_PTGADGET);
+				spBag.Write("CLASSID", PT_CLASSIDS.PT_GADGET_ID);
 				spBag.Write("OBJECTID", nID);
 				spBag.Write("CREATED", spTime);
 				spBag.Write("LASTMODIFIED", spTime);
@@ -148,11 +148,11 @@ namespace com.dalrilia.server.impl.portlet
 
 				if (lCommunityID == 0)
 				{
-					iGadget.SetGadgetType(IPTDBConstsConst.GADGET_TYPE_GLOBAL);
+					iGadget.SetGadgetType(PT_GADGET_TYPES.PT_GADGETTYPE_PERSONAL);
 				}
 				else
 				{
-					iGadget.SetGadgetType(IPTDBConstsConst.GADGET_TYPE_COMMUNITY);
+					iGadget.SetGadgetType(PT_GADGET_TYPES.PT_GADGETTYPE_COMMUNITY);
 				}
 
 				// GetName here returns the name loaded from the template, so the new name wraps
@@ -190,7 +190,7 @@ namespace com.dalrilia.server.impl.portlet
 			try
 			{
 				int lExpr = nGadgetType;
-				if (lExpr != IPTDBConstsConst.GADGET_TYPE_TEMPLATE)
+				if (lExpr != PT_GADGET_TYPES.PT_GADGETTYPE_TEMPLATE)
 				{
 					ThrowException("Invalid GadgetType. Must be 'Template'.", unchecked((int) 0x80070057));
 				}
@@ -316,7 +316,7 @@ namespace com.dalrilia.server.impl.portlet
 		{
 			// Queries through this manager return only rows whose GADGETTYPE is community or
 			// template.
-			m_QueryRestriction = new OMQueryRestriction("GADGETTYPE", IPTDBConstsConst.GADGET_TYPE_COMMUNITY, IPTDBConstsConst.GADGET_TYPE_TEMPLATE);
+			m_QueryRestriction = new OMQueryRestriction("GADGETTYPE", PT_GADGET_TYPES.PT_GADGETTYPE_COMMUNITY, PT_GADGET_TYPES.PT_GADGETTYPE_TEMPLATE);
 			SetCreationRight(17);
 		}
 		protected override PTBaseObject InstantiateManagedInstance(IXPPropertyBag bag, PTServerContext serverContext, InternalSession session)
@@ -339,7 +339,7 @@ namespace com.dalrilia.server.impl.portlet
 		/// </summary>
 		public override int GetObjectCounterClassID()
 		{
-			return IPTDBConstsConst.CLASSID_PTGADGET;
+			return PT_CLASSIDS.PT_GADGET_ID;
 		}
 		protected override int ParsePropIDMask(int nPropIDs, IXPList columnsStrings, IXPList propIDsIntegers)
 		{
@@ -370,7 +370,7 @@ namespace com.dalrilia.server.impl.portlet
 			{
 				// Templates live in the same table as portlets but are read through their own
 				// view; schema bits must match the masks passed to ParsePropIDMask.
-				OMCLASS_BEGIN(IPTDBConstsConst.CLASSID_PTGADGETTEMPLATE, "PTGADGETS", "PTVGADGETTEMPLATES", "PTGADGETSECURITY");
+				OMCLASS_BEGIN(PT_CLASSIDS.PT_GADGETTEMPLATE_ID, "PTGADGETS", "PTVGADGETTEMPLATES", "PTGADGETSECURITY");
 				OM_SCHEMAPROP_LONG(4, "OWNERID");
 				OM_SCHEMAPROP_STRING(16, "NAME");
 				OM_SCHEMAPROP_STRING(32, "DESCRIPTION");

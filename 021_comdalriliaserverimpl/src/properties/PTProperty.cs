@@ -51,7 +51,7 @@ namespace com.dalrilia.server.impl.properties
 			SetName("New Property");
 			SetDescription("");
 			
-			m_propType = API.PROPTYPE_NONE;
+			m_propType = PT_PROPERTY_TYPES.PT_PROPTYPE_INVALID;
 			m_isHref = API.HREF_NONE;
 			m_isSearchable = API.SEARCHABLE_NONE;
 			m_readOnlyValue = API.READONLYVALUE_NONE;
@@ -59,7 +59,7 @@ namespace com.dalrilia.server.impl.properties
 			m_multiValued = API.MULTIVALUED_NONE;
 			m_visible = API.VISIBLE_VISIBLE;
 			m_mandatory = API.MANDATORY_NONE;
-			m_pickTableType = API.PICKTYPE_NONE;
+			m_pickTableType = PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_NONE;
 			m_isCardProp = API.CARDPROP_NONE;
 		}
 		
@@ -92,7 +92,7 @@ namespace com.dalrilia.server.impl.properties
 				// Saving a property whose pick type is anything other than managed deletes all its
 				// managed picklist items. Switching away from managed and saving therefore
 				// discards those items.
-				if(API.PICKTYPE_MANAGED != m_pickTableType)
+				if(PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_MANAGED_PICKLIST != m_pickTableType)
 				{
 					IOKDBCommand cmd = GetInternalSession().CreateCommand(PropertyPkgSQL.GetQuery("DELETE_ALL_MANAGED_PICKLIST_ITEMS"));
 					cmd.SetInt(0, GetObjectID());
@@ -134,29 +134,29 @@ namespace com.dalrilia.server.impl.properties
 				{
 					// A non-NONE type means the property was already initialized, whether by an
 					// earlier call or by Serialize or Import.
-					if(API.PROPTYPE_NONE != m_propType)
+					if(PT_PROPERTY_TYPES.PT_PROPTYPE_INVALID != m_propType)
 					{
-						throw ThrowException("Error in PTProperty::Initialize. Property already initialized.", OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
+						throw ThrowException("Error in PTProperty::Initialize. Property already initialized.", PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
 					}
                     //OP-20653, allow a new ptproperty type 72 (refererence integer) 
 					switch(propType)
 					{
-						case API.PROPTYPE_STRING:
-						case API.PROPTYPE_INT:
-						case API.PROPTYPE_DATETIME:
-						case API.PROPTYPE_FLOAT:
-						case API.PROPTYPE_ENCRYPTED:
-						case API.PROPTYPE_REFINT:
+						case PT_PROPERTY_TYPES.PT_PROPTYPE_STRING:
+						case PT_PROPERTY_TYPES.PT_PROPTYPE_LONG:
+						case PT_PROPERTY_TYPES.PT_PROPTYPE_DATE:
+						case PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE:
+						case PT_PROPERTY_TYPES.PT_PROPTYPE_ENCRYPTED:
+						case PT_PROPERTY_TYPES.PT_PROPTYPE_REF:
 							m_propType = propType;
 							SetDirty(true);
 							break;
 						default:
-							throw ThrowException("Error in PTProperty::Initialize. Unknown property type: " + propType, OpenBizInterface.OPENBIZ_INVALID_ARG);
+							throw ThrowException("Error in PTProperty::Initialize. Unknown property type: " + propType, PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					
 					//On creation of Encrypted property create and store a unique AES Key for use with 
                     //encrypting property data
-					if(API.PROPTYPE_ENCRYPTED == propType)
+					if(PT_PROPERTY_TYPES.PT_PROPTYPE_ENCRYPTED == propType)
 					{
 						// Each encrypted property gets its own AES-128 key, stored base64-encoded.
 						// UpdateValues decodes it back to bytes before use.
@@ -202,48 +202,48 @@ namespace com.dalrilia.server.impl.properties
 			object lockObj;
 			lock((lockObj = GetSynchronizeLock()))
 			{
-				if(API.PROPTYPE_NONE == m_propType)
+				if(PT_PROPERTY_TYPES.PT_PROPTYPE_INVALID == m_propType)
 				{
-					throw ThrowException("Error in PTProperty::GetCharacteristicAsObject. Property not initialized.", OpenBizInterface.OPENBIZ_NOT_INITIALIZED);
+					throw ThrowException("Error in PTProperty::GetCharacteristicAsObject. Property not initialized.", PT_RESULTCODES.PT_E_NOTINITIALIZED);
 				}
 				
 				switch(propertyCharacteristic)
 				{
-					case API.PROPCHAR_HREF:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_HREF:
 						characteristicValue = m_isHref;
 						break;
-					case API.PROPCHAR_SEARCHABLE:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_SEARCHABLE:
 						characteristicValue = m_isSearchable;
 						break;
-					case API.PROPCHAR_READONLY:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_READONLYVALUE:
 						characteristicValue = m_readOnlyValue;
 						break;
-					case API.PROPCHAR_REFCLASS:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_REFCLASS:
 						characteristicValue = m_referenceClass;
 						break;
-					case API.PROPCHAR_MULTIVALUED:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_MULTIVALUED:
 						characteristicValue = m_multiValued;
 						break;
-					case API.PROPCHAR_VISIBLE:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_VISIBLE:
 						characteristicValue = m_visible;
 						break;
-					case API.PROPCHAR_MANDATORY:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_MANDATORY:
 						characteristicValue = m_mandatory;
 						break;
-					case API.PROPCHAR_PICKTYPE:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_PICKTYPE:
 						characteristicValue = m_pickTableType;
 						break;
-					case API.PROPCHAR_ISCARDPROP:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_ISCARDPROP:
 						characteristicValue = m_isCardProp;
 						break;
-					case API.PROPCHAR_PICKTABLECOLS:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_PICKTABLECOLS:
 						characteristicValue = m_pickTableColumns;
 						break;
-					case API.PROPCHAR_PICKTABLE:
+					case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_PICKTABLE:
 						characteristicValue = m_pickTable;
 						break;
 					default:
-						throw ThrowException("Error in PTProperty::GetCharacteristicAsObject. Unknown property characteristic requested: " + propertyCharacteristic, OpenBizInterface.OPENBIZ_INVALID_ARG);
+						throw ThrowException("Error in PTProperty::GetCharacteristicAsObject. Unknown property characteristic requested: " + propertyCharacteristic, PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 				
 				return characteristicValue;
@@ -307,101 +307,101 @@ namespace com.dalrilia.server.impl.properties
 				lock((lockObj = GetSynchronizeLock()))
 				{
 
-					if(API.PROPTYPE_NONE == m_propType)
+					if(PT_PROPERTY_TYPES.PT_PROPTYPE_INVALID == m_propType)
 					{
-						throw ThrowException("Error in PTProperty::SetCharacteristics. Property not initialized.", OpenBizInterface.OPENBIZ_NOT_INITIALIZED);
+						throw ThrowException("Error in PTProperty::SetCharacteristics. Property not initialized.", PT_RESULTCODES.PT_E_NOTINITIALIZED);
 					}
 					
 					switch(propertyCharacteristic)
 					{
-						case API.PROPCHAR_HREF:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_HREF:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for HREF characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for HREF characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_isHref = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_SEARCHABLE:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_SEARCHABLE:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for searchable characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for searchable characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_isSearchable = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_READONLY:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_READONLYVALUE:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for read-only characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for read-only characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_readOnlyValue = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_REFCLASS:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_REFCLASS:
 							
 							m_referenceClass = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_MULTIVALUED:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_MULTIVALUED:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for multivalued characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for multivalued characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_multiValued = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_VISIBLE:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_VISIBLE:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for visible characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for visible characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_visible = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_MANDATORY:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_MANDATORY:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for mandatory characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for mandatory characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_mandatory = (int)characteristicValue;
 							
 							break;
-						case API.PROPCHAR_ISCARDPROP:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_ISCARDPROP:
 							
 							if(!CheckCharacteristicValue((int)characteristicValue, 1))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for use with cards characteristic. Must be between 0 and 1", OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for use with cards characteristic. Must be between 0 and 1", PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_isCardProp =(int) characteristicValue;
 							break;
-						case API.PROPCHAR_PICKTYPE:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_PICKTYPE:
 							
 							// Both bounds are inclusive. With PICKTYPE_PICKTREE as the maximum,
 							// for example, 0 and PICKTYPE_PICKTREE are allowed, while -1 and
 							// PICKTYPE_PICKTREE + 1 are rejected.
-							if(!CheckCharacteristicValue((int)characteristicValue, API.PICKTYPE_PICKTREE))
+							if(!CheckCharacteristicValue((int)characteristicValue, PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_PICKTREE))
 							{
-								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for pick type characteristic. Must be between 0 and " + API.PICKTYPE_PICKTREE, OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::SetCharacteristics. Disallowed value (" + characteristicValue + ") for pick type characteristic. Must be between 0 and " + PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_PICKTREE, PT_RESULTCODES.PT_E_INVALIDARG);
 							}
 							
 							m_pickTableType = (int)characteristicValue;
 							
 							// Make sure that the pick table and table columns are set to the correct values if the type is managed
-							if(API.PICKTYPE_MANAGED == m_pickTableType)
+							if(PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_MANAGED_PICKLIST == m_pickTableType)
 							{		
 								m_pickTable = MANAGED_PICKLIST_TABLE;
 								m_pickTableColumns = new Object[2][];
@@ -415,7 +415,7 @@ namespace com.dalrilia.server.impl.properties
 							
 							break;
 						default:
-							throw ThrowException("Error in PTProperty::SetCharacteristics. Unknown property characteristic: " + propertyCharacteristic, OpenBizInterface.OPENBIZ_INVALID_ARG);
+							throw ThrowException("Error in PTProperty::SetCharacteristics. Unknown property characteristic: " + propertyCharacteristic, PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					
 					SetDirty(true);
@@ -440,29 +440,29 @@ namespace com.dalrilia.server.impl.properties
 				object lockObj; 
 				lock((lockObj = GetSynchronizeLock()))
 				{
-					if(API.PROPTYPE_NONE == m_propType)
+					if(PT_PROPERTY_TYPES.PT_PROPTYPE_INVALID == m_propType)
 					{
-						throw ThrowException("Error in PTProperty::SetCharacteristics. Property not initialized.", OpenBizInterface.OPENBIZ_NOT_INITIALIZED);
+						throw ThrowException("Error in PTProperty::SetCharacteristics. Property not initialized.", PT_RESULTCODES.PT_E_NOTINITIALIZED);
 					}
 					
 					switch(propertyCharacteristic)
 					{
-						case API.PROPCHAR_REFCLASS:
-							throw ThrowException(Global.ReplaceTokens("Error in PTProperty::SetCharacteristics. Value of type {0} is invalid. Value must be an ObjectID.", characteristicValue.GetType()), OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
-						case API.PROPCHAR_PICKTABLE:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_REFCLASS:
+							throw ThrowException(Global.ReplaceTokens("Error in PTProperty::SetCharacteristics. Value of type {0} is invalid. Value must be an ObjectID.", characteristicValue.GetType()), PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_PICKTABLE:
 							
 							switch(m_pickTableType)
 							{
-								case API.PICKTYPE_NONE:
-									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot edit pick table because property does not have a picklist or picktree.", OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
-								case API.PICKTYPE_MANAGED:
-									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot edit pick table because property has a managed picklist.", OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
-								case API.PICKTYPE_PICKLIST:
-								case API.PICKTYPE_PICKTREE:
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_NONE:
+									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot edit pick table because property does not have a picklist or picktree.", PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_MANAGED_PICKLIST:
+									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot edit pick table because property has a managed picklist.", PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_UNMANAGED_PICKLIST:
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_PICKTREE:
 									
 									if(null == characteristicValue || characteristicValue.Equals(""))
 									{
-										throw ThrowException("Error in CPTProperty::SetCharacteristics. Pick table name cannot be null.", OpenBizInterface.OPENBIZ_INVALID_ARG);
+										throw ThrowException("Error in CPTProperty::SetCharacteristics. Pick table name cannot be null.", PT_RESULTCODES.PT_E_INVALIDARG);
 									}
 									
 									// Table names beginning with the product prefix are reserved.
@@ -470,19 +470,19 @@ namespace com.dalrilia.server.impl.properties
 									// accepted.
 									if(XPStringUtility.StartsWith(characteristicValue, DALRILIA_DB_TABLE_PREFIX))
 									{
-										throw ThrowException("Error in CPTProperty::SetCharacteristics. Cannot set pick table because table name cannot begin with the prefix: " + DALRILIA_DB_TABLE_PREFIX, OpenBizInterface.OPENBIZ_INVALID_ARG);
+										throw ThrowException("Error in CPTProperty::SetCharacteristics. Cannot set pick table because table name cannot begin with the prefix: " + DALRILIA_DB_TABLE_PREFIX, PT_RESULTCODES.PT_E_INVALIDARG);
 									}
 									
 									m_pickTable = characteristicValue;
 									
 									break;
 								default:
-									throw ThrowException("PTProperty::SetCharacteristics. Invalid pick table type: " + m_pickTableType, OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
+									throw ThrowException("PTProperty::SetCharacteristics. Invalid pick table type: " + m_pickTableType, PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
 							}
 							
 							break;
 						default:
-							throw ThrowException("Error in PTProperty::SetCharacteristics. Unknown property characteristic: " + propertyCharacteristic, OpenBizInterface.OPENBIZ_INVALID_ARG);
+							throw ThrowException("Error in PTProperty::SetCharacteristics. Unknown property characteristic: " + propertyCharacteristic, PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					
 					SetDirty(true);
@@ -507,29 +507,29 @@ namespace com.dalrilia.server.impl.properties
 				object lockObj; 
 				lock((lockObj = GetSynchronizeLock()))
 				{
-					if(API.PROPTYPE_NONE == m_propType)
+					if(PT_PROPERTY_TYPES.PT_PROPTYPE_INVALID == m_propType)
 					{
-						throw ThrowException("Error in PTProperty::SetCharacteristics. Property not initialized.", OpenBizInterface.OPENBIZ_NOT_INITIALIZED);
+						throw ThrowException("Error in PTProperty::SetCharacteristics. Property not initialized.", PT_RESULTCODES.PT_E_NOTINITIALIZED);
 					}
 					
 					switch(propertyCharacteristic)
 					{
-						case API.PROPCHAR_REFCLASS:
-							throw ThrowException(Global.ReplaceTokens("Error in PTProperty::SetCharacteristics. Value of type {0} is invalid. Value must be an ObjectID.", characteristicValue.GetType()), OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
-						case API.PROPCHAR_PICKTABLECOLS:
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_REFCLASS:
+							throw ThrowException(Global.ReplaceTokens("Error in PTProperty::SetCharacteristics. Value of type {0} is invalid. Value must be an ObjectID.", characteristicValue.GetType()), PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
+						case PT_PROPERTY_CHARACTERISTICS.PT_PROPCHAR_PICKTABLECOLS:
 							
 							switch(m_pickTableType)
 							{
-								case API.PICKTYPE_NONE:
-									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot set pick table columns because property does not have a picklist or picktree.", OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
-								case API.PICKTYPE_MANAGED:
-									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot set pick table columns because property has a managed picklist.", OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
-								case API.PICKTYPE_PICKLIST:
-								case API.PICKTYPE_PICKTREE:
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_NONE:
+									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot set pick table columns because property does not have a picklist or picktree.", PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_MANAGED_PICKLIST:
+									throw ThrowException("Error in PTProperty::SetCharacteristics. Cannot set pick table columns because property has a managed picklist.", PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_UNMANAGED_PICKLIST:
+								case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_PICKTREE:
 									// Array must be non-null and have two columns.  Each column should be non-null. 
 									if(!ValidatePickListColumnArray(characteristicValue))
 									{
-										throw ThrowException("Error in PTProperty::SetCharacteristics. Invalid array of pick table columns.  Array must be a 2D array and should contain non-null string values.", OpenBizInterface.OPENBIZ_INVALID_ARG);
+										throw ThrowException("Error in PTProperty::SetCharacteristics. Invalid array of pick table columns.  Array must be a 2D array and should contain non-null string values.", PT_RESULTCODES.PT_E_INVALIDARG);
 									}
 									
 									// The caller's array is kept by reference, so later changes
@@ -538,12 +538,12 @@ namespace com.dalrilia.server.impl.properties
 									
 									break;
 								default:
-									throw ThrowException("PTProperty::SetCharacteristics. Invalid pick table type: " + m_pickTableType, OpenBizInterface.OPENBIZ_ALREADY_EXISTS);
+									throw ThrowException("PTProperty::SetCharacteristics. Invalid pick table type: " + m_pickTableType, PT_RESULTCODES.PT_E_NAMENOTUNIQUE);
 							}
 							
 							break;
 						default:
-							throw ThrowException("Error in PTProperty::SetCharacteristics. Unknown property characteristic: " + propertyCharacteristic, OpenBizInterface.OPENBIZ_INVALID_ARG);
+							throw ThrowException("Error in PTProperty::SetCharacteristics. Unknown property characteristic: " + propertyCharacteristic, PT_RESULTCODES.PT_E_INVALIDARG);
 					}
 					
 					SetDirty(true);
@@ -570,21 +570,21 @@ namespace com.dalrilia.server.impl.properties
 				{
 					switch(m_pickTableType)
 					{
-						case API.PICKTYPE_NONE:
+						case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_NONE:
 							return null; 
-						case API.PICKTYPE_MANAGED:
+						case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_MANAGED_PICKLIST:
 							break;
-						case API.PICKTYPE_PICKLIST:
-						case API.PICKTYPE_PICKTREE:
+						case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_UNMANAGED_PICKLIST:
+						case PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_PICKTREE:
 							
 							if(0 == m_pickTable.Length)
 							{
-								throw ThrowException("Error in PTProperty::GetPickList. Cannot return unmanaged picklist/picktree because pick table is not set.", OpenBizInterface.OPENBIZ_OBJECT_NOT_FOUND);
+								throw ThrowException("Error in PTProperty::GetPickList. Cannot return unmanaged picklist/picktree because pick table is not set.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 							}
 							
 							if(null == m_pickTableColumns)
 							{
-								throw ThrowException("Error in PTProperty::GetPickList. Cannot return unmanaged picklist/picktree because pick table columns are not set.", OpenBizInterface.OPENBIZ_OBJECT_NOT_FOUND);
+								throw ThrowException("Error in PTProperty::GetPickList. Cannot return unmanaged picklist/picktree because pick table columns are not set.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 							}
 							
 							break;
@@ -615,14 +615,14 @@ namespace com.dalrilia.server.impl.properties
 			try
 			{
 				InternalSession intSess = GetInternalSession();
-				if(!PTObjectProperties.CheckAccessToProperty(intSess, GetObjectID(), OpenBizInterface.ACCESSLEVEL_WRITE))
+				if(!PTObjectProperties.CheckAccessToProperty(intSess, GetObjectID(), PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT))
 				{
-					throw ThrowException("Error in PTProperty::UpdateValues. Current user does not have access level required for bulk update of property.", OpenBizInterface.OPENBIZ_NO_ACCESS);
+					throw ThrowException("Error in PTProperty::UpdateValues. Current user does not have access level required for bulk update of property.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 			
                 // The loop indexes rows 1 and 2 by row 0's length, so every row must be at least
                 // that long.
-                OpenCode.Assert(propertyValueInfo.Length == OpenBizConstants.ROW_INT_FOR_BULK_UPDATE_PROPERTY_VALUE_LENGTH); //we need all array elements to be the same size
+                OpenCode.Assert(propertyValueInfo.Length == PT_EDIT_BULK_PROPDATA_COLUMNS.PT_EDIT_BULK_PROPDATA_INVALID); //we need all array elements to be the same size
 				
 				IOKDBTransaction trans = null;
 				try
@@ -650,7 +650,7 @@ namespace com.dalrilia.server.impl.properties
 						}
 						
 						//Ensure that data gets properly encrypted to match the AES key
-						if(API.PROPTYPE_ENCRYPTED == m_propType)
+						if(PT_PROPERTY_TYPES.PT_PROPTYPE_ENCRYPTED == m_propType)
 						{
 							IXPCrypto cryptoObj = XPCrypto.GetInstance(XPCryptoType.AES_128);
 							//key needs to be base64 decoded to be utilized with encryption
@@ -663,25 +663,25 @@ namespace com.dalrilia.server.impl.properties
                         string dataTable;
 						switch(m_propType)
 						{
-							case API.PROPTYPE_STRING:
-							case API.PROPTYPE_INT:
-							case API.PROPTYPE_DATETIME:
-							case API.PROPTYPE_FLOAT:
-							case API.PROPTYPE_ENCRYPTED:
+							case PT_PROPERTY_TYPES.PT_PROPTYPE_STRING:
+							case PT_PROPERTY_TYPES.PT_PROPTYPE_LONG:
+							case PT_PROPERTY_TYPES.PT_PROPTYPE_DATE:
+							case PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE:
+							case PT_PROPERTY_TYPES.PT_PROPTYPE_ENCRYPTED:
 								oldValue = PTObjectProperties.ConvertDataValueToDBType(oldValue, false);
 								newValue = PTObjectProperties.ConvertDataValueToDBType(newValue, false);
-								dataTable = PTObjectProperties.PT_OBJPROP_DATATABLE;
+								dataTable = PTObjectProperties.SQL_TABLE_PROPERTY_DATA;
 								break;
 
 							// Reference-integer values use the separate reference data table and
 							// are converted with the reference flag set.
-							case API.PROPTYPE_REFINT:
+							case PT_PROPERTY_TYPES.PT_PROPTYPE_REF:
 								oldValue = PTObjectProperties.ConvertDataValueToDBType(oldValue, true);
 								newValue = PTObjectProperties.ConvertDataValueToDBType(newValue, true);
-								dataTable = PTObjectProperties.PT_OBJPROP_REFDATATABLE;
+								dataTable = PTObjectProperties.SQL_TABLE_PROPERTY_DATA_REF;
 								break;
 							default:
-								throw ThrowException("Error in PTProperty::UpdateValues. Invalid property type " + m_propType, OpenBizInterface.OPENBIZ_INVALID_ARG);
+								throw ThrowException("Error in PTProperty::UpdateValues. Invalid property type " + m_propType, PT_RESULTCODES.PT_E_INVALIDARG);
                         }
                         // The return value of InternalBulkUpdate is ignored, so an entry that
                         // matches no rows does not fail the batch.
@@ -780,11 +780,11 @@ namespace com.dalrilia.server.impl.properties
                     }
 
                     //Remove any property data that was mapped to this property but is no longer mapped to any object.
-                    PTObjectPropertyMap.InternalRemoveUnmappedPropertyData(GetInternalSession(), PTObjectProperties.PT_OBJPROP_DATATABLE, trans);
+                    PTObjectPropertyMap.InternalRemoveUnmappedPropertyData(GetInternalSession(), PTObjectProperties.SQL_TABLE_PROPERTY_DATA, trans);
                     // Orphaned values are purged from both the plain and the reference data
                     // tables. This is needed because a property of either kind may have lost
                     // mappings.
-                    PTObjectPropertyMap.InternalRemoveUnmappedPropertyData(GetInternalSession(), PTObjectProperties.PT_OBJPROP_REFDATATABLE, trans);
+                    PTObjectPropertyMap.InternalRemoveUnmappedPropertyData(GetInternalSession(), PTObjectProperties.SQL_TABLE_PROPERTY_DATA_REF, trans);
                 }
                 catch (Exception ex)
                 {
@@ -840,14 +840,14 @@ namespace com.dalrilia.server.impl.properties
 					MigrationHelpers.PXSTRING_SAVE(xmlElement, "PICKTABLE", m_pickTable);
 					// Columns are written only when a pick type exists and columns are set. Each
 					// pair is written as PICKCOL and SORTCOL.
-					if(API.PICKTYPE_NONE != m_pickTableType && null != m_pickTableColumns)
+					if(PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_NONE != m_pickTableType && null != m_pickTableColumns)
 					{
 						string[] arrPickTableColumns = {"PICKCOL", "SORTCOL"};
 						MigrationHelpers.PXARRAY2D_SAVE(xmlElement, "PICKTABLECOLS", "PICKTABLEPAIR",
 							arrPickTableColumns, m_pickTableColumns);
 						
 						// Save the managed item values if the type is managed
-						if(API.PICKTYPE_MANAGED == m_pickTableType)
+						if(PT_PICKTABLE_TYPES.PT_PICKTABLE_TYPE_MANAGED_PICKLIST == m_pickTableType)
 						{
 							// Managed item text is taken from row 2 of the root's children. Only
 							// the item values are exported, not the tree structure or the sort
@@ -899,7 +899,7 @@ namespace com.dalrilia.server.impl.properties
 					}
 					
 					//OP-24154, export user info attribute to be possibly used for profile sorting/filtering
-					IPTProfileManager profileMgr = (IPTProfileManager)(GetInternalSession().GetSession().OpenGlobalObject(ContentServerTypes.OT_PROFILE_MANAGEMENT, false));
+					IPTProfileManager profileMgr = (IPTProfileManager)(GetInternalSession().GetSession().OpenGlobalObject(PT_GLOBALOBJECTS.PT_GLOBAL_PROFILE_MANAGER, false));
 					Object[][] userInfoMap = profileMgr.GetUserInfoMap();
 					if(null != userInfoMap)
 					{
@@ -970,7 +970,7 @@ namespace com.dalrilia.server.impl.properties
 						m_pickTableColumns = MigrationHelpers.PXARRAY2D_LOAD(spME, "PICKTABLECOLS", "PICKTABLEPAIR", arrPickTableColumns);
 					
 						// If the type is PICKTYPE_MANAGED then import the managed picklist values
-						if(API.PROTECTION_LEVEL_PROTECTED != GetLockState() && spME.ChildElementExists("MANAGEDPICKLISTVALUES"))
+						if(PT_LOCKSTATES.PT_NOLOCKINGREQUIRED != GetLockState() && spME.ChildElementExists("MANAGEDPICKLISTVALUES"))
 						{
 							string[] arrPicklistValues = {"VALUE"};
                            object[] arrData = MigrationHelpers.PXARRAY1D_LOAD(spME, "MANAGEDPICKLISTVALUES", "PICKLISTVALUE",
@@ -1026,12 +1026,12 @@ namespace com.dalrilia.server.impl.properties
 					}
 
 					//Import user info attribute.
-					if (API.PROTECTION_LEVEL_PROTECTED != GetLockState() && spME.ChildElementExists("USERINFOATTRIBUTE"))	
+					if (PT_LOCKSTATES.PT_NOLOCKINGREQUIRED != GetLockState() && spME.ChildElementExists("USERINFOATTRIBUTE"))	
 					{
 						string userInfoProperty = MigrationHelpers.PXSTRING_LOAD(spME, "USERINFOATTRIBUTE", "");
 						try
 						{
-							IPTProfileManager profileMgr = (IPTProfileManager)(GetInternalSession().GetSession().OpenGlobalObject(ContentServerTypes.OT_PROFILE_MANAGEMENT, false));
+							IPTProfileManager profileMgr = (IPTProfileManager)(GetInternalSession().GetSession().OpenGlobalObject(PT_GLOBALOBJECTS.PT_GLOBAL_PROFILE_MANAGER, false));
 							Object[][] userInfoMap = profileMgr.GetUserInfoMap();
 							
 							int objectId = GetObjectID();
@@ -1054,8 +1054,8 @@ namespace com.dalrilia.server.impl.properties
 							if(!found)
 							{
 								XPArrayList[] tempArray = Global.ConvertTo2DArrayWithDynamicRows(userInfoMap);
-                                tempArray[(int)OpenBizConstants.ROW_INDEX_FOR_USER_INFO_PROPERTY_MAP_ID].Add(objectId);
-                                tempArray[(int)OpenBizConstants.ROW_INDEX_FOR_USER_INFO_PROPERTY_MAP_TEXT].Add(userInfoProperty);
+                                tempArray[(int)PT_PROPERTYARRAY_INDICES.PT_PROPERTYARRAY_ID].Add(objectId);
+                                tempArray[(int)PT_PROPERTYARRAY_INDICES.PT_PROPERTYARRAY_VALUE].Add(userInfoProperty);
 
 								userInfoMap = Global.ConvertFrom2DArrayWithDynamicRows(tempArray);
 							}
@@ -1080,7 +1080,7 @@ namespace com.dalrilia.server.impl.properties
 		
 		public override int GetClassID()
 		{
-			return ContentServerTypes.CT_PROPERTY;
+			return PT_CLASSIDS.PT_PROPERTY_ID;
 		}
 		
 		/**
@@ -1118,7 +1118,7 @@ namespace com.dalrilia.server.impl.properties
 		{
 			// Exactly PICKCOLUMN_COUNT rows are required. Every cell up to row 0's length must be
 			// a non-empty string.
-			if(null == columnArray || API.PICKCOLUMN_COUNT != columnArray.Length)
+			if(null == columnArray || PT_PICKTABLE_COLUMNS.PT_PICKTABLE_COLUMN_INVALID != columnArray.Length)
 			{
 				return false;
 			}
@@ -1167,7 +1167,7 @@ namespace com.dalrilia.server.impl.properties
 			}
 			else
 			{
-				throw ThrowException("Error in PTProperty::InternalBulkUpdate. New value must be either a String or Integer.", OpenBizInterface.OPENBIZ_INVALID_ARG);
+				throw ThrowException("Error in PTProperty::InternalBulkUpdate. New value must be either a String or Integer.", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 			
 			cmd.SetInt(1, classID);
@@ -1182,7 +1182,7 @@ namespace com.dalrilia.server.impl.properties
 			}
 			else
 			{
-				throw ThrowException("Error in PTProperty::InternalBulkUpdate. Old value must be either a String or Integer.", OpenBizInterface.OPENBIZ_INVALID_ARG);
+				throw ThrowException("Error in PTProperty::InternalBulkUpdate. Old value must be either a String or Integer.", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 			
 			int warm = cmd.Execute(transContext);

@@ -46,7 +46,7 @@ namespace com.dalrilia.server.impl.properties
 
             // The cast to PTProperty fails if the manager hands back any other IPTProperty
             // implementation.
-            PTProperty prop = (PTProperty)((IPTPropertyManager)internalsession.GetSession().GetProperties()).Open(iObjectID, false);
+            PTProperty prop = (PTProperty)((IPTObjectManager)internalsession.GetSession().GetProperties()).Open(iObjectID, false);
             this.m_property = prop;
             this.m_propType = prop.GetType();
             this.m_strEncryptionKey = prop.GetEncryptionKey();

@@ -54,12 +54,12 @@ namespace com.dalrilia.server.impl.properties
                 XPAssert.AssertArgumentNotNull("pSession should not be null", pSession);
                 if (this.m_bInitialized)
                 {
-                    ThrowException("Property Map is already Initialized.", PTReturnCodes.PT_E_FAIL);
+                    ThrowException("Property Map is already Initialized.", PT_RESULTCODES.PT_E_FAIL);
                 }
                 this.m_spSession = pSession;
                 if (null == m_spSession)
                 {
-                    ThrowException("Not able to initialize property map due to an invalid session.", PTReturnCodes.PT_E_INVALIDARG);
+                    ThrowException("Not able to initialize property map due to an invalid session.", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
 
                 // Get a pointer to the Parent Map, if any
@@ -259,7 +259,7 @@ namespace com.dalrilia.server.impl.properties
                     // Removing a property that is not mapped is treated as an invalid argument,
                     // not as a no-op.
                     logger.Info("CPTPropertyMap::RemovePropertyFromMap, attempting to unmap a property that is not mapped, returning PT_RESULTCODES.PT_E_INVALIDARG");
-                    ThrowException("idProperty " + idProperty + " is not a mapped property.", PTReturnCodes.PT_E_INVALIDARG);
+                    ThrowException("idProperty " + idProperty + " is not a mapped property.", PT_RESULTCODES.PT_E_INVALIDARG);
                 }
             }
             catch (Exception e)
@@ -711,7 +711,7 @@ namespace com.dalrilia.server.impl.properties
                         this.m_bUUIDInitialized = true;
                         if (0 != spME.GetClassID())
                         {
-                            ThrowException("PTPropertyMap.Import(): ClassID of instantiated object does not match persisted value!", PTReturnCodes.PT_E_FAIL);
+                            ThrowException("PTPropertyMap.Import(): ClassID of instantiated object does not match persisted value!", PT_RESULTCODES.PT_E_FAIL);
                         }
                     }
                     spME.EndComplexElement("BASE");
@@ -758,7 +758,7 @@ namespace com.dalrilia.server.impl.properties
 		{
             try
             {
-                throw ThrowException("Not implemented", PTReturnCodes.PT_E_NOTIMPL);
+                throw ThrowException("Not implemented", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch (Exception e)
             {
@@ -934,7 +934,7 @@ namespace com.dalrilia.server.impl.properties
 				IPTQueryResult spQueryResult = m_spPropertyManager.QuerySingleObject(idProperty);
 				if (spQueryResult.RowCount() != 1)
 				{
-					ThrowException("Can not include this property in the map because it has been deleted.", PTReturnCodes.PT_E_FAIL);
+					ThrowException("Can not include this property in the map because it has been deleted.", PT_RESULTCODES.PT_E_FAIL);
 				}
 			}
 			XPArrayList pal = new XPArrayList();

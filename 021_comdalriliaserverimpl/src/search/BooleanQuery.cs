@@ -23,11 +23,11 @@ namespace com.dalrilia.server.impl.search
 	{
 		public BooleanQuery(InternalSession session,int boolOperator):base(session)
 		{
-			if (boolOperator == PTSBoolOps.PT_BOOLOP_AND)
+			if (boolOperator == PT_BOOLOPS.PT_BOOLOP_AND)
 			{
 				_isAnd = true;
 			}
-			else if (boolOperator == PTSBoolOps.PT_BOOLOP_OR)
+			else if (boolOperator == PT_BOOLOPS.PT_BOOLOP_OR)
 			{
 				_isAnd = false;
 			}

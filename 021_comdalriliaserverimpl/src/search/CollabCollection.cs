@@ -192,7 +192,7 @@ namespace com.dalrilia.server.impl.search
 				PTSearchHelper.ThrowNullArrayArgument("objTypes", logger);
 			}
 
-			IPTSBooleanQuery toReturn = new BooleanQuery(_session, PTSBoolOps.PT_BOOLOP_OR);
+			IPTSBooleanQuery toReturn = new BooleanQuery(_session, PT_BOOLOPS.PT_BOOLOP_OR);
 			String prefix = PTSConstants.COLLAB_PREFIX + ".";
 
 			for (int i = 0; i < objTypes.Length; i++)
@@ -248,7 +248,7 @@ namespace com.dalrilia.server.impl.search
 			}
 			else
 			{
-				IPTSBooleanQuery toReturn = new BooleanQuery(_session, PTSBoolOps.PT_BOOLOP_OR);
+				IPTSBooleanQuery toReturn = new BooleanQuery(_session, PT_BOOLOPS.PT_BOOLOP_OR);
 
 				for (int i = 0; i < collabProjectIDs.Length; i++)
 				{
@@ -265,7 +265,7 @@ namespace com.dalrilia.server.impl.search
 		/// </summary>
 		public virtual IPTSQuery Project(int projectID, String[] objTypes)
 		{
-			IPTSBooleanQuery returnQuery = new BooleanQuery(_session, PTSBoolOps.PT_BOOLOP_AND);
+			IPTSBooleanQuery returnQuery = new BooleanQuery(_session, PT_BOOLOPS.PT_BOOLOP_AND);
 			returnQuery.addSubquery(Project(projectID));
 			returnQuery.addSubquery(CollabServer(objTypes));
 

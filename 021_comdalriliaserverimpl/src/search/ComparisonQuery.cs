@@ -106,10 +106,10 @@ namespace com.dalrilia.server.impl.search
             }
             // BB, BE, EB and EE are relative-time operators; comparisonValue becomes an offset
             // from the current time.
-            if (PT_FILTEROPS.PT_FILTER_BE == comparisonOperator ||
-                PT_FILTEROPS.PT_FILTER_BB == comparisonOperator ||
-                PT_FILTEROPS.PT_FILTER_EE == comparisonOperator ||
-                PT_FILTEROPS.PT_FILTER_EB == comparisonOperator)
+            if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_LT == comparisonOperator ||
+                PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT == comparisonOperator ||
+                PT_FILTEROPS.PT_FILTEROP_RELATIVE_LTE == comparisonOperator ||
+                PT_FILTEROPS.PT_FILTEROP_RELATIVE_GTE == comparisonOperator)
             {
                 //we have a date value.
                 if (!PTSFieldType.DATETIME.Equals(numericField.getType()))
@@ -121,21 +121,21 @@ namespace com.dalrilia.server.impl.search
                 _type = PTSFieldType.DATETIME;
                 // Each relative operator is mapped to a plain comparison: BE to LT, BB to GT, EE
                 // to LE and EB to GE.
-                if (PT_FILTEROPS.PT_FILTER_BE == comparisonOperator)
+                if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_LT == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_LT;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_LT;
                 }
-                else if (PT_FILTEROPS.PT_FILTER_BB == comparisonOperator)
+                else if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_GT;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_GT;
                 }
-                else if (PT_FILTEROPS.PT_FILTER_EE == comparisonOperator)
+                else if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_LTE == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_LE;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_LTE;
                 }
-                else if (PT_FILTEROPS.PT_FILTER_EB == comparisonOperator)
+                else if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_GTE == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_GE;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_GTE;
                 }
 
                 long nowInMillis = new XPDateTime().GetTimeInMilliSeconds();
@@ -148,14 +148,14 @@ namespace com.dalrilia.server.impl.search
             {
                 // Any other operator is rejected, including the relative-time ones, which were
                 // handled above.
-                if (PT_FILTEROPS.PT_FILTER_LT != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_GT != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_LE != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_GE != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_EQ != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_SUBSTRING != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_NEQ != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_NSUBSTRING != comparisonOperator)
+                if (PT_FILTEROPS.PT_FILTEROP_LT != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_GT != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_LTE != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_GTE != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_EQ != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_CONTAINS != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_NE != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN != comparisonOperator)
                 {
                     PTSearchHelper.ThrowException(new PTSInvalidArgumentException("Operator " + comparisonOperator + " (from PT_FILTEROPS) is invalid or may not be used for floating-point comparison."), logger);
                 }
@@ -198,10 +198,10 @@ namespace com.dalrilia.server.impl.search
             {
                 PTSearchHelper.ThrowNullArgument("numericField", logger);
             }
-            if (PT_FILTEROPS.PT_FILTER_BE == comparisonOperator ||
-                PT_FILTEROPS.PT_FILTER_BB == comparisonOperator ||
-                PT_FILTEROPS.PT_FILTER_EE == comparisonOperator ||
-                PT_FILTEROPS.PT_FILTER_EB == comparisonOperator)
+            if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_LT == comparisonOperator ||
+                PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT == comparisonOperator ||
+                PT_FILTEROPS.PT_FILTEROP_RELATIVE_LTE == comparisonOperator ||
+                PT_FILTEROPS.PT_FILTEROP_RELATIVE_GTE == comparisonOperator)
             {
                 //we have a date value.
                 if (!PTSFieldType.DATETIME.Equals(numericField.getType()))
@@ -211,21 +211,21 @@ namespace com.dalrilia.server.impl.search
 
                 _field = numericField;
                 _type = PTSFieldType.DATETIME;
-                if (PT_FILTEROPS.PT_FILTER_BE == comparisonOperator)
+                if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_LT == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_LT;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_LT;
                 }
-                else if (PT_FILTEROPS.PT_FILTER_BB == comparisonOperator)
+                else if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_GT;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_GT;
                 }
-                else if (PT_FILTEROPS.PT_FILTER_EE == comparisonOperator)
+                else if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_LTE == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_LE;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_LTE;
                 }
-                else if (PT_FILTEROPS.PT_FILTER_EB == comparisonOperator)
+                else if (PT_FILTEROPS.PT_FILTEROP_RELATIVE_GTE == comparisonOperator)
                 {
-                    _operator = (int)PT_FILTEROPS.PT_FILTER_GE;
+                    _operator = (int)PT_FILTEROPS.PT_FILTEROP_GTE;
                 }
 
                 long nowInMillis = new XPDateTime().GetTimeInMilliSeconds();
@@ -236,14 +236,14 @@ namespace com.dalrilia.server.impl.search
             }
             else
             {
-                if (PT_FILTEROPS.PT_FILTER_LT != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_GT != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_LE != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_GE != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_EQ != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_SUBSTRING != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_NEQ != comparisonOperator &&
-                    PT_FILTEROPS.PT_FILTER_NSUBSTRING != comparisonOperator)
+                if (PT_FILTEROPS.PT_FILTEROP_LT != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_GT != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_LTE != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_GTE != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_EQ != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_CONTAINS != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_NE != comparisonOperator &&
+                    PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN != comparisonOperator)
                 {
                     PTSearchHelper.ThrowException(new PTSInvalidArgumentException("Operator " + comparisonOperator + " (from PT_FILTEROPS) is invalid or may not be used for floating-point comparison."), logger);
                 }
@@ -295,14 +295,14 @@ namespace com.dalrilia.server.impl.search
                 PTSearchHelper.ThrowNullArgument("comparisonValue", logger);
             }
             // Relative-time operators are not accepted with an absolute date.
-            if (PT_FILTEROPS.PT_FILTER_LT != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_GT != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_LE != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_GE != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_EQ != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_SUBSTRING != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_NEQ != comparisonOperator &&
-                PT_FILTEROPS.PT_FILTER_NSUBSTRING != comparisonOperator)
+            if (PT_FILTEROPS.PT_FILTEROP_LT != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_GT != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_LTE != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_GTE != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_EQ != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_CONTAINS != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_NE != comparisonOperator &&
+                PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN != comparisonOperator)
             {
                 PTSearchHelper.ThrowException(new PTSInvalidArgumentException("Operator " + comparisonOperator + " (from PT_FILTEROPS) is invalid or may not be used for date-time comparison."), logger);
             }
@@ -384,14 +384,14 @@ namespace com.dalrilia.server.impl.search
             }
 
             // SUBSTRING is treated as equality, because numeric fields have no substring match.
-            if ((op == (int)PT_FILTEROPS.PT_FILTER_EQ) ||
-                (op == (int)PT_FILTEROPS.PT_FILTER_SUBSTRING))
+            if ((op == (int)PT_FILTEROPS.PT_FILTEROP_EQ) ||
+                (op == (int)PT_FILTEROPS.PT_FILTEROP_CONTAINS))
             {
                 //field = value
                 rval = searchService.CreateEqualsQuery(numField, value);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_NEQ) ||
-                (op == (int)PT_FILTEROPS.PT_FILTER_NSUBSTRING))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_NE) ||
+                (op == (int)PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN))
             {
                 //field != value
                 ISearchQuery equalsQ = searchService.CreateEqualsQuery(numField, value);
@@ -404,22 +404,22 @@ namespace com.dalrilia.server.impl.search
                 outerq.AddClause(equalsQ);
                 rval = outerq;
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_LT))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_LT))
             {
                 //field < value
                 rval = searchService.CreateLessThanQuery(numField, value, false);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_LE))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_LTE))
             {
                 //field <= value
                 rval = searchService.CreateLessThanQuery(numField, value, true);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_GT))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_GT))
             {
                 //field > value
                 rval = searchService.CreateGreaterThanQuery(numField, value, false);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_GE))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_GTE))
             {
                 //field >= value
                 rval = searchService.CreateGreaterThanQuery(numField, value, true);
@@ -443,14 +443,14 @@ namespace com.dalrilia.server.impl.search
                 PTSearchHelper.ThrowException(new PTSInvalidArgumentException("Field " + internalField.getName() + " may not be used in a numeric query."), logger);
             }
 
-            if ((op == (int)PT_FILTEROPS.PT_FILTER_EQ) ||
-                (op == (int)PT_FILTEROPS.PT_FILTER_SUBSTRING))
+            if ((op == (int)PT_FILTEROPS.PT_FILTEROP_EQ) ||
+                (op == (int)PT_FILTEROPS.PT_FILTEROP_CONTAINS))
             {
                 //field = value
                 rval = searchService.CreateEqualsQuery(numField, value);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_NEQ) ||
-                (op == (int)PT_FILTEROPS.PT_FILTER_NSUBSTRING))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_NE) ||
+                (op == (int)PT_FILTEROPS.PT_FILTEROP_DOESNOTCONTAIN))
             {
                 //field != value
                 ISearchQuery equalsQ = searchService.CreateEqualsQuery(numField, value);
@@ -461,22 +461,22 @@ namespace com.dalrilia.server.impl.search
                 outerq.AddClause(equalsQ);
                 rval = outerq;
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_LT))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_LT))
             {
                 //field < value
                 rval = searchService.CreateLessThanQuery(numField, value, false);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_LE))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_LTE))
             {
                 //field <= value
                 rval = searchService.CreateLessThanQuery(numField, value, true);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_GT))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_GT))
             {
                 //field > value
                 rval = searchService.CreateGreaterThanQuery(numField, value, false);
             }
-            else if ((op == (int)PT_FILTEROPS.PT_FILTER_GE))
+            else if ((op == (int)PT_FILTEROPS.PT_FILTEROP_GTE))
             {
                 //field >= value
                 rval = searchService.CreateGreaterThanQuery(numField, value, true);

@@ -175,7 +175,7 @@ namespace com.dalrilia.server.impl.search
         /// </summary>
         public virtual IPTSQuery ContentInCommunity(int communityID)
         {
-            IPTSBooleanQuery bq = new BooleanQuery(_session, PTSBooleanOps.PT_BOOLEAN_OP_AND);
+            IPTSBooleanQuery bq = new BooleanQuery(_session, PT_BOOLOPS.PT_BOOLOP_AND);
             bq.addSubquery(new GenericContainerQuery("@type", "PTCONTENT", false, false, true));
             // Adds the community constraint to the content-type filter with AND; the flag
             // arguments differ from those of the type query.

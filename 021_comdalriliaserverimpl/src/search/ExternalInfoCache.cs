@@ -77,7 +77,7 @@ namespace com.dalrilia.server.impl.search
         {
             // Any lookup that relies on the base cache creating a missing entry ends here with a
             // not-implemented error.
-            ThrowException("Error- ExternalInfoCache does not implement InternalCreateObject, and therefore does not support functions that require 'automatic creation' of cache entries.", PTException.PTERR_NOTIMPLEMENTED);
+            ThrowException("Error- ExternalInfoCache does not implement InternalCreateObject, and therefore does not support functions that require 'automatic creation' of cache entries.", PT_RESULTCODES.PT_E_NOTIMPL);
             // Reached only if ThrowException returns; callers receive null in that case.
             return null;
         }
@@ -92,7 +92,7 @@ namespace com.dalrilia.server.impl.search
         {
             // Security-checked lookup is unavailable here because the cache cannot load entries or
             // ACLs by itself.
-            ThrowException("Error- ExternalInfoCache does not implement FindOrCreateObjectCheckSecurity", PTException.PTERR_NOTIMPLEMENTED);
+            ThrowException("Error- ExternalInfoCache does not implement FindOrCreateObjectCheckSecurity", PT_RESULTCODES.PT_E_NOTIMPL);
             //dummy return.
             return null;
         }
@@ -137,7 +137,7 @@ namespace com.dalrilia.server.impl.search
         {
             // Overridden again with the same behaviour: collab entries must also be added only
             // through CreateAndCacheEntry.
-            ThrowException("Error- ExternalInfoCache does not implement InternalCreateObject, and therefore does not support functions that require 'automatic creation' of cache entries.", PTException.PTERR_NOTIMPLEMENTED);
+            ThrowException("Error- ExternalInfoCache does not implement InternalCreateObject, and therefore does not support functions that require 'automatic creation' of cache entries.", PT_RESULTCODES.PT_E_NOTIMPL);
             return null;
         }
 
@@ -277,7 +277,7 @@ namespace com.dalrilia.server.impl.search
         /// </summary>
         protected override DalriliaObjectCacheEntry InternalCreateObject(int iObjectID, InternalSession internalsession)
         {
-            ThrowException("CollabProjectIDCache does not implement InternalCreateObject.", PTException.PTERR_NOTIMPLEMENTED);
+            ThrowException("CollabProjectIDCache does not implement InternalCreateObject.", PT_RESULTCODES.PT_E_NOTIMPL);
             return null;
         }
 

@@ -103,29 +103,29 @@ namespace com.dalrilia.server.impl.search
             {
                 // Columns are registered in order between OMCLASS_BEGIN and OMCLASS_END, and every
                 // field must be declared inside that pair.
-                OMCLASS_BEGIN((int)OMClass.FederatedPortal, "PTFEDPORTALS", "PTVFEDPORTALS", "PTOBJECTSECURITY");
-                OM_SCHEMAPROP_LONG((int)OMField.OwnerID, "OWNERID");
-                OM_SCHEMAPROP_STRING((int)OMField.Name, "NAME");
-                OM_SCHEMAPROP_STRING((int)OMField.Description, "DESCRIPTION");
-                OM_SCHEMAPROP_DATE((int)OMField.Created, "CREATED");
-                OM_SCHEMAPROP_DATE((int)OMField.LastModified, "LASTMODIFIED");
-                OM_SCHEMAPROP_LONG((int)OMField.LastModifiedBy, "LASTMODIFIEDBY");
-                OM_SCHEMAPROP_LONG((int)OMField.FolderID, "FOLDERID");
-                OM_SCHEMAPROP_LONG((int)OMField.IsLocalized, "ISLOCALIZED");
-                OM_SCHEMAPROP_STRING((int)OMField.SecurityLanguage, "LANG");
+                OMCLASS_BEGIN((int)PT_CLASSIDS.PT_FEDERATEDPORTAL_ID, "PTFEDPORTALS", "PTVFEDPORTALS", "PTOBJECTSECURITY");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_OWNERID, "OWNERID");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_NAME, "NAME");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_DESCRIPTION, "DESCRIPTION");
+                OM_SCHEMAPROP_DATE((int)PT_PROPIDS.PT_PROPID_CREATED, "CREATED");
+                OM_SCHEMAPROP_DATE((int)PT_PROPIDS.PT_PROPID_LASTMODIFIED, "LASTMODIFIED");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_LASTMODIFIEDBY, "LASTMODIFIEDBY");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_FOLDERID, "FOLDERID");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_ISLOCALIZED, "ISLOCALIZED");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_LANG, "LANG");
                 // The 38-character limit applies to the stored UUID text; any longer value will
                 // not fit the column.
-                OM_SCHEMAPROP_STRING((int)OMField.UUID, "UUID", 38); // 38 includes two hyphens
-                OM_SCHEMAPROP_STRING((int)OMField.SearchProvider, "SEARCHPROVCLSID");
-                OM_SCHEMAPROP_STRING((int)OMField.ImageUUID, "IMAGEUUID", 38); // 38 includes two hyphens
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_UUID, "UUID", 38); // 38 includes two hyphens
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_FEDERATEDPORTAL_SEARCHPROVIDERCLSID, "SEARCHPROVCLSID");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_IMAGEUUID, "IMAGEUUID", 38); // 38 includes two hyphens
                 // The partner portal and this portal are identified by strings, not by numeric
                 // object IDs.
-                OM_SCHEMAPROP_STRING((int)OMField.FederatedPortal, "FEDERATEDPORTALID");
-                OM_SCHEMAPROP_STRING((int)OMField.ThisPortal, "THISPORTALID");
-                OM_SCHEMAPROP_LONG((int)OMField.ExpirationMinutes, "EXPIRATIONMINUTES");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_FEDERATEDPORTAL_FEDERATEDPORTALIDENTITY, "FEDERATEDPORTALID");
+                OM_SCHEMAPROP_STRING((int)PT_PROPIDS.PT_PROPID_FEDERATEDPORTAL_THISPORTALIDENTITY, "THISPORTALID");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_FEDERATEDPORTAL_EXPIRATIONMINUTES, "EXPIRATIONMINUTES");
                 // GetSearchResult opens this web service ID to read the provider info it passes
                 // back to the provider.
-                OM_SCHEMAPROP_LONG((int)OMField.WebService, "WEBSERVICEID");
+                OM_SCHEMAPROP_LONG((int)PT_PROPIDS.PT_PROPID_FEDERATEDPORTAL_WEBSERVICEID, "WEBSERVICEID");
                 OMCLASS_END();
             }
         }

@@ -62,7 +62,7 @@ namespace com.dalrilia.server.impl.search
 			param[0][0] = 0x80000;
 			param[1][0] = 1;
 			param[2][0] = strRequestingPortal;
-			IPTQueryResult result = internalSession.GetSession().GetFederatedPortals().Query(0x81, -1, null, 0, 2, param );
+			IPTQueryResult result = internalSession.GetSession().GetFederatedPortals().Query(0x81, -1, (int[])null, 0, 2, param );
 
 			// Federated portal rule not recognized
 			if (result.RowCount() < 1) {
@@ -265,7 +265,7 @@ namespace com.dalrilia.server.impl.search
 				if (!(errorMessage is XPStringBuilder)) {
 					ThrowException("last argument to " +
 						"IPTFederatedSearchAgent.DoBasicSearch " +
-						"should be an instance of XPStringBuilder", PTError.E_INVALIDARG);
+						"should be an instance of XPStringBuilder", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 
 				// Cast the input into the expected type:
@@ -574,7 +574,7 @@ namespace com.dalrilia.server.impl.search
 					pbInnerTokenBag.Write("PTC_FEDSEARCH_CARDID", strCardID);
 
 					// Store the smaller sub-bag in the outer bag
-					String strTokenInnerBag = pbInnerTokenBag.SaveToXML(PTValue.PT_FALSE);
+					String strTokenInnerBag = pbInnerTokenBag.SaveToXML(XPBOOL.XPB_FALSE);
 					String strKey = m_FederatedPortal.GetOpenDocKey();
 					// Only the inner bag is encrypted, using the portal's document key. The outer
 					// bag stays readable, so the receiver can tell which portal's key to use for
@@ -584,7 +584,7 @@ namespace com.dalrilia.server.impl.search
 					pbToken.Write("PTC_FEDSEARCH_INNERBAG", strEncryptedInnerToken);
 
 					// Serialize the encrypted document token parameter
-					String strTokenOuterBag = pbToken.SaveToXML(PTValue.PT_FALSE);
+					String strTokenOuterBag = pbToken.SaveToXML(XPBOOL.XPB_FALSE);
 
 					// Url-encode the token and append it to the document URL
 					strTokenOuterBag = XPHttpUtility.UrlEncode(strTokenOuterBag, "utf-8");

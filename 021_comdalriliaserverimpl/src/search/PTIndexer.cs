@@ -192,7 +192,7 @@ namespace com.dalrilia.server.impl.search
             if (_search == null)
             {
                 ThrowException("OpenKernelSearch service not initialized.",
-                                    PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                                    PT_RESULTCODES.PT_E_SEARCH_FAIL);
             }
 
 
@@ -200,7 +200,7 @@ namespace com.dalrilia.server.impl.search
             if (null == internalSession)
             {
                 throw ThrowException("InternalSession needed to retrieve Search Server configuration info from database is null",
-                                        PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                                        PT_RESULTCODES.PT_E_SEARCH_FAIL);
             }
             // The session must be stored before anything below runs, because JobLogMsg and every
             // later indexing call go through m_InternalSession.
@@ -216,11 +216,11 @@ namespace com.dalrilia.server.impl.search
             m_modifiedPortlets = new XPHashtable();
 
             //Step 3:  retrieve server config parameter info related to Search Server host and port
-            string indexhost = (string)internalSession.GetServerConfigParameter(SERVER_CONFIG_ID.ServerConfigParameter_SEARCH_SERVER_HOST);
+            string indexhost = (string)internalSession.GetServerConfigParameter(PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_INDEXING_HOST_NAME);
             // A missing or unparsable port comes back as 0. The host and port check further down
             // treats 0 as a configuration failure.
-            int indexport = PTSearchHelper.GetServerConfigParameterAsInt(internalSession, SERVER_CONFIG_ID.ServerConfigParameter_SEARCH_SERVER_PORT, 0);
-            m_strLanguage = (string)internalSession.GetServerConfigParameter(SERVER_CONFIG_ID.ServerConfigParameter_LOCALE);
+            int indexport = PTSearchHelper.GetServerConfigParameterAsInt(internalSession, PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_INDEXING_PORT_NUMBER, 0);
+            m_strLanguage = (string)internalSession.GetServerConfigParameter(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DEFAULT_LOCALE);
 
             //Step 3.1:  Create and check the PTIndexer language variable
             //Strip off any regional codings and lookup the correct language from lang master.  If no
@@ -229,10 +229,10 @@ namespace com.dalrilia.server.impl.search
             logger.Info("PTIndexer.ctor() : Initially using server default language {0}, this may be overridden later", m_strLanguage);
 
             //Step 3.2:  Retrieve the number of summary tokens to tell Search to create during indexing
-            m_numSummaryTokens = PTSearchHelper.GetServerConfigParameterAsInt(internalSession, SERVER_CONFIG_ID.ServerConfigParameter_SEARCH_NUM_SUMMARY_TOKENS, 0);
+            m_numSummaryTokens = PTSearchHelper.GetServerConfigParameterAsInt(internalSession, PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_DOCUMENT_SUMMARY_SIZE, 0);
 
             //Step 3.3: Retrieve the number of bytes of text that can be extracted from documents during indexing
-            int numExtractBytes = PTSearchHelper.GetServerConfigParameterAsInt(internalSession, SERVER_CONFIG_ID.ServerConfigParameter_SEARCH_NUM_MAX_EXTRACT_BYTES, 0);
+            int numExtractBytes = PTSearchHelper.GetServerConfigParameterAsInt(internalSession, PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_ENCODED_DOCUMENT_BYTE_LIMIT, 0);
             string msg;
             // Only a positive configured value is used. Zero or a negative value falls back to the
             // default below and logs a warning to the job.
@@ -240,7 +240,7 @@ namespace com.dalrilia.server.impl.search
             {
                 msg = "PTIndexer.ctor : Indexing will extract at most " + numExtractBytes + " encoded bytes of text from each document.";
                 logger.Info(msg);
-                m_InternalSession.JobLogMsg((int)PTJobStatus.PTJOB_STATUS_NORMAL, msg);
+                m_InternalSession.JobLogMsg((int)PT_MSGTYPES.PT_LOW_PRIORITY_MSG, msg);
             }
             else
             {
@@ -249,7 +249,7 @@ namespace com.dalrilia.server.impl.search
                 numExtractBytes = 1000000; // 10 times the value in the UI
                 msg = "PTIndexer.ctor : Unable to access the 'maximum number of bytes in an encoded document' value in the Server Configuration. Using default value of " + numExtractBytes + " bytes.";
                 logger.Warn(msg);
-                m_InternalSession.JobLogMsg((int)PTJobStatus.PTJOB_STATUS_WARNING, msg);
+                m_InternalSession.JobLogMsg((int)PT_MSGTYPES.PT_MEDIUM_PRIORITY_MSG, msg);
             }
             // This limit is set on the shared search service, not on this instance. It affects
             // extraction for every user of that service.
@@ -266,7 +266,7 @@ namespace com.dalrilia.server.impl.search
                 //this variable is not null and conversion of the string to an integer succeeded, these settings were retrieved
                 //from the database.  Also, these have non-null, non-zero length string values. 
                 throw ThrowException("Could not retrieve Search Server host and port information from database",
-                                        PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                                        PT_RESULTCODES.PT_E_SEARCH_FAIL);
             }
             
             //Step 4:  initialize host and port fields from server config parameter info
@@ -341,7 +341,7 @@ namespace com.dalrilia.server.impl.search
                 // throwing.
                 switch (lSettingID)
                 {
-                    case SEARCH_SERVICE_SETTINGS.SEARCH_ENGINE_LOCALE:
+                    case PT_SEARCHCOLLECTION_SETTINGS.PT_SEARCHCOLLECTION_LANGUAGE:
                         retVal = m_strLanguage;
                         break;
                 }
@@ -371,7 +371,7 @@ namespace com.dalrilia.server.impl.search
 
                 switch (lSettingID)
                 {
-                    case SEARCH_SERVICE_SETTINGS.SEARCH_ENGINE_LOCALE:
+                    case PT_SEARCHCOLLECTION_SETTINGS.PT_SEARCHCOLLECTION_LANGUAGE:
                         #region SEARCH_ENGINE_LOCALE
                         //when we set the language, we want to use a value that is a PORTAL:#LANGUAGE# lang code.
                         m_strLanguage = (string)vVal;
@@ -390,7 +390,7 @@ namespace com.dalrilia.server.impl.search
                         break;
                     #endregion
 
-                    case SEARCH_SERVICE_SETTINGS.SEARCH_ENGINE_RESET_PROPERTIES:
+                    case PT_SEARCHCOLLECTION_SETTINGS.PT_SEARCHCOLLECTION_PROPMAP_DIRTY:
                         #region SEARCH_ENGINE_RESET_PROPERTIES
                         // Marks the shared property map dirty, then drops this session's
                         // searchable-property cache so both are rebuilt from fresh extended
@@ -401,7 +401,7 @@ namespace com.dalrilia.server.impl.search
                         break;
                     #endregion
 
-                    case SEARCH_SERVICE_SETTINGS.SEARCH_ENGINE_UPDATE_CONNECT_PARAMS:
+                    case PT_SEARCHCOLLECTION_SETTINGS.PT_SEARCHCOLLECTION_CONNECT_PARAMS_DIRTY:
                         #region SEARCH_ENGINE_UPDATE_CONNECT_PARMS
                         // Any nonzero value makes query requests re-read the search server
                         // connection settings. Zero is accepted and does nothing.
@@ -440,15 +440,15 @@ namespace com.dalrilia.server.impl.search
                     // "Error: " plus the message. So the caller always gets a bag back instead of
                     // an exception.
                     PTSearchHelper.InternalRetrieveStatus(bag, getConnection(),_search);
-                    bag.Write(PTINDEXER_PROPERTYBAG_PROPERTY_NAMES.CONNECTSTATUS, "OK");
+                    bag.Write("CONNECTSTATUS", "OK");
                 }
                 catch (XPException e)
                 {
-                    bag.Write(PTINDEXER_PROPERTYBAG_PROPERTY_NAMES.CONNECTSTATUS, "Error: " + e.GetMessage());
+                    bag.Write("CONNECTSTATUS", "Error: " + e.GetMessage());
                 }
                 catch (Exception e)
                 {
-                    bag.Write(PTINDEXER_PROPERTYBAG_PROPERTY_NAMES.CONNECTSTATUS, "Error: " + PTSearchHelper.MakeExceptionMessage(e));
+                    bag.Write("CONNECTSTATUS", "Error: " + PTSearchHelper.MakeExceptionMessage(e));
                 }
                 return bag;
 
@@ -602,7 +602,7 @@ namespace com.dalrilia.server.impl.search
                 if (null == subType || 0 == XPStringUtility.Trim(subType).Length)
                 {
                     msg = "PTIndexer.IndexAdminObject : Unsearchable CLASSID " + nClassID + " passed in";
-                    throw ThrowException(msg, PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                    throw ThrowException(msg, PT_RESULTCODES.PT_E_SEARCH_FAIL);
                 }
 
                 //
@@ -631,14 +631,14 @@ namespace com.dalrilia.server.impl.search
                 {
                     switch (nClassID)
                     {
-                        case Clazzes.CLASS_TYPE_USER:
+                        case PT_CLASSIDS.PT_USER_ID:
                             //add Community index information and MyCommunity index information to the search document
                             linkedCommunityIDs = GetLinkedCommunities(m_InternalSession, nClassID, nObjectID);
                             logger.Debug("PTIndexer.IndexAdminObject: LinkedCommunities for user " + nObjectID + " = <" + linkedCommunityIDs.ToString() + ">");
                             linkedCommunityIDs.Append(GetMyCommunities(m_InternalSession, nObjectID));
                             break;
 
-                        case Clazzes.CLASS_TYPE_ADMINFOLDER:
+                        case PT_CLASSIDS.PT_ADMIN_FOLDER_ID:
                             // For folders, the object itself is opened here and becomes its own
                             // parentFolder. The generic open below is then skipped because
                             // folderObject is already set.
@@ -646,7 +646,7 @@ namespace com.dalrilia.server.impl.search
                             if (null == folderObject)
                             {
                                 throw ThrowException("PTIndexer.IndexAdminObject : Admin catalog returned null from attempt to open admin folder " + nObjectID
-                                    , PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                                    , PT_RESULTCODES.PT_E_SEARCH_FAIL);
                             }
                             parentFolder = (IPTAdminFolder)folderObject;
                             // For a folder, the indexed folder ID is its parent's ID, while
@@ -655,7 +655,7 @@ namespace com.dalrilia.server.impl.search
                             abstractType = ABSTRACT_TYPE_CONTAINER;
                             break;
 
-                        case Clazzes.CLASS_TYPE_FOLDERITEM:
+                        case PT_CLASSIDS.PT_GADGET_ID:
                             // A null cache means the community lookup is not cached. Null is
                             // returned when the portlet has no community links, and then no
                             // community field is written.
@@ -667,7 +667,7 @@ namespace com.dalrilia.server.impl.search
                             }
                             break;
 
-                        case Clazzes.CLASS_TYPE_COMMUNITY:
+                        case PT_CLASSIDS.PT_COMMUNITY_ID:
                             //add Community index information
                             linkedCommunityIDs = GetLinkedCommunities(m_InternalSession, nClassID, nObjectID);
                             logger.Info("PTIndexer::IndexAdminObject : Linked Communities for community {0} = <{1}>", nObjectID, linkedCommunityIDs.ToString());
@@ -679,14 +679,14 @@ namespace com.dalrilia.server.impl.search
                     msg = "PTIndexer.IndexAdminObject Exception getting folder and/or community data for object "
                            + nObjectID + " of class " + nClassID + " : " + e.GetStackTrace();
                     logger.Error(msg);
-                    ThrowException(msg, PTResult.E_FAIL);
+                    ThrowException(msg, PT_RESULTCODES.PT_E_FAIL);
                 }
                 catch (Exception e)
                 {
                     msg = "PTIndexer.IndexAdminObject Exception getting folder and/or community data for object "
                            + nObjectID + " of class " + nClassID + " : " + PTSearchHelper.MakeExceptionMessage(e);
                     logger.Error(msg);
-                    ThrowException(msg, PTResult.E_FAIL);
+                    ThrowException(msg, PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 //
@@ -699,18 +699,18 @@ namespace com.dalrilia.server.impl.search
                     {
                         msg = "PTIndexer.IndexAdminObject Failed to get object manager for class " + nClassID;
                         logger.Error(msg);
-                        ThrowException(msg, PTResult.E_FAIL);
+                        ThrowException(msg, PT_RESULTCODES.PT_E_FAIL);
                     }
                     folderObject = (IPTObject)pMgr.Open(nObjectID, false);
                     if (null == folderObject)
                     {
                         throw ThrowException("PTIndexer.IndexAdminObject : Object manager returned null from attempt to open object " + nObjectID
-                               , PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                               , PT_RESULTCODES.PT_E_SEARCH_FAIL);
                     }
                     folderId = folderObject.GetAdminFolderID();
                     // A negative admin folder ID on a page class marks a "My" page. Such objects
                     // return without queuing any document.
-                    if ((folderId < 0) && (Clazzes.CLASS_TYPE_PAGE == nClassID))  // "My" objects seem to have the Page class
+                    if ((folderId < 0) && (PT_CLASSIDS.PT_PAGE_ID == nClassID))  // "My" objects seem to have the Page class
                     {
                         logger.Debug("PTIndexer.IndexAdminObject : Object appears to be a MyPage (in \"folder\" " + folderId + ").  Refusing to index this object.");
                         return;
@@ -719,7 +719,7 @@ namespace com.dalrilia.server.impl.search
                     if (null == parentFolder)
                     {
                         throw ThrowException("PTIndexer.IndexAdminObject : Object manager returned null from attempt to open folder " + folderId
-                               , PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                               , PT_RESULTCODES.PT_E_SEARCH_FAIL);
                     }
                 }
 
@@ -752,8 +752,8 @@ namespace com.dalrilia.server.impl.search
                     // primary eods
                     //
                     string tmp = folderObject.GetName();
-                    addSearchableField(submitDoc, "PT" + PropertyNames.P_NAME, tmp, strLanguage);
-                    addSearchableField(submitDoc, "PT" + PropertyNames.P_DESCRIPTION, folderObject.GetDescription(), strLanguage);
+                    addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, tmp, strLanguage);
+                    addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY, folderObject.GetDescription(), strLanguage);
                     //
                     // secondary eods
                     //
@@ -763,23 +763,23 @@ namespace com.dalrilia.server.impl.search
                     XPDateTime lastMod = folderObject.GetLastModified();
                     // Created and last-modified dates are passed no time zone. The
                     // extended-property path below does the same for these two properties.
-                    addSearchableField(submitDoc, "PT" + PropertyNames.P_CREATED, created, null);
-                    addSearchableField(submitDoc, "PT" + PropertyNames.P_LASTMODIFIED, lastMod, null);
+                    addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED, created, null);
+                    addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED, lastMod, null);
 
                     //
                     // the new Portal fields (not eods)
                     //
-                    String searchFieldName = "PT" + (int)PropertyNames.P_LANGUAGE;
+                    String searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE;
                     addSearchableField(submitDoc, searchFieldName, strLanguage, strLanguage);
                     addSearchableField(submitDoc, "subtype", subType, strLanguage);
                     // PT56 is the same as the internal server doc type.
-                    searchFieldName = "PT" + (int)PropertyNames.P_CLASSID;
+                    searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_CLASSID;
                     String strClassId = XPConvert.ToString(nClassID);
                     addSearchableField(submitDoc, searchFieldName, strClassId, strLanguage);
                     //
                     // portal items
                     //
-                    searchFieldName = "PT" + (int)PropertyNames.P_OBJECTID;
+                    searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_OBJECTID;
                     // See notes on MAX_OBJECT_ID_TO_INDEX for why this restriction exists.
                     if (nObjectID < MAX_OBJECT_ID_TO_INDEX)
                     {
@@ -791,23 +791,23 @@ namespace com.dalrilia.server.impl.search
                     //
                     //note the ACL is just the document's ACL, not ancestors
 
-                    String strACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_SEE_LEVEL);
+                    String strACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ);
                     // The ACL strings list one token per user ("u" plus the ID) or group (the
                     // plain ID), each followed by a space, and only for entries at or above the
                     // given access level.
                     addSearchableField(submitDoc, "ptacl", strACL, strLanguage);
 
                     // Only true for cards and folders
-                    String strfACL = GenerateSearchACL(parentFolder, AccessLevel.PT_AL_SEE_LEVEL);
+                    String strfACL = GenerateSearchACL(parentFolder, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ);
                     addSearchableField(submitDoc, "ptfacl", strACL, strLanguage);
 
-                    String strfSelectACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_SELECT_LEVEL);
+                    String strfSelectACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT);
                     addSearchableField(submitDoc, "ptselectacl", strfSelectACL, strLanguage);
 
-                    String strfEditACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_EDIT_LEVEL);
+                    String strfEditACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT);
                     addSearchableField(submitDoc, "pteditacl", strfEditACL, strLanguage);
 
-                    String strfAdminACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_ADMIN_LEVEL);
+                    String strfAdminACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN);
                     addSearchableField(submitDoc, "ptadminacl", strfAdminACL, strLanguage);
 
                     //
@@ -829,7 +829,7 @@ namespace com.dalrilia.server.impl.search
 
                     // An admin folder appears in its own parent list. Its ID is dropped so a
                     // folder is never indexed as its own ancestor.
-                    bool skipRecursiveParentID = (nClassID == Clazzes.CLASS_TYPE_ADMINFOLDER);
+                    bool skipRecursiveParentID = (nClassID == PT_CLASSIDS.PT_ADMIN_FOLDER_ID);
                     for (int i = 0; i < pAncestors.Length; i++)
                     {
                         // We're indexing a folder, so it will appear in its own parents, so we must remove it from the list of ancestor IDs
@@ -851,7 +851,7 @@ namespace com.dalrilia.server.impl.search
                     //
                     //save the folder path as a searchable field
                     //
-                    searchFieldName = "PT" + PropertyNames.P_PATH;
+                    searchFieldName = "PT" + PT_INTRINSICS.PT_PROPERTY_FOLDERPATH;
                     String strPath = parentFolder.GetPath();
                     addSearchableField(submitDoc, searchFieldName, strPath, strLanguage);
                     //
@@ -878,7 +878,7 @@ namespace com.dalrilia.server.impl.search
 
                     //add PT Gadget specific information (gadgetType,alignment, etc.).
                     //if the document is actually a gadget, query for some extra fields
-                    if (Clazzes.CLASS_TYPE_FOLDERITEM == nClassID)
+                    if (PT_CLASSIDS.PT_GADGET_ID == nClassID)
                     {
                         IPTGadget gadget = (IPTGadget)folderObject;
                         int gadgettype, alignment, portalid;
@@ -896,7 +896,7 @@ namespace com.dalrilia.server.impl.search
                                     4 != alignment &&
                                     5 != alignment);
 
-                        bool isNotCommunityFolder = (PT_SHARETYPE.PT_ST_COMMUNITY != parentFolder.GetFolderType());
+                        bool isNotCommunityFolder = (PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_COMMUNITYFOLDER != parentFolder.GetFolderType());
 
                         // Banner portlets always get "bannersearch". Both banner and non-banner
                         // portlets get "noncommunityfolder" when their folder is not a community
@@ -943,7 +943,7 @@ namespace com.dalrilia.server.impl.search
                         // communities of content items that name it in their portletid field.
                         m_modifiedPortlets.PutElement(nObjectID, null);     // This portlet has changed; we may need to update some content items
                     }
-                    else if (Clazzes.CLASS_TYPE_USER == nClassID)
+                    else if (PT_CLASSIDS.PT_USER_ID == nClassID)
                     {
                         IPTUser        user = (IPTUser)folderObject;
                         bool           isGuestUser = user.IsGuestUser();
@@ -965,14 +965,14 @@ namespace com.dalrilia.server.impl.search
                     msg = "PTIndexer.IndexAdminObject Exception indexing object "
                            + nObjectID + " of class " + nClassID + " : " + e.GetStackTrace();
                     logger.Error(msg);
-                    ThrowException(msg, PTResult.E_FAIL);
+                    ThrowException(msg, PT_RESULTCODES.PT_E_FAIL);
                 }
                 catch (Exception e)
                 {
                     msg = "PTIndexer.IndexAdminObject Exception indexing object "
                            + nObjectID + " of class " + nClassID + " : " + PTSearchHelper.MakeExceptionMessage(e);
                     logger.Error(msg);
-                    ThrowException(msg, PTResult.E_FAIL);
+                    ThrowException(msg, PT_RESULTCODES.PT_E_FAIL);
                 }
                 logger.Debug("PTIndexer.IndexAdminObject() Added all fields for object {0} of class {1}", nObjectID, nClassID);
             }
@@ -1017,7 +1017,7 @@ namespace com.dalrilia.server.impl.search
                 String searchFieldName = null;
                 if (bstrProviderCLSID != null && bstrProviderCLSID.Length > 0)
                 {
-                    searchFieldName = "PT" + (int)PropertyNames.P_CLSID;
+                    searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_PROVIDERCLSID;
                     // The provider CLSID is always indexed with language "en", whatever the card's
                     // language.
                     addSearchableField(submitDoc, searchFieldName, bstrProviderCLSID, "en");
@@ -1026,7 +1026,7 @@ namespace com.dalrilia.server.impl.search
                 if (bstrDocumentPath != null && bstrDocumentPath.Length > 0)
                 {
                     // create the search field to hold the card's body text and index the file
-                    searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_DOCUMENTBODY);
+                    searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_TEXTCONTENT);
                     // The body text is read from the file at commit time under the document-body
                     // field. ExecuteRequest later reads a summary from this field.
                     addSearchableFulltext(submitDoc, searchFieldName, bstrDocumentPath, strLanguage);
@@ -1038,7 +1038,7 @@ namespace com.dalrilia.server.impl.search
                     {
                         // create a blank search field to hold the body text in case we sumamrize BEFORE our body text
                         // has been indexed.  we know this field exists so we can do a summarize later without an exception
-                        searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_DESCRIPTION);
+                        searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
                         // An empty description field is created so that a summary requested before
                         // any body text exists finds the field and does not throw.
                         submitDoc.AddTokens(searchFieldName, "");
@@ -1053,13 +1053,13 @@ namespace com.dalrilia.server.impl.search
                 bool foundDescription = false;
                 if (null != pPropertyValues)
                 {
-                    IPTCardPropertyValue description = pPropertyValues.GetItem((int)PropertyNames.P_DESCRIPTION);
+                    IPTCardPropertyValue description = pPropertyValues.GetItem((int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
                     if (null != description)
                     {
                         // The description from the property bag is added even when a summary is
                         // also generated. Both go into the same description field.
                         String descriptionText = description.GetValueAsString();
-                        searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_DESCRIPTION);
+                        searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
                         addSearchableField(submitDoc, searchFieldName, descriptionText, strLanguage);
                         foundDescription = true;
                     }
@@ -1069,7 +1069,7 @@ namespace com.dalrilia.server.impl.search
                 {
                     try
                     {
-                        String summaryField = "PT" + XPConvert.ToString((int)PropertyNames.P_DOCUMENTBODY);
+                        String summaryField = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_TEXTCONTENT);
                         submitDoc.Summarize(searchFieldName, summaryField, m_numSummaryTokens);
                     }
                     catch (OpenSearchTokenizerException e)
@@ -1153,7 +1153,7 @@ namespace com.dalrilia.server.impl.search
                 IPTAccessListEntry aclEntry = aclList.GetItem(i);
 
                 // We need to encode the token with either a plain ID (non-user) or a u-prefixed ID (user)
-                if (aclEntry.GetClassID() == Clazzes.CLASS_TYPE_USER)  // We're not using a switch case here because we know there are only 2 possibilities
+                if (aclEntry.GetClassID() == PT_CLASSIDS.PT_USER_ID)  // We're not using a switch case here because we know there are only 2 possibilities
                 {
                     // Users are written as "u" plus the ID and everything else as the bare ID,
                     // separated by single spaces with no trailing space. For example, user 12 and
@@ -1189,7 +1189,7 @@ namespace com.dalrilia.server.impl.search
             if (null == arFolderIDs || arFolderIDs.Length < 1)
             {
                 ThrowException("Invalid folder ancestors list.  Null or 0 items found.",
-                               PTResult.E_INVALIDARG);
+                               PT_RESULTCODES.PT_E_INVALIDARG);
             }
 
             // Each entry is " dd" plus the absolute ID, so the result starts with a space.
@@ -1274,12 +1274,12 @@ namespace com.dalrilia.server.impl.search
                 if (nFolderID <= 0)
                 {
                     throw ThrowException("Invalid folder ID passed in, must be greater than zero",
-                                        PTResult.E_INVALIDARG);
+                                        PT_RESULTCODES.PT_E_INVALIDARG);
                 }
                 if (null == pFolderProps)
                 {
                     throw ThrowException("Invalid folder IXPPropertyBag passed in, must not be null",
-                                        PTResult.E_INVALIDARG);
+                                        PT_RESULTCODES.PT_E_INVALIDARG);
                 }
                 int[] pAncestors = null;
                 if (null != vsaAncestors)
@@ -1289,7 +1289,7 @@ namespace com.dalrilia.server.impl.search
                     if (!(vsaAncestors is int[]))
                     {
                         throw ThrowException("Invalid ancestor array passed in, should be int[]",
-                                            PTResult.E_INVALIDARG);
+                                            PT_RESULTCODES.PT_E_INVALIDARG);
                     }
                     pAncestors = (int[])vsaAncestors;
                 }
@@ -1299,7 +1299,7 @@ namespace com.dalrilia.server.impl.search
                 //
                 // Step 1: Set up search doc id fields
                 //
-                String FQDocID = Clazzes.CLASS_TYPE_FOLDER + "." + nFolderID;
+                String FQDocID = PT_CLASSIDS.PT_CATALOGFOLDER_ID + "." + nFolderID;
                 String searchTag = "PTPORTAL";
                 // Folders go into the insert set with ID "CLASS_TYPE_FOLDER.id". Their deletion
                 // through UnindexFolders builds the same ID.
@@ -1310,7 +1310,7 @@ namespace com.dalrilia.server.impl.search
                 //Retrieve general object info (subtype, path, community, doctype).
                 //retrieve the sub-type of the object (the type that the user sees).  (5.0 internal doc 18)
                 //this operation doesn't require any database access.
-                String subType = PTSearchHelper.TypeStringFromClassID((int)Clazzes.CLASS_TYPE_FOLDER);
+                String subType = PTSearchHelper.TypeStringFromClassID((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID);
                 // Folders are always indexed in the server language. The property bag's language
                 // is never consulted.
                 String strLanguage = m_strLanguage;
@@ -1322,14 +1322,14 @@ namespace com.dalrilia.server.impl.search
                 //These are fields containing necessary information for the folder as a whole
                 //
                 //
-                searchFieldName = "PT" + (int)PropertyNames.P_LANGUAGE;
+                searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE;
                 addSearchableField(submitDoc, searchFieldName, strLanguage, strLanguage);
                 addSearchableField(submitDoc, "subtype", subType, strLanguage);
                 addSearchableField(submitDoc, "abstracttype", ABSTRACT_TYPE_CONTAINER, strLanguage);
-                searchFieldName = "PT" + (int)PropertyNames.P_CLASSID;
-                String strClassId = XPConvert.ToString((int)Clazzes.CLASS_TYPE_FOLDER);
+                searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_CLASSID;
+                String strClassId = XPConvert.ToString((int)PT_CLASSIDS.PT_CATALOGFOLDER_ID);
                 addSearchableField(submitDoc, searchFieldName, strClassId, strLanguage);
-                searchFieldName = "PT" + (int)PropertyNames.P_OBJECTID;
+                searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_OBJECTID;
                 // See notes on MAX_OBJECT_ID_TO_INDEX for why this restriction exists.
                 if (nFolderID < MAX_OBJECT_ID_TO_INDEX)
                 {
@@ -1337,7 +1337,7 @@ namespace com.dalrilia.server.impl.search
                 }
 
                 // If this folder is located inside a community, index that information
-                XPStringBuilder linkedCommunityIDs = GetLinkedCommunities(m_InternalSession, Clazzes.CLASS_TYPE_FOLDER, nFolderID);
+                XPStringBuilder linkedCommunityIDs = GetLinkedCommunities(m_InternalSession, PT_CLASSIDS.PT_CATALOGFOLDER_ID, nFolderID);
                 if (null != linkedCommunityIDs)
                 {
                     String communities = linkedCommunityIDs.ToString();
@@ -1351,29 +1351,29 @@ namespace com.dalrilia.server.impl.search
                 // Step 1.2: Index display name and description
                 // These are folder properties stored in the "IPTAdminFolder" bag
                 //
-                searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_NAME);
-                Object tmp = pFolderProps.ReadAsString(PropertyNames.PN_NAME);
+                searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTNAME);
+                Object tmp = pFolderProps.ReadAsString(com.dalrilia.server.impl.directory.PTFolder.gx_bstrFolder_Prop_Name);
                 // The folder name is added as a phrase, not as tokens, so it can be matched by
                 // phrase queries.
                 addSearchablePhrase(submitDoc, searchFieldName, (string)tmp, strLanguage);
 
 
-                searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_DESCRIPTION);
-                tmp = pFolderProps.ReadAsString(PropertyNames.PN_DESCRIPTION);
+                searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
+                tmp = pFolderProps.ReadAsString(com.dalrilia.server.impl.directory.PTFolder.gx_bstrFolder_Prop_Desc);
                 addSearchableField(submitDoc, searchFieldName, (string)tmp, strLanguage);
 
-                searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_CREATED);
-                XPDateTime dt = pFolderProps.ReadAsXPDateTime(PropertyNames.PN_CREATED);
+                searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED);
+                XPDateTime dt = pFolderProps.ReadAsXPDateTime(com.dalrilia.server.impl.directory.PTFolder.gx_bstrFolder_Prop_Created);
                 addSearchableField(submitDoc, searchFieldName, dt, null);
 
-                searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_LASTMODIFIED);
-                dt = pFolderProps.ReadAsXPDateTime(PropertyNames.PN_LASTMODIFIED);
+                searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED);
+                dt = pFolderProps.ReadAsXPDateTime(com.dalrilia.server.impl.directory.PTFolder.gx_bstrFolder_Prop_LastModified);
                 addSearchableField(submitDoc, searchFieldName, dt, null);
 
                 if (null != pAncestors)
                 {
                     // We provide the depth of this folder, with 1 being the first subfolder of the root
-                    searchFieldName = "PT" + XPConvert.ToString(PropertyNames.P_DEPTH);
+                    searchFieldName = "PT" + XPConvert.ToString(PT_INTRINSICS.PT_PROPERTY_FOLDERLEVEL);
                     // Depth counts the ancestors plus the folder itself. For example, two
                     // ancestors give depth 3. With no ancestor array, no depth field is written.
                     int depth = pAncestors.Length + 1;
@@ -1386,12 +1386,12 @@ namespace com.dalrilia.server.impl.search
                 if (null == folderObject)
                 {
                     throw ThrowException("PTIndexer.IndexFolder : Object manager returned null from attempt to open folder " + nFolderID
-                            , PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                            , PT_RESULTCODES.PT_E_SEARCH_FAIL);
                 }
                 RetrieveAndAddEODFields(folderObject, submitDoc, strLanguage);
 
                 //add ancestor fields
-                searchFieldName = "PT" + (int)PropertyNames.P_PATH;
+                searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_FOLDERPATH;
                 String strPath = folderObject.GetPath();
                 addSearchableField(submitDoc, searchFieldName, strPath, strLanguage);
                 addPhraseEncodedAncestorNames(submitDoc, strPath, strLanguage);
@@ -1423,19 +1423,19 @@ namespace com.dalrilia.server.impl.search
                 submitDoc.AddTokens("ptacl", strACL);
                 submitDoc.AddTokens("ptfacl", strACL);
 
-                String strfSelectACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_SELECT_LEVEL);
+                String strfSelectACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT);
                 if (null != strfSelectACL)
                 {
                     addSearchableField(submitDoc, "ptselectacl", strfSelectACL, strLanguage);
                 }
 
-                String strfEditACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_EDIT_LEVEL);
+                String strfEditACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT);
                 if (null != strfEditACL)
                 {
                     addSearchableField(submitDoc, "pteditacl", strfEditACL, strLanguage);
                 }
 
-                String strfAdminACL = GenerateSearchACL(folderObject, AccessLevel.PT_AL_ADMIN_LEVEL);
+                String strfAdminACL = GenerateSearchACL(folderObject, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN);
                 if (null != strfAdminACL)
                 {
                     addSearchableField(submitDoc, "ptadminacl", strfAdminACL, strLanguage);
@@ -1465,7 +1465,7 @@ namespace com.dalrilia.server.impl.search
             string strLanguage = null;
             if (null != pPropertyValues)
             {
-                IPTCardPropertyValue langProp = pPropertyValues.GetItem((int)PropertyNames.P_LANGUAGE);
+                IPTCardPropertyValue langProp = pPropertyValues.GetItem((int)PT_INTRINSICS.PT_PROPERTY_CONTENTLANGUAGE);
                 if (null != langProp)
                 {
                     //strip out any regional codings and lookup the correct language from langmaster
@@ -1495,7 +1495,7 @@ namespace com.dalrilia.server.impl.search
                     // The message includes the passed object, so its ToString appears in the error
                     // text.
                     throw ThrowException("Invalid ancestor array passed in, should be int[], passed in type: " + vsaAncestors,
-                                        PTResult.E_INVALIDARG);
+                                        PT_RESULTCODES.PT_E_INVALIDARG);
                 }
                 pAncestors = (int[])vsaAncestors;
             }
@@ -1505,7 +1505,7 @@ namespace com.dalrilia.server.impl.search
             // Step 0: Initialize search doc that will accomodate for the card.
             //
 
-            String FQDocID = Clazzes.CLASS_TYPE_CARD + "." + nCardID;
+            String FQDocID = PT_CLASSIDS.PT_CATALOGCARD_ID + "." + nCardID;
             String searchTag = "PTPORTAL";
             // The card is added under "CLASS_TYPE_CARD.id". Matched looks profile results up with
             // the same ID.
@@ -1517,17 +1517,17 @@ namespace com.dalrilia.server.impl.search
             
             //retrieve the sub-type of the object (the type that the user sees).  (5.0 internal doc 18)
             //this operation doesn't require any database access.
-            String subType = PTSearchHelper.TypeStringFromClassID((int)Clazzes.CLASS_TYPE_CARD);
+            String subType = PTSearchHelper.TypeStringFromClassID((int)PT_CLASSIDS.PT_CATALOGCARD_ID);
             String searchFieldName;
 
 
 
             
-            searchFieldName = "PT" + (int)PropertyNames.P_CLASSID;
-            String strClassId = XPConvert.ToString((int)Clazzes.CLASS_TYPE_CARD);
+            searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_CLASSID;
+            String strClassId = XPConvert.ToString((int)PT_CLASSIDS.PT_CATALOGCARD_ID);
             addSearchableField(ret, searchFieldName, strClassId, strLanguage);
 
-            searchFieldName = "PT" + (int)PropertyNames.P_OBJECTID;
+            searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_OBJECTID;
             // See notes on MAX_OBJECT_ID_TO_INDEX for why this restriction exists.
             if (nCardID < MAX_OBJECT_ID_TO_INDEX)
             {
@@ -1539,7 +1539,7 @@ namespace com.dalrilia.server.impl.search
             addSearchableField(ret, "abstracttype", ABSTRACT_TYPE_DOCUMENT, strLanguage);
 
             // If this card is located inside a community, index that information
-            XPStringBuilder linkedCommunityIDs = GetLinkedCommunities(m_InternalSession, Clazzes.CLASS_TYPE_CARD, nCardID);
+            XPStringBuilder linkedCommunityIDs = GetLinkedCommunities(m_InternalSession, PT_CLASSIDS.PT_CATALOGCARD_ID, nCardID);
             if (null != linkedCommunityIDs)
             {
                 String communities = linkedCommunityIDs.ToString();
@@ -1581,7 +1581,7 @@ namespace com.dalrilia.server.impl.search
                 //
                 // we need to add the file path to this object as well
                 //
-                searchFieldName = "PT" + (int)PropertyNames.P_PATH;
+                searchFieldName = "PT" + (int)PT_INTRINSICS.PT_PROPERTY_FOLDERPATH;
                 // The first negative entry is taken as the parent folder. If there is none, the
                 // card gets no path or ancestor-name fields.
                 int parentFolderId = -1;
@@ -1627,9 +1627,9 @@ namespace com.dalrilia.server.impl.search
                     IPTCardPropertyValue pProp = pPropertyValues.GetItem(nPropID);
                     switch (nPropID)
                     {
-                        case PropertyNames.P_CREATED:
-                        case PropertyNames.P_LASTMODIFIED:
-                        case PropertyNames.P_DUETIME:
+                        case PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED:
+                        case PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED:
+                        case PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED1:
                             // A bad standard date is dropped silently. These three dates use no
                             // time-zone adjustment.
                             try
@@ -1641,11 +1641,11 @@ namespace com.dalrilia.server.impl.search
                             {
                             }
                             break;
-                        case PropertyNames.P_DESCRIPTION:
+                        case PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY:
                             // Description is skipped here because IndexCard and UpdateCard add it
                             // themselves.
                             break;
-                        case PropertyNames.P_NAME:
+                        case PT_INTRINSICS.PT_PROPERTY_OBJECTNAME:
                             String subject = pProp.GetValueAsString();
                             addSearchableField(ret, searchFieldName, subject, strLanguage);
                             break;
@@ -1657,15 +1657,15 @@ namespace com.dalrilia.server.impl.search
                             // every other type becomes a phrase.
                             switch (nCardType)
                             {
-                                case PropertyTypes.INT:
+                                case PT_PROPERTY_TYPES.PT_PROPTYPE_LONG:
                                     int num = pProp.GetValueAsInt();
                                     addSearchableField(ret, searchFieldName, num);
                                     break;
-                                case PropertyTypes.FLOAT:
+                                case PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE:
                                     float num2 = XPConvert.ToFloat(pProp.GetValueAsDouble());
                                     addSearchableField(ret, searchFieldName, num2);
                                     break;
-                                case PropertyTypes.DATE:
+                                case PT_PROPERTY_TYPES.PT_PROPTYPE_DATE:
                                     XPDateTime date = pProp.GetValueAsXPDateTime();
                                     addSearchableField(ret, searchFieldName, date, m_xpTimeZone);
                                     break;
@@ -1711,11 +1711,11 @@ namespace com.dalrilia.server.impl.search
                 // put the description value into the description field
                 if (null != pPropertyValues)
                 {
-                    IPTCardPropertyValue description = pPropertyValues.GetItem((int)PropertyNames.P_DESCRIPTION);
+                    IPTCardPropertyValue description = pPropertyValues.GetItem((int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
                     if (null != description)
                     {
                         String descriptionText = description.GetValueAsString();
-                        String searchFieldName = "PT" + XPConvert.ToString((int)PropertyNames.P_DESCRIPTION);
+                        String searchFieldName = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
                         addSearchableField(submitDoc, searchFieldName, descriptionText, strLanguage);
                     }
                 }
@@ -1739,7 +1739,7 @@ namespace com.dalrilia.server.impl.search
         {
             try
             {
-                DeleteGenericObjects(Clazzes.CLASS_TYPE_CARD, arObjectIdsToDelete);
+                DeleteGenericObjects(PT_CLASSIDS.PT_CATALOGCARD_ID, arObjectIdsToDelete);
             }
             catch (Exception e)
             {
@@ -1757,7 +1757,7 @@ namespace com.dalrilia.server.impl.search
         {
             try
             {
-                DeleteGenericObjects(Clazzes.CLASS_TYPE_FOLDER, arObjectIdsToDelete);
+                DeleteGenericObjects(PT_CLASSIDS.PT_CATALOGFOLDER_ID, arObjectIdsToDelete);
             }
             catch (Exception e)
             {
@@ -1780,7 +1780,7 @@ namespace com.dalrilia.server.impl.search
                 DeleteGenericObjects(nClassID, arIdsToDelete);
 
                 // If we just deleted one or more portlets, clear its entry in the modified portlets table
-                if (Clazzes.CLASS_TYPE_FOLDERITEM == nClassID)
+                if (PT_CLASSIDS.PT_GADGET_ID == nClassID)
                 {
                     // A non-int[] argument has already been rejected in DeleteGenericObjects,
                     // except for null, which returns there and would fail this cast.
@@ -1816,7 +1816,7 @@ namespace com.dalrilia.server.impl.search
             if (!(arIdsToDelete is int[]))  // Validate and convert doc ID array
             {
                 throw ThrowException("Invalid objectid array passed in; should be int[]",
-                                    PTResult.E_INVALIDARG);
+                                    PT_RESULTCODES.PT_E_INVALIDARG);
             }
             int[] pObjectIDs = (int[])arIdsToDelete;
             if (0 == pObjectIDs.Length)
@@ -1840,7 +1840,7 @@ namespace com.dalrilia.server.impl.search
             }
             catch (OpenSearchException e)
             {
-                throw ThrowException(e.GetMessage(), PTResult.E_SEARCH_RPC_ERROR);
+                throw ThrowException(e.GetMessage(), PT_RESULTCODES.PT_E_SEARCH_SERVER_CONNECTION);
             }
         }
         private void UpdateContentItems()
@@ -2116,7 +2116,7 @@ namespace com.dalrilia.server.impl.search
             }
             // Only See-level entries go into content-item ACLs, the same level as ptacl on admin
             // objects.
-            String acl = GenerateSearchACL(portlet, (int)AccessLevel.PT_AL_SEE_LEVEL);
+            String acl = GenerateSearchACL(portlet, (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ);
             aclCache.PutElement(key, acl);
             logger.Info("PTIndexer.LookupPortletACL(): ACL for portlet " + portletID + " is \"" + acl + "\"");
             return acl;
@@ -2195,21 +2195,21 @@ namespace com.dalrilia.server.impl.search
                 String id = doc.GetId();
                 if (null == id)
                     id = "";
-                String title = doc.GetField("PT" + PropertyNames.P_NAME);
+                String title = doc.GetField("PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTNAME);
                 if (null == title)
                     title = "";
                 switch(requestType)
                 {
-                case SREQUEST_TYPE.SREQUEST_INSERT:
+                case PT_DOC_ACTION_TYPES.PT_DOC_INSERT_ACTION_ID:
                     logger.Debug("Inserting: " + id + " " + title);
                     break;
-                case SREQUEST_TYPE.SREQUEST_DELETE:
+                case PT_DOC_ACTION_TYPES.PT_DOC_DELETE_ACTION_ID:
                     logger.Debug("Deleting: "  + id + " " + title);
                     break;
-                case SREQUEST_TYPE.SREQUEST_UPDATE:
+                case PT_DOC_ACTION_TYPES.PT_DOC_UPDATE_ACTION_ID:
                     logger.Debug("Updating: "  + id + " " + title);
                     break;
-                case SREQUEST_TYPE.SREQUEST_UPDATE_ADDALL:
+                case PT_DOC_ACTION_TYPES.PT_DOC_UPDATE_ADD_ALL_ACTION_ID:
                     logger.Debug("Updating or adding, if new: "  + id + " " + title);
                     break;
                 }
@@ -2221,7 +2221,7 @@ namespace com.dalrilia.server.impl.search
             {
                 switch(requestType) 
                 {
-                    case SREQUEST_TYPE.SREQUEST_INSERT:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_INSERT_ACTION_ID:
                         // Every request type sends before and after events around the server call.
                         // On a conversion failure, only the after event is sent, carrying the
                         // error.
@@ -2229,17 +2229,17 @@ namespace com.dalrilia.server.impl.search
                         response = request.Add(docset);
                         eventDispatcher.onAfterCreate(new PTSIndexEvent(this, docset, request, response));
                         break;
-                    case SREQUEST_TYPE.SREQUEST_DELETE:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_DELETE_ACTION_ID:
                         eventDispatcher.onBeforeDelete(new PTSIndexEvent(this, docset, request, null));
                         response = request.Delete(docset);
                         eventDispatcher.onAfterDelete(new PTSIndexEvent(this, docset, request, response));
                         break;
-                    case SREQUEST_TYPE.SREQUEST_UPDATE:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_UPDATE_ACTION_ID:
                         eventDispatcher.onBeforeUpdate(new PTSIndexEvent(this, docset, request, null));
                         response = request.Update(docset);
                         eventDispatcher.onAfterUpdate(new PTSIndexEvent(this, docset, request, response));
                         break;
-                    case SREQUEST_TYPE.SREQUEST_UPDATE_ADDALL:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_UPDATE_ADD_ALL_ACTION_ID:
                         eventDispatcher.onBeforeUpdate(new PTSIndexEvent(this, docset, request, null));
                         response = request.UpdateAddAll(docset);
                         eventDispatcher.onAfterUpdate(new PTSIndexEvent(this, docset, request, response));
@@ -2255,22 +2255,22 @@ namespace com.dalrilia.server.impl.search
                 //tell the event dispatcher that an error occurred
                 switch (requestType)
                 {
-                    case SREQUEST_TYPE.SREQUEST_INSERT:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_INSERT_ACTION_ID:
                         PTSIndexEvent insertEvent = new PTSIndexEvent(this, docset, request, response);
                         insertEvent.addError(e);
                         eventDispatcher.onAfterCreate(insertEvent);
                         break;
-                    case SREQUEST_TYPE.SREQUEST_DELETE:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_DELETE_ACTION_ID:
                         PTSIndexEvent deleteEvent = new PTSIndexEvent(this, docset, request, response);
                         deleteEvent.addError(e);
                         eventDispatcher.onAfterDelete(deleteEvent);
                         break;
-                    case SREQUEST_TYPE.SREQUEST_UPDATE:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_UPDATE_ACTION_ID:
                         PTSIndexEvent updateEvent = new PTSIndexEvent(this, docset, request, response);
                         updateEvent.addError(e);
                         eventDispatcher.onAfterUpdate(updateEvent);
                         break;
-                    case SREQUEST_TYPE.SREQUEST_UPDATE_ADDALL:
+                    case PT_DOC_ACTION_TYPES.PT_DOC_UPDATE_ADD_ALL_ACTION_ID:
                         PTSIndexEvent updateAddAllEvent = new PTSIndexEvent(this, docset, request, response);
                         updateAddAllEvent.addError(e);
                         eventDispatcher.onAfterUpdate(updateAddAllEvent);
@@ -2291,7 +2291,7 @@ namespace com.dalrilia.server.impl.search
             // to hold every document of every set it passes.
             iter = docset.GetEnumerator();
             int curDocID = 0;
-            String extField = "PT" + XPConvert.ToString((int)PropertyNames.P_DOCUMENTBODY); //we can cache this string later. but it changes depending on the field being indexed.
+            String extField = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_TEXTCONTENT); //we can cache this string later. but it changes depending on the field being indexed.
             int i;
 
             while(iter.MoveNext())
@@ -2461,7 +2461,7 @@ namespace com.dalrilia.server.impl.search
                 catch (OpenSearchException e)
                 {
                     logger.Debug("PTIndexer.CommitAll() threw OpenSearchException {0} (crawl trace)", e.GetMessage());
-                    throw ThrowException(e.GetMessage(), PTResult.E_SEARCH_RPC_ERROR);
+                    throw ThrowException(e.GetMessage(), PT_RESULTCODES.PT_E_SEARCH_SERVER_CONNECTION);
                 }
 
                 return results;
@@ -2532,7 +2532,7 @@ namespace com.dalrilia.server.impl.search
                     // Each loaded query is restricted to portal cards: type PTPORTAL, and the
                     // class ID field equal to the card class.
                     ISearchQuery portalQuery = _search.CreateTermQuery("@type", "PTPORTAL", m_strLanguage);
-                    ISearchQuery cardQuery = _search.CreateTermQuery("PT" + (int)PropertyNames.P_CLASSID, XPConvert.ToString(Clazzes.CLASS_TYPE_CARD), m_strLanguage);
+                    ISearchQuery cardQuery = _search.CreateTermQuery("PT" + (int)PT_INTRINSICS.PT_PROPERTY_CLASSID, XPConvert.ToString(PT_CLASSIDS.PT_CATALOGCARD_ID), m_strLanguage);
                     query.AddClause(portalQuery);
                     query.AddClause(cardQuery);
 
@@ -2556,7 +2556,7 @@ namespace com.dalrilia.server.impl.search
                 }
                 catch (OpenSearchException e)
                 {
-                    throw ThrowException(e.GetMessage(), PTResult.E_SEARCH_QUERY_FAILED);
+                    throw ThrowException(e.GetMessage(), PT_RESULTCODES.PT_E_SEARCH_INVALIDSEARCH);
                 }
 
                 return nQueryID;
@@ -2585,31 +2585,31 @@ namespace com.dalrilia.server.impl.search
             if (null != searchString && searchString.Length > 0)
             {
                 IPTPropertyFilterItem origPropFilter = ptFilter.GetPropertyFilter();
-                IPTPropertyFilterClauses clauses = (IPTPropertyFilterClauses)ptFilter.GetNewFilterItem(PropertyFilterItemTypes.CLAUSES);
+                IPTPropertyFilterClauses clauses = (IPTPropertyFilterClauses)ptFilter.GetNewFilterItem(PT_FILTER_ITEM_TYPES.PT_FILTER_ITEM_CLAUSES);
 
-                IPTPropertyFilterClauses clauses2 = (IPTPropertyFilterClauses)ptFilter.GetNewFilterItem(PropertyFilterItemTypes.CLAUSES);
+                IPTPropertyFilterClauses clauses2 = (IPTPropertyFilterClauses)ptFilter.GetNewFilterItem(PT_FILTER_ITEM_TYPES.PT_FILTER_ITEM_CLAUSES);
 
-                IPTPropertyFilterStatement stmt0 = (IPTPropertyFilterStatement)ptFilter.GetNewFilterItem(PropertyFilterItemTypes.STATEMENT);
-                IPTPropertyFilterStatement stmt1 = (IPTPropertyFilterStatement)ptFilter.GetNewFilterItem(PropertyFilterItemTypes.STATEMENT);
-                IPTPropertyFilterStatement stmt2 = (IPTPropertyFilterStatement)ptFilter.GetNewFilterItem(PropertyFilterItemTypes.STATEMENT);
+                IPTPropertyFilterStatement stmt0 = (IPTPropertyFilterStatement)ptFilter.GetNewFilterItem(PT_FILTER_ITEM_TYPES.PT_FILTER_ITEM_STATEMENT);
+                IPTPropertyFilterStatement stmt1 = (IPTPropertyFilterStatement)ptFilter.GetNewFilterItem(PT_FILTER_ITEM_TYPES.PT_FILTER_ITEM_STATEMENT);
+                IPTPropertyFilterStatement stmt2 = (IPTPropertyFilterStatement)ptFilter.GetNewFilterItem(PT_FILTER_ITEM_TYPES.PT_FILTER_ITEM_STATEMENT);
 
                 // clauses is an OR statement
-                clauses.SetOperator(PropertyFilterOps.OR);
+                clauses.SetOperator(PT_BOOLOPS.PT_BOOLOP_OR);
 
                 //make a filter that will match all of the search strings
                 //fulltext, name, description
 
 
-                stmt0.SetOperand(PropertyNames.P_DOCUMENTBODY);
-                stmt0.SetOperator(PropertyFilterOperators.CONTAINS);
+                stmt0.SetOperand(PT_INTRINSICS.PT_PROPERTY_TEXTCONTENT);
+                stmt0.SetOperator(PT_FILTEROPS.PT_FILTEROP_CONTAINS);
                 stmt0.SetValue(searchString);
 
-                stmt1.SetOperand(PropertyNames.P_NAME);
-                stmt1.SetOperator(PropertyFilterOperators.CONTAINS);
+                stmt1.SetOperand(PT_INTRINSICS.PT_PROPERTY_OBJECTNAME);
+                stmt1.SetOperator(PT_FILTEROPS.PT_FILTEROP_CONTAINS);
                 stmt1.SetValue(searchString);
 
-                stmt2.SetOperand(PropertyNames.P_DESCRIPTION);
-                stmt2.SetOperator(PropertyFilterOperators.CONTAINS);
+                stmt2.SetOperand(PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY);
+                stmt2.SetOperator(PT_FILTEROPS.PT_FILTEROP_CONTAINS);
                 stmt2.SetValue(searchString);
 
                 clauses.AddItem(stmt0, -1);
@@ -2650,12 +2650,12 @@ namespace com.dalrilia.server.impl.search
                 {
                     // All three known modes pass this check, but only PROF_PT_ONLY_ADD_MATCHING is
                     // carried out below. The other two throw there.
-                    case WT_PROFILER_MODE.PROF_ADD_ALL_DOCUMENTS:
-                    case WT_PROFILER_MODE.PROF_PT_ONLY_ADD_MATCHING:
-                    case WT_PROFILER_MODE.PROF_ADD_MATCHING:
+                    case PT_PROFILER_MODE.PT_ADD_ALL_DOCS:
+                    case PT_PROFILER_MODE.PT_PROFILE_EXISTING_DOCS:
+                    case PT_PROFILER_MODE.PT_ONLY_ADD_MATCHING_DOCS:
                         break;
                     default:
-                        throw ThrowException("PTIndexer.CommitAsProfiled Invalid profiler mode " + XPConvert.ToString(profilerMode), PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                        throw ThrowException("PTIndexer.CommitAsProfiled Invalid profiler mode " + XPConvert.ToString(profilerMode), PT_RESULTCODES.PT_E_SEARCH_FAIL);
                 }
 
                 //
@@ -2694,15 +2694,15 @@ namespace com.dalrilia.server.impl.search
 
                         switch (profilerMode)
                         {
-                            case WT_PROFILER_MODE.PROF_PT_ONLY_ADD_MATCHING:
+                            case PT_PROFILER_MODE.PT_PROFILE_EXISTING_DOCS:
                                 // The queued inserts are profiled against the collected queries,
                                 // not added to the main index.
                                 pResponse = request.ProfileExisting(m_insertDocSet, m_profileQuery);
                                 break;
-                            case WT_PROFILER_MODE.PROF_ADD_ALL_DOCUMENTS:
+                            case PT_PROFILER_MODE.PT_ADD_ALL_DOCS:
                                 logger.Error("PTIndexer.CommitAsProfiled: Using mode ADD_ALL_DOCS, which is no longer supported");
                                 throw new XPIllegalArgumentException(" The profiler mode ADD_ALL_DOCS is no longer supported");
-                            case WT_PROFILER_MODE.PROF_ADD_MATCHING:
+                            case PT_PROFILER_MODE.PT_ONLY_ADD_MATCHING_DOCS:
                                 logger.Error("PTIndexer.CommitAsProfiled: Using mode PT_ONLY_ADD_MATCHING_DOCS, which is no longer supported");
                                 throw new XPIllegalArgumentException(" The profiler mode PT_ONLY_ADD_MATCHING_DOCS is no longer supported");
                         }
@@ -2716,7 +2716,7 @@ namespace com.dalrilia.server.impl.search
                         //
                         IXPEnumerator iter = m_insertDocSet.GetEnumerator();
                         int curDocID = 0;
-                        String extField = "PT" + XPConvert.ToString((int)PropertyNames.P_DOCUMENTBODY); //we can cache this string later. but it changes depending on the field being indexed.
+                        String extField = "PT" + XPConvert.ToString((int)PT_INTRINSICS.PT_PROPERTY_TEXTCONTENT); //we can cache this string later. but it changes depending on the field being indexed.
                         while (iter.MoveNext())
                         {
                             ISearchDoc doc = (ISearchDoc)iter.GetCurrent();
@@ -2727,7 +2727,7 @@ namespace com.dalrilia.server.impl.search
                                 id = doc.GetId();
                                 // In the only supported mode, no summary is read and column 3
                                 // stays "".
-                                if (profilerMode != WT_PROFILER_MODE.PROF_PT_ONLY_ADD_MATCHING)
+                                if (profilerMode != PT_PROFILER_MODE.PT_PROFILE_EXISTING_DOCS)
                                 {
                                     if (doc.FieldExists(extField))
                                     {
@@ -2739,7 +2739,7 @@ namespace com.dalrilia.server.impl.search
                                     }
                                 }
                             } catch(OpenSearchException e){
-     		                    throw ThrowException(e.GetMessage(), PTResult.E_SEARCH_INITIALIZATION_ERROR);
+     		                    throw ThrowException(e.GetMessage(), PT_RESULTCODES.PT_E_SEARCH_FAIL);
                             }
                            
                             results[curDocID][0] = 0;
@@ -2775,7 +2775,7 @@ namespace com.dalrilia.server.impl.search
                     }
                     catch (OpenSearchException e)
                     {
-                        throw ThrowException(e.GetMessage(), PTResult.E_SEARCH_RPC_ERROR);
+                        throw ThrowException(e.GetMessage(), PT_RESULTCODES.PT_E_SEARCH_SERVER_CONNECTION);
                     }
 
                     return results;
@@ -2808,13 +2808,13 @@ namespace com.dalrilia.server.impl.search
                     // resets them to null.
                     throw ThrowException("Call to PTIndexer.Matched() apparently did not follow a call to PTIndexer.CommitAsProfiled(), "
                                         + "because m_profileResults is null."
-                                        , PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                                        , PT_RESULTCODES.PT_E_SEARCH_FAIL);
                 }
 
                 //
                 //Step 2:  Did the query result objects contain cardID
                 //
-                bool foundInResults = m_profileResults.MatchedQuery(XPConvert.ToString(Clazzes.CLASS_TYPE_CARD) + "." + XPConvert.ToString(nCardID), "PTPORTAL", nQueryID);
+                bool foundInResults = m_profileResults.MatchedQuery(XPConvert.ToString(PT_CLASSIDS.PT_CATALOGCARD_ID) + "." + XPConvert.ToString(nCardID), "PTPORTAL", nQueryID);
                 string strresult = foundInResults ? "Passed" : "Failed";
                 logger.Debug("Checking CardID {0} against Query # {1} result: {2}"
                                                     , XPConvert.ToString(nCardID)
@@ -2856,7 +2856,7 @@ namespace com.dalrilia.server.impl.search
                 {
                     String msg = se.GetMessage();
                     logger.Info("Error in PTIndexer.SummarizeDocument: " + msg);
-                    throw ThrowException(msg, PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                    throw ThrowException(msg, PT_RESULTCODES.PT_E_SEARCH_FAIL);
                 }
                 return summary;
             }
@@ -2933,7 +2933,7 @@ namespace com.dalrilia.server.impl.search
                     System.String locale = (System.String) o[0][i];
                     System.String name = (System.String) o[1][i];
                     locale = Global.TrimLanguage(locale);
-                    addSearchableField(submitDoc, "PT" + PropertyNames.P_NAME + "_" + locale, name, locale);
+                    addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTNAME + "_" + locale, name, locale);
 
                 }
             }
@@ -2945,7 +2945,7 @@ namespace com.dalrilia.server.impl.search
                     System.String locale = (System.String) o[0][i];
                     System.String desc = (System.String) o[1][i];
                     locale = Global.TrimLanguage(locale);
-                    addSearchableField(submitDoc, "PT" + PropertyNames.P_DESCRIPTION + "_" + locale, desc, locale);
+                    addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY + "_" + locale, desc, locale);
 
                 }
             }
@@ -2976,7 +2976,7 @@ namespace com.dalrilia.server.impl.search
 
                 if (null == aclEntry)
                 {
-                    throw ThrowException("PTIndexer.GenerateSearchACL: Got a null IPTAccessListEntry", PTResult.E_FAIL);
+                    throw ThrowException("PTIndexer.GenerateSearchACL: Got a null IPTAccessListEntry", PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 int classType = aclEntry.GetClassID();
@@ -2991,11 +2991,11 @@ namespace com.dalrilia.server.impl.search
                     continue;
                 }
 
-                if (classType == Clazzes.CLASS_TYPE_USERGROUP)
+                if (classType == PT_CLASSIDS.PT_USERGROUP_ID)
                 {
                     sb.Append(objectId).Append(" ");
                 }
-                else if (classType == Clazzes.CLASS_TYPE_USER)
+                else if (classType == PT_CLASSIDS.PT_USER_ID)
                 {
                     sb.Append("u").Append(objectId).Append(" ");
                 }
@@ -3003,7 +3003,7 @@ namespace com.dalrilia.server.impl.search
                 {
                     // Any entry that is neither a user nor a group throws. This aborts indexing of
                     // the whole object.
-                    throw ThrowException("Error in PTIndexer.GenerateSearchACL: non-user or non-usergroup found in object ACL.", PTResult.E_FAIL);
+                    throw ThrowException("Error in PTIndexer.GenerateSearchACL: non-user or non-usergroup found in object ACL.", PT_RESULTCODES.PT_E_FAIL);
                 }
             }
 
@@ -3123,27 +3123,27 @@ namespace com.dalrilia.server.impl.search
                 // data source.
                 switch (objClassID)
                 {
-                    case Clazzes.CLASS_TYPE_WEBSERVICE:
+                    case PT_CLASSIDS.PT_WEBSERVICE_ID:
                         IPTWebService webService = (IPTWebService) ptObject;
                         providerCLSID = webService.GetProviderCLSID();
                         break;
-                    case Clazzes.CLASS_TYPE_PROFILESOURCE:
+                    case PT_CLASSIDS.PT_PROFILESOURCE_ID:
                         IPTProfileSource profSource = (IPTProfileSource)ptObject;
                         providerCLSID = profSource.GetProviderCLSID();
                         break;
-                    case Clazzes.CLASS_TYPE_FEDERATED_PORTAL:
+                    case PT_CLASSIDS.PT_FEDERATEDPORTAL_ID:
                         IPTFederatedPortal fedPortal = (IPTFederatedPortal)ptObject;
                         providerCLSID = fedPortal.GetSearchProviderCLSID();
                         break;
-                    case Clazzes.CLASS_TYPE_AUTHSOURCE:
+                    case PT_CLASSIDS.PT_AUTHSOURCE_ID:
                         IPTAuthSource authSource = (IPTAuthSource)ptObject;
                         providerCLSID = authSource.GetProviderCLSID();
                         break;
-                    case Clazzes.CLASS_TYPE_DATASOURCE:
+                    case PT_CLASSIDS.PT_DATASOURCE_ID:
                         IPTDataSource dataSource = (IPTDataSource)ptObject;
                         providerCLSID = dataSource.GetDataSourceProviderCLSID();
                         break;
-                    case Clazzes.CLASS_TYPE_CRAWLER:
+                    case PT_CLASSIDS.PT_CRAWLER_ID:
                         IPTCrawler crawler = (IPTCrawler)ptObject;
                         int nDataSourceID = crawler.GetDataSourceID();
                         IPTSession pSess = m_InternalSession.GetSession();
@@ -3163,7 +3163,7 @@ namespace com.dalrilia.server.impl.search
 
             if (null != providerCLSID && providerCLSID.Length > 0)
             {
-                addSearchableField(submitDoc, "PT" + PropertyNames.P_CLSID, providerCLSID, "en");
+                addSearchableField(submitDoc, "PT" + PT_INTRINSICS.PT_PROPERTY_PROVIDERCLSID, providerCLSID, "en");
             }
         }
 
@@ -3201,7 +3201,7 @@ namespace com.dalrilia.server.impl.search
                     int propType = qTable.ItemAsInt(i, 65536); // The field flags column has the value type
                     // Name and description are skipped here because the callers index them
                     // separately.
-                    if (propId == PropertyNames.P_DESCRIPTION || propId == PropertyNames.P_NAME)
+                    if (propId == PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY || propId == PT_INTRINSICS.PT_PROPERTY_OBJECTNAME)
                     {
                         // skip description and name because they're indexed this way elsewhere...
                         continue;
@@ -3215,15 +3215,15 @@ namespace com.dalrilia.server.impl.search
 
                     switch (propType)
                     {
-                        case PropertyTypes.INT:
+                        case PT_PROPERTY_TYPES.PT_PROPTYPE_LONG:
                             addSearchableField(submitDoc, searchFieldName, qTable.ItemAsInt(i, 67108864));
                             break;
-                        case PropertyTypes.FLOAT:
+                        case PT_PROPERTY_TYPES.PT_PROPTYPE_DOUBLE:
                             addSearchableField(submitDoc, searchFieldName, XPConvert.ToFloat(qTable.ItemAsDouble(i, 67108864)));
                             break;
-                        case PropertyTypes.DATE:
+                        case PT_PROPERTY_TYPES.PT_PROPTYPE_DATE:
                             // created and last modified are not adjusted for timezone
-                            if (propId == PropertyNames.P_CREATED || propId == PropertyNames.P_LASTMODIFIED)
+                            if (propId == PT_INTRINSICS.PT_PROPERTY_OBJECTCREATED || propId == PT_INTRINSICS.PT_PROPERTY_OBJECTLASTMODIFIED)
                             {
                                 addSearchableField(submitDoc, searchFieldName, qTable.ItemAsXPDateTime(i, 67108864), null);
                             }
@@ -3316,7 +3316,7 @@ namespace com.dalrilia.server.impl.search
                 // With nothing ever sent, the cluster's current completed ID is returned at once,
                 // without waiting.
                 logger.Info("No sucessful index requests have been made. Nothing to wait for.");
-                propBag = adminService.retrieveClusterStatus().ReadAsIXPPropertyBag(PropertyNames.PN_CLUSTERSTATUS);
+                propBag = adminService.retrieveClusterStatus().ReadAsIXPPropertyBag("CLUSTERSTATUS");
                 transactionCompleted = (ISearchTransactionID)propBag.ReadAsObject("CLUSTER_DOCSET_TID");
                 return transactionCompleted.ToString();
             }
@@ -3332,7 +3332,7 @@ namespace com.dalrilia.server.impl.search
             while (transactionLastSent != null && !indexingInComplete && (totalWaitTime < timeout))
             {
 
-                propBag = adminService.retrieveClusterStatus().ReadAsIXPPropertyBag(PropertyNames.PN_CLUSTERSTATUS);
+                propBag = adminService.retrieveClusterStatus().ReadAsIXPPropertyBag("CLUSTERSTATUS");
                 transactionCompleted = (ISearchTransactionID)propBag.ReadAsObject("CLUSTER_DOCSET_TID");
                 if (null != transactionCompleted)
                 {
@@ -3361,7 +3361,7 @@ namespace com.dalrilia.server.impl.search
                 // A timeout is raised as a PTException carrying the timeout and both IDs.
                 string msg = Global.ReplaceTokens("Timed out after {0}ms while waiting for all index request to complete {Completed request id is {1} ,last submitted request id(TID) is {2}.", timeout, transactionCompleted, transactionLastSent);
                 logger.Warn(msg);
-                throw new PTException(msg, PTResult.E_SEARCH_INITIALIZATION_ERROR);
+                throw new PTException(msg, PT_RESULTCODES.PT_E_SEARCH_FAIL);
             }
             return transactionCompleted.ToString();
         }
@@ -3380,7 +3380,7 @@ namespace com.dalrilia.server.impl.search
             try
             {
                 // This method always throws E_NOTIMPL.
-                throw ThrowException("Not implemented", PTResult.E_NOTIMPL);
+                throw ThrowException("Not implemented", PT_RESULTCODES.PT_E_NOTIMPL);
 
             }
             catch (Exception e)
@@ -3401,7 +3401,7 @@ namespace com.dalrilia.server.impl.search
             try
             {
                 // This method always throws E_NOTIMPL.
-                throw ThrowException("Not implemented", PTResult.E_NOTIMPL);
+                throw ThrowException("Not implemented", PT_RESULTCODES.PT_E_NOTIMPL);
             }
             catch (Exception e)
             {

@@ -107,7 +107,7 @@ namespace com.dalrilia.server.impl.search
         /// <summary> Default text query fields</summary>
         private IPTSWeightedFieldList _textQueryDefaultFields = null; // Field lookup already tried if null.
         /// <summary> Minimum access level required for results</summary>
-        private int _accessLevel = (int)PT_ACCESS_LEVELS.PT_READ_LEVEL;
+        private int _accessLevel = (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ;
         /// <summary> Optional short connection timeout flag</summary>
         private bool _useShortConnectionTimeout = false;
         /// <summary> Optional server-side query timeout in seconds</summary>
@@ -142,7 +142,7 @@ namespace com.dalrilia.server.impl.search
             _maxGroups = 10;
 	    _query = null;
 	    _restriction = null;
-            _accessLevel = (int)PT_ACCESS_LEVELS.PT_READ_LEVEL;
+            _accessLevel = (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ;
 	    _useShortConnectionTimeout = false;
 
             // Query timeout -1 tells the search server to use its own configured default
@@ -156,7 +156,7 @@ namespace com.dalrilia.server.impl.search
 	    if (null == userLanguage || userLanguage.Length < 2)
             {
 		logger.Info("User's session language looks invalid; using portalwide default instead.");
-		userLanguage = (String)_session.GetServerConfigParameter((int)SERVER_CONFIG_PARAMS.CONFIG_LOCALE);
+		userLanguage = (String)_session.GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DEFAULT_LOCALE);
             }
 	    _language = Global.TrimLanguage(userLanguage);
             
@@ -272,7 +272,7 @@ namespace com.dalrilia.server.impl.search
             }
 	    // Since we need a boolean query to implement an any-of restriction, create a new
 	    // one, throwing an exception if we find anything wrong with the subqueries.
-            IPTSBooleanQuery combinedRestrictionList = _factory.createBooleanQuery((int)PTS_BOOLEAN_OPERATOR.PT_OR);
+            IPTSBooleanQuery combinedRestrictionList = _factory.createBooleanQuery((int)PT_BOOLOPS.PT_BOOLOP_OR);
 	    // A null entry throws, leaving any earlier restriction in place, because _restriction is
 	    // only assigned after the loop ends.
 	    for (int i = 0; i < restrictions.Length; ++i)
@@ -444,7 +444,7 @@ namespace com.dalrilia.server.impl.search
                     // Set the keyword-in-context window size from the server configuration
                     int KWICWindowSize = PTSearchHelper.GetServerConfigParameterAsInt(
                         _session,
-                        (int)SERVER_CONFIG_PARAMS.CONFIG_SEARCH_RESULT_TEXT_LENGTH,
+                        (int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_DOCUMENT_SUMMARY_SIZE,
                         DEFAULT_KWIC_WINDOW_SIZE);
                     // A setting of zero or less would give an empty excerpt window, so the default
                     // of 15 words is used.
@@ -463,7 +463,7 @@ namespace com.dalrilia.server.impl.search
                     // Set the maximum number of terms retrieved per document.
                     int maxReturnedDocTermsPerDoc = PTSearchHelper.GetServerConfigParameterAsInt(
                         _session, 
-                        (int)SERVER_CONFIG_PARAMS.CONFIG_MAX_TERMS_PER_DOCUMENT,
+                        (int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_CONTENT_TERM_LIMIT,
                         3);
                     // A setting of zero or less falls back to 10000 terms per field.
                     if (maxReturnedDocTermsPerDoc > 0)
@@ -541,7 +541,7 @@ namespace com.dalrilia.server.impl.search
                 // Otherwise, determine the sort key and the order and assign it to the main query
 		if (isRelevanceRanked())
 		{
-                    query.SetScoringMethod((int)OK_SORTING_ORDER.VECTOR_SPACE_RULE);
+                    query.SetScoringMethod((int)OpenSearchConstants.TFIDF_METHOD);
 		}
 		else
 		{
@@ -900,7 +900,7 @@ namespace com.dalrilia.server.impl.search
         /// <returns>the weighted field list, or <c>null</c> if no field was recognized</returns>
         private IPTSWeightedFieldList lookupDefaultFieldAlias()
         {
-            String defaultFieldList = (String)_session.GetServerConfigParameter((int)SERVER_CONFIG_PARAMS.PT_SEARCH_DEFAULT_FIELDS);
+            String defaultFieldList = (String)_session.GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_DEFAULT_FIELD_ALIAS);
             
             IPTSPortalCollection portalFields = _factory.PortalCollection();
  	    IPTSWeightedFieldList weightedList = new SWeightedFieldList();
@@ -1157,16 +1157,16 @@ namespace com.dalrilia.server.impl.search
         /// <summary>
         /// Sets the minimum access level required for results.
         /// </summary>
-	/// <param name="accessLevel">One of PT_ACCESS_LEVELS.PT_READ_LEVEL, PT_ACCESS_LEVELS.PT_SELECT_LEVEL, PT_ACCESS_LEVELS.PT_EDIT_LEVEL,
-	/// or PT_ACCESS_LEVELS.PT_ADMIN_LEVEL; corresponding to the request for "documents you have read, or selected, or could edit, or could
+	/// <param name="accessLevel">One of PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT,
+	/// or PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN; corresponding to the request for "documents you have read, or selected, or could edit, or could
 	/// administer" </param>
         public void setRequiredAccessLevel(int accessLevel)
 	{
 	    // Verify that the passed value is one of the known access levels.
-	    if (((int)PT_ACCESS_LEVELS.PT_READ_LEVEL) == accessLevel ||
-		((int)PT_ACCESS_LEVELS.PT_SELECT_LEVEL) == accessLevel ||
-		((int)PT_ACCESS_LEVELS.PT_EDIT_LEVEL) == accessLevel ||
-		((int)PT_ACCESS_LEVELS.PT_ADMIN_LEVEL) == accessLevel)
+	    if (((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ) == accessLevel ||
+		((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT) == accessLevel ||
+		((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT) == accessLevel ||
+		((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN) == accessLevel)
 	    {
 		_accessLevel = accessLevel;
 	    }
@@ -1205,7 +1205,7 @@ namespace com.dalrilia.server.impl.search
                 IPTSQuery queryObj = _query;
                 if (null != _restriction)
                 {
-                    IPTSBooleanQuery booleanObj = _factory.createBooleanQuery((int)PTS_BOOLEAN_OPERATOR.PT_AND);
+                    IPTSBooleanQuery booleanObj = _factory.createBooleanQuery((int)PT_BOOLOPS.PT_BOOLOP_AND);
                     booleanObj.addSubquery(_query);
                     booleanObj.addSubquery(_restriction);
                     queryObj = booleanObj;
@@ -1293,15 +1293,15 @@ namespace com.dalrilia.server.impl.search
                 // The ACL field follows the access level from setRequiredAccessLevel. Read level,
                 // or any other value, uses the read ACL field.
                 String userPermissionFieldName = READ_ACL_FIELD;
-                if ((int)PT_ACCESS_LEVELS.PT_SELECT_LEVEL == _accessLevel)
+                if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_SELECT == _accessLevel)
                 {
                     userPermissionFieldName = SELECT_ACL_FIELD;
                 }
-                else if ((int)PT_ACCESS_LEVELS.PT_EDIT_LEVEL == _accessLevel)
+                else if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT == _accessLevel)
                 {
                     userPermissionFieldName = EDIT_ACL_FIELD;
                 }
-                else if ((int)PT_ACCESS_LEVELS.PT_ADMIN_LEVEL == _accessLevel)
+                else if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN == _accessLevel)
                 {
                     userPermissionFieldName = ADMIN_ACL_FIELD;
                 }
@@ -1326,7 +1326,7 @@ namespace com.dalrilia.server.impl.search
                 itemLevelAllow.AddClause(okSearch.CreateTermQuery(userPermissionFieldName, "u" + XPConvert.ToString(userId), DEFAULT_LANGUAGE_CODE));
 				fAclItemLevelAllow.AddClause(okSearch.CreateTermQuery(FACL_FIELD, "u" + XPConvert.ToString(userId), DEFAULT_LANGUAGE_CODE));
 
-                object[] userGroups = this._session.GetSessionInfo().GetCurrentUserGroupIDs();
+                object[] userGroups = (object[])this._session.GetSessionInfo().GetCurrentUserGroupIDs();
                 if (null != userGroups)
                 {
                     for (int i = 0; i < userGroups.Length; ++i)
@@ -1359,7 +1359,7 @@ namespace com.dalrilia.server.impl.search
                 secondaryTypeFilter.AddClause(collabItemLevelAllow);
 
                 // Now add one collab acl term per role held
-                object[] collabRolesHeld = this._session.GetSessionInfo().GetCurrentCollabRoleMemberships();
+                object[] collabRolesHeld = (object[])this._session.GetSessionInfo().GetCurrentCollabRoleMemberships();
                 // With no collab roles the OR below stays empty, so the collab branch can match no
                 // collab object.
                 if (null != collabRolesHeld)
@@ -1404,9 +1404,9 @@ namespace com.dalrilia.server.impl.search
                         connectionFactory = InternalSession.GetSearchService().GetClusterFailoverConFactory();
     
                         // Read the search server host and port from the server configuration
-                        _queryHost = (String)this._session.GetServerConfigParameter((int)SERVER_CONFIG_PARAMS.PT_SEARCH_SERVERURL);
+                        _queryHost = (String)this._session.GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_QUERY_HOST_NAME);
                         // A missing port setting gives 0.
-                        _queryPort = PTSearchHelper.GetServerConfigParameterAsInt(this._session, (int)SERVER_CONFIG_PARAMS.PT_SEARCH_SERVERPORT, 0);
+                        _queryPort = PTSearchHelper.GetServerConfigParameterAsInt(this._session, (int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_QUERY_PORT_NUMBER, 0);
                         connectionFactory.AddServer(_queryHost, _queryPort);
                         _connectionFactoryDirty = false;
                     }

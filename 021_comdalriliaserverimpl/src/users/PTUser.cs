@@ -108,9 +108,9 @@ namespace com.dalrilia.server.impl.users
 				// ---- is NUMERIC PASSWORD MANDATORY?
 				IPTServerContext sc = this;
 				IPTSession pS = GetSession();
-				int nDefaultLockState = XPConvert.ToInteger(pS.GetSettingsAsInt(SETTINGS.PROFILES_NUMERIC_LOGIN_MODE));
+				int nDefaultLockState = XPConvert.ToInteger(pS.GetSettingsAsInt(PT_SESSION_SETTINGS.PT_SESSION_AUTOASSIGNNUMERICAUTH));
 				bool bRequireNumericPassword = (nDefaultLockState != 0) ? true : false;
-				if (sc.GetLockState() == PTNodeStates.LOCK_CREATED && bRequireNumericPassword && m_strNumericUserName.Length == 0)
+				if (sc.GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED && bRequireNumericPassword && m_strNumericUserName.Length == 0)
 				{
 					// ---- auto-create numeric username
 					InternalSession spInternalSessionCopy = GetInternalSession();
@@ -125,7 +125,7 @@ namespace com.dalrilia.server.impl.users
 					}
 					if (!bCreatedNumericPasswordSuccessfully)
 					{
-						ThrowException(Global.ReplaceTokens("PTUser.Serialize(): Could not create a unique numeric username for user '{0)'.", m_strLoginName), PortalStatusCodes.XP_E_FAIL);
+						ThrowException(Global.ReplaceTokens("PTUser.Serialize(): Could not create a unique numeric username for user '{0)'.", m_strLoginName), PT_RESULTCODES.PT_E_FAIL);
 					}
 
 					PTBasePersist.PXSTRING_SAVE(bag, "NUMUSERNAME", m_strNumericUserName);
@@ -166,7 +166,7 @@ namespace com.dalrilia.server.impl.users
 					}
 						catch (Exception e)
 					{
-						throw ThrowException(e, "Error loading user object. Encrypted password is invalid.", PortalStatusCodes.XP_E_FAIL);
+						throw ThrowException(e, "Error loading user object. Encrypted password is invalid.", PT_RESULTCODES.PT_E_FAIL);
 					}
 				}
 				
@@ -187,7 +187,7 @@ namespace com.dalrilia.server.impl.users
 		{
 			try
 			{
-				return ObjectDefs.OBJ_USER;
+				return PT_CLASSIDS.PT_USER_ID;
 			}
 			catch (Exception exception)
 			{
@@ -226,7 +226,7 @@ namespace com.dalrilia.server.impl.users
 		{
 			try
 			{
-				throw ThrowException("PTUser.QueryUserGroups() is deprecated.  Use QueryFlattenedGroups() or QueryDirectGroups instead.", PortalStatusCodes.XP_E_DEPRECATED);
+				throw ThrowException("PTUser.QueryUserGroups() is deprecated.  Use QueryFlattenedGroups() or QueryDirectGroups instead.", PT_RESULTCODES.PT_E_METHODDEPRECATED);
 			}
 			catch (Exception exception)
 			{
@@ -269,7 +269,7 @@ namespace com.dalrilia.server.impl.users
 					{
 						if (PTAuthSource.IsValidAuthSource(GetInternalSession().GetSession(), nAuthSourceID) == false)
 						{
-							throw ThrowException(Global.ReplaceTokens("Bad authentication source: {0}.", nAuthSourceID), PortalStatusCodes.XP_E_INVALID_ARG);
+							throw ThrowException(Global.ReplaceTokens("Bad authentication source: {0}.", nAuthSourceID), PT_RESULTCODES.PT_E_INVALIDARG);
 						}
 
 						IPTServerContext sc = GetServerContext();
@@ -278,7 +278,7 @@ namespace com.dalrilia.server.impl.users
 							int iUser = GetObjectID();
 							if (iUser >= 1 && iUser <= 99)
 							{
-								throw ThrowException("Cannot modify built-in user.", PortalStatusCodes.XP_E_INVALID_OP);
+								throw ThrowException("Cannot modify built-in user.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 							}
 						}
 					}
@@ -476,7 +476,7 @@ namespace com.dalrilia.server.impl.users
 			{
 				lock(this.GetSynchronizeLock())
 				{
-					return (m_nUserType == PTNodeStates.GUEST_USER);
+					return (m_nUserType == PT_USER_TYPES.PT_USER_TYPE_GUEST);
 				}
 			}
 			catch (Exception exception)
@@ -567,7 +567,7 @@ namespace com.dalrilia.server.impl.users
 
 					if (IsUniqueNumericUserName(GetInternalSession(), strNumericUserName, strLoginName, null) == false)
 					{
-						ThrowException("NumericUserName is not unique", PortalStatusCodes.XPERR_LOGIN_INVALIDNUMERICUSERNAME);
+						ThrowException("NumericUserName is not unique", PT_RESULTCODES.PT_E_NUM_AUTH_NONUNIQUE_USERNAME);
 					}
 
 					m_strNumericUserName = strNumericUserName;
@@ -616,9 +616,9 @@ namespace com.dalrilia.server.impl.users
 				CheckSessionAvailable();
 
 				// Must be administrator.
-				if (IsUserInGroupHierarchical(GetInternalSession(), GetInternalSession().GetSessionInfo().GetCurrentUserID(), PTNodeStates.ADMIN_GROUP) == false)
+				if (IsUserInGroupHierarchical(GetInternalSession(), GetInternalSession().GetSessionInfo().GetCurrentUserID(), PT_INTRINSICS.PT_USERGROUP_SYSADMINS) == false)
 				{
-					ThrowException("PTUser.SetEncryptedPassword(): Must be a member of Administrators group to set encrypted password.", PortalStatusCodes.XP_E_INVALID_OP);
+					ThrowException("PTUser.SetEncryptedPassword(): Must be a member of Administrators group to set encrypted password.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 
 				lock(this.GetSynchronizeLock())
@@ -650,7 +650,7 @@ namespace com.dalrilia.server.impl.users
 				{
 					if (m_nAuthSourceID != 1)
 					{
-						ThrowException("DALRILIA authentication not in use.", PortalStatusCodes.XP_E_INVALID_OP);
+						ThrowException("DALRILIA authentication not in use.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 					}
 
 					ValidatePassword(strPassword);
@@ -841,9 +841,9 @@ namespace com.dalrilia.server.impl.users
 				CheckSessionAvailable();
 
 				// Must be administrator.
-				if (IsUserInGroupHierarchical(GetInternalSession(), GetInternalSession().GetSessionInfo().GetCurrentUserID(), PTNodeStates.ADMIN_GROUP) == false)
+				if (IsUserInGroupHierarchical(GetInternalSession(), GetInternalSession().GetSessionInfo().GetCurrentUserID(), PT_INTRINSICS.PT_USERGROUP_SYSADMINS) == false)
 				{
-					ThrowException("Error in PTUser.SetEncryptedNumericPassword(). Must be a member of Administrators group to set encrypted numeric password.", PortalStatusCodes.XP_E_INVALID_OP);
+					ThrowException("Error in PTUser.SetEncryptedNumericPassword(). Must be a member of Administrators group to set encrypted numeric password.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 
 				lock(this.GetSynchronizeLock())
@@ -917,7 +917,7 @@ namespace com.dalrilia.server.impl.users
 				int nUserID = ((IPTServerContext)GetServerContext()).GetObjectID();
 				InternalSession spInternalSession = GetInternalSession();
 
-				int[] anProperties = new int[] {PTPropertyIDs.ID_SYSTEM_ID, PTPropertyIDs.ID_LOCALIZED_NAME, PTPropertyIDs.ID_NAME_HANDLE};
+				int[] anProperties = new int[] {PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_ISLOCALIZED};
 
 				if (!bIncludeDynamicMemberships && !bIncludeStaticMemberships)
 				{
@@ -973,8 +973,8 @@ namespace com.dalrilia.server.impl.users
 					spME.BeginComplexElement("PTUSER", bLoading);
 
 					MigrationReference spAuthSource = new MigrationReference();
-					spAuthSource.SetDependencyType(MigrationRefTypes.DEPENDENCY);
-					spAuthSource.SetClassID(ObjectDefs.OBJ_AUTHSOURCE);
+					spAuthSource.SetDependencyType(PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_BY_UUID);
+					spAuthSource.SetClassID(PT_CLASSIDS.PT_AUTHSOURCE_ID);
 					spAuthSource.SetObjectID(m_nAuthSourceID);
 					MigrationHelpers.PXOBJECTREFERENCE_SAVE(spME, "AUTHSOURCEID", spAuthSource);
 
@@ -1025,8 +1025,8 @@ namespace com.dalrilia.server.impl.users
 					}
 
 					MigrationReference spDefaultProfile = new MigrationReference();
-					spDefaultProfile.SetDependencyType(MigrationRefTypes.DEPENDENCY);
-					spDefaultProfile.SetClassID(ObjectDefs.OBJ_USER);
+					spDefaultProfile.SetDependencyType(PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_BY_UUID);
+					spDefaultProfile.SetClassID(PT_CLASSIDS.PT_USER_ID);
 					spDefaultProfile.SetObjectID(m_nDefaultProfileID);
 					MigrationHelpers.PXOBJECTREFERENCE_SAVE(spME, "DEFAULTPROFILE", spDefaultProfile);
 
@@ -1037,14 +1037,14 @@ namespace com.dalrilia.server.impl.users
 					{
 						XPArrayList spGroups = new XPArrayList(lGroupCount);
 
-						int lGroupDependencyType = MigrationRefTypes.JUNCTION_GROUP;
+						int lGroupDependencyType = PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_OPTIONAL;
 
 						for (int lGroup = 0; lGroup < lGroupCount; lGroup++)
 						{
 							MigrationReference spGroupRef = new MigrationReference();
 							spGroupRef.SetDependencyType(lGroupDependencyType);
-							spGroupRef.SetClassID(ObjectDefs.OBJ_GROUP);
-							spGroupRef.SetObjectID(spQueryResult.ItemAsInt(lGroup, PTPropertyIDs.ID_SYSTEM_ID));
+							spGroupRef.SetClassID(PT_CLASSIDS.PT_USERGROUP_ID);
+							spGroupRef.SetObjectID(spQueryResult.ItemAsInt(lGroup, PT_PROPIDS.PT_PROPID_OBJECTID));
 							spGroups.Add(spGroupRef);
 						}
 
@@ -1067,20 +1067,20 @@ namespace com.dalrilia.server.impl.users
 					{
 						XPArrayList spCommunities = new XPArrayList(lCommunityMembershipCount);
 
-						int lCommunityDependencyType = MigrationRefTypes.WEAK;
+						int lCommunityDependencyType = PT_OBJECT_DEPENDENCY_TYPES.PT_OBJECT_DEPENDENCY_OPTIONAL;
 
 						for (int i = 0; i < lCommunityMembershipCount; i++)
 						{
-							int lMembershipState = spCommunityMembershipQueryResult.ItemAsInt(i, PTPropertyIDs.ID_COMMUNITY_MEMBER_STATUS);
+							int lMembershipState = spCommunityMembershipQueryResult.ItemAsInt(i, PT_PROPIDS.PT_PROPID_MEMBERSHIP_TYPE);
 
 							//Only create migration references to communities of which the user is a member
-							if (PTNodeStates.COMMUNITY_USER_IS_MEMBER == lMembershipState)
+							if (PT_COMMUNITY_MEMBERSHIPTYPE.PT_COMMUNITYMEMBER_FREE == lMembershipState)
 							{
-								int lCommunityID = spCommunityMembershipQueryResult.ItemAsInt(i, PTPropertyIDs.ID_SYSTEM_ID);
+								int lCommunityID = spCommunityMembershipQueryResult.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
 
 								MigrationReference spCommunityRef = new MigrationReference();
 								spCommunityRef.SetDependencyType(lCommunityDependencyType);
-								spCommunityRef.SetClassID(ObjectDefs.OBJ_COMMUNITY);
+								spCommunityRef.SetClassID(PT_CLASSIDS.PT_COMMUNITY_ID);
 								spCommunityRef.SetObjectID(lCommunityID);
 								spCommunities.Add(spCommunityRef);
 
@@ -1142,7 +1142,7 @@ namespace com.dalrilia.server.impl.users
 						}
 							catch (Exception)
 						{
-							ThrowException("PTUser.Import(): Error importing user object. Encrypted password is invalid.", PortalStatusCodes.XP_E_FAIL);
+							ThrowException("PTUser.Import(): Error importing user object. Encrypted password is invalid.", PT_RESULTCODES.PT_E_FAIL);
 						}
 					}
 
@@ -1164,7 +1164,7 @@ namespace com.dalrilia.server.impl.users
 							}
 							catch (Exception)
 							{
-								ThrowException("PTUser.Import(): Error importing user object. Encrypted numeric password is invalid.", PortalStatusCodes.XP_E_FAIL);
+								ThrowException("PTUser.Import(): Error importing user object. Encrypted numeric password is invalid.", PT_RESULTCODES.PT_E_FAIL);
 							}
 						}
 
@@ -1190,7 +1190,7 @@ namespace com.dalrilia.server.impl.users
 						
 					// no point in updating group memberships for a newly created user
 					IPTServerContext sc2 = GetServerContext();
-					if (PTNodeStates.LOCK_CREATED != sc2.GetLockState())
+					if (PT_LOCKSTATES.PT_NEWLYCREATED != sc2.GetLockState())
 					{
 
 						if (spME.ChildElementExists("USERGROUPS"))
@@ -1206,10 +1206,10 @@ namespace com.dalrilia.server.impl.users
 								
 								for (int lGroup = 0; lGroup < lGroupCount; lGroup++)
 								{
-									int nGroupID = spQueryResult.ItemAsInt(lGroup, PTPropertyIDs.ID_SYSTEM_ID);
+									int nGroupID = spQueryResult.ItemAsInt(lGroup, PT_PROPIDS.PT_PROPID_OBJECTID);
 
 									// ---- all users must be a member of the Everyone Group.
-									if (PTNodeStates.EVERYONE_GROUP == nGroupID)
+									if (PT_INTRINSICS.PT_USERGROUP_EVERYONE == nGroupID)
 										continue;
 
 									// ---- removes a user from the group only,
@@ -1229,7 +1229,7 @@ namespace com.dalrilia.server.impl.users
 								for (int lGroup = 0; lGroup < spGroupRefs.Length; lGroup++)
 								{
 									int nGroupID = spGroupRefs[lGroup].GetObjectID();
-									if (nGroupID > 0 && PTNodeStates.EVERYONE_GROUP != nGroupID)
+									if (nGroupID > 0 && PT_INTRINSICS.PT_USERGROUP_EVERYONE != nGroupID)
 									{
 										PTUserGroup.InternalAddUser(GetInternalSession(),
 											((IPTServerContext)GetServerContext()).GetObjectID(),
@@ -1294,7 +1294,7 @@ namespace com.dalrilia.server.impl.users
 								// ---- if page already exists in users' my pages, then import into it
 								if (lMyPage < spExistingMyPagesQueryResult.RowCount())
 								{
-									int lPageID = spExistingMyPagesQueryResult.ItemAsInt(lMyPage, PTPropertyIDs.ID_SYSTEM_ID);
+									int lPageID = spExistingMyPagesQueryResult.ItemAsInt(lMyPage, PT_PROPIDS.PT_PROPID_OBJECTID);
 									spMyPage = (IPTPage)pageManager.Open(lPageID, true);
 
 									spMyPage.SetName(strMyPageName);
@@ -1321,7 +1321,7 @@ namespace com.dalrilia.server.impl.users
 								IPTQueryResult spMyPagePortletsQueryResult = spMyPage.QueryPortlets();
 								for(int n = 0; n < spMyPagePortletsQueryResult.RowCount(); n++)
 								{
-									int nGadgetID = spMyPagePortletsQueryResult.ItemAsInt(n, PTPropertyIDs.ID_SYSTEM_ID);
+									int nGadgetID = spMyPagePortletsQueryResult.ItemAsInt(n, PT_PROPIDS.PT_PROPID_OBJECTID);
 									spMyPage.RemovePortlet(nGadgetID);
 								}
 
@@ -1378,12 +1378,12 @@ namespace com.dalrilia.server.impl.users
 						int lCommunityMembershipCount = spCommunityMembershipQueryResult.RowCount();
 						for (int i = 0; i < lCommunityMembershipCount; i++)
 						{
-							int lMembershipState = spCommunityMembershipQueryResult.ItemAsInt(i, PTPropertyIDs.ID_COMMUNITY_MEMBER_STATUS);
+							int lMembershipState = spCommunityMembershipQueryResult.ItemAsInt(i, PT_PROPIDS.PT_PROPID_MEMBERSHIP_TYPE);
 
 							//Only remove from communities of which the user is a member
-							if (PTNodeStates.COMMUNITY_USER_IS_MEMBER == lMembershipState)
+							if (PT_COMMUNITY_MEMBERSHIPTYPE.PT_COMMUNITYMEMBER_FREE == lMembershipState)
 							{
-								int lCommunityID = spCommunityMembershipQueryResult.ItemAsInt(i, PTPropertyIDs.ID_SYSTEM_ID);
+								int lCommunityID = spCommunityMembershipQueryResult.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
 								((IPTCommunityManager)spSessionToRetrieveCommunityMemberships.GetCommunities()).QuitCommunity(lCommunityID);
 								
 							}
@@ -1448,7 +1448,7 @@ namespace com.dalrilia.server.impl.users
 		{
 			if (1 == m_nAuthSourceID)
 			{
-				ThrowException("DALRILIA authentication in use. AuthUser is user name.", PortalStatusCodes.XP_E_INVALID_OP);
+				ThrowException("DALRILIA authentication in use. AuthUser is user name.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 			}
 		}
 		private void CheckForIntrinsicUserSpecialCase()
@@ -1456,7 +1456,7 @@ namespace com.dalrilia.server.impl.users
 			int iUser = GetObjectID();
 			if (iUser >= 1 && iUser <= 99) 
 			{
-				ThrowException("Cannot modify built-in user.", PortalStatusCodes.XP_E_INVALID_OP);
+				ThrowException("Cannot modify built-in user.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 			}
 		}
 
@@ -1474,7 +1474,7 @@ namespace com.dalrilia.server.impl.users
 
 		public static bool IsUserInGroupHierarchical(InternalSession spIS, int nUserID, int nGroupID)
 		{
-			if (nGroupID == PTNodeStates.ADMIN_GROUP)
+			if (nGroupID == PT_INTRINSICS.PT_USERGROUP_SYSADMINS)
 			{
 				lock (g_AdministratorsGroupCacheLock)
 				{
@@ -1485,7 +1485,7 @@ namespace com.dalrilia.server.impl.users
 
 						String strQuery = UsersPkgSQL.GetQuery(UsersPkgSQL.SELECT_FLATTENED_USERS_FOR_GROUP);
 						IOKDBCursor spIOKDBCursor = spIS.CreateCursor(strQuery);
-						spIOKDBCursor.SetInt(0, PTNodeStates.ADMIN_GROUP);
+						spIOKDBCursor.SetInt(0, PT_INTRINSICS.PT_USERGROUP_SYSADMINS);
 						IOKDBResultSet spIOKDBResultSet = spIOKDBCursor.Open(-1);
 						if (spIOKDBResultSet != null && !spIOKDBResultSet.IsEmpty())
 						{
@@ -1494,7 +1494,7 @@ namespace com.dalrilia.server.impl.users
 								IOKDBRow spIOKDBRow = spIOKDBResultSet.GetRow(n);
 								int lUserID = spIOKDBRow.GetInt("USERID");
 								logger.Debug("Adding user {0} to cache of users in Administrators Group.", lUserID);
-								g_xphtAdministratorsGroupCache.PutElement(lUserID, PTNodeStates.ADMIN_GROUP);
+								g_xphtAdministratorsGroupCache.PutElement(lUserID, PT_INTRINSICS.PT_USERGROUP_SYSADMINS);
 							}
 						}
 
@@ -1560,14 +1560,14 @@ namespace com.dalrilia.server.impl.users
 			if (strPassword.Length > MAX_PASSWORD_MAXLENGTH)
 			{
 				throw PTBase.ThrowExceptionStatic("PTUser.ValidatePassword(): Invalid password length. Must be no greater than " + MAX_PASSWORD_MAXLENGTH + " charcters.",
-					PortalStatusCodes.XPERR_LOGIN_INVALIDPASSWORD);
+					PT_RESULTCODES.PT_E_PASSWORDINVALID);
 			}
 
             if (-1 != XPStringUtility.IndexOf(strPassword, "\r")
 				|| -1 != XPStringUtility.IndexOf(strPassword, "\n")
 				|| -1 != XPStringUtility.IndexOf(strPassword, "\t"))
 			{
-				throw PTBase.ThrowExceptionStatic("PTUser.ValidatePassword(): Invalid password.", PortalStatusCodes.XPERR_LOGIN_INVALIDPASSWORD);
+				throw PTBase.ThrowExceptionStatic("PTUser.ValidatePassword(): Invalid password.", PT_RESULTCODES.PT_E_PASSWORDINVALID);
 			}
 		}
 		public static String ConvertToStandardUserName(String strName)
@@ -1605,10 +1605,10 @@ namespace com.dalrilia.server.impl.users
 			try
 			{
 				// ---- lock the user
-				spLock = PTObjectLock.LockObject(spIS, PTNodeStates.USER_CONTAINER, nUserID);
+				spLock = PTObjectLock.LockObject(spIS, PT_CLASSIDS.PT_USER_ID, nUserID);
 				if (spLock == null)
 				{
-					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericPassword(): Could not lock object because another user is editing the current user's profile/password information.", PortalStatusCodes.XP_E_LOCKERROR);
+					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericPassword(): Could not lock object because another user is editing the current user's profile/password information.", PT_RESULTCODES.PT_E_OBJECTLOCKED);
 				}
 
 				IPTUser spUser = spSession.GetUser();
@@ -1616,7 +1616,7 @@ namespace com.dalrilia.server.impl.users
 				// ---- verify the user's password.
 				if (AuthenticatePassword(spIS, spUser, strRealPassword, vSecurityProviderInfo) == false)
 				{
-					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericPassword(): Invalid password.", PortalStatusCodes.XPERR_LOGIN_INVALIDPASSWORD);
+					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericPassword(): Invalid password.", PT_RESULTCODES.PT_E_PASSWORDINVALID);
 				}
 
 
@@ -1626,7 +1626,7 @@ namespace com.dalrilia.server.impl.users
 
 				if (strEncryptedNumericPassword.Length > MAX_NUMERIC_STORESIZE)
 				{
-					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericPassword(): Numeric Password is too long.", PortalStatusCodes.XPERR_LOGIN_INVALIDNUMERICPASSWORD);
+					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericPassword(): Numeric Password is too long.", PT_RESULTCODES.PT_E_NUM_AUTH_INVALID_PASSWORD);
 				}
 
 				String strCommandText = UsersPkgSQL.GetQuery(UsersPkgSQL.UPDATE_NUMERIC_PASSWORD);
@@ -1657,10 +1657,10 @@ namespace com.dalrilia.server.impl.users
 			try
 			{
 				// ---- lock the user
-				spLock = PTObjectLock.LockObject(spIS, PTNodeStates.USER_CONTAINER, nUserID);
+				spLock = PTObjectLock.LockObject(spIS, PT_CLASSIDS.PT_USER_ID, nUserID);
 				if (spLock == null)
 				{
-					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericUserName(): could not lock object because another user is editing the current user's profile/password information.", PortalStatusCodes.XP_E_LOCKERROR);
+					throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericUserName(): could not lock object because another user is editing the current user's profile/password information.", PT_RESULTCODES.PT_E_OBJECTLOCKED);
 				}
 
 				IPTUser spUser = spSession.GetUser();
@@ -1678,7 +1678,7 @@ namespace com.dalrilia.server.impl.users
 				
 					if (IsUniqueNumericUserName(spIS, strNewNumericUserName, strLoginName, spTrans) == false)
 					{
-						throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericUserName(): NumericUserName is not unique", PortalStatusCodes.XPERR_LOGIN_INVALIDNUMERICUSERNAME);
+						throw PTBase.ThrowExceptionStatic("PTUser.ChangeNumericUserName(): NumericUserName is not unique", PT_RESULTCODES.PT_E_NUM_AUTH_NONUNIQUE_USERNAME);
 					}
 
 					// ---- re-encrypt password using new numeric username.
@@ -1728,7 +1728,7 @@ namespace com.dalrilia.server.impl.users
 			IOKDBResultSet spResultSet = spCursor.Open(-1);
 			if (spResultSet.IsEmpty())
 			{
-				PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTUser.AuthenticatePassword(): User '{0}' not found.", strLoginName), PortalStatusCodes.XP_E_INVALID_USER);
+				PTBase.ThrowExceptionStatic(Global.ReplaceTokens("PTUser.AuthenticatePassword(): User '{0}' not found.", strLoginName), PT_RESULTCODES.PT_E_USERNOTFOUND);
 			}
 
 			IOKDBRow spResultRow = spResultSet.GetRow(0);
@@ -1745,7 +1745,7 @@ namespace com.dalrilia.server.impl.users
 			int nCurrentUserAdminFolderID = spIS.GetSessionInfo().GetCurrentUserAdminFolderID();
 			if (nCurrentUserAdminFolderID == 3)
 			{
-				PTBase.ThrowExceptionStatic("PTUser.ChangePassword(): Cannot change the guest user password.", PortalStatusCodes.XP_E_INVALID_OP);
+				PTBase.ThrowExceptionStatic("PTUser.ChangePassword(): Cannot change the guest user password.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 			}
 
 			PTObjectLock spLock = null;
@@ -1753,10 +1753,10 @@ namespace com.dalrilia.server.impl.users
 			try
 			{
 				// Lock the user object.
-				spLock = PTObjectLock.LockObject(spIS, PTNodeStates.USER_CONTAINER, nUserID);
+				spLock = PTObjectLock.LockObject(spIS, PT_CLASSIDS.PT_USER_ID, nUserID);
 				if (spLock == null)
 				{
-					throw PTBase.ThrowExceptionStatic("PTUser.ChangePassword(): Could not lock User object because another user is editing the current user's profile/password information.", PortalStatusCodes.XP_E_LOCKERROR);
+					throw PTBase.ThrowExceptionStatic("PTUser.ChangePassword(): Could not lock User object because another user is editing the current user's profile/password information.", PT_RESULTCODES.PT_E_OBJECTLOCKED);
 				}
 
 				IPTUser spUser = spSession.GetUser();
@@ -1764,7 +1764,7 @@ namespace com.dalrilia.server.impl.users
 				int lAuthSourceID = spUser.GetAuthenticationSourceID();
 				if (lAuthSourceID != 1)
 				{
-					throw PTBase.ThrowExceptionStatic("PTUser.ChangePassword(): Current user password is externally managed. Cannot change.", PortalStatusCodes.XP_E_INVALID_OP);
+					throw PTBase.ThrowExceptionStatic("PTUser.ChangePassword(): Current user password is externally managed. Cannot change.", PT_RESULTCODES.PT_E_ACCESSDENIED);
 				}
 
 				String strLoginName = spUser.GetLoginName();
@@ -1772,13 +1772,13 @@ namespace com.dalrilia.server.impl.users
 				String strPassword = DecryptPassword(spUser.GetEncryptedPassword(), strLoginName);
 				if (!strPassword.Equals(strOldPassword))
 				{
-					throw PTBase.ThrowExceptionStatic("Incorrect old password.", PortalStatusCodes.XPERR_LOGIN_INVALIDPASSWORD);
+					throw PTBase.ThrowExceptionStatic("Incorrect old password.", PT_RESULTCODES.PT_E_PASSWORDINVALID);
 				}
 
 				String strEncryptedPassword = EncryptPassword(strNewPassword, strLoginName);
 				if (strEncryptedPassword.Length > MAX_PASSWORD_STORESIZE)
 				{
-					throw PTBase.ThrowExceptionStatic("Password is too long.", PortalStatusCodes.XPERR_LOGIN_INVALIDPASSWORD);
+					throw PTBase.ThrowExceptionStatic("Password is too long.", PT_RESULTCODES.PT_E_PASSWORDINVALID);
 				}
 
 				String strCommandText = UsersPkgSQL.GetQuery(UsersPkgSQL.UPDATE_PASSWORD);
@@ -1808,15 +1808,15 @@ namespace com.dalrilia.server.impl.users
 		
 		public static void LockUserAccount(int nUserID, String strDescription, bool bLockExpires, XPDateTime xpdtLockCreated, InternalSession spIS)
 		{
-			if (nUserID == PTDataAccess.INTR_GUEST_ID)
+			if (nUserID == PT_INTRINSICS.PT_USER_GUEST)
 			{
-				throw PTBase.ThrowExceptionStatic("Cannot lock the Guest user account.", PortalStatusCodes.XPERR_LOGIN_LOCKED);
+				throw PTBase.ThrowExceptionStatic("Cannot lock the Guest user account.", PT_RESULTCODES.PT_E_CANNOTLOCKGUESTACCOUNT);
 			}
 
 			IPTSessionInfo pSessionInfo = spIS.GetSessionInfo();
 			if (pSessionInfo != null && pSessionInfo.GetCurrentUserID() == nUserID)
 			{
-				throw PTBase.ThrowExceptionStatic("Cannot lock the current user account.", PortalStatusCodes.XP_E_INVALID_ARG);
+				throw PTBase.ThrowExceptionStatic("Cannot lock the current user account.", PT_RESULTCODES.PT_E_INVALIDARG);
 			}
 
 			// ---- lock the user acct.
@@ -1848,11 +1848,11 @@ namespace com.dalrilia.server.impl.users
 			//audit event
 			if (lRet > 0)
 			{
-				if (PTAuditManager.ShouldAuditMessageOfType(spIS, AuditMsgTypes.AUDIT_ADMIN))
+				if (PTAuditManager.ShouldAuditMessageOfType(spIS, PT_AUDIT_TYPES.PT_AUDIT_LOCKED_ACCOUNT))
 				{
 					String strUserName = GetUserNameFromUserID(spIS, nUserID);
 					String strMessageParam = Global.ReplaceTokens("User account '{0}' is being locked because: {1}", strUserName, strDescription);
-					spIS.AuditMsg(1, nUserID, strUserName, AuditMsgTypes.AUDIT_ADMIN, strMessageParam);
+					spIS.AuditMsg(1, nUserID, strUserName, PT_AUDIT_TYPES.PT_AUDIT_LOCKED_ACCOUNT, strMessageParam);
 				}
 				logger.Info("User account {0} was locked because {1}.", nUserID, strDescription);
 
@@ -1869,11 +1869,11 @@ namespace com.dalrilia.server.impl.users
 			//audit event
 			if (lRet > 0)
 			{
-				if (PTAuditManager.ShouldAuditMessageOfType(spIS, AuditMsgTypes.AUDIT_ADMIN))
+				if (PTAuditManager.ShouldAuditMessageOfType(spIS, PT_AUDIT_TYPES.PT_AUDIT_LOCKED_ACCOUNT))
 				{
 					String strUserName = GetUserNameFromUserID(spIS, nUserID);
 					string strMessage = Global.ReplaceTokens("User account '{0}' is being unlocked.", strUserName);
-					spIS.AuditMsg(1, nUserID, strUserName, AuditMsgTypes.AUDIT_ADMIN, strMessage);
+					spIS.AuditMsg(1, nUserID, strUserName, PT_AUDIT_TYPES.PT_AUDIT_LOCKED_ACCOUNT, strMessage);
 				}
 				Authenticator.ClearFromBadLoginList(nUserID);
 				logger.Info("User account {0} has been unlocked.", nUserID);
@@ -1993,14 +1993,14 @@ namespace com.dalrilia.server.impl.users
 			int lCRCB = crcValue.m_crcB;
 
 			PTQueryFilter spFilter = new PTQueryFilter(2);
-			spFilter.SetOperand(0,PTPropertyIDs.ID_NAMECRC_A);
-			spFilter.SetOperator(0,PTPropertyValues.EQUAL);
+			spFilter.SetOperand(0,PT_PROPIDS.PT_PROPID_USER_NAMECRCA);
+			spFilter.SetOperator(0,PT_FILTEROPS.PT_FILTEROP_EQ);
 			spFilter.SetValue(0,lCRCA);
-			spFilter.SetOperand(1,PTPropertyIDs.ID_NAMECRC_B);
-			spFilter.SetOperator(1,PTPropertyValues.EQUAL);
+			spFilter.SetOperand(1,PT_PROPIDS.PT_PROPID_USER_NAMECRCB);
+			spFilter.SetOperator(1,PT_FILTEROPS.PT_FILTEROP_EQ);
 			spFilter.SetValue(1,lCRCB);
 
-			IPTQueryResult spUserResult = spSession.GetUsers().Query(PTPropertyValues.AND, -1, PTPropertyValues.QSORT_CREATION, PTPropertyValues.ASCENDING, -1, spFilter.ToArray());
+			IPTQueryResult spUserResult = spSession.GetUsers().Query(PT_PROPIDS.PT_PROPID_ALL, -1, PT_PROPIDS.PT_PROPID_CREATED, 0, -1, spFilter.ToArray());
 			return spUserResult;
 		}
 
@@ -2033,9 +2033,9 @@ namespace com.dalrilia.server.impl.users
 			IOKDBResultSet spIOKDBResultSet = spIOKDBCursor.Open(-1);
 			object[][] anResultSet = Global.InvertToPortalResultSet(spIOKDBResultSet);
 			int[] anProperties = { 
-									PTPropertyIDs.ID_SYSTEM_ID, 
-									PTPropertyIDs.ID_LOCALIZED_NAME, 
-									PTPropertyIDs.ID_NAME_HANDLE
+									PT_PROPIDS.PT_PROPID_OBJECTID, 
+									PT_PROPIDS.PT_PROPID_NAME, 
+									PT_PROPIDS.PT_PROPID_ISLOCALIZED
 								  };
 			PTLocalizedStrings.LocalizeColumnInArray(anResultSet, 
 													 20, 
@@ -2055,7 +2055,7 @@ namespace com.dalrilia.server.impl.users
 			IOKDBResultSet spResultSet = spCursor.Open(-1);
 			object[][] anResultSet = Global.InvertToPortalResultSet(spResultSet);
 
-			int[] anProperties = {PTPropertyIDs.ID_SYSTEM_ID, PTPropertyIDs.ID_LOCALIZED_NAME, PTPropertyIDs.ID_NAME_HANDLE};
+			int[] anProperties = {PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_ISLOCALIZED};
 
 			PTLocalizedStrings.LocalizeColumnInArray(anResultSet, 2, 0, 2, 1, spInternalSession);
 

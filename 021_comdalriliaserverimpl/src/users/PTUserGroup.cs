@@ -40,8 +40,8 @@ namespace com.dalrilia.server.impl.users
 		//Mapping for which properties need to be loaded from the QueryAllActivityRights, QueryInheritedActivityRights and SearchActivityRights queries:
 		private static readonly com.dalrilia.server.impl.core.PropInfo[] g_arGroupActivityPropInfo =
 			new PropInfo[] {
-			new PropInfo(PTConsts.PT_PROPID_OBJECTID, "OBJECTID"),
-			new PropInfo(PTConsts.PT_PROPID_NAME, "NAME"),
+			new PropInfo(PT_PROPIDS.PT_PROPID_OBJECTID, "OBJECTID"),
+			new PropInfo(PT_PROPIDS.PT_PROPID_NAME, "NAME"),
 			new PropInfo(32, "DESCRIPTION"),
 			new PropInfo(65536, "URI")};
 
@@ -205,10 +205,10 @@ namespace com.dalrilia.server.impl.users
 
 				InternalSession internalSession = GetInternalSession();
 
-				if (((IPTServerContext)this).GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (((IPTServerContext)this).GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 					ThrowException("PTUserGroup.AddUsers(): Cannot modify users list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 
-				if (((IPTServerContext)this).GetAccessLevel() < PTConsts.PT_ACL_CONTROL)
+				if (((IPTServerContext)this).GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 					ThrowException("PTUserGroup.AddUsers(): Current user does not have permission to add users.", XPException.OK_PERMISSION_DENIED);
 
 				int nGroupID = ((IPTServerContext)this).GetObjectID();
@@ -225,7 +225,7 @@ namespace com.dalrilia.server.impl.users
                     {
                         string sAddedUserName = PTUser.GetUserNameFromUserID(internalSession, arUserIDs[i]);
                         string sMessage = Global.ReplaceTokens("User '{0}' is being added to group '{1}.'", sAddedUserName, GetName());
-                        internalSession.AuditMsg(PTConsts.PT_ADMIN_AUDIT_UPDATE, nGroupID, GetName(), AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, sMessage);
+                        internalSession.AuditMsg(PT_CLASSIDS.PT_USERGROUP_ID, nGroupID, GetName(), AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, sMessage);
                     }
                 }
 
@@ -270,10 +270,10 @@ namespace com.dalrilia.server.impl.users
 				InternalSession internalSession = GetInternalSession();
 
 
-				if (((IPTServerContext)this).GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (((IPTServerContext)this).GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 					ThrowException("PTUserGroup.RemoveUsers(): Cannot modify users list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 
-				if (((IPTServerContext)this).GetAccessLevel() < PTConsts.PT_ACL_CONTROL)
+				if (((IPTServerContext)this).GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 					ThrowException("PTUserGroup.RemoveUsers(): Current user does not have permission to remove users.", XPException.OK_PERMISSION_DENIED);
 
 				int nGroupID = ((IPTServerContext)this).GetObjectID();
@@ -286,7 +286,7 @@ namespace com.dalrilia.server.impl.users
                     {
                         string sRemovedUserName = PTUser.GetUserNameFromUserID(internalSession, arUserIDs[i]);
                         string sMessage = Global.ReplaceTokens("User '{0}' is being removed from group '{1}'.", sRemovedUserName, GetName());
-                        internalSession.AuditMsg(PTConsts.PT_ADMIN_AUDIT_UPDATE, nGroupID, GetName(), AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, sMessage);
+                        internalSession.AuditMsg(PT_CLASSIDS.PT_USERGROUP_ID, nGroupID, GetName(), AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, sMessage);
                     }
 
 					InternalRemoveUser(internalSession, arUserIDs[i], nGroupID, null, false, false, false);
@@ -337,10 +337,10 @@ namespace com.dalrilia.server.impl.users
 				InternalSession internalSession = GetInternalSession();
 
 
-				if (((IPTServerContext)this).GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (((IPTServerContext)this).GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 					ThrowException("PTUserGroup.RemoveAllUsers(): Cannot modify users list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 
-				if (((IPTServerContext)this).GetAccessLevel() < PTConsts.PT_ACL_CONTROL)
+				if (((IPTServerContext)this).GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 					ThrowException("PTUserGroup.RemoveAllUsers(): User does not have permission to remove users.", XPException.OK_PERMISSION_DENIED);
 
 				int nGroupID = ((IPTServerContext)this).GetObjectID();
@@ -454,10 +454,10 @@ namespace com.dalrilia.server.impl.users
 
 				InternalSession internalSession = GetInternalSession();
 
-				if (((IPTServerContext)this).GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (((IPTServerContext)this).GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 					ThrowException("Cannot modify groups list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 
-				if (((IPTServerContext)this).GetAccessLevel() < PTConsts.PT_ACL_CONTROL)
+				if (((IPTServerContext)this).GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 					ThrowException("User does not have permission to add child groups to this group.", XPException.OK_PERMISSION_DENIED);
 
 				int nParentGroupID = ((IPTServerContext)this).GetObjectID();
@@ -475,7 +475,7 @@ namespace com.dalrilia.server.impl.users
                     {
                         string sAddedGroupName = GetGroupNameFromGroupID(internalSession, arGroupIDs[i]);
                         string sMessage = Global.ReplaceTokens("Group '{0}' is being added to group '{1}'.", sAddedGroupName, GetName());
-                        internalSession.AuditMsg(PTConsts.PT_ADMIN_AUDIT_UPDATE, nParentGroupID, GetName(), AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, sMessage);
+                        internalSession.AuditMsg(PT_CLASSIDS.PT_USERGROUP_ID, nParentGroupID, GetName(), AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, sMessage);
                     }
                 }
 
@@ -538,10 +538,10 @@ namespace com.dalrilia.server.impl.users
 
 				InternalSession internalSession = GetInternalSession();
 
-				if( ((IPTServerContext)this).GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if( ((IPTServerContext)this).GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 					ThrowException("PTUserGroup.RemoveChildGroups(): Cannot modify child groups list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 
-				if (((IPTServerContext)this).GetAccessLevel() < PTConsts.PT_ACL_CONTROL)
+				if (((IPTServerContext)this).GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 					ThrowException("PTUserGroup.RemoveChildGroups(): User does not have permission to remove users.", XPException.OK_PERMISSION_DENIED);
 
 				int nParentGroupID = ((IPTServerContext)this).GetObjectID();
@@ -554,7 +554,7 @@ namespace com.dalrilia.server.impl.users
                     {
                         string childGroupName = GetGroupNameFromGroupID( internalSession, arGroupIDs[i]);
                         string strMessage = Global.ReplaceTokens("Child group '{0}' is being removed from parent group '{1}'", childGroupName, GetName());
-                        internalSession.AuditMsg(PTConsts.PT_ADMIN_AUDIT_UPDATE,
+                        internalSession.AuditMsg(PT_CLASSIDS.PT_USERGROUP_ID,
                             nParentGroupID, GetName(),
                             AUDIT_GROUP_MEMBERSHIP_MESSAGE_TYPE, strMessage);
                     }
@@ -626,7 +626,7 @@ namespace com.dalrilia.server.impl.users
 					IOKDBResultSet spRslts = spCsr.Open(-1);
 
 					object[][] arrValues = Global.InvertToPortalResultSet(spRslts);
-					int[] arrPropIDs = new int[] { PTConsts.PT_PROPID_OBJECTID, PTConsts.PT_PROPID_NAME, PTConsts.PT_PROPID_DESCRIPTION};
+					int[] arrPropIDs = new int[] { PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_DESCRIPTION};
 
 					PTLocalizedStrings.LocalizeColumnInArray(arrValues, 2, 0, 2, 1, spIS);
 
@@ -653,7 +653,7 @@ namespace com.dalrilia.server.impl.users
 
 				int nGroupID = spSC.GetObjectID();
 
-                if (spSC.GetLockState() == PTConsts.PT_LOCK_READONLY)
+                if (spSC.GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
                 {
                     ThrowException("PTUserGroups.QueryDirectChildGroups(): Cannot query sub-groups list until user group is stored.", 
                         XPException.OK_PERMISSION_DENIED);
@@ -683,7 +683,7 @@ namespace com.dalrilia.server.impl.users
 
 				InternalSession spInternalSession = GetInternalSession();
 
-				if (!spInternalSession.GetSessionInfo().CheckForActivityRight(PTConsts.PT_RIGHTSID_DELEGATE))
+				if (!spInternalSession.GetSessionInfo().CheckForActivityRight(PT_ACTIVITY_RIGHTS.PT_ACTIVITY_RIGHT_DELEGATE_RIGHTS))
 					ThrowException("Error in PTUserGroup::GrantActivityRights. User does not have the right to delegate rights to groups.", XPException.OK_PERMISSION_DENIED);
 
 				IPTServerContext spSC = ((IPTServerContext)(this));
@@ -741,7 +741,7 @@ namespace com.dalrilia.server.impl.users
 
 				InternalSession spInternalSession = GetInternalSession();
 
-				if (!spInternalSession.GetSessionInfo().CheckForActivityRight(PTConsts.PT_RIGHTSID_DELEGATE))
+				if (!spInternalSession.GetSessionInfo().CheckForActivityRight(PT_ACTIVITY_RIGHTS.PT_ACTIVITY_RIGHT_DELEGATE_RIGHTS))
 					ThrowException("PTUserGroup.RevokeActivityRights(): User does not have the right to revoke rights from groups.", XPException.OK_PERMISSION_DENIED);
 
 				IPTServerContext spSC = ((IPTServerContext)(this));
@@ -750,7 +750,7 @@ namespace com.dalrilia.server.impl.users
 
 				// Rights can never be taken away from the administrators group through this
 				// method.
-				if( nGroupID == PTConsts.PT_USERGROUPID_ADMINISTRATORS)
+				if( nGroupID == PT_INTRINSICS.PT_USERGROUP_SYSADMINS)
 					ThrowException("PTUserGroup.RevokeActivityRights(): Cannot revoke an activity right from intrinsic admin group.", XPException.OK_PERMISSION_DENIED);
 
 					IOKDBTransaction dbTransContext = null;
@@ -823,7 +823,7 @@ namespace com.dalrilia.server.impl.users
 
 				// The object ID is always requested so that each row can be identified. A mask of
 				// -1 selects every mapped property.
-				nPropIDMask = nPropIDMask | PTConsts.PT_PROPID_OBJECTID;
+				nPropIDMask = nPropIDMask | PT_PROPIDS.PT_PROPID_OBJECTID;
 				int propMapLength = g_arGroupActivityPropInfo.Length;
 				string propertiesToRetrieve = Global.ParsePropertyPropIDMask(nPropIDMask, g_arGroupActivityPropInfo, propMapLength, proplist);
 
@@ -893,7 +893,7 @@ namespace com.dalrilia.server.impl.users
 
 				XPArrayList proplist = new XPArrayList();
 
-				nPropIDMask = nPropIDMask | PTConsts.PT_PROPID_OBJECTID;
+				nPropIDMask = nPropIDMask | PT_PROPIDS.PT_PROPID_OBJECTID;
 				int propMapLength = g_arGroupActivityPropInfo.Length;
 				string propertiesToRetrieve = Global.ParsePropertyPropIDMask(nPropIDMask, g_arGroupActivityPropInfo, propMapLength, proplist);
 
@@ -950,7 +950,7 @@ namespace com.dalrilia.server.impl.users
 
 				int nGroupID = spSC.GetObjectID();
 
-				if (spSC.GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (spSC.GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 				{
 					ThrowException("PTUserGroup.QueryDirectChildGroupsCount(): Cannot query sub-groups list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 				}
@@ -1015,7 +1015,7 @@ namespace com.dalrilia.server.impl.users
 
                     MigrationReference mrTmpMainRef = new MigrationReference(
                         1, 
-                        PTConsts.PT_CLSID_AUTHSCS,
+                        PT_CLASSIDS.PT_AUTHSOURCE_ID,
                         m_nAuthSourceID);
                     MigrationHelpers.PXOBJECTREFERENCE_SAVE(pmElem, "AUTHSOURCEID", mrTmpMainRef);
 
@@ -1048,7 +1048,7 @@ namespace com.dalrilia.server.impl.users
 
                                 saorSubGroups[i] = new MigrationReference();
                                 saorSubGroups[i].SetDependencyType(nDependencyType);
-                                saorSubGroups[i].SetClassID(PTConsts.PT_CLSID_USERGROUP);
+                                saorSubGroups[i].SetClassID(PT_CLASSIDS.PT_USERGROUP_ID);
                                 saorSubGroups[i].SetObjectID(pqr.ItemAsInt(i, 1));
                             }
 
@@ -1071,7 +1071,7 @@ namespace com.dalrilia.server.impl.users
 
                                 saorGroupMembership[i] = new MigrationReference();
                                 saorGroupMembership[i].SetDependencyType(nDependencyType);
-                                saorGroupMembership[i].SetClassID(PTConsts.PT_CLSID_USERGROUP);
+                                saorGroupMembership[i].SetClassID(PT_CLASSIDS.PT_USERGROUP_ID);
                                 saorGroupMembership[i].SetObjectID(pqr.ItemAsInt(i, 1));
                             }
                             MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(pmElem, "PARENTGROUPS", saorGroupMembership);
@@ -1092,7 +1092,7 @@ namespace com.dalrilia.server.impl.users
                                 const int nDependencyType = 5;
                                 sarPrivMembership[i] = new MigrationReference();
                                 sarPrivMembership[i].SetDependencyType(nDependencyType);
-                                sarPrivMembership[i].SetClassID(PTConsts.PT_CLSID_USER);
+                                sarPrivMembership[i].SetClassID(PT_CLASSIDS.PT_USER_ID);
                                 sarPrivMembership[i].SetObjectID(pqr.ItemAsInt(i, 1));
                             }
                             MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(pmElem, "USERS", sarPrivMembership);
@@ -1116,7 +1116,7 @@ namespace com.dalrilia.server.impl.users
                                 const int nDependencyType = 5;
                                 personalactives[i] = new MigrationReference();
                                 personalactives[i].SetDependencyType(nDependencyType);
-                                personalactives[i].SetClassID(PTConsts.PT_CLSID_ACTIVITY);
+                                personalactives[i].SetClassID(PT_CLASSIDS.PT_ACTIVITY_ID);
                                 personalactives[i].SetObjectID(pqr.ItemAsInt(i, 1));
                             }
                             MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE(pmElem, "ACTIVITYRIGHTS", personalactives);
@@ -1201,7 +1201,7 @@ namespace com.dalrilia.server.impl.users
 	                // Membership and rights are replaced only when the object is not read-only.
 	                // Each of the four sections runs only when its element is present, so a
 	                // missing element leaves that part unchanged.
-	                if (GetLockState() != PTConsts.PT_LOCK_READONLY)
+	                if (GetLockState() != PT_LOCKSTATES.PT_NEWLYCREATED)
 	                {
 		                IOKDBTransaction dbTrans = null;
 		                try
@@ -1340,7 +1340,7 @@ namespace com.dalrilia.server.impl.users
 
 		public override int GetClassID()
 		{
-            return PTConsts.PT_CLSID_USERGROUP;
+            return PT_CLASSIDS.PT_USERGROUP_ID;
 		}
 
         #region static_methods
@@ -1388,7 +1388,7 @@ namespace com.dalrilia.server.impl.users
                     count,
                     nPropertyID);
 
-            int[] arPropIDs = { PTConsts.PT_PROPID_OBJECTID, PTConsts.PT_PROPID_NAME };
+            int[] arPropIDs = { PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME };
             object[][] arQueryResults = Global.InvertToPortalResultSet(rs);
             IPTQueryResult pqrTmpMappings = new PTQueryResult(arPropIDs, arQueryResults);
 
@@ -1730,7 +1730,7 @@ namespace com.dalrilia.server.impl.users
 
             // User 1 can never be removed from the administrators group unless the intrinsic
             // override is set.
-            if (!bModifyIntrinsicGroup && 1 == nUserID && PTConsts.PT_USERGROUPID_ADMINISTRATORS == nGroupID)
+            if (!bModifyIntrinsicGroup && 1 == nUserID && PT_INTRINSICS.PT_USERGROUP_SYSADMINS == nGroupID)
                 throw PTBase.ThrowExceptionStatic("PTUserGroup.InternalRemoveUser(): Removing Administrator from the System Administrators group is not allowed.", XPException.OK_PERMISSION_DENIED);
 
 			string strQuery = UsersPkgSQL.GetQuery("REMOVE_USER_FROM_GROUP");
@@ -1894,7 +1894,7 @@ namespace com.dalrilia.server.impl.users
                 strQuery = UsersPkgSQL.GetQuery("REMOVE_STATIC_USERS_FROM_GROUP");
                 // the administrator is preserved in the admin group.
                 if ((!bModifyIntrinsicGroup) && (1 == nGroupID)) //admin group
-                    strQuery += " AND UserID <> " + PTConsts.PT_USERID_ADMINISTRATOR;
+                    strQuery += " AND UserID <> " + PT_INTRINSICS.PT_USER_SYSADMIN;
 
                 spCommand = spInternalSession.CreateCommand(strQuery);
                 spCommand.SetInt(0, nGroupID);
@@ -1997,7 +1997,7 @@ namespace com.dalrilia.server.impl.users
 			IOKDBResultSet spRslts = spCsr.Open(-1);
 
 			object[][] arrValues = Global.InvertToPortalResultSet(spRslts);
-			int[] arrPropIDs = new int[] { PTConsts.PT_PROPID_OBJECTID, PTConsts.PT_PROPID_NAME, PTConsts.PT_PROPID_DESCRIPTION, PTConsts.PT_PROPID_LASTKNOWNURL};
+			int[] arrPropIDs = new int[] { PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_DESCRIPTION, PT_PROPIDS.PT_PROPID_USER_UNIQUENAME};
 
 			// The LocalizeColumnInArray arguments are the property, object ID, class ID and
 			// language columns.
@@ -2022,7 +2022,7 @@ namespace com.dalrilia.server.impl.users
 
 			object[][] arrValues = Global.InvertToPortalResultSet(spRslts);
 
-			int[] arrPropIDs = new int[] { PTConsts.PT_PROPID_OBJECTID, PTConsts.PT_PROPID_NAME, PTConsts.PT_PROPID_DESCRIPTION };
+			int[] arrPropIDs = new int[] { PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_DESCRIPTION };
 			PTLocalizedStrings.LocalizeColumnInArray(arrValues, 2/*nPropertyID*/, 0/*nObjectIDColumn*/, 2/*nObjectClassIDColumn*/, 1/*nLanguageIDColumn*/, spIS);
 
             //Not filtered result set : all parent groups are displayed
@@ -2047,26 +2047,26 @@ namespace com.dalrilia.server.impl.users
 
 				int nGroupID = spSC.GetObjectID();
 
-				if (spSC.GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (spSC.GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 				{
 					ThrowException("Cannot query users list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 				}
 
 
 				int[] arrPropIDs = new int[] { 
-					PTConsts.PT_PROPID_OBJECTID, 
-					PTConsts.PT_PROPID_NAME,
-                    PTConsts.PT_PROPID_LOGINNAME,
-					PTConsts.PT_PROPID_DESCRIPTION,
-					PTConsts.PT_PROPID_LASTKNOWNURL,
-					PTConsts.PT_PROPID_PUBLIC_DISPLAYNAME};			
+					PT_PROPIDS.PT_PROPID_OBJECTID, 
+					PT_PROPIDS.PT_PROPID_NAME,
+                    PT_PROPIDS.PT_PROPID_USER_LOGINNAME,
+					PT_PROPIDS.PT_PROPID_DESCRIPTION,
+					PT_PROPIDS.PT_PROPID_USER_UNIQUENAME,
+					PT_PROPIDS.PT_PROPID_USER_SIMPLENAME};			
 
 				if (!bIncludeDynamicMembers && !bIncludeStaticMembers)
 				{
 					// Asking for neither kind of member returns an empty result without running a
 					// query.
-					IPTQueryResult pqrResults = new PTQueryResult(arrPropIDs, (object[][])null);
-					return pqrResults;
+					IPTQueryResult pqrEmpty = new PTQueryResult(arrPropIDs, (object[][])null);
+					return pqrEmpty;
 				}
 				
 				IOKDBCursor dbCsr = null;
@@ -2141,7 +2141,7 @@ namespace com.dalrilia.server.impl.users
 
 				int nGroupID = spSC.GetObjectID();
 
-				if (spSC.GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (spSC.GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 				{
 					ThrowException("PTUserGroup.QueryUsersCount(): Cannot query users list until user group is stored.", XPException.OK_PERMISSION_DENIED);
 				}
@@ -2234,10 +2234,10 @@ namespace com.dalrilia.server.impl.users
 
               	IPTServerContext spSC = ((IPTServerContext)(this));
 
-				if (((IPTServerContext)this).GetLockState() == PTConsts.PT_LOCK_READONLY)
+				if (((IPTServerContext)this).GetLockState() == PT_LOCKSTATES.PT_NEWLYCREATED)
 					ThrowException("PTUserGroup.UpdateDynamicMembers(): Cannot update dynamic members until user group is stored.", XPException.OK_PERMISSION_DENIED);
 
-				if (((IPTServerContext)this).GetAccessLevel() < PTConsts.PT_ACL_CONTROL)
+				if (((IPTServerContext)this).GetAccessLevel() < PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN)
 					ThrowException("PTUserGroup.UpdateDynamicMembers(): Current user does not have permission to remove users.", XPException.OK_PERMISSION_DENIED);
 
 				// The object lock is held for the whole recompute and is released in finally, even
@@ -2309,7 +2309,7 @@ namespace com.dalrilia.server.impl.users
 
                     // The caller, UpdateDynamicMembers, must already hold the object lock. Any
                     // other lock state is rejected before anything is deleted.
-                    if (spSC.GetLockState() != PTConsts.PT_LOCK_READLOCK)
+                    if (spSC.GetLockState() != PT_LOCKSTATES.PT_LOCKED)
                         throw ThrowException("PTUserGroup.RemoveAllDynamicUsers can only be called after locking the user group.", XPException.OK_OBJECT_LOCKED);
 
 					int nRowsUpdated = 0;
@@ -2587,26 +2587,26 @@ namespace com.dalrilia.server.impl.users
                 CheckSessionAvailable();
 
                 int[] arrPropIDs = new int[] { 
-					PTConsts.PT_PROPID_OBJECTID, 
-					PTConsts.PT_PROPID_NAME,
-					PTConsts.PT_PROPID_LOGINNAME,
-					PTConsts.PT_PROPID_DESCRIPTION,
-					PTConsts.PT_PROPID_LASTKNOWNURL,
-					PTConsts.PT_PROPID_PUBLIC_DISPLAYNAME};			
+					PT_PROPIDS.PT_PROPID_OBJECTID, 
+					PT_PROPIDS.PT_PROPID_NAME,
+					PT_PROPIDS.PT_PROPID_USER_LOGINNAME,
+					PT_PROPIDS.PT_PROPID_DESCRIPTION,
+					PT_PROPIDS.PT_PROPID_USER_UNIQUENAME,
+					PT_PROPIDS.PT_PROPID_USER_SIMPLENAME};			
 
 
                 if (pRules == null)
                 {
-                    IPTQueryResult pqrResults = new PTQueryResult(arrPropIDs, (object[][])null);
-                    return pqrResults;
+                    IPTQueryResult pqrEmpty = new PTQueryResult(arrPropIDs, (object[][])null);
+                    return pqrEmpty;
                 }
 				
                 IOKDBCursor dbCsr = CreateSelectDynamicMembersCursor(pRules);
 
                 if (dbCsr == null)
                 {
-                    IPTQueryResult pqrResults = new PTQueryResult(arrPropIDs, (object[][])null);
-                    return pqrResults;
+                    IPTQueryResult pqrEmpty = new PTQueryResult(arrPropIDs, (object[][])null);
+                    return pqrEmpty;
                 }
 
 

@@ -338,7 +338,7 @@ namespace com.dalrilia.server.impl.users
 				}
 				else
 				{
-					ThrowException("Invalid requested settings data. " + vsaUserInfoSettings.GetType(), Const.E_INVALIDARG);
+					ThrowException("Invalid requested settings data. " + vsaUserInfoSettings.GetType(), PT_RESULTCODES.PT_E_INVALIDARG);
 				}
 			
 				// Lets go ahead and make our copy

@@ -36,7 +36,7 @@ namespace com.dalrilia.server.impl.webservice
 		public PTGadgetContentServerManager(InternalSession internalSession):base(internalSession)
 		{
 			// New remote servers are created with both the CREATEOBJECT and READ rights.
-			SetCreationRight((int) PTRight.RightType.CREATEOBJECT | (int) PTRight.RightType.READ);
+			SetCreationRight((int) PT_ACTIVITY_RIGHTS.PT_ACTIVITY_RIGHT_CREATE_WEBSERVICE_INFRASTRUCTURE | (int) PT_ACTIVITY_RIGHTS.PT_ACTIVITY_RIGHT_NONE);
 		}
 		
 		/// <summary> Used in building the IPTGadgetContentServer object.
@@ -138,33 +138,33 @@ namespace com.dalrilia.server.impl.webservice
 					"PTGCSERVERS", //Master Table
 					"PTVGCSERVERS", // View
 					"PTOBJECTSECURITY"); //Owner 
-				OM_SCHEMAPROP_LONG((int) PropertyIdentifiers.OBJECT_OWNER_ID, //PROPERTY ID
+				OM_SCHEMAPROP_LONG((int) PT_PROPIDS.PT_PROPID_OWNERID, //PROPERTY ID
 					"OWNERID"); // COL
-				OM_SCHEMAPROP_STRING((int) PropertyIdentifiers.OBJECT_NAME, //PROPERTY ID
+				OM_SCHEMAPROP_STRING((int) PT_PROPIDS.PT_PROPID_NAME, //PROPERTY ID
 					"NAME"); //COL
-				OM_SCHEMAPROP_STRING((int) PropertyIdentifiers.OBJECT_DESCRIPTION, //PROPERTY ID
+				OM_SCHEMAPROP_STRING((int) PT_PROPIDS.PT_PROPID_DESCRIPTION, //PROPERTY ID
 					"DESCRIPTION"); // COL
-				OM_SCHEMAPROP_DATE((int) PropertyIdentifiers.OBJECT_CREATED, //PROPERTY ID
+				OM_SCHEMAPROP_DATE((int) PT_PROPIDS.PT_PROPID_CREATED, //PROPERTY ID
 					"CREATED"); // COL
-				OM_SCHEMAPROP_DATE((int) PropertyIdentifiers.OBJECT_LASTMODIFIED, //PROPERTY ID
+				OM_SCHEMAPROP_DATE((int) PT_PROPIDS.PT_PROPID_LASTMODIFIED, //PROPERTY ID
 					"LASTMODIFIED"); //COL
-				OM_SCHEMAPROP_LONG((int) PropertyIdentifiers.OBJECT_LASTMODIFIEDBY, //PROPERTY ID
+				OM_SCHEMAPROP_LONG((int) PT_PROPIDS.PT_PROPID_LASTMODIFIEDBY, //PROPERTY ID
 					"LASTMODIFIEDBY"); // COL
-				OM_SCHEMAPROP_LONG((int) PropertyIdentifiers.OBJECT_FOLDER_ID, //PROPERTY ID
+				OM_SCHEMAPROP_LONG((int) PT_PROPIDS.PT_PROPID_FOLDERID, //PROPERTY ID
 					"FOLDERID"); // COL
 				
-				OM_SCHEMAPROP_LONG((int) PropertyIdentifiers.OBJECT_LOCALIZED, //local element...is localized 
+				OM_SCHEMAPROP_LONG((int) PT_PROPIDS.PT_PROPID_ISLOCALIZED, //local element...is localized 
 					"ISLOCALIZED"); //COL
-				OM_SCHEMAPROP_STRING((int) PropertyIdentifiers.OBJECT_LOCALE, //local element...locale base 
+				OM_SCHEMAPROP_STRING((int) PT_PROPIDS.PT_PROPID_LANG, //local element...locale base 
 					"LANG"); // COL
 				// 38 characters is the length of a GUID written with braces, such as the default
 				// PROVIDERCLSID.
-				OM_SCHEMAPROP_STRING((int) PropertyIdentifiers.OBJECT_UUID, //local element..unique identifier
+				OM_SCHEMAPROP_STRING((int) PT_PROPIDS.PT_PROPID_UUID, //local element..unique identifier
 					"UUID", 38); // COL
 				
 				// Only the provider CLSID gets its own column. URL, login, password, public key
 				// and the flags are not mapped here and are kept only through the property bag.
-				OM_SCHEMAPROP_STRING((int) PropertyIdentifiers.GADGETSERV_PROVIDER_CLSID, //Property
+				OM_SCHEMAPROP_STRING((int) PT_PROPIDS.PT_PROPID_CONTENTSERVER_PROVIDERCLSID, //Property
 					"PROVIDERCLSID", 38); // COL
 				
 				OMCLASS_END();

@@ -100,7 +100,7 @@ namespace com.dalrilia.server.impl.webservice {
                         IPTCatalog catalog = session.GetCatalog();
                         IPTCard card = ((IPTCard)(catalog.OpenCard(nObjectID, false)));
                         int dsid = card.GetDataSourceID();
-                        IPTDataSources sources = session.GetDataSources();
+                        IPTObjectManager sources = session.GetDataSources();
                         IPTDataSource datasource = ((IPTDataSource)(sources.Open(dsid, false)));
                         IXPPropertyBag dsRepositoryBag = datasource.GetRepositoryInfo();
                         IXPPropertyBag docLocation = card.GetDocumentLocation();
@@ -147,7 +147,7 @@ namespace com.dalrilia.server.impl.webservice {
                     }
                     else {
                         if ((35 == nClassID)) {
-                            IPTDataSources sources = session.GetDataSources();
+                            IPTObjectManager sources = session.GetDataSources();
                             IPTDataSource datasource = ((IPTDataSource)(sources.Open(nObjectID, false)));
                             int webservice = datasource.GetWebServiceID();
                             WebServiceCache webServiceCache = ((WebServiceCache)(Global.GetCache(47)));
@@ -158,7 +158,7 @@ namespace com.dalrilia.server.impl.webservice {
                         }
                         else {
                             if ((46 == nClassID)) {
-                                IPTFederatedPortals portals = session.GetFederatedPortals();
+                                IPTObjectManager portals = session.GetFederatedPortals();
                                 IPTFederatedPortal datasource = ((IPTFederatedPortal)(portals.Open(nObjectID, false)));
                                 int webservice = datasource.GetWebServiceID();
                                 WebServiceCache webServiceCache = ((WebServiceCache)(Global.GetCache(47)));

@@ -1018,6 +1018,11 @@ namespace com.dalrilia.server.impl.webservice
             return Invoke(pEnv, sURL, sAction, pHttpSession, 3600000);
         }
 
+        bool IPTWebService.Invoke(object pEnv, String sURL, String sAction, IOKHttpSession pHttpSession, int nTimeoutInMS)
+        {
+            return Invoke((ISOAPEnvelope) pEnv, sURL, sAction, pHttpSession, nTimeoutInMS);
+        }
+
         public virtual bool Invoke(ISOAPEnvelope pEnv, String sURL, String sAction, IOKHttpSession pHttpSession,
             int nTimeoutInMS)
         {

@@ -13,8 +13,6 @@ namespace com.dalrilia.openfoundation.internationalization
 	{
 		private readonly CultureInfo m_culture;
 
-		public XPLocale() : this(CultureInfo.CurrentCulture) { }
-
 		/// <summary>Locale by name ("en", "en-US", "en_us"); an unknown name gives the invariant culture.</summary>
 		public XPLocale(string name)
 		{
@@ -27,8 +25,6 @@ namespace com.dalrilia.openfoundation.internationalization
 			m_culture = c;
 		}
 
-		public XPLocale(string language, string country) : this(language + (string.IsNullOrEmpty(country) ? "" : "-" + country)) { }
-
 		public XPLocale(CultureInfo culture)
 		{
 			m_culture = culture;
@@ -37,13 +33,6 @@ namespace com.dalrilia.openfoundation.internationalization
 		public static XPLocale GetDefault() { return new XPLocale(CultureInfo.CurrentCulture); }
 
 		public virtual string GetLanguage() { return m_culture.TwoLetterISOLanguageName == "iv" ? "" : m_culture.TwoLetterISOLanguageName; }
-
-		public virtual string GetCountry()
-		{
-			if (m_culture.IsNeutralCulture || m_culture.Name.Length == 0) return "";
-			try { return new RegionInfo(m_culture.Name).TwoLetterISORegionName; }
-			catch (ArgumentException) { return ""; }
-		}
 
 		public virtual CultureInfo GetCultureInfo() { return m_culture; }
 
@@ -94,13 +83,6 @@ namespace com.dalrilia.openfoundation.internationalization
 		{
 			return (long)m_tz.GetUtcOffset(when.GetUtcDateTime()).TotalMilliseconds;
 		}
-
-		public virtual long GetRawOffset()
-		{
-			return (long)m_tz.BaseUtcOffset.TotalMilliseconds;
-		}
-
-		public virtual string GetID() { return m_tz.Id; }
 
 		public virtual TimeZoneInfo GetTimeZoneInfo() { return m_tz; }
 

@@ -10,7 +10,6 @@ namespace com.dalrilia.openfoundation.io
 	[Serializable]
 	public class XPFileNotFoundException : XPIOException
 	{
-		public XPFileNotFoundException(string message) : base(message) { }
 		public XPFileNotFoundException(string message, Exception e) : base(message, e) { }
 	}
 
@@ -37,11 +36,6 @@ namespace com.dalrilia.openfoundation.io
 		public virtual bool IsDirectory()
 		{
 			return Directory.Exists(m_path);
-		}
-
-		public virtual bool IsFile()
-		{
-			return File.Exists(m_path);
 		}
 
 		public virtual string GetFullPath()
@@ -82,8 +76,6 @@ namespace com.dalrilia.openfoundation.io
 	{
 		public XPFile(string path) : base(path) { }
 
-		public XPFile(string directory, string name) : base(Path.Combine(directory, name)) { }
-
 		public override bool Exists()
 		{
 			return File.Exists(m_path);
@@ -108,29 +100,6 @@ namespace com.dalrilia.openfoundation.io
 		public virtual XPFileWriter CreateText()
 		{
 			return new XPFileWriter(m_path, false);
-		}
-
-		public virtual XPFileWriter AppendText()
-		{
-			return new XPFileWriter(m_path, true);
-		}
-
-		public virtual bool RenameTo(string newPath)
-		{
-			try
-			{
-				File.Move(m_path, newPath);
-				return true;
-			}
-			catch (IOException)
-			{
-				return false;
-			}
-		}
-
-		public virtual void CopyTo(string newPath, bool overwrite)
-		{
-			File.Copy(m_path, newPath, overwrite);
 		}
 	}
 
@@ -158,11 +127,6 @@ namespace com.dalrilia.openfoundation.io
 		public override void Delete()
 		{
 			Directory.Delete(m_path, false);
-		}
-
-		public virtual void Delete(bool recursive)
-		{
-			Directory.Delete(m_path, recursive);
 		}
 
 		/// <summary>Subdirectories (as XPDirectory) and files (as XPFile), sorted by name.</summary>
@@ -202,11 +166,6 @@ namespace com.dalrilia.openfoundation.io
 			m_stream.Write(data, offset, count);
 		}
 
-		public virtual void Write(int b)
-		{
-			m_stream.WriteByte((byte)b);
-		}
-
 		public virtual void Flush()
 		{
 			m_stream.Flush();
@@ -242,8 +201,6 @@ namespace com.dalrilia.openfoundation.io
 				throw new XPFileNotFoundException(path, e);
 			}
 		}
-
-		public XPFileOutputStream(XPFile file) : this(file.GetFullPath(), false) { }
 	}
 
 	/// <summary>A byte input stream over a .NET Stream.</summary>
@@ -251,18 +208,7 @@ namespace com.dalrilia.openfoundation.io
 	{
 		protected Stream m_stream;
 
-		public XPInputStream(Stream stream)
-		{
-			m_stream = stream;
-		}
-
 		protected XPInputStream() { }
-
-		/// <summary>The next byte, or -1 at the end.</summary>
-		public virtual int Read()
-		{
-			return m_stream.ReadByte();
-		}
 
 		/// <summary>Reads up to buffer.Length bytes; gives the count read, or -1 at the end.</summary>
 		public virtual int Read(byte[] buffer)
@@ -284,27 +230,9 @@ namespace com.dalrilia.openfoundation.io
 			return m_stream.CanSeek ? (int)Math.Min(int.MaxValue, m_stream.Length - m_stream.Position) : 0;
 		}
 
-		public virtual long Skip(long n)
-		{
-			if (m_stream.CanSeek)
-			{
-				long skip = Math.Min(n, m_stream.Length - m_stream.Position);
-				m_stream.Seek(skip, SeekOrigin.Current);
-				return skip;
-			}
-			long done = 0;
-			while (done < n && m_stream.ReadByte() >= 0) done++;
-			return done;
-		}
-
 		public virtual void Close()
 		{
 			m_stream.Close();
-		}
-
-		public virtual Stream GetUnderlyingObject()
-		{
-			return m_stream;
 		}
 	}
 
@@ -325,8 +253,6 @@ namespace com.dalrilia.openfoundation.io
 				throw new XPFileNotFoundException(path, e);
 			}
 		}
-
-		public XPFileInputStream(XPFile file) : this(file.GetFullPath()) { }
 	}
 
 	/// <summary>Writes text to a byte stream (UTF-8 unless told otherwise, no byte-order mark).</summary>
@@ -335,8 +261,6 @@ namespace com.dalrilia.openfoundation.io
 		protected TextWriter m_writer;
 
 		public XPOutputStreamWriter(XPOutputStream stream) : this(stream.GetUnderlyingObject(), "UTF-8") { }
-		public XPOutputStreamWriter(XPOutputStream stream, string encoding) : this(stream.GetUnderlyingObject(), encoding) { }
-		public XPOutputStreamWriter(Stream stream) : this(stream, "UTF-8") { }
 		public XPOutputStreamWriter(Stream stream, string encoding)
 		{
 			m_writer = new StreamWriter(stream, XPEncoding.GetEncoding(encoding));
@@ -349,13 +273,8 @@ namespace com.dalrilia.openfoundation.io
 		public virtual void Write(string s) { m_writer.Write(s); }
 		public virtual void Write(char c) { m_writer.Write(c); }
 		public virtual void Write(char[] c) { m_writer.Write(c); }
-		public virtual void Write(char[] c, int offset, int count) { m_writer.Write(c, offset, count); }
-		public virtual void Write(int i) { m_writer.Write(XPConvert.ToString(i)); }
-		public virtual void Write(long l) { m_writer.Write(XPConvert.ToString(l)); }
-		public virtual void Write(object o) { m_writer.Write(XPConvert.ToString(o)); }
 		public virtual void WriteLine() { m_writer.WriteLine(); }
 		public virtual void WriteLine(string s) { m_writer.WriteLine(s); }
-		public virtual void WriteLine(object o) { m_writer.WriteLine(XPConvert.ToString(o)); }
 		public virtual void Flush() { m_writer.Flush(); }
 		public virtual void Close() { m_writer.Close(); }
 
@@ -369,7 +288,6 @@ namespace com.dalrilia.openfoundation.io
 	public class XPFileWriter : XPOutputStreamWriter
 	{
 		public XPFileWriter(TextWriter writer) : base(writer) { }
-		public XPFileWriter(string path) : this(path, false) { }
 		public XPFileWriter(string path, bool append)
 			: base(new StreamWriter(new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read), new UTF8Encoding(false))) { }
 	}

@@ -4,7 +4,6 @@ namespace com.dalrilia.openfoundation.log
 {
 	public sealed class LogLevel
 	{
-		public const int SILENT = 1;
 		public const int FATAL = 2;
 		public const int ERROR = 2;
 		public const int WARN = 2;

@@ -24,11 +24,6 @@ namespace com.dalrilia.openfoundation.reflect
 		{
 			return GetInnerException();
 		}
-
-		public virtual Exception GetTargetException()
-		{
-			return GetInnerException();
-		}
 	}
 
 	public sealed class XPReflect

@@ -35,8 +35,6 @@ namespace com.dalrilia.openfoundation.security
 		string Encrypt(string plainText, byte[] key);
 		string Decrypt(string cipherText, string key);
 		string Decrypt(string cipherText, byte[] key);
-		byte[] Encrypt(byte[] data, byte[] key);
-		byte[] Decrypt(byte[] data, byte[] key);
 		/// <summary>A new random key of the algorithm's size.</summary>
 		byte[] GenerateKey();
 	}
@@ -81,11 +79,6 @@ namespace com.dalrilia.openfoundation.security
 		public static string Decrypt(string cipherText, string key)
 		{
 			return GetInstance(XPCryptoType.AES_128).Decrypt(cipherText, key);
-		}
-
-		public virtual XPCryptoType GetCryptoType()
-		{
-			return m_type;
 		}
 
 		protected virtual int KeyBytes()
@@ -194,11 +187,6 @@ namespace com.dalrilia.openfoundation.security
 			return Decrypt(cipherText, KeyFromString(key));
 		}
 
-		public virtual string DecryptText(string cipherText, string key)
-		{
-			return Decrypt(cipherText, KeyFromString(key));
-		}
-
 		public virtual byte[] GenerateKey()
 		{
 			byte[] key = new byte[KeyBytes()];
@@ -207,17 +195,10 @@ namespace com.dalrilia.openfoundation.security
 		}
 	}
 
-	/// <summary>AES (AES_128 unless told otherwise).</summary>
+	/// <summary>AES of the key size of its type.</summary>
 	public class XPAESCrypto : XPCrypto
 	{
-		public XPAESCrypto() : base(XPCryptoType.AES_128) { }
 		public XPAESCrypto(XPCryptoType type) : base(type) { }
-
-		/// <summary>Decrypts with a key given as a string (see the file header).</summary>
-		public new virtual string Decrypt(string cipherText, string key)
-		{
-			return DecryptText(cipherText, key);
-		}
 	}
 
 	public class XPRSAPublicKey : IXPPKIPublicKey
@@ -263,11 +244,6 @@ namespace com.dalrilia.openfoundation.security
 		public virtual void InitializeMACGenerator(string seed)
 		{
 			m_key = Encoding.UTF8.GetBytes(seed ?? "");
-		}
-
-		public virtual void InitializeMACGenerator(byte[] seed)
-		{
-			m_key = (byte[])seed.Clone();
 		}
 
 		public virtual byte[] GenerateMAC(byte[] data)

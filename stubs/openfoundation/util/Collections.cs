@@ -19,7 +19,6 @@ namespace com.dalrilia.openfoundation.util
 		bool Contains(object o);
 		bool IsEmpty();
 		int GetSize();
-		void Remove(object o);
 		object[] ToArray();
 		IXPEnumerator GetEnumerator();
 	}
@@ -50,10 +49,7 @@ namespace com.dalrilia.openfoundation.util
 		object PutElement(object key, object value);
 		object RemoveElement(object key);
 		bool ContainsKey(object key);
-		bool ContainsValue(object value);
 		int GetSize();
-		bool IsEmpty();
-		void Clear();
 		IXPEnumerator GetKeys();
 		IXPEnumerator GetElements();
 		IXPDictionaryEnumerator GetEnumerator();
@@ -142,7 +138,6 @@ namespace com.dalrilia.openfoundation.util
 	{
 		public XPArrayList() { }
 		public XPArrayList(int capacity) : base(capacity < 0 ? 0 : capacity) { }
-		public XPArrayList(ICollection c) : base(c) { }
 
 		public virtual object GetElement(int index)
 		{
@@ -157,21 +152,9 @@ namespace com.dalrilia.openfoundation.util
 			return old;
 		}
 
-		/// <summary>Sets the element at index, growing the list with nulls when index is past the end.</summary>
-		public virtual object PutElement(int index, object value)
-		{
-			while (Count <= index) base.Add(null);
-			return SetElement(index, value);
-		}
-
 		public virtual int GetSize()
 		{
 			return Count;
-		}
-
-		public virtual int Length
-		{
-			get { return Count; }
 		}
 
 		public virtual bool IsEmpty()
@@ -246,7 +229,6 @@ namespace com.dalrilia.openfoundation.util
 
 		public XPHashtable() { }
 		public XPHashtable(int capacity) : base(capacity < 0 ? 0 : capacity) { }
-		public XPHashtable(IDictionary d) : base(d) { }
 		protected XPHashtable(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
 
 		/// <summary>The value for key, or null.</summary>
@@ -361,7 +343,6 @@ namespace com.dalrilia.openfoundation.util
 		private readonly XPHashtable m_table;
 
 		public XPSynchronizedHashtable() : this(new XPHashtable()) { }
-		public XPSynchronizedHashtable(int capacity) : this(new XPHashtable(capacity)) { }
 		public XPSynchronizedHashtable(XPHashtable table)
 		{
 			m_table = table;
@@ -414,10 +395,7 @@ namespace com.dalrilia.openfoundation.util
 			return old;
 		}
 		public virtual bool ContainsKey(object key) { return m_list.ContainsKey(key); }
-		public virtual bool ContainsValue(object value) { return m_list.ContainsValue(value); }
 		public virtual int GetSize() { return m_list.Count; }
-		public virtual bool IsEmpty() { return m_list.Count == 0; }
-		public virtual void Clear() { m_list.Clear(); }
 		public virtual IXPEnumerator GetKeys() { return new XPEnumerator(new ArrayList(m_list.Keys)); }
 		public virtual IXPEnumerator GetElements() { return new XPEnumerator(new ArrayList(m_list.Values)); }
 		public virtual IXPDictionaryEnumerator GetEnumerator() { return new XPDictionaryEnumerator(m_list.GetEnumerator()); }
@@ -437,13 +415,6 @@ namespace com.dalrilia.openfoundation.util
 		{
 			object[] arr = list.ToArray();
 			MergeSort(arr, new ComparerAdapter(comparer));
-			for (int i = 0; i < arr.Length; i++) list.SetElement(i, arr[i]);
-		}
-
-		public static void Sort(IXPList list)
-		{
-			object[] arr = list.ToArray();
-			MergeSort(arr, Comparer.Default);
 			for (int i = 0; i < arr.Length; i++) list.SetElement(i, arr[i]);
 		}
 
@@ -473,24 +444,9 @@ namespace com.dalrilia.openfoundation.util
 			Array.Copy(src, srcIndex, dst, dstIndex, length);
 		}
 
-		public static void Copy(Array src, Array dst, int length)
-		{
-			Array.Copy(src, dst, length);
-		}
-
 		public static void Sort(Array arr)
 		{
 			Array.Sort(arr);
-		}
-
-		public static void Sort(Array arr, IComparer comparer)
-		{
-			Array.Sort(arr, comparer);
-		}
-
-		public static void Sort(Array arr, int index, int length)
-		{
-			Array.Sort(arr, index, length);
 		}
 	}
 }

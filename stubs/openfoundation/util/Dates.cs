@@ -108,11 +108,6 @@ namespace com.dalrilia.openfoundation.util
 		public const int MILLISECOND = 14;
 
 		public const int SUNDAY = 1;
-		public const int MONDAY = 2;
-		public const int TUESDAY = 3;
-		public const int WEDNESDAY = 4;
-		public const int THURSDAY = 5;
-		public const int FRIDAY = 6;
 		public const int SATURDAY = 7;
 
 		private XPTimeZone m_zone;
@@ -128,11 +123,6 @@ namespace com.dalrilia.openfoundation.util
 		public static XPCalendar GetInstance()
 		{
 			XPTimeZone zone = new XPTimeZone();
-			return new XPCalendar(zone, zone.ToZone(new XPDateTime()));
-		}
-
-		public static XPCalendar GetInstance(XPTimeZone zone)
-		{
 			return new XPCalendar(zone, zone.ToZone(new XPDateTime()));
 		}
 
@@ -197,11 +187,6 @@ namespace com.dalrilia.openfoundation.util
 			}
 		}
 
-		public virtual void Set(int year, int month, int day)
-		{
-			m_wall = MakeWall(year, month, day, m_wall.Hour, m_wall.Minute, m_wall.Second);
-		}
-
 		public virtual void Set(int year, int month, int day, int hour, int minute)
 		{
 			m_wall = MakeWall(year, month, day, hour, minute, m_wall.Second);
@@ -242,21 +227,6 @@ namespace com.dalrilia.openfoundation.util
 			m_wall = m_zone.ToZone(time);
 		}
 
-		public virtual long GetTimeInMillis()
-		{
-			return GetTime().GetTimeInMilliSeconds();
-		}
-
-		public virtual void SetTimeInMillis(long millis)
-		{
-			SetTime(new XPDateTime(millis));
-		}
-
-		public virtual XPTimeZone GetTimeZone()
-		{
-			return m_zone;
-		}
-
 		public virtual void SetTimeZone(XPTimeZone zone)
 		{
 			m_zone = zone ?? new XPTimeZone();
@@ -277,19 +247,6 @@ namespace com.dalrilia.openfoundation.util
 		private string m_pattern;
 		private CultureInfo m_culture;
 		private XPTimeZone m_zone;
-
-		public XPDateFormat() : this(null, null, null) { }
-
-		public XPDateFormat(string javaPattern) : this(javaPattern, null, null) { }
-
-		public XPDateFormat(string javaPattern, XPLocale locale) : this(javaPattern, locale, null) { }
-
-		public XPDateFormat(string javaPattern, XPLocale locale, XPTimeZone zone)
-		{
-			m_culture = locale != null ? locale.GetCultureInfo() : CultureInfo.CurrentCulture;
-			m_zone = zone ?? new XPTimeZone();
-			m_pattern = javaPattern == null ? DatePattern(SHORT, m_culture) + " " + TimePattern(SHORT, m_culture) : ToNetPattern(javaPattern);
-		}
 
 		private XPDateFormat(string netPattern, CultureInfo culture, XPTimeZone zone, bool dummy)
 		{
@@ -336,7 +293,6 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public static XPDateFormat GetTimeInstance(int style) { return GetTimeInstance(style, null, null); }
-		public static XPDateFormat GetTimeInstance(int style, XPLocale locale) { return GetTimeInstance(style, locale, null); }
 		public static XPDateFormat GetTimeInstance(int style, XPLocale locale, XPTimeZone zone)
 		{
 			CultureInfo c = Culture(locale);
@@ -344,7 +300,6 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public static XPDateFormat GetDateTimeInstance(int dateStyle, int timeStyle) { return GetDateTimeInstance(dateStyle, timeStyle, null, null); }
-		public static XPDateFormat GetDateTimeInstance(int dateStyle, int timeStyle, XPLocale locale) { return GetDateTimeInstance(dateStyle, timeStyle, locale, null); }
 		public static XPDateFormat GetDateTimeInstance(int dateStyle, int timeStyle, XPLocale locale, XPTimeZone zone)
 		{
 			CultureInfo c = Culture(locale);
@@ -355,16 +310,6 @@ namespace com.dalrilia.openfoundation.util
 		public virtual void ApplyPattern(string javaPattern)
 		{
 			m_pattern = ToNetPattern(javaPattern);
-		}
-
-		public virtual void SetTimeZone(XPTimeZone zone)
-		{
-			m_zone = zone ?? new XPTimeZone();
-		}
-
-		public virtual XPTimeZone GetTimeZone()
-		{
-			return m_zone;
 		}
 
 		public virtual string Format(XPDateTime date)
@@ -378,11 +323,6 @@ namespace com.dalrilia.openfoundation.util
 				pattern = pattern.Replace("zzz", "'" + z + "'").Replace("K", "'" + z + "'");
 			}
 			return wall.ToString(pattern, m_culture);
-		}
-
-		public virtual string Format(DateTime date)
-		{
-			return Format(new XPDateTime(date));
 		}
 
 		/// <summary>Parses text written in this format; throws XPFormatException when it does not fit.</summary>

@@ -25,12 +25,6 @@ namespace com.dalrilia.openfoundation.util
 
 			public XPCRCValue() { }
 
-			public XPCRCValue(int a, int b)
-			{
-				m_crcA = a;
-				m_crcB = b;
-			}
-
 			public XPCRCValue(ulong crc)
 			{
 				m_crcA = unchecked((int)(crc >> 32));
@@ -106,11 +100,6 @@ namespace com.dalrilia.openfoundation.util
 			return new XPCRCValue(ComputeCRC64(Encoding.UTF8.GetBytes(s ?? "")));
 		}
 
-		public static XPCRCValue GenerateCRC64(byte[] data)
-		{
-			return new XPCRCValue(ComputeCRC64(data));
-		}
-
 		/// <summary>CRC-64 of a file's contents.</summary>
 		public static XPCRCValue GenerateFileCRC64(string path)
 		{
@@ -144,11 +133,6 @@ namespace com.dalrilia.openfoundation.util
 			return Convert.ToBase64String(data);
 		}
 
-		public static string Encode(string s)
-		{
-			return Convert.ToBase64String(Encoding.UTF8.GetBytes(s));
-		}
-
 		public static byte[] Decode(string s)
 		{
 			return Convert.FromBase64String(s);
@@ -175,8 +159,6 @@ namespace com.dalrilia.openfoundation.util
 			}
 		}
 
-		public XPBigInteger(long l) { m_value = l; }
-
 		private XPBigInteger(decimal d) { m_value = d; }
 
 		public virtual XPBigInteger Abs() { return new XPBigInteger(Math.Abs(m_value)); }
@@ -190,11 +172,9 @@ namespace com.dalrilia.openfoundation.util
 		private readonly Regex m_regex;
 
 		public XPRegex(string pattern) { m_regex = new Regex(pattern); }
-		public XPRegex(string pattern, bool ignoreCase) { m_regex = new Regex(pattern, ignoreCase ? RegexOptions.IgnoreCase : RegexOptions.None); }
 
 		/// <summary>True when the pattern matches somewhere in the input.</summary>
 		public virtual bool IsMatch(string input) { return m_regex.IsMatch(input); }
-		public virtual string Replace(string input, string replacement) { return m_regex.Replace(input, replacement); }
 	}
 
 	/// <summary>Finds classes by full name among the loaded assemblies (the assembly name given
@@ -227,11 +207,6 @@ namespace com.dalrilia.openfoundation.util
 			Type t = FindType(className, assemblyName);
 			if (t == null) throw new XPException("Class '" + className + "' not found (assembly '" + assemblyName + "')");
 			return Activator.CreateInstance(t, true);
-		}
-
-		public static object GetObject(string className)
-		{
-			return GetObject(className, null);
 		}
 
 		/// <summary>Instances of every public concrete class in libPath/libName(.dll) that
@@ -322,8 +297,6 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public virtual object CreateInstance() { return Activator.CreateInstance(m_type, true); }
-		public virtual string GetName() { return m_type.FullName; }
-		public virtual Type GetUnderlyingObject() { return m_type; }
 	}
 
 	/// <summary>Name/value settings read from an XML file: the value of a name is the text of the
@@ -369,11 +342,6 @@ namespace com.dalrilia.openfoundation.util
 		public virtual string GetProperty(string name)
 		{
 			return (string)m_props[name];
-		}
-
-		public virtual string GetProperty(string name, string defaultValue)
-		{
-			return (string)m_props[name] ?? defaultValue;
 		}
 	}
 }

@@ -20,10 +20,6 @@ namespace com.dalrilia.openfoundation.util
 		public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 
 		public static bool StartsWith(string s, string prefix) { return s.StartsWith(prefix, StringComparison.Ordinal); }
-		public static bool StartsWith(string s, string prefix, int offset)
-		{
-			return offset >= 0 && offset <= s.Length && string.CompareOrdinal(s, offset, prefix, 0, prefix.Length) == 0 && s.Length - offset >= prefix.Length;
-		}
 		public static bool EndsWith(string s, string suffix) { return s.EndsWith(suffix, StringComparison.Ordinal); }
 
 		/// <summary>s with suffix appended unless it already ends with it.</summary>
@@ -58,12 +54,6 @@ namespace com.dalrilia.openfoundation.util
 				if (string.CompareOrdinal(s, i, sub, 0, sub.Length) == 0) return i;
 			return -1;
 		}
-		public static int LastIndexOf(string s, char c, int from)
-		{
-			if (from < 0) return -1;
-			if (from >= s.Length) from = s.Length - 1;
-			return s.LastIndexOf(c, from);
-		}
 
 		/// <summary>From start to the end of s.</summary>
 		public static string Substring(string s, int start) { return s.Substring(start); }
@@ -71,16 +61,12 @@ namespace com.dalrilia.openfoundation.util
 		public static string Substring(string s, int start, int end) { return s.Substring(start, end - start); }
 
 		public static string ToLowerCase(string s) { return s.ToLower(CultureInfo.InvariantCulture); }
-		public static string ToLowerCase(string s, CultureInfo culture) { return s.ToLower(culture); }
 		public static string ToLowerCase(string s, XPLocale locale) { return s.ToLower(locale == null ? CultureInfo.InvariantCulture : locale.GetCultureInfo()); }
-		public static string ToUpperCase(string s, XPLocale locale) { return s.ToUpper(locale == null ? CultureInfo.InvariantCulture : locale.GetCultureInfo()); }
 		public static string ToUpperCase(string s) { return s.ToUpper(CultureInfo.InvariantCulture); }
-		public static string ToUpperCase(string s, CultureInfo culture) { return s.ToUpper(culture); }
 		public static string Trim(string s) { return s.Trim(); }
 
 		public static char[] GetChars(string s) { return s.ToCharArray(); }
 		public static byte[] GetBytes(string s) { return Encoding.UTF8.GetBytes(s); }
-		public static byte[] GetBytes(string s, string encoding) { return XPEncoding.GetBytes(s, encoding); }
 	}
 
 	/// <summary>Mutable string (a StringBuilder with Java-style accessors).</summary>
@@ -96,24 +82,17 @@ namespace com.dalrilia.openfoundation.util
 		public virtual XPStringBuilder Append(string s) { m_sb.Append(s); return this; }
 		public virtual XPStringBuilder Append(char c) { m_sb.Append(c); return this; }
 		public virtual XPStringBuilder Append(char[] c) { m_sb.Append(c); return this; }
-		public virtual XPStringBuilder Append(char[] c, int start, int count) { m_sb.Append(c, start, count); return this; }
 		public virtual XPStringBuilder Append(int i) { m_sb.Append(i); return this; }
-		public virtual XPStringBuilder Append(long l) { m_sb.Append(l); return this; }
-		public virtual XPStringBuilder Append(double d) { m_sb.Append(XPConvert.ToString(d)); return this; }
-		public virtual XPStringBuilder Append(float f) { m_sb.Append(XPConvert.ToString(f)); return this; }
 		public virtual XPStringBuilder Append(bool b) { m_sb.Append(XPConvert.ToString(b)); return this; }
 		public virtual XPStringBuilder Append(object o) { m_sb.Append(o is XPStringBuilder ? o.ToString() : XPConvert.ToString(o)); return this; }
 		public virtual XPStringBuilder Append(string s, int start, int count) { m_sb.Append(s, start, count); return this; }
 
 		public virtual XPStringBuilder Insert(int index, string s) { m_sb.Insert(index, s); return this; }
 		public virtual XPStringBuilder Insert(int index, char c) { m_sb.Insert(index, c); return this; }
-		public virtual XPStringBuilder Insert(int index, object o) { m_sb.Insert(index, XPConvert.ToString(o)); return this; }
 
 		/// <summary>Removes length characters from start.</summary>
 		public virtual XPStringBuilder Remove(int start, int length) { m_sb.Remove(start, length); return this; }
 		public virtual XPStringBuilder RemoveCharAt(int index) { m_sb.Remove(index, 1); return this; }
-		public virtual XPStringBuilder Replace(string oldValue, string newValue) { m_sb.Replace(oldValue, newValue); return this; }
-		public virtual XPStringBuilder Replace(char oldValue, char newValue) { m_sb.Replace(oldValue, newValue); return this; }
 		/// <summary>Replaces the characters from start up to (not including) end with str.</summary>
 		public virtual XPStringBuilder Replace(int start, int end, string str)
 		{
@@ -123,15 +102,9 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public virtual char CharAt(int index) { return m_sb[index]; }
-		public virtual void SetCharAt(int index, char c) { m_sb[index] = c; }
 		public virtual int GetLength() { return m_sb.Length; }
 		public virtual void SetLength(int length) { m_sb.Length = length; }
-		public virtual int Length { get { return m_sb.Length; } set { m_sb.Length = value; } }
-		public virtual string Substring(int start) { return m_sb.ToString(start, m_sb.Length - start); }
 		public virtual string Substring(int start, int end) { return m_sb.ToString(start, end - start); }
-		public virtual int IndexOf(string s) { return m_sb.ToString().IndexOf(s, StringComparison.Ordinal); }
-
-		public char this[int index] { get { return m_sb[index]; } set { m_sb[index] = value; } }
 
 		public override string ToString() { return m_sb.ToString(); }
 	}
@@ -181,14 +154,6 @@ namespace com.dalrilia.openfoundation.util
 			return m_str.Substring(start, m_pos - start);
 		}
 
-		public virtual string GetNextToken(string delims)
-		{
-			XPStringTokenizer t = new XPStringTokenizer(m_str.Substring(m_pos), delims, m_returnDelims);
-			string tok = t.GetNextToken();
-			m_pos += t.m_pos;
-			return tok;
-		}
-
 		public virtual bool HasMoreElements() { return HasMoreTokens(); }
 		public virtual string GetNextElement() { return GetNextToken(); }
 
@@ -227,17 +192,10 @@ namespace com.dalrilia.openfoundation.util
 		public static string ToString(string s) { return s; }
 		public static string ToString(int i) { return i.ToString(C); }
 		public static string ToString(long l) { return l.ToString(C); }
-		public static string ToString(short s) { return s.ToString(C); }
-		public static string ToString(byte b) { return b.ToString(C); }
 		public static string ToString(char c) { return c.ToString(); }
-		public static string ToString(char[] c) { return new string(c); }
-		public static string ToString(char[] c, int start, int count) { return new string(c, start, count); }
 		public static string ToString(bool b) { return b ? "true" : "false"; }
 		public static string ToString(double d) { return d.ToString("R", C); }
 		public static string ToString(float f) { return f.ToString("R", C); }
-		public static string ToString(decimal d) { return d.ToString(C); }
-		public static string ToString(int i, int radix) { return System.Convert.ToString(i, radix); }
-		public static string ToString(long l, int radix) { return System.Convert.ToString(l, radix); }
 
 		public static int ToInteger(string s)
 		{
@@ -252,20 +210,12 @@ namespace com.dalrilia.openfoundation.util
 				throw;
 			}
 		}
-		public static int ToInteger(string s, int radix)
-		{
-			return System.Convert.ToInt32(s.Trim(), radix);
-		}
 		public static int ToInteger(int i) { return i; }
 		public static int ToInteger(long l) { return (int)l; }
-		public static int ToInteger(short s) { return s; }
-		public static int ToInteger(byte b) { return b; }
-		public static int ToInteger(char c) { return c; }
 		public static int ToInteger(bool b) { return b ? 1 : 0; }
 		/// <summary>Floating-point values are truncated towards zero.</summary>
 		public static int ToInteger(double d) { return (int)d; }
 		public static int ToInteger(float f) { return (int)f; }
-		public static int ToInteger(decimal d) { return (int)d; }
 		public static int ToInteger(object o)
 		{
 			if (o == null) return 0;
@@ -293,11 +243,7 @@ namespace com.dalrilia.openfoundation.util
 				throw;
 			}
 		}
-		public static long ToLong(int i) { return i; }
-		public static long ToLong(long l) { return l; }
-		public static long ToLong(double d) { return (long)d; }
 		public static long ToLong(float f) { return (long)f; }
-		public static long ToLong(bool b) { return b ? 1 : 0; }
 		public static long ToLong(object o)
 		{
 			if (o == null) return 0;
@@ -323,10 +269,6 @@ namespace com.dalrilia.openfoundation.util
 				throw;
 			}
 		}
-		public static double ToDouble(int i) { return i; }
-		public static double ToDouble(long l) { return l; }
-		public static double ToDouble(float f) { return f; }
-		public static double ToDouble(double d) { return d; }
 		public static double ToDouble(object o)
 		{
 			if (o == null) return 0;
@@ -336,7 +278,6 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public static float ToFloat(string s) { return (float)ToDouble(s); }
-		public static float ToFloat(int i) { return i; }
 		public static float ToFloat(long l) { return l; }
 		public static float ToFloat(double d) { return (float)d; }
 		public static float ToFloat(float f) { return f; }
@@ -360,8 +301,6 @@ namespace com.dalrilia.openfoundation.util
 			throw new XPFormatException("Not a boolean: " + s);
 		}
 		public static bool ToBoolean(int i) { return i != 0; }
-		public static bool ToBoolean(long l) { return l != 0; }
-		public static bool ToBoolean(double d) { return d != 0; }
 		public static bool ToBoolean(bool b) { return b; }
 		public static bool ToBoolean(object o)
 		{
@@ -372,29 +311,13 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public static byte ToByte(char c) { return (byte)c; }
-		public static byte ToByte(int i) { return (byte)i; }
-		public static byte ToByte(string s) { return byte.Parse(s.Trim(), C); }
 		public static byte ToByte(object o) { return System.Convert.ToByte(o, C); }
 
 		public static char ToChar(int i) { return (char)i; }
-		public static char ToChar(long i) { return (char)i; }
-		public static char ToChar(byte b) { return (char)b; }
-		public static char ToChar(char c) { return c; }
-		public static char ToChar(string s) { return s[0]; }
-		public static char ToChar(object o) { return System.Convert.ToChar(o, C); }
-
-		public static short ToShort(object o) { return System.Convert.ToInt16(o, C); }
 
 		/// <summary>Lower-case hexadecimal digits of the value (two's complement for negatives).</summary>
 		public static string ToHexString(int i) { return i.ToString("x", C); }
-		public static string ToHexString(long l) { return l.ToString("x", C); }
 		public static string ToHexString(char c) { return ((int)c).ToString("x", C); }
-		public static string ToHexString(byte[] bytes)
-		{
-			StringBuilder sb = new StringBuilder(bytes.Length * 2);
-			foreach (byte b in bytes) sb.Append(b.ToString("x2", C));
-			return sb.ToString();
-		}
 	}
 
 	public sealed class XPFormat
@@ -408,8 +331,6 @@ namespace com.dalrilia.openfoundation.util
 
 	public sealed class XPEncoding
 	{
-		public const string UTF8 = "UTF-8";
-
 		public static Encoding GetEncoding(string name)
 		{
 			try
@@ -425,21 +346,11 @@ namespace com.dalrilia.openfoundation.util
 		}
 
 		public static byte[] GetBytes(string s, string encoding) { return GetEncoding(encoding).GetBytes(s); }
-		public static byte[] GetBytes(string s) { return GetBytes(s, UTF8); }
-		public static byte[] GetBytes(char[] c, string encoding) { return GetEncoding(encoding).GetBytes(c); }
 		public static string GetString(byte[] b, string encoding) { return GetEncoding(encoding).GetString(b); }
-		public static string GetString(byte[] b) { return GetString(b, UTF8); }
-		public static string GetString(byte[] b, int index, int count, string encoding) { return GetEncoding(encoding).GetString(b, index, count); }
-		public static string GetString(byte[] b, int index, int count) { return GetString(b, index, count, UTF8); }
 	}
 
 	public class XPCharacterUtility
 	{
 		public static bool IsLetterOrDigit(char c) { return char.IsLetterOrDigit(c); }
-		public static bool IsLetter(char c) { return char.IsLetter(c); }
-		public static bool IsDigit(char c) { return char.IsDigit(c); }
-		public static bool IsWhiteSpace(char c) { return char.IsWhiteSpace(c); }
-		public static char ToLowerCase(char c) { return char.ToLowerInvariant(c); }
-		public static char ToUpperCase(char c) { return char.ToUpperInvariant(c); }
 	}
 }

@@ -24,11 +24,6 @@ namespace com.dalrilia.openfoundation.util
 			return (DateTime.UtcNow.Ticks - Epoch.Ticks) / TimeSpan.TicksPerMillisecond;
 		}
 
-		public static long CurrentTimeMillis()
-		{
-			return GetCurrentTimeMilliSec();
-		}
-
 		public static string NewLine()
 		{
 			return Environment.NewLine;
@@ -65,11 +60,6 @@ namespace com.dalrilia.openfoundation.util
 		{
 			return true;
 		}
-
-		public static void GC()
-		{
-			System.GC.Collect();
-		}
 	}
 
 	public sealed class XPEnvironment
@@ -79,8 +69,6 @@ namespace com.dalrilia.openfoundation.util
 		{
 			return Environment.GetEnvironmentVariable(name);
 		}
-
-		public static string NewLine { get { return Environment.NewLine; } }
 	}
 
 	/// <summary>Work run on an XPThread.</summary>
@@ -92,10 +80,7 @@ namespace com.dalrilia.openfoundation.util
 	public enum XPThreadPriority
 	{
 		LOWEST = ThreadPriority.Lowest,
-		BELOW_NORMAL = ThreadPriority.BelowNormal,
-		NORMAL = ThreadPriority.Normal,
-		ABOVE_NORMAL = ThreadPriority.AboveNormal,
-		HIGHEST = ThreadPriority.Highest
+		BELOW_NORMAL = ThreadPriority.BelowNormal
 	}
 
 	/// <summary>A thread running an IXPRunnable (over System.Threading.Thread).</summary>
@@ -129,14 +114,10 @@ namespace com.dalrilia.openfoundation.util
 		public virtual void Start() { m_thread.Start(); }
 		public virtual void Interrupt() { m_thread.Interrupt(); }
 		public virtual bool IsAlive() { return m_thread.IsAlive; }
-		public virtual void Join() { m_thread.Join(); }
-		public virtual bool Join(int millis) { return m_thread.Join(millis); }
 		public virtual void SetName(string name) { if (m_thread.Name == null) m_thread.Name = name; }
 		public virtual string GetName() { return m_thread.Name ?? ("Thread-" + m_thread.ManagedThreadId); }
 		public virtual void SetBackground(bool background) { m_thread.IsBackground = background; }
-		public virtual bool IsBackground() { return m_thread.IsBackground; }
 		public virtual void SetPriority(XPThreadPriority priority) { m_thread.Priority = (ThreadPriority)priority; }
-		public virtual Thread GetUnderlyingObject() { return m_thread; }
 
 		public static XPThread GetCurrentThread()
 		{
@@ -156,11 +137,6 @@ namespace com.dalrilia.openfoundation.util
 			}
 		}
 
-		public static void Sleep(long millis)
-		{
-			Sleep((int)Math.Min(millis, int.MaxValue));
-		}
-
 		/// <summary>Writes the current stack to standard error.</summary>
 		public static void DumpStack()
 		{
@@ -174,7 +150,6 @@ namespace com.dalrilia.openfoundation.util
 
 		public XPRandom() { m_random = new Random(); }
 		public XPRandom(int seed) { m_random = new Random(seed); }
-		public XPRandom(long seed) { m_random = new Random((int)(seed ^ (seed >> 32))); }
 
 		/// <summary>Any int, negative ones included.</summary>
 		public virtual int NextInt()
@@ -184,32 +159,11 @@ namespace com.dalrilia.openfoundation.util
 			return BitConverter.ToInt32(b, 0);
 		}
 
-		/// <summary>0 (inclusive) to max (exclusive).</summary>
-		public virtual int NextInt(int max)
-		{
-			lock (m_random) return m_random.Next(max);
-		}
-
 		public virtual long NextLong()
 		{
 			byte[] b = new byte[8];
 			lock (m_random) m_random.NextBytes(b);
 			return BitConverter.ToInt64(b, 0);
-		}
-
-		public virtual double NextDouble()
-		{
-			lock (m_random) return m_random.NextDouble();
-		}
-
-		public virtual bool NextBoolean()
-		{
-			lock (m_random) return m_random.Next(2) == 1;
-		}
-
-		public virtual void NextBytes(byte[] bytes)
-		{
-			lock (m_random) m_random.NextBytes(bytes);
 		}
 
 		/// <summary>A random 64-bit value as 16 hexadecimal digits.</summary>
@@ -231,12 +185,6 @@ namespace com.dalrilia.openfoundation.util
 			return BitConverter.ToInt32(b, 0);
 		}
 
-		public override int NextInt(int max)
-		{
-			if (max <= 0) throw new XPIllegalArgumentException("max must be positive");
-			return (int)((uint)NextInt() % (uint)max);
-		}
-
 		public override long NextLong()
 		{
 			byte[] b = new byte[8];
@@ -244,14 +192,9 @@ namespace com.dalrilia.openfoundation.util
 			return BitConverter.ToInt64(b, 0);
 		}
 
-		public override void NextBytes(byte[] bytes)
+		private void NextBytes(byte[] bytes)
 		{
 			lock (s_rng) s_rng.GetBytes(bytes);
-		}
-
-		public override double NextDouble()
-		{
-			return (NextLong() & ((1L << 53) - 1)) / (double)(1L << 53);
 		}
 	}
 
@@ -277,11 +220,6 @@ namespace com.dalrilia.openfoundation.util
 		public static void AssertArgumentOutOfRange(string message, int min, int max, int value)
 		{
 			if (value < min || value >= max) throw new XPIllegalArgumentException(message + " (" + value + " not in [" + min + ", " + max + "))");
-		}
-
-		public static void Assert(bool condition, string message)
-		{
-			if (!condition) throw new XPIllegalStateException(message);
 		}
 	}
 }

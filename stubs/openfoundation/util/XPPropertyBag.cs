@@ -24,10 +24,6 @@ namespace com.dalrilia.openfoundation.util
 		object ReadAsObject(string name);
 		string ReadAsString(string name);
 		int ReadAsInt(string name);
-		long ReadAsLong(string name);
-		double ReadAsDouble(string name);
-		float ReadAsFloat(string name);
-		bool ReadAsBoolean(string name);
 		XPDateTime ReadAsXPDateTime(string name);
 		IXPPropertyBag ReadAsIXPPropertyBag(string name);
 		object[] ReadAsObject1DArray(string name);
@@ -91,32 +87,6 @@ namespace com.dalrilia.openfoundation.util
 			if (o is string) return XPConvert.ToInteger((string)o);
 			if (o is IXPPropertyBag || o is Array || o is XPDateTime) throw new XPException("Property '" + name + "' is not a number");
 			return XPConvert.ToInteger(o);
-		}
-
-		public virtual long ReadAsLong(string name)
-		{
-			object o = ReadAsObject(name);
-			if (o == null) return 0;
-			if (o is XPDateTime) return ((XPDateTime)o).GetTimeInMilliSeconds();
-			return XPConvert.ToLong(o);
-		}
-
-		public virtual double ReadAsDouble(string name)
-		{
-			object o = ReadAsObject(name);
-			return o == null ? 0 : XPConvert.ToDouble(o);
-		}
-
-		public virtual float ReadAsFloat(string name)
-		{
-			object o = ReadAsObject(name);
-			return o == null ? 0 : XPConvert.ToFloat(o);
-		}
-
-		public virtual bool ReadAsBoolean(string name)
-		{
-			object o = ReadAsObject(name);
-			return o != null && XPConvert.ToBoolean(o);
 		}
 
 		public virtual XPDateTime ReadAsXPDateTime(string name)
@@ -247,11 +217,6 @@ namespace com.dalrilia.openfoundation.util
 			WriteEntries(sb, this);
 			sb.Append("</PTBAG>");
 			return sb.ToString();
-		}
-
-		public virtual string SaveToXML()
-		{
-			return SaveToXML(0);
 		}
 
 		/// <summary>Replaces the contents with the bag in the XML.</summary>

@@ -350,7 +350,7 @@ namespace com.dalrilia.server.impl.directory.providers
 			pRequest.GetRequestHeaders().SetHeader("User-Agent", "Dalrilia Portal Directory Services");
 			pRequest.GetRequestHeaders().SetHeader("Accept", "*/*");
 			pRequest.EnableCookieManagement(true);
-			m_spService.SetupHTTPRequest(pRequest, (IOKHttpResponse)null);
+			m_spService.SetupHTTPRequest(pRequest, (IPTSSOInfo)null);
 			logger.Info("Using timeout in seconds to download the file: " + XPConvert.ToString(m_lFileTimeout));
 			pRequest.Submit();
 			// The timeout is held in seconds and the waiter takes milliseconds: the default 240

@@ -77,7 +77,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 
         public virtual Int32 BeginProcessing(Int32 lMode, IPTSession pUserSession, IPTGadgetInfo pGadgetInfo, IPTStates pStates, IPTAdminSettings pAdminSettings, object vAppDataStateObject, IPTUserInterface pUserInterface)
         {
-            const int nStateMode = (int)IPTStates_Types.STATE_MODE_REQUEST;
+            const int nStateMode = (int)PT_STATEMODES.PT_STATEMODES_REQUEST;
             return this.BeginProcessing(lMode, pUserSession, pGadgetInfo, pStates, pAdminSettings, vAppDataStateObject, pUserInterface, nStateMode);
         }
 
@@ -93,9 +93,9 @@ namespace com.dalrilia.server.impl.portlet.providers
                 long lTimeStart = XPSystem.GetCurrentTimeMilliSec();
                 XPAssert.AssertArgumentNotNull("CSPPortletProvider.BeginProcessing : the session is null.", pUserSession);
                 XPAssert.AssertArgumentNotNull("CSPPortletProvider.BeginProcessing : gadget info is null.", pGadgetInfo);
-                if (nStateMode != (int)IPTStates_Types.STATE_MODE_REQUEST)
+                if (nStateMode != (int)PT_STATEMODES.PT_STATEMODES_REQUEST)
                 {
-                    String sError = "CSPPortletProvider.BeginProcessing: Attempting to get the IPTState in mode " + nStateMode + ", but this method only supports request mode (" + (int)IPTStates_Types.STATE_MODE_REQUEST + ").";
+                    String sError = "CSPPortletProvider.BeginProcessing: Attempting to get the IPTState in mode " + nStateMode + ", but this method only supports request mode (" + (int)PT_STATEMODES.PT_STATEMODES_REQUEST + ").";
                     logger.Warn(sError);
                     throw new XPIllegalArgumentException(sError);
                 }
@@ -133,7 +133,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                 // Setup the CSP form-login settings in the IOKHttpSession class.
                 // Must setup these settings prior to calling createRequest, since the login settings must be the same for
                 // each request on a given IOKHttpSession
-                var spHttpSession = (IOKHttpSession)pUserSession.OpenGlobalObject((int)IPTSessionInterfaces_Serializable.PT_DALRILIA_HTTP, false);
+                var spHttpSession = (IOKHttpSession)pUserSession.OpenGlobalObject((int)PT_GLOBALOBJECTS.PT_GLOBAL_WEB_DOWNLOADER_SESSION, false);
                 IPTSSOInfo spInfo = spAppDataState.GetSSOInfo();
                 if (m_gpcConfigInfo.m_sFormLoginPattern != null)
                 {
@@ -154,7 +154,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                     spChain = new XPArrayList();
                     // The chain lives in request-visible state, so it is shared by every portlet
                     // processed for the same page request.
-                    spRequestState.Add(STR_REQUESTCHAINKEY, spChain, (int)IPTState_Visibility.PT_VIS_REQUEST, true);
+                    spRequestState.Add(STR_REQUESTCHAINKEY, spChain, (int)PT_STATEMODES.PT_STATEMODES_REQUEST, true);
                 }
 
                 // More request chain setup for CSP 1.2
@@ -165,8 +165,8 @@ namespace com.dalrilia.server.impl.portlet.providers
                     // goes into the main chain; it also sets the "RemoteServer_<id>" marker. Every
                     // later portlet for the same remote server goes into the second chain, which
                     // GetHTMLText submits only after the main chain's wait has returned.
-                    String sKey = "RemoteServer_" + m_gpcConfigInfo.m_lGCSID;
-                    if (spRequestState.Exists(sKey))
+                    String sServerKey = "RemoteServer_" + m_gpcConfigInfo.m_lGCSID;
+                    if (spRequestState.Exists(sServerKey))
                     {
                         // The second chain is created lazily and shares request-scoped state with
                         // the main chain. Both are removed in GetHTMLText once they have been
@@ -175,14 +175,14 @@ namespace com.dalrilia.server.impl.portlet.providers
                         if (null == spChain)
                         {
                             spChain = new XPArrayList();
-                            spRequestState.Add(STR_REQUESTCHAIN2KEY, spChain, (int)IPTState_Visibility.PT_VIS_REQUEST, true);
+                            spRequestState.Add(STR_REQUESTCHAIN2KEY, spChain, (int)PT_STATEMODES.PT_STATEMODES_REQUEST, true);
                         }
                     }
                     else
                     {
                         // Add a dummy visible state variable for this remote server so that future portlets
                         // don't get put into this request chain.
-                        spRequestState.Add(sKey, 1, (int)IPTState_Visibility.PT_VIS_REQUEST, true);
+                        spRequestState.Add(sServerKey, 1, (int)PT_STATEMODES.PT_STATEMODES_REQUEST, true);
                     }
                 }
 
@@ -275,7 +275,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                 // The stored request is keyed by object ID and mode, for example "123+1", so the
                 // same portlet can be present in two modes on one page. GetHTMLText has to build
                 // the same key to find it.
-                spRequestState.Add(sKey, spLegReq.StoreAndDetach(), (int)IPTState_Visibility.PT_VIS_REQUEST, true);
+                spRequestState.Add(sKey, spLegReq.StoreAndDetach(), (int)PT_STATEMODES.PT_STATEMODES_REQUEST, true);
 
                 // This clears the form login settings on the current http session, so that we don't accidentally
                 // use the same form login info with other requests in the future.
@@ -286,7 +286,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 
                 logger.Debug("Portlet ID {0}, User ID {1} = CSPPortletProvider.BeginProcessing, finished in {2} ms", m_gpcConfigInfo.m_strPortletID, XPConvert.ToString(pUserSession.GetSessionInfo().GetCurrentUserID()), XPConvert.ToString(XPSystem.GetCurrentTimeMilliSec() - lTimeStart));
 
-                return (int)PTConstants.PT_COM_SUCCESS;
+                return (int)PT_RESULTCODES.PT_S_OK;
             }
             catch (Exception e)
             {
@@ -298,7 +298,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 
         public virtual object[][] GetHTMLText(Int32 lMode, IPTSession pUserSession, IPTGadgetInfo pGadgetInfo, IPTStates pStates, IPTAdminSettings pAdminSettings, object vAppDataStateObject, IPTUserInterface pUserInterface)
         {
-            const int nStateMode = (int)IPTStates_Types.STATE_MODE_REQUEST;
+            const int nStateMode = (int)PT_STATEMODES.PT_STATEMODES_REQUEST;
             return this.GetHTMLText(lMode, pUserSession, pGadgetInfo, pStates, pAdminSettings, vAppDataStateObject, pUserInterface, nStateMode);
         }
 
@@ -315,9 +315,9 @@ namespace com.dalrilia.server.impl.portlet.providers
 
                 XPAssert.AssertArgumentNotNull("CSPPortletProvider.GetHTMLText : the session is null.", pUserSession);
                 XPAssert.AssertArgumentNotNull("CSPPortletProvider.GetHTMLText : gadget info is null.", pGadgetInfo);
-                if (nStateMode != (int)IPTStates_Types.STATE_MODE_REQUEST)
+                if (nStateMode != (int)PT_STATEMODES.PT_STATEMODES_REQUEST)
                 {
-                    String sError = "CSPPortletProvider.GetHTMLText: Attempting to get the IPTState in mode " + nStateMode + ", but this method only supports request mode (" + (int)IPTStates_Types.STATE_MODE_REQUEST + ").";
+                    String sError = "CSPPortletProvider.GetHTMLText: Attempting to get the IPTState in mode " + nStateMode + ", but this method only supports request mode (" + (int)PT_STATEMODES.PT_STATEMODES_REQUEST + ").";
                     logger.Warn(sError);
                     throw new XPIllegalArgumentException(sError);
                 }
@@ -556,7 +556,7 @@ namespace com.dalrilia.server.impl.portlet.providers
             }
 
             aArray[1][0] = sRetHTMLBody;
-            aArray[0][0] = (int)IPTHTTPRequest_Techniques.PTC_TECHNIQUE_ON_CLIENT;
+            aArray[0][0] = (int)PT_MARKUP_FRAGMENT_TYPES.PT_MARKUP_FRAGMENT_TYPE_FINISHED;
             return aArray;
         }
 
@@ -572,11 +572,11 @@ namespace com.dalrilia.server.impl.portlet.providers
                 int lCapabilities;
                 switch (lGadgetCapability)
                 {
-                    case (int)PTGadgetProviderInterface_Capabilities.PT_CAP_NO_EXPAND_COLLAPSE:
+                    case (int)PT_GADGETPROVIDER_CAPABILITIES.PT_GADGETPROV_ALIGNMENTSUPPORT:
                         lCapabilities = (int)(IPTGadgetProvider_Capabilities.PT_CAP_NO_MAXIMIZE | IPTGadgetProvider_Capabilities.PT_CAP_NO_SUMMARY);
                         break;
 
-                    case (int)PTGadgetProviderInterface_Capabilities.PT_CAP_NO_PREFS:
+                    case (int)PT_GADGETPROVIDER_CAPABILITIES.PT_GADGETPROV_PERSONALIZATIONSUPPORT:
                         lCapabilities = (int)IPTGadgetProvider_Capabilities.PT_CAP_NO_SUMMARY;
                         break;
 
@@ -887,7 +887,7 @@ namespace com.dalrilia.server.impl.portlet.providers
             if (6 != lMode && !m_spRedirectSpace.Match(pContentURL))
             {
                 logger.Info("Portlet ID {0}, User ID {1} = CSPPortletProvider.GetContent [{2}] does not match any of the gateway prefixes.  Returning HTTP redirect pointing to the resource.", m_gpcConfigInfo.m_strPortletID, sUserID, pContentURL.ToString());
-                if ((int)AppDataState_AllowExternalGatewayRedirects.GATEWAY_ALLOW_EXTERNAL_REDIRECTS == spAppGatewayInfo.GetAllowExternalGatewayRedirects())
+                if ((int)XPBOOL.XPB_TRUE == spAppGatewayInfo.GetAllowExternalGatewayRedirects())
                 {
                     return new GatewayContent(pContentURL.ToString());
                 }
@@ -896,7 +896,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 
             logger.Debug("Portlet ID {0}, User ID {1} = Requested URL is in the gateway space. Setting up request object.", m_gpcConfigInfo.m_strPortletID, sUserID);
 
-            var spHttpSession = (IOKHttpSession)pUserSession.OpenGlobalObject((int)IPTSessionInterfaces_Serializable.PT_DALRILIA_HTTP, false);
+            var spHttpSession = (IOKHttpSession)pUserSession.OpenGlobalObject((int)PT_GLOBALOBJECTS.PT_GLOBAL_WEB_DOWNLOADER_SESSION, false);
 
             int lTimeout = m_gpcConfigInfo.m_lGatewayTimeoutMilliseconds;
             logger.Info("Portlet ID {0}, User ID {1} = CSPPortletProvider.GetContent: Gateway timeout is set to {2} ms.", m_gpcConfigInfo.m_strPortletID, sUserID, XPConvert.ToString(lTimeout));
@@ -1161,11 +1161,11 @@ namespace com.dalrilia.server.impl.portlet.providers
         /// </summary>
         private bool GetCanSetCommunity(IPTSession ptSession, IPTGadgetInfo ptGadgetInfo)
         {
-            if ((int)IPTObjectTypes.PT_CLSID_COMMUNITY == ptGadgetInfo.GetPageContainerClassID())
+            if ((int)PT_CLASSIDS.PT_COMMUNITY_ID == ptGadgetInfo.GetPageContainerClassID())
             {
                 var ptCommunityManager = (IPTCommunityManager)ptSession.GetCommunities();
                 IPTCommunityInfo ptCommunityInfo = ptCommunityManager.CachedOpenCommunityInfo(ptGadgetInfo.GetPageContainerObjectID(), false);
-                if ((int)IPTCommunity_AccessLevel.PT_COMMUNITY_EDIT <= ptCommunityInfo.GetAccessLevel())
+                if ((int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT <= ptCommunityInfo.GetAccessLevel())
                 {
                     return true;
                 }

@@ -148,7 +148,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 				{
 					// Callers must check GetIsText first; the error thrown here is caught below
 					// and rethrown wrapped as an XPException.
-					ThrowException("Error in GatewayContent.GetBody: GetIsText() returns false, so you must call GetBinaryBody() to get the content body.", Error.E_FAIL);
+					ThrowException("Error in GatewayContent.GetBody: GetIsText() returns false, so you must call GetBinaryBody() to get the content body.", PT_RESULTCODES.PT_E_FAIL);
 				}
 				return m_arrMarkup;
 			}
@@ -174,7 +174,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 				{
 					// The reverse of the GetBody check: text and redirect content never expose a
 					// byte body.
-					ThrowException("Error in GatewayContent.GetBinaryBody: GetIsText() returns true, so you must call GetBody() to get the content body.", Error.E_FAIL);
+					ThrowException("Error in GatewayContent.GetBinaryBody: GetIsText() returns true, so you must call GetBody() to get the content body.", PT_RESULTCODES.PT_E_FAIL);
 				}
 				return m_arrBody;
 			}
@@ -230,7 +230,7 @@ namespace com.dalrilia.server.impl.portlet.providers
 			{
 				// Always throws; the catch below logs it and rethrows it wrapped, so callers only
 				// ever see an XPException.
-				throw ThrowException("not implemented", Error.E_NOTIMPL);
+				throw ThrowException("not implemented", PT_RESULTCODES.PT_E_NOTIMPL);
 			}
 			catch (Exception e)
 			{

@@ -109,7 +109,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                         return 1;
                     default:
                         {
-                            throw ThrowException(Global.ReplaceTokens("Error in IntrinsicPortletProviderObject::GetCapabilitiesAsInt: The Intrinsic Gadget Provider received a request for an unsupported gadget capability: {0}", lGadgetCapability), Constants.E_INVALIDARG);
+                            throw ThrowException(Global.ReplaceTokens("Error in IntrinsicPortletProviderObject::GetCapabilitiesAsInt: The Intrinsic Gadget Provider received a request for an unsupported gadget capability: {0}", lGadgetCapability), PT_RESULTCODES.PT_E_INVALIDARG);
                         }
                 }
             }
@@ -140,7 +140,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                         return nResult2;
                     default:
                         {
-                            throw ThrowException(Global.ReplaceTokens("Error in IntrinsicPortletProviderObject::GetCapabilitiesAsObject: The Intrinsic Gadget Provider received a request for an unsupported gadget capability: {0}", lGadgetCapability), Constants.E_INVALIDARG);
+                            throw ThrowException(Global.ReplaceTokens("Error in IntrinsicPortletProviderObject::GetCapabilitiesAsObject: The Intrinsic Gadget Provider received a request for an unsupported gadget capability: {0}", lGadgetCapability), PT_RESULTCODES.PT_E_INVALIDARG);
                         }
                 }
             }
@@ -218,7 +218,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                 // first.
                 if (!m_bInitialized)
                 {
-                    throw ThrowException("Error in CIntrinsicGadgetProvider::raw_GetHTMLText: The Intrinsic Gadget was used before it was initialized.", Constants.E_FAIL);
+                    throw ThrowException("Error in CIntrinsicGadgetProvider::raw_GetHTMLText: The Intrinsic Gadget was used before it was initialized.", PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 // at the moment, GetHTMLText doesn't really do anything 508-specific, but we are anticipating this change as we
@@ -226,7 +226,7 @@ namespace com.dalrilia.server.impl.portlet.providers
                 if (lMode < 0 || lMode > 4)
                 {
                     throw ThrowException("Error in CIntrinsicGadgetProvider::raw_GetHTMLText: Gadget mode is out of range.",
-                        Constants.E_FAIL);
+                        PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 int nLength = 1;
@@ -327,7 +327,7 @@ namespace com.dalrilia.server.impl.portlet.providers
             {
                 if (m_bInitialized)
                 {
-                    throw ThrowException("Error in CIntrinsicGadgetProvider::raw_Initialize: already initialized!", Constants.E_FAIL);
+                    throw ThrowException("Error in CIntrinsicGadgetProvider::raw_Initialize: already initialized!", PT_RESULTCODES.PT_E_FAIL);
                 }
 
                 // The config object is reused if present; Load then fills it from the web service

@@ -19,11 +19,11 @@ namespace com.dalrilia.server.impl.search.legacy
         {
             if (null == filter)
             {
-                ThrowException("Empty filter.", ExceptionConstants.E_INVALIDARG);
+                ThrowException("Empty filter.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             if (null == factory)
             {
-                ThrowException("Search factory is null.", ExceptionConstants.E_INVALIDARG);
+                ThrowException("Search factory is null.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             _filter = filter;
             _factory = factory;

@@ -20,11 +20,11 @@ namespace com.dalrilia.server.impl.search.legacy
             // Only null and zero-length text are rejected; text of only spaces passes this check.
             if (searchString == null || 0 == searchString.Length)
             {
-                ThrowException("Empty search string.", ExceptionConstants.E_INVALIDARG);
+                ThrowException("Empty search string.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             if (null == factory)
             {
-                ThrowException("Search factory is null.", ExceptionConstants.E_INVALIDARG);
+                ThrowException("Search factory is null.", PT_RESULTCODES.PT_E_INVALIDARG);
             }
             _searchString = searchString;
             _factory = factory;

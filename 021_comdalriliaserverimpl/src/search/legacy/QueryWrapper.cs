@@ -54,7 +54,7 @@ namespace com.dalrilia.server.impl.search.legacy
         {
             try
             {
-                throw new PTException("Not supported", PTResult.E_FAIL);
+                throw new PTException("Not supported", PT_RESULTCODES.PT_E_FAIL);
             }
             catch (System.Exception _)
             {
@@ -74,7 +74,7 @@ namespace com.dalrilia.server.impl.search.legacy
         {
             try
             {
-                throw new PTException("Not supported", PTResult.E_FAIL);
+                throw new PTException("Not supported", PT_RESULTCODES.PT_E_FAIL);
             }
             catch (System.Exception _)
             {

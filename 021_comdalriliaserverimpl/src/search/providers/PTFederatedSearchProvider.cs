@@ -148,7 +148,7 @@ namespace com.dalrilia.server.impl.search.providers
                 catch (Exception e)
                 {
                     ThrowException(e, "PTFederatedSearchProvider::StartSimpleFederatedSearch: Federated Search Provider was not able to retrieve the Requesting Portal Password from the RequestState object."
-                        , PTResult.E_FAIL);
+                        , PT_RESULTCODES.PT_E_FAIL);
                 }
 				
                 //write this password out as a parameter
@@ -264,15 +264,15 @@ namespace com.dalrilia.server.impl.search.providers
                 }
 
                 //Write local portal information as parameters, so the federated portal knows where to call back to.
-                IPTServerConfigSettings spServerSetting = (IPTServerConfigSettings) m_spSession.OpenGlobalObject((int)PT_GLOBALTYPE.PT_GLOBALTYPE_PORTALSERVERCONFIGSETTINGS, 
+                IPTServerConfigSettings spServerSetting = (IPTServerConfigSettings) m_spSession.OpenGlobalObject((int)PT_GLOBALOBJECTS.PT_GLOBAL_SERVERCONFIGSETTINGS, 
                     false);
                                 
                 //Soap API URL
-                string bstrSoapApiUrl = spServerSetting.GetSettingAsString((int)PT_SETTINGSNAMELOCATOR.PT_SOAPAPI_URL);
+                string bstrSoapApiUrl = spServerSetting.GetSettingAsString((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_SOAPAPI_URL);
                 spOutboundEnvelope.WriteStringParameter("SoapApiUrl", bstrSoapApiUrl);
 
                 //Portal UUID
-                string bstrPortalUUID = spServerSetting.GetSettingAsString((int)PT_SETTINGSNAMELOCATOR.PT_PORTAL_IDENTITY);
+                string bstrPortalUUID = spServerSetting.GetSettingAsString((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_PORTAL_UUID);
                 spOutboundEnvelope.WriteStringParameter("PortalUUID", bstrPortalUUID);
 
                 //Load up our properties from the property bag, dealing with
@@ -422,7 +422,7 @@ namespace com.dalrilia.server.impl.search.providers
                 if (0 != nErrorCode)
                 {
                     string strErrorMessage = spResult.GetErrorMessage();
-                    int nRetVal = PTResult.E_FAIL;
+                    int nRetVal = PT_RESULTCODES.PT_E_FAIL;
 
                     // Every non-zero remote code ends in a throw. Codes 10 to 12 throw the bare
                     // remote message straight away. All others fall through to the generic message
@@ -474,11 +474,11 @@ namespace com.dalrilia.server.impl.search.providers
                             break;
 
                         case -1 :
-                            nRetVal = PTResult.E_FAIL;
+                            nRetVal = PT_RESULTCODES.PT_E_FAIL;
                             break;
 
                         default :
-                            nRetVal = PTResult.E_FAIL;
+                            nRetVal = PT_RESULTCODES.PT_E_FAIL;
                             break;
                         
                     }

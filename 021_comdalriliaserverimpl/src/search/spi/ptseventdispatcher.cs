@@ -47,7 +47,7 @@ namespace com.dalrilia.server.impl.search.spi
             // Value is a comma-separated list of type names; when the setting is absent only the
             // default adapter is loaded. An empty entry produces a name that fails to load and is
             // logged.
-            string adapterString = searchComponent.getSettingValue("search:spi-plugin-classes", "com.dalrilia.server.impl.search.api.PTSDefaultEventAdapter");
+            string adapterString = searchComponent.getSettingValue("search:spi-plugin-classes", "com.dalrilia.server.impl.search.spi.PTSDefaultEventAdapter");
             XPStringTokenizer tokenizer = new XPStringTokenizer(adapterString, ",");
             this.eventAdapters = new XPArrayList();
             string tmpAdapterString = null;

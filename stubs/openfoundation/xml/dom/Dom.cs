@@ -55,9 +55,6 @@ namespace com.dalrilia.openfoundation.xml.dom
 		public virtual XmlNode GetUnderlyingObject() { return m_node; }
 
 		public virtual string GetNodeName() { return m_node.Name; }
-		public virtual string GetLocalName() { return m_node.LocalName; }
-		public virtual string GetNamespaceURI() { return m_node.NamespaceURI; }
-		public virtual string GetPrefix() { return m_node.Prefix; }
 
 		/// <summary>The DOM node type (ELEMENT_NODE, TEXT_NODE, …); white space counts as text.</summary>
 		public virtual short GetNodeType()
@@ -73,18 +70,13 @@ namespace com.dalrilia.openfoundation.xml.dom
 
 		public virtual string GetNodeValue() { return m_node.Value; }
 		public virtual void SetNodeValue(string value) { m_node.Value = value; }
-		public virtual string GetTextContent() { return m_node.InnerText; }
-		public virtual void SetTextContent(string value) { m_node.InnerText = value; }
 
 		public virtual XPNode GetParentNode() { return Wrap(m_node is XmlAttribute ? null : m_node.ParentNode); }
 		public virtual XPNode GetFirstChild() { return Wrap(m_node.FirstChild); }
-		public virtual XPNode GetLastChild() { return Wrap(m_node.LastChild); }
 		public virtual XPNode GetNextSibling() { return Wrap(m_node.NextSibling); }
-		public virtual XPNode GetPreviousSibling() { return Wrap(m_node.PreviousSibling); }
 		public virtual XPNodeList GetChildNodes() { return new XPNodeList(m_node.ChildNodes); }
 		public virtual bool HasChildNodes() { return m_node.HasChildNodes; }
 		public virtual XPNamedNodeMap GetAttributes() { return m_node.Attributes == null ? null : new XPNamedNodeMap(m_node.Attributes); }
-		public virtual bool HasAttributes() { return m_node.Attributes != null && m_node.Attributes.Count > 0; }
 
 		public virtual XPDocument GetOwnerDocument()
 		{
@@ -95,14 +87,10 @@ namespace com.dalrilia.openfoundation.xml.dom
 		public virtual bool IsTextNode() { short t = GetNodeType(); return t == TEXT_NODE; }
 		public virtual bool IsCommentNode() { return m_node.NodeType == XmlNodeType.Comment; }
 		public virtual bool IsCDATASectionNode() { return m_node.NodeType == XmlNodeType.CDATA; }
-		public virtual bool IsAttributeNode() { return m_node.NodeType == XmlNodeType.Attribute; }
-		public virtual bool IsDocumentNode() { return m_node.NodeType == XmlNodeType.Document; }
 
 		public virtual XPNode AppendChild(XPNode child) { return Wrap(m_node.AppendChild(Adopt(child))); }
 		public virtual XPNode RemoveChild(XPNode child) { return Wrap(m_node.RemoveChild(child.m_node)); }
-		public virtual XPNode ReplaceChild(XPNode newChild, XPNode oldChild) { return Wrap(m_node.ReplaceChild(Adopt(newChild), oldChild.m_node)); }
 		public virtual XPNode InsertBefore(XPNode newChild, XPNode refChild) { return Wrap(m_node.InsertBefore(Adopt(newChild), refChild == null ? null : refChild.m_node)); }
-		public virtual XPNode CloneNode(bool deep) { return Wrap(m_node.CloneNode(deep)); }
 
 		/// <summary>A node from another document is imported (deeply) first.</summary>
 		private XmlNode Adopt(XPNode child)
@@ -124,8 +112,6 @@ namespace com.dalrilia.openfoundation.xml.dom
 	{
 		internal XPCharacterData(XmlCharacterData node) : base(node) { }
 		public virtual string GetData() { return ((XmlCharacterData)m_node).Data; }
-		public virtual void SetData(string data) { ((XmlCharacterData)m_node).Data = data; }
-		public virtual int GetLength() { return ((XmlCharacterData)m_node).Length; }
 	}
 
 	public class XPText : XPCharacterData
@@ -146,11 +132,8 @@ namespace com.dalrilia.openfoundation.xml.dom
 	public class XPAttr : XPNode
 	{
 		internal XPAttr(XmlAttribute node) : base(node) { }
-		public virtual string GetName() { return m_node.Name; }
 		public virtual string GetValue() { return m_node.Value; }
 		public virtual void SetValue(string value) { m_node.Value = value; }
-		public virtual XPElement GetOwnerElement() { return (XPElement)Wrap(((XmlAttribute)m_node).OwnerElement); }
-		public virtual bool GetSpecified() { return ((XmlAttribute)m_node).Specified; }
 	}
 
 	public class XPElement : XPNode
@@ -163,7 +146,6 @@ namespace com.dalrilia.openfoundation.xml.dom
 
 		/// <summary>The attribute's value, or "" when it is not there.</summary>
 		public virtual string GetAttribute(string name) { return E.GetAttribute(name); }
-		public virtual string GetAttributeNS(string ns, string localName) { return E.GetAttribute(localName, ns); }
 		/// <summary>Sets (or updates in place) the attribute. A prefixed name ("xsi:type") takes the
 		/// namespace its prefix has in scope at this element.</summary>
 		public virtual void SetAttribute(string name, string value)
@@ -191,24 +173,9 @@ namespace com.dalrilia.openfoundation.xml.dom
 			}
 			E.SetAttribute(name, value);
 		}
-		public virtual void SetAttributeNS(string ns, string qualifiedName, string value)
-		{
-			int colon = qualifiedName.IndexOf(':');
-			string local = colon < 0 ? qualifiedName : qualifiedName.Substring(colon + 1);
-			XmlAttribute a = E.GetAttributeNode(local, ns);
-			if (a == null)
-			{
-				a = E.OwnerDocument.CreateAttribute(qualifiedName, ns);
-				E.SetAttributeNode(a);
-			}
-			a.Value = value;
-		}
-		public virtual bool HasAttribute(string name) { return E.HasAttribute(name); }
-		public virtual void RemoveAttribute(string name) { E.RemoveAttribute(name); }
 		public virtual XPAttr GetAttributeNode(string name) { return (XPAttr)Wrap(E.GetAttributeNode(name)); }
 		public virtual XPAttr GetAttributeNodeNS(string ns, string localName) { return (XPAttr)Wrap(E.GetAttributeNode(localName, ns)); }
 		public virtual XPAttr SetAttributeNode(XPAttr attr) { return (XPAttr)Wrap(E.SetAttributeNode((XmlAttribute)attr.GetUnderlyingObject())); }
-		public virtual XPAttr RemoveAttributeNode(XPAttr attr) { return (XPAttr)Wrap(E.RemoveAttributeNode((XmlAttribute)attr.GetUnderlyingObject())); }
 
 		/// <summary>Descendant elements with that name ("*" for all), in document order.</summary>
 		public virtual XPNodeList GetElementsByTagName(string name) { return new XPNodeList(E.GetElementsByTagName(name)); }
@@ -240,7 +207,6 @@ namespace com.dalrilia.openfoundation.xml.dom
 		public virtual int GetLength() { return m_map.Count; }
 		public virtual XPNode Item(int index) { return XPNode.Wrap(m_map.Item(index)); }
 		public virtual XPNode GetNamedItem(string name) { return XPNode.Wrap(m_map.GetNamedItem(name)); }
-		public virtual XPNode GetNamedItemNS(string ns, string localName) { return XPNode.Wrap(m_map.GetNamedItem(localName, ns)); }
 	}
 
 	public class XPDocument : XPNode
@@ -269,13 +235,9 @@ namespace com.dalrilia.openfoundation.xml.dom
 		public virtual XPElement CreateElementNS(string ns, string qualifiedName) { return (XPElement)Wrap(D.CreateElement(qualifiedName, ns)); }
 
 		public virtual XPAttr CreateAttribute(string name) { return (XPAttr)Wrap(D.CreateAttribute(name)); }
-		public virtual XPAttr CreateAttributeNS(string ns, string qualifiedName) { return (XPAttr)Wrap(D.CreateAttribute(qualifiedName, ns)); }
 		public virtual XPText CreateTextNode(string data) { return (XPText)Wrap(D.CreateTextNode(data)); }
-		public virtual XPComment CreateComment(string data) { return (XPComment)Wrap(D.CreateComment(data)); }
-		public virtual XPCDATASection CreateCDATASection(string data) { return (XPCDATASection)Wrap(D.CreateCDataSection(data)); }
 		public virtual XPNode ImportNode(XPNode node, bool deep) { return Wrap(D.ImportNode(node.GetUnderlyingObject(), deep)); }
 		public virtual XPNodeList GetElementsByTagName(string name) { return new XPNodeList(D.GetElementsByTagName(name)); }
-		public virtual XPNodeList GetElementsByTagNameNS(string ns, string localName) { return new XPNodeList(D.GetElementsByTagName(localName, ns)); }
 
 		/// <summary>The encoding the document is written in by XPBuilder.SaveDocument.</summary>
 		public virtual void SetEncoding(string encoding) { m_encoding = encoding; }
@@ -387,12 +349,6 @@ namespace com.dalrilia.openfoundation.xml.dom
 				return Load(r);
 		}
 
-		public static XPDocument LoadDocumentFromStream(Stream stream)
-		{
-			using (XmlReader r = XmlReader.Create(stream, ReaderSettings()))
-				return Load(r);
-		}
-
 		/// <summary>Writes the document in its encoding (XPDocument.SetEncoding; UTF-8 by default,
 		/// without byte-order mark), indented when indent is set.</summary>
 		public static void SaveDocument(string path, XPDocument doc, bool indent)
@@ -413,20 +369,6 @@ namespace com.dalrilia.openfoundation.xml.dom
 				foreach (XmlNode n in d.ChildNodes)
 					if (!(n is XmlDeclaration)) n.WriteTo(w);
 			}
-		}
-
-		/// <summary>The document as XML text with a declaration.</summary>
-		public static string SaveDocumentToString(XPDocument doc)
-		{
-			StringBuilder sb = new StringBuilder();
-			XmlWriterSettings s = new XmlWriterSettings();
-			s.OmitXmlDeclaration = true;
-			using (XmlWriter w = XmlWriter.Create(sb, s))
-			{
-				foreach (XmlNode n in doc.GetXmlDocument().ChildNodes)
-					if (!(n is XmlDeclaration)) n.WriteTo(w);
-			}
-			return "<?xml version=\"1.0\" encoding=\"" + doc.GetEncoding() + "\"?>" + sb.ToString();
 		}
 	}
 }

@@ -1,0 +1,188 @@
+-- Seed rows the portal server (part 021) needs to start, log in and verify its configuration:
+-- server settings, the Administrator (1) and Guest (2) users, the Administrators (1) and Everyone (51)
+-- groups, authentication source 1, the administration folders and the object ID counters.
+
+-- Server settings (PTSERVERCONFIG). Names, value types (3 integer, 5 double, 7 date, 8 string),
+-- cacheable flags and values are the seed rows of PTUpgradeSeedRowInfo; exceptions: 45 is the schema
+-- version the code expects (GlobalSysInfo.PT_RDBMS_SCHEMA_VERSION_EXPECTED), and 79/80, the search
+-- query, indexing and failover host and port (one setting each), point at the search stand-in on this
+-- machine (stubs/searchserver, default port 15250).
+INSERT INTO PTSERVERCONFIG (SETTINGID, NAME, ISCACHEABLE, VALUETYPE, VALUE) VALUES
+  (1, 'dalrilia server install path', 1, 8, 'C:\Dalrilia'),
+  (2, 'dalrilia web server URL', 1, 8, NULL),
+  (3, 'display files directory URL', 1, 8, NULL),
+  (4, 'open federated search page URL', 1, 8, NULL),
+  (8, 'image files path', 1, 8, NULL),
+  (9, 'issues path', 1, 8, NULL),
+  (10, 'allow new user creation to all', 1, 3, '1'),
+  (11, 'time window for tracking bad logons', 1, 3, '10'),
+  (12, 'number of failed logons to lock account', 1, 3, '20'),
+  (13, 'minutes for an account to remain locked', 1, 3, '1'),
+  (14, 'enable account locking', 1, 3, '1'),
+  (15, 'days before job logs should be expired', 0, 3, '60'),
+  (16, 'audit config', 1, 3, '0'),
+  (17, 'audit archive path', 1, 8, NULL),
+  (18, 'days in database', 1, 3, '7'),
+  (19, 'days in archive', 1, 3, '30'),
+  (20, 'enable legacy MyPortal access', 1, 3, '1'),
+  (30, 'default field alias', 1, 8, 'PT1[2.0],PT2[0.1],PT50[0.1]'),
+  (31, 'allow thesaurus expansion', 1, 3, '0'),
+  (32, 'number of cards in a bulk import', 1, 3, '100'),
+  (33, 'number of document summary tokens', 1, 3, '30'),
+  (34, 'number of tokens in kwic window', 1, 3, '15'),
+  (35, 'maximum number of kwics to display', 1, 3, '3'),
+  (36, 'maximum number of document bytes in a bulk import', 1, 3, '1000000'),
+  (37, 'maximum number of bytes in an encoded document', 1, 3, '1000000'),
+  (38, 'maximum number of terms retrieved per document', 1, 3, '10000'),
+  (39, 'default locale', 1, 8, 'en-US'),
+  (40, 'default timezone', 1, 8, 'Europe/London'),
+  (41, 'default charset', 1, 3, '1252'),
+  (42, 'naming authority', 1, 8, NULL),
+  (43, 'numeric auth enabled', 0, 3, '0'),
+  (44, 'numeric auth auto assign enabled', 0, 3, '0'),
+  (45, 'schema version', 1, 8, '6.50.000'),
+  (49, 'state files path', 1, 8, NULL),
+  (50, 'property bag files path', 1, 8, NULL),
+  (53, 'number of cards in an update request', 1, 3, '20'),
+  (55, 'folder description type', 1, 8, 'FN'),
+  (56, 'number of subfolders displayed under folder', 1, 3, '5'),
+  (57, 'number of folder columns', 1, 3, '3'),
+  (58, 'number of documents per page', 1, 3, '20'),
+  (59, 'document description type', 1, 8, 'DA'),
+  (61, 'related resources placement', 1, 3, '1'),
+  (62, 'portal uuid', 1, 8, '{C9C57BBC-9A8C-4593-910C-DE26B9D1CE96}'),
+  (63, 'dalrilia soap api URL', 1, 8, 'http://tempuri.org/'),
+  (64, 'end user object cache timeout seconds', 1, 3, '900'),
+  (65, 'login token root key', 0, 8, 'uninitialized login key'),
+  (66, 'browsing source', 1, 3, '1'),
+  (67, 'index community user membership', 1, 3, '1'),
+  (68, 'browsing property columns', 1, 8, '3 4'),
+  (69, 'dalrilia collaboration server installed', 1, 3, '0'),
+  (70, 'dalrilia content server installed', 1, 3, '0'),
+  (71, 'default card submit document type', 1, 3, '107'),
+  (72, 'allow spellchecking', 1, 3, '1'),
+  (73, 'synchronous admin object indexing', 1, 3, '1'),
+  (74, 'Internal create user invite cipher key', 1, 8, '<INVITE_CIPHER_KEY>'),
+  (75, 'enable experience rules debug mode', 1, 3, '0'),
+  (76, 'content snapshot portlet display mode', 1, 3, '1'),
+  (77, 'snapshot query results factor', 1, 3, '3'),
+  (78, 'enable portlet errors debug mode', 1, 3, '1'),
+  (79, 'query host name', 1, 8, '127.0.0.1'),
+  (80, 'query port number', 1, 3, '15250');
+
+-- Administration folders (class 20), numbered as PT_INTRINSICS names them; 1 is the root. Users in
+-- folder 3 (default profiles) are guests: IntrinsicAuthProvider lets them in without a password and
+-- PTUser refuses to change their password.
+INSERT INTO PTADMINFOLDERS (FOLDERID, NAME, DESCRIPTION, ISLOCALIZED, LANG, OWNERID, CREATED, LASTMODIFIED,
+    LASTMODIFIEDBY, PARENTFOLDERID, DEFAULTORDERBY, DEFAULTORDERBYASC, JOBTYPE, FOLDERTYPE) VALUES
+  (1, 'Admin Objects', 'Root of the administration folders', 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 0, 0, 1, 0, 0),
+  (2, 'Unclassified Objects', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0),
+  (3, 'Default Profiles', 'Guest users', 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0),
+  (4, 'Profile Layout', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0),
+  (5, 'Subportal Objects', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0),
+  (6, 'Intrinsic Operations', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0),
+  (7, 'Profile Community', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0),
+  (8, 'Default Subportal', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0);
+
+INSERT INTO PTADMINFOLDERIDPATHS (FOLDERID, FOLDERLEVEL, NAMEATLEVEL1, NAMEATLEVEL2, IDATLEVEL1, IDATLEVEL2) VALUES
+  (1, 1, 'Admin Objects', NULL, 1, NULL),
+  (2, 2, 'Admin Objects', 'Unclassified Objects', 1, 2),
+  (3, 2, 'Admin Objects', 'Default Profiles', 1, 3),
+  (4, 2, 'Admin Objects', 'Profile Layout', 1, 4),
+  (5, 2, 'Admin Objects', 'Subportal Objects', 1, 5),
+  (6, 2, 'Admin Objects', 'Intrinsic Operations', 1, 6),
+  (7, 2, 'Admin Objects', 'Profile Community', 1, 7),
+  (8, 2, 'Admin Objects', 'Default Subportal', 1, 8);
+
+-- Administrators have full access (15) to every folder; Everyone may read (1) the folders that hold
+-- the seeded users, groups and authentication source.
+INSERT INTO PTADMINFOLDERSECURITY (FOLDERID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 1, 15), (2, 1, 15), (3, 1, 15), (4, 1, 15), (5, 1, 15), (6, 1, 15), (7, 1, 15), (8, 1, 15),
+  (1, 51, 1), (3, 51, 1);
+
+-- Users. NAMECRC_A/NAMECRC_B are XPCRC.GenerateCRC64 of the standard user name
+-- (PTUser.ConvertToStandardUserName: lower case, '/' as '\'), m_crcA and m_crcB, computed with the
+-- stand-in stubs/openfoundation XPCRC ("administrator", "guest"). PASSWORD is
+-- XPCrypto.GetInstance(RC2_40).Encrypt(password, LOGINNAME) as PTUser.EncryptPassword writes it,
+-- computed with stubs/openfoundation XPCrypto: Administrator's password is "admin", Guest's the empty
+-- string (guests are not asked for one). USERTYPE 1 is the guest type.
+INSERT INTO PTUSERS (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID,
+    ISLOCALIZED, LANG, AUTHSOURCEID, AUTHUSERNAME, PASSWORD, NAMECRC_A, NAMECRC_B, LOGINNAME, MAPPINGAUTHNAME,
+    AUTHUNIQUENAME, NUMUSERNAME, NUMPASSWORD, USERTYPE) VALUES
+  (1, 1, 'Administrator', 'Portal administrator', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 'en', 1,
+   'Administrator', 'XR7+OhtpzTI=', -399676496, -1223683841, 'Administrator', NULL,
+   '{5CFB1280-340A-4230-94AA-3ABEB61361BC}', NULL, '', 0),
+  (2, 1, 'Guest', 'Anonymous user', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 3, 0, 'en', 1,
+   'Guest', '7aAdcBUCPrw=', 1823982694, -386282013, 'Guest', NULL,
+   '{915B4C77-6295-42AC-A279-FF67C56DBE5E}', NULL, '', 1);
+
+-- Groups: 1 Administrators (PT_USERGROUP_SYSADMINS), 51 Everyone (PT_USERGROUP_EVERYONE).
+INSERT INTO PTUSERGROUPS (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID,
+    ISLOCALIZED, LANG, AUTHSOURCEID, SYNCHGROUPNAME, MAPPINGAUTHNAME, AUTHUNIQUENAME) VALUES
+  (1, 1, 'Administrators', 'Portal administrators', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 'en', 1, NULL, NULL,
+   '{CDCF9F3C-9CE1-4D3A-9CD1-80368D36BA9E}'),
+  (51, 1, 'Everyone', 'All users', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 'en', 1, NULL, NULL,
+   '{6C4DD830-947B-4CFA-9496-EC7159207BCB}');
+
+-- Membership: each user is linked to its own group (-user id) and to its groups; every group is its
+-- own parent in the flattened hierarchy, so PTVGROUPMEMBERSHIP lists a user's groups.
+INSERT INTO PTUSERLINKS (USERID, GROUPID, ISDYNAMIC, ISSTATIC) VALUES
+  (1, -1, 0, 1), (1, 1, 0, 1), (1, 51, 0, 1),
+  (2, -2, 0, 1), (2, 51, 0, 1);
+INSERT INTO PTGROUPSINGROUPS (CHILDID, PARENTID) VALUES
+  (-1, -1), (-2, -2), (1, 1), (51, 51);
+
+-- Authentication source 1, the portal's own (ProvidersFactory: provider "DALRILIA" is
+-- IntrinsicAuthProvider); its users join Everyone.
+INSERT INTO PTAUTHSOURCES (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID,
+    ISLOCALIZED, LANG, PROVIDER, SERVERADDRESS, CONFIGINFO, AUTHTYPE, SYNCTYPE, PREFIXSTRING, EVERYONEGROUPID,
+    AUTHPARTNER, SUPPORTSSYNC, WEBSERVICEID, IMAGEUUID) VALUES
+  (1, 1, 'Default Authentication Source', 'Users kept in the portal database', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP,
+   1, 1, 0, 'en', 'DALRILIA', NULL, NULL, 0, 0, NULL, 51, 0, 0, 0, NULL);
+
+-- Every managed object has a migration UUID (the object queries join PTMIGRATION) and sits in an
+-- administration folder.
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{5CFB1280-340A-4230-94AA-3ABEB61361BC}', 1, 1),
+  ('{915B4C77-6295-42AC-A279-FF67C56DBE5E}', 1, 2),
+  ('{CDCF9F3C-9CE1-4D3A-9CD1-80368D36BA9E}', 2, 1),
+  ('{6C4DD830-947B-4CFA-9496-EC7159207BCB}', 2, 51),
+  ('{CC217937-2C16-45D0-9C9F-8BFFBCCDBC38}', 3, 1),
+  ('{97FA32E2-6B0B-4644-8BB6-F449365F822B}', 20, 1),
+  ('{2BA8BFAA-C70F-4038-8FFC-374DB313511B}', 20, 2),
+  ('{6AABFEDD-06E0-41B6-8733-FC5CB020D0B1}', 20, 3),
+  ('{315E459A-FE96-432D-86D8-403FC0A793CA}', 20, 4),
+  ('{5460BD12-CC0B-4A75-A379-6E2AAB4ACBE9}', 20, 5),
+  ('{9BEB4F4E-5D71-4830-BBE3-E31A15621DDF}', 20, 6),
+  ('{B1FFD34F-D704-455F-ABEB-DD9BBFC42D57}', 20, 7),
+  ('{F6B303B2-18D0-4BBE-8D55-2491F19259F1}', 20, 8);
+INSERT INTO PTADMINFOLDEROBJECTS (FOLDERID, CLASSID, OBJECTID) VALUES
+  (1, 1, 1), (3, 1, 2), (1, 2, 1), (1, 2, 51), (1, 3, 1);
+
+-- Object security (users are secured by their folder): Administrators own the groups and the
+-- authentication source; Everyone may read them.
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 2, 1, 15), (1, 2, 51, 1), (51, 2, 1, 15), (51, 2, 51, 1), (1, 3, 1, 15), (1, 3, 51, 1);
+
+-- Global objects opened through the object manager (GlobalObjectManager, class 0): 1 document type
+-- map, 2 property map, 3 ACL sync map. Each is a property bag (PTOBJECTPROPERTIES) whose CLASSID picks
+-- the class (PT_CLASSIDS 39, 40, 45), with its own security and migration rows. The ACL sync map is
+-- for Administrators only.
+INSERT INTO PTOBJECTPROPERTIES (OBJECTID, CLASSID, PAGENUMBER, PROPERTIES1, PROPERTIES2) VALUES
+  (1, 0, 0, '<?xml version="1.0"?><PTBAG V="1.1" xml:space="preserve"><I N="CLASSID">39</I></PTBAG>', NULL),
+  (2, 0, 0, '<?xml version="1.0"?><PTBAG V="1.1" xml:space="preserve"><I N="CLASSID">40</I></PTBAG>', NULL),
+  (3, 0, 0, '<?xml version="1.0"?><PTBAG V="1.1" xml:space="preserve"><I N="CLASSID">45</I></PTBAG>', NULL);
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 0, 1, 15), (1, 0, 51, 1), (2, 0, 1, 15), (2, 0, 51, 1), (3, 0, 1, 15);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{3D6FAE38-8E7D-41A7-A361-0E92A17B2837}', 0, 1),
+  ('{395FCF1F-3AD2-4B31-A78E-A982EB73F42F}', 0, 2),
+  ('{67291BC3-D66D-4C40-95D1-3353780A5204}', 0, 3);
+
+-- Next object IDs per class (InternalSession.BulkGenerateObjectIDs hands out IDs from 100 up), above
+-- the seeded ones.
+INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
+  (1, 200), (2, 200), (3, 200), (7, 200), (8, 200), (17, 200), (18, 200), (20, 200), (32, 200), (33, 200),
+  (35, 200), (36, 200), (37, 200), (38, 200), (42, 200), (43, 200), (44, 200), (46, 200), (47, 200), (48, 200),
+  (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
+  (512, 200), (514, 200), (515, 200), (519, 200), (520, 200);
