@@ -180,9 +180,9 @@ INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
   ('{67291BC3-D66D-4C40-95D1-3353780A5204}', 0, 3);
 
 -- Next object IDs per class (InternalSession.BulkGenerateObjectIDs hands out IDs from 100 up), above
--- the seeded ones.
+-- the seeded ones; also activities (6), site map links (516) and job log instances (601).
 INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
-  (1, 200), (2, 200), (3, 200), (7, 200), (8, 200), (17, 200), (18, 200), (20, 200), (32, 200), (33, 200),
+  (1, 200), (2, 200), (3, 200), (6, 200), (7, 200), (8, 200), (17, 200), (18, 200), (20, 200), (32, 200), (33, 200),
   (35, 200), (36, 200), (37, 200), (38, 200), (42, 200), (43, 200), (44, 200), (46, 200), (47, 200), (48, 200),
   (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
-  (512, 200), (514, 200), (515, 200), (519, 200), (520, 200);
+  (512, 200), (514, 200), (515, 200), (516, 200), (519, 200), (520, 200), (601, 200);

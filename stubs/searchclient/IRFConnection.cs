@@ -155,7 +155,7 @@ namespace com.dalrilia.openkernel
 				catch (Exception e)
 				{
 					c.Close();
-					throw new ERFAPIException(ERFAPIException.CONNECT, "cannot connect to search server " + _host + ":" + _port + ": " + e.Message, e);
+					throw new ERFAPIException(ERFAPIException.CONNECT, "cannot connect to search server " + _host + ":" + _port + ": " + Describe(e), e);
 				}
 				c.NoDelay = true;
 				c.ReceiveTimeout = c.SendTimeout = _soTimeout;
@@ -191,12 +191,19 @@ namespace com.dalrilia.openkernel
 				catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException || e is System.Xml.XmlException)
 				{
 					Close();
-					throw new ERFAPIException(ERFAPIException.IO, "search server " + _host + ":" + _port + ": " + e.Message, e);
+					throw new ERFAPIException(ERFAPIException.IO, "search server " + _host + ":" + _port + ": " + Describe(e), e);
 				}
 			}
 			if (reply.Name.LocalName == "error")
 				throw new ERFAPIException((int?)reply.Attribute("code") ?? ERFAPIException.GENERAL, reply.Value);
 			return reply;
+		}
+
+		/// <summary>Socket errors as the client library words them: the Winsock code of the error the socket reported.</summary>
+		private static string Describe(Exception e)
+		{
+			SocketException se = e as SocketException ?? e.InnerException as SocketException;
+			return se != null ? "Winsock error code " + (int)se.SocketErrorCode : e.Message;
 		}
 	}
 

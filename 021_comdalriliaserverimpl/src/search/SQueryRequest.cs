@@ -1398,8 +1398,8 @@ namespace com.dalrilia.server.impl.search
                 {
                     if (_connectionFactoryDirty)
                     {
-                        // The factory is rebuilt and the configured host and port are added to it.
-                        // The dirty flag is cleared only after AddServer, so a failure leaves it
+                        // The factory is rebuilt and the configured host and port are read again.
+                        // The dirty flag is cleared only after both are read, so a failure leaves it
                         // set and the next request tries again.
                         connectionFactory = InternalSession.GetSearchService().GetClusterFailoverConFactory();
     
@@ -1407,11 +1407,12 @@ namespace com.dalrilia.server.impl.search
                         _queryHost = (String)this._session.GetServerConfigParameter((int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_QUERY_HOST_NAME);
                         // A missing port setting gives 0.
                         _queryPort = PTSearchHelper.GetServerConfigParameterAsInt(this._session, (int)PT_SERVER_CONFIG_SETTINGNAME.PT_SEARCH_QUERY_PORT_NUMBER, 0);
-                        connectionFactory.AddServer(_queryHost, _queryPort);
                         _connectionFactoryDirty = false;
                     }
                 }
             }
+            // Every request has a factory of its own (see the constructor): it gets the shared host and port.
+            connectionFactory.AddServer(_queryHost, _queryPort);
         }        
     }
 }

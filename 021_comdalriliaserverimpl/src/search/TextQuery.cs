@@ -13,7 +13,7 @@ namespace com.dalrilia.server.impl.search
 /// <summary>
 /// PTS IPTSQuery implementation used to execute a query on stored terms and/or text. 
 /// </summary>
-public class TextQuery : AModifiableQuery
+public class TextQuery : AModifiableQuery, IInternalQuery
 {
   private static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.Search, typeof(TextQuery));
 
