@@ -128,8 +128,8 @@ WHERE PT_Card_XML.OBJECTID = ?" */;
 		private static string g_sSQL_UpdateCardXML_Update = "";
  
 		/// <summary>
-		/// A newly created object with no explicit ACL gets one entry giving the public user Read
-		/// access.
+		/// A newly created object with no explicit ACL gets one entry giving the Everyone group Read
+		/// access; the group-0 entry after it ends the table.
 		/// </summary>
 		private static readonly CAT_ACLEntry[] sx_arCardDefaultSecurity = new CAT_ACLEntry[2] { new CAT_ACLEntry ( PT_INTRINSICS.PT_USERGROUP_EVERYONE , PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ , "" , false ) , new CAT_ACLEntry ( 0 , 0 , null , false ) } ;
 		private static readonly CAT_ACLEntry[] sx_arFolderDefaultSecurity = new CAT_ACLEntry[2] { new CAT_ACLEntry ( PT_INTRINSICS.PT_USERGROUP_EVERYONE , PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_READ , "" , false ) , new CAT_ACLEntry ( 0 , 0 , null , false ) } ;
