@@ -45,21 +45,27 @@ namespace Dalrilia.Tests
 		public void BackgroundCleanupTakesOutExpiredEntries()
 		{
 			IOKCache cache = Service.Value.CreateCache(100, "gc");
-			cache.InsertNew("k", "old", 100L);
-			Thread.Sleep(300);
-
-			// The expired entry still holds its slot, so an insert that must not overwrite is refused.
-			cache.InsertNew("k", "new", false);
-			Assert.Null(cache.Find("k"));
+			// The expired entry still holds its slot, so an insert that must not overwrite is refused
+			// (a second key, should the clean-up thread have passed in between).
+			string key = null;
+			for (int i = 0; i < 2 && key == null; i++)
+			{
+				cache.InsertNew("k" + i, "old", 100L);
+				Thread.Sleep(300);
+				cache.InsertNew("k" + i, "new", false);
+				if (cache.Find("k" + i) == null)
+					key = "k" + i;
+			}
+			Assert.NotNull(key);
 
 			// The clean-up thread passes every 10 s and frees the slot.
 			DateTime until = DateTime.UtcNow.AddSeconds(25);
-			while (cache.Find("k") == null && DateTime.UtcNow < until)
+			while (cache.Find(key) == null && DateTime.UtcNow < until)
 			{
 				Thread.Sleep(500);
-				cache.InsertNew("k", "new", false);
+				cache.InsertNew(key, "new", false);
 			}
-			Assert.Equal("new", cache.Find("k"));
+			Assert.Equal("new", cache.Find(key));
 		}
 
 		[Fact]

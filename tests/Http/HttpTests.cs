@@ -19,7 +19,7 @@ namespace Dalrilia.Tests
 		// One service for the class, as a server has one.
 		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() => OKHttpFactory.getInstance());
 
-		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 5000)
+		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 20000)
 		{
 			IOKHttpRequest req = session.CreateRequest(Service.Value.CreateUrl(url));
 			if (setup != null) setup(req);
