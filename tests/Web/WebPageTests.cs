@@ -135,6 +135,7 @@ namespace Dalrilia.Tests {
             site.Get(session, "op=limits&max=2&inactive=0", null);
             site.Get(session, "op=set&key=a&value=1", null);
             site.Get(session, "op=set&key=b&value=2", null);
+            Thread.Sleep(20); // access times are kept in milliseconds
             Assert.EndsWith("a=1\n", site.Get(session, "op=get&key=a", null).Body);
             // The least recently read attribute (b) makes room for c.
             site.Get(session, "op=set&key=c&value=3", null);

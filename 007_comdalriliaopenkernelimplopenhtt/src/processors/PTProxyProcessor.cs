@@ -21,6 +21,13 @@ namespace com.dalrilia.openkernel.impl.openhttp.processors
 		/// </summary>
 		private PTRequest m_requestTunnelled = null;
 
+		/// <summary>
+		/// The request line and headers of the request to tunnel, taken when it is submitted: when the
+		/// tunnel opens, the selector thread holds the CONNECT request, and taking the original
+		/// request's lock then would deadlock with a waiter that holds it.
+		/// </summary>
+		private string m_strTunnelledHeaders = null;
+
 		public PTProxyProcessor(PTOpenHttpService service) : base(service)
 		{
 		}
@@ -60,6 +67,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.processors
 				// The request itself goes inside the tunnel, so it carries nothing for the proxy.
 				Logger.Debug("OnRequestSubmitted() - tunnelling [{0}] through proxy [{1}].", req.GetRequestURL(), addrProxy);
 				req.ShouldBeTunneled(true);
+				m_strTunnelledHeaders = req.GetRequestHeaders().TOString();
 			}
 			else
 			{
@@ -92,7 +100,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.processors
 			// The copy takes the request line and headers but not its cookies, which the
 			// cookie processor adds again at submit.
 			tunnelled.GetRequestHeaders().RemoveHeader("Host");
-			tunnelled.GetRequestHeaders().SetRawHeader(m_requestTunnelled.GetRequestHeaders().TOString());
+			tunnelled.GetRequestHeaders().SetRawHeader(m_strTunnelledHeaders);
 			tunnelled.GetRequestHeaders().ClearCookies();
 			tunnelled.SetRequestBody(m_requestTunnelled.GetRequestBody());
 			tunnelled.SetRequestStream(m_requestTunnelled.GetRequestStream());
