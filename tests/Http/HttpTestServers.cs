@@ -74,6 +74,7 @@ namespace Dalrilia.Tests
 		private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
 		private readonly Func<TestRequest, Stream, bool> m_handler;
 		private readonly X509Certificate2 m_cert;
+		private readonly List<TcpClient> m_clients = new List<TcpClient>();
 		public readonly List<TestRequest> Requests = new List<TestRequest>();
 		public int Connections;
 		public int Port { get { return ((IPEndPoint)m_listener.LocalEndpoint).Port; } }
@@ -97,6 +98,7 @@ namespace Dalrilia.Tests
 				while (true)
 				{
 					TcpClient client = m_listener.AcceptTcpClient();
+					lock (m_clients) m_clients.Add(client);
 					int id = Interlocked.Increment(ref Connections);
 					new Thread(() => Serve(client, id)) { IsBackground = true }.Start();
 				}
@@ -131,7 +133,9 @@ namespace Dalrilia.Tests
 			catch (Exception) { }
 		}
 
-		public void Dispose() { m_listener.Stop(); }
+		// Open keep-alive connections are closed too: on Mono each idle TLS connection holds a
+		// thread-pool thread in its pending read, and enough of them starve later handshakes.
+		public void Dispose() { m_listener.Stop(); lock (m_clients) foreach (TcpClient c in m_clients) c.Close(); }
 
 		/// <summary>A whole response with Content-Length; extra headers as "Name: value".</summary>
 		public static byte[] Response(int code, string reason, byte[] body, params string[] headers)
