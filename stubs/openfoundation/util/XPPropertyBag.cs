@@ -40,8 +40,9 @@ namespace com.dalrilia.openfoundation.util
 		void SaveToFile(string path);
 	}
 
-	/// <summary>Named values in the order they were first written. Reading a missing name gives
-	/// null (0 for the number readers).</summary>
+	/// <summary>Named values in the order they were first written. Names compare without case (the
+	/// code writes "NAME" and reads "Name"). Reading a missing name gives null (0 for the number
+	/// readers).</summary>
 	[Serializable]
 	public class XPPropertyBag : IXPPropertyBag
 	{
@@ -49,7 +50,7 @@ namespace com.dalrilia.openfoundation.util
 		private static readonly CultureInfo C = CultureInfo.InvariantCulture;
 
 		private readonly ArrayList m_names = new ArrayList();
-		private readonly Hashtable m_values = new Hashtable();
+		private readonly Hashtable m_values = new Hashtable(StringComparer.OrdinalIgnoreCase);
 
 		public XPPropertyBag() { }
 
@@ -156,7 +157,8 @@ namespace com.dalrilia.openfoundation.util
 		{
 			if (name == null || !m_values.ContainsKey(name)) return;
 			m_values.Remove(name);
-			m_names.Remove(name);
+			for (int i = 0; i < m_names.Count; i++)
+				if (string.Equals((string)m_names[i], name, StringComparison.OrdinalIgnoreCase)) { m_names.RemoveAt(i); break; }
 		}
 
 		public virtual void RemoveAll()
