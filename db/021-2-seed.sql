@@ -85,14 +85,14 @@ INSERT INTO PTADMINFOLDERS (FOLDERID, NAME, DESCRIPTION, ISLOCALIZED, LANG, OWNE
   (8, 'Default Subportal', NULL, 0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 1, 0, 1, 0, 0);
 
 INSERT INTO PTADMINFOLDERIDPATHS (FOLDERID, FOLDERLEVEL, NAMEATLEVEL1, NAMEATLEVEL2, IDATLEVEL1, IDATLEVEL2) VALUES
-  (1, 1, 'Admin Objects', NULL, 1, NULL),
-  (2, 2, 'Admin Objects', 'Unclassified Objects', 1, 2),
-  (3, 2, 'Admin Objects', 'Default Profiles', 1, 3),
-  (4, 2, 'Admin Objects', 'Profile Layout', 1, 4),
-  (5, 2, 'Admin Objects', 'Subportal Objects', 1, 5),
-  (6, 2, 'Admin Objects', 'Intrinsic Operations', 1, 6),
-  (7, 2, 'Admin Objects', 'Profile Community', 1, 7),
-  (8, 2, 'Admin Objects', 'Default Subportal', 1, 8);
+  (1, 1, '\Admin Objects', NULL, 1, NULL),
+  (2, 2, '\Admin Objects', '\Unclassified Objects', 1, 2),
+  (3, 2, '\Admin Objects', '\Default Profiles', 1, 3),
+  (4, 2, '\Admin Objects', '\Profile Layout', 1, 4),
+  (5, 2, '\Admin Objects', '\Subportal Objects', 1, 5),
+  (6, 2, '\Admin Objects', '\Intrinsic Operations', 1, 6),
+  (7, 2, '\Admin Objects', '\Profile Community', 1, 7),
+  (8, 2, '\Admin Objects', '\Default Subportal', 1, 8);
 
 -- Administrators have full access (15) to every folder; Everyone may read (1) the folders that hold
 -- the seeded users, groups and authentication source.
