@@ -179,6 +179,50 @@ INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
   ('{395FCF1F-3AD2-4B31-A78E-A982EB73F42F}', 0, 2),
   ('{67291BC3-D66D-4C40-95D1-3353780A5204}', 0, 3);
 
+-- Activities (class 6): one row for each right of 018 PT_ACTIVITY_RIGHTS, numbered as it numbers them
+-- (PTActivitySecurityManager reads NAME and URI; 43 and its migration UUID are the upgrade's seed rows),
+-- all granted to Administrators (1) as AdminPkgSQL UPGRADE_GRANT_ALL_ACTIVITES_TO_ADMIN grants them.
+INSERT INTO PTACTIVITIES (OBJECTID, NAME, DESCRIPTION, URI) VALUES
+  (1, 'Create Activities', 'Allows users to create activities', 'uri://uri.dalrilia.com/activity/create/activities'),
+  (2, 'Create Admin Folders', 'Allows users to create administrative folders', 'uri://uri.dalrilia.com/activity/create/adminfolders'),
+  (3, 'Create Authentication Sources', 'Allows users to create authentication sources', 'uri://uri.dalrilia.com/activity/create/authsources'),
+  (4, 'Create Communities', 'Allows users to create communities', 'uri://uri.dalrilia.com/activity/create/communities'),
+  (5, 'Create Community Infrastructure', 'Allows users to create community templates, page templates and site map folders', 'uri://uri.dalrilia.com/activity/create/communityinfrastructure'),
+  (6, 'Create Crawlers', 'Allows users to create content crawlers', 'uri://uri.dalrilia.com/activity/create/crawlers'),
+  (7, 'Create Data Sources', 'Allows users to create data sources', 'uri://uri.dalrilia.com/activity/create/datasources'),
+  (8, 'Create Document Types', 'Allows users to create document types', 'uri://uri.dalrilia.com/activity/create/doctypes'),
+  (9, 'Create External Operations', 'Allows users to create external operations', 'uri://uri.dalrilia.com/activity/create/extoperations'),
+  (10, 'Create Filters', 'Allows users to create filters', 'uri://uri.dalrilia.com/activity/create/filters'),
+  (11, 'Create Folders', 'Allows users to create document directory folders', 'uri://uri.dalrilia.com/activity/create/folders'),
+  (12, 'Create Groups', 'Allows users to create groups', 'uri://uri.dalrilia.com/activity/create/groups'),
+  (13, 'Create Invitations', 'Allows users to create invitations', 'uri://uri.dalrilia.com/activity/create/invitations'),
+  (14, 'Create Jobs', 'Allows users to create jobs', 'uri://uri.dalrilia.com/activity/create/jobs'),
+  (15, 'Create Network Searches', 'Allows users to create federated portals', 'uri://uri.dalrilia.com/activity/create/networksearches'),
+  (16, 'Create Portlets', 'Allows users to create portlets', 'uri://uri.dalrilia.com/activity/create/portlets'),
+  (17, 'Create Web Service Infrastructure', 'Allows users to create web services, remote servers and user interfaces', 'uri://uri.dalrilia.com/activity/create/webserviceinfrastructure'),
+  (18, 'Create Profile Sources', 'Allows users to create profile sources', 'uri://uri.dalrilia.com/activity/create/profilesources'),
+  (19, 'Create Properties', 'Allows users to create properties', 'uri://uri.dalrilia.com/activity/create/properties'),
+  (20, 'Create Saved Searches', 'Allows users to create saved searches', 'uri://uri.dalrilia.com/activity/create/savedsearches'),
+  (21, 'Create Subportals', 'Allows users to create subportals', 'uri://uri.dalrilia.com/activity/create/subportals'),
+  (22, 'Create Taxonomists', 'Allows users to create taxonomists', 'uri://uri.dalrilia.com/activity/create/taxonomists'),
+  (23, 'Create Users', 'Allows users to create users', 'uri://uri.dalrilia.com/activity/create/users'),
+  (30, 'Access Administration', 'Allows users to access administration', 'uri://uri.dalrilia.com/activity/access/administration'),
+  (31, 'Access Utilities', 'Allows users to access the administrative utilities', 'uri://uri.dalrilia.com/activity/access/utilities'),
+  (33, 'Edit Document Directory', 'Allows users to edit the document directory', 'uri://uri.dalrilia.com/activity/edit/documentdirectory'),
+  (34, 'Delegate Rights', 'Allows users to delegate activity rights to other groups', 'uri://uri.dalrilia.com/activity/delegate/rights'),
+  (35, 'Self-Selecting Experts', 'Allows users to select themselves as experts', 'uri://uri.dalrilia.com/activity/selfselecting/experts'),
+  (37, 'Use Advanced Document Submission', 'Allows users to use advanced document submission', 'uri://uri.dalrilia.com/activity/use/advanceddocsubmission'),
+  (38, 'Edit User Information Map', 'Allows users to edit the user information map', 'uri://uri.dalrilia.com/activity/edit/userinfomap'),
+  (39, 'Edit Profile Layout', 'Allows users to edit the profile layout', 'uri://uri.dalrilia.com/activity/edit/profilelayout'),
+  (40, 'Edit Own Profile', 'Allows users to edit their own profile', 'uri://uri.dalrilia.com/activity/edit/ownprofile'),
+  (41, 'Access Unclassified Folder', 'Allows users to access the Unclassified Objects folder', 'uri://uri.dalrilia.com/activity/access/unclassifiedfolder'),
+  (42, 'Access Search Server Tuning', 'Allows users to access search server tuning', 'uri://uri.dalrilia.com/activity/access/searchservertuning'),
+  (43, 'Access Experience Rules Manager', 'Allows users to access Experience Rules Manager', 'uri://uri.dalrilia.com/activity/access/subportalrulesmanager'),
+  (44, 'Propagate Security', 'Allows users to propagate security to subfolders and objects', 'uri://uri.dalrilia.com/activity/propagate/security');
+INSERT INTO PTACTIVITYSECURITY (ACTIVITYID, GROUPID) SELECT PTACTIVITIES.OBJECTID, 1 FROM PTACTIVITIES WHERE NOT EXISTS (SELECT * FROM PTACTIVITYSECURITY WHERE PTACTIVITYSECURITY.ACTIVITYID = PTACTIVITIES.OBJECTID AND PTACTIVITYSECURITY.GROUPID = 1);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{BA00F6A0-873C-427e-AD9B-17E7AF7AABE1}', 6, 43);
+
 -- Next object IDs per class (InternalSession.BulkGenerateObjectIDs hands out IDs from 100 up), above
 -- the seeded ones; also activities (6), site map links (516) and job log instances (601).
 INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
