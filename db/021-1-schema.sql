@@ -2,6 +2,9 @@
 -- *PkgSQL classes, DB2 rows where a vendor row exists, else ANSI) and of its object managers reads and
 -- writes, with only the columns that SQL names. Types: INTEGER, VARCHAR, TIMESTAMP, BYTEA.
 -- Generated from the managers' OMSchema declarations and the package SQL; plain DDL.
+-- 006 DBQuery uppercases the whole SQL text, quoted literals too: a column that given SQL compares
+-- with a literal is CITEXT, which compares without case as the code's databases did.
+CREATE EXTENSION IF NOT EXISTS citext;
 
 -- Object tables of the managed classes (OMSchema of each manager: OBJECTID plus its schema columns)
 CREATE TABLE PTAUTHSOURCES (
@@ -225,7 +228,7 @@ CREATE TABLE PTGADGETS (
   LANG                 VARCHAR(255),
   UUID                 VARCHAR(38),
   IMAGEUUID            VARCHAR(38),
-  PROVIDERCLSID        VARCHAR(38),
+  PROVIDERCLSID        CITEXT,
   ALIGNMENT            INTEGER,
   FLAGS                INTEGER,
   MANDATORYORDER       INTEGER,
@@ -653,7 +656,7 @@ CREATE TABLE PTFOLDERSECURITY (
   PRIMARY KEY (OBJECTID, GROUPID)
 );
 CREATE TABLE PTMIGRATION (
-  UUID                 VARCHAR(38),
+  UUID                 CITEXT,
   CLASSID              INTEGER,
   OBJECTID             INTEGER,
   MIGRATIONSTATUS      INTEGER,

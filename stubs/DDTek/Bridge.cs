@@ -105,6 +105,7 @@ namespace DDTek.Bridge
 				case "float4": return "float";
 				case "float8": return "double";
 				case "bpchar": return "char";
+				case "citext": return "varchar";
 				case "text": return "clob";
 				case "bytea": return "blob";
 				case "timestamptz": return "timestamp";
