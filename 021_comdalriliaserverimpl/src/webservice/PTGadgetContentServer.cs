@@ -276,11 +276,11 @@ namespace com.dalrilia.server.impl.webservice
 		{
 			try
 			{
-				// Unlike the other setters, this one neither checks read-only state nor marks the
-				// object dirty, so the change is saved only if something else triggers a store.
+				CheckReadOnly();
 				lock (GetSynchronizeLock())
 				{
 					m_bSendUserBasicAuthentication = bSendUserBasicAuthentication;
+					SetDirty(true);
 				}
 			}
 			catch (System.Exception error)

@@ -91,7 +91,7 @@ namespace com.dalrilia.server.impl.webservice {
                     }
                     gadgetCacheSite = gadgetEntry;
                     info = new PTMyPortalGadgetInfo(gadgetCacheSite, this.m_spInternalSession, nPageID, nPageContainerClassID, nPageContainerObjectID, gfxAlignment);
-                    contentProvider = ((IPTGadgetAssociatedContentProvider)(gadgetEntry.GetGadgetProvider(this.m_spInternalSession)));
+                    contentProvider = gadgetEntry.GetGadgetProvider(this.m_spInternalSession) as IPTGadgetAssociatedContentProvider;
                 }
                 else {
                     // Class 18 resolves a document card to its data source and then to the data
@@ -197,9 +197,8 @@ namespace com.dalrilia.server.impl.webservice {
                         && (0 < bstrUserInterface.Length))) {
                 userInterface = PTUserInterfaceCache.PT_USERINTERFACE_CACHE.GetObject(session, bstrUserInterface);
             }
-            // Every branch casts its provider with a direct cast, so a provider that lacks the
-            // interface fails at the cast; this null check catches a provider that comes back
-            // null.
+            // A portlet's provider that lacks the interface (an intrinsic portlet's) leaves it null,
+            // and so does a provider that comes back null.
             if ((null == contentProvider)) {
                 // This is defensive programming - untrusted portlet might be passed into this method.
                 this.ThrowException("Invalid request. The provider does not support gateway access to associated content.", -2147204093);

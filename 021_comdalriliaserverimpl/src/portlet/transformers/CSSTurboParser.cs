@@ -11,8 +11,6 @@ namespace com.dalrilia.server.impl.portlet.transformers
 	{
 		private static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.Transformers, typeof(CSSTurboParser));
 
-		public static readonly CSSTurboParser m_parser = new CSSTurboParser();
-
 		private static readonly FSMState s0 = new FSMState();
 
 		private static readonly FSMState s1 = new FSMState();
@@ -54,6 +52,8 @@ namespace com.dalrilia.server.impl.portlet.transformers
 		private static readonly FSMState s105 = new FSMState();
 
 		private static readonly FSMState s106 = new FSMState();
+
+		public static readonly CSSTurboParser m_parser = new CSSTurboParser();
 
 		private const int S_URL_BEGIN = 1;
 
