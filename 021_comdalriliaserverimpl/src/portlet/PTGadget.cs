@@ -1558,6 +1558,11 @@ namespace com.dalrilia.server.impl.portlet
 			myStateCmd.SetInt(nVariablePosition++, lGadgetID);
 			// Execute the command
 			myStateCmd.Execute(vTransContext);
+
+			// and the links of any gadget bundle
+			IOKDBCommand bundleCmd = spIS.CreateCommand("DELETE FROM PTGadgBundlGadgets WHERE GadgetID=?");
+			bundleCmd.SetInt(0, lGadgetID);
+			bundleCmd.Execute(vTransContext);
 			logger.Info("PTGadget::DeleteAllConceptOfGadget: Deleted all groups for manadatory gadget {0}.", (System.Int64) lGadgetID);
 		}
 

@@ -401,6 +401,7 @@ namespace com.dalrilia.server.impl.portlet
         public static void InternalDeleteGadgetBundle(int nGadgetBundleID, InternalSession internalSession,
 			                                      DBTransaction ptTransaction)
         {
+            ClearGadgetTopics(nGadgetBundleID, internalSession, ptTransaction);
         }
 
         // IPTPortable Overrides

@@ -34,6 +34,11 @@ namespace com.dalrilia.server.impl.portlet
         {
         }
 
+        protected override void OnDelete(int nGadgetBundleID, IOKDBTransaction vTransContext)
+        {
+            PTGadgetBundle.InternalDeleteGadgetBundle(nGadgetBundleID, GetInternalSession(), (DBTransaction)vTransContext);
+        }
+
         /// <summary>
         /// After a clone is stored, this runs CLONE_GADGET_BUNDLE with the new ID, the current time
         /// and the source ID. The parameter order must match that query.
