@@ -2,6 +2,7 @@ using System;
 using com.dalrilia.server;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.migration;
+using com.dalrilia.server.impl.soap;
 using com.dalrilia.server.marshalers;
 using Xunit;
 
@@ -44,6 +45,58 @@ namespace Dalrilia.Tests
 			IPTAdminFolder folder = admin.GetAdminCatalog().OpenAdminFolder(id, false);
 			Assert.Equal("Unclassified Objects", ((IPTLocalizable)folder).GetName());
 			Assert.Equal("\\Admin Objects\\Unclassified Objects", folder.GetPath());
+
+			// A new folder is stored with its name and found again below it.
+			string name = "Folder" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			IPTAdminFolder created = admin.GetAdminCatalog().CreateAdminFolder(id, PT_ADMIN_FOLDER_TYPES.PT_ADMIN_FOLDER_TYPE_REGULARFOLDER);
+			((IPTLocalizable)created).SetName(name);
+			((IPTStorable)created).Store();
+			((IPTServerContext)created).UnlockObject();
+			int createdID = PTMigrationElement.OpenAdminFolderByPath("\\Admin Objects\\Unclassified Objects\\" + name, session);
+			Assert.Equal(((IPTServerContext)created).GetObjectID(), createdID);
+			IPTAdminFolder opened = admin.GetAdminCatalog().OpenAdminFolder(createdID, false);
+			Assert.Equal(name, ((IPTLocalizable)opened).GetName());
+			Assert.Equal("\\Admin Objects\\Unclassified Objects\\" + name, opened.GetPath());
+			Assert.Equal(0, PTMigrationElement.OpenAdminFolderByPath("\\Admin Objects\\Unclassified Objects\\" + name + "x", session));
+		}
+
+		[Fact]
+		public void SoapReplyFromALocalEndpointIsReadBackWithItsValues()
+		{
+			const string reply = "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+				"<SOAP-ENV:Envelope xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\"" +
+				" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><SOAP-ENV:Body>" +
+				"<m:LookupResponse xmlns:m=\"urn:dalrilia-com:Test\">" +
+				"<Name xsi:type=\"xsd:string\">Ada &amp; Co</Name><Count xsi:type=\"xsd:int\">42</Count>" +
+				"<Tags SOAP-ENC:arrayType=\"xsd:string[2]\"><Item>red</Item><Item>blue</Item></Tags>" +
+				"<Sizes SOAP-ENC:arrayType=\"xsd:int[3]\"><Item>1</Item><Item>-2</Item><Item>30</Item></Sizes>" +
+				"<Pairs><NamedValue><Name>a</Name><Value>1</Value></NamedValue><NamedValue Name=\"b\"><Value>2</Value></NamedValue></Pairs>" +
+				"</m:LookupResponse></SOAP-ENV:Body></SOAP-ENV:Envelope>";
+			string request = null;
+			using (TestHttpServer endpoint = new TestHttpServer((r, s) =>
+			{
+				request = r.Header("SOAPAction") + " " + r.BodyText;
+				return TestHttpServer.Send(s, 200, reply, "Content-Type: text/xml; charset=utf-8");
+			}))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+				SOAPEnvelope env = new SOAPEnvelope();
+				env.SetNamespace("urn:dalrilia-com:Test");
+				env.SetMethod("Lookup");
+				env.WriteStringParameter("Key", "k1");
+				Assert.True(ws.Invoke(env, endpoint.Url("/soap"), "urn:dalrilia-com:Test#Lookup", InternalSession.GetHttpService().CreateHttpSession(), 10000));
+				Assert.Contains("urn:dalrilia-com:Test#Lookup", request);
+				Assert.Contains(">k1</Key>", request);
+
+				Assert.Equal("Ada & Co", env.ReadStringParameter("Name"));
+				Assert.Equal(42, env.ReadIntegerParameter("Count"));
+				Assert.Equal(new[] { "red", "blue" }, env.ReadStringArrayParameter("Tags"));
+				Assert.Equal(new[] { 1, -2, 30 }, env.ReadIntArrayParameter("Sizes"));
+				string[][] pairs = env.ReadArrayOfStruct("Pairs", new[] { "Name", "Value" });
+				Assert.Equal(new[] { "a", "1" }, pairs[0]);
+				Assert.Equal(new[] { "b", "2" }, pairs[1]);
+			}
 		}
 	}
 }
