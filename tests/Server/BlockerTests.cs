@@ -9,7 +9,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>The faults that every object-model job met first (issue 14): activity rights, property-bag
-	/// names, SOAP reply values, admin folder paths and text compared without case.</summary>
+	/// names, SOAP reply values and admin folder paths.</summary>
 	[Collection("PT_HOME")]
 	public class BlockerTests
 	{
