@@ -186,3 +186,27 @@ INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
   (35, 200), (36, 200), (37, 200), (38, 200), (42, 200), (43, 200), (44, 200), (46, 200), (47, 200), (48, 200),
   (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
   (512, 200), (514, 200), (515, 200), (516, 200), (519, 200), (520, 200), (601, 200);
+
+-- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
+-- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
+-- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
+-- both; Everyone may read (1) the root. Their index status is clean (0).
+INSERT INTO PTFOLDERS (OBJECTID, NAME, DESCRIPTION, ISLOCALIZED, LANG, PARENTFOLDERID, OWNERID, CREATED,
+    LASTMODIFIED, LASTMODIFIEDBY, PRESENTATIONHINT, CLASSFNSETTINGS, DEFAULTSUBFOLDERID, DEFAULTORDERBY,
+    DEFAULTSEARCHORDERBY, EXISTRR) VALUES
+  (1, 'Catalog', 'Root of the document catalog', 0, 'en', 0, 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, NULL, 0, 0, 0, 1, 0),
+  (2, 'Unclassified Documents', 'Documents not yet placed in a folder', 0, 'en', 1, 1, CURRENT_TIMESTAMP,
+   CURRENT_TIMESTAMP, 1, NULL, 0, 0, 0, 1, 0);
+INSERT INTO PTFOLDERPATHS (OBJECTID, FOLDERLEVEL, NAMEATLEVEL1, NAMEATLEVEL2) VALUES
+  (1, 1, '\Catalog', NULL),
+  (2, 2, '\Catalog', '\Unclassified Documents');
+INSERT INTO PTFOLDERIDPATHS (OBJECTID, FOLDERLEVEL, IDATLEVEL1, IDATLEVEL2) VALUES
+  (1, 1, 1, NULL),
+  (2, 2, 1, 2);
+INSERT INTO PTFOLDERSECURITY (OBJECTID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 1, 15), (1, 51, 1), (2, 1, 15);
+INSERT INTO PTFOLDERSTATUS (OBJECTID, STATUS) VALUES
+  (1, 0), (2, 0);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{1E5D6F1A-3B7C-4E2D-9A61-5C0B8E4F7D21}', 17, 1),
+  ('{8A2C4B6D-0F1E-4A3B-8C5D-7E9F1A2B3C4D}', 17, 2);
