@@ -258,10 +258,13 @@ namespace com.dalrilia.server.impl.directory
 				XPStringBuilder spColumns = new XPStringBuilder();
 				for (int i = 0; i < arlSchema.Length; ++i)
 				{
-					// Object ID and ranking are not columns of the folder row, so both are skipped
-					// here and again when reading.
+					// Object ID and ranking are not columns of the folder row, nor are the filter
+					// flag and the access level (the query adds its own), so they are skipped here
+					// and again when reading.
 					if ((int)PT_PROPIDS.PT_PROPID_OBJECTID == arlSchema[i].nPropID ||
-						(int)PT_PROPIDS.PT_PROPID_FOLDER_CARDRANK == arlSchema[i].nPropID)
+						(int)PT_PROPIDS.PT_PROPID_FOLDER_CARDRANK == arlSchema[i].nPropID ||
+						(int)PT_PROPIDS.PT_PROPID_FOLDER_HASFILTERS == arlSchema[i].nPropID ||
+						(int)PT_PROPIDS.PT_PROPID_ACCESSLEVEL == arlSchema[i].nPropID)
 					{
 						continue;
 					}
@@ -312,7 +315,9 @@ namespace com.dalrilia.server.impl.directory
 				for (int i = 0; i < arlSchema.Length; ++i)
 				{
 					if ((int)PT_PROPIDS.PT_PROPID_OBJECTID == arlSchema[i].nPropID ||
-						(int)PT_PROPIDS.PT_PROPID_FOLDER_CARDRANK == arlSchema[i].nPropID)
+						(int)PT_PROPIDS.PT_PROPID_FOLDER_CARDRANK == arlSchema[i].nPropID ||
+						(int)PT_PROPIDS.PT_PROPID_FOLDER_HASFILTERS == arlSchema[i].nPropID ||
+						(int)PT_PROPIDS.PT_PROPID_ACCESSLEVEL == arlSchema[i].nPropID)
 					{
 						continue;
 					}

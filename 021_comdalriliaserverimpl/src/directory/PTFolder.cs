@@ -177,7 +177,7 @@ namespace com.dalrilia.server.impl.directory
                     m_LocalizedObject.Serialize(spBag, storing);
 
                     m_lOwnerID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_OwnerID, 0);
-                    m_lObjectID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_ObjectID, 0);
+                    m_lObjectID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_ObjectID, m_lObjectID);
                     m_dtCreated = PTBasePersist.PXDATE_LOAD(spBag, gx_bstrFolder_Prop_Created, new XPDateTime());
                     m_dtLastModified = PTBasePersist.PXDATE_LOAD(spBag, gx_bstrFolder_Prop_LastModified, m_dtCreated);
                     m_lLastModifiedByUserID = PTBasePersist.PXINT_LOAD(spBag, gx_bstrFolder_Prop_LastModifiedBy, m_lLastModifiedByUserID);
