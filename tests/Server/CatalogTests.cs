@@ -22,9 +22,70 @@ namespace Dalrilia.Tests
 			Assert.Equal(2, catalog.OpenFolder(2, false).GetObjectID());
 			Assert.Equal(2, catalog.OpenFolderByPath("\\Catalog\\Unclassified Documents", false).GetObjectID());
 			Assert.Equal("\\Catalog\\Unclassified Documents", unclassified.GetPath());
-			IPTQueryResult subs = root.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 1, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null);
+			IPTQueryResult subs = root.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null);
 			Assert.True(subs.RowCount() >= 1);
 			Assert.Equal(0, unclassified.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount());
+		}
+
+		private static string Unique(string name) { return name + " " + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+		private static IPTFolder NewFolder(IPTCatalog catalog, int parentID, string name)
+		{
+			IPTFolder folder = catalog.CreateFolder(parentID);
+			folder.SetName(name);
+			folder.SetDescription("made by the catalog tests");
+			folder.Store();
+			folder.UnlockObject(); // a new folder stays locked by the Store that gave it its id
+			return folder;
+		}
+
+		private static int Subfolders(IPTFolder folder)
+		{
+			return folder.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID, 0, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount();
+		}
+
+		[Fact]
+		public void Folders()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			string name = Unique("Folder");
+			IPTFolder a = NewFolder(catalog, 1, name);
+			Assert.True(a.GetObjectID() >= 100);
+			IPTFolder opened = catalog.OpenFolderByPath("\\Catalog\\" + name, false);
+			Assert.Equal(a.GetObjectID(), opened.GetObjectID());
+			Assert.Equal(1, opened.GetParentFolderID());
+			Assert.Equal(2, opened.GetFolderLevel());
+
+			// Rename: the path follows.
+			IPTFolder locked = catalog.OpenFolder(a.GetObjectID(), true);
+			locked.SetName(name + " renamed");
+			locked.Store();
+			locked.UnlockObject();
+			Assert.Equal("\\Catalog\\" + name + " renamed", catalog.OpenFolder(a.GetObjectID(), false).GetPath());
+
+			// Move b under a, then copy a (with b) under the unclassified folder.
+			IPTFolder b = NewFolder(catalog, 1, Unique("Sub"));
+			catalog.MoveFolder(b.GetObjectID(), a.GetObjectID());
+			IPTFolder moved = catalog.OpenFolder(b.GetObjectID(), false);
+			Assert.Equal(a.GetObjectID(), moved.GetParentFolderID());
+			Assert.Equal(3, moved.GetFolderLevel());
+			Assert.StartsWith("\\Catalog\\" + name + " renamed\\", moved.GetPath());
+			Assert.Equal(1, Subfolders(catalog.OpenFolder(a.GetObjectID(), false)));
+
+			IPTFolder target = NewFolder(catalog, 1, Unique("Target"));
+			catalog.CopyFolder(a.GetObjectID(), target.GetObjectID(), true, false);
+			IPTQueryResult copies = target.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null);
+			Assert.Equal(1, copies.RowCount());
+			Assert.Equal(name + " renamed", copies.ItemAsString(0, PT_PROPIDS.PT_PROPID_NAME));
+			Assert.Equal(1, Subfolders(catalog.OpenFolder(copies.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID), false)));
+
+			// A folder with subfolders is deleted only recursively.
+			Assert.ThrowsAny<Exception>(() => catalog.DeleteFolder(a.GetObjectID(), false));
+			catalog.DeleteFolder(a.GetObjectID(), true);
+			Assert.ThrowsAny<Exception>(() => catalog.OpenFolder(a.GetObjectID(), false));
+			Assert.ThrowsAny<Exception>(() => catalog.OpenFolder(b.GetObjectID(), false));
+			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 	}
 }

@@ -959,6 +959,13 @@ namespace com.dalrilia.server.impl.directory
                                        ? 0
                                        : 1;
 
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE:
+                            return (0 == (m_lClassificationFlags
+                                          &
+                                          PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE))
+                                       ? 0
+                                       : 1;
+
                         case PTFolderSettings.SUBFOLDER_SECURITY_INHERITANCE:
                             return (0 == (m_lClassificationFlags
                                           &
@@ -991,6 +998,11 @@ namespace com.dalrilia.server.impl.directory
 
                         case PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE:
                             return m_nIndexOnStore;
+
+                        // The trimmed path length StoreFolder asks for: a folder holds its whole
+                        // path (ReadFolderRow), never one trimmed to the ancestors a user may see.
+                        case 65536:
+                            return 0;
 
                         default:
                             throw
@@ -1717,6 +1729,26 @@ namespace com.dalrilia.server.impl.directory
                                     &=
                                     ~
                                     PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PASS_ALL_CARDS;
+                            }
+                        }
+                            break;
+
+                        case PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE:
+                        {
+                            int lValue
+                            = XPConvert.ToInteger(vValue);
+                            if (1 == lValue)
+                            {
+                                m_lClassificationFlags
+                                    |=
+                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE;
+                            }
+                            else
+                            {
+                                m_lClassificationFlags
+                                    &=
+                                    ~
+                                    PT_FOLDER_SETTINGS.PT_FOLDER_CLASSFN_PUT_CARDS_HERE;
                             }
                         }
                             break;
