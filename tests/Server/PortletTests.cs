@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using com.dalrilia.openfoundation.util;
+using com.dalrilia.server;
+using com.dalrilia.server.impl.portlet.providers;
+using Xunit;
+
+namespace Dalrilia.Tests
+{
+	/// <summary>Portlets and web services (issue 22): a remote portlet rendered from a local HTTP server,
+	/// the gateway, the web service manager, SOAP calls, XUI and the submit helpers.</summary>
+	[Collection("PT_HOME")]
+	public class PortletTests
+	{
+		private static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+		private static T Stored<T>(T obj, string name)
+		{
+			((IPTLocalizable)obj).SetName(name);
+			((IPTStorable)obj).Store();
+			((IPTServerContext)obj).UnlockObject();
+			return obj;
+		}
+
+		/// <summary>A content server at the test server's root, a CSP web service for the portlet's path on
+		/// it, and a portlet of that web service.</summary>
+		private static IPTGadget RemotePortlet(IPTSession admin, TestHttpServer http, string path)
+		{
+			int folder = PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS;
+			IPTGadgetContentServer server = (IPTGadgetContentServer)admin.GetGadgetContentServers().Create(folder);
+			server.SetURL(http.Url("/"));
+			Stored(server, Unique("Server"));
+			IPTWebService ws = (IPTWebService)admin.GetWebServices().Create(folder);
+			ws.SetProviderCLSID(CSPPortletProvider.STR_CLSID);
+			ws.SetRemoteServerID(((IPTServerContext)server).GetObjectID());
+			IXPPropertyBag bag = PortalObjectsFactory.CreatePropertyBag();
+			bag.Write("PTC_PBAGFORMAT", 6001);
+			bag.Write("PTC_HTTPGADGET_URL", path);
+			bag.Write("PTC_HTTPGADGET_PROXYSPACE", new object[] { http.Url("/") });
+			bag.Write("PTC_GW_FLAGS", 6);
+			ws.SetProviderInfo(bag);
+			ws.SetEnabled(true);
+			Stored(ws, Unique("Service"));
+			IPTGadget portlet = (IPTGadget)admin.GetGadgets().Create(folder);
+			portlet.Initialize(CSPPortletProvider.STR_CLSID);
+			portlet.SetWebServiceID(((IPTServerContext)ws).GetObjectID());
+			return Stored(portlet, Unique("Portlet"));
+		}
+
+		/// <summary>What a portal page hands its portlets.</summary>
+		private static IPTState AppData()
+		{
+			IPTState s = PortalObjectsFactory.CreateState();
+			foreach (string[] kv in new[] {
+				new[] { "HEADERS", "" }, new[] { "STYLESHEET_URI", "pt://styles" }, new[] { "LEGACY_STYLESHEET_URI", "pt://styles" },
+				new[] { "HOST_PAGE_URI", "http://portal.test/page" }, new[] { "GATEWAY_VERSION", "2.5" },
+				new[] { "GATEWAY_URI", "http://portal.test/gw/" }, new[] { "SECURE_GATEWAY_URI", "https://portal.test/gw/" },
+				new[] { "REFRESH_URL", "http://portal.test/refresh" }, new[] { "RETURN_URI", "pt://return" },
+				new[] { "TIMEZONE", "UTC" }, new[] { "IMAGESERVER_URI", "http://portal.test/images/" },
+				new[] { "CHARSET", "UTF-8" }, new[] { "LOCALE_ID", "en" } })
+				s.Add(kv[0], kv[1], 0, false);
+			s.Add("CAN_SET_PERSONAL", 1, 0, false);
+			return s;
+		}
+
+		private static string Text(object[][] markup)
+		{
+			return string.Concat(markup.SelectMany(row => row).OfType<string>());
+		}
+
+		[Fact]
+		public void RemotePortletRendersFromALocalServerWithItsLinksRewritten()
+		{
+			using (TestHttpServer http = new TestHttpServer((r, s) => r.Path == "/portlet.html"
+				? TestHttpServer.Send(s, 200, "<html><body><p>Hello portlet</p><a href=\"next.html\">next</a></body></html>", "Content-Type: text/html; charset=utf-8")
+				: TestHttpServer.Send(s, 500, "broken", "Content-Type: text/plain")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTGadget portlet = RemotePortlet(admin, http, "portlet.html");
+				int id = ((IPTServerContext)portlet).GetObjectID();
+				string text = Text(portlet.GetHTMLText(AppData()));
+				Assert.Contains("<p>Hello portlet</p>", text);
+				// The link is rewritten to pass through the portal's gateway.
+				Assert.Contains("href=\"http://portal.test/gw/" + id + "_0_0_43/next.html\"", text);
+				TestRequest request = http.Requests.Single();
+				Assert.Equal("GET", request.Method);
+				Assert.Equal("/portlet.html", request.Path);
+				Assert.Equal("Dalrilia", request.Header("CSP-Gateway-Type"));
+				Assert.Contains("PT-User-Name=Administrator", request.Header("CSP-Gateway-Specific-Config"));
+				Assert.Contains("PT-Gadget-ID=" + id, request.Header("CSP-Gateway-Specific-Config"));
+
+				// A portlet server error comes back as the portlet's error markup.
+				string error = Text(RemotePortlet(admin, http, "broken.html").GetHTMLText(AppData()));
+				Assert.Contains("the remote server returned HTTP error '500'", error);
+			}
+		}
+	}
+}
