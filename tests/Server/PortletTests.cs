@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server;
+using com.dalrilia.server.marshalers;
 using com.dalrilia.server.impl.portlet.providers;
 using Xunit;
 
@@ -26,23 +27,32 @@ namespace Dalrilia.Tests
 		/// it, and a portlet of that web service.</summary>
 		private static IPTGadget RemotePortlet(IPTSession admin, TestHttpServer http, string path)
 		{
-			int folder = PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS;
-			IPTGadgetContentServer server = (IPTGadgetContentServer)admin.GetGadgetContentServers().Create(folder);
+			IPTGadgetContentServer server = (IPTGadgetContentServer)admin.GetGadgetContentServers().Create(Folder);
 			server.SetURL(http.Url("/"));
 			Stored(server, Unique("Server"));
-			IPTWebService ws = (IPTWebService)admin.GetWebServices().Create(folder);
-			ws.SetProviderCLSID(CSPPortletProvider.STR_CLSID);
-			ws.SetRemoteServerID(((IPTServerContext)server).GetObjectID());
 			IXPPropertyBag bag = PortalObjectsFactory.CreatePropertyBag();
 			bag.Write("PTC_PBAGFORMAT", 6001);
 			bag.Write("PTC_HTTPGADGET_URL", path);
 			bag.Write("PTC_HTTPGADGET_PROXYSPACE", new object[] { http.Url("/") });
-			bag.Write("PTC_GW_FLAGS", 6);
+			return Portlet(admin, WebService(admin, CSPPortletProvider.STR_CLSID, ((IPTServerContext)server).GetObjectID(), bag));
+		}
+
+		private const int Folder = PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS;
+
+		private static IPTWebService WebService(IPTSession admin, string clsid, int serverID, IXPPropertyBag bag)
+		{
+			IPTWebService ws = (IPTWebService)admin.GetWebServices().Create(Folder);
+			ws.SetProviderCLSID(clsid);
+			ws.SetRemoteServerID(serverID);
 			ws.SetProviderInfo(bag);
 			ws.SetEnabled(true);
-			Stored(ws, Unique("Service"));
-			IPTGadget portlet = (IPTGadget)admin.GetGadgets().Create(folder);
-			portlet.Initialize(CSPPortletProvider.STR_CLSID);
+			return Stored(ws, Unique("Service"));
+		}
+
+		private static IPTGadget Portlet(IPTSession admin, IPTWebService ws)
+		{
+			IPTGadget portlet = (IPTGadget)admin.GetGadgets().Create(Folder);
+			portlet.Initialize(ws.GetProviderCLSID());
 			portlet.SetWebServiceID(((IPTServerContext)ws).GetObjectID());
 			return Stored(portlet, Unique("Portlet"));
 		}
@@ -92,6 +102,50 @@ namespace Dalrilia.Tests
 				// A portlet server error comes back as the portlet's error markup.
 				string error = Text(RemotePortlet(admin, http, "broken.html").GetHTMLText(AppData()));
 				Assert.Contains("the remote server returned HTTP error '500'", error);
+			}
+		}
+
+		[Fact]
+		public void GatewayFetchesPortletContentInItsSpaceOnly()
+		{
+			using (TestHttpServer http = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,
+				"<html><body>Page " + r.Path + " <a href=\"more.html\">more</a></body></html>", "Content-Type: text/html; charset=utf-8")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTGadget portlet = RemotePortlet(admin, http, "portlet.html");
+				int id = ((IPTServerContext)portlet).GetObjectID();
+				IPTGadgetGateway gateway = (IPTGadgetGateway)admin.OpenGlobalObject(PT_GLOBALOBJECTS.PT_GLOBAL_GADGETGATEWAY, false);
+				IPTGadgetInfo info = gateway.OpenGadgetInfo(id, 0, 0);
+				Assert.Equal(id, info.GetObjectID());
+				Assert.Equal(43, info.GetClassID());
+
+				IPTContent content = gateway.GetContent(AppData(), http.Url("/sub/page.html"), id, 43, 0, 0, null, 2, false);
+				Assert.Equal(200, content.GetStatusCode());
+				Assert.True(content.GetIsText());
+				string body = Text(content.GetBody());
+				Assert.Contains("Page /sub/page.html", body);
+				Assert.Contains("http://portal.test/gw/" + id + "_0_0_43/sub/more.html", body);
+				Assert.Equal("Dalrilia", http.Requests.Single().Header("CSP-Gateway-Type"));
+
+				// A URL outside the gateway space is not fetched: the caller is redirected to it, or refused
+				// where the page disallows external redirects.
+				IPTContent redirect = gateway.GetContent(AppData(), "http://elsewhere.test/x.html", id, 43, 0, 0, null, 2, false);
+				Assert.NotEqual(200, redirect.GetStatusCode());
+				Assert.Contains("http://elsewhere.test/x.html", redirect.GetHeaders());
+				IPTState noRedirects = AppData();
+				noRedirects.Add("ALLOW_EXT_GW_REDIRECTS", 0, 0, false);
+				Exception refused = Record.Exception(() => gateway.GetContent(noRedirects, "http://elsewhere.test/x.html", id, 43, 0, 0, null, 2, false));
+				Assert.Contains("outside of the gateway space has been disabled", refused.Message);
+				Assert.Single(http.Requests);
+
+				// An intrinsic portlet's provider serves no associated content.
+				IXPPropertyBag bag = PortalObjectsFactory.CreatePropertyBag();
+				bag.Write("PTC_PBAGFORMAT", 6002);
+				bag.Write("PTC_I_GADGET_CLASSID", "{00000000-0000-0000-0000-000000000001}");
+				IPTGadget intrinsic = Portlet(admin, WebService(admin, IntrinsicPortletProviderObject.STR_CLSID, 0, bag));
+				PTException e = Assert.IsAssignableFrom<PTException>(Record.Exception(() =>
+					gateway.GetContent(AppData(), "x.html", ((IPTServerContext)intrinsic).GetObjectID(), 43, 0, 0, null, 2, false)));
+				Assert.Contains("The provider does not support gateway access to associated content.", e.Message);
 			}
 		}
 	}
