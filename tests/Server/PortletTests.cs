@@ -148,5 +148,42 @@ namespace Dalrilia.Tests
 				Assert.Contains("The provider does not support gateway access to associated content.", e.Message);
 			}
 		}
+
+		[Fact]
+		public void WebServiceManagerGivesInfoAndAProviderThatFetchesContent()
+		{
+			using (TestHttpServer http = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,
+				"<html><body>Service page " + r.Path + "</body></html>", "Content-Type: text/html; charset=utf-8")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTGadgetContentServer server = (IPTGadgetContentServer)admin.GetGadgetContentServers().Create(Folder);
+				server.SetURL(http.Url("/"));
+				Stored(server, Unique("Server"));
+				IXPPropertyBag bag = PortalObjectsFactory.CreatePropertyBag();
+				bag.Write("PTC_PBAGFORMAT", 6001);
+				bag.Write("PTC_HTTPGADGET_URL", "main.html");
+				bag.Write("PTC_HTTPGADGET_PROXYSPACE", new object[] { http.Url("/") });
+				IPTWebService ws = WebService(admin, CSPPortletProvider.STR_CLSID, ((IPTServerContext)server).GetObjectID(), bag);
+				int id = ((IPTServerContext)ws).GetObjectID();
+
+				IPTWebServiceManager manager = (IPTWebServiceManager)admin.GetWebServices();
+				IPTGadgetInfo info = manager.GetWebServiceInfo(id);
+				Assert.Equal(id, info.GetObjectID());
+				Assert.Equal(47, info.GetClassID());
+				IPTAsyncGadgetProvider provider = manager.GetWebServiceProvider(id, null);
+				IPTContent content = ((IPTGadgetAssociatedContentProvider)provider).GetContent(2, "docs/a.html", AppData(), admin, info, null, null);
+				Assert.Equal(200, content.GetStatusCode());
+				Assert.Contains("Service page /docs/a.html", Text(content.GetBody()));
+				Assert.Equal("/docs/a.html", http.Requests.Single().Path);
+
+				// The provider is the cached one until the web service is stored again.
+				Assert.Same(provider, manager.GetWebServiceProvider(id, null));
+				IPTWebService opened = (IPTWebService)admin.GetWebServices().Open(id, true);
+				opened.SetDisabledMessage("changed");
+				((IPTStorable)opened).Store();
+				((IPTServerContext)opened).UnlockObject();
+				Assert.NotSame(provider, manager.GetWebServiceProvider(id, null));
+			}
+		}
 	}
 }
