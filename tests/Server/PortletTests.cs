@@ -3,6 +3,9 @@ using System.Linq;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server;
 using com.dalrilia.server.marshalers;
+using com.dalrilia.openkernel.db;
+using com.dalrilia.server.impl.core;
+using com.dalrilia.server.impl.webservice;
 using com.dalrilia.server.impl.portlet.providers;
 using Xunit;
 
@@ -184,6 +187,51 @@ namespace Dalrilia.Tests
 				((IPTServerContext)opened).UnlockObject();
 				Assert.NotSame(provider, manager.GetWebServiceProvider(id, null));
 			}
+		}
+
+		private static int BundleLinks(IPTSession admin, string column, int id)
+		{
+			IOKDBCursor cursor = ((PTSession)admin).GetInternalSession().CreateCursor("SELECT GADGETID FROM PTGADGBUNDLGADGETS WHERE " + column + "=?");
+			cursor.SetInt(0, id);
+			return cursor.Open(-1).GetNumRows();
+		}
+
+		[Fact]
+		public void DeletingAPortletOrABundleRemovesTheirBundleLinks()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IXPPropertyBag bag = PortalObjectsFactory.CreatePropertyBag();
+			bag.Write("PTC_PBAGFORMAT", 6001);
+			IPTWebService ws = WebService(admin, CSPPortletProvider.STR_CLSID, 0, bag);
+			int first = ((IPTServerContext)Portlet(admin, ws)).GetObjectID(), second = ((IPTServerContext)Portlet(admin, ws)).GetObjectID();
+			IPTGadgetBundle bundle = Stored((IPTGadgetBundle)admin.GetGadgetBundles().Create(Folder), Unique("Bundle"));
+			int bundleID = ((IPTServerContext)bundle).GetObjectID();
+			bundle.AddGadgetEx(first);
+			bundle.AddGadgetEx(second);
+			Assert.Equal(2, bundle.QueryGadgets(new object[0]).RowCount());
+			PTException twice = Assert.IsAssignableFrom<PTException>(Record.Exception(() => bundle.AddGadgetEx(first)));
+			Assert.Equal(PT_RESULTCODES.PT_E_NAMENOTUNIQUE, twice.GetErrorCode());
+
+			admin.GetGadgets().Delete(first);
+			Assert.Equal(0, BundleLinks(admin, "GADGETID", first));
+			Assert.Equal(1, bundle.QueryGadgets(new object[0]).RowCount());
+			admin.GetGadgetBundles().Delete(bundleID);
+			Assert.Equal(0, BundleLinks(admin, "GADGETBUNDLEID", bundleID));
+			Assert.NotNull(admin.GetGadgets().Open(second, false));
+
+			// A content server's basic-authentication flag set alone is stored; a read-only copy refuses it.
+			IPTGadgetContentServer server = (IPTGadgetContentServer)admin.GetGadgetContentServers().Create(Folder);
+			server.SetURL("http://127.0.0.1:1/");
+			int serverID = ((IPTServerContext)Stored(server, Unique("Server"))).GetObjectID();
+			IPTGadgetContentServer opened = (IPTGadgetContentServer)admin.GetGadgetContentServers().Open(serverID, true);
+			Assert.False(opened.GetSendUserBasicAuthentication());
+			opened.SetSendUserBasicAuthentication(true);
+			((IPTStorable)opened).Store();
+			((IPTServerContext)opened).UnlockObject();
+			IPTGadgetContentServer reopened = (IPTGadgetContentServer)admin.GetGadgetContentServers().Open(serverID, false);
+			Assert.True(reopened.GetSendUserBasicAuthentication());
+			((PTGadgetContentServer)reopened).SetReadOnly(true);
+			Assert.Contains("read-only", Record.Exception(() => reopened.SetSendUserBasicAuthentication(false)).Message);
 		}
 	}
 }
