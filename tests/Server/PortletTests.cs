@@ -6,6 +6,7 @@ using com.dalrilia.server.marshalers;
 using com.dalrilia.openkernel.db;
 using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.webservice;
+using com.dalrilia.server.impl.soap;
 using com.dalrilia.server.impl.portlet.providers;
 using Xunit;
 
@@ -232,6 +233,36 @@ namespace Dalrilia.Tests
 			Assert.True(reopened.GetSendUserBasicAuthentication());
 			((PTGadgetContentServer)reopened).SetReadOnly(true);
 			Assert.Contains("read-only", Record.Exception(() => reopened.SetSendUserBasicAuthentication(false)).Message);
+		}
+
+		[Fact]
+		public void SoapFaultAndHttpErrorsRaiseTheirErrors()
+		{
+			const string fault = "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+				"<SOAP-ENV:Envelope xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\"><SOAP-ENV:Body>" +
+				"<SOAP-ENV:Fault><faultcode>SOAP-ENV:Server</faultcode><faultstring>No such key k1</faultstring></SOAP-ENV:Fault>" +
+				"</SOAP-ENV:Body></SOAP-ENV:Envelope>";
+			using (TestHttpServer endpoint = new TestHttpServer((r, s) =>
+				r.Path == "/fault" ? TestHttpServer.Send(s, 500, fault, "Content-Type: text/xml; charset=utf-8")
+				: r.Path == "/crash" ? TestHttpServer.Send(s, 500, "stack trace here", "Content-Type: text/plain")
+				: TestHttpServer.Send(s, 404, "not here", "Content-Type: text/plain")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTWebService ws = (IPTWebService)admin.GetWebServices().Create(Folder);
+				Func<string, Exception> call = path =>
+				{
+					SOAPEnvelope env = new SOAPEnvelope();
+					env.SetNamespace("urn:dalrilia-com:Test");
+					env.SetMethod("Lookup");
+					env.WriteStringParameter("Key", "k1");
+					return Record.Exception(() => ws.Invoke(env, endpoint.Url(path), "urn:dalrilia-com:Test#Lookup", InternalSession.GetHttpService().CreateHttpSession(), 10000));
+				};
+				Assert.Contains("SOAP fault: faultcode='SOAP-ENV:Server' faultstring='No such key k1'", call("/fault").Message);
+				string crash = call("/crash").Message;
+				Assert.Contains("an internal error occured on the remote server", crash);
+				Assert.Contains("The remote server returned: stack trace here", crash);
+				Assert.Contains("the remote server returned HTTP error '404'", call("/missing").Message);
+			}
 		}
 	}
 }
