@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server;
 using com.dalrilia.server.marshalers;
@@ -8,6 +10,8 @@ using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.webservice;
 using com.dalrilia.server.impl.soap;
 using com.dalrilia.server.impl.portlet.providers;
+using com.dalrilia.server.xui;
+using SoapServer = soapservices.SoapServer;
 using Xunit;
 
 namespace Dalrilia.Tests
@@ -262,6 +266,94 @@ namespace Dalrilia.Tests
 				Assert.Contains("an internal error occured on the remote server", crash);
 				Assert.Contains("The remote server returned: stack trace here", crash);
 				Assert.Contains("the remote server returned HTTP error '404'", call("/missing").Message);
+			}
+		}
+
+		private static string ProjectDir(string sub)
+		{
+			for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+				if (Directory.Exists(Path.Combine(d.FullName, sub)))
+					return d.FullName;
+			throw new DirectoryNotFoundException(sub);
+		}
+
+		/// <summary>A PT_HOME like the sample programs/pthome, its product paths made absolute from the project root.</summary>
+		private static string SampleHome()
+		{
+			string root = ProjectDir(Path.Combine("programs", "pthome"));
+			XmlDocument doc = new XmlDocument();
+			doc.Load(Path.Combine(root, "programs", "pthome", "pthome.xml"));
+			foreach (XmlElement path in doc.GetElementsByTagName("path"))
+				path.InnerText = Path.Combine(root, path.InnerText);
+			string home = Path.Combine(Path.GetTempPath(), "pthome-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(home);
+			doc.Save(Path.Combine(home, "pthome.xml"));
+			return home;
+		}
+
+		private const string XuiPages = "<xui>" +
+			"<page title=\"Connection\" instructions=\"Where the server runs.\" image=\"connection.gif\" help=\"help/connection.html\">" +
+			"<field name=\"Host\" label=\"Host name\" required=\"yes\"/><field name=\"Port\" label=\"Port\" type=\"int\" default=\"80\"/></page>" +
+			"<page title=\"Options\" instructions=\"How it behaves.\" image=\"options.gif\" help=\"help/options.html\">" +
+			"<field name=\"Mode\" label=\"Mode\" default=\"fast\"/></page></xui>";
+
+		[Fact]
+		public void XuiServiceGivesItsPagesTheirContentAndChecksAndFinishesTheSettings()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "xui-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(data, "xui"));
+			File.WriteAllText(Path.Combine(data, "xui", "pages.xml"), XuiPages);
+			string oldHome = Environment.GetEnvironmentVariable("PT_HOME");
+			Environment.SetEnvironmentVariable("PT_HOME", SampleHome());
+			try
+			{
+				using (SoapServer xui = new SoapServer(data).Start("127.0.0.1", 0))
+				{
+					IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+					IXPPropertyBag bag = PortalObjectsFactory.CreatePropertyBag();
+					bag.Write("PTC_PBAGFORMAT", 6001);
+					bag.Write("PTC_HTTPGADGET_XUIURL", xui.Url + "xui");
+					bag.Write("PTC_HTTPSOAP_ENCODED", 1);
+					IPTWebService ws = WebService(admin, CSPPortletProvider.STR_CLSID, 0, bag);
+
+					IServiceManager manager = (IServiceManager)admin.OpenGlobalObject(252, false);
+					manager.Initialize("editor.xsl");
+					IService service = (IService)manager.OpenXUIService(admin, AppData(), new object[] { "urn:test:editor" },
+						PortalObjectsFactory.CreatePropertyBag(), ((IPTServerContext)ws).GetObjectID(), 30);
+					IXPPropertyBag settings = PortalObjectsFactory.CreatePropertyBag();
+					settings.Write("Host", "");
+					settings.Write("Port", 8080);
+					service.Initialize(settings, 30);
+					Assert.True(service.GetInitialized());
+					Assert.Equal(2, service.GetPageCount());
+					Assert.Equal("Connection", service.GetWizardPageTitle(1));
+					Assert.Equal("How it behaves.", service.GetWizardPageInstructions(2));
+					Assert.Equal("options.gif", service.GetWizardPageImageFile(2));
+					Assert.Equal("help/connection.html", service.GetWizardPageHelp(1));
+					Assert.Contains("outside the available range of 1-2", Record.Exception(() => service.GetWizardPageTitle(3)).Message);
+
+					// A required field left empty fails the page, and the next content shows the error.
+					Assert.False(service.Validate(1, settings));
+					IServiceContent content = service.GetContent(1, settings, new object[][] { new object[] { "action" }, new object[] { "/save" } });
+					Assert.False(content.ContentIsMarkupArray());
+					string html = content.GetXUIPage();
+					Assert.Contains("<h2>Connection</h2>", html);
+					Assert.Contains("action=\"/save\"", html);
+					Assert.Contains("name=\"Port\" value=\"8080\"", html);
+					Assert.Contains("(code 1)", html);
+					settings.Write("Host", "db.test");
+					Assert.True(service.Validate(1, settings));
+
+					// Finalize gives the settings back with the defaults of the fields not set, each in its type.
+					service.Finalize(settings);
+					Assert.Equal("db.test", settings.ReadAsString("Host"));
+					Assert.Equal(8080, settings.ReadAsObject("Port"));
+					Assert.Equal("fast", settings.ReadAsString("Mode"));
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PT_HOME", oldHome);
 			}
 		}
 	}
