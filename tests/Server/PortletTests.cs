@@ -356,5 +356,28 @@ namespace Dalrilia.Tests
 				Environment.SetEnvironmentVariable("PT_HOME", oldHome);
 			}
 		}
+
+		[Fact]
+		public void SubmitHelperGeneratesADocumentsState()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTGenerateState helper = (IPTGenerateState)admin.OpenGlobalObject(253, false);
+			// A file path: its name and extension identify it, in the file section.
+			IXPPropertyBag file = helper.GenerateState("C:\\docs\\report.final.pdf");
+			Assert.Equal("C:\\docs\\report.final.pdf", file.ReadAsString("PTC_UNIQUE"));
+			Assert.Equal("report.final.pdf", file.ReadAsString("PTC_DOC_ID"));
+			Assert.Equal(1000, file.ReadAsInt("PTC_DTM_SECT"));
+			Assert.Equal(2000, file.ReadAsInt("PTC_PBAGFORMAT"));
+			// A period in a folder name only: the path is its own identifier.
+			Assert.Equal("/docs.v2/readme", helper.GenerateState("/docs.v2/readme").ReadAsString("PTC_DOC_ID"));
+			// ID, identifier and the document type map section's namespace.
+			IXPPropertyBag doc = helper.GenerateState(new object[] { "doc-7", "Seven", "http://www.dalrilia.com/dtm/mime" });
+			Assert.Equal("doc-7", doc.ReadAsString("PTC_UNIQUE"));
+			Assert.Equal("Seven", doc.ReadAsString("PTC_DOC_ID"));
+			Assert.Equal(1001, doc.ReadAsInt("PTC_DTM_SECT"));
+			Assert.False(doc.Contains("PTC_PBAGFORMAT"));
+			Assert.Contains("invalid argument type", Record.Exception(() => helper.GenerateState(new object[] { "doc-7" })).Message);
+			Assert.Contains("invalid argument type", Record.Exception(() => helper.GenerateState(7)).Message);
+		}
 	}
 }
