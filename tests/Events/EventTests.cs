@@ -142,8 +142,11 @@ namespace Dalrilia.Tests
 		[Fact]
 		public void ASEventIsSentByUnicastAndToADiscoveredClusterNode()
 		{
-			Environment.SetEnvironmentVariable("PT_HOME", Home("<UT_MODE>YES</UT_MODE><UNICAST_MODE>YES</UNICAST_MODE>" +
-				"<UNICAST_IP>127.0.0.1</UNICAST_IP><UNICAST_PORT>31341</UNICAST_PORT><CONSOLE_LOGGING>NO</CONSOLE_LOGGING>"));
+			string home = Home("<UT_MODE>YES</UT_MODE><UNICAST_MODE>YES</UNICAST_MODE>" +
+				"<UNICAST_IP>127.0.0.1</UNICAST_IP><UNICAST_PORT>31341</UNICAST_PORT><CONSOLE_LOGGING>NO</CONSOLE_LOGGING>");
+			Environment.SetEnvironmentVariable("PT_HOME", home);
+			// Loaded here: a portlet rendered earlier in the run may have made the once-per-process read already.
+			ASEventFactory.setConfig(Path.Combine(home, "settings", "ptanalytics"), "PortalAnalyticsConfig.xml");
 			Collector collector = new Collector();
 			IOKPmb pmb = OKPmbFactory1.getInstance();
 			Assert.True(pmb.RegisterHandler("//UsageTracking@openusage/127.0.0.1|port=31341/BYTEARR", collector, null));
