@@ -230,3 +230,48 @@ INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
   (35, 200), (36, 200), (37, 200), (38, 200), (42, 200), (43, 200), (44, 200), (46, 200), (47, 200), (48, 200),
   (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
   (512, 200), (514, 200), (515, 200), (516, 200), (519, 200), (520, 200), (601, 200);
+
+-- Class descriptions (PTCLASSDESCRIPTION): one row per class of the upgrade's class list
+-- (arrClasses, PTUpgradeManager.9.cs); the audit queries join the messages to them by CLASSID.
+INSERT INTO PTCLASSDESCRIPTION (CLASSID, DESCRIPTION) VALUES
+  (7, 'Profile Sources'), (8, 'Experience Definition'), (20, 'Admin Folder'), (54, 'Community Template'),
+  (55, 'Gadget Bundle'), (56, 'Page Template'), (47, 'Web Services'), (58, 'Extended Operations'),
+  (59, 'Profile Page'), (60, 'Profile Section'), (61, 'Portlet Template'), (515, 'Site Map Folder'),
+  (516, 'Site Map Link'), (19, 'Admin Catalog'), (517, 'Site Map Web Link'), (601, 'Job Log Instance'),
+  (33, 'Snapshop'), (6, 'Activities'), (44, 'Invitations'), (1, 'Dalrilia User'), (2, 'Dalrilia User Group'),
+  (3, 'Authentication Sources'), (16, 'Catalog'), (17, 'Catalog Folder'), (18, 'Catalog Card'),
+  (32, 'Filter'), (35, 'Content Source'), (36, 'Property'), (37, 'Content Type'), (38, 'Content Crawler'),
+  (39, 'Content Type Map'), (40, 'Property Map'), (42, 'Taxonomist'), (43, 'Portlets'), (45, 'ACL Sync Map'),
+  (46, 'Federated Portals'), (48, 'Gadget Content Server'), (50, 'Audit Messages'), (53, 'User Interface'),
+  (256, 'Job'), (257, 'Schedule'), (512, 'Communities'), (4096, 'Search Update Agent'),
+  (4097, 'Weekly Housekeeping Agent'), (65536, 'Card Refresh Agent'), (514, 'Page'), (520, 'GuestLogin'),
+  (519, 'Expression'), (518, 'My Pages Container');
+
+-- Document type map sections (PTDTMSECTIONS) the providers report (SOAPProviderCommon.FileDocTypeMapSections:
+-- file names, MIME, Notes, Exchange, Documentum, other URIs; the web provider's 1001 and the test
+-- provider's 1000 among them), and their suggested identifiers (PTDTMIDENTIFIERS, SOAPDocTypeMapEntries).
+INSERT INTO PTDTMSECTIONS (SECTIONID, SECTIONNAME, SECTIONDESC, ACCESSORFORMATID, FIXEDDOCIDENTLIST) VALUES
+  (1000, 'File', 'The File section is used to map documents by File Extension or Name.', 4000, '0'),
+  (1001, 'MIME', 'The MIME section is used to map documents by Multipart Internet Mail Extension type.', 4000, '0'),
+  (1002, 'Lotus Notes', 'The Lotus Notes section is used to map documents to Lotus Notes Document Types.', 4001, '1'),
+  (1003, 'Exchange', 'This Exchange section is used to map documents by IPM type.', 4002, '0'),
+  (1004, 'Documentum', 'The Documentum section is used to map documents by a_content_type property in Documentum.', 4000, '0'),
+  (1005, 'Other', 'The Other section is used to map documents by Uniform Resource Identifiers.', 4000, '0');
+INSERT INTO PTDTMIDENTIFIERS (SECTIONID, IDENTIFIER) VALUES
+  (1000, '*.txt'), (1000, '*.log'), (1000, '*.doc'), (1000, '*.xls'), (1000, '*.ppt'), (1000, '*.pps'),
+  (1000, '*.dot'), (1000, '*.pot'), (1000, '*.xlt'), (1000, '*.obd'), (1000, '*.docx'), (1000, '*.docm'),
+  (1000, '*.dotx'), (1000, '*.dotm'), (1000, '*.xlsx'), (1000, '*.xlsm'), (1000, '*.xltx'), (1000, '*.xltm'),
+  (1000, '*.xlsb'), (1000, '*.xlam'), (1000, '*.pptx'), (1000, '*.pptm'), (1000, '*.potx'), (1000, '*.potm'),
+  (1000, '*.ppam'), (1000, '*.ppsx'), (1000, '*.ppsm'), (1000, '*.pdf'), (1001, 'application/msword'),
+  (1001, 'application/octet-stream'), (1001, 'application/pdf'), (1001, 'application/postscript'),
+  (1001, 'application/rtf'), (1001, 'application/vnd.ms-excel'), (1001, 'application/vnd.ms-powerpoint'),
+  (1001, 'application/vnd.ms-project'), (1001, 'application/x-gzip'), (1001, 'application/x-tar'),
+  (1001, 'application/zip'), (1001, 'audio/basic'), (1001, 'audio/x-midi'), (1001, 'audio/x-wav'),
+  (1001, 'image/bmp'), (1001, 'image/gif'), (1001, 'image/jpeg'), (1001, 'image/tiff'), (1001, 'text/html'),
+  (1001, 'text/plain'), (1001, 'text/richtext'), (1001, 'text/xml'), (1001, 'video/mpeg'),
+  (1001, 'video/quicktime'), (1001, 'video/x-msvideo'), (1002, 'Lotus Notes'), (1003, 'IPM.Activity'),
+  (1003, 'IPM.Attach'), (1003, 'IPM.Appointment'), (1003, 'IPM.Calendar'), (1003, 'IPM.Contact'),
+  (1003, 'IPM.Note'), (1003, 'IPM.Post'), (1003, 'IPM.Schedule'), (1003, 'IPM.StickyNote'),
+  (1003, 'IPM.Task'), (1004, 'vsd*'), (1004, 'excel*'), (1004, 'ppt*'), (1004, 'powerpoint'),
+  (1004, 'msproject*'), (1004, 'msw*'), (1004, 'rtf'), (1004, 'pdf*'), (1004, 'crtext'), (1004, 'mactext'),
+  (1004, 'text'), (1004, 'html'), (1004, '*');
