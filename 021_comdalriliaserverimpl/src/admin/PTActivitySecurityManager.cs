@@ -3,6 +3,7 @@ using com.dalrilia.openkernel.db;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openlog;
 using com.dalrilia.server.impl.core;
+using com.dalrilia.server.impl.migration;
 
 namespace com.dalrilia.server.impl.admin
 {
@@ -132,6 +133,7 @@ namespace com.dalrilia.server.impl.admin
 		/// </summary>
 		public virtual int AddItem(object[][] itemProperties)
 		{
+			IOKDBTransaction transaction = null;
 			try
 			{
 				int nActivityID = m_InternalSession.GenerateObjectID(CLASSID_ACTIVITY);
@@ -147,11 +149,16 @@ namespace com.dalrilia.server.impl.admin
 					sbColumns.ToString(), Global.CommaSeparatedParamList(arValues.Count)));
 				for (int i = 0; i < arValues.Count; i++)
 					Global.AddParameterToCommand(command, arValues[i], i);
-				command.Execute(null);
+				transaction = m_InternalSession.BeginTrans();
+				command.Execute(transaction);
+				PTMigrationManager.AddObjectUUID(m_InternalSession, transaction, CLASSID_ACTIVITY, nActivityID, Global.PTGenerateObjectUUID(), true);
+				m_InternalSession.CommitTrans(transaction);
 				return nActivityID;
 			}
 			catch (Exception e)
 			{
+				if (null != transaction)
+					m_InternalSession.RollbackTrans(transaction);
 				string msg = Global.DescribeFuncForError(e, "PTActivitySecurityManager.AddItem", "itemProperties", itemProperties);
 				logger.Warn(e, msg);
 				throw XPException.GetInstance(msg, e);
@@ -197,6 +204,7 @@ namespace com.dalrilia.server.impl.admin
 				IOKDBCommand delete = m_InternalSession.CreateCommand(AdminPkgSQL.GetQuery(AdminPkgSQL.DELETE_ACTIVITY));
 				delete.SetInt(0, itemID);
 				delete.Execute(transaction);
+				PTMigrationManager.DeleteObjectUUID(m_InternalSession, transaction, CLASSID_ACTIVITY, itemID);
 				m_InternalSession.CommitTrans(transaction);
 			}
 			catch (Exception e)
