@@ -295,7 +295,7 @@ namespace com.dalrilia.server.impl.condition
                     if (objValue == null)
                         m_objCondValue = null;
                     else
-                        m_objCondValue = new ConditionValue(objValue, nValueType, false);
+                        m_objCondValue = new ConditionValue(objValue, nValueType, true);
                     SetDirty(true);
                 }
             }
