@@ -222,8 +222,12 @@ namespace Dalrilia.Tests
 				Assert.ThrowsAny<Exception>(() => upgrade.Connect("Administrator", "wrong"));
 				Assert.ThrowsAny<Exception>(() => upgrade.Connect("Guest", Server.AdminPassword));
 				upgrade.Connect("administrator", Server.AdminPassword);
+				// Columns key, prompt, data type, default; the search settings default to the database's values.
 				object[][] parameters = upgrade.QueryParametersRequiredForUpgrade();
-				Assert.True(null == parameters || parameters.Length == 4);
+				Assert.Equal(4, parameters.Length);
+				int host = Array.IndexOf(parameters[0], "PT_SEARCH_QUERY_HOST_NAME");
+				Assert.Equal("127.0.0.1", parameters[3][host]);
+				Assert.Equal("Y", parameters[3][Array.IndexOf(parameters[0], "PTSM_Clear_Status")]);
 			}
 			finally
 			{
