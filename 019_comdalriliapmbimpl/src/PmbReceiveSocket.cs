@@ -77,16 +77,17 @@ namespace com.dalrilia.pmb.impl
 			// them to the microseconds that Poll expects.
 			if(this._socket.Poll(this.m_SocketTimeout,System.Net.Sockets.SelectMode.SelectRead)) // we got something to read
 			{
-				// FIONREAD gives the size of the pending datagram, which is used to size the
-				// buffer exactly. Available asks it in the form Mono also supports on Linux, where
-				// IOControl(DataToRead) fails with "not a socket".
+				// FIONREAD tells whether a datagram is pending. Available asks it in the form Mono
+				// also supports on Linux, where IOControl(DataToRead) fails with "not a socket".
+				// Several threads read this socket, so the pending datagram may be another one by
+				// the time it is read: the buffer takes the largest packet, so none is cut.
 				uint _len = (uint)this._socket.Available;
 				// When zero bytes are pending, this returns null just as it does on a timeout, so
 				// callers must treat null as "nothing received".
 				if (_len != 0) // we have something to read
 				{
 					recv = new PmbReceiveDatagram((int)_len);
-					recv._recvData = new byte[_len];
+					recv._recvData = new byte[OKPmbConfig.MAX_MSG_SIZE];
 					System.Net.EndPoint endPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
 					try
 					{

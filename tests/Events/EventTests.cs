@@ -127,11 +127,26 @@ namespace Dalrilia.Tests
 			evt.setTimestamp(1700000000123L);
 			evt.setBestBets(true);
 			evt.setSearchString("annual report");
+			// Back to back with events of other sizes, through the sender utSendEvent uses: all read back whole.
+			byte[][] docs = new byte[39][];
+			for (int i = 0; i < docs.Length; i++)
+			{
+				DocViewEvent doc = new DocViewEvent();
+				doc.setQueryId(new string('q', i * 37 % 200));
+				docs[i] = doc.utSerialize();
+			}
+			foreach (byte[] doc in docs)
+				new PMBImpl().sendEvent("127.0.0.1|port=31342", doc, true);
 			UTEvent.utSendEvent(evt);
 
-			byte[] got = collector.Next();
-			Assert.NotNull(got);
-			UTEvent back = UTEvent.utDeserialize(got);
+			UTEvent back = null;
+			for (int i = 0; i <= docs.Length; i++)
+			{
+				byte[] got = collector.Next();
+				Assert.NotNull(got);
+				UTEvent one = UTEvent.utDeserialize(got);
+				if (one is SearchEvent) back = one;
+			}
 			Assert.IsType<SearchEvent>(back);
 			Assert.Equal(5, back.getUserId());
 			Assert.Equal(1700000000123L, back.getTimestamp());
@@ -164,8 +179,6 @@ namespace Dalrilia.Tests
 			ASEventFactory.setConfig(Path.Combine(cluster, "settings", "ptanalytics"), "PortalAnalyticsConfig.xml");
 			string broadcast = "//UsageTracking@broadcast/*|port=31343/";
 			pmb.SendTo(broadcast, Encoding.UTF8.GetBytes("broadcast: cluster=other address=10.9.9.9"));
-			// Apart in time: the bus's receiver threads may size one datagram's buffer by another's length.
-			Thread.Sleep(300);
 			pmb.SendTo(broadcast, Encoding.UTF8.GetBytes("broadcast: cluster=c1 address=127.0.0.1|port=31341"));
 			for (int i = 0; i < 100 && EventSender.CLUSTER_MANAGER.getNextNodeAddress() == null; i++) Thread.Sleep(100);
 			Assert.Equal("127.0.0.1|port=31341", EventSender.CLUSTER_MANAGER.getNextNodeAddress());

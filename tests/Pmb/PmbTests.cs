@@ -92,6 +92,20 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void BurstOfDifferentlySizedMessagesArrivesWhole()
+		{
+			IOKPmb pmb = OKPmbFactory1.getInstance(OKConfigFactory.createEmptyInstance("pmb-burst"));
+			string name = pmb.GenCompName(null, "PmbBurstApp", "grpB", "Burst");
+			Inbox inbox = new Inbox();
+			Assert.True(pmb.RegisterHandler(name, inbox, null));
+			string[] sent = Enumerable.Range(0, 40).Select(i => i + ":" + new string((char)('a' + i % 26), (i * 37) % 200)).ToArray();
+			foreach (string s in sent)
+				Assert.True(pmb.SendTo(name, Bytes(s)));
+			string[] got = Enumerable.Range(0, sent.Length).Select(i => inbox.Next(10000)).ToArray();
+			Assert.Equal(sent.OrderBy(s => s), got.OrderBy(s => s));
+		}
+
+		[Fact]
 		public void OversizedPacketIsRefused()
 		{
 			IOKPmb pmb = OKPmbFactory1.getInstance(OKConfigFactory.createEmptyInstance("pmb-size"));
