@@ -53,6 +53,11 @@ namespace Dalrilia.Tests
 				Assert.Equal("got data=42", post.GetResponse().GetBodyAsString());
 				Assert.Equal("127.0.0.1:" + server.Port, server.Requests[1].Header("Host"));
 				Assert.Equal(1, server.Connections);
+
+				// Form variables go out as the form body.
+				IOKHttpRequest form = Run(session, server.Url("/c"), r => { r.SetHttpMethod("POST"); r.AddFormVariable("a", "1 2", true); r.AddFormVariable("b", "x", true); });
+				Assert.Equal("got a=1%202&b=x", form.GetResponse().GetBodyAsString());
+				Assert.Equal("application/x-www-form-urlencoded", server.Requests[2].Header("Content-Type"));
 			}
 		}
 

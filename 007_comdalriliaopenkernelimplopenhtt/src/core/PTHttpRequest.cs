@@ -115,6 +115,13 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 			// after construction take effect. Submitting the same object twice registers the
 			// callbacks again.
 			SetupRequestPlugins();
+			// Form variables go out as the request's form body.
+			if (null != m_sbFormArguments)
+			{
+				m_request.GetRequestHeaders().RemoveHeader("Content-Type");
+				m_request.GetRequestHeaders().SetHeader("Content-Type", "application/x-www-form-urlencoded", false);
+				m_request.SetRequestBody(XPEncoding.GetBytes(m_sbFormArguments.ToString(), "UTF-8"));
+			}
 			return m_request.Submit();
 		}
 
