@@ -132,8 +132,11 @@ namespace Dalrilia.Tests
 				Assert.Equal(server.Url("/home"), login.GetRedirects()[1].ToString());
 				Assert.Equal("welcome sid=abc", login.GetResponse().GetBodyAsString());
 
-				// The cookie stays in the session's jar for later requests.
-				Assert.Equal("welcome sid=abc", Run(session, server.Url("/home"), setup).GetResponse().GetBodyAsString());
+				// The cookie stays in the session's jar for later requests, with one the session sets.
+				session.SetCookie(session.CreateCookie("pref", "1", ".127.0.0.1", "/", false, null));
+				string cookies = Run(session, server.Url("/home"), setup).GetResponse().GetBodyAsString();
+				Assert.Contains("sid=abc", cookies);
+				Assert.Contains("pref=1", cookies);
 
 				// A target outside the space is not followed: the 302 itself is the response.
 				IOKHttpRequest away = Run(session, server.Url("/away"), setup);

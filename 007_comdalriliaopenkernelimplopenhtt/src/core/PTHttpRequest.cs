@@ -25,9 +25,9 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 			m_sanityCheckProcessor = new PTSanityCheckProcessor(service);
 			m_streamingProcessor = new PTStreamingProcessor(service);
 			m_sessionHttp       = session;
-			// The cookie jar defaults to one named after the session's string form; a later call
-			// to SetCookieJarID replaces it.
-			m_cookieProcessor.SetSegmentID(session.ToString());
+			// The cookie jar defaults to the global one, where the session's SetCookie(cookie) puts
+			// cookies; a later call to SetCookieJarID replaces it.
+			m_cookieProcessor.SetSegmentID(PTCookieDatabase.SEGMENT_GLOBAL);
 
 			m_cookieProcessor.SetCookieDB(dbCookie);
 
