@@ -175,7 +175,7 @@ namespace Dalrilia.Tests
 				batch.AddBatch(txn);
 			}
 			Assert.Throws<OKSQLException>(() => batch.Execute(txn));
-			Assert.Equal(3, batch.ExecuteBatch(txn).Length);
+			Assert.Equal(new[] { 1, 1, 1 }, batch.ExecuteBatch(txn));
 			Assert.Throws<OKSQLDupKeyException>(() => dup.Execute(txn));
 			upd = db.CreatePTCommand("UPDATE DBT_UPDATE SET NAME = ? WHERE ID = ?");
 			upd.SetString(0, "twelve");

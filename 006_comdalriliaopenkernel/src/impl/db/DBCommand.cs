@@ -146,7 +146,7 @@ namespace com.dalrilia.openkernel.impl.db {
 		}
 
 		/// <summary>
-		/// Returns an array sized to the batch but never filled, so every entry is 0.
+		/// Returns a count for each batched statement, shared out from the provider's count for the batch.
 		/// </summary>
 		public int[] ExecuteBatch(IOKDBTransaction ptt)
 		{
@@ -255,7 +255,11 @@ namespace com.dalrilia.openkernel.impl.db {
 					}
 				}
 
-				command.ExecuteNonQuery();
+				// The provider reports one count for the whole array-bound batch; it is shared out
+				// over the statements (one each for a batch of single-row inserts) so that they add up.
+				int nRows = command.ExecuteNonQuery();
+				for (int j = 0; j < size; j++)
+					retVal[j] = nRows / size + (j < nRows % size ? 1 : 0);
 					
 				logger.Debug("ExecuteBatch(), txn: {0}", (long)DBtxn.GetTxnId() );
 
