@@ -55,6 +55,9 @@ namespace Dalrilia.Examples.WebPage {
                 else if (op == "pack") {
                     try {
                         IVarPack pack = application.GetVarPackManager().GetVariablePackage(request.GetParameter("id"));
+                        if (pack == null) {
+                            throw new XPException("No VarPack " + request.GetParameter("id") + ".");
+                        }
                         response.WriteLine(key + "=" + pack.GetVarPackValue(key));
                     }
                     catch (XPException e) {

@@ -159,6 +159,7 @@ namespace Dalrilia.Tests {
         public void VarPacksAreLoadedReloadedAndExpired() {
             CookieContainer session = new CookieContainer();
             Assert.EndsWith("greeting=first\n", site.Get(session, "op=pack&id=example&key=greeting", null).Body);
+            Assert.EndsWith("error=No VarPack nosuch.\n", site.Get(session, "op=pack&id=nosuch&key=greeting", null).Body);
             string changed = Path.Combine(site.Site, "example.new");
             File.WriteAllText(changed, "greeting=second\nreload-seconds=1\n");
             File.Replace(changed, Path.Combine(site.Site, "example.txt"), null);
