@@ -275,3 +275,26 @@ INSERT INTO PTDTMIDENTIFIERS (SECTIONID, IDENTIFIER) VALUES
   (1003, 'IPM.Task'), (1004, 'vsd*'), (1004, 'excel*'), (1004, 'ppt*'), (1004, 'powerpoint'),
   (1004, 'msproject*'), (1004, 'msw*'), (1004, 'rtf'), (1004, 'pdf*'), (1004, 'crtext'), (1004, 'mactext'),
   (1004, 'text'), (1004, 'html'), (1004, '*');
+-- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
+-- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
+-- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
+-- both; Everyone may read (1) the root. Their index status is clean (0).
+INSERT INTO PTFOLDERS (OBJECTID, NAME, DESCRIPTION, ISLOCALIZED, LANG, PARENTFOLDERID, OWNERID, CREATED,
+    LASTMODIFIED, LASTMODIFIEDBY, PRESENTATIONHINT, CLASSFNSETTINGS, DEFAULTSUBFOLDERID, DEFAULTORDERBY,
+    DEFAULTSEARCHORDERBY, EXISTRR) VALUES
+  (1, 'Catalog', 'Root of the document catalog', 0, 'en', 0, 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, NULL, 0, 0, 0, 1, 0),
+  (2, 'Unclassified Documents', 'Documents not yet placed in a folder', 0, 'en', 1, 1, CURRENT_TIMESTAMP,
+   CURRENT_TIMESTAMP, 1, NULL, 0, 0, 0, 1, 0);
+INSERT INTO PTFOLDERPATHS (OBJECTID, FOLDERLEVEL, NAMEATLEVEL1, NAMEATLEVEL2) VALUES
+  (1, 1, '\Catalog', NULL),
+  (2, 2, '\Catalog', '\Unclassified Documents');
+INSERT INTO PTFOLDERIDPATHS (OBJECTID, FOLDERLEVEL, IDATLEVEL1, IDATLEVEL2) VALUES
+  (1, 1, 1, NULL),
+  (2, 2, 1, 2);
+INSERT INTO PTFOLDERSECURITY (OBJECTID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 1, 15), (1, 51, 1), (2, 1, 15);
+INSERT INTO PTFOLDERSTATUS (OBJECTID, STATUS) VALUES
+  (1, 0), (2, 0);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{1E5D6F1A-3B7C-4E2D-9A61-5C0B8E4F7D21}', 17, 1),
+  ('{8A2C4B6D-0F1E-4A3B-8C5D-7E9F1A2B3C4D}', 17, 2);
