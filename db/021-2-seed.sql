@@ -186,3 +186,9 @@ INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
   (35, 200), (36, 200), (37, 200), (38, 200), (42, 200), (43, 200), (44, 200), (46, 200), (47, 200), (48, 200),
   (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
   (512, 200), (514, 200), (515, 200), (516, 200), (519, 200), (520, 200), (601, 200);
+
+-- Search update settings (021 jobs, PTSearchMaintenance): one row per setting name, the counters at 0 and
+-- the times not yet set.
+INSERT INTO PTSUACONFIG (NAME, VALUE_INT, VALUE_TIME) VALUES
+  ('next classid', 0, NULL), ('next objectid', 0, NULL), ('search update begin time', NULL, NULL),
+  ('next repair time', NULL, NULL), ('last repair time', NULL, NULL), ('number of days between repair', 0, NULL);

@@ -51,7 +51,12 @@ public class PTExternalOperation : PTBaseObject, IPTExternalOperation
     /// </summary>
     public virtual void SetCommandLine(System.String commandLine)
     {
-        m_CommandLine = commandLine;
+        CheckReadOnly();
+        lock (GetSynchronizeLock())
+        {
+            m_CommandLine = commandLine;
+            SetDirty(true);
+        }
     }
 
     /// <summary>

@@ -74,8 +74,8 @@ namespace com.dalrilia.server.impl.jobs
 				spCursor.SetInt(0, nJobID);
 				IOKDBResultSet spRS = spCursor.Open(-1);
 				int[] anColumns = { PT_PROPIDS.PT_PROPID_JOB_LISTINDEX,
-									PT_PROPIDS.PT_PROPID_JOB_OPERATIONCLASSID,
-									PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID };
+									PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID,
+									PT_PROPIDS.PT_PROPID_JOB_OPERATIONCLASSID };
 				IPTQueryResult spQR = new PTQueryResult(anColumns, Global.InvertToPortalResultSet(spRS));
 				return spQR;
                 }

@@ -1961,7 +1961,7 @@ namespace com.dalrilia.server.impl.migration
                 {
                     com.dalrilia.server.impl.core.PTBase.ThrowExceptionStatic("PT_PROPID_FOLDERID is not a valid queryfilter argument for Cards, Folders, or Admin Folders.", -2147024809);
                 }
-				string objectvalue = null;
+				object objectvalue = null;
                 // operators 10 and 9 test for null / not null and carry no value
                 if ((10 != nFilterOp) && (9 != nFilterOp))
                 {
@@ -1969,13 +1969,10 @@ namespace com.dalrilia.server.impl.migration
                     // it against the filter obtained during PTQueryFilter
                     // parsing (which only supports basic types)...
                     // however, we want to be on the safe side, so we
-                    // convert to a string and use the parameter mechanism
-                    // to re-insert it into the SQL command...
-                    // this will never evaluate from a string value to a true
-                    // numeric comparison (i.e. string '0082' will never fall
-                    // beyone third level of equality (value compare after string compare)
-                    // as numeric '0082')
-                    objectvalue = XPConvert.ToString(PTFilter.GetValue(iter));
+                    // use the parameter mechanism to re-insert it into the
+                    // SQL command, bound as its own type (an integer column
+                    // takes no string)
+                    objectvalue = PTFilter.GetValue(iter);
                 }
                 XPStringBuilder sbFilterClause = new XPStringBuilder();
                 // Operators 1 to 7 are accepted. Any other operator throws.
@@ -1996,7 +1993,7 @@ namespace com.dalrilia.server.impl.migration
                         XPStringBuilder sbwc = new XPStringBuilder();
                         // Substring match wraps the value in % on both sides. For example, "sales"
                         // becomes "%sales%".
-                        sbwc.Append("%").Append(objectvalue).Append("%");
+                        sbwc.Append("%").Append(XPConvert.ToString(objectvalue)).Append("%");
                         sbFilterClause.Append(Global.ReplaceTokens("{0} {1} ?", g_PTMigrationSchema[location].strColumn, Global.GetOperatorString(nFilterOp)));
                         arSQLParams.Add(sbwc.ToString());
                         break;
