@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using com.dalrilia.openfoundation.util;
+using com.dalrilia.server;
+using Xunit;
+
+namespace Dalrilia.Tests
+{
+	/// <summary>Migration (issue 23, jobs 6 and 7): a package exported and imported again, status queries, and the
+	/// remote migration web service.</summary>
+	[Collection("PT_HOME")]
+	public class MigrationTests
+	{
+		private const int PT_GLOBALOBJECTS_MIGRATIONMANAGER = 56;
+		private const int Unclassified = 2;
+
+		private static string Unique(string what) { return what + Guid.NewGuid().ToString("N").Substring(0, 12); }
+
+		private static int Store(IPTSession admin, int classID, string name)
+		{
+			object o = admin.GetObjectManagers(classID).Create(Unclassified);
+			if (o is IPTProperty)
+				((IPTProperty)o).Initialize(8);
+			((IPTLocalizable)o).SetName(name);
+			((IPTStorable)o).Store();
+			((IPTServerContext)o).UnlockObject();
+			return ((IPTServerContext)o).GetObjectID();
+		}
+
+		private static void SetDescription(IPTSession admin, int classID, int id, string description)
+		{
+			object o = classID == PT_CLASSIDS.PT_ADMIN_FOLDER_ID ? admin.GetAdminCatalog().OpenAdminFolder(id, true) : admin.GetObjectManagers(classID).Open(id, true);
+			((IPTLocalizable)o).SetDescription(description);
+			((IPTStorable)o).Store();
+			((IPTServerContext)o).UnlockObject();
+		}
+
+		private static string Description(IPTSession admin, int classID, int id)
+		{
+			object o = classID == PT_CLASSIDS.PT_ADMIN_FOLDER_ID ? admin.GetAdminCatalog().OpenAdminFolder(id, false) : admin.GetObjectManagers(classID).Open(id, false);
+			return ((IPTLocalizable)o).GetDescription();
+		}
+
+		[Fact]
+		public void PackageExportsAndImportsAgain()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTAdminFolder folder = admin.GetAdminCatalog().CreateAdminFolder(Unclassified, 0);
+			((IPTLocalizable)folder).SetName(Unique("Folder"));
+			((IPTStorable)folder).Store();
+			((IPTServerContext)folder).UnlockObject();
+			int folderID = ((IPTServerContext)folder).GetObjectID();
+			int[][] objects =
+			{
+				new[] { PT_CLASSIDS.PT_ADMIN_FOLDER_ID, folderID },
+				new[] { PT_CLASSIDS.PT_USERGROUP_ID, Store(admin, PT_CLASSIDS.PT_USERGROUP_ID, Unique("group")) },
+				new[] { PT_CLASSIDS.PT_USER_ID, Users.Create(admin, Unique("user"), "pw") },
+				new[] { PT_CLASSIDS.PT_AUTHSOURCE_ID, 1 },
+				new[] { PT_CLASSIDS.PT_PROPERTY_ID, Store(admin, PT_CLASSIDS.PT_PROPERTY_ID, Unique("property")) },
+				new[] { PT_CLASSIDS.PT_EXTOPERATION_ID, Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation")) },
+				new[] { PT_CLASSIDS.PT_JOB_ID, Store(admin, PT_CLASSIDS.PT_JOB_ID, Unique("job")) },
+				new[] { PT_CLASSIDS.PT_GLOBALOBJECT_ID, 2 },
+			};
+			foreach (int[] o in objects)
+				if (o[0] != PT_CLASSIDS.PT_GLOBALOBJECT_ID)
+					SetDescription(admin, o[0], o[1], "exported");
+
+			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
+			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			export.InitializeForExport(package);
+			foreach (int[] o in objects)
+				export.StoreObjectInExportPackage(export.ExportObject(o[0], o[1], PortalObjectsFactory.CreatePropertyBag()));
+			export.WriteUserDataItemToPackage("note", "from the test");
+			export.EndExport();
+
+			foreach (int[] o in objects)
+				if (o[0] != PT_CLASSIDS.PT_GLOBALOBJECT_ID)
+					SetDescription(admin, o[0], o[1], "changed");
+
+			// Imported over the same portal, each object takes back what the package holds.
+			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			import.InitializeForImport(package);
+			Assert.Equal("from the test", import.ReadUserDataItemFromPackage("note"));
+			XPArrayList[] lists = new XPArrayList[objects.Length];
+			for (int i = 0; i < objects.Length; i++)
+			{
+				lists[i] = new XPArrayList();
+				Assert.Equal(1, import.GetObjectCount(objects[i][0]));
+				lists[i].Add(import.RetrieveObjectFromImportPackage(0, objects[i][0]));
+			}
+			import.PerformImport(lists, false, true, false, false);
+			import.EndImport();
+			File.Delete(package);
+			foreach (int[] o in objects)
+				if (o[0] != PT_CLASSIDS.PT_GLOBALOBJECT_ID)
+					Assert.Equal("exported", Description(admin, o[0], o[1]));
+
+			// UUIDs and the status of the imported objects.
+			int op = objects[5][1];
+			string uuid = import.ObjectIDToUUID(PT_CLASSIDS.PT_EXTOPERATION_ID, op);
+			object[] ids = import.UUIDToObjectID(uuid);
+			Assert.Equal(PT_CLASSIDS.PT_EXTOPERATION_ID, Convert.ToInt32(ids[0]));
+			Assert.Equal(op, Convert.ToInt32(ids[1]));
+			Assert.True(import.QueryMigrationHistory(PT_CLASSIDS.PT_EXTOPERATION_ID, op).RowCount() >= 1);
+		}
+
+		[Fact]
+		public void StatusQueriesTakeTypedFilters()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTMigrationManager migration = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			string name = Unique("operation");
+			int op = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, name);
+			migration.BulkSetMigrationStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, new[] { op }, 1, "to migrate");
+			Assert.Equal(1, migration.QueryMigrationStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, op));
+
+			// An integer column takes an integer, a text column a string, a date column a date.
+			object[][] byID = { new object[] { PT_PROPIDS.PT_PROPID_OBJECTID }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { op } };
+			IPTQueryResult found = migration.QueryObjectsByStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, 1, 0, -1, byID);
+			Assert.Equal(1, found.RowCount());
+			Assert.Equal(name, found.ItemAsString(0, PT_PROPIDS.PT_PROPID_NAME));
+			object[][] byName = { new object[] { PT_PROPIDS.PT_PROPID_NAME }, new object[] { PT_FILTEROPS.PT_FILTEROP_CONTAINS }, new object[] { name.Substring(4) } };
+			Assert.Equal(1, migration.QueryObjectsByStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, 1, 0, -1, byName).RowCount());
+			object[][] byDate = { new object[] { PT_PROPIDS.PT_PROPID_MIGRATION_DATE }, new object[] { PT_FILTEROPS.PT_FILTEROP_GT }, new object[] { new XPDateTime(2000, 1, 1) } };
+			Assert.Contains(op, Ids(migration.QueryObjectsByStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, 1, 0, -1, byDate)));
+			// Unknown columns and a folder filter outside cards are refused.
+			Assert.ThrowsAny<Exception>(() => migration.QueryObjectsByStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, 1, 0, -1,
+				new object[][] { new object[] { PT_PROPIDS.PT_PROPID_JOB_LISTINDEX }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { 1 } }));
+			Assert.ThrowsAny<Exception>(() => migration.QueryObjectsByStatus(PT_CLASSIDS.PT_EXTOPERATION_ID, 1, 0, -1,
+				new object[][] { new object[] { PT_PROPIDS.PT_PROPID_MIGRATION_CATALOGFOLDER_ID }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { 1 } }));
+		}
+
+		private static int[] Ids(IPTQueryResult result)
+		{
+			int[] ids = new int[result.RowCount()];
+			for (int i = 0; i < ids.Length; i++)
+				ids[i] = result.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
+			return ids;
+		}
+	}
+}
