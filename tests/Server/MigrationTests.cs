@@ -130,6 +130,63 @@ namespace Dalrilia.Tests
 				new object[][] { new object[] { PT_PROPIDS.PT_PROPID_MIGRATION_CATALOGFOLDER_ID }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { 1 } }));
 		}
 
+		[Fact]
+		public void RemoteMigrationThroughTheWebService()
+		{
+			string data = Path.Combine(Path.GetTempPath(), Unique("soapdata"));
+			Directory.CreateDirectory(Path.Combine(data, "migration", "objects"));
+			Directory.CreateDirectory(Path.Combine(data, "migration", "portlets"));
+			string held = Path.Combine(data, "migration", "objects", "512-7.xml");
+			File.WriteAllText(held, "<project>Plans</project>");
+			File.WriteAllText(Path.Combine(data, "migration", "portlets", "{A}.txt"), "portlet data");
+			using (soapservices.SoapServer soap = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(Unclassified);
+				ws.SetName(Unique("migration service"));
+				ws.SetProviderCLSID(Guid.NewGuid().ToString("B").ToUpperInvariant());
+				IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+				info.Write("PTC_HTTPMWS_MWSURL", soap.Url);
+				info.Write("PTC_HTTPSOAP_ENCODED", 0);
+				ws.SetProviderInfo(info);
+				ws.Store();
+				ws.UnlockObject();
+				int wsID = ws.GetObjectID();
+
+				// The remote portal's service exports what it holds; the package travels in a portal package.
+				IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+				IXPPropertyBag migrationInfo = PortalObjectsFactory.CreatePropertyBag();
+				migrationInfo.Write("requestor", "test");
+				string remote = export.GetProvider(wsID).ExportPackage(migrationInfo, new[] { 512 }, new[] { 7 });
+				Assert.Contains("Plans", remote);
+				Assert.ThrowsAny<Exception>(() => export.GetProvider(wsID).ExportPackage(migrationInfo, new[] { 512 }, new[] { 8 }));
+				string package = Path.Combine(data, "package.xml");
+				export.InitializeForExport(package);
+				export.WriteMWSDataItemToPackage(wsID, remote);
+				export.EndExport();
+
+				// Imported, the package goes back to the service, which holds its objects again.
+				File.Delete(held);
+				IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+				import.InitializeForImport(package);
+				import.ImportMigrationWebServices();
+				import.EndImport();
+				Assert.Equal("<project>Plans</project>", File.ReadAllText(held));
+				Assert.Equal(1, import.GetProvider(wsID).ImportPackage(migrationInfo, remote));
+
+				// A remote portlet hands over its data at the source and takes it at the destination, call after call.
+				IPTRemoteMigrationContext context = new com.dalrilia.server.impl.migration.PTRemoteMigrationContext(ws);
+				object[][] prefs = { new object[] { "color", "blue" } };
+				string portletData = context.BeginMigrationAtSource(soap.Url, "{PORTAL}", "{A}", prefs);
+				Assert.Equal("portlet data", portletData);
+				context.EndMigrationAtDestination(soap.Url, "{PORTAL}", "{B}", prefs, portletData);
+				Assert.Equal("portlet data", context.BeginMigrationAtSource(soap.Url, "{PORTAL}", "{B}", prefs));
+				Assert.ThrowsAny<Exception>(() => context.BeginMigrationAtSource(soap.Url, "{PORTAL}", "{C}", prefs));
+				admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Delete(wsID);
+			}
+			Directory.Delete(data, true);
+		}
+
 		private static int[] Ids(IPTQueryResult result)
 		{
 			int[] ids = new int[result.RowCount()];

@@ -48,8 +48,8 @@ namespace com.dalrilia.server.impl.migration
             this.m_ptWebService = (com.dalrilia.server.impl.webservice.PTWebService)(object)ptWebService;
             
             this.m_Envelope = (com.dalrilia.server.impl.soap.ISOAPEnvelope)new com.dalrilia.server.impl.soap.SOAPEnvelope();
-            // The envelope is created once and reused by every call, so one instance carries one
-            // request at a time and is not meant for concurrent use.
+            // The envelope is created once and cleared for every call, so one instance carries
+            // one request at a time and is not meant for concurrent use.
             this.m_Envelope.SetRPCEncoded(3);
         }
 
@@ -182,6 +182,9 @@ namespace com.dalrilia.server.impl.migration
             strAction += strMethod;
             this.m_strAction = strAction;
 
+            // Invoke restores the reply into the envelope, which makes it read-only: each call
+            // starts from a cleared one.
+            this.m_Envelope.Clear();
             this.m_Envelope.SetMethod(strMethod);
         }
 
