@@ -152,6 +152,15 @@ namespace Dalrilia.Tests
 			Assert.Equal("finished", scheduler.QueryJobHistory(from, to, id).ItemAsString(0, PT_PROPIDS.PT_PROPID_JOBHISTORY_MESSAGE));
 			Assert.ThrowsAny<Exception>(() => scheduler.KillRunningJob(id, 10));
 			Assert.ThrowsAny<Exception>(() => scheduler.UpdateJobHistoryEntry(token, new XPDateTime(), 9, "bad status", 0));
+
+			// Deleting old history takes the old run with its operations and keeps the recent one.
+			XPDateTime old = new XPDateTime(2001, 1, 1, 0, 0, 0);
+			scheduler.LogOperationToJobHistory(scheduler.CreateJobHistoryEntry(id, old, "AUTOMATION", 0), PT_CLASSIDS.PT_EXTOPERATION_ID, op, "echo", 0, "old");
+			Assert.Equal(1, scheduler.QueryOperationHistoryByJob(id, old).RowCount());
+			scheduler.DeleteJobHistory(new XPDateTime(2002, 1, 1, 0, 0, 0));
+			Assert.Equal(0, scheduler.QueryJobHistory(new XPDateTime(2000, 1, 1, 0, 0, 0), new XPDateTime(2002, 1, 1, 0, 0, 0), id).RowCount());
+			Assert.Equal(0, scheduler.QueryOperationHistoryByJob(id, old).RowCount());
+			Assert.Equal(1, scheduler.QueryJobHistory(from, to, id).RowCount());
 			jobs.Delete(id);
 		}
 
