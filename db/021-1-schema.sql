@@ -1200,6 +1200,7 @@ CREATE TABLE PTSUACONFIG (
   LASTMODIFIED_T       TIMESTAMP DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (NAME)
 );
+
 -- Directory catalog (021 directory/): folder cards, folder name and id paths (28 levels), card
 -- properties pages, indexing status, card statistics, crawler card info and rejects, folder filters,
 -- document type card images (DirPkgSQL, JobsPkgSQL, PTCrawlUtils)

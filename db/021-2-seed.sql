@@ -236,6 +236,7 @@ INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
 INSERT INTO PTSUACONFIG (NAME, VALUE_INT, VALUE_TIME) VALUES
   ('next classid', 0, NULL), ('next objectid', 0, NULL), ('search update begin time', NULL, NULL),
   ('next repair time', NULL, NULL), ('last repair time', NULL, NULL), ('number of days between repair', 0, NULL);
+
 -- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
 -- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
 -- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
