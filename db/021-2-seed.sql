@@ -275,6 +275,12 @@ INSERT INTO PTDTMIDENTIFIERS (SECTIONID, IDENTIFIER) VALUES
   (1003, 'IPM.Task'), (1004, 'vsd*'), (1004, 'excel*'), (1004, 'ppt*'), (1004, 'powerpoint'),
   (1004, 'msproject*'), (1004, 'msw*'), (1004, 'rtf'), (1004, 'pdf*'), (1004, 'crtext'), (1004, 'mactext'),
   (1004, 'text'), (1004, 'html'), (1004, '*');
+-- Search update settings (021 jobs, PTSearchMaintenance): one row per setting name, the counters at 0 and
+-- the times not yet set.
+INSERT INTO PTSUACONFIG (NAME, VALUE_INT, VALUE_TIME) VALUES
+  ('next classid', 0, NULL), ('next objectid', 0, NULL), ('search update begin time', NULL, NULL),
+  ('next repair time', NULL, NULL), ('last repair time', NULL, NULL), ('number of days between repair', 0, NULL);
+
 -- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
 -- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
 -- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
