@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using com.dalrilia.server;
+using com.dalrilia.openfoundation.util;
 using com.dalrilia.server.marshalers;
+using soapservices;
 using Xunit;
 
 namespace Dalrilia.Tests
@@ -36,6 +39,55 @@ namespace Dalrilia.Tests
 		private static IPTUserGroup OpenGroup(IPTSession admin, int id)
 		{
 			return (IPTUserGroup)admin.GetObjectManagers(PT_CLASSIDS.PT_USERGROUP_ID).Open(id, false);
+		}
+
+
+		private static IPTAuthSource NewAuthSource(IPTSession admin, string provider, int webService)
+		{
+			IPTAuthSource source = (IPTAuthSource)admin.GetObjectManagers(PT_CLASSIDS.PT_AUTHSOURCE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)source).SetName(Unique("source"));
+			source.SetProviderCLSID(provider);
+			source.SetWebServiceID(webService);
+			source.PutEveryoneGroupID(51);
+			((IPTStorable)source).Store();
+			((IPTServerContext)source).UnlockObject();
+			return source;
+		}
+
+		/// <summary>A user of an auth source other than the portal's own, known there as authName.</summary>
+		private static string NewSourceUser(IPTSession admin, int source, string authName)
+		{
+			IPTUser user = (IPTUser)admin.GetObjectManagers(PT_CLASSIDS.PT_USER_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			string login = Unique("remote");
+			((IPTLocalizable)user).SetName(login);
+			user.SetAuthenticationSourceID(source);
+			user.SetAuthenticationUser(authName);
+			((IPTStorable)user).Store();
+			((IPTServerContext)user).UnlockObject();
+			return login;
+		}
+
+		/// <summary>A stored web service whose provider settings name the given URLs.</summary>
+		private static int NewWebService(IPTSession admin, string setting, string url)
+		{
+			IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)ws).SetName(Unique("service"));
+			IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+			info.Write(setting, url);
+			ws.SetProviderCLSID("{8F2AF072-EB29-42F1-9F81-EA871C95B252}");
+			ws.SetProviderInfo(info);
+			((IPTStorable)ws).Store();
+			((IPTServerContext)ws).UnlockObject();
+			return ((IPTServerContext)ws).GetObjectID();
+		}
+
+		private static string DataFolder(params string[] files)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Unique("soapdata"));
+			Directory.CreateDirectory(dir);
+			for (int i = 0; i + 1 < files.Length; i += 2)
+				File.WriteAllText(Path.Combine(dir, files[i]), files[i + 1]);
+			return dir;
 		}
 
 		[Fact]
@@ -132,6 +184,72 @@ namespace Dalrilia.Tests
 			twin.SetServerContextSettings(PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING, 0);
 			((IPTLocalizable)twin).SetName(name);
 			Assert.Equal(PT_RESULTCODES.PT_E_NAMENOTUNIQUE, Code(() => ((IPTStorable)twin).Store()));
+		}
+
+		[Fact]
+		public void AuthSourcesAreConfiguredClonedAndCreateRemoteUsers()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTObjectManager sources = admin.GetObjectManagers(PT_CLASSIDS.PT_AUTHSOURCE_ID);
+			IPTAuthSource source = NewAuthSource(admin, "TEST", 0);
+			int id = ((IPTServerContext)source).GetObjectID();
+			source = (IPTAuthSource)sources.Open(id, true);
+			source.SetNewUserFolderID(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			string prefix = Unique("P");
+			((com.dalrilia.server.impl.users.PTAuthSource)source).SetPrefixString(prefix);
+			((IPTStorable)source).Store();
+			((IPTServerContext)source).UnlockObject();
+			source = (IPTAuthSource)sources.Open(id, false);
+			Assert.Equal("TEST", source.GetProviderCLSID());
+			Assert.Equal(51, source.GetEveryoneGroupID());
+			Assert.Equal(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, source.GetNewUserFolderID());
+
+			// A clone has neither the Everyone group nor the prefix of the original.
+			IPTAuthSource clone = (IPTAuthSource)sources.Open(sources.Clone(id, Unique("clone")), false);
+			Assert.Equal(-1, clone.GetEveryoneGroupID());
+			Assert.Equal("", clone.GetPrefixString());
+			Assert.Equal("TEST", clone.GetProviderCLSID());
+
+			// A remote user joins the Everyone group (51) and the groups its unique names resolve to.
+			IPTUserGroup group = (IPTUserGroup)admin.GetObjectManagers(PT_CLASSIDS.PT_USERGROUP_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			group.SetName(Unique("remotegroup"));
+			group.SetAuthenticationSourceID(id);
+			string groupUnique = "cn=" + Unique("g");
+			group.SetUniqueAuthName(groupUnique);
+			group.Store();
+			int user = source.CreateRemoteUser(-1, "uid=ann", "ann", "ann", "Ann Remote", new object[] { groupUnique, "cn=nosuchgroup" });
+			IPTUser remote = (IPTUser)admin.GetObjectManagers(PT_CLASSIDS.PT_USER_ID).Open(user, false);
+			Assert.Equal(prefix + "\\ann", remote.GetLoginName());
+			Assert.Equal("uid=ann", remote.GetUniqueAuthName());
+			Assert.Equal(new[] { 51, group.GetObjectID() }.OrderBy(x => x), Ids(remote.QueryDirectGroups()).OrderBy(x => x));
+		}
+
+		[Fact]
+		public void LoginThroughAuthSources()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string data = DataFolder("users.txt", "ann\tsecret\nbob\tpw\tlocked\n");
+			using (SoapServer soap = new SoapServer(data).Start("127.0.0.1", 0))
+			{
+				// The authentication web service checks the user's name there (ann) and password.
+				int ws = NewWebService(admin, "PTC_HTTPAWS_AUTHURL", soap.Url + "aws");
+				int aws = ((IPTServerContext)NewAuthSource(admin, "{8F2AF072-EB29-42F1-9F81-EA871C95B252}", ws)).GetObjectID();
+				string ann = NewSourceUser(admin, aws, "ann"), bob = NewSourceUser(admin, aws, "bob");
+				Assert.Equal(ann, Server.Connect(ann, "secret").GetSessionInfo().GetCurrentUserLoginName());
+				Assert.Equal(PT_RESULTCODES.PT_E_PASSWORDINVALID, Code(() => Server.Connect(ann, "wrong")));
+				// An account the directory holds locked is refused with the provider's code for it.
+				Assert.Equal(-2147199472, Code(() => Server.Connect(bob, "pw")));
+			}
+
+			// Single sign-on: a token from the server's generator logs the user in once.
+			int sso = ((IPTServerContext)NewAuthSource(admin, "{0BBF2983-0825-4C6F-8D85-71681A7D2B1D}", 0)).GetObjectID();
+			string carol = NewSourceUser(admin, sso, "carol");
+			string token = PortalObjectsFactory.CreateSSOAuthTokenGenerator().GetSecureToken();
+			IPTSession session = PortalObjectsFactory.CreateSession();
+			session.Connect(carol, "", token);
+			Assert.Equal(carol, session.GetSessionInfo().GetCurrentUserLoginName());
+			Assert.ThrowsAny<Exception>(() => PortalObjectsFactory.CreateSession().Connect(carol, "", token));
+			Assert.ThrowsAny<Exception>(() => Server.Connect(carol, ""));
 		}
 	}
 }

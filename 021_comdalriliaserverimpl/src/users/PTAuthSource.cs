@@ -2278,7 +2278,7 @@ namespace com.dalrilia.server.impl.users
 				// A failed group add is logged and skipped; the user is still created. The same
 				// holds for each resolved group below, so a new user may end up with only some of
 				// its memberships.
-				if (!PTUserGroup.InternalAddUser(GetInternalSession(), userID, GetEveryoneGroupID(), null, false))
+				if (!PTUserGroup.InternalAddUser(GetInternalSession(), userID, GetEveryoneGroupID(), null, true))
 				{
 					logger.Warn("PTAuthSource.CreateRemoteUser() - Unable to add user '{0}' to everyone group {1}.", sUniqueName, GetEveryoneGroupID());
 				}
