@@ -90,6 +90,33 @@ namespace Dalrilia.Tests
 			return dir;
 		}
 
+		/// <summary>A new string property mapped to users.</summary>
+		private static int NewUserProperty(IPTSession admin)
+		{
+			IPTProperty property = (IPTProperty)admin.GetObjectManagers(PT_CLASSIDS.PT_PROPERTY_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			property.Initialize(PT_PROPERTY_TYPES.PT_PROPTYPE_STRING);
+			((IPTLocalizable)property).SetName(Unique("prop"));
+			property.SetMappings(new[] { PT_CLASSIDS.PT_USER_ID });
+			((IPTStorable)property).Store();
+			((IPTServerContext)property).UnlockObject();
+			return ((IPTServerContext)property).GetObjectID();
+		}
+
+		/// <summary>A rule of one statement: operand (a property, or -1 for membership of the group given as value) equals value.</summary>
+		private static IPTFilter Rule(int operand, object value)
+		{
+			IPTFilter filter = PortalObjectsFactory.CreateSearchFilter();
+			IPTPropertyFilterClauses clauses = (IPTPropertyFilterClauses)filter.GetNewFilterItem(2);
+			clauses.SetOperator(1);
+			IPTPropertyFilterStatement statement = (IPTPropertyFilterStatement)filter.GetNewFilterItem(1);
+			statement.SetOperand(operand);
+			statement.SetOperator(PT_FILTEROPS.PT_FILTEROP_EQ);
+			statement.SetValue(value);
+			clauses.AddItem(statement, 0);
+			filter.SetPropertyFilter(clauses);
+			return filter;
+		}
+
 		[Fact]
 		public void UserLifeCycle()
 		{
@@ -250,6 +277,51 @@ namespace Dalrilia.Tests
 			Assert.Equal(carol, session.GetSessionInfo().GetCurrentUserLoginName());
 			Assert.ThrowsAny<Exception>(() => PortalObjectsFactory.CreateSession().Connect(carol, "", token));
 			Assert.ThrowsAny<Exception>(() => Server.Connect(carol, ""));
+		}
+
+		[Fact]
+		public void DynamicGroupsByMembershipAndProperty()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTProfileManager profiles = (IPTProfileManager)admin.OpenGlobalObject(58, false);
+			IPTUserGroup source = NewGroup(admin, Unique("static"));
+			int inGroup = Users.Create(admin, Unique("dyn"), "pw"), blue = Users.Create(admin, Unique("dyn"), "pw"), other = Users.Create(admin, Unique("dyn"), "pw");
+			source.AddUsers(inGroup);
+			int colour = NewUserProperty(admin);
+			profiles.GetUserProperties(blue, true).SetPropertyData(new object[][] { new object[] { colour }, new object[] { "blue" } });
+			profiles.GetUserProperties(other, true).SetPropertyData(new object[][] { new object[] { colour }, new object[] { "red" } });
+
+			// Membership rule: the members of the static group.
+			IPTUserGroup byGroup = NewGroup(admin, Unique("bygroup"));
+			IPTFilter rule = Rule(-1, source.GetObjectID());
+			Assert.Equal(new[] { inGroup }, Ids(byGroup.PreviewDynamicMembershipRule(rule)));
+			byGroup.SetDynamicMembershipRule(rule);
+			byGroup.Store();
+			byGroup.UnlockObject();
+			byGroup.UpdateDynamicMembers();
+			Assert.Equal(new[] { inGroup }, Ids(byGroup.QueryUsers(true, false)));
+			Assert.Empty(Ids(byGroup.QueryUsers(false, true)));
+			// A rule on a group this one is in would make a circle.
+			IPTUserGroup parent = NewGroup(admin, Unique("parent"));
+			parent.AddChildGroups(byGroup.GetObjectID());
+			IPTUserGroup circular = OpenGroup(admin, byGroup.GetObjectID());
+			((IPTServerContext)circular).LockObject();
+			circular.SetDynamicMembershipRule(Rule(-1, parent.GetObjectID()));
+			Assert.Equal(PT_RESULTCODES.PT_E_CIRCULAR_GROUP_STRUCTURE, Code(() => circular.Store()));
+			((IPTServerContext)circular).UnlockObject();
+
+			// Property rule: the users whose property holds the value.
+			IPTUserGroup byProperty = NewGroup(admin, Unique("byprop"));
+			Assert.Equal(new[] { blue }, Ids(byProperty.PreviewDynamicMembershipRule(Rule(colour, "blue"))));
+			byProperty.SetDynamicMembershipRule(Rule(colour, "blue"));
+			byProperty.Store();
+			byProperty.UnlockObject();
+			byProperty.UpdateDynamicMembers();
+			Assert.Equal(new[] { blue }, Ids(byProperty.QueryUsers(true, false)));
+			// A changed value moves the user out at the next update.
+			profiles.GetUserProperties(blue, true).SetPropertyData(new object[][] { new object[] { colour }, new object[] { "green" } });
+			byProperty.UpdateDynamicMembers();
+			Assert.Empty(Ids(byProperty.QueryUsers(true, false)));
 		}
 	}
 }
