@@ -117,6 +117,25 @@ namespace Dalrilia.Tests
 			return filter;
 		}
 
+		private static IPTProfileSource NewProfileSource(IPTSession admin, string provider, int webService, int[] properties, string[] attributes)
+		{
+			IPTProfileSource source = (IPTProfileSource)admin.GetObjectManagers(PT_CLASSIDS.PT_PROFILESOURCE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)source).SetName(Unique("profiles"));
+			source.SetProviderCLSID(provider);
+			source.SetWebServiceID(webService);
+			source.SetPropertyMap(new object[][] { properties.Cast<object>().ToArray(), attributes });
+			((IPTStorable)source).Store();
+			((IPTServerContext)source).UnlockObject();
+			return source;
+		}
+
+		/// <summary>The user's property values (PTPROPERTYDATA), as text.</summary>
+		private static string[] Values(IPTSession admin, int user, int property)
+		{
+			IPTQueryResult r = ((IPTProfileManager)admin.OpenGlobalObject(58, false)).GetUserProperties(user, false).GetSinglePropertyData(property, 0);
+			return r.Data() == null ? new string[0] : r.Data().SelectMany(c => c).OfType<string>().ToArray();
+		}
+
 		[Fact]
 		public void UserLifeCycle()
 		{
@@ -322,6 +341,85 @@ namespace Dalrilia.Tests
 			profiles.GetUserProperties(blue, true).SetPropertyData(new object[][] { new object[] { colour }, new object[] { "green" } });
 			byProperty.UpdateDynamicMembers();
 			Assert.Empty(Ids(byProperty.QueryUsers(true, false)));
+		}
+
+		[Fact]
+		public void ProfileSourcesFillUserProperties()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			int phone = NewUserProperty(admin), email = NewUserProperty(admin);
+			int[] props = { phone, email };
+			string[] attributes = { "Phone", "Email" };
+
+			// The TEST provider answers the same values for every user.
+			int user = Users.Create(admin, Unique("prof"), "pw");
+			NewProfileSource(admin, "TEST", 0, props, attributes).UpdateUserProfile(user);
+			Assert.Contains("555-1212", Values(admin, user, phone));
+			Assert.Contains("test.user@example", Values(admin, user, email));
+
+			// The profile web service answers from its file, for the users it knows.
+			string name = Unique("prof");
+			int known = Users.Create(admin, name, "pw"), unknown = Users.Create(admin, Unique("prof"), "pw");
+			string data = DataFolder("users.txt", name + "\tpw\n", "userproperties.txt",
+				name + "\tPhone\t123-4567\n" + name + "\tEmail\tdee@example.org\n" + name + "\tTitle\tBoss\n");
+			using (SoapServer soap = new SoapServer(data).Start("127.0.0.1", 0))
+			{
+				int ws = NewWebService(admin, "PTC_HTTPPWS_SYNCURL", soap.Url + "pws");
+				IPTProfileSource remote = NewProfileSource(admin, "{8F2AF072-EB29-42F1-9F81-EA871C95B252}", ws, props, attributes);
+				remote.UpdateUserProfile(known);
+				Assert.Equal(new[] { "123-4567" }, Values(admin, known, phone));
+				Assert.Equal(new[] { "dee@example.org" }, Values(admin, known, email));
+				File.WriteAllText(Path.Combine(data, "userproperties.txt"), name + "\tPhone\t765-4321\n");
+				remote.UpdateUserProfile(known);
+				Assert.Equal(new[] { "765-4321" }, Values(admin, known, phone));
+				Assert.ThrowsAny<Exception>(() => remote.UpdateUserProfile(unknown));
+			}
+
+			// The user info map names which properties the user info shows.
+			IPTProfileManager profiles = (IPTProfileManager)admin.OpenGlobalObject(58, false);
+			object[][] before = profiles.GetUserInfoMap();
+			try
+			{
+				profiles.SetUserInfoMap(new object[][] { new object[] { phone, email }, new object[] { "Phone", "Email" } });
+				IPTUserInfo info = profiles.GetUserInfo(known);
+				Assert.Equal("765-4321", info.GetPhone());
+				// A property the service no longer answers keeps its value.
+				Assert.Equal("dee@example.org", info.GetEmail());
+			}
+			finally
+			{
+				profiles.SetUserInfoMap(before);
+			}
+		}
+
+		[Fact]
+		public void ProfilePagesAndSections()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			int phone = NewUserProperty(admin), email = NewUserProperty(admin);
+			IPTObjectManager sections = admin.GetObjectManagers(PT_CLASSIDS.PT_PROFILESECTION_ID);
+			IPTProfileSection section = (IPTProfileSection)sections.Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)section).SetName(Unique("section"));
+			section.SetChildProperties(new object[] { phone, email });
+			((IPTStorable)section).Store();
+			((IPTServerContext)section).UnlockObject();
+			int sectionID = ((IPTServerContext)section).GetObjectID();
+
+			IPTObjectManager pages = admin.GetObjectManagers(PT_CLASSIDS.PT_PROFILEPAGE_ID);
+			IPTProfilePage page = (IPTProfilePage)pages.Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)page).SetName(Unique("page"));
+			page.SetChildSections(new object[] { sectionID });
+			page.SetIsPrivate(true);
+			page.SetPosition(3);
+			((IPTStorable)page).Store();
+			((IPTServerContext)page).UnlockObject();
+
+			IPTProfilePage opened = (IPTProfilePage)pages.Open(((IPTServerContext)page).GetObjectID(), false);
+			Assert.Equal(new object[] { sectionID }, opened.GetChildSections().Select(o => (object)Convert.ToInt32(o)).ToArray());
+			Assert.True(opened.GetIsPrivate());
+			Assert.Equal(3, opened.GetPosition());
+			IPTProfileSection reopened = (IPTProfileSection)sections.Open(sectionID, false);
+			Assert.Equal(new[] { phone, email }, Ids(reopened.GetProperties()));
 		}
 	}
 }
