@@ -421,5 +421,58 @@ namespace Dalrilia.Tests
 			IPTProfileSection reopened = (IPTProfileSection)sections.Open(sectionID, false);
 			Assert.Equal(new[] { phone, email }, Ids(reopened.GetProperties()));
 		}
+
+		[Fact]
+		public void LockedAccountsShortcutsAndNumericLogins()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTObjectManager users = admin.GetObjectManagers(PT_CLASSIDS.PT_USER_ID);
+			string name = Unique("locked");
+			int id = Users.Create(admin, name, "pw");
+
+			// An administrator locks the account and unlocks it again.
+			Users.Lock(admin, id);
+			Assert.Equal(PT_RESULTCODES.PT_E_ACCOUNTLOCKED, Code(() => Server.Connect(name, "pw")));
+			IPTQueryResult locked = ((IPTUserManager)users).GetLockedAccounts("An administrator manually locked this account.", 0, -1);
+			Assert.Contains(id, Ids(locked));
+			((IPTUser)users.Open(id, false)).SetLockedStatus(false);
+			IPTSession session = Server.Connect(name, "pw");
+			Assert.DoesNotContain(id, Ids(((IPTUserManager)users).GetLockedAccounts("", 0, -1)));
+
+			// Each user keeps admin-folder shortcuts of their own.
+			IPTUserManager own = (IPTUserManager)session.GetObjectManagers(PT_CLASSIDS.PT_USER_ID);
+			own.AddAdminFolderShortcut(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			Assert.Equal(new[] { PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS }, Ids(own.QueryAdminFolderShortcuts()));
+			Assert.DoesNotContain(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, Ids(((IPTUserManager)users).QueryAdminFolderShortcuts()));
+			own.RemoveAdminFolderShortcut(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			Assert.Empty(Ids(own.QueryAdminFolderShortcuts()));
+
+			// Numeric logins, where the server config allows them (setting 43).
+			string number = new Random().Next(100000000, 999999999).ToString();
+			IPTUser user = (IPTUser)users.Open(id, true);
+			user.SetNumericUserName(number);
+			user.SetNumericPassword("2468");
+			((IPTStorable)user).Store();
+			((IPTServerContext)user).UnlockObject();
+			IPTUser other = (IPTUser)users.Open(Users.Create(admin, Unique("numeric"), "pw"), true);
+			Assert.Equal(PT_RESULTCODES.PT_E_NUM_AUTH_NONUNIQUE_USERNAME, Code(() => other.SetNumericUserName(number)));
+			((IPTServerContext)other).UnlockObject();
+
+			IPTServerConfigSettings settings = (IPTServerConfigSettings)admin.OpenGlobalObject(53, false);
+			int before = settings.GetSettingAsInt(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_NUMERIC_AUTH);
+			Assert.ThrowsAny<Exception>(() => PortalObjectsFactory.CreateSession().NumericConnect(number, "2468", null));
+			settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_NUMERIC_AUTH, 1);
+			try
+			{
+				IPTSession numeric = PortalObjectsFactory.CreateSession();
+				numeric.NumericConnect(number, "2468", null);
+				Assert.Equal(id, numeric.GetSessionInfo().GetCurrentUserID());
+				Assert.ThrowsAny<Exception>(() => PortalObjectsFactory.CreateSession().NumericConnect(number, "1357", null));
+			}
+			finally
+			{
+				settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_NUMERIC_AUTH, before);
+			}
+		}
 	}
 }
