@@ -213,7 +213,7 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
-		public void SameLoginNameIsRenamedAndSameGroupNameRefused()
+		public void DuplicateNamesAreRenamedOrRefused()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
 			string name = Unique("twin");
@@ -230,6 +230,19 @@ namespace Dalrilia.Tests
 			twin.SetServerContextSettings(PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING, 0);
 			((IPTLocalizable)twin).SetName(name);
 			Assert.Equal(PT_RESULTCODES.PT_E_NAMENOTUNIQUE, Code(() => ((IPTStorable)twin).Store()));
+
+			// So does a second group of the same name in the same folder, and a mapping the ACL sync map holds already.
+			string groupName = Unique("samegroup");
+			NewGroup(admin, groupName);
+			IPTUserGroup sameGroup = (IPTUserGroup)admin.GetObjectManagers(PT_CLASSIDS.PT_USERGROUP_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			sameGroup.SetServerContextSettings(PT_SERVERCONTEXT_SETTINGS.PT_SERVERCONTEXT_AUTOUNIQUENAMING, 0);
+			sameGroup.SetName(groupName);
+			Assert.Equal(PT_RESULTCODES.PT_E_NAMENOTUNIQUE, Code(() => sameGroup.Store()));
+			IPTACLSyncMap map = (IPTACLSyncMap)admin.OpenGlobalObject(3, false);
+			string domain = Unique("DOMAIN");
+			map.AddMapping(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP, domain + "\\staff", "Everyone");
+			Assert.ThrowsAny<Exception>(() => map.AddMapping(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP, domain + "\\staff", "Everyone"));
+			map.RemoveMapping(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP, domain + "\\staff", "Everyone");
 		}
 
 		[Fact]
