@@ -203,6 +203,14 @@ namespace Dalrilia.Tests
 			Assert.Equal(new[] { m }, Ids(bottom.QueryFlattenedParentGroups()));
 			top.AddChildGroups(m);
 
+			// A member taken out of the bottom group leaves the groups above it too.
+			bottom.RemoveUsers(u);
+			Assert.Empty(Ids(bottom.QueryUsers()));
+			Assert.DoesNotContain(t, Ids(((IPTUser)admin.GetObjectManagers(PT_CLASSIDS.PT_USER_ID).Open(u, false)).QueryFlattenedGroups()));
+			bottom.SetDescription("edited");
+			bottom.Store();
+			Assert.Equal("edited", OpenGroup(admin, b).GetDescription());
+
 			// Deleting the middle group takes it out of the hierarchy.
 			groups.Delete(m);
 			Assert.Empty(Ids(bottom.QueryFlattenedParentGroups()));
