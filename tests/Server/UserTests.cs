@@ -41,7 +41,6 @@ namespace Dalrilia.Tests
 			return (IPTUserGroup)admin.GetObjectManagers(PT_CLASSIDS.PT_USERGROUP_ID).Open(id, false);
 		}
 
-
 		private static IPTAuthSource NewAuthSource(IPTSession admin, string provider, int webService)
 		{
 			IPTAuthSource source = (IPTAuthSource)admin.GetObjectManagers(PT_CLASSIDS.PT_AUTHSOURCE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
@@ -67,7 +66,7 @@ namespace Dalrilia.Tests
 			return login;
 		}
 
-		/// <summary>A stored web service whose provider settings name the given URLs.</summary>
+		/// <summary>A stored web service whose provider settings name the given URL.</summary>
 		private static int NewWebService(IPTSession admin, string setting, string url)
 		{
 			IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
@@ -307,6 +306,7 @@ namespace Dalrilia.Tests
 				// An account the directory holds locked is refused with the provider's code for it.
 				Assert.Equal(-2147199472, Code(() => Server.Connect(bob, "pw")));
 			}
+			Directory.Delete(data, true);
 
 			// Single sign-on: a token from the server's generator logs the user in once.
 			int sso = ((IPTServerContext)NewAuthSource(admin, "{0BBF2983-0825-4C6F-8D85-71681A7D2B1D}", 0)).GetObjectID();
@@ -395,6 +395,7 @@ namespace Dalrilia.Tests
 				Assert.Equal(new[] { "765-4321" }, Values(admin, known, phone));
 				Assert.ThrowsAny<Exception>(() => remote.UpdateUserProfile(unknown));
 			}
+			Directory.Delete(data, true);
 
 			// The user info map names which properties the user info shows.
 			IPTProfileManager profiles = (IPTProfileManager)admin.OpenGlobalObject(58, false);
