@@ -303,8 +303,8 @@ namespace Dalrilia.Tests
 			string data = Path.Combine(Path.GetTempPath(), "xui-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(data, "xui"));
 			File.WriteAllText(Path.Combine(data, "xui", "pages.xml"), XuiPages);
-			string oldHome = Environment.GetEnvironmentVariable("PT_HOME");
-			Environment.SetEnvironmentVariable("PT_HOME", SampleHome());
+			string oldHome = Environment.GetEnvironmentVariable("PT_HOME"), home = SampleHome();
+			Environment.SetEnvironmentVariable("PT_HOME", home);
 			try
 			{
 				using (SoapServer xui = new SoapServer(data).Start("127.0.0.1", 0))
@@ -354,6 +354,8 @@ namespace Dalrilia.Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("PT_HOME", oldHome);
+				Directory.Delete(home, true);
+				Directory.Delete(data, true);
 			}
 		}
 
