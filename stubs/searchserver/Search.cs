@@ -48,6 +48,8 @@ namespace searchserver
 				}
 				TopDocs all = collector.GetTopDocs();
 				ScoreDoc[] hits = all.ScoreDocs;
+				if (sort == null && qb.Tagged.Count > 0)
+					hits = InClauseOrder(s, qb, hits);
 				int total = timedOut ? hits.Length : all.TotalHits;
 
 				List<string> fields = opts.Elements("field").Select(f => f.Value).ToList();
@@ -115,6 +117,23 @@ namespace searchserver
 			else
 				sf = new SortField("~" + field, SortFieldType.STRING, reverse);
 			return new Sort(sf, SortField.FIELD_SCORE);
+		}
+
+		/// <summary>
+		/// A tagged OR answers its hits clause by clause: those of its first tagged clause first, then those of the next
+		/// (best bets before the text hits, a best bet's targets in the order they were given), by relevance within one
+		/// clause, and hits of no tagged clause last.
+		/// </summary>
+		private static ScoreDoc[] InClauseOrder(IndexSearcher s, QueryBuilder qb, ScoreDoc[] hits)
+		{
+			HashSet<int> hitSet = new HashSet<int>(hits.Select(h => h.Doc));
+			Dictionary<int, int> clause = new Dictionary<int, int>();
+			for (int i = 0; i < qb.Tagged.Count; i++)
+				foreach (ScoreDoc sd in s.Search(qb.Tagged[i].Value, Math.Max(1, s.IndexReader.MaxDoc)).ScoreDocs)
+					if (hitSet.Contains(sd.Doc) && !clause.ContainsKey(sd.Doc))
+						clause[sd.Doc] = i;
+			return hits.Select((h, rank) => new { h, rank }).OrderBy(x => clause.ContainsKey(x.h.Doc) ? clause[x.h.Doc] : int.MaxValue)
+				.ThenBy(x => x.rank).Select(x => x.h).ToArray();
 		}
 
 		/// <summary>The tags of the tagged OR clauses each hit matches, in clause order.</summary>

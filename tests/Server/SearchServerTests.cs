@@ -4,7 +4,9 @@ using System.IO;
 using System.Net.Sockets;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server;
+using com.dalrilia.server.impl.search;
 using com.dalrilia.server.search;
+using com.dalrilia.server.search.admin;
 using searchserver;
 using Xunit;
 
@@ -92,6 +94,75 @@ namespace Dalrilia.Tests
 				string path = catalog.OpenFolder(folderID, false).GetPath();
 				Assert.Equal(new Dictionary<int, string> { { folderID, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID));
 				Assert.Equal(new Dictionary<int, string> { { 987650, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGCARD_ID));
+			}
+		}
+
+		private static void IndexCard(IPTSession admin, int cardID, string name)
+		{
+			IPTCardPropertyValues values = admin.GetCatalog().CreateCard().GetPropertyValues();
+			values.GetItem(PT_INTRINSICS.PT_PROPERTY_OBJECTNAME).SetFieldValue(name);
+			IPTAccessList acl = ((IPTServerContext)admin.GetCatalog().GetRootFolder()).GetACL();
+			IPTIndexer indexer = admin.GetSearchFactory().createIndexer();
+			indexer.IndexCard(cardID, values, acl, acl, new int[] { -1 }, null, null, false);
+			indexer.CommitAll();
+		}
+
+		private static string[] Targets(IPTSearchBestBetMaintenance bbm, int i)
+		{
+			List<string> ids = new List<string>();
+			IXPEnumerator e = bbm.GetDisplayedItemTargets(i).GetEnumerator();
+			while (e.MoveNext())
+				ids.Add(((IPTBestBetTarget)e.GetCurrent()).getId());
+			return ids.ToArray();
+		}
+
+		[Fact]
+		public void BestBetsAreAddedAppliedUpdatedAndDeleted()
+		{
+			using (new SearchStandIn())
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				string word = Unique("bet");
+				string a = PT_CLASSIDS.PT_CATALOGCARD_ID + ".987660", b = PT_CLASSIDS.PT_CATALOGCARD_ID + ".987661";
+				IndexCard(admin, 987660, "Card A " + word);
+				IndexCard(admin, 987661, "Card B " + word);
+
+				IPTSearchBestBetMaintenance bbm = admin.GetSearchFactory().createAdmin().createBestBetMaintenance();
+				bbm.SetSearchString(word);
+				XPArrayList targets = new XPArrayList();
+				targets.Add(new PTBestBetTarget(b, "PTPORTAL", "Card B " + word)); // ranked against the index order
+				targets.Add(new PTBestBetTarget(a, "PTPORTAL", "Card A " + word));
+				bbm.AddBestBet(word, word, targets);
+				Assert.Equal(1, bbm.GetAddedCount());
+				bbm.ApplyChanges();
+
+				// Read back from the database and checked against the index: unchanged, in rank order.
+				bbm.RefreshDisplayList();
+				Assert.Equal(0, bbm.GetAddedCount());
+				Assert.Equal(0, bbm.GetDeletedCount());
+				Assert.Equal(1, bbm.GetDisplayedCount());
+				Assert.False(bbm.HasDisplayedItemBeenDeleted(0));
+				Assert.False(bbm.HasDisplayedItemBeenNewlyAdded(0));
+				Assert.Equal(new[] { b, a }, Targets(bbm, 0));
+
+				// Applied to a query: the trigger finds its first target.
+				IPTSearchFactory f = admin.GetSearchFactory();
+				IPTSResult first = bbm.FindFirstTargetForTrigger(word, new IPTSField[] { f.PortalCollection().ObjectID() });
+				Assert.Equal(987661, first.getFieldAsInt(f.PortalCollection().ObjectID()));
+
+				// Update to one target, then delete.
+				XPArrayList one = new XPArrayList();
+				one.Add(new PTBestBetTarget(a, "PTPORTAL", "Card A " + word));
+				bbm.UpdateBestBet(word, true, word, word, one);
+				bbm.ApplyChanges();
+				Assert.Equal(new[] { a }, Targets(bbm, 0));
+				Assert.Equal(987660, bbm.FindFirstTargetForTrigger(word, new IPTSField[] { f.PortalCollection().ObjectID() }).getFieldAsInt(f.PortalCollection().ObjectID()));
+
+				bbm.DeleteByTriggerString(new[] { word });
+				Assert.True(bbm.HasBestBetBeenDeleted(word));
+				bbm.ApplyChanges();
+				Assert.Equal(0, bbm.GetDisplayedCount());
+				Assert.Null(bbm.FindFirstTargetForTrigger(word, null));
 			}
 		}
 	}
