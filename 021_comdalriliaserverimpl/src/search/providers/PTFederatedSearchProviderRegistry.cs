@@ -139,9 +139,18 @@ namespace com.dalrilia.server.impl.search.providers
             {
                 int[] lpdbidColumnIDs = new int[]{1048576, 2097152, 4194304, 8388608};
                 
-                // Passes the shared static table itself. The shown code makes no copy before
-                // handing it to PTQueryResult.
-                PTQueryResult spResInfo = new PTQueryResult(lpdbidColumnIDs, g_FedSearchProviderInfo);
+                // PTQueryResult takes its values column by column, as GetFederatedSearchProviderInfo
+                // lays them out; the table holds one provider a row.
+                object[][] pvarProviderInfo = new object[INDEX_INVALID][];
+                for (int i = 0; i < INDEX_INVALID; i++)
+                {
+                    pvarProviderInfo[i] = new object[g_FedSearchProviderInfo.Length];
+                    for (int j = 0; j < g_FedSearchProviderInfo.Length; j++)
+                    {
+                        pvarProviderInfo[i][j] = g_FedSearchProviderInfo[j][i];
+                    }
+                }
+                PTQueryResult spResInfo = new PTQueryResult(lpdbidColumnIDs, pvarProviderInfo);
                 return spResInfo;
             }
             catch (Exception _)
@@ -161,8 +170,7 @@ namespace com.dalrilia.server.impl.search.providers
             // PTFederatedSearchProvider.GetImageUUID.
             g_FedSearchProviderInfo = new object[][]{
             new object[]{"{16153543-D12F-460F-9331-E7F1595F3A1E}", "Incoming" , "Incoming Federated search.", "{16153543-D12F-460F-9331-E7F1595F3A1E}"}
-            , new object[]{"{610179B3-01FC-11d5-9731-00500424353E}", "HTTP", "The HTTP Federated Search Provider is used for outgoing federated search.", "{610179B3-01FC-11d5-9731-00500424353E}"}
-            , new object[]{"{D240BD1C-4B69-42E0-85F0-3437DE9C21A0}", "Dalrilia" , "The Dalrilia Federated search provider supports searching a federated Dalrilia portal.", "{D240BD1C-4B69-42E0-85F0-3437DE9C21A0}"}
+            , new object[]{"{4AB4F51D-FF6E-4157-8690-CD6BD2BDCF37}", "Dalrilia" , "The Dalrilia Federated search provider supports searching a federated Dalrilia portal.", "{4AB4F51D-FF6E-4157-8690-CD6BD2BDCF37}"}
             
             };
         }
