@@ -4,10 +4,12 @@ using System.IO;
 using System.Net.Sockets;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.server;
+using com.dalrilia.server.impl.core;
 using com.dalrilia.server.impl.search;
 using com.dalrilia.server.search;
 using com.dalrilia.server.search.admin;
 using searchserver;
+using soapservices;
 using Xunit;
 
 namespace Dalrilia.Tests
@@ -163,6 +165,107 @@ namespace Dalrilia.Tests
 				bbm.ApplyChanges();
 				Assert.Equal(0, bbm.GetDisplayedCount());
 				Assert.Null(bbm.FindFirstTargetForTrigger(word, null));
+			}
+		}
+	
+		private const string SearchProviderCLSID = "{4AB4F51D-FF6E-4157-8690-CD6BD2BDCF37}";
+
+		/// <summary>A web service whose search URL is the given one, and an outgoing federated portal searching through it.</summary>
+		private static IPTFederatedPortal NewFederatedPortal(IPTSession admin, string name, string searchURL, string password)
+		{
+			IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)ws).SetName(name + " service");
+			ws.SetProviderCLSID(SearchProviderCLSID);
+			ws.SetEnabled(true);
+			IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+			info.Write("PTC_HTTPSWS_SEARCHURL", searchURL);
+			info.Write("PTC_HTTPSOAP_ENCODED", 0);
+			ws.SetProviderInfo(info);
+			((IPTStorable)ws).Store();
+			((IPTServerContext)ws).UnlockObject();
+
+			IPTFederatedPortal portal = (IPTFederatedPortal)admin.GetFederatedPortals().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)portal).SetName(name);
+			portal.Initialize(((IPTServerContext)ws).GetObjectID());
+			portal.SetSearchProviderCLSID(SearchProviderCLSID);
+			portal.SetThisPortalIdentity("This portal");
+			portal.SetPortalAuthPassword(password);
+			portal.SetTimeoutSeconds(20);
+			((IPTStorable)portal).Store();
+			((IPTServerContext)portal).UnlockObject();
+			return portal;
+		}
+
+		[Fact]
+		public void FederatedPortalsAndTheirProviders()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Federated ");
+			int id = ((IPTServerContext)NewFederatedPortal(admin, name, "http://127.0.0.1:1/search", "pw")).GetObjectID();
+
+			IPTQueryResult found = admin.GetFederatedPortals().Query(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, -1, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1,
+				new object[][] { new object[] { PT_PROPIDS.PT_PROPID_NAME }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { name } });
+			Assert.Equal(1, found.RowCount());
+			Assert.Equal(id, found.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			IPTFederatedPortal opened = (IPTFederatedPortal)admin.GetFederatedPortals().Open(id, false);
+			Assert.Equal(name, ((IPTLocalizable)opened).GetName());
+			Assert.Equal(SearchProviderCLSID, opened.GetSearchProviderCLSID());
+			Assert.Equal("THIS PORTAL", opened.GetThisPortalIdentity());
+			Assert.Equal(20, opened.GetTimeoutSeconds());
+
+			// The registry lists the providers the factory makes, one a row.
+			IPTFederatedSearchProviderRegistry registry = (IPTFederatedSearchProviderRegistry)admin.OpenRegistry(7);
+			IPTQueryResult providers = registry.GetRegisteredFederatedSearchProviders();
+			Assert.Equal(2, providers.RowCount());
+			List<string> clsids = new List<string>();
+			for (int i = 0; i < providers.RowCount(); i++)
+			{
+				clsids.Add(providers.ItemAsString(i, 1048576));
+				Assert.NotNull(com.dalrilia.server.impl.core.ProvidersFactory.CreateSearchProvider(clsids[i]));
+			}
+			Assert.Contains(SearchProviderCLSID, clsids);
+			Assert.Equal("Dalrilia", registry.GetFederatedSearchProviderInfo(SearchProviderCLSID).ItemAsString(0, 2097152));
+			Assert.ThrowsAny<Exception>(() => registry.GetFederatedSearchProviderInfo("{610179B3-01FC-11d5-9731-00500424353E}"));
+		}
+
+		[Fact]
+		public void OutgoingFederatedSearch()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "fedsearch-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "search.xml"), "<search><portal name='This portal' password='secret'/>" +
+				"<doc title='Harbour report' description='Ships in the harbour' url='http://127.0.0.1/doc/1' image='http://127.0.0.1/i.gif'/>" +
+				"<doc title='Harbour fees' description='What ships pay' url='http://127.0.0.1/doc/2' image=''/>" +
+				"<doc title='Garden' description='Flowers' url='http://127.0.0.1/doc/3' image=''/></search>");
+			SoapServer remote = new SoapServer(data).Start("127.0.0.1", 0);
+			try
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				int good = ((IPTServerContext)NewFederatedPortal(admin, Unique("Remote "), remote.Url + "search", "secret")).GetObjectID();
+				int bad = ((IPTServerContext)NewFederatedPortal(admin, Unique("Remote "), remote.Url + "search", "wrong")).GetObjectID();
+
+				IPTState state = admin.GetStates().Get(PT_STATEMODES.PT_STATEMODES_SESSION);
+				state.Add("GATEWAY_URI", "http://127.0.0.1/gateway/", 0, false);
+				state.Add("SECURE_GATEWAY_URI", "https://127.0.0.1/gateway/", 0, false);
+				IPTFederatedSearch search = ((IPTFederatedPortalManager)admin.GetFederatedPortals()).OpenFederatedSearch(PT_FEDERATEDSEARCHMODES.PT_FEDERATEDSEARCHMODE_SIMPLE, state);
+				search.Add(good);
+				search.Add(bad);
+				search.ExecuteSimpleSearch("harbour ships", 0, 10);
+
+				IPTSearchResponse hits = search.GetSearchResult(good, state);
+				Assert.Equal(0, search.GetLastErrorCode(good));
+				Assert.Equal(2, hits.GetTotalMatches());
+				Assert.Equal(2, hits.GetResultsReturned());
+				Assert.Equal("Harbour report", hits.GetFieldsAsString(0, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME));
+				Assert.Equal("What ships pay", hits.GetFieldsAsString(1, PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY));
+
+				Assert.Null(search.GetSearchResult(bad, state));
+				Assert.Equal(PT_RESULTCODES.PT_E_FED_INVALIDPASSWORD, search.GetLastErrorCode(bad));
+			}
+			finally
+			{
+				remote.Dispose();
+				Directory.Delete(data, true);
 			}
 		}
 	}
