@@ -298,3 +298,45 @@ INSERT INTO PTFOLDERSTATUS (OBJECTID, STATUS) VALUES
 INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
   ('{1E5D6F1A-3B7C-4E2D-9A61-5C0B8E4F7D21}', 17, 1),
   ('{8A2C4B6D-0F1E-4A3B-8C5D-7E9F1A2B3C4D}', 17, 2);
+-- Search (021 search/): the standard properties (class 36) the code names by number (PT_INTRINSICS
+-- PT_PROPERTY_*: 1 name, 2 description, 3 created, 4 last modified, 5 document URL, 8 content language,
+-- 26 email) and the upgrade's seed row 80 (snapshot query reference, mapped to portlets, class 43);
+-- Administrators own them and Everyone may select (3) them, as seed row 80 grants. The saved search
+-- results portlet template 1 (class 61, GADGETTYPE 3 template, intrinsic provider), which
+-- PTSnapshotQuery.StoreResultPortlet makes its portlets of (SearchPkgSQL QUERY_ALL_SNAPSHOT_PORTLETS).
+INSERT INTO PTPROPERTIES (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID,
+    ISLOCALIZED, LANG, VALUETYPE, HREF, SEARCHABLE, READONLYVALUE, REFCLASS, MULTIVALUED, VISIBLE, MANDATORY,
+    PICKTYPE, PICKTABLE, CARDPROP) VALUES
+  (1, 1, 'Name', 'The name of the object', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 8, 0, 1, 0, 0, 0, 1, 1, 0, NULL, 1),
+  (2, 1, 'Description', 'The description of the object', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 8, 0, 1, 0, 0, 0, 1, 0, 0, NULL, 1),
+  (3, 1, 'Created', 'When the object was created', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 7, 0, 1, 1, 0, 0, 1, 0, 0, NULL, 1),
+  (4, 1, 'Last Modified', 'When the object was last changed', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 7, 0, 1, 1, 0, 0, 1, 0, 0, NULL, 1),
+  (5, 1, 'Document URL', 'The address of the document', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 8, 1, 1, 0, 0, 0, 1, 0, 0, NULL, 1),
+  (8, 1, 'Content Language', 'The language of the content', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 8, 0, 1, 0, 0, 0, 1, 0, 0, NULL, 1),
+  (26, 1, 'Email Address', 'The email address of the user', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 0, 'en', 8, 0, 1, 0, 0, 0, 1, 0, 0, NULL, 0),
+  (80, 1, 'Snapshot Query Reference', 'Snapshot Query being referenced a portlet', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 2, 1, 'en', 72, 0, 0, 0, 33, 0, 0, 0, 0, NULL, NULL);
+INSERT INTO PTPROPCLASSMAP (PROPERTYID, CLASSID) VALUES
+  (80, 43);
+INSERT INTO PTGADGETS (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID, ISLOCALIZED,
+    LANG, UUID, IMAGEUUID, PROVIDERCLSID, ALIGNMENT, FLAGS, MANDATORYORDER, GADGETTYPE, WEBSERVICEID, TEMPLATEID) VALUES
+  (1, 1, 'Saved Search Results', 'Template of the portlets that show the results of a saved search', CURRENT_TIMESTAMP,
+   CURRENT_TIMESTAMP, 1, 2, 0, 'en', NULL, '{6BD5EA2D-544C-464B-8F08-33136FCAFD6E}', '{6BD5EA2D-544C-464B-8F08-33136FCAFD6E}',
+   1, 0, 0, 3, 0, 0);
+INSERT INTO PTGADGETSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 61, 1, 15), (1, 61, 51, 3);
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES
+  (1, 36, 1, 15), (1, 36, 51, 3), (2, 36, 1, 15), (2, 36, 51, 3), (3, 36, 1, 15), (3, 36, 51, 3),
+  (4, 36, 1, 15), (4, 36, 51, 3), (5, 36, 1, 15), (5, 36, 51, 3), (8, 36, 1, 15), (8, 36, 51, 3),
+  (26, 36, 1, 15), (26, 36, 51, 3), (80, 36, 1, 15), (80, 36, 51, 3);
+INSERT INTO PTADMINFOLDEROBJECTS (FOLDERID, CLASSID, OBJECTID) VALUES
+  (2, 36, 1), (2, 36, 2), (2, 36, 3), (2, 36, 4), (2, 36, 5), (2, 36, 8), (2, 36, 26), (2, 36, 80), (2, 61, 1);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{0B7D7C8E-31A5-4C62-9E0B-5F1D2A6C9E01}', 36, 1),
+  ('{4F2E9A13-7B6C-4D85-A1E0-3C9B8D7F6A02}', 36, 2),
+  ('{9C1A5E27-2D4B-4F36-B8A7-6E0D1C3B5F03}', 36, 3),
+  ('{E3B8D4F6-5A1C-4B97-8D2E-7F6A9C0B1E04}', 36, 4),
+  ('{6A0F2C9B-8E3D-4A51-9B7C-2D5E4F1A3C05}', 36, 5),
+  ('{1D9E7B5A-4C2F-4E68-A3B1-8C0F6D2E9A08}', 36, 8),
+  ('{7B4C1E8D-9F0A-4D23-B6E5-1A3C7F9D2B26}', 36, 26),
+  ('{9FFE2F8D-FA7C-8DA2-FAF0-23B2CA344000}', 36, 80),
+  ('{2C8F6A4E-0B9D-4C71-8E5A-3F1B7D9C6A61}', 61, 1);

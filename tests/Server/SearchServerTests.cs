@@ -77,23 +77,16 @@ namespace Dalrilia.Tests
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
 				IPTCatalog catalog = admin.GetCatalog();
 				string word = Unique("zebra");
-				IPTFolder folder = catalog.CreateFolder(1);
-				folder.SetName("Folder " + word);
-				folder.SetDescription("folder for the search tests");
-				folder.SetSettings(PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE, 1); // Store indexes it (IndexFolder)
-				folder.Store();
-				folder.UnlockObject();
-				int folderID = folder.GetObjectID();
-
+				int folderID = IndexedFolder(admin, "Folder " + word); // Store indexes it (IndexFolder)
+				IPTFolder folder = catalog.OpenFolder(folderID, false);
 				IPTIndexer indexer = admin.GetSearchFactory().createIndexer();
-
 				IPTCard card = catalog.CreateCard();
 				IPTCardPropertyValues values = card.GetPropertyValues();
 				values.GetItem(PT_INTRINSICS.PT_PROPERTY_OBJECTNAME).SetFieldValue("Card " + word);
 				indexer.IndexCard(987650, values, ((IPTServerContext)folder).GetACL(), ((IPTServerContext)folder).GetACL(), new int[] { -folderID }, null, null, false);
 				indexer.CommitAll();
 
-				string path = catalog.OpenFolder(folderID, false).GetPath();
+				string path = folder.GetPath();
 				Assert.Equal(new Dictionary<int, string> { { folderID, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID));
 				Assert.Equal(new Dictionary<int, string> { { 987650, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGCARD_ID));
 			}
@@ -107,6 +100,18 @@ namespace Dalrilia.Tests
 			IPTIndexer indexer = admin.GetSearchFactory().createIndexer();
 			indexer.IndexCard(cardID, values, acl, acl, new int[] { -1 }, null, null, false);
 			indexer.CommitAll();
+		}
+
+		/// <summary>A new catalog folder, indexed as it is stored.</summary>
+		private static int IndexedFolder(IPTSession admin, string name)
+		{
+			IPTFolder folder = admin.GetCatalog().CreateFolder(1);
+			folder.SetName(name);
+			folder.SetDescription("folder for the search tests");
+			folder.SetSettings(PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE, 1);
+			folder.Store();
+			folder.UnlockObject();
+			return folder.GetObjectID();
 		}
 
 		private static string[] Targets(IPTSearchBestBetMaintenance bbm, int i)
@@ -266,6 +271,77 @@ namespace Dalrilia.Tests
 			{
 				remote.Dispose();
 				Directory.Delete(data, true);
+			}
+		}
+	
+		private static IPTSavedSearch NewSavedSearch(IPTSession admin, string name, string text)
+		{
+			IPTSavedSearch saved = (IPTSavedSearch)admin.GetSavedSearches().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)saved).SetName(name);
+			IPTSearchRequest request = saved.GetSearchRequest();
+			request.SetSettings(PT_SEARCH_SETTING.PT_SEARCHSETTING_ORDERBY, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME);
+			saved.SetSearchRequest(request);
+			saved.SetSearchQuery(request.CreateBasicQuery(text, null));
+			saved.SetReturnProps(new[] { PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, PT_INTRINSICS.PT_PROPERTY_OBJECTSUMMARY });
+			saved.SetSubscriptionEnabled(true);
+			((IPTStorable)saved).Store();
+			((IPTServerContext)saved).UnlockObject();
+			return saved;
+		}
+
+		private static List<string> Names(IPTSearchResponse response)
+		{
+			List<string> names = new List<string>();
+			for (int i = 0; i < response.GetResultsReturned(); i++)
+				names.Add(response.GetFieldsAsString(i, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME));
+			return names;
+		}
+
+		[Fact]
+		public void SavedSearches()
+		{
+			using (new SearchStandIn())
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				string word = Unique("saved");
+				IndexedFolder(admin, "Saved B " + word);
+				IndexedFolder(admin, "Saved A " + word);
+				string name = Unique("Saved search ");
+				int other = ((IPTServerContext)NewSavedSearch(admin, Unique("Other search "), word)).GetObjectID();
+				int id = ((IPTServerContext)NewSavedSearch(admin, name, word)).GetObjectID();
+
+				IPTSavedSearchManager manager = (IPTSavedSearchManager)admin.GetSavedSearches();
+				IPTQueryResult found = ((IPTObjectManager)manager).Query(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, -1, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1,
+					new object[][] { new object[] { PT_PROPIDS.PT_PROPID_NAME }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { name } });
+				Assert.Equal(id, found.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+				IPTSavedSearch opened = (IPTSavedSearch)((IPTObjectManager)manager).Open(id, false);
+				Assert.Equal(new object[] { 1, 2 }, opened.GetReturnProps());
+
+				// The cached response, sorted by the name property; its first use starts the cache worker,
+				// which loads the other saved searches.
+				Assert.Equal(new[] { "Saved A " + word, "Saved B " + word }, Names(manager.GetCachedResponse(id)));
+				DateTime until = DateTime.UtcNow.AddSeconds(30);
+				while (PTSnapshotQueryCache.CACHE_INSTANCE.FindObjectInsecure(other) == null && DateTime.UtcNow < until)
+					System.Threading.Thread.Sleep(50);
+				Assert.NotNull(PTSnapshotQueryCache.CACHE_INSTANCE.FindObjectInsecure(other));
+
+				// The guest may not see it: the access error, not a null dereference.
+				IPTSession guest = Server.Connect("Guest", "");
+				Exception refused = Assert.ThrowsAny<Exception>(() => ((IPTSavedSearchManager)guest.GetSavedSearches()).GetCachedResponse(id));
+				Assert.Contains("Access denied", refused.Message);
+
+				Assert.Equal(2, manager.GetFollowupResults(id, 1, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, 0, null).GetResultsReturned());
+				Assert.Equal(2, opened.SearchAsUser(1).GetResultsReturned());
+
+				manager.AddSubscription(id, 2);
+				Assert.True(manager.IsSubscribed(id, 2));
+				manager.RemoveSubscription(id, 2);
+				Assert.False(manager.IsSubscribed(id, 2));
+
+				IPTSavedSearch locked = (IPTSavedSearch)((IPTObjectManager)manager).Open(id, true);
+				int portlet = locked.StoreResultPortlet("Results", PT_GADGET_TYPES.PT_GADGETTYPE_PERSONAL, true);
+				((IPTServerContext)locked).UnlockObject();
+				Assert.Equal(1, ((IPTGadget)admin.GetGadgets().Open(portlet, false)).GetGadgetTemplateID());
 			}
 		}
 	}

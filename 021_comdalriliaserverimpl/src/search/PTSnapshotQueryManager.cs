@@ -158,6 +158,11 @@ namespace com.dalrilia.server.impl.search
                 // collab area documents first, or return the documents which user has read or advanced update right
                 // to first), we have to secure the response in the cache.
                 PTSnapshotQueryCacheEntry objCache = (PTSnapshotQueryCacheEntry) PTSnapshotQueryCache.CACHE_INSTANCE.FindOrCreateObjectCheckSecurity(lSavedSearchID, session);
+                // The security check answers null when the user may not see the saved search.
+                if (null == objCache)
+                {
+                    ThrowException("Access denied to saved search " + lSavedSearchID + ".", PT_RESULTCODES.PT_E_ACCESSDENIED);
+                }
                 IPTSearchResponse secResponse = objCache.GetSecuredResponse(session);
                 return secResponse;
             }
