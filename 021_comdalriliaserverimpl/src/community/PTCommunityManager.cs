@@ -297,6 +297,11 @@ namespace com.dalrilia.server.impl.community
 
             dbCommand_1.Execute();
 
+            // A clone under a new name keeps the source's FOLDERID, the source community's own folder;
+            // its folder is made beside the source's, not inside it (where its clone would clone it again).
+            if (spObj.GetAdminFolderID() == ((IPTCommunity)GetSession().GetCommunities().Open(nObjectID, false)).GetAdminFolderID())
+                spObj.SetAdminFolderID(GetSession().GetAdminCatalog().OpenAdminFolder(spObj.GetAdminFolderID(), false).GetParentFolderID());
+
             // Set the cloning flag.
             m_bNewlyCreatedByCloning = true;
         }
@@ -792,7 +797,7 @@ namespace com.dalrilia.server.impl.community
                     BuildMandatoryTabsMap();
                 }
 
-                int[] arrGroupsOfUser = (int[])GetInternalSession().GetSessionInfo().GetCurrentUserGroupIDs();
+                object[] arrGroupsOfUser = (object[])GetInternalSession().GetSessionInfo().GetCurrentUserGroupIDs();
 
                 int i = arrGroupsOfUser.Length;
 
