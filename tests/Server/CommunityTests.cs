@@ -41,6 +41,30 @@ namespace Dalrilia.Tests
 			return Store(c);
 		}
 
+		private static bool Has(IPTQueryResult r, int id)
+		{
+			for (int i = 0; i < r.RowCount(); i++)
+				if (r.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID) == id)
+					return true;
+			return false;
+		}
+
+		private static int Code(Action a)
+		{
+			Exception e = Record.Exception(a);
+			while (e != null && !(e is PTException) && e.InnerException != null)
+				e = e.InnerException;
+			return Assert.IsAssignableFrom<PTException>(e).GetErrorCode();
+		}
+
+		/// <summary>Grants a group (class 2) or user (class 1) the access level on a stored object.</summary>
+		private static void Grant(IPTObjectManager manager, int id, int classID, int member, int level)
+		{
+			IPTServerContext o = (IPTServerContext)manager.Open(id, true);
+			o.GetACL().Add(classID, member, level, "", -1, false);
+			Store(o);
+		}
+
 		[Fact]
 		public void UsersOfPlainFoldersGetTheDefaultSubPortal()
 		{
@@ -85,6 +109,47 @@ namespace Dalrilia.Tests
 			communities.Delete(cloneID);
 			Assert.ThrowsAny<Exception>(() => communities.Open(cloneID, false));
 			Assert.Equal(name, ((IPTLocalizable)communities.Open(id, false)).GetName());
+		}
+
+		[Fact]
+		public void MembersJoinQuitAndGetTheirMandatoryTabs()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Member");
+			int template = CreateTemplate(admin, name + "Template");
+			int tabbed = Id(CreateCommunity(admin, PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, template, name + "Tab"));
+			int open = Id(CreateCommunity(admin, PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, template, name + "Open"));
+			int closed = Id(CreateCommunity(admin, PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, template, name + "Closed"));
+			int user = Users.Create(admin, name, "pw");
+			IPTUserGroup group = (IPTUserGroup)admin.GetUserGroups().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)group).SetName(name + "Group");
+			Store(group);
+			group.AddUsers(user);
+			int groupID = Id(group);
+
+			// The group is a mandatory member with a tab; Everyone may join the open community.
+			Grant(admin.GetCommunities(), tabbed, 2, groupID, 3);
+			((IPTCommunity)admin.GetCommunities().Open(tabbed, false)).AddMandatoryGroupMember(groupID, 3);
+			Grant(admin.GetCommunities(), open, 2, 51, 3);
+			admin.GetMyPages().FlushCaches();
+
+			IPTMyPages mine = Server.Connect(name, "pw").GetMyPages();
+			Assert.True(Has(mine.QueryMandatoryTabs(), tabbed));
+			Assert.True(Has(mine.QueryMemberships(), tabbed));
+			Assert.True(Has(mine.QueryAvailableCommunities(), open));
+			Assert.False(Has(mine.QueryAvailableCommunities(), closed));
+			Assert.False(Has(admin.GetMyPages().QueryMandatoryTabs(), tabbed));
+
+			mine.JoinCommunity(open, PT_COMMUNITY_MEMBERSHIPTYPE.PT_COMMUNITYMEMBER_FREE);
+			Assert.True(Has(mine.QueryMemberships(), open));
+			mine.QuitCommunity(open);
+			Assert.False(Has(mine.QueryMemberships(), open));
+			// Joining needs select access (3) to the community.
+			Assert.Equal(PT_RESULTCODES.PT_E_INSUFFICIENTROLEACCESS, Code(() => mine.JoinCommunity(closed, PT_COMMUNITY_MEMBERSHIPTYPE.PT_COMMUNITYMEMBER_FREE)));
+
+			((IPTCommunity)admin.GetCommunities().Open(tabbed, false)).RemoveMandatoryGroupMember(groupID);
+			admin.GetMyPages().FlushCaches();
+			Assert.False(Has(mine.QueryMandatoryTabs(), tabbed));
 		}
 	}
 }
