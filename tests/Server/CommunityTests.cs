@@ -151,5 +151,62 @@ namespace Dalrilia.Tests
 			admin.GetMyPages().FlushCaches();
 			Assert.False(Has(mine.QueryMandatoryTabs(), tabbed));
 		}
+
+		/// <summary>A stored intrinsic portlet in Unclassified Objects.</summary>
+		internal static int CreatePortlet(IPTSession admin, string name)
+		{
+			string clsid = com.dalrilia.server.impl.portlet.providers.IntrinsicPortletProviderObject.STR_CLSID;
+			IPTWebService service = (IPTWebService)admin.GetWebServices().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)service).SetName(name + "Service");
+			service.SetProviderCLSID(clsid);
+			// The intrinsic provider's configuration: its bag format and the portlet class it shows.
+			com.dalrilia.openfoundation.util.IXPPropertyBag config = PortalObjectsFactory.CreatePropertyBag();
+			config.Write("PTC_PBAGFORMAT", 6002);
+			config.Write("PTC_I_GADGET_CLASSID", "test.portlet");
+			service.SetProviderInfo(config);
+			IPTGadget gadget = (IPTGadget)admin.GetGadgets().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			gadget.Initialize(clsid);
+			gadget.SetWebServiceID(Id(Store(service)));
+			((IPTLocalizable)gadget).SetName(name);
+			return Id(Store(gadget));
+		}
+
+		[Fact]
+		public void MyPortalPortletsSettingsAndContent()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Portal");
+			int portlet = CreatePortlet(admin, name);
+			IPTMyPages pages = admin.GetMyPages();
+			int pageID = pages.AddPage(name, 1);
+			IPTMyPortal page = pages.OpenPage(pageID);
+			Assert.Equal(name, page.GetPageName());
+
+			page.AddGadgetEx(portlet, 0);
+			Assert.Equal(1, page.QueryGadgets().RowCount());
+			page.AssignGadgetSettings(portlet, new object[][] { new object[] { "color" }, new object[] { "blue" } });
+			Assert.Equal("blue", page.LookupGadgetSettings(portlet, "color")[1][0]);
+
+			// The portlet's content, through the portlet gateway, for the Administrator's default sub-portal.
+			IPTMyPortalGadgetContent content = page.QueryGadgetContent(PortalObjectsFactory.CreateState(), null, 0, true);
+			int at = content.Find(portlet);
+			Assert.True(at >= 0);
+			Assert.Equal(name, content.GetGadgetName(at));
+			IPTGadget g = content.GetGadget(at);
+			Assert.NotNull(g);
+			Assert.Equal(portlet, ((IPTServerContext)g).GetObjectID());
+			object[][] html = content.GetContent(at);
+			Assert.Equal("test.portlet", html[1][0]);
+			IPTGadgetInfo info = ((IPTGadgetGateway)admin.OpenGlobalObject(PT_GLOBALOBJECTS.PT_GLOBAL_GADGETGATEWAY, false)).OpenGadgetInfoFromPage(portlet, page);
+			Assert.Equal(name, info.GetLocalizedPortletName());
+
+			// A portlet assigned to a second column is removed from both.
+			page.AssignGadgetsEx(new[] { portlet }, 1);
+			Assert.Equal(2, page.QueryGadgets().RowCount());
+			page.RemoveGadget(portlet);
+			Assert.Equal(0, page.QueryGadgets().RowCount());
+			Assert.ThrowsAny<Exception>(() => page.RemoveGadget(portlet));
+			pages.RemovePage(pageID);
+		}
 	}
 }

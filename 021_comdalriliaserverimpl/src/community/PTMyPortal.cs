@@ -324,9 +324,10 @@ namespace com.dalrilia.server.impl.community
                command.SetInt(nCurDBParam++, m_nPageID);
 
                int nRowCount = command.Execute();
-               // Exactly one row must be deleted. Removing a portlet that is not on this page
-               // therefore raises an error instead of passing silently.
-               if (nRowCount != 1)
+               // At least one row must be deleted (a portlet assigned to two columns has two).
+               // Removing a portlet that is not on this page therefore raises an error instead of
+               // passing silently.
+               if (nRowCount < 1)
                {
                   throw ThrowExceptionStatic("Error executing SQL command.", unchecked((int) 0x80044104));
                }
