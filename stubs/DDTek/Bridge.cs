@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using Npgsql;
 
 namespace DDTek.Bridge
@@ -91,7 +92,11 @@ namespace DDTek.Bridge
 				}
 				i = j;
 			}
-			return sb.ToString().Trim();
+			// UPDATE t SET t.c = …, t.d = …: DB2 takes a table qualifier on a SET target, PostgreSQL does not.
+			string pg = sb.ToString().Trim();
+			if (Regex.IsMatch(pg, @"^(/\*.*?\*/\s*)*UPDATE\b", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+				pg = Regex.Replace(pg, @"(\bSET\s+|,\s*)[A-Za-z_]\w*\.(?=[A-Za-z_]\w*\s*=)", "$1", RegexOptions.IgnoreCase);
+			return pg;
 		}
 
 		/// <summary>Column type names in the spelling the callers switch on.</summary>

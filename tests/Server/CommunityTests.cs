@@ -208,5 +208,49 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => page.RemoveGadget(portlet));
 			pages.RemovePage(pageID);
 		}
+
+		[Fact]
+		public void SiteMapLinksAreCreatedEditedMovedAndDeleted()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Map");
+			IPTCommunity community = CreateCommunity(admin, PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, CreateTemplate(admin, name + "Template"), name);
+			int pageID = community.AddPage(name + "Page", 1, 0, 0);
+			IPTSiteMapFolder root = community.GetSiteMapRoot();
+			IPTSiteMapFolder first = root.CreateSubfolder(name + "First", "");
+			IPTSiteMapFolder second = root.CreateSubfolder(name + "Second", "");
+
+			IPTSiteMapLink web = first.CreateLink();
+			web.SetLinkClassID(517);
+			web.SetName("Web");
+			web.SetLinkURL("http://127.0.0.1/web");
+			web.Store();
+			IPTSiteMapLink page = first.CreateLink();
+			page.SetLinkClassID(PT_CLASSIDS.PT_COMMUNITY_ID);
+			page.SetLinkObjectID(Id(community));
+			page.SetLinkPageID(pageID);
+			page.Store();
+			IPTSiteMapLink user = first.CreateLink();
+			user.SetLinkClassID(PT_CLASSIDS.PT_USER_ID);
+			user.SetLinkObjectID(1);
+			user.Store();
+			Assert.Equal(3, first.QueryLinks().RowCount());
+
+			web = first.OpenLink(web.GetObjectID());
+			Assert.Equal("http://127.0.0.1/web", web.GetLinkURL());
+			web.SetDescription("edited");
+			web.Store();
+			Assert.Equal("edited", first.OpenLink(web.GetObjectID()).GetDescription());
+
+			// Moved to the other folder (the store sets the link's GID to that folder's).
+			web.SetParentFolderID(second.GetObjectID());
+			web.Store();
+			Assert.Equal(2, first.QueryLinks().RowCount());
+			Assert.Equal(1, second.QueryLinks().RowCount());
+			Assert.Equal(second.GetObjectID(), second.OpenLink(web.GetObjectID()).GetParentFolderID());
+
+			first.DeleteLink(user.GetObjectID());
+			Assert.Equal(1, first.QueryLinks().RowCount());
+		}
 	}
 }
