@@ -252,5 +252,36 @@ namespace Dalrilia.Tests
 			first.DeleteLink(user.GetObjectID());
 			Assert.Equal(1, first.QueryLinks().RowCount());
 		}
+
+		[Fact]
+		public void GuestLoginsServeTheirSubPortalUntilDeleted()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Guest");
+			IPTSubPortal subPortal = (IPTSubPortal)admin.GetSubPortals().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_SUBPORTALOBJECTS);
+			((IPTLocalizable)subPortal).SetName(name + "Portal");
+			int subPortalID = Id(Store(subPortal));
+			// A guest user of its own, in the Default Profiles folder (guests log in without a password).
+			IPTUser user = (IPTUser)admin.GetUsers().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_DEFAULTPROFILES);
+			((IPTLocalizable)user).SetName(name);
+			int userID = Id(Store(user));
+
+			IPTGuestLogin login = (IPTGuestLogin)admin.GetGuestLogins().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_SUBPORTALOBJECTS);
+			login.SetName(name + "Login");
+			login.SetGuestUserID(userID);
+			login.SetSubPortalID(subPortalID);
+			int loginID = Id(Store(login));
+			Assert.Equal(1, admin.GetGuestLogins().QueryCount(-1, new object[][] { new object[] { PT_PROPIDS.PT_PROPID_NAME }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { name + "Login" } }));
+
+			// The factory reads it through the guest's read-only session.
+			IPTGuestLoginInfo info = PortalObjectsFactory.CreateGuestLoginInfo(subPortalID);
+			Assert.Equal(loginID, info.GetObjectID());
+			Assert.Equal(userID, info.GetGuestUserID());
+			Assert.Equal(subPortalID, info.GetSubPortalID());
+			Assert.Equal(userID, Server.Connect(info.GetGuestUserName(), "").GetSessionInfo().GetCurrentUserID());
+
+			admin.GetGuestLogins().Delete(loginID);
+			Assert.Null(PortalObjectsFactory.CreateGuestLoginInfo(subPortalID));
+		}
 	}
 }

@@ -60,6 +60,20 @@ namespace com.dalrilia.server.impl.community{
 			}
 		}
 
+		protected override void  OnDelete(int nObjectID, com.dalrilia.openkernel.db.IOKDBTransaction vTransContext){
+			// A deleted login leaves both caches: its own entry and its sub-portal's login ID.
+			m_SubportalGuestLoginIDCache.Erase(((IPTGuestLogin) Open(nObjectID, false)).GetSubPortalID());
+			GuestLoginInfoCache.CACHE_INSTANCE.RemoveObject(nObjectID);
+		}
+
+		/// <summary>
+		/// Read access is granted to everyone regardless of the object's own security entries, so
+		/// the guest read-only session reads the guest login (PortalObjectsFactory.CreateGuestLoginInfo).
+		/// </summary>
+		public override bool EveryoneMustHaveReadAccess(){
+			return true;
+		}
+
 
 		protected override void  VerifyObjectAccess(int minAccessLevel, int lObjectID){
 			// Access levels up to MAX_UNVERIFIED_ACCESS_LEVEL skip the access check, so low-level
