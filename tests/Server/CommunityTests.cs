@@ -283,5 +283,39 @@ namespace Dalrilia.Tests
 			admin.GetGuestLogins().Delete(loginID);
 			Assert.Null(PortalObjectsFactory.CreateGuestLoginInfo(subPortalID));
 		}
+
+		private static int InvitesLeft(IPTInvitation invitation, string code)
+		{
+			IPTQueryResult codes = invitation.QueryInvitationCodes();
+			for (int i = 0; i < codes.RowCount(); i++)
+				if (codes.ItemAsString(i, 131072) == code)
+					return codes.ItemAsInt(i, 262144);
+			throw new InvalidOperationException(code);
+		}
+
+		[Fact]
+		public void InvitationsAreAcceptedUntilUsedUpOrExpired()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Invite");
+			IPTInvitation invitation = (IPTInvitation)admin.GetInvitations().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)invitation).SetName(name);
+			invitation.SetUserFolderID(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			Store(invitation);
+			long now = new com.dalrilia.openfoundation.util.XPDateTime().GetTimeInMilliSeconds();
+			string code = invitation.CreateNewInvitationCode(name + "Code", new com.dalrilia.openfoundation.util.XPDateTime(now + 86400000L), 1);
+			string expired = invitation.CreateNewInvitationCode(name + "Old", new com.dalrilia.openfoundation.util.XPDateTime(now - 86400000L), 1);
+			IPTUserManager users = (IPTUserManager)admin.GetUsers();
+
+			IPTSession joined = users.AcceptInvitation(code, name, "pw");
+			Assert.Equal(name, joined.GetSessionInfo().GetCurrentUserName());
+			Assert.Equal(0, InvitesLeft(invitation, code));
+
+			// A refused accept leaves the code's count as it was.
+			Assert.Equal(PT_RESULTCODES.PT_E_INVITATIONEXHAUSTED, Code(() => users.AcceptInvitation(code, name + "Second", "pw")));
+			Assert.Equal(0, InvitesLeft(invitation, code));
+			Assert.Equal(PT_RESULTCODES.PT_E_INVITATIONEXPIRED, Code(() => users.AcceptInvitation(expired, name + "Late", "pw")));
+			Assert.Equal(1, InvitesLeft(invitation, expired));
+		}
 	}
 }

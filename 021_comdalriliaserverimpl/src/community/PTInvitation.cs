@@ -497,26 +497,26 @@ namespace com.dalrilia.server.impl.community
 				//Since the true value of numInvitiations should be incremented by one.  We do so above so we know what value to use and the next operation that accesses the DB can use the correct value.
 				invitationID     = rowNextInvNum.GetInt("InvitationID");
 				expiration       = rowNextInvNum.GetDate("ExpirationDate");
+				//check to make sure the invitation is valid, before the commit, so that a refused accept rolls the decrement back.
+				if(numInvitations <= 0)
+				{
+					logger.Info("There are no invitations left for invitation code " + strInvitationCode + ".");
+					PTBase.ThrowExceptionStatic("There are no invitations left for invitation code " + strInvitationCode + ".", -2147204088); // # of invites left < 1
+				}
+
+				// Expiry is compared with the current server time, and a code stays valid up to that
+				// moment.
+				if(expiration.Before(new XPDateTime()))
+				{
+					logger.Info("Invitation code " + strInvitationCode + " has expired.");
+					PTBase.ThrowExceptionStatic("Invitation code " + strInvitationCode + " has expired.", PT_RESULTCODES.PT_E_INVITATIONEXPIRED);
+				}
 				ptIS.CommitTrans(dbTransContext);
             }
 			catch(Exception ex)
 			{
 				ptIS.RollbackTrans(dbTransContext);
 				throw XPException.GetInstance(ex);
-			}
-			//check to make sure the invitation is valid.
-			if(numInvitations <= 0)
-			{
-				logger.Info("There are no invitations left for invitation code " + strInvitationCode + ".");
-                PTBase.ThrowExceptionStatic("There are no invitations left for invitation code " + strInvitationCode + ".", -2147204088); // # of invites left < 1
-			}
-
-			// Expiry is compared with the current server time, and a code stays valid up to that
-			// moment.
-			if(expiration.Before(new XPDateTime()))
-			{
-				logger.Info("Invitation code " + strInvitationCode + " has expired.");
-                PTBase.ThrowExceptionStatic("Invitation code " + strInvitationCode + " has expired.", PT_RESULTCODES.PT_E_INVITATIONEXPIRED);
 			}
 
 			//<local machine administrator>  
