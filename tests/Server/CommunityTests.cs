@@ -317,5 +317,33 @@ namespace Dalrilia.Tests
 			Assert.Equal(PT_RESULTCODES.PT_E_INVITATIONEXPIRED, Code(() => users.AcceptInvitation(expired, name + "Late", "pw")));
 			Assert.Equal(1, InvitesLeft(invitation, expired));
 		}
+
+		[Fact]
+		public void BulkSubscriptionsAreStoredInPagesAndScheduledAsAJob()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Bulk");
+			int community = Id(CreateCommunity(admin, PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, CreateTemplate(admin, name + "Template"), name));
+			// 400 group IDs of six digits take more than one 2000-character page.
+			int[] groups = new int[400];
+			for (int i = 0; i < groups.Length; i++)
+				groups[i] = 100000 + i;
+			admin.GetBulkSubscriber().SetBulkSubscription(PT_CLASSIDS.PT_COMMUNITY_ID, community, groups);
+
+			com.dalrilia.openkernel.db.IOKDBCursor cursor = ((com.dalrilia.server.impl.core.PTSession)admin).GetInternalSession().CreateCursor(
+				"SELECT GroupList FROM PTSubscriptions WHERE ClassID=? AND ObjectID=? ORDER BY PageNumber");
+			cursor.SetInt(0, PT_CLASSIDS.PT_COMMUNITY_ID);
+			cursor.SetInt(1, community);
+			com.dalrilia.openkernel.db.IOKDBResultSet rows = cursor.Open(-1);
+			Assert.Equal(2, rows.GetNumRows());
+			Assert.Equal(string.Join(",", groups), rows.GetRow(0).GetString("GroupList") + "," + rows.GetRow(1).GetString("GroupList"));
+
+			// The job that runs them is a one-off copy of seed job 8, with its operation (external operation 102).
+			int jobID = admin.GetBulkSubscriber().ScheduleImmediateJob();
+			IPTJob job = (IPTJob)admin.GetObjectManagers(PT_CLASSIDS.PT_JOB_ID).Open(jobID, false);
+			Assert.Equal("Asynch operation for Bulk Subscriptions", ((IPTLocalizable)job).GetName());
+			Assert.True(job.GetDeleteWhenDone());
+			Assert.Equal(1, job.QueryJobList().RowCount());
+		}
 	}
 }
