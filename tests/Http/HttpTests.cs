@@ -53,6 +53,11 @@ namespace Dalrilia.Tests
 				Assert.Equal("got data=42", post.GetResponse().GetBodyAsString());
 				Assert.Equal("127.0.0.1:" + server.Port, server.Requests[1].Header("Host"));
 				Assert.Equal(1, server.Connections);
+
+				// Form variables go out as the form body.
+				IOKHttpRequest form = Run(session, server.Url("/c"), r => { r.SetHttpMethod("POST"); r.AddFormVariable("a", "1 2", true); r.AddFormVariable("b", "x", true); });
+				Assert.Equal("got a=1%202&b=x", form.GetResponse().GetBodyAsString());
+				Assert.Equal("application/x-www-form-urlencoded", server.Requests[2].Header("Content-Type"));
 			}
 		}
 
@@ -127,8 +132,11 @@ namespace Dalrilia.Tests
 				Assert.Equal(server.Url("/home"), login.GetRedirects()[1].ToString());
 				Assert.Equal("welcome sid=abc", login.GetResponse().GetBodyAsString());
 
-				// The cookie stays in the session's jar for later requests.
-				Assert.Equal("welcome sid=abc", Run(session, server.Url("/home"), setup).GetResponse().GetBodyAsString());
+				// The cookie stays in the session's jar for later requests, with one the session sets.
+				session.SetCookie(session.CreateCookie("pref", "1", ".127.0.0.1", "/", false, null));
+				string cookies = Run(session, server.Url("/home"), setup).GetResponse().GetBodyAsString();
+				Assert.Contains("sid=abc", cookies);
+				Assert.Contains("pref=1", cookies);
 
 				// A target outside the space is not followed: the 302 itself is the response.
 				IOKHttpRequest away = Run(session, server.Url("/away"), setup);
