@@ -345,5 +345,32 @@ namespace Dalrilia.Tests
 			Assert.True(job.GetDeleteWhenDone());
 			Assert.Equal(1, job.QueryJobList().RowCount());
 		}
+
+		[Fact]
+		public void CommunityPagesPortletsInfoAndPreferences()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = Unique("Pages");
+			IPTCommunity community = CreateCommunity(admin, PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS, CreateTemplate(admin, name + "Template"), name);
+			int id = Id(community);
+			int portlet = CreatePortlet(admin, name + "Portlet");
+			int pageID = community.AddPage(name + "Page", 1, 0, 0);
+			IPTMyPortal page = community.OpenPage(pageID);
+			page.AddGadgetEx(portlet, 0);
+			Assert.Equal(1, page.QueryGadgets().RowCount());
+			// A community without a header takes the user's sub-portal's (the default sub-portal).
+			Assert.True(page.QueryGadgetContent(PortalObjectsFactory.CreateState(), null, 0, true).Find(portlet) >= 0);
+
+			IPTCommunityInfo info = ((IPTCommunityManager)admin.GetCommunities()).CachedOpenCommunityInfo(id, false);
+			Assert.Equal(name, info.GetName());
+			Assert.True(Has(info.QueryPages(), pageID));
+
+			community.AddPreference("color", "blue", 0, PT_PREF_TYPES.PT_PREFTYPE_ALL_USERS);
+			Assert.Equal("blue", community.LookupPreference("color", 0, PT_PREF_TYPES.PT_PREFTYPE_ALL_USERS)[1][0]);
+			community.RemovePreference("color", 0, PT_PREF_TYPES.PT_PREFTYPE_ALL_USERS);
+
+			community.RemovePage(pageID);
+			Assert.False(Has(((IPTCommunityManager)admin.GetCommunities()).CachedOpenCommunityInfo(id, false).QueryPages(), pageID));
+		}
 	}
 }
