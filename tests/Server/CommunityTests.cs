@@ -95,7 +95,7 @@ namespace Dalrilia.Tests
 			Assert.Equal("edited", c.GetDescription());
 			Assert.Equal(template, c.GetCommunityTemplateID());
 
-			IPTCommunity sub = CreateCommunity(admin, folder, template, name + "Sub");
+			CreateCommunity(admin, folder, template, name + "Sub");
 			Assert.Equal(1, c.QuerySubcommunities().RowCount());
 
 			// A clone under a new name stands beside its source, with a copy of the sub-community.
