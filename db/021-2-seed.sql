@@ -231,6 +231,40 @@ INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
   (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
   (512, 200), (514, 200), (515, 200), (516, 200), (519, 200), (520, 200), (601, 200);
 
+-- The default sub-portal 100 (PT_ADMIN_FOLDER_TYPE_DEFAULTSUBPORTALFOLDER), which PTSessionInfo gives users
+-- whose admin folder names no sub-portal of its own (the Administrator among them); its values are those
+-- of the upgrade's seed sub-portal 110 (PTUpgradeSeedRowInfo), without a header portlet.
+INSERT INTO PTSUBPORTALS (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID,
+    ISLOCALIZED, LANG, HEADERID, FOOTERID, ACCESSTYPE, FIRSTPAGETYPE, FIRSTPAGEID, NAVIGATIONSCHEME, MANDATORYLINKSID,
+    RRACCESSTYPE) VALUES
+  (100, 1, 'Default Subportal', 'The settings for the default sub-portal.', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 5,
+   0, 'en', 0, 0, 7, 1, NULL, -9, 0, 31);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES ('{5F76D60C-03C1-4847-AA66-F8D5519C42EE}', 8, 100);
+INSERT INTO PTADMINFOLDEROBJECTS (FOLDERID, CLASSID, OBJECTID) VALUES (5, 8, 100);
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES (100, 8, 1, 15), (100, 8, 51, 1);
+
+-- The seed job 8 "Bulk Subscriptions" (class 256, PT_BULKSUBSCRIBE_JOBID) and its external operation 102
+-- "Bulk Subscriber" (class 58, PT_EXTOP_BULKSUBSCRIBE) in folder 6, as PTUpgradeSeedRowInfo rows 12 to 23
+-- hold them (names not localized, as the other seed rows here): PTBulkSubscriber.ScheduleImmediateJob
+-- clones the job. The job's run is an outside program of the automation server.
+INSERT INTO PTEXTOPERATIONS (OBJECTID, FOLDERID, NAME, DESCRIPTION, ISLOCALIZED, LANG, OWNERID, CREATED, LASTMODIFIED,
+    LASTMODIFIEDBY, IMAGEUUID, COMMANDLINE1, RUNASUSER, RUNASPASSWORD) VALUES
+  (102, 6, 'Bulk Subscriber', 'This is an external operation that subscribes users to communities and groups. It is run by the Bulk Subscribe Editor.',
+   0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, NULL, '"BulkSubscriber.bat" <security_token>', 'NOUSER', 'NOPASSWORD');
+INSERT INTO PTADMINFOLDEROBJECTS (FOLDERID, CLASSID, OBJECTID) VALUES (6, 58, 102), (6, 256, 8);
+INSERT INTO PTOBJECTPROPERTIES (OBJECTID, CLASSID, PAGENUMBER, PROPERTIES1, PROPERTIES2) VALUES
+  (102, 58, 0, '<?xml version="1.0"?><PTBAG V="1.1" xml:space="preserve"></PTBAG>', ' '),
+  (8, 256, 0, '<?xml version="1.0" encoding="ucs-2"?><PTBAG V="1.1" xml:space="preserve"><I N="LOGLEVEL">3</I><O N="SCHEDULE"><I N="TYPE">0</I><I N="RECURRENCE">1</I><I N="BLOCKEDTIMES">0</I></O></PTBAG>', ' ');
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES (102, 58, 1, 15), (8, 256, 1, 15);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{023D32EA-207E-4384-B7B3-2F48A1E44312}', 58, 102),
+  ('{75B705AC-1915-0399-C83A-288E79118000}', 256, 8);
+INSERT INTO PTJOBS (OBJECTID, FOLDERID, OWNERID, NAME, DESCRIPTION, ISLOCALIZED, LANG, CREATED, LASTMODIFIED, LASTMODIFIEDBY,
+    LASTRUNTIME, NEXTRUNTIME) VALUES
+  (8, 6, 1, 'Bulk Subscriptions', 'This job subscribes users in bulk to the communities and portlets set in the Bulk Subscribe editor.',
+   0, 'en', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, NULL, CURRENT_TIMESTAMP);
+INSERT INTO PTSEARCHSTATUS (CLASSID, OBJECTID, STATUS) VALUES (256, 8, 1);
+INSERT INTO PTJOBLISTS (JOBID, OPCLASSID, OPOBJECTID, LISTINDEX) VALUES (8, 58, 102, 0);
 -- Class descriptions (PTCLASSDESCRIPTION): one row per class of the upgrade's class list
 -- (arrClasses, PTUpgradeManager.9.cs); the audit queries join the messages to them by CLASSID.
 INSERT INTO PTCLASSDESCRIPTION (CLASSID, DESCRIPTION) VALUES
@@ -275,6 +309,12 @@ INSERT INTO PTDTMIDENTIFIERS (SECTIONID, IDENTIFIER) VALUES
   (1003, 'IPM.Task'), (1004, 'vsd*'), (1004, 'excel*'), (1004, 'ppt*'), (1004, 'powerpoint'),
   (1004, 'msproject*'), (1004, 'msw*'), (1004, 'rtf'), (1004, 'pdf*'), (1004, 'crtext'), (1004, 'mactext'),
   (1004, 'text'), (1004, 'html'), (1004, '*');
+-- Search update settings (021 jobs, PTSearchMaintenance): one row per setting name, the counters at 0 and
+-- the times not yet set.
+INSERT INTO PTSUACONFIG (NAME, VALUE_INT, VALUE_TIME) VALUES
+  ('next classid', 0, NULL), ('next objectid', 0, NULL), ('search update begin time', NULL, NULL),
+  ('next repair time', NULL, NULL), ('last repair time', NULL, NULL), ('number of days between repair', 0, NULL);
+
 -- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
 -- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
 -- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
