@@ -317,18 +317,17 @@ namespace Dalrilia.Tests
 				IPTSavedSearch opened = (IPTSavedSearch)((IPTObjectManager)manager).Open(id, false);
 				Assert.Equal(new object[] { 1, 2 }, opened.GetReturnProps());
 
-				// The cached response, sorted by the name property; its first use starts the cache worker,
-				// which loads the other saved searches.
+				// The cached response, sorted by the name property. The cache worker (which the cache's first
+				// entry starts once a process) loads every saved search into the cache.
 				Assert.Equal(new[] { "Saved A " + word, "Saved B " + word }, Names(manager.GetCachedResponse(id)));
-				DateTime until = DateTime.UtcNow.AddSeconds(30);
-				while (PTSnapshotQueryCache.CACHE_INSTANCE.FindObjectInsecure(other) == null && DateTime.UtcNow < until)
-					System.Threading.Thread.Sleep(50);
+				PTSnapshotQueryCache.CACHE_INSTANCE.RemoveObject(other);
+				new PTSnapshotQueryCache.PTSavedSearchCacheWorker(((com.dalrilia.server.impl.core.PTSession)admin).GetInternalSession()).run();
 				Assert.NotNull(PTSnapshotQueryCache.CACHE_INSTANCE.FindObjectInsecure(other));
 
 				// The guest may not see it: the access error, not a null dereference.
 				IPTSession guest = Server.Connect("Guest", "");
 				Exception refused = Assert.ThrowsAny<Exception>(() => ((IPTSavedSearchManager)guest.GetSavedSearches()).GetCachedResponse(id));
-				Assert.Contains("Access denied", refused.Message);
+				Assert.Equal(PT_RESULTCODES.PT_E_ACCESSDENIED, Assert.IsAssignableFrom<com.dalrilia.server.marshalers.PTException>(refused).GetErrorCode());
 
 				Assert.Equal(2, manager.GetFollowupResults(id, 1, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, 0, null).GetResultsReturned());
 				Assert.Equal(2, opened.SearchAsUser(1).GetResultsReturned());
