@@ -1,4 +1,5 @@
 using System;
+using com.dalrilia.openfoundation.util;
 using com.dalrilia.server;
 using Xunit;
 
@@ -86,6 +87,67 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => catalog.OpenFolder(a.GetObjectID(), false));
 			Assert.ThrowsAny<Exception>(() => catalog.OpenFolder(b.GetObjectID(), false));
 			catalog.DeleteFolder(target.GetObjectID(), true);
+		}
+
+		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved)
+		{
+			IPTCard card = catalog.CreateCard();
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, folderID);
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, approved ? 1 : 0);
+			card.SetName(name);
+			card.SetDescription("made by the catalog tests");
+			// A card stands for a document: its location (PTC_UNIQUE) and URL.
+			IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
+			location.Write("PTC_UNIQUE", "doc:" + name);
+			card.SetDocumentLocation(location);
+			card.SetDocumentURL("http://127.0.0.1/" + Uri.EscapeDataString(name));
+			card.Store();
+			card.UnlockObject();
+			return card;
+		}
+
+		private static int CardCount(IPTFolder folder, bool unapproved)
+		{
+			return folder.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, unapproved, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount();
+		}
+
+		[Fact]
+		public void Cards()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			IPTFolder a = NewFolder(catalog, 1, Unique("Cards A"));
+			IPTFolder b = NewFolder(catalog, 1, Unique("Cards B"));
+			string name = Unique("Card");
+			IPTCard card = NewCard(catalog, name, a.GetObjectID(), true);
+			int id = card.GetObjectID();
+			Assert.True(id >= 100);
+			Assert.Equal(name, catalog.OpenCard(id, false).GetName());
+
+			// Edit with a property value.
+			IPTCard edit = catalog.OpenCard(id, true);
+			edit.SetDescription("edited");
+			edit.GetPropertyValues().Add(100).SetOverrideValue("a value");
+			edit.Store();
+			edit.UnlockObject();
+			IPTCard reopened = catalog.OpenCard(id, false);
+			Assert.Equal("edited", reopened.GetDescription());
+			Assert.Equal("a value", reopened.GetPropertyValues().GetItem(100).GetValueAsString());
+
+			// Also in b, approved; moved from a to the unclassified folder; removed; deleted.
+			catalog.AddCardToMultipleFolders(id, new[] { b.GetObjectID() }, PT_CARDREF_STATES.PT_APPROVED, false);
+			Assert.Equal(1, CardCount(catalog.OpenFolder(a.GetObjectID(), false), false));
+			Assert.Equal(1, CardCount(catalog.OpenFolder(b.GetObjectID(), false), false));
+			catalog.MoveCards(a.GetObjectID(), new[] { id }, 2, PT_CARDREF_STATES.PT_APPROVED, false);
+			Assert.Equal(0, CardCount(catalog.OpenFolder(a.GetObjectID(), false), true));
+			Assert.Equal(1, CardCount(catalog.GetUnclassifiedCardsFolder(), false));
+			catalog.RemoveCards(b.GetObjectID(), new[] { id });
+			Assert.Equal(0, CardCount(catalog.OpenFolder(b.GetObjectID(), false), true));
+			catalog.DeleteCards(new[] { id });
+			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(id, false));
+			Assert.Equal(0, CardCount(catalog.GetUnclassifiedCardsFolder(), true));
+			catalog.DeleteFolder(a.GetObjectID(), true);
+			catalog.DeleteFolder(b.GetObjectID(), true);
 		}
 	}
 }

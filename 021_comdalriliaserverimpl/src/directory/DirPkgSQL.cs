@@ -98,8 +98,8 @@ namespace com.dalrilia.server.impl.directory
         /// </summary>
         public const String INSERT_CARD_ROW						= "INSERT_CARD_ROW";
         /// <summary>
-        /// Description is set from {0}, so a caller that does not change the description still has
-        /// to supply an expression for it. {1} carries any further ", col = value" assignments, and
+        /// Name is set from {0}, so a caller that does not change the name still has to supply an
+        /// expression for it. {1} carries any further ", col = value" assignments, and
         /// the last "?" is the object id.
         /// </summary>
         public const String UPDATE_CARD_ROW						= "UPDATE_CARD_ROW";
@@ -807,7 +807,7 @@ namespace com.dalrilia.server.impl.directory
                                         "INSERT INTO PTCards( OBJECTID {0} ) VALUES( ?, {1} )"},
 
                                         new String[]{"F", "ANSI", UPDATE_CARD_ROW, 
-                                        "UPDATE PTCards SET Description = {0} {1} WHERE ObjectID = ?"},
+                                        "UPDATE PTCards SET Name = {0} {1} WHERE ObjectID = ?"},
 
                                         new String[]{ "T", "ANSI", SELECT_CARD_XML, 
                                         "SELECT {0} FROM PTCardProperties WHERE ObjectID = ? ORDER BY PageNumber ASC"},
@@ -1129,11 +1129,17 @@ namespace com.dalrilia.server.impl.directory
                                         new String[]{ "T", "ORCL", GET_ADMIN_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTAdminFolders WHERE FolderID <> ? and LOWER(NAME) LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
 
+                                        new String[]{ "T", "DB2", GET_ADMIN_FOLDER_NAME_LIKE,
+                                        "SELECT Name FROM PTAdminFolders WHERE FolderID <> ? and LOWER(NAME) LIKE ? ESCAPE '~' AND ParentFolderID = ?"},
+
                                         new String[]{ "T", "MSSQL", GET_CARD_NAME_LIKE,
                                         "SELECT Name FROM PTCards WHERE ObjectID <> ? AND NAME LIKE ?  {ESCAPE N'~'}"},
 
                                         new String[]{ "T", "ORCL", GET_CARD_NAME_LIKE,
                                         "SELECT Name FROM PTCards WHERE ObjectID <> ? AND LOWER(NAME) LIKE ?  {ESCAPE N'~'}"},
+
+                                        new String[]{ "T", "DB2", GET_CARD_NAME_LIKE,
+                                        "SELECT Name FROM PTCards WHERE ObjectID <> ? AND LOWER(NAME) LIKE ? ESCAPE '~'"},
 
                                         new String[]{ "T", "MSSQL", GET_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTFolders WHERE ObjectID <> ? AND NAME LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},

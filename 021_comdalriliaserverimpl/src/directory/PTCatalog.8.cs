@@ -437,7 +437,8 @@ namespace com.dalrilia.server.impl.directory
 		}
 
 		/// <summary>
-		/// Reads only columns that can be inserted, plus content type. Strings over 255 characters
+		/// Reads only columns that can be inserted, plus content type and the UUID (a stored card
+		/// writes it back). Strings over 255 characters
 		/// are stored in 255-wide column pieces; for example a max size of 1020 gives four columns,
 		/// 1 through 4, concatenated.
 		/// </summary>
@@ -447,7 +448,8 @@ namespace com.dalrilia.server.impl.directory
 			CatalogObjPropInfo[] arSchema = PTCatalog.GetCardSchema();
 			for (int i = 0; i < arSchema.Length; i++)
 			{
-				if (arSchema[i].bAllowIns || (int)PT_PROPIDS.PT_PROPID_CARD_DOCUMENTTYPEID == arSchema[i].nPropID)
+				if (arSchema[i].bAllowIns || (int)PT_PROPIDS.PT_PROPID_CARD_DOCUMENTTYPEID == arSchema[i].nPropID ||
+					(int)PT_PROPIDS.PT_PROPID_UUID == arSchema[i].nPropID)
 				{
 					if (typeof(String) == arSchema[i].vtPropType && arSchema[i].nMaxSize > 255)
 					{

@@ -231,7 +231,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				else
 				{					
-					spDBStmt.SetString(n++, XPConvert.ToString(param));
+					Global.AddParameterToCommand(spDBStmt, param, n++);
 				}
 			}
 			
@@ -389,7 +389,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				else{
 					
-					spDBStmt.SetString(n++, XPConvert.ToString(param));
+					Global.AddParameterToCommand(spDBStmt, param, n++);
 				}
 			}
 
