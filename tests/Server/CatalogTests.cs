@@ -89,11 +89,15 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 
-		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved)
+		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0)
 		{
 			IPTCard card = catalog.CreateCard();
+			card.SetDataSourceID(dataSourceID);
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, folderID);
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, approved ? 1 : 0);
+			// The Administrator's catalog right gives it no entry of its own in a new card's ACL
+			// (PTCatalog.GetNewObjectSecurityProfile): the card takes its folder's, as a crawl's do.
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS, 1);
 			card.SetName(name);
 			card.SetDescription("made by the catalog tests");
 			// A card stands for a document: its location (PTC_UNIQUE) and URL.
@@ -148,6 +152,46 @@ namespace Dalrilia.Tests
 			Assert.Equal(0, CardCount(catalog.GetUnclassifiedCardsFolder(), true));
 			catalog.DeleteFolder(a.GetObjectID(), true);
 			catalog.DeleteFolder(b.GetObjectID(), true);
+		}
+
+		[Fact]
+		public void Approval()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			IPTFolder f = NewFolder(catalog, 1, Unique("Approval"));
+			IPTFolder g = NewFolder(catalog, 1, Unique("Approved"));
+			int source = new Random().Next(100000, int.MaxValue);
+			IPTCard c1 = NewCard(catalog, Unique("Pending 1"), f.GetObjectID(), false, source);
+			IPTCard c2 = NewCard(catalog, Unique("Pending 2"), f.GetObjectID(), false, source);
+			IPTCard c3 = NewCard(catalog, Unique("Pending 3"), f.GetObjectID(), false, source);
+			catalog.AddCardToMultipleFolders(c2.GetObjectID(), new[] { g.GetObjectID() }, PT_CARDREF_STATES.PT_APPROVED, false);
+
+			Assert.Equal(3, catalog.QueryUnapprovedCardsCountByBranch(f.GetObjectID(), true));
+			Assert.True(catalog.QueryUnapprovedCardsCountGlobal(true) >= 3);
+			Assert.Equal(3, catalog.QueryUnapprovedCardsCount(35, source, true));
+			Assert.Equal(3, catalog.QueryUnapprovedCardsByBranch(f.GetObjectID(), true, PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
+			Assert.Equal(2, catalog.QueryUnapprovedCards(35, source, true, PT_PROPIDS.PT_PROPID_OBJECTID, PT_PROPIDS.PT_PROPID_OBJECTID, 1, -1, null).RowCount());
+			IPTFolder opened = catalog.OpenFolder(f.GetObjectID(), false);
+			Assert.Equal(0, opened.QueryCardsCount(false));
+			Assert.Equal(3, opened.QueryCardsCount(true));
+
+			// Approve c1 in f; discard c2 from f (it stays approved in g) and c3 (f was its only folder).
+			catalog.ApproveCardWhereUnapproved(c1.GetObjectID());
+			Assert.Equal(1, opened.QueryCardsCount(false));
+			catalog.DiscardCardWhereUnapproved(c2.GetObjectID());
+			Assert.Equal(1, catalog.OpenFolder(g.GetObjectID(), false).QueryCardsCount(false));
+			catalog.DiscardCardWhereUnapproved(c3.GetObjectID());
+			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(c3.GetObjectID(), false));
+			Assert.Equal(1, opened.QueryCardsCount(true));
+			Assert.Equal(0, catalog.QueryUnapprovedCardsCountByBranch(f.GetObjectID(), true));
+			// A card pending nowhere is left as it is.
+			catalog.DiscardCardWhereUnapproved(c1.GetObjectID());
+			Assert.Equal(c1.GetName(), catalog.OpenCard(c1.GetObjectID(), false).GetName());
+
+			catalog.DeleteCards(new[] { c1.GetObjectID(), c2.GetObjectID() });
+			catalog.DeleteFolder(f.GetObjectID(), true);
+			catalog.DeleteFolder(g.GetObjectID(), true);
 		}
 	}
 }

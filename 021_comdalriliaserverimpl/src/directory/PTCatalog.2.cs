@@ -437,6 +437,11 @@ namespace com.dalrilia.server.impl.directory
         // instances of the object, then this is a primary instance, and we need to perform delete operations to discard this card.
         int lFolderSize = alFolders.GetSize();
         int lTotalCount = this.GetNumParents(lCardID);
+        // No folder where the user may discard it: there is nothing to do.
+        if (0 == lFolderSize && lTotalCount > 0)
+        {
+          return;
+        }
 
         // For example, a card with 5 parents, unapproved in 2 folders the user can approve, loses
         // just those 2 references. A card whose 2 parents are both those folders is deleted

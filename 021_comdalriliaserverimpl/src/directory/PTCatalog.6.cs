@@ -808,7 +808,7 @@ namespace com.dalrilia.server.impl.directory
 		// gets all folders that show that a card has been published, but not yet approved
 		private void SecureGetFolderIDsWhereUnapproved(int lCardID, XPArrayList arFolders)
 		{
-			// The SQL with the published approval state and admin access level filled in is built
+			// The SQL with the pending approval state and admin access level filled in is built
 			// once and cached in a static field for later calls.
 			if (0 == g_sSQL_SecureGetFolderIDsWhereUnapproved.Length)
 			{
@@ -816,7 +816,7 @@ namespace com.dalrilia.server.impl.directory
 				g_sSQL_SecureGetFolderIDsWhereUnapproved =
 					Global.ReplaceTokens(
 					  sSQL,
-					  (int)PT_CARDREF_STATES.PT_APPROVED,
+					  (int)PT_CARDREF_STATES.PT_PENDING_APPROVAL,
 					  (int)PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN);
 			}
 

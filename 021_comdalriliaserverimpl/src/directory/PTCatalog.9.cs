@@ -99,11 +99,11 @@ namespace com.dalrilia.server.impl.directory
 				int lAClassID			= spEntry.GetClassID();
 				int lAObjectID			= spEntry.GetObjectID();
 				
-				// For greater performance, we store an object identifier for GROUPS as a 
+				// For greater performance, we store an object identifier for USERS as a 
 				// negative number.  This saves us from having to query the Users or UserGroups
 				// table to figure out if what class a given object id is.
 
-				if ((int) PT_CLASSIDS.PT_USERGROUP_ID == lAClassID)
+				if ((int) PT_CLASSIDS.PT_USER_ID == lAClassID)
 					lAObjectID = - lAObjectID;
 				
 				// One command is created per entry, and all of them run in the caller's
