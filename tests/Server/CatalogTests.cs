@@ -193,5 +193,58 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(f.GetObjectID(), true);
 			catalog.DeleteFolder(g.GetObjectID(), true);
 		}
+
+		[Fact]
+		public void AccessLists()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			string login = Unique("reader").Replace(" ", "");
+			int userID = Users.Create(admin, login, "secret");
+			IPTFolder f = NewFolder(catalog, 1, Unique("Secured"));
+			IPTCard card = NewCard(catalog, Unique("Secured card"), f.GetObjectID(), true);
+			int cardID = card.GetObjectID();
+
+			// The folder lets the user read, the card lets the user edit.
+			IPTFolder folder = catalog.OpenFolder(f.GetObjectID(), true);
+			((IPTServerContext)folder).GetACL().Add(PT_CLASSIDS.PT_USER_ID, userID, 1, login, -1, false);
+			folder.Store();
+			folder.UnlockObject();
+			IPTCard edit = catalog.OpenCard(cardID, true);
+			((IPTServerContext)edit).GetACL().Add(PT_CLASSIDS.PT_USER_ID, userID, 7, login, -1, false);
+			edit.Store();
+			edit.UnlockObject();
+			IPTAccessListEntry entry = ((IPTServerContext)catalog.OpenCard(cardID, false)).GetACL().Find(PT_CLASSIDS.PT_USER_ID, userID);
+			Assert.Equal(7, entry.GetAccessLevel());
+			Assert.Equal(1, ((IPTServerContext)catalog.OpenFolder(f.GetObjectID(), false)).GetACL().Find(PT_CLASSIDS.PT_USER_ID, userID).GetAccessLevel());
+
+			// The Administrator has full access through its group.
+			Assert.Equal(15, catalog.QueryCardAccess(cardID));
+			Assert.True(catalog.IsCatalogObjectAccessible(18, cardID, 15));
+			Assert.True(catalog.IsCatalogObjectAccessible(17, f.GetObjectID(), 15));
+
+			IPTCatalog user = Server.Connect(login, "secret").GetCatalog();
+			Assert.Equal(7, user.QueryCardAccess(cardID));
+			Assert.True(user.IsCatalogObjectAccessible(18, cardID, 7));
+			Assert.False(user.IsCatalogObjectAccessible(18, cardID, 15));
+			Assert.True(user.IsCatalogObjectAccessible(17, f.GetObjectID(), 1));
+			Assert.False(user.IsCatalogObjectAccessible(17, f.GetObjectID(), 7));
+			Assert.ThrowsAny<Exception>(() => user.IsCatalogObjectAccessible(1, cardID, 1));
+			Assert.Throws<com.dalrilia.server.marshalers.PTException>(() => user.DeleteFolder(f.GetObjectID(), true));
+
+			// Without the folder grant the card is out of the user's reach.
+			folder = catalog.OpenFolder(f.GetObjectID(), true);
+			IPTAccessList acl = ((IPTServerContext)folder).GetACL();
+			for (int i = acl.GetCount() - 1; i >= 0; i--)
+				if (acl.GetItem(i).GetClassID() == PT_CLASSIDS.PT_USER_ID || acl.GetItem(i).GetObjectID() == 51)
+					acl.Remove(i);
+			folder.Store();
+			folder.UnlockObject();
+			Assert.Equal(0, user.QueryCardAccess(cardID));
+			Assert.False(user.IsCatalogObjectAccessible(17, f.GetObjectID(), 1));
+
+			catalog.DeleteCards(new[] { cardID });
+			catalog.DeleteFolder(f.GetObjectID(), true);
+		}
 	}
 }
