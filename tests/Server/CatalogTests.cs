@@ -89,10 +89,13 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 
-		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0)
+		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0)
 		{
 			IPTCard card = catalog.CreateCard();
 			card.SetDataSourceID(dataSourceID);
+			card.SetCrawlerID(crawlerID);
+			if (0 != documentTypeID)
+				card.SetDocumentTypeID(documentTypeID);
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, folderID);
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, approved ? 1 : 0);
 			// The Administrator's catalog right gives it no entry of its own in a new card's ACL
@@ -100,9 +103,11 @@ namespace Dalrilia.Tests
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS, 1);
 			card.SetName(name);
 			card.SetDescription("made by the catalog tests");
-			// A card stands for a document: its location (PTC_UNIQUE) and URL.
+			// A card stands for a document: its location (PTC_UNIQUE, and the document id a provider
+			// gives, PTC_DOC_ID) and URL.
 			IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
 			location.Write("PTC_UNIQUE", "doc:" + name);
+			location.Write("PTC_DOC_ID", name + ".html");
 			card.SetDocumentLocation(location);
 			card.SetDocumentURL("http://127.0.0.1/" + Uri.EscapeDataString(name));
 			card.Store();
@@ -245,6 +250,82 @@ namespace Dalrilia.Tests
 
 			catalog.DeleteCards(new[] { cardID });
 			catalog.DeleteFolder(f.GetObjectID(), true);
+		}
+
+		private const int STAT_POPULARITY = 0x10000000; // PTCatalogStatistics: the popularity column
+
+		[Fact]
+		public void RanksStatisticsAndQueries()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			IPTFolder f = NewFolder(catalog, 1, Unique("Ranked"));
+			IPTFolder g = NewFolder(catalog, f.GetObjectID(), Unique("Ranked sub"));
+			Random random = new Random();
+			int source = random.Next(100000, int.MaxValue), crawler = random.Next(100000, int.MaxValue);
+			// A card's document type must exist.
+			IPTObjectManager types = admin.GetObjectManagers(PT_CLASSIDS.PT_DOCUMENTTYPE_ID);
+			IPTObject docType = (IPTObject)types.Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			docType.SetName(Unique("Type"));
+			docType.Store();
+			((IPTServerContext)docType).UnlockObject();
+			int type = ((IPTServerContext)docType).GetObjectID();
+			string prefix = Unique("Q");
+			IPTCard c1 = NewCard(catalog, prefix + " a", f.GetObjectID(), true, source, crawler, type);
+			IPTCard c2 = NewCard(catalog, prefix + " b", f.GetObjectID(), true, source, 0, type);
+			IPTCard c3 = NewCard(catalog, prefix + " c", f.GetObjectID(), true, source);
+			int fid = f.GetObjectID();
+
+			// Ranks.
+			catalog.SetCardRank(c1.GetObjectID(), fid, 5);
+			Assert.Equal(5, catalog.GetCardRank(c1.GetObjectID(), fid));
+			catalog.ClearRankFromAllCardsInFolder(fid);
+			Assert.NotEqual(5, catalog.GetCardRank(c1.GetObjectID(), fid));
+			catalog.AddCardToMultipleFoldersWithRank(c1.GetObjectID(), new[] { g.GetObjectID() }, new[] { 7 }, PT_CARDREF_STATES.PT_APPROVED, false);
+			Assert.Equal(7, catalog.GetCardRank(c1.GetObjectID(), g.GetObjectID()));
+
+			// Popularity: every access counts at a sampling rate of 1; halving leaves c2 at 1.
+			IPTCatalogStatistics stats = catalog.GetStatistics();
+			stats.SetPopularitySamplingRate(1);
+			stats.ReportCardAccess(c2.GetObjectID());
+			stats.ReportCardAccess(c2.GetObjectID());
+			stats.DecreaseCardPopularityWeight(50, c2.GetObjectID());
+			IPTQueryResult pop = stats.QueryCardPopularityStatistics(c2.GetObjectID());
+			Assert.Equal(1.0, Convert.ToDouble(pop.ItemAsObject(0, STAT_POPULARITY)), 3);
+			int mask = PT_PROPIDS.PT_PROPID_OBJECTID | STAT_POPULARITY;
+			IPTQueryResult popular = stats.QueryPopularCardsByFolder(fid, 0, -1, mask, null);
+			Assert.Equal(3, popular.RowCount());
+			Assert.Equal(c2.GetObjectID(), popular.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			// The branch of f holds c1 twice (f and g), counted once.
+			Assert.Equal(c2.GetObjectID(), stats.QueryPopularCardsByBranch(fid, 0, 1, PT_PROPIDS.PT_PROPID_OBJECTID, null).ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			XPDateTime longAgo = new XPDateTime(2000, 1, 1, 0, 0, 0);
+			Assert.Equal(2, stats.QueryUnpopularCardsByFolder(fid, longAgo, 1, 0, -1, mask, null).RowCount());
+			Assert.Equal(2, stats.QueryUnpopularCardsByBranch(fid, longAgo, 1, 0, -1, PT_PROPIDS.PT_PROPID_OBJECTID, null).RowCount());
+
+			// Card queries by data source (35), crawler (38) and document type (37), with paging and a filter.
+			int cols = PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME;
+			Assert.Equal(3, catalog.QueryCards(35, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
+			IPTQueryResult page = catalog.QueryCards(35, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 1, 1, null);
+			Assert.Equal(1, page.RowCount());
+			Assert.Equal(prefix + " b", page.ItemAsString(0, PT_PROPIDS.PT_PROPID_NAME));
+			object[][] byName = { new object[] { PT_PROPIDS.PT_PROPID_NAME }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { prefix + " c" } };
+			IPTQueryResult filtered = catalog.QueryCards(35, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, byName);
+			Assert.Equal(1, filtered.RowCount());
+			Assert.Equal(c3.GetObjectID(), filtered.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			Assert.Equal(1, catalog.QueryCards(38, crawler, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
+			Assert.Equal(2, catalog.QueryCards(37, type, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
+			Assert.ThrowsAny<Exception>(() => catalog.QueryCards(1, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null));
+
+			// Name lookups.
+			// Names other than the root's are looked up through the search server (not started here).
+			Assert.Equal(new[] { 1 }, catalog.LookupObjectIdFromName("catalog", 17));
+			Assert.Equal(f.GetName(), catalog.LookupNameFromObjectId(fid, 17));
+			Assert.Equal(prefix + " c.html", catalog.LookupNameFromObjectId(c3.GetObjectID(), 18));
+			Assert.ThrowsAny<Exception>(() => catalog.LookupObjectIdFromName(prefix + " c", 1));
+
+			catalog.DeleteCards(new[] { c1.GetObjectID(), c2.GetObjectID(), c3.GetObjectID() });
+			catalog.DeleteFolder(fid, true);
+			types.Delete(type);
 		}
 	}
 }

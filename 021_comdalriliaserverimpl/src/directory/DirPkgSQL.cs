@@ -461,7 +461,8 @@ namespace com.dalrilia.server.impl.directory
         public const String QUERY_CARD_POPULARITY_STATISTICS	= "QUERY_CARD_POPULARITY_STATISTICS";
         /// <summary>
         /// {0} is the column list and {1} is an optional trailing condition. Only tracked cards
-        /// appear, highest Popularity first.
+        /// appear, highest Popularity first. Popularity follows the list, as the ORDER BY of a
+        /// SELECT DISTINCT (the list starts with DISTINCT) needs it there; all four queries do so.
         /// </summary>
         public const String QUERY_POPULAR_CARDS_BY_FOLDER		= "QUERY_POPULAR_CARDS_BY_FOLDER";
         /// <summary>
@@ -1164,7 +1165,7 @@ namespace com.dalrilia.server.impl.directory
                                         + "AND gm.UserID = ? AND c.ObjectID = cst.CardID" }, 
 
                                         new String[]{ "T", "ANSI", QUERY_POPULAR_CARDS_BY_FOLDER,
-                                        "SELECT {0} FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE " 
                                         + "fc.FolderID = ? "
                                         + " AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ?" 
@@ -1173,7 +1174,7 @@ namespace com.dalrilia.server.impl.directory
                                         " ORDER By cst.Popularity desc"},
 
                                         new String[]{ "T", "ANSI", QUERY_POPULAR_CARDS_BY_BRANCH,
-                                        "SELECT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE " + 
                                         "fip.IDAtLevel{1} = ? AND fip.ObjectID = fc.FolderID AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID " + 
                                         "AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID AND gm2.UserID = ? AND fc.CardID = c.ObjectID " + 
@@ -1181,13 +1182,13 @@ namespace com.dalrilia.server.impl.directory
                                         "ORDER By cst.Popularity desc"},
 
                                         new String[]{ "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_FOLDER,
-                                        "SELECT {0} FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE fc.FolderID = ? " 
                                         + "AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID " 
                                         + "AND gm2.UserID = ? AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID AND (cst.LastHit < ? OR cst.Popularity < ?){1} ORDER By cst.Popularity asc"},
 
                                         new String[]{ "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_BRANCH,
-                                        "SELECT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE fip.IDAtLevel{1} = ? AND fip.ObjectID = fc.FolderID " 
                                         + "AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID " 
                                         + "AND gm2.UserID = ? AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID AND (cst.LastHit < ? OR cst.Popularity < ?){2} ORDER By cst.Popularity asc"},
