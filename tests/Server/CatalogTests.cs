@@ -65,7 +65,7 @@ namespace Dalrilia.Tests
 			locked.UnlockObject();
 			Assert.Equal("\\Catalog\\" + name + " renamed", catalog.OpenFolder(a.GetObjectID(), false).GetPath());
 
-			// Move b under a, then copy a (with b) under the unclassified folder.
+			// Move b under a, then copy a (with b) under a third folder.
 			IPTFolder b = NewFolder(catalog, 1, Unique("Sub"));
 			catalog.MoveFolder(b.GetObjectID(), a.GetObjectID());
 			IPTFolder moved = catalog.OpenFolder(b.GetObjectID(), false);
@@ -297,7 +297,9 @@ namespace Dalrilia.Tests
 			Assert.Equal(3, popular.RowCount());
 			Assert.Equal(c2.GetObjectID(), popular.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
 			// The branch of f holds c1 twice (f and g), counted once.
-			Assert.Equal(c2.GetObjectID(), stats.QueryPopularCardsByBranch(fid, 0, 1, PT_PROPIDS.PT_PROPID_OBJECTID, null).ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			IPTQueryResult branch = stats.QueryPopularCardsByBranch(fid, 0, -1, PT_PROPIDS.PT_PROPID_OBJECTID, null);
+			Assert.Equal(3, branch.RowCount());
+			Assert.Equal(c2.GetObjectID(), branch.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
 			XPDateTime longAgo = new XPDateTime(2000, 1, 1, 0, 0, 0);
 			Assert.Equal(2, stats.QueryUnpopularCardsByFolder(fid, longAgo, 1, 0, -1, mask, null).RowCount());
 			Assert.Equal(2, stats.QueryUnpopularCardsByBranch(fid, longAgo, 1, 0, -1, PT_PROPIDS.PT_PROPID_OBJECTID, null).RowCount());
@@ -316,8 +318,7 @@ namespace Dalrilia.Tests
 			Assert.Equal(2, catalog.QueryCards(37, type, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
 			Assert.ThrowsAny<Exception>(() => catalog.QueryCards(1, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null));
 
-			// Name lookups.
-			// Names other than the root's are looked up through the search server (not started here).
+			// Name lookups: names other than the root's are looked up through the search server (not started here).
 			Assert.Equal(new[] { 1 }, catalog.LookupObjectIdFromName("catalog", 17));
 			Assert.Equal(f.GetName(), catalog.LookupNameFromObjectId(fid, 17));
 			Assert.Equal(prefix + " c.html", catalog.LookupNameFromObjectId(c3.GetObjectID(), 18));
