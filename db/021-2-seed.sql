@@ -231,6 +231,90 @@ INSERT INTO PTOBJECTCOUNTERS (CLASSID, NEXTOBJECTID) VALUES
   (53, 200), (54, 200), (55, 200), (56, 200), (58, 200), (59, 200), (60, 200), (61, 200), (256, 200),
   (512, 200), (514, 200), (515, 200), (516, 200), (519, 200), (520, 200), (601, 200);
 
+-- The default sub-portal 100 (PT_ADMIN_FOLDER_TYPE_DEFAULTSUBPORTALFOLDER), which PTSessionInfo gives users
+-- whose admin folder names no sub-portal of its own (the Administrator among them); its values are those
+-- of the upgrade's seed sub-portal 110 (PTUpgradeSeedRowInfo), without a header portlet.
+INSERT INTO PTSUBPORTALS (OBJECTID, OWNERID, NAME, DESCRIPTION, CREATED, LASTMODIFIED, LASTMODIFIEDBY, FOLDERID,
+    ISLOCALIZED, LANG, HEADERID, FOOTERID, ACCESSTYPE, FIRSTPAGETYPE, FIRSTPAGEID, NAVIGATIONSCHEME, MANDATORYLINKSID,
+    RRACCESSTYPE) VALUES
+  (100, 1, 'Default Subportal', 'The settings for the default sub-portal.', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, 5,
+   0, 'en', 0, 0, 7, 1, NULL, -9, 0, 31);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES ('{5F76D60C-03C1-4847-AA66-F8D5519C42EE}', 8, 100);
+INSERT INTO PTADMINFOLDEROBJECTS (FOLDERID, CLASSID, OBJECTID) VALUES (5, 8, 100);
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES (100, 8, 1, 15), (100, 8, 51, 1);
+
+-- The seed job 8 "Bulk Subscriptions" (class 256, PT_BULKSUBSCRIBE_JOBID) and its external operation 102
+-- "Bulk Subscriber" (class 58, PT_EXTOP_BULKSUBSCRIBE) in folder 6, as PTUpgradeSeedRowInfo rows 12 to 23
+-- hold them (names not localized, as the other seed rows here): PTBulkSubscriber.ScheduleImmediateJob
+-- clones the job. The job's run is an outside program of the automation server.
+INSERT INTO PTEXTOPERATIONS (OBJECTID, FOLDERID, NAME, DESCRIPTION, ISLOCALIZED, LANG, OWNERID, CREATED, LASTMODIFIED,
+    LASTMODIFIEDBY, IMAGEUUID, COMMANDLINE1, RUNASUSER, RUNASPASSWORD) VALUES
+  (102, 6, 'Bulk Subscriber', 'This is an external operation that subscribes users to communities and groups. It is run by the Bulk Subscribe Editor.',
+   0, 'en', 1, CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, NULL, '"BulkSubscriber.bat" <security_token>', 'NOUSER', 'NOPASSWORD');
+INSERT INTO PTADMINFOLDEROBJECTS (FOLDERID, CLASSID, OBJECTID) VALUES (6, 58, 102), (6, 256, 8);
+INSERT INTO PTOBJECTPROPERTIES (OBJECTID, CLASSID, PAGENUMBER, PROPERTIES1, PROPERTIES2) VALUES
+  (102, 58, 0, '<?xml version="1.0"?><PTBAG V="1.1" xml:space="preserve"></PTBAG>', ' '),
+  (8, 256, 0, '<?xml version="1.0" encoding="ucs-2"?><PTBAG V="1.1" xml:space="preserve"><I N="LOGLEVEL">3</I><O N="SCHEDULE"><I N="TYPE">0</I><I N="RECURRENCE">1</I><I N="BLOCKEDTIMES">0</I></O></PTBAG>', ' ');
+INSERT INTO PTOBJECTSECURITY (OBJECTID, CLASSID, GROUPID, ACCESSLEVEL) VALUES (102, 58, 1, 15), (8, 256, 1, 15);
+INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
+  ('{023D32EA-207E-4384-B7B3-2F48A1E44312}', 58, 102),
+  ('{75B705AC-1915-0399-C83A-288E79118000}', 256, 8);
+INSERT INTO PTJOBS (OBJECTID, FOLDERID, OWNERID, NAME, DESCRIPTION, ISLOCALIZED, LANG, CREATED, LASTMODIFIED, LASTMODIFIEDBY,
+    LASTRUNTIME, NEXTRUNTIME) VALUES
+  (8, 6, 1, 'Bulk Subscriptions', 'This job subscribes users in bulk to the communities and portlets set in the Bulk Subscribe editor.',
+   0, 'en', CURRENT_TIMESTAMP, CURRENT_TIMESTAMP, 1, NULL, CURRENT_TIMESTAMP);
+INSERT INTO PTSEARCHSTATUS (CLASSID, OBJECTID, STATUS) VALUES (256, 8, 1);
+INSERT INTO PTJOBLISTS (JOBID, OPCLASSID, OPOBJECTID, LISTINDEX) VALUES (8, 58, 102, 0);
+-- Class descriptions (PTCLASSDESCRIPTION): one row per class of the upgrade's class list
+-- (arrClasses, PTUpgradeManager.9.cs); the audit queries join the messages to them by CLASSID.
+INSERT INTO PTCLASSDESCRIPTION (CLASSID, DESCRIPTION) VALUES
+  (7, 'Profile Sources'), (8, 'Experience Definition'), (20, 'Admin Folder'), (54, 'Community Template'),
+  (55, 'Gadget Bundle'), (56, 'Page Template'), (47, 'Web Services'), (58, 'Extended Operations'),
+  (59, 'Profile Page'), (60, 'Profile Section'), (61, 'Portlet Template'), (515, 'Site Map Folder'),
+  (516, 'Site Map Link'), (19, 'Admin Catalog'), (517, 'Site Map Web Link'), (601, 'Job Log Instance'),
+  (33, 'Snapshop'), (6, 'Activities'), (44, 'Invitations'), (1, 'Dalrilia User'), (2, 'Dalrilia User Group'),
+  (3, 'Authentication Sources'), (16, 'Catalog'), (17, 'Catalog Folder'), (18, 'Catalog Card'),
+  (32, 'Filter'), (35, 'Content Source'), (36, 'Property'), (37, 'Content Type'), (38, 'Content Crawler'),
+  (39, 'Content Type Map'), (40, 'Property Map'), (42, 'Taxonomist'), (43, 'Portlets'), (45, 'ACL Sync Map'),
+  (46, 'Federated Portals'), (48, 'Gadget Content Server'), (50, 'Audit Messages'), (53, 'User Interface'),
+  (256, 'Job'), (257, 'Schedule'), (512, 'Communities'), (4096, 'Search Update Agent'),
+  (4097, 'Weekly Housekeeping Agent'), (65536, 'Card Refresh Agent'), (514, 'Page'), (520, 'GuestLogin'),
+  (519, 'Expression'), (518, 'My Pages Container');
+
+-- Document type map sections (PTDTMSECTIONS) the providers report (SOAPProviderCommon.FileDocTypeMapSections:
+-- file names, MIME, Notes, Exchange, Documentum, other URIs; the web provider's 1001 and the test
+-- provider's 1000 among them), and their suggested identifiers (PTDTMIDENTIFIERS, SOAPDocTypeMapEntries).
+INSERT INTO PTDTMSECTIONS (SECTIONID, SECTIONNAME, SECTIONDESC, ACCESSORFORMATID, FIXEDDOCIDENTLIST) VALUES
+  (1000, 'File', 'The File section is used to map documents by File Extension or Name.', 4000, '0'),
+  (1001, 'MIME', 'The MIME section is used to map documents by Multipart Internet Mail Extension type.', 4000, '0'),
+  (1002, 'Lotus Notes', 'The Lotus Notes section is used to map documents to Lotus Notes Document Types.', 4001, '1'),
+  (1003, 'Exchange', 'This Exchange section is used to map documents by IPM type.', 4002, '0'),
+  (1004, 'Documentum', 'The Documentum section is used to map documents by a_content_type property in Documentum.', 4000, '0'),
+  (1005, 'Other', 'The Other section is used to map documents by Uniform Resource Identifiers.', 4000, '0');
+INSERT INTO PTDTMIDENTIFIERS (SECTIONID, IDENTIFIER) VALUES
+  (1000, '*.txt'), (1000, '*.log'), (1000, '*.doc'), (1000, '*.xls'), (1000, '*.ppt'), (1000, '*.pps'),
+  (1000, '*.dot'), (1000, '*.pot'), (1000, '*.xlt'), (1000, '*.obd'), (1000, '*.docx'), (1000, '*.docm'),
+  (1000, '*.dotx'), (1000, '*.dotm'), (1000, '*.xlsx'), (1000, '*.xlsm'), (1000, '*.xltx'), (1000, '*.xltm'),
+  (1000, '*.xlsb'), (1000, '*.xlam'), (1000, '*.pptx'), (1000, '*.pptm'), (1000, '*.potx'), (1000, '*.potm'),
+  (1000, '*.ppam'), (1000, '*.ppsx'), (1000, '*.ppsm'), (1000, '*.pdf'), (1001, 'application/msword'),
+  (1001, 'application/octet-stream'), (1001, 'application/pdf'), (1001, 'application/postscript'),
+  (1001, 'application/rtf'), (1001, 'application/vnd.ms-excel'), (1001, 'application/vnd.ms-powerpoint'),
+  (1001, 'application/vnd.ms-project'), (1001, 'application/x-gzip'), (1001, 'application/x-tar'),
+  (1001, 'application/zip'), (1001, 'audio/basic'), (1001, 'audio/x-midi'), (1001, 'audio/x-wav'),
+  (1001, 'image/bmp'), (1001, 'image/gif'), (1001, 'image/jpeg'), (1001, 'image/tiff'), (1001, 'text/html'),
+  (1001, 'text/plain'), (1001, 'text/richtext'), (1001, 'text/xml'), (1001, 'video/mpeg'),
+  (1001, 'video/quicktime'), (1001, 'video/x-msvideo'), (1002, 'Lotus Notes'), (1003, 'IPM.Activity'),
+  (1003, 'IPM.Attach'), (1003, 'IPM.Appointment'), (1003, 'IPM.Calendar'), (1003, 'IPM.Contact'),
+  (1003, 'IPM.Note'), (1003, 'IPM.Post'), (1003, 'IPM.Schedule'), (1003, 'IPM.StickyNote'),
+  (1003, 'IPM.Task'), (1004, 'vsd*'), (1004, 'excel*'), (1004, 'ppt*'), (1004, 'powerpoint'),
+  (1004, 'msproject*'), (1004, 'msw*'), (1004, 'rtf'), (1004, 'pdf*'), (1004, 'crtext'), (1004, 'mactext'),
+  (1004, 'text'), (1004, 'html'), (1004, '*');
+-- Search update settings (021 jobs, PTSearchMaintenance): one row per setting name, the counters at 0 and
+-- the times not yet set.
+INSERT INTO PTSUACONFIG (NAME, VALUE_INT, VALUE_TIME) VALUES
+  ('next classid', 0, NULL), ('next objectid', 0, NULL), ('search update begin time', NULL, NULL),
+  ('next repair time', NULL, NULL), ('last repair time', NULL, NULL), ('number of days between repair', 0, NULL);
+
 -- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
 -- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
 -- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
