@@ -244,7 +244,7 @@ namespace Dalrilia.Tests
 		public void RuleEngineChoosesByTheLoadedConditionTypes()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-			StoreRules(admin.GetExpressions(), Tag());
+			int[] rules = StoreRules(admin.GetExpressions(), Tag());
 			IExpressionEngine engine = PortalObjectsFactory.GetExpressionEngineInstance();
 			XPHashtable german = new XPHashtable();
 			german.PutElement("IP", "10.0.3.4");
@@ -267,6 +267,11 @@ namespace Dalrilia.Tests
 			XPHashtable outside = new XPHashtable();
 			outside.PutElement("IP", "192.168.0.1");
 			Assert.Equal(-1, engine.Execute(Experience, outside, null));
+
+			// The rules go again (with their parts), so no other test's clients meet them.
+			admin.GetExpressions().Delete(rules[2]);
+			admin.GetExpressions().Delete(rules[3]);
+			engine.LoadExpressions();
 		}
 	}
 }
