@@ -148,10 +148,11 @@ namespace Dalrilia.Tests
 		}
 
 		// Two condition types as the portal that calls this library hands them in (018 IConditionServerType).
-		// 1: the client's IP address ("IP" in the environment) matches the stored one part by part, "*" any part.
+		// The built-in IP address type (018 ConditionTypeConstants): the client's IP address ("IP" in the environment)
+		// matches the stored one part by part, "*" any part.
 		private sealed class IPAddressType : IConditionServerType
 		{
-			public int GetTypeID() { return 1; }
+			public int GetTypeID() { return IPType; }
 
 			public bool Compare(XPHashtable environment, IValue value, XPStringBuilder debug)
 			{
@@ -164,10 +165,10 @@ namespace Dalrilia.Tests
 			}
 		}
 
-		// 2: the user's language ("LANG") equals the stored text.
+		// A type of the portal's own, numbered from CONDITIONTYPE_ID_BASE up: the user's language ("LANG") equals the stored text.
 		private sealed class LanguageType : IConditionServerType
 		{
-			public int GetTypeID() { return 2; }
+			public int GetTypeID() { return LanguageTypeID; }
 
 			public bool Compare(XPHashtable environment, IValue value, XPStringBuilder debug)
 			{
@@ -175,8 +176,9 @@ namespace Dalrilia.Tests
 			}
 		}
 
-		private const int IPType = 1, LanguageTypeID = 2, And = 2, Experience = ActionTypeEnum.SUBPORTAL;
-		private const int IPAddressValue = 3, TextValue = 1;
+		private const int IPType = ConditionTypeConstants.CONDITIONTYPE_ID_IPADDRESS, LanguageTypeID = ConditionTypeConstants.CONDITIONTYPE_ID_BASE;
+		private const int And = OperatorEnum.AND, Experience = ActionTypeEnum.SUBPORTAL;
+		private const int IPAddressValue = ValueTypeEnum.IPADDRESS, TextValue = ValueTypeEnum.STRING;
 
 		private static int NewExpression(IPTObjectManager expressions, string name, Action<IPTExpression> set)
 		{
