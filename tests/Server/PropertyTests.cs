@@ -148,10 +148,11 @@ namespace Dalrilia.Tests
 		}
 
 		// Two condition types as the portal that calls this library hands them in (018 IConditionServerType).
-		// 1: the client's IP address ("IP" in the environment) matches the stored one part by part, "*" any part.
+		// The built-in IP address type (018 ConditionTypeConstants): the client's IP address ("IP" in the environment)
+		// matches the stored one part by part, "*" any part.
 		private sealed class IPAddressType : IConditionServerType
 		{
-			public int GetTypeID() { return 1; }
+			public int GetTypeID() { return IPType; }
 
 			public bool Compare(XPHashtable environment, IValue value, XPStringBuilder debug)
 			{
@@ -164,10 +165,10 @@ namespace Dalrilia.Tests
 			}
 		}
 
-		// 2: the user's language ("LANG") equals the stored text.
+		// A type of the portal's own, numbered from CONDITIONTYPE_ID_BASE up: the user's language ("LANG") equals the stored text.
 		private sealed class LanguageType : IConditionServerType
 		{
-			public int GetTypeID() { return 2; }
+			public int GetTypeID() { return LanguageTypeID; }
 
 			public bool Compare(XPHashtable environment, IValue value, XPStringBuilder debug)
 			{
@@ -175,8 +176,9 @@ namespace Dalrilia.Tests
 			}
 		}
 
-		private const int IPType = 1, LanguageTypeID = 2, And = 2, Experience = ActionTypeEnum.SUBPORTAL;
-		private const int IPAddressValue = 3, TextValue = 1;
+		private const int IPType = ConditionTypeConstants.CONDITIONTYPE_ID_IPADDRESS, LanguageTypeID = ConditionTypeConstants.CONDITIONTYPE_ID_BASE;
+		private const int And = OperatorEnum.AND, Experience = ActionTypeEnum.SUBPORTAL;
+		private const int IPAddressValue = ValueTypeEnum.IPADDRESS, TextValue = ValueTypeEnum.STRING;
 
 		private static int NewExpression(IPTObjectManager expressions, string name, Action<IPTExpression> set)
 		{
@@ -244,7 +246,7 @@ namespace Dalrilia.Tests
 		public void RuleEngineChoosesByTheLoadedConditionTypes()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-			StoreRules(admin.GetExpressions(), Tag());
+			int[] rules = StoreRules(admin.GetExpressions(), Tag());
 			IExpressionEngine engine = PortalObjectsFactory.GetExpressionEngineInstance();
 			XPHashtable german = new XPHashtable();
 			german.PutElement("IP", "10.0.3.4");
@@ -267,6 +269,11 @@ namespace Dalrilia.Tests
 			XPHashtable outside = new XPHashtable();
 			outside.PutElement("IP", "192.168.0.1");
 			Assert.Equal(-1, engine.Execute(Experience, outside, null));
+
+			// The rules go again (with their parts), so no other test's clients meet them.
+			admin.GetExpressions().Delete(rules[2]);
+			admin.GetExpressions().Delete(rules[3]);
+			engine.LoadExpressions();
 		}
 	}
 }
