@@ -194,5 +194,57 @@ namespace Dalrilia.Tests
 				ids[i] = result.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID);
 			return ids;
 		}
+
+		// A remote portlet's data travels with its portlet, through PTGadget's export (BeginMigrationAtSource)
+		// and import (EndMigrationAtDestination).
+		[Fact]
+		public void RemotePortletDataTravelsWithItsPortlet()
+		{
+			string data = Path.Combine(Path.GetTempPath(), Unique("soapdata"));
+			string portlets = Path.Combine(data, "migration", "portlets");
+			Directory.CreateDirectory(portlets);
+			using (soapservices.SoapServer soap = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(Unclassified);
+				ws.SetName(Unique("remote portlet service"));
+				ws.SetProviderCLSID(Guid.NewGuid().ToString("B").ToUpperInvariant());
+				ws.SetSupportsPersonalization(32);
+				IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+				info.Write("PTC_HTTPGADGET_MIGRATIONURL", soap.Url);
+				info.Write("PTC_HTTPSOAP_ENCODED", 0);
+				ws.SetProviderInfo(info);
+				ws.Store();
+				ws.UnlockObject();
+				IPTGadget portlet = (IPTGadget)admin.GetObjectManagers(PT_CLASSIDS.PT_GADGET_ID).Create(Unclassified);
+				portlet.Initialize("{61266621-F525-11D3-9BE3-0050DAC4C6FA}");
+				((IPTLocalizable)portlet).SetName(Unique("remote portlet"));
+				portlet.SetWebServiceID(ws.GetObjectID());
+				((IPTStorable)portlet).Store();
+				((IPTServerContext)portlet).UnlockObject();
+				int id = ((IPTServerContext)portlet).GetObjectID();
+				string held = Path.Combine(portlets, ((IPTMigratable)portlet).GetObjectUUID() + ".txt");
+				File.WriteAllText(held, "portlet data");
+
+				string package = Path.Combine(data, "package.xml");
+				IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+				export.InitializeForExport(package);
+				export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_GADGET_ID, id, PortalObjectsFactory.CreatePropertyBag()));
+				export.EndExport();
+				File.WriteAllText(held, "changed");
+
+				IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+				import.InitializeForImport(package);
+				XPArrayList list = new XPArrayList();
+				list.Add(import.RetrieveObjectFromImportPackage(0, PT_CLASSIDS.PT_GADGET_ID));
+				import.PerformImport(new[] { list }, false, true, false, false);
+				import.EndImport();
+				Assert.Equal("portlet data", File.ReadAllText(held));
+				admin.GetObjectManagers(PT_CLASSIDS.PT_GADGET_ID).Delete(id);
+				admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Delete(ws.GetObjectID());
+			}
+			Directory.Delete(data, true);
+		}
+
 	}
 }

@@ -1121,20 +1121,18 @@ namespace com.dalrilia.server.impl.portlet
 					System.String szMigrationURL = webServiceObject.GetAbsoluteURL("PTC_HTTPGADGET_MIGRATIONURL");
 					System.String szAuthKey = (System.String) GetInternalSession().GetServerConfigParameter(62);
 					int nNumPrefs = m_spAdminGadgetSettings.ReadAsInt("PTC_ADMINGADGETSETTINGS_NUMPREFS");
-					// On import the preferences are passed as two rows: names in row 0 and values
-					// in row 1, each of length n. This shape is the transpose of the one used on
-					// export.
-					System.Object[][] assPreferences = new System.Object[2][];
-					for (int iPref = 0; iPref < 2; iPref++)
+					// The preferences are sent as n rows of [name, value] pairs, as on export.
+					System.Object[][] assPreferences = new System.Object[nNumPrefs][];
+					for (int iPref = 0; iPref < nNumPrefs; iPref++)
 					{
-						assPreferences[iPref] = new System.Object[nNumPrefs];
+						assPreferences[iPref] = new System.Object[2];
 					}
 					for (int iPref = 0; iPref < nNumPrefs; iPref++)
 					{
 						System.String pstrNameInput = m_spAdminGadgetSettings.ReadAsString("NAME" + iPref);
-						assPreferences[0][iPref] = pstrNameInput;
+						assPreferences[iPref][0] = pstrNameInput;
 						System.String pstrValueInput = m_spAdminGadgetSettings.ReadAsString("VALUE" + iPref);
-						assPreferences[1][iPref] = pstrValueInput;
+						assPreferences[iPref][1] = pstrValueInput;
 					}
 					System.String szRemoteDependencyData = spME.ReadSimpleElementAsString("REMOTEDATA");
 					IPTRemoteMigrationContext remoteMigrator = new PTRemoteMigrationContext(webServiceObject);
