@@ -59,13 +59,14 @@ namespace com.dalrilia.server.impl.directory
 		}
 
 		/// <summary>
-		/// Writes or reads only the taxonomist's own values, so that a crawler can keep them in its
-		/// own bag next to its base values.
+		/// Writes or reads the base values and the taxonomist's own values. A crawler keeps them in
+		/// its own bag and serializes its base values after them, so its own base values win.
 		/// </summary>
 		public override void Serialize(IXPPropertyBag spBag, bool bStoring)
 		{
 			lock (GetSynchronizeLock())
 			{
+				base.Serialize(spBag, bStoring);
 				if (bStoring)
 				{
 					PXINT_SAVE(spBag, TAX_SETTINGS, m_nSettings);
