@@ -90,5 +90,74 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => admin.GetCrawlers().Open(crawlerID, false));
 			Assert.ThrowsAny<Exception>(() => admin.GetDataSources().Open(sourceID, false));
 		}
+			private static IPTDataSource NewDataSource(IPTSession admin, string clsid, int format)
+		{
+			IPTDataSource source = (IPTDataSource)admin.GetDataSources().Create(Unclassified);
+			source.Initialize(clsid);
+			IXPPropertyBag repository = PortalObjectsFactory.CreatePropertyBag();
+			repository.Write("PTC_PBAGFORMAT", format);
+			source.SetRepositoryInfo(repository);
+			source.SetName(Unique("Source"));
+			source.Store();
+			source.UnlockObject();
+			return source;
+		}
+
+		private static IPTDocumentType NewDocumentType(IPTSession admin, string accessor)
+		{
+			IPTDocumentType type = (IPTDocumentType)admin.GetDocumentTypes().Create(Unclassified);
+			type.SetAccessorCLSID(accessor);
+			type.SetName(Unique("Type"));
+			type.Store();
+			type.UnlockObject();
+			return type;
+		}
+
+		private static IXPPropertyBag WebLocation(string url)
+		{
+			IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
+			location.Write("PTC_PBAGFORMAT", 2002);
+			location.Write("PTC_UNIQUE", url);
+			return location;
+		}
+
+		[Fact]
+		public void ImportOverHttp()
+		{
+			string page = "<html><head><title>First title</title><meta name=\"description\" content=\"About budgets\"></head><body>Budget text</body></html>";
+			string pdf = "%PDF-1.4\n1 0 obj << /Title (Travel report) /Author (J. Smith) >> endobj\ntrailer << /Info 1 0 R >>\n%%EOF\n";
+			using (TestHttpServer web = new TestHttpServer((r, s) =>
+				r.Path.EndsWith(".pdf") ? TestHttpServer.Send(s, 200, pdf, "Content-Type: application/pdf")
+				: r.Path.EndsWith(".txt") ? TestHttpServer.Send(s, 200, "plain notes", "Content-Type: text/plain")
+				: r.Path.EndsWith(".doc") ? TestHttpServer.Send(s, 200, "not really word", "Content-Type: application/msword")
+				: TestHttpServer.Send(s, 200, page, "Content-Type: text/html; charset=utf-8")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTDataSource source = NewDataSource(admin, WebProvider, 1002);
+				IPTCatalog catalog = admin.GetCatalog();
+				Func<string, string, IPTCard> import = (accessor, path) =>
+				{
+					IPTCard card = catalog.CreateCard();
+					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, 1);
+					source.ImportDocument(WebLocation(web.Url(path)), NewDocumentType(admin, accessor).GetObjectID(), card, true, null);
+					card.Store();
+					card.UnlockObject();
+					return catalog.OpenCard(card.GetObjectID(), false);
+				};
+				IPTCard html = import("{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}", "/doc.html");
+				Assert.Equal("First title", html.GetName());
+				Assert.Equal("About budgets", html.GetDescription());
+				Assert.Equal("Travel report", import("{64FED895-D031-11D2-8909-006008168DE5}", "/travel.pdf").GetName());
+				Assert.Equal("notes.txt", import("{F8F6B82F-53C6-11D2-88B7-006008168DE5}", "/notes.txt").GetName());
+				Assert.Equal("memo.doc", import("{4A013C03-6394-11D2-88C2-006008168DE5}", "/memo.doc").GetName());
+
+				// The page changes; a refresh reads it again.
+				page = page.Replace("First title", "Second title");
+				source.RefreshCard(html.GetObjectID(), true, null);
+				Assert.Equal("Second title", catalog.OpenCard(html.GetObjectID(), false).GetName());
+				catalog.DeleteCards(new[] { html.GetObjectID() });
+			}
+		}
 	}
 }

@@ -981,7 +981,8 @@ namespace com.dalrilia.server.impl.directory
 						break;
 					
 					// Data-source-class gateways are routed through this data source's own object
-					// ID.
+					// ID; so are the card-class (18) gateways of the web and SOAP providers.
+					case PT_CLASSIDS.PT_CATALOGCARD_ID: 
 					case PT_CLASSIDS.PT_DATASOURCE_ID: 
 						int lObjectID = ((IPTServerContext) GetServerContext()).GetObjectID();
 						string bstrGatewayURL = Global.AssembleGatewayURI(TIEXPConstants.RELATIVE_GATEWAY_URL_PREFIX, lObjectID, lGatewayClassID, 0, 0, bstrEscapedURL);
