@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.server;
@@ -90,12 +91,14 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => admin.GetCrawlers().Open(crawlerID, false));
 			Assert.ThrowsAny<Exception>(() => admin.GetDataSources().Open(sourceID, false));
 		}
-			private static IPTDataSource NewDataSource(IPTSession admin, string clsid, int format)
+			private static IPTDataSource NewDataSource(IPTSession admin, string clsid, int format, params string[] entries)
 		{
 			IPTDataSource source = (IPTDataSource)admin.GetDataSources().Create(Unclassified);
 			source.Initialize(clsid);
 			IXPPropertyBag repository = PortalObjectsFactory.CreatePropertyBag();
 			repository.Write("PTC_PBAGFORMAT", format);
+			for (int i = 0; i < entries.Length; i += 2)
+				repository.Write(entries[i], entries[i + 1]);
 			source.SetRepositoryInfo(repository);
 			source.SetName(Unique("Source"));
 			source.Store();
@@ -158,6 +161,26 @@ namespace Dalrilia.Tests
 				Assert.Equal("Second title", catalog.OpenCard(html.GetObjectID(), false).GetName());
 				catalog.DeleteCards(new[] { html.GetObjectID() });
 			}
+		}
+			[Fact]
+		public void ImportWithTheDummyProvider()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string indexFile = Path.GetTempFileName();
+			File.WriteAllText(indexFile, "dummy document text");
+			IPTDataSource source = NewDataSource(admin, "{DUMMY}", 1008, "PTC_INDEX_FILE", indexFile, "PTC_INDEX_EXTENSION", "txt");
+			IPTCatalog catalog = admin.GetCatalog();
+			IPTCard card = catalog.CreateCard();
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+			string name = Unique("dummy-doc");
+			IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
+			location.Write("PTC_UNIQUE", name);
+			source.ImportDocument(location, NewDocumentType(admin, "{F8F6B82F-53C6-11D2-88B7-006008168DE5}").GetObjectID(), card, false, null);
+			card.Store();
+			card.UnlockObject();
+			Assert.Equal(name, catalog.OpenCard(card.GetObjectID(), false).GetName());
+			catalog.DeleteCards(new[] { card.GetObjectID() });
+			File.Delete(indexFile);
 		}
 	}
 }

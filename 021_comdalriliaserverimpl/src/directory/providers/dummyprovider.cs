@@ -10,8 +10,9 @@ using com.dalrilia.openlog;
 namespace com.dalrilia.server.impl.directory.providers
 {
 	/// <summary>
-	/// Stub provider for tests: most members return fixed values, and only the card name, file
-	/// extension and index file come from the repository bag kept by Initialize.
+	/// Stub provider for tests: most members return fixed values; the card name comes from the
+	/// document location kept by AttachToDocument, the file extension and index file from the
+	/// repository bag kept by Initialize.
 	/// </summary>
 	public class DummyProvider : PTBase, IPTDataSourceProvider
 	{
@@ -29,6 +30,7 @@ namespace com.dalrilia.server.impl.directory.providers
 		protected bool m_bInitialized, m_bAttached;
 		protected IPTSession m_spSession;
 		protected IXPPropertyBag m_spIPBagRepository;
+		protected IXPPropertyBag m_spIPBagDocumentLocation;
 		public DummyProvider()
 		{
 			m_bInitialized = false;
@@ -62,10 +64,10 @@ namespace com.dalrilia.server.impl.directory.providers
 		 */
 		public virtual void AttachToDocument(IXPPropertyBag pBagDocumentLocation, String AccessorID)
 		{
-			// Empty try: attaching does nothing, so this method never throws; the catch only keeps
-			// the same shape as the other members.
+			// Attaching only keeps the document location, whose PTC_UNIQUE names the card.
 			try 
 			{
+				m_spIPBagDocumentLocation = pBagDocumentLocation;
 			} 
 			catch(Exception e) 
 			{
@@ -132,9 +134,9 @@ namespace com.dalrilia.server.impl.directory.providers
 		{
 			try
 			{
-				// Reads "PTC_UNIQUE" from the repository bag; a null bag here means Initialize was
-				// not called and ends up as an XPException.
-				string uiName = (string)m_spIPBagRepository.ReadAsString("PTC_UNIQUE");
+				// Reads "PTC_UNIQUE" from the document location; a null bag here means
+				// AttachToDocument was not called and ends up as an XPException.
+				string uiName = (string)m_spIPBagDocumentLocation.ReadAsString("PTC_UNIQUE");
 				return uiName;
 			}
 			catch(Exception e)
