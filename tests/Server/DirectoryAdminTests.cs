@@ -30,6 +30,7 @@ namespace Dalrilia.Tests
 		}
 			private const int Unclassified = PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS;
 		private const string WebProvider = "{C0DD5910-8ADA-11d2-A0C6-0060979C42D8}";
+		private const string SoapProvider = "{E9C41937-42FB-41DC-B6C6-59A118F8E9CA}";
 
 		/// <summary>Stores a new object made by manager, opens it by id and name, then deletes it.</summary>
 		private static int StoreOpenQueryDelete(IPTObjectManager manager, object created, string name)
@@ -181,6 +182,68 @@ namespace Dalrilia.Tests
 			Assert.Equal(name, catalog.OpenCard(card.GetObjectID(), false).GetName());
 			catalog.DeleteCards(new[] { card.GetObjectID() });
 			File.Delete(indexFile);
+		}
+			[Fact]
+		public void ImportOverSoap()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "i20-documents-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(data, "documents", "reports"));
+			string page = Path.Combine(data, "documents", "reports", "q1.html");
+			File.WriteAllText(page, "<html><head><title>Quarter one</title><meta name=\"description\" content=\"The first quarter\"></head><body>Sales</body></html>");
+			using (soapservices.SoapServer repository = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				// The remote server (class 48) holds the base URL, the web service the document provider's path.
+				IPTGadgetContentServer remote = (IPTGadgetContentServer)admin.GetObjectManagers(PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID).Create(Unclassified);
+				remote.SetName(Unique("Repository"));
+				remote.SetURL(repository.Url);
+				remote.Store();
+				remote.UnlockObject();
+				IPTWebService service = (IPTWebService)admin.GetWebServices().Create(Unclassified);
+				((IPTLocalizable)service).SetName(Unique("Document service"));
+				service.SetProviderCLSID(SoapProvider);
+				IXPPropertyBag config = PortalObjectsFactory.CreatePropertyBag();
+				config.Write("PTC_HTTPCWS_DOCUMENTURL", "documents/soap");
+				service.SetProviderInfo(config);
+				service.SetRemoteServerID(remote.GetObjectID());
+				((IPTStorable)service).Store();
+				((IPTServerContext)service).UnlockObject();
+
+				IPTDataSource source = (IPTDataSource)admin.GetDataSources().Create(Unclassified);
+				source.Initialize(SoapProvider);
+				IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+				info.Write("PTC_PBAGFORMAT", 1007);
+				source.SetRepositoryInfo(info);
+				source.SetWebServiceID(((IPTServerContext)service).GetObjectID());
+				source.SetName(Unique("SOAP source"));
+				source.Store();
+				source.UnlockObject();
+
+				IPTCatalog catalog = admin.GetCatalog();
+				IPTCard card = catalog.CreateCard();
+				card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+				IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
+				location.Write("PTC_UNIQUE", "reports/q1.html");
+				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
+				source.ImportDocument(location, type, card, true, null);
+				card.Store();
+				card.UnlockObject();
+				IPTCard stored = catalog.OpenCard(card.GetObjectID(), false);
+				Assert.Equal("Quarter one", stored.GetName());
+				Assert.Equal("The first quarter", stored.GetDescription());
+
+				// The document changes in the repository; a refresh reads it again.
+				File.WriteAllText(page, "<html><head><title>Quarter one, revised</title></head><body>Sales</body></html>");
+				source.RefreshCard(card.GetObjectID(), true, null);
+				Assert.Equal("Quarter one, revised", catalog.OpenCard(card.GetObjectID(), false).GetName());
+
+				// A document the repository lacks fails with the repository's own log entry.
+				location.Write("PTC_UNIQUE", "reports/absent.html");
+				Exception missing = Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null));
+				Assert.Contains("'reports/absent.html' does not exist", missing.Message);
+				catalog.DeleteCards(new[] { card.GetObjectID() });
+			}
+			Directory.Delete(data, true);
 		}
 	}
 }

@@ -1,0 +1,238 @@
+// Stand-in for the remote document repository behind a SOAP data source (021 directory/providers/PTSoapProvider,
+// urn:dalrilia-com:DocumentProvider: Initialize, AttachToDocument, GetDocumentSignature, GetMetaData,
+// GetDocument, GetLogEntries, Shutdown). The repository is outside this tree; this handler serves the files
+// under the data folder's "documents" folder: a document location is a path relative to it, its signature
+// the SHA-1 of its bytes, its metadata what the file carries (name, HTML title and description, file name,
+// content type, size, last change), and GetDocument answers a URL from which the file is fetched with GET
+// (from a small file listener this handler starts on 127.0.0.1, as the SOAP listener answers POSTs only).
+// The attached document is kept per data folder, between the calls of one import.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
+
+namespace soapservices
+{
+	/// <summary>The document provider service: the documents of the data folder's "documents" folder.</summary>
+	public sealed class DocumentProvider : IService
+	{
+		// AttachToDocument's status codes, as the provider reads them.
+		private const int Ready = 0, Missing = 1, AccessDenied = 3, NotInitialized = 4, NotModified = 5;
+
+		private sealed class State
+		{
+			public bool Initialized;
+			public string Path;
+			public readonly List<string> Log = new List<string>();
+		}
+
+		private static readonly Dictionary<string, State> States = new Dictionary<string, State>();
+		private static readonly Dictionary<string, FileListener> Listeners = new Dictionary<string, FileListener>();
+
+		public string Name { get { return "DocumentProvider"; } }
+
+		private static string Root(SoapCall call)
+		{
+			return System.IO.Path.GetFullPath(System.IO.Path.Combine(call.DataDir, "documents"));
+		}
+
+		public void Call(SoapCall call)
+		{
+			State state;
+			lock (States)
+			{
+				if (!States.TryGetValue(call.DataDir, out state))
+					States[call.DataDir] = state = new State();
+			}
+			lock (state)
+			{
+				switch (call.Method)
+				{
+					case "Initialize":
+						if (!Directory.Exists(Root(call)))
+							throw new SoapFault("SOAP-ENV:Server", "No documents folder in " + call.DataDir);
+						state.Initialized = true;
+						state.Path = null;
+						state.Log.Clear();
+						break;
+					case "AttachToDocument":
+						call.Return("return", Attach(call, state).ToString());
+						break;
+					case "GetDocumentSignature":
+						call.Return("return", Signature(Attached(state)));
+						break;
+					case "GetMetaData":
+						MetaData(call, Attached(state));
+						break;
+					case "GetDocument":
+						string root = Root(call);
+						FileListener files;
+						lock (Listeners)
+						{
+							if (!Listeners.TryGetValue(root, out files))
+								Listeners[root] = files = new FileListener(root);
+						}
+						string relative = Attached(state).Substring(root.Length + 1).Replace('\\', '/');
+						call.Return("return", files.Url + string.Join("/", relative.Split('/').Select(Uri.EscapeDataString)));
+						break;
+					case "GetLogEntries":
+						call.Reply.Append("<return>");
+						foreach (string line in state.Log)
+							call.Return("Item", line);
+						call.Reply.Append("</return>");
+						state.Log.Clear();
+						break;
+					case "Shutdown":
+						state.Initialized = false;
+						state.Path = null;
+						break;
+					default:
+						throw new SoapFault("SOAP-ENV:Client", "No method DocumentProvider." + call.Method);
+				}
+			}
+		}
+
+		private static int Attach(SoapCall call, State state)
+		{
+			state.Path = null;
+			if (!state.Initialized)
+				return NotInitialized;
+			string location = call.Param("DocumentLocation") ?? "";
+			string root = Root(call);
+			string path = System.IO.Path.GetFullPath(System.IO.Path.Combine(root, location));
+			if (!path.StartsWith(root + System.IO.Path.DirectorySeparatorChar))
+			{
+				state.Log.Add("Document location '" + location + "' is outside the repository.");
+				return AccessDenied;
+			}
+			if (!File.Exists(path))
+			{
+				state.Log.Add("Document '" + location + "' does not exist.");
+				return Missing;
+			}
+			state.Path = path;
+			string signature = call.Param("Signature");
+			return !string.IsNullOrEmpty(signature) && signature == Signature(path) ? NotModified : Ready;
+		}
+
+		private static string Attached(State state)
+		{
+			if (state.Path == null)
+				throw new SoapFault("SOAP-ENV:Client", "No document is attached.");
+			return state.Path;
+		}
+
+		private static string Signature(string path)
+		{
+			using (SHA1 sha = SHA1.Create())
+				return BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(path))).Replace("-", "");
+		}
+
+		internal static string ContentType(string path)
+		{
+			switch (System.IO.Path.GetExtension(path).ToLowerInvariant())
+			{
+				case ".html": case ".htm": return "text/html";
+				case ".txt": return "text/plain";
+				case ".xml": return "text/xml";
+				case ".pdf": return "application/pdf";
+				case ".doc": return "application/msword";
+				case ".xls": return "application/vnd.ms-excel";
+				case ".ppt": return "application/vnd.ms-powerpoint";
+				default: return "application/octet-stream";
+			}
+		}
+
+		/// <summary>The document's metadata as NamedValues, only the names of NamesFilter when it has any.</summary>
+		private static void MetaData(SoapCall call, string path)
+		{
+			FileInfo file = new FileInfo(path);
+			string name = file.Name, description = "";
+			if (ContentType(path) == "text/html")
+			{
+				string html = File.ReadAllText(path);
+				Match title = Regex.Match(html, @"<title[^>]*>(.*?)</title\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+				if (title.Success && title.Groups[1].Value.Trim().Length > 0)
+					name = WebUtility.HtmlDecode(title.Groups[1].Value.Trim());
+				Match meta = Regex.Match(html, @"<meta\s+name\s*=\s*""description""\s+content\s*=\s*""([^""]*)""", RegexOptions.IgnoreCase);
+				if (meta.Success)
+					description = WebUtility.HtmlDecode(meta.Groups[1].Value);
+			}
+			var values = new List<KeyValuePair<string, string>>
+			{
+				new KeyValuePair<string, string>("Name", name),
+				new KeyValuePair<string, string>("Description", description),
+				new KeyValuePair<string, string>("File Name", file.Name),
+				new KeyValuePair<string, string>("Content Type", ContentType(path)),
+				new KeyValuePair<string, string>("Size", file.Length.ToString()),
+				new KeyValuePair<string, string>("Last Modified", file.LastWriteTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssZ")),
+			};
+			XmlElement filter = call.Element("NamesFilter");
+			List<string> names = filter == null ? new List<string>() :
+				filter.ChildNodes.OfType<XmlElement>().Select(e => e.InnerText).Where(n => n.Length > 0).ToList();
+			call.Reply.Append("<return>");
+			foreach (var v in values)
+			{
+				if (names.Count > 0 && !names.Contains(v.Key, StringComparer.OrdinalIgnoreCase))
+					continue;
+				call.Reply.Append("<NamedValue>");
+				call.Return("name", v.Key).Return("value", v.Value);
+				call.Reply.Append("</NamedValue>");
+			}
+			call.Reply.Append("</return>");
+		}
+
+		/// <summary>Answers GET of the files under one folder, on a free port of 127.0.0.1.</summary>
+		private sealed class FileListener
+		{
+			private readonly string _root;
+			private readonly HttpListener _listener = new HttpListener();
+			public readonly string Url;
+
+			public FileListener(string root)
+			{
+				_root = root;
+				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+				free.Start();
+				int port = ((IPEndPoint)free.LocalEndpoint).Port;
+				free.Stop();
+				Url = "http://127.0.0.1:" + port + "/";
+				_listener.Prefixes.Add(Url);
+				_listener.Start();
+				new Thread(Serve) { IsBackground = true, Name = "document-files" }.Start();
+			}
+
+			private void Serve()
+			{
+				while (_listener.IsListening)
+				{
+					HttpListenerContext ctx;
+					try { ctx = _listener.GetContext(); }
+					catch (Exception) { return; }
+					try
+					{
+						string path = System.IO.Path.GetFullPath(System.IO.Path.Combine(_root, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath.TrimStart('/'))));
+						if (path.StartsWith(_root + System.IO.Path.DirectorySeparatorChar) && File.Exists(path))
+						{
+							byte[] body = File.ReadAllBytes(path);
+							ctx.Response.ContentType = ContentType(path);
+							ctx.Response.ContentLength64 = body.Length;
+							ctx.Response.OutputStream.Write(body, 0, body.Length);
+						}
+						else
+							ctx.Response.StatusCode = 404;
+						ctx.Response.Close();
+					}
+					catch (Exception) { }
+				}
+			}
+		}
+	}
+}
