@@ -245,5 +245,76 @@ namespace Dalrilia.Tests
 			}
 			Directory.Delete(data, true);
 		}
+			private static IPTFolder FilteredFolder(IPTCatalog catalog, int parentID, string name, int filterID)
+		{
+			IPTFolder folder = catalog.CreateFolder(parentID);
+			folder.SetName(name);
+			folder.Store(); // a new folder stays locked by the Store that gives it its id
+			if (filterID != 0)
+				folder.AddClassificationFilter(filterID);
+			folder.Store();
+			folder.UnlockObject();
+			return folder;
+		}
+
+		private static int NewFilter(IPTSession admin, string text)
+		{
+			IPTFilter filter = (IPTFilter)admin.GetFilters().Create(Unclassified);
+			filter.SetName(Unique("Filter " + text));
+			filter.SetSearchString(text);
+			filter.Store();
+			filter.UnlockObject();
+			return filter.GetObjectID();
+		}
+
+		[Fact]
+		public void TaxonomizeByFilters()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "i20-search-" + Guid.NewGuid().ToString("N"));
+			searchserver.SearchServer search = new searchserver.SearchServer("127.0.0.1", 15250, data, "node1").Start();
+			try
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTCatalog catalog = admin.GetCatalog();
+				IPTFolder top = FilteredFolder(catalog, 1, Unique("Sorted"), 0);
+				IPTFolder budgets = FilteredFolder(catalog, top.GetObjectID(), "Budgets", NewFilter(admin, "budget"));
+				IPTFolder travel = FilteredFolder(catalog, top.GetObjectID(), "Travel", NewFilter(admin, "travel"));
+
+				Func<string, IPTCard> newCard = description =>
+				{
+					IPTCard c = catalog.CreateCard();
+					c.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+					c.SetName(Unique("Plan"));
+					c.SetDescription(description);
+					IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
+					location.Write("PTC_UNIQUE", "doc:" + c.GetName());
+					c.SetDocumentLocation(location);
+					c.Store();
+					c.UnlockObject();
+					return c;
+				};
+				IPTCard card = newCard("the budget for next year");
+				IPTCard other = newCard("a picnic by the lake");
+
+				IPTTaxonomist taxonomist = (IPTTaxonomist)admin.GetTaxonomists().Create(Unclassified);
+				taxonomist.Initialize(admin);
+				taxonomist.AddDestinationFolder(top.GetObjectID());
+				taxonomist.SetSettings(PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_TAXONOMIZE_FOLDER_BRANCH | PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_ONLY_APPLY_SUBFOLDER_FILTERS);
+				Assert.Equal(2, taxonomist.GetFilterCount());
+				taxonomist.AddToBulkProfile(card, WebProvider);
+				taxonomist.AddToBulkProfile(other, WebProvider);
+				taxonomist.CommitBulkProfile(2);
+				Assert.Equal(new[] { budgets.GetObjectID() }, taxonomist.TaxonomizeCard(card));
+				// A card no subfolder's filter passes stays in the branch's top folder.
+				Assert.Equal(new[] { top.GetObjectID() }, taxonomist.TaxonomizeCard(other));
+				catalog.DeleteCards(new[] { card.GetObjectID(), other.GetObjectID() });
+				catalog.DeleteFolder(top.GetObjectID(), true);
+			}
+			finally
+			{
+				search.Stop();
+				Directory.Delete(data, true);
+			}
+		}
 	}
 }
