@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.server;
@@ -309,6 +310,103 @@ namespace Dalrilia.Tests
 				Assert.Equal(new[] { top.GetObjectID() }, taxonomist.TaxonomizeCard(other));
 				catalog.DeleteCards(new[] { card.GetObjectID(), other.GetObjectID() });
 				catalog.DeleteFolder(top.GetObjectID(), true);
+			}
+			finally
+			{
+				search.Stop();
+				Directory.Delete(data, true);
+			}
+		}
+			/// <summary>
+		/// The crawl engine's part, with the least code: the crawl utilities subclassed with the crawl's
+		/// crawler, data source and counters (the automation server's engine is not in this tree).
+		/// </summary>
+		private sealed class CrawlEngine : com.dalrilia.server.impl.directory.utils.PTCrawlUtils, com.dalrilia.server.impl.directory.utils.IPTCrawlInfo
+		{
+			private readonly IPTCrawler m_crawler;
+			private readonly IPTDataSource m_source;
+			public readonly int[] Counters = new int[com.dalrilia.server.impl.directory.utils.PTCrawlUtils.PT_CS_COUNT_TOTAL_COUNTERS];
+
+			public CrawlEngine(IPTSession session, IPTCrawler crawler, IPTDataSource source)
+				: base(((com.dalrilia.server.impl.core.IInternalPTSession)session).GetInternalSession())
+			{
+				m_crawler = crawler;
+				m_source = source;
+			}
+
+			public IPTCrawler Crawler() { return m_crawler; }
+			public IPTDataSource DataSource() { return m_source; }
+			public int UnclassifiedFolderID() { return 0; }
+			public void IncrementCounter(int counterID) { Counters[counterID]++; }
+		}
+
+		private const int CreatorFlags = 199, NewCard = 1, IndexContent = 8;
+
+		[Fact]
+		public void CrawlUtilitiesStoreFileAndIndexACrawl()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "i20-search-" + Guid.NewGuid().ToString("N"));
+			searchserver.SearchServer search = new searchserver.SearchServer("127.0.0.1", 15250, data, "node1").Start();
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+			using (TestHttpServer web = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,
+				"<html><head><title>" + r.Path.Trim('/') + " " + tag + "</title></head><body>All about " + r.Path.Trim('/') + "</body></html>", "Content-Type: text/html")))
+			try
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTCatalog catalog = admin.GetCatalog();
+				IPTFolder top = FilteredFolder(catalog, 1, Unique("Crawled"), 0);
+				IPTFolder budgets = FilteredFolder(catalog, top.GetObjectID(), "Budgets", NewFilter(admin, "budget"));
+				IPTFolder travel = FilteredFolder(catalog, top.GetObjectID(), "Travel", NewFilter(admin, "travel"));
+				IPTDataSource source = NewDataSource(admin, WebProvider, 1002);
+				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
+				IPTCrawler crawler = (IPTCrawler)admin.GetCrawlers().Create(Unclassified);
+				crawler.Initialize(source.GetObjectID());
+				crawler.GetTaxonomist().AddDestinationFolder(top.GetObjectID());
+				crawler.GetTaxonomist().SetSettings(PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_TAXONOMIZE_FOLDER_BRANCH | PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_ONLY_APPLY_SUBFOLDER_FILTERS);
+
+				// Indexing reads the cards' document URLs, made from the display files URL the installer sets.
+				IPTServerConfigSettings settings = (IPTServerConfigSettings)admin.OpenGlobalObject(53, false);
+				if (string.IsNullOrEmpty(settings.GetSettingAsString(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL)))
+					settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL, "/portal/docs");
+
+				CrawlEngine engine = new CrawlEngine(admin, crawler, source);
+				com.dalrilia.server.impl.directory.utils.IPTCardBulkSubmit submit = engine.CreateCardBulkSubmit(0);
+				foreach (string path in new[] { "/budget", "/travel" })
+				{
+					IPTCard card = catalog.CreateCard();
+					source.ImportDocument(WebLocation(web.Url(path)), type, card, true, null);
+					card.SetCardSettings(CreatorFlags, NewCard);
+					card.SetCardSettings(IndexContent, 1);
+					submit.Submit(card);
+				}
+				com.dalrilia.server.impl.directory.utils.PTCardBulkSubmitResult result = submit.Commit();
+				Assert.True(com.dalrilia.server.impl.directory.utils.PTCardBulkSubmitResult.SUCCESS == result.Code(), result.Description());
+				Assert.Equal(2, result.numCardsSuccessfullyStored);
+				Assert.Equal(2, engine.Counters[com.dalrilia.server.impl.directory.utils.PTCrawlUtils.PT_CS_COUNT_CARDS_IMPORTED]);
+
+				// Filed: each card linked to the subfolder whose filter it passes (pending approval there).
+				int[] ids = result.cardIDsStored;
+				Func<int, string> links = folderID =>
+				{
+					com.dalrilia.openkernel.db.IOKDBCursor cursor = engine.GetInternalSession().CreateCursor("SELECT CARDID, CARDSTATE FROM PTFOLDERCARDS WHERE FOLDERID = ?");
+					cursor.SetInt(0, folderID);
+					com.dalrilia.openkernel.db.IOKDBResultSet rows = cursor.Open(-1);
+					Assert.Equal(1, rows.GetNumRows());
+					return catalog.OpenCard(rows.GetRow(0).GetInt("CARDID"), false).GetName() + "/" + rows.GetRow(0).GetInt("CARDSTATE");
+				};
+				Assert.Equal("budget " + tag + "/1", links(budgets.GetObjectID()));
+				Assert.Equal("travel " + tag + "/1", links(travel.GetObjectID()));
+
+				// Bulk open of the stored cards and their folders; status marks.
+				com.dalrilia.server.impl.directory.utils.PTBulkOpenCardsResult[] opened = engine.BulkOpenCards(catalog, ids, false);
+				Assert.Equal(ids.Length, opened.Length);
+				Assert.Contains(opened, o => o.card.GetName() == "budget " + tag);
+				Assert.Equal(budgets.GetObjectID(), engine.BulkOpenFolders(catalog, new[] { budgets.GetObjectID() })[0].folder.GetObjectID());
+				engine.MarkCardsStatus(ids, 4);
+
+				// Indexed: the search server holds both cards.
+				int[] indexed = admin.GetSearchFactory().createAdmin().getSearchableObjectIDsInRange(PT_CLASSIDS.PT_CATALOGCARD_ID, ids.Min(), false, ids.Max(), false, false);
+				Assert.Equal(ids.OrderBy(i => i), indexed.OrderBy(i => i));
 			}
 			finally
 			{
