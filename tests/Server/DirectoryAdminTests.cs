@@ -184,7 +184,38 @@ namespace Dalrilia.Tests
 			catalog.DeleteCards(new[] { card.GetObjectID() });
 			File.Delete(indexFile);
 		}
-			[Fact]
+			/// <summary>A SOAP data source for the document repository at url: its remote server (class 48) holds
+		/// the base URL, its web service the document provider's path.</summary>
+		private static IPTDataSource SoapSource(IPTSession admin, string url)
+		{
+			IPTGadgetContentServer remote = (IPTGadgetContentServer)admin.GetObjectManagers(PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID).Create(Unclassified);
+			remote.SetName(Unique("Repository"));
+			remote.SetURL(url);
+			remote.Store();
+			remote.UnlockObject();
+			IPTWebService service = (IPTWebService)admin.GetWebServices().Create(Unclassified);
+			((IPTLocalizable)service).SetName(Unique("Document service"));
+			service.SetProviderCLSID(SoapProvider);
+			IXPPropertyBag config = PortalObjectsFactory.CreatePropertyBag();
+			config.Write("PTC_HTTPCWS_DOCUMENTURL", "documents/soap");
+			service.SetProviderInfo(config);
+			service.SetRemoteServerID(remote.GetObjectID());
+			((IPTStorable)service).Store();
+			((IPTServerContext)service).UnlockObject();
+
+			IPTDataSource source = (IPTDataSource)admin.GetDataSources().Create(Unclassified);
+			source.Initialize(SoapProvider);
+			IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+			info.Write("PTC_PBAGFORMAT", 1007);
+			source.SetRepositoryInfo(info);
+			source.SetWebServiceID(((IPTServerContext)service).GetObjectID());
+			source.SetName(Unique("SOAP source"));
+			source.Store();
+			source.UnlockObject();
+			return source;
+		}
+
+		[Fact]
 		public void ImportOverSoap()
 		{
 			string data = Path.Combine(Path.GetTempPath(), "i20-documents-" + Guid.NewGuid().ToString("N"));
@@ -194,32 +225,7 @@ namespace Dalrilia.Tests
 			using (soapservices.SoapServer repository = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-				// The remote server (class 48) holds the base URL, the web service the document provider's path.
-				IPTGadgetContentServer remote = (IPTGadgetContentServer)admin.GetObjectManagers(PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID).Create(Unclassified);
-				remote.SetName(Unique("Repository"));
-				remote.SetURL(repository.Url);
-				remote.Store();
-				remote.UnlockObject();
-				IPTWebService service = (IPTWebService)admin.GetWebServices().Create(Unclassified);
-				((IPTLocalizable)service).SetName(Unique("Document service"));
-				service.SetProviderCLSID(SoapProvider);
-				IXPPropertyBag config = PortalObjectsFactory.CreatePropertyBag();
-				config.Write("PTC_HTTPCWS_DOCUMENTURL", "documents/soap");
-				service.SetProviderInfo(config);
-				service.SetRemoteServerID(remote.GetObjectID());
-				((IPTStorable)service).Store();
-				((IPTServerContext)service).UnlockObject();
-
-				IPTDataSource source = (IPTDataSource)admin.GetDataSources().Create(Unclassified);
-				source.Initialize(SoapProvider);
-				IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
-				info.Write("PTC_PBAGFORMAT", 1007);
-				source.SetRepositoryInfo(info);
-				source.SetWebServiceID(((IPTServerContext)service).GetObjectID());
-				source.SetName(Unique("SOAP source"));
-				source.Store();
-				source.UnlockObject();
-
+				IPTDataSource source = SoapSource(admin, repository.Url);
 				IPTCatalog catalog = admin.GetCatalog();
 				IPTCard card = catalog.CreateCard();
 				card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
@@ -413,6 +419,41 @@ namespace Dalrilia.Tests
 				search.Stop();
 				Directory.Delete(data, true);
 			}
+		}
+			[Fact]
+		public void SubmitHelpers()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "i20-documents-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(data, "documents"));
+			File.WriteAllText(Path.Combine(data, "documents", "memo.html"), "<html><head><title>Submitted memo</title></head><body>memo</body></html>");
+			using (soapservices.SoapServer repository = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
+			using (TestHttpServer web = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200, "<html><head><title>Submitted page</title></head><body>page</body></html>", "Content-Type: text/html")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTCatalog catalog = admin.GetCatalog();
+				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
+				// A user submits a document by its address: the helper (253 SOAP, 254 web) makes its location
+				// and reads it for the data source.
+				Func<int, IPTDataSource, string, string> submit = (helperID, source, address) =>
+				{
+					IPTDataSourceProvider helper = (IPTDataSourceProvider)admin.OpenGlobalObject(helperID, false);
+					helper.Initialize(source.GetRepositoryInfo(), admin, source.GetWebServiceID());
+					IXPPropertyBag location = ((IPTGenerateState)helper).GenerateState(address);
+					IPTCard card = catalog.CreateCard();
+					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+					source.ImportDocument(location, type, card, true, helper);
+					card.Store();
+					card.UnlockObject();
+					string name = catalog.OpenCard(card.GetObjectID(), false).GetName();
+					catalog.DeleteCards(new[] { card.GetObjectID() });
+					return name;
+				};
+				Assert.Equal("Submitted page", submit(254, NewDataSource(admin, WebProvider, 1002), web.Url("/page.html")));
+				Assert.Equal("Submitted memo", submit(253, SoapSource(admin, repository.Url), "memo.html"));
+				// The web helper refuses a data source bag of another format.
+				Assert.ThrowsAny<Exception>(() => ((IPTDataSourceProvider)admin.OpenGlobalObject(254, false)).Initialize(PortalObjectsFactory.CreatePropertyBag(), admin, 0));
+			}
+			Directory.Delete(data, true);
 		}
 	}
 }
