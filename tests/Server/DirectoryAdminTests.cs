@@ -63,6 +63,10 @@ namespace Dalrilia.Tests
 			IPTCrawler crawler = (IPTCrawler)admin.GetCrawlers().Create(Unclassified);
 			crawler.Initialize(sourceID);
 			int crawlerID = StoreOpenQueryDelete(admin.GetCrawlers(), crawler, Unique("Crawler"));
+			// A crawler is stored only with its data source.
+			IPTCrawler bare = (IPTCrawler)admin.GetCrawlers().Create(Unclassified);
+			bare.SetName(Unique("Bare crawler"));
+			Assert.ThrowsAny<Exception>(() => bare.Store());
 			Assert.Equal(sourceID, ((IPTCrawler)admin.GetCrawlers().Open(crawlerID, false)).GetDataSourceID());
 
 			int typeID = StoreOpenQueryDelete(admin.GetDocumentTypes(), admin.GetDocumentTypes().Create(Unclassified), Unique("Document type"));
@@ -135,6 +139,7 @@ namespace Dalrilia.Tests
 				r.Path.EndsWith(".pdf") ? TestHttpServer.Send(s, 200, pdf, "Content-Type: application/pdf")
 				: r.Path.EndsWith(".txt") ? TestHttpServer.Send(s, 200, "plain notes", "Content-Type: text/plain")
 				: r.Path.EndsWith(".doc") ? TestHttpServer.Send(s, 200, "not really word", "Content-Type: application/msword")
+				: r.Path.EndsWith("/gone") ? TestHttpServer.Send(s, 404, "gone", "Content-Type: text/plain")
 				: TestHttpServer.Send(s, 200, page, "Content-Type: text/html; charset=utf-8")))
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
@@ -156,6 +161,10 @@ namespace Dalrilia.Tests
 				Assert.Equal("Travel report", import("{64FED895-D031-11D2-8909-006008168DE5}", "/travel.pdf").GetName());
 				Assert.Equal("notes.txt", import("{F8F6B82F-53C6-11D2-88B7-006008168DE5}", "/notes.txt").GetName());
 				Assert.Equal("memo.doc", import("{4A013C03-6394-11D2-88C2-006008168DE5}", "/memo.doc").GetName());
+
+				// A page the server lacks, or a document type that no longer exists, fails the import.
+				Assert.ThrowsAny<Exception>(() => import("{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}", "/gone"));
+				Assert.ThrowsAny<Exception>(() => source.ImportDocument(WebLocation(web.Url("/doc.html")), int.MaxValue, catalog.CreateCard(), true, null));
 
 				// The page changes; a refresh reads it again.
 				page = page.Replace("First title", "Second title");
@@ -248,6 +257,11 @@ namespace Dalrilia.Tests
 				location.Write("PTC_UNIQUE", "reports/absent.html");
 				Exception missing = Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null));
 				Assert.Contains("'reports/absent.html' does not exist", missing.Message);
+				// A document whose signature the caller already holds is not modified: the provider stops there.
+				location.Write("PTC_UNIQUE", "reports/q1.html");
+				using (System.Security.Cryptography.SHA1 sha = System.Security.Cryptography.SHA1.Create())
+					location.Write("PTC_SIGNATURE", BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(page))).Replace("-", ""));
+				Assert.Contains("CPTSOAPProvider::AttachToDocument", Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
 				catalog.DeleteCards(new[] { card.GetObjectID() });
 			}
 			Directory.Delete(data, true);
