@@ -145,10 +145,11 @@ namespace Dalrilia.Tests
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
 				IPTDataSource source = NewDataSource(admin, WebProvider, 1002);
 				IPTCatalog catalog = admin.GetCatalog();
+				int inbox = FilteredFolder(catalog, 1, Unique("Imported"), 0).GetObjectID();
 				Func<string, string, IPTCard> import = (accessor, path) =>
 				{
 					IPTCard card = catalog.CreateCard();
-					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, inbox);
 					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, 1);
 					source.ImportDocument(WebLocation(web.Url(path)), NewDocumentType(admin, accessor).GetObjectID(), card, true, null);
 					card.Store();
@@ -181,8 +182,9 @@ namespace Dalrilia.Tests
 			File.WriteAllText(indexFile, "dummy document text");
 			IPTDataSource source = NewDataSource(admin, "{DUMMY}", 1008, "PTC_INDEX_FILE", indexFile, "PTC_INDEX_EXTENSION", "txt");
 			IPTCatalog catalog = admin.GetCatalog();
+			int inbox = FilteredFolder(catalog, 1, Unique("Imported"), 0).GetObjectID();
 			IPTCard card = catalog.CreateCard();
-			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, inbox);
 			string name = Unique("dummy-doc");
 			IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
 			location.Write("PTC_UNIQUE", name);
@@ -236,8 +238,9 @@ namespace Dalrilia.Tests
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
 				IPTDataSource source = SoapSource(admin, repository.Url);
 				IPTCatalog catalog = admin.GetCatalog();
+				int inbox = FilteredFolder(catalog, 1, Unique("Imported"), 0).GetObjectID();
 				IPTCard card = catalog.CreateCard();
-				card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+				card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, inbox);
 				IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
 				location.Write("PTC_UNIQUE", "reports/q1.html");
 				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
@@ -297,6 +300,7 @@ namespace Dalrilia.Tests
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
 				IPTCatalog catalog = admin.GetCatalog();
+				int inbox = FilteredFolder(catalog, 1, Unique("Imported"), 0).GetObjectID();
 				IPTFolder top = FilteredFolder(catalog, 1, Unique("Sorted"), 0);
 				IPTFolder budgets = FilteredFolder(catalog, top.GetObjectID(), "Budgets", NewFilter(admin, "budget"));
 				IPTFolder travel = FilteredFolder(catalog, top.GetObjectID(), "Travel", NewFilter(admin, "travel"));
@@ -304,7 +308,7 @@ namespace Dalrilia.Tests
 				Func<string, IPTCard> newCard = description =>
 				{
 					IPTCard c = catalog.CreateCard();
-					c.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+					c.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, inbox);
 					c.SetName(Unique("Plan"));
 					c.SetDescription(description);
 					IXPPropertyBag location = PortalObjectsFactory.CreatePropertyBag();
@@ -445,6 +449,7 @@ namespace Dalrilia.Tests
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
 				IPTCatalog catalog = admin.GetCatalog();
+				int inbox = FilteredFolder(catalog, 1, Unique("Imported"), 0).GetObjectID();
 				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
 				// A user submits a document by its address: the helper (253 SOAP, 254 web) makes its location
 				// and reads it for the data source.
@@ -454,7 +459,7 @@ namespace Dalrilia.Tests
 					helper.Initialize(source.GetRepositoryInfo(), admin, source.GetWebServiceID());
 					IXPPropertyBag location = ((IPTGenerateState)helper).GenerateState(address);
 					IPTCard card = catalog.CreateCard();
-					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, 2);
+					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, inbox);
 					source.ImportDocument(location, type, card, true, helper);
 					card.Store();
 					card.UnlockObject();
