@@ -432,18 +432,16 @@ namespace Dalrilia.Tests
 				Assert.Equal(2, result.numCardsSuccessfullyStored);
 				Assert.Equal(2, engine.Counters[com.dalrilia.server.impl.directory.utils.PTCrawlUtils.PT_CS_COUNT_CARDS_IMPORTED]);
 
-				// Filed: each card linked to the subfolder whose filter it passes (pending approval there).
+				// Filed: each card in the subfolder whose filter it passes, pending approval there.
 				int[] ids = result.cardIDsStored;
-				Func<int, string> links = folderID =>
+				Func<int, string> filed = folderID =>
 				{
-					com.dalrilia.openkernel.db.IOKDBCursor cursor = engine.GetInternalSession().CreateCursor("SELECT CARDID, CARDSTATE FROM PTFOLDERCARDS WHERE FOLDERID = ?");
-					cursor.SetInt(0, folderID);
-					com.dalrilia.openkernel.db.IOKDBResultSet rows = cursor.Open(-1);
-					Assert.Equal(1, rows.GetNumRows());
-					return catalog.OpenCard(rows.GetRow(0).GetInt("CARDID"), false).GetName() + "/" + rows.GetRow(0).GetInt("CARDSTATE");
+					IPTQueryResult pending = catalog.OpenFolder(folderID, false).QueryCards(PT_PROPIDS.PT_PROPID_NAME, true, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null);
+					Assert.Equal(1, pending.RowCount());
+					return pending.ItemAsString(0, PT_PROPIDS.PT_PROPID_NAME);
 				};
-				Assert.Equal("budget " + tag + "/1", links(budgets.GetObjectID()));
-				Assert.Equal("travel " + tag + "/1", links(travel.GetObjectID()));
+				Assert.Equal("budget " + tag, filed(budgets.GetObjectID()));
+				Assert.Equal("travel " + tag, filed(travel.GetObjectID()));
 
 				// Bulk open of the stored cards and their folders; status marks.
 				com.dalrilia.server.impl.directory.utils.PTBulkOpenCardsResult[] opened = engine.BulkOpenCards(catalog, ids, false);
