@@ -98,8 +98,8 @@ namespace com.dalrilia.server.impl.directory
         /// </summary>
         public const String INSERT_CARD_ROW						= "INSERT_CARD_ROW";
         /// <summary>
-        /// Description is set from {0}, so a caller that does not change the description still has
-        /// to supply an expression for it. {1} carries any further ", col = value" assignments, and
+        /// Name is set from {0}, so a caller that does not change the name still has to supply an
+        /// expression for it. {1} carries any further ", col = value" assignments, and
         /// the last "?" is the object id.
         /// </summary>
         public const String UPDATE_CARD_ROW						= "UPDATE_CARD_ROW";
@@ -461,7 +461,8 @@ namespace com.dalrilia.server.impl.directory
         public const String QUERY_CARD_POPULARITY_STATISTICS	= "QUERY_CARD_POPULARITY_STATISTICS";
         /// <summary>
         /// {0} is the column list and {1} is an optional trailing condition. Only tracked cards
-        /// appear, highest Popularity first.
+        /// appear, highest Popularity first. Popularity follows the list, as the ORDER BY of a
+        /// SELECT DISTINCT (the list starts with DISTINCT) needs it there; all four queries do so.
         /// </summary>
         public const String QUERY_POPULAR_CARDS_BY_FOLDER		= "QUERY_POPULAR_CARDS_BY_FOLDER";
         /// <summary>
@@ -807,7 +808,7 @@ namespace com.dalrilia.server.impl.directory
                                         "INSERT INTO PTCards( OBJECTID {0} ) VALUES( ?, {1} )"},
 
                                         new String[]{"F", "ANSI", UPDATE_CARD_ROW, 
-                                        "UPDATE PTCards SET Description = {0} {1} WHERE ObjectID = ?"},
+                                        "UPDATE PTCards SET Name = {0} {1} WHERE ObjectID = ?"},
 
                                         new String[]{ "T", "ANSI", SELECT_CARD_XML, 
                                         "SELECT {0} FROM PTCardProperties WHERE ObjectID = ? ORDER BY PageNumber ASC"},
@@ -1129,11 +1130,17 @@ namespace com.dalrilia.server.impl.directory
                                         new String[]{ "T", "ORCL", GET_ADMIN_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTAdminFolders WHERE FolderID <> ? and LOWER(NAME) LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
 
+                                        new String[]{ "T", "DB2", GET_ADMIN_FOLDER_NAME_LIKE,
+                                        "SELECT Name FROM PTAdminFolders WHERE FolderID <> ? and LOWER(NAME) LIKE ? ESCAPE '~' AND ParentFolderID = ?"},
+
                                         new String[]{ "T", "MSSQL", GET_CARD_NAME_LIKE,
                                         "SELECT Name FROM PTCards WHERE ObjectID <> ? AND NAME LIKE ?  {ESCAPE N'~'}"},
 
                                         new String[]{ "T", "ORCL", GET_CARD_NAME_LIKE,
                                         "SELECT Name FROM PTCards WHERE ObjectID <> ? AND LOWER(NAME) LIKE ?  {ESCAPE N'~'}"},
+
+                                        new String[]{ "T", "DB2", GET_CARD_NAME_LIKE,
+                                        "SELECT Name FROM PTCards WHERE ObjectID <> ? AND LOWER(NAME) LIKE ? ESCAPE '~'"},
 
                                         new String[]{ "T", "MSSQL", GET_FOLDER_NAME_LIKE,
                                         "SELECT Name FROM PTFolders WHERE ObjectID <> ? AND NAME LIKE ?  {ESCAPE N'~'} AND ParentFolderID = ?"},
@@ -1158,7 +1165,7 @@ namespace com.dalrilia.server.impl.directory
                                         + "AND gm.UserID = ? AND c.ObjectID = cst.CardID" }, 
 
                                         new String[]{ "T", "ANSI", QUERY_POPULAR_CARDS_BY_FOLDER,
-                                        "SELECT {0} FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE " 
                                         + "fc.FolderID = ? "
                                         + " AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ?" 
@@ -1167,7 +1174,7 @@ namespace com.dalrilia.server.impl.directory
                                         " ORDER By cst.Popularity desc"},
 
                                         new String[]{ "T", "ANSI", QUERY_POPULAR_CARDS_BY_BRANCH,
-                                        "SELECT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE " + 
                                         "fip.IDAtLevel{1} = ? AND fip.ObjectID = fc.FolderID AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID " + 
                                         "AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID AND gm2.UserID = ? AND fc.CardID = c.ObjectID " + 
@@ -1175,13 +1182,13 @@ namespace com.dalrilia.server.impl.directory
                                         "ORDER By cst.Popularity desc"},
 
                                         new String[]{ "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_FOLDER,
-                                        "SELECT {0} FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE fc.FolderID = ? " 
                                         + "AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID " 
                                         + "AND gm2.UserID = ? AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID AND (cst.LastHit < ? OR cst.Popularity < ?){1} ORDER By cst.Popularity asc"},
 
                                         new String[]{ "T", "ANSI", QUERY_UNPOPULAR_CARDS_BY_BRANCH,
-                                        "SELECT {0} FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
+                                        "SELECT {0}, cst.Popularity FROM PTFolderIDPaths fip, PTFolderCards fc, PTFolderSecurity fs, PTVGroupMembership gm1, PTCards c, " 
                                         + "PTCardSecurity cs, PTVGroupMembership gm2, PTCardStatistics cst WHERE fip.IDAtLevel{1} = ? AND fip.ObjectID = fc.FolderID " 
                                         + "AND fc.FolderID = fs.ObjectID AND fs.GroupID = gm1.GroupID AND gm1.UserID = ? AND fc.CardID = cs.ObjectID AND cs.GroupID = gm2.GroupID " 
                                         + "AND gm2.UserID = ? AND fc.CardID = c.ObjectID AND fc.CardID = cst.CardID AND (cst.LastHit < ? OR cst.Popularity < ?){2} ORDER By cst.Popularity asc"},
