@@ -381,5 +381,33 @@ namespace Dalrilia.Tests
 			Assert.Contains("invalid argument type", Record.Exception(() => helper.GenerateState(new object[] { "doc-7" })).Message);
 			Assert.Contains("invalid argument type", Record.Exception(() => helper.GenerateState(7)).Message);
 		}
+
+		[Fact]
+		public void WebSubmitHelperStatesAWebDocumentByItsContentType()
+		{
+			using (TestHttpServer http = new TestHttpServer((r, s) => r.Path == "/report.pdf"
+				? TestHttpServer.Send(s, 200, "%PDF-1.4", "Content-Type: application/pdf")
+				: TestHttpServer.Send(s, 404, "not here", "Content-Type: text/plain")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTGenerateState helper = (IPTGenerateState)admin.OpenGlobalObject(254, false);
+				IXPPropertyBag wrong = PortalObjectsFactory.CreatePropertyBag();
+				wrong.Write("PTC_PBAGFORMAT", 2002);
+				Assert.Contains("PT_PROPBAG_FORMAT_WEB_PROVIDER_INIT", Record.Exception(() => ((IPTDataSourceProvider)helper).Initialize(wrong, admin, 0)).Message);
+				Assert.Contains("Web Provider Not Initialized", Record.Exception(() => helper.GenerateState(http.Url("/report.pdf"))).Message);
+
+				IXPPropertyBag repository = PortalObjectsFactory.CreatePropertyBag();
+				repository.Write("PTC_PBAGFORMAT", 1002);
+				((IPTDataSourceProvider)helper).Initialize(repository, admin, 0);
+				IXPPropertyBag state = helper.GenerateState(http.Url("/report.pdf"));
+				Assert.Equal(http.Url("/report.pdf"), state.ReadAsString("PTC_UNIQUE"));
+				Assert.Equal("application/pdf", state.ReadAsString("PTC_DOC_ID"));
+				Assert.Equal(1001, state.ReadAsInt("PTC_DTM_SECT"));
+				Assert.Equal(2002, state.ReadAsInt("PTC_PBAGFORMAT"));
+				// A URL without its scheme is taken as http; a missing document is an error.
+				Assert.Equal(http.Url("/report.pdf"), helper.GenerateState(http.Url("/report.pdf").Substring("http://".Length)).ReadAsString("PTC_UNIQUE"));
+				Assert.Contains("answered with HTTP status 404", Record.Exception(() => helper.GenerateState(http.Url("/missing.pdf"))).Message);
+			}
+		}
 	}
 }
