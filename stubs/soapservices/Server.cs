@@ -130,7 +130,8 @@ namespace soapservices
 				HttpListenerContext ctx;
 				try { ctx = _listener.GetContext(); }
 				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
+				// A thread of its own: the server under test may hold the pool's threads while it waits for the answer.
+				new Thread(() => Answer(ctx)) { IsBackground = true }.Start();
 			}
 		}
 
