@@ -3,19 +3,18 @@
 // GetDocument, GetLogEntries, Shutdown). The repository is outside this tree; this handler serves the files
 // under the data folder's "documents" folder: a document location is a path relative to it, its signature
 // the SHA-1 of its bytes, its metadata what the file carries (name, HTML title and description, file name,
-// content type, size, last change), and GetDocument answers a URL from which the file is fetched with GET
-// (from a small file listener this handler starts on 127.0.0.1, as the SOAP listener answers POSTs only).
+// content type, size, last change), and GetDocument answers the file's path on the stand-in's server
+// ("/documents/..."; the provider resolves it against its document URL and fetches it with GET, which the
+// server answers from the data folder).
 // The attached document is kept per data folder, between the calls of one import.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Xml;
 
 namespace soapservices
@@ -34,7 +33,6 @@ namespace soapservices
 		}
 
 		private static readonly Dictionary<string, State> States = new Dictionary<string, State>();
-		private static readonly Dictionary<string, FileListener> Listeners = new Dictionary<string, FileListener>();
 
 		public string Name { get { return "DocumentProvider"; } }
 
@@ -72,15 +70,8 @@ namespace soapservices
 						MetaData(call, Attached(state));
 						break;
 					case "GetDocument":
-						string root = Root(call);
-						FileListener files;
-						lock (Listeners)
-						{
-							if (!Listeners.TryGetValue(root, out files))
-								Listeners[root] = files = new FileListener(root);
-						}
-						string relative = Attached(state).Substring(root.Length + 1).Replace('\\', '/');
-						call.Return("return", files.Url + string.Join("/", relative.Split('/').Select(Uri.EscapeDataString)));
+						string relative = Attached(state).Substring(Root(call).Length + 1).Replace('\\', '/');
+						call.Return("return", "/documents/" + string.Join("/", relative.Split('/').Select(Uri.EscapeDataString)));
 						break;
 					case "GetLogEntries":
 						call.Reply.Append("<return>");
@@ -135,27 +126,12 @@ namespace soapservices
 				return BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(path))).Replace("-", "");
 		}
 
-		internal static string ContentType(string path)
-		{
-			switch (System.IO.Path.GetExtension(path).ToLowerInvariant())
-			{
-				case ".html": case ".htm": return "text/html";
-				case ".txt": return "text/plain";
-				case ".xml": return "text/xml";
-				case ".pdf": return "application/pdf";
-				case ".doc": return "application/msword";
-				case ".xls": return "application/vnd.ms-excel";
-				case ".ppt": return "application/vnd.ms-powerpoint";
-				default: return "application/octet-stream";
-			}
-		}
-
 		/// <summary>The document's metadata as NamedValues, only the names of NamesFilter when it has any.</summary>
 		private static void MetaData(SoapCall call, string path)
 		{
 			FileInfo file = new FileInfo(path);
 			string name = file.Name, description = "";
-			if (ContentType(path) == "text/html")
+			if (SoapServer.ContentType(path) == "text/html")
 			{
 				string html = File.ReadAllText(path);
 				Match title = Regex.Match(html, @"<title[^>]*>(.*?)</title\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -170,7 +146,7 @@ namespace soapservices
 				new KeyValuePair<string, string>("Name", name),
 				new KeyValuePair<string, string>("Description", description),
 				new KeyValuePair<string, string>("File Name", file.Name),
-				new KeyValuePair<string, string>("Content Type", ContentType(path)),
+				new KeyValuePair<string, string>("Content Type", SoapServer.ContentType(path)),
 				new KeyValuePair<string, string>("Size", file.Length.ToString()),
 				new KeyValuePair<string, string>("Last Modified", file.LastWriteTimeUtc.ToString("yyyy-MM-ddTHH:mm:ssZ")),
 			};
@@ -187,52 +163,6 @@ namespace soapservices
 				call.Reply.Append("</NamedValue>");
 			}
 			call.Reply.Append("</return>");
-		}
-
-		/// <summary>Answers GET of the files under one folder, on a free port of 127.0.0.1.</summary>
-		private sealed class FileListener
-		{
-			private readonly string _root;
-			private readonly HttpListener _listener = new HttpListener();
-			public readonly string Url;
-
-			public FileListener(string root)
-			{
-				_root = root;
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				int port = ((IPEndPoint)free.LocalEndpoint).Port;
-				free.Stop();
-				Url = "http://127.0.0.1:" + port + "/";
-				_listener.Prefixes.Add(Url);
-				_listener.Start();
-				new Thread(Serve) { IsBackground = true, Name = "document-files" }.Start();
-			}
-
-			private void Serve()
-			{
-				while (_listener.IsListening)
-				{
-					HttpListenerContext ctx;
-					try { ctx = _listener.GetContext(); }
-					catch (Exception) { return; }
-					try
-					{
-						string path = System.IO.Path.GetFullPath(System.IO.Path.Combine(_root, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath.TrimStart('/'))));
-						if (path.StartsWith(_root + System.IO.Path.DirectorySeparatorChar) && File.Exists(path))
-						{
-							byte[] body = File.ReadAllBytes(path);
-							ctx.Response.ContentType = ContentType(path);
-							ctx.Response.ContentLength64 = body.Length;
-							ctx.Response.OutputStream.Write(body, 0, body.Length);
-						}
-						else
-							ctx.Response.StatusCode = 404;
-						ctx.Response.Close();
-					}
-					catch (Exception) { }
-				}
-			}
 		}
 	}
 }

@@ -2,7 +2,7 @@
 // profile web services, the document provider, another portal's search and migration services, XUI
 // services), which are outside this tree: one HTTP listener on the host and port it is given, one envelope
 // reader and writer, and one handler a service (the other files of this folder, each an IService), each
-// doing its work from the data folder it is given.
+// doing its work from the data folder it is given. A GET fetches a file under the data folder.
 using System;
 using System.IO;
 using System.Linq;
@@ -86,7 +86,7 @@ namespace soapservices
 		}
 	}
 
-	/// <summary>The listener: each POST is an envelope; SOAPAction (or the body's namespace and element) picks the service and method.</summary>
+	/// <summary>The listener: each POST is an envelope; SOAPAction (or the body's namespace and element) picks the service and method. A GET fetches a file of the data folder.</summary>
 	public sealed class SoapServer : IDisposable
 	{
 		private readonly string _dataDir;
@@ -136,6 +136,11 @@ namespace soapservices
 
 		private void Answer(HttpListenerContext ctx)
 		{
+			if (ctx.Request.HttpMethod == "GET")
+			{
+				SendFile(ctx);
+				return;
+			}
 			int status = 200;
 			string text;
 			try
@@ -178,6 +183,43 @@ namespace soapservices
 				ctx.Response.Close();
 			}
 			catch (Exception) { }
+		}
+
+		/// <summary>A GET fetches a file under the data folder (a service may answer with its path), or 404.</summary>
+		private void SendFile(HttpListenerContext ctx)
+		{
+			try
+			{
+				string root = Path.GetFullPath(_dataDir).TrimEnd(Path.DirectorySeparatorChar);
+				string path = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath.TrimStart('/'))));
+				if (path.StartsWith(root + Path.DirectorySeparatorChar) && File.Exists(path))
+				{
+					byte[] body = File.ReadAllBytes(path);
+					ctx.Response.ContentType = ContentType(path);
+					ctx.Response.ContentLength64 = body.Length;
+					ctx.Response.OutputStream.Write(body, 0, body.Length);
+				}
+				else
+					ctx.Response.StatusCode = 404;
+				ctx.Response.Close();
+			}
+			catch (Exception) { }
+		}
+
+		/// <summary>A file's content type by its extension.</summary>
+		public static string ContentType(string path)
+		{
+			switch (Path.GetExtension(path).ToLowerInvariant())
+			{
+				case ".html": case ".htm": return "text/html";
+				case ".txt": return "text/plain";
+				case ".xml": return "text/xml";
+				case ".pdf": return "application/pdf";
+				case ".doc": return "application/msword";
+				case ".xls": return "application/vnd.ms-excel";
+				case ".ppt": return "application/vnd.ms-powerpoint";
+				default: return "application/octet-stream";
+			}
 		}
 
 		public void Dispose()
