@@ -29,7 +29,8 @@ namespace Dalrilia.Tests
 			Assert.Equal(600, crawlers.getSettingValue("crawlers:searchable-timeout", -1));
 			Assert.Equal(1000, crawlers.getSettingValue("crawlers:maximum-documents", -1));
 		}
-			private const int Unclassified = PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS;
+
+		private const int Unclassified = PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS;
 		private const string WebProvider = "{C0DD5910-8ADA-11d2-A0C6-0060979C42D8}";
 		private const string SoapProvider = "{E9C41937-42FB-41DC-B6C6-59A118F8E9CA}";
 
@@ -97,7 +98,8 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => admin.GetCrawlers().Open(crawlerID, false));
 			Assert.ThrowsAny<Exception>(() => admin.GetDataSources().Open(sourceID, false));
 		}
-			private static IPTDataSource NewDataSource(IPTSession admin, string clsid, int format, params string[] entries)
+
+		private static IPTDataSource NewDataSource(IPTSession admin, string clsid, int format, params string[] entries)
 		{
 			IPTDataSource source = (IPTDataSource)admin.GetDataSources().Create(Unclassified);
 			source.Initialize(clsid);
@@ -174,7 +176,8 @@ namespace Dalrilia.Tests
 				catalog.DeleteCards(new[] { html.GetObjectID() });
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void ImportWithTheDummyProvider()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
@@ -195,7 +198,8 @@ namespace Dalrilia.Tests
 			catalog.DeleteCards(new[] { card.GetObjectID() });
 			File.Delete(indexFile);
 		}
-			/// <summary>A SOAP data source for the document repository at url: its remote server (class 48) holds
+
+		/// <summary>A SOAP data source for the document repository at url: its remote server (class 48) holds
 		/// the base URL, its web service the document provider's path.</summary>
 		private static IPTDataSource SoapSource(IPTSession admin, string url)
 		{
@@ -269,7 +273,8 @@ namespace Dalrilia.Tests
 			}
 			Directory.Delete(data, true);
 		}
-			/// <summary>The search stand-in on the seed's 127.0.0.1:15250, started unless one runs (./netns-run --search).</summary>
+
+		/// <summary>The search stand-in on the seed's 127.0.0.1:15250, started unless one runs (./netns-run --search).</summary>
 		private sealed class SearchStandIn : IDisposable
 		{
 			private readonly searchserver.SearchServer m_server;
@@ -366,7 +371,8 @@ namespace Dalrilia.Tests
 				search.Dispose();
 			}
 		}
-			/// <summary>
+
+		/// <summary>
 		/// The crawl engine's part, with the least code: the crawl utilities subclassed with the crawl's
 		/// crawler, data source and counters (the automation server's engine is not in this tree).
 		/// </summary>
@@ -459,7 +465,8 @@ namespace Dalrilia.Tests
 				search.Dispose();
 			}
 		}
-			[Fact]
+
+		[Fact]
 		public void SubmitHelpers()
 		{
 			string data = Path.Combine(Path.GetTempPath(), "i20-documents-" + Guid.NewGuid().ToString("N"));

@@ -172,7 +172,7 @@ namespace Dalrilia.Tests
 				Assert.Null(bbm.FindFirstTargetForTrigger(word, null));
 			}
 		}
-	
+
 		private const string SearchProviderCLSID = "{4AB4F51D-FF6E-4157-8690-CD6BD2BDCF37}";
 
 		/// <summary>A web service whose search URL is the given one, and an outgoing federated portal searching through it.</summary>
@@ -273,7 +273,7 @@ namespace Dalrilia.Tests
 				Directory.Delete(data, true);
 			}
 		}
-	
+
 		private static IPTSavedSearch NewSavedSearch(IPTSession admin, string name, string text)
 		{
 			IPTSavedSearch saved = (IPTSavedSearch)admin.GetSavedSearches().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
