@@ -113,7 +113,16 @@ namespace com.dalrilia.openkernel.impl.sharedcache.load
                     m_logger.Debug(message);
                     /** end debug logging **/
 
-                    UpdateCache(updateCacheMessage.GetKey(), updateCacheMessage.GetValue(), updateCacheMessage.GetVersion());
+                    // A change replicated while the load runs is newer than the data a second
+                    // responder sends after it, so a versioned entry is taken only if it is new.
+                    if (null == updateCacheMessage.GetVersion())
+                    {
+                        UpdateCache(updateCacheMessage.GetKey(), updateCacheMessage.GetValue(), updateCacheMessage.GetVersion());
+                    }
+                    else
+                    {
+                        UpdateCacheIfNew(updateCacheMessage.GetKey(), updateCacheMessage.GetValue(), updateCacheMessage.GetVersion());
+                    }
                     SetReceivingData(true);
                 }
             }
