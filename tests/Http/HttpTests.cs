@@ -22,6 +22,8 @@ namespace Dalrilia.Tests
 		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 20000)
 		{
 			IOKHttpRequest req = session.CreateRequest(Service.Value.CreateUrl(url));
+			// The request's own timeout (5 s unless set) bounds the wait too; a loaded machine needs the whole wait.
+			req.SetTimeout(wait);
 			if (setup != null) setup(req);
 			IOKRequestWaiter waiter = Service.Value.GetWaiterObject();
 			waiter.AddRequest(req);
