@@ -6,8 +6,8 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	// The caching services share one process-wide list of caches for the clean-up thread, and a new service
-	// starts that list anew: these tests run alone, so that no other test's service takes their caches off it.
+	// The caching services share one process-wide list of caches for the clean-up threads. These tests run
+	// alone, which keeps their short expiry waits clear of the other tests' load.
 	[CollectionDefinition("CachingService", DisableParallelization = true)]
 	public class CachingServiceCollection { }
 

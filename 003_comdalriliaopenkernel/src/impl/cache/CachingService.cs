@@ -79,10 +79,14 @@ namespace com.dalrilia.openkernel.impl.cache
 		{
 			m_logservice = loggerInstance;
 			m_counters = counterInstance;
-			m_CacheRefList = new XPArrayList();
 			// The lock and list are created here, so init must run before any CreateCache or
-			// ClearAllCaches call.
-			m_refListLock = new object();
+			// ClearAllCaches call. They are process-wide: a later service keeps them, for a new
+			// list or lock would change under the clean-up threads already walking them.
+			if (null == m_refListLock)
+			{
+				m_CacheRefList = new XPArrayList();
+				m_refListLock = new object();
+			}
 
 			XPThread t = new XPThread(new GarbageCollector());
 			t.SetName("CachingService GC Thread");
