@@ -262,6 +262,9 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
         public void AuthenticateSSLThroughProxy(Object state)
         {
             Logger.Debug("Authenticating a proxy SSL connection.");
+            // A request cancelled before this work item ran has been removed, and _request with it.
+            if (_removed)
+                return;
             AuthenticateSSL();
             Logger.Debug("Adding read/write event to proxy SSL.");
             _selector.AddReadWrite(_socket, this);
