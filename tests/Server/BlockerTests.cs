@@ -9,7 +9,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>The faults that every object-model job met first (issue 14): activity rights, property-bag
-	/// names, SOAP reply values and admin folder paths.</summary>
+	/// names, SOAP reply values, admin folder paths and text compared with a literal.</summary>
 	[Collection("PT_HOME")]
 	public class BlockerTests
 	{
@@ -58,6 +58,43 @@ namespace Dalrilia.Tests
 			Assert.Equal(name, ((IPTLocalizable)opened).GetName());
 			Assert.Equal("\\Admin Objects\\Unclassified Objects\\" + name, opened.GetPath());
 			Assert.Equal(0, PTMigrationElement.OpenAdminFolderByPath("\\Admin Objects\\Unclassified Objects\\" + name + "x", session));
+		}
+
+		[Fact]
+		public void LiteralInGivenSqlMatchesAStoredValueOfOtherCase()
+		{
+			// The content portlets are those whose web service's remote server has the migration UUID that
+			// the saved-search query names as an upper-case literal; here it is stored in lower case.
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string name = "Content" + Guid.NewGuid().ToString("N").Substring(0, 8);
+			IPTServerContext server = (IPTServerContext)admin.GetGadgetContentServers().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)server).SetName(name + "Server");
+			((IPTStorable)server).Store();
+			server.UnlockObject();
+			PTMigrationManager.AddObjectUUID(((PTSession)admin).GetInternalSession(), null, PT_CLASSIDS.PT_GADGETCONTENTSERVER_ID, server.GetObjectID(), "{cb003b29-aa89-4f29-ac61-b67aa80d0c2d}", false);
+			IPTWebService service = (IPTWebService)admin.GetWebServices().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			((IPTLocalizable)service).SetName(name + "Service");
+			service.SetProviderCLSID(PT_PROVIDER_CLSIDS.PT_REMOTEPORTLET_PROVIDER);
+			service.SetRemoteServerID(server.GetObjectID());
+			((IPTStorable)service).Store();
+			((IPTServerContext)service).UnlockObject();
+			IPTGadget portlet = (IPTGadget)admin.GetGadgets().Create(PT_INTRINSICS.PT_ADMIN_FOLDER_UNCLASSIFIEDOBJECTS);
+			portlet.Initialize(PT_PROVIDER_CLSIDS.PT_REMOTEPORTLET_PROVIDER);
+			portlet.SetWebServiceID(((IPTServerContext)service).GetObjectID());
+			((IPTLocalizable)portlet).SetName(name);
+			((IPTStorable)portlet).Store();
+			((IPTServerContext)portlet).UnlockObject();
+			int id = ((IPTServerContext)portlet).GetObjectID();
+			try
+			{
+				Assert.Contains(id, ((IPTSavedSearchManager)admin.GetSavedSearches()).GetContentPortletIDs());
+			}
+			finally
+			{
+				admin.GetGadgets().Delete(id);
+				admin.GetWebServices().Delete(((IPTServerContext)service).GetObjectID());
+				admin.GetGadgetContentServers().Delete(server.GetObjectID());
+			}
 		}
 
 		[Fact]
