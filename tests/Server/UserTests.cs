@@ -250,6 +250,11 @@ namespace Dalrilia.Tests
 			map.AddMapping(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP, domain + "\\staff", "Everyone");
 			Assert.ThrowsAny<Exception>(() => map.AddMapping(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP, domain + "\\staff", "Everyone"));
 			map.RemoveMapping(PT_ACLSYNC_MAPPINGTYPES.PT_ACLSYNCMAPPING_GROUP, domain + "\\staff", "Everyone");
+
+			// And an activity right whose name or URI another right holds (the seeded right 12, Create Groups).
+			IPTListManager activities = (IPTListManager)admin.OpenGlobalObject(55, false);
+			Assert.ThrowsAny<Exception>(() => activities.AddItem(new object[][] { new object[] { 16, 32, 65536 }, new object[] { "Create Groups", "again", "urn:test:" + Unique("right") } }));
+			Assert.ThrowsAny<Exception>(() => activities.AddItem(new object[][] { new object[] { 16, 32, 65536 }, new object[] { Unique("Right "), "again", "uri://uri.dalrilia.com/activity/create/groups" } }));
 		}
 
 		[Fact]
