@@ -17,7 +17,7 @@ namespace com.dalrilia.pmb.impl
 		
 		internal PmbReceiveDatagram(int bufferSize)
 		{
-			// The buffer is sized to the exact number of bytes pending, as reported by the caller.
+			// The buffer is sized as the caller asks; the receive socket then replaces it with one of the largest packet.
 			_recvData = new byte[bufferSize];
 		}
 	}
