@@ -89,7 +89,7 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 
-		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0)
+		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0, bool folderACL = true)
 		{
 			IPTCard card = catalog.CreateCard();
 			card.SetDataSourceID(dataSourceID);
@@ -99,8 +99,8 @@ namespace Dalrilia.Tests
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, folderID);
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, approved ? 1 : 0);
 			// The Administrator's catalog right gives it no entry of its own in a new card's ACL
-			// (PTCatalog.GetNewObjectSecurityProfile): the card takes its folder's, as a crawl's do.
-			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS, 1);
+			// (PTCatalog.GetNewObjectSecurityProfile): the card may take its folder's, as a crawl's do.
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS, folderACL ? 1 : 0);
 			card.SetName(name);
 			card.SetDescription("made by the catalog tests");
 			// A card stands for a document: its location (PTC_UNIQUE, and the document id a provider
@@ -155,6 +155,10 @@ namespace Dalrilia.Tests
 			catalog.DeleteCards(new[] { id });
 			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(id, false));
 			Assert.Equal(0, CardCount(catalog.GetUnclassifiedCardsFolder(), true));
+			// A card whose ACL has only Everyone's read entry is deleted by the Administrator's override.
+			int plain = NewCard(catalog, Unique("Plain card"), a.GetObjectID(), true, folderACL: false).GetObjectID();
+			Assert.Equal(new object[] { 0 }, catalog.DeleteCards(new[] { plain }));
+			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(plain, false));
 			catalog.DeleteFolder(a.GetObjectID(), true);
 			catalog.DeleteFolder(b.GetObjectID(), true);
 		}

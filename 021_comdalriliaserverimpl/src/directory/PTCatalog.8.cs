@@ -580,6 +580,13 @@ namespace com.dalrilia.server.impl.directory
 		/// </summary>
 		private bool IsDeletableCard(int lCardID)
 		{
+			// Admins have full access to every existing card (GetCardAccessLevel), which is why a
+			// card they create gets no ACL entry of their own (GetNewObjectSecurityProfile).
+			if (com.dalrilia.server.impl.users.PTUser.IsUserInGroupHierarchical(m_InternalSession, m_InternalSession.GetSessionInfo().GetCurrentUserID(), 1))
+			{
+				return IsExistentObject((int)PT_CLASSIDS.PT_CATALOGCARD_ID, lCardID);
+			}
+
 			String sql = DirPkgSQL.GetQuery("SELECT_COUNT_EDIT_CARD_REFERENCES");
 
 			IOKDBCursor spCursor = m_InternalSession.CreateCursor(sql);
