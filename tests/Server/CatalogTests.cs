@@ -25,7 +25,8 @@ namespace Dalrilia.Tests
 			Assert.Equal("\\Catalog\\Unclassified Documents", unclassified.GetPath());
 			IPTQueryResult subs = root.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null);
 			Assert.True(subs.RowCount() >= 1);
-			Assert.Equal(0, unclassified.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount());
+			// Other tests may file cards there: the query lists as many as the folder counts.
+			Assert.Equal(unclassified.QueryCardsCount(true), unclassified.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount());
 		}
 
 		private static string Unique(string name) { return name + " " + Guid.NewGuid().ToString("N").Substring(0, 8); }
@@ -115,6 +116,15 @@ namespace Dalrilia.Tests
 			return card;
 		}
 
+		private static bool HasCard(IPTFolder folder, int id)
+		{
+			IPTQueryResult cards = folder.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null);
+			for (int i = 0; i < cards.RowCount(); i++)
+				if (cards.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID) == id)
+					return true;
+			return false;
+		}
+
 		private static int CardCount(IPTFolder folder, bool unapproved)
 		{
 			return folder.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, unapproved, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount();
@@ -149,12 +159,12 @@ namespace Dalrilia.Tests
 			Assert.Equal(1, CardCount(catalog.OpenFolder(b.GetObjectID(), false), false));
 			catalog.MoveCards(a.GetObjectID(), new[] { id }, 2, PT_CARDREF_STATES.PT_APPROVED, false);
 			Assert.Equal(0, CardCount(catalog.OpenFolder(a.GetObjectID(), false), true));
-			Assert.Equal(1, CardCount(catalog.GetUnclassifiedCardsFolder(), false));
+			Assert.True(HasCard(catalog.GetUnclassifiedCardsFolder(), id));
 			catalog.RemoveCards(b.GetObjectID(), new[] { id });
 			Assert.Equal(0, CardCount(catalog.OpenFolder(b.GetObjectID(), false), true));
 			catalog.DeleteCards(new[] { id });
 			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(id, false));
-			Assert.Equal(0, CardCount(catalog.GetUnclassifiedCardsFolder(), true));
+			Assert.False(HasCard(catalog.GetUnclassifiedCardsFolder(), id));
 			// A card whose ACL has only Everyone's read entry is deleted by the Administrator's override.
 			int plain = NewCard(catalog, Unique("Plain card"), a.GetObjectID(), true, folderACL: false).GetObjectID();
 			Assert.Equal(new object[] { 0 }, catalog.DeleteCards(new[] { plain }));
