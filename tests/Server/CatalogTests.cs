@@ -25,7 +25,8 @@ namespace Dalrilia.Tests
 			Assert.Equal("\\Catalog\\Unclassified Documents", unclassified.GetPath());
 			IPTQueryResult subs = root.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null);
 			Assert.True(subs.RowCount() >= 1);
-			Assert.Equal(0, unclassified.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount());
+			// Other tests may file cards there: the query lists as many as the folder counts.
+			Assert.Equal(unclassified.QueryCardsCount(true), unclassified.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null).RowCount());
 		}
 
 		private static string Unique(string name) { return name + " " + Guid.NewGuid().ToString("N").Substring(0, 8); }
@@ -89,7 +90,7 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 
-		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0)
+		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0, bool folderACL = true)
 		{
 			IPTCard card = catalog.CreateCard();
 			card.SetDataSourceID(dataSourceID);
@@ -99,8 +100,8 @@ namespace Dalrilia.Tests
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_PARENTFOLDERIDS, folderID);
 			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, approved ? 1 : 0);
 			// The Administrator's catalog right gives it no entry of its own in a new card's ACL
-			// (PTCatalog.GetNewObjectSecurityProfile): the card takes its folder's, as a crawl's do.
-			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS, 1);
+			// (PTCatalog.GetNewObjectSecurityProfile): the card may take its folder's, as a crawl's do.
+			card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INHERITPARENTFOLDERPERMISSIONS, folderACL ? 1 : 0);
 			card.SetName(name);
 			card.SetDescription("made by the catalog tests");
 			// A card stands for a document: its location (PTC_UNIQUE, and the document id a provider
@@ -113,6 +114,15 @@ namespace Dalrilia.Tests
 			card.Store();
 			card.UnlockObject();
 			return card;
+		}
+
+		private static bool HasCard(IPTFolder folder, int id)
+		{
+			IPTQueryResult cards = folder.QueryCards(PT_PROPIDS.PT_PROPID_OBJECTID, true, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null);
+			for (int i = 0; i < cards.RowCount(); i++)
+				if (cards.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID) == id)
+					return true;
+			return false;
 		}
 
 		private static int CardCount(IPTFolder folder, bool unapproved)
@@ -149,12 +159,16 @@ namespace Dalrilia.Tests
 			Assert.Equal(1, CardCount(catalog.OpenFolder(b.GetObjectID(), false), false));
 			catalog.MoveCards(a.GetObjectID(), new[] { id }, 2, PT_CARDREF_STATES.PT_APPROVED, false);
 			Assert.Equal(0, CardCount(catalog.OpenFolder(a.GetObjectID(), false), true));
-			Assert.Equal(1, CardCount(catalog.GetUnclassifiedCardsFolder(), false));
+			Assert.True(HasCard(catalog.GetUnclassifiedCardsFolder(), id));
 			catalog.RemoveCards(b.GetObjectID(), new[] { id });
 			Assert.Equal(0, CardCount(catalog.OpenFolder(b.GetObjectID(), false), true));
 			catalog.DeleteCards(new[] { id });
 			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(id, false));
-			Assert.Equal(0, CardCount(catalog.GetUnclassifiedCardsFolder(), true));
+			Assert.False(HasCard(catalog.GetUnclassifiedCardsFolder(), id));
+			// A card whose ACL has only Everyone's read entry is deleted by the Administrator's override.
+			int plain = NewCard(catalog, Unique("Plain card"), a.GetObjectID(), true, folderACL: false).GetObjectID();
+			Assert.Equal(new object[] { 0 }, catalog.DeleteCards(new[] { plain }));
+			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(plain, false));
 			catalog.DeleteFolder(a.GetObjectID(), true);
 			catalog.DeleteFolder(b.GetObjectID(), true);
 		}
