@@ -274,33 +274,6 @@ namespace Dalrilia.Tests
 			Directory.Delete(data, true);
 		}
 
-		/// <summary>The search stand-in on the seed's 127.0.0.1:15250, started unless one runs (./netns-run --search).</summary>
-		private sealed class SearchStandIn : IDisposable
-		{
-			private readonly searchserver.SearchServer m_server;
-			private readonly string m_dir;
-
-			public SearchStandIn()
-			{
-				try
-				{
-					using (new System.Net.Sockets.TcpClient("127.0.0.1", 15250)) { }
-					return;
-				}
-				catch (System.Net.Sockets.SocketException) { }
-				m_dir = Path.Combine(Path.GetTempPath(), "i20-search-" + Guid.NewGuid().ToString("N"));
-				m_server = new searchserver.SearchServer("127.0.0.1", 15250, m_dir, "node1").Start();
-			}
-
-			public void Dispose()
-			{
-				if (m_server == null)
-					return;
-				m_server.Stop();
-				Directory.Delete(m_dir, true);
-			}
-		}
-
 		private static IPTFolder FilteredFolder(IPTCatalog catalog, int parentID, string name, int filterID)
 		{
 			IPTFolder folder = catalog.CreateFolder(parentID);
@@ -326,7 +299,7 @@ namespace Dalrilia.Tests
 		[Fact]
 		public void TaxonomizeByFilters()
 		{
-			SearchStandIn search = new SearchStandIn();
+			SearchServerTests.SearchStandIn search = new SearchServerTests.SearchStandIn();
 			try
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
@@ -400,7 +373,7 @@ namespace Dalrilia.Tests
 		[Fact]
 		public void CrawlUtilitiesStoreFileAndIndexACrawl()
 		{
-			SearchStandIn search = new SearchStandIn();
+			SearchServerTests.SearchStandIn search = new SearchServerTests.SearchStandIn();
 			string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
 			using (TestHttpServer web = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,
 				"<html><head><title>" + r.Path.Trim('/') + " " + tag + "</title></head><body>All about " + r.Path.Trim('/') + "</body></html>", "Content-Type: text/html")))

@@ -23,7 +23,8 @@ namespace Dalrilia.Tests
 	[Collection("PT_HOME")]
 	public class SearchServerTests
 	{
-		private sealed class SearchStandIn : IDisposable
+		/// <summary>The search stand-in on the seed's 127.0.0.1:15250, started unless one runs (./netns-run --search).</summary>
+		internal sealed class SearchStandIn : IDisposable
 		{
 			private readonly SearchServer _server;
 			private readonly string _dir;
