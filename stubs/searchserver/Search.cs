@@ -48,14 +48,15 @@ namespace searchserver
 				}
 				TopDocs all = collector.GetTopDocs();
 				ScoreDoc[] hits = all.ScoreDocs;
+				Dictionary<int, int> firstClause;
+				Dictionary<int, List<string>> tags = Tags(s, qb, hits, out firstClause);
 				if (sort == null && qb.Tagged.Count > 0)
-					hits = InClauseOrder(s, qb, hits);
+					hits = InClauseOrder(firstClause, hits);
 				int total = timedOut ? hits.Length : all.TotalHits;
 
 				List<string> fields = opts.Elements("field").Select(f => f.Value).ToList();
 				int kwic = (int?)opts.Attribute("kwic") ?? 0;
 				int maxTerms = (int?)opts.Attribute("maxterms") ?? int.MaxValue;
-				Dictionary<int, List<string>> tags = Tags(s, qb, hits);
 				XElement reply = new XElement("ok");
 				List<int> returned = new List<int>();
 				for (int rank = lower; rank <= upper && rank <= hits.Length; rank++)
@@ -124,30 +125,28 @@ namespace searchserver
 		/// (best bets before the text hits, a best bet's targets in the order they were given), by relevance within one
 		/// clause, and hits of no tagged clause last.
 		/// </summary>
-		private static ScoreDoc[] InClauseOrder(IndexSearcher s, QueryBuilder qb, ScoreDoc[] hits)
+		private static ScoreDoc[] InClauseOrder(Dictionary<int, int> clause, ScoreDoc[] hits)
 		{
-			HashSet<int> hitSet = new HashSet<int>(hits.Select(h => h.Doc));
-			Dictionary<int, int> clause = new Dictionary<int, int>();
-			for (int i = 0; i < qb.Tagged.Count; i++)
-				foreach (ScoreDoc sd in s.Search(qb.Tagged[i].Value, Math.Max(1, s.IndexReader.MaxDoc)).ScoreDocs)
-					if (hitSet.Contains(sd.Doc) && !clause.ContainsKey(sd.Doc))
-						clause[sd.Doc] = i;
 			return hits.Select((h, rank) => new { h, rank }).OrderBy(x => clause.ContainsKey(x.h.Doc) ? clause[x.h.Doc] : int.MaxValue)
 				.ThenBy(x => x.rank).Select(x => x.h).ToArray();
 		}
 
-		/// <summary>The tags of the tagged OR clauses each hit matches, in clause order.</summary>
-		private static Dictionary<int, List<string>> Tags(IndexSearcher s, QueryBuilder qb, ScoreDoc[] hits)
+		/// <summary>The tags of the tagged OR clauses each hit matches, in clause order, and the first clause each matches.</summary>
+		private static Dictionary<int, List<string>> Tags(IndexSearcher s, QueryBuilder qb, ScoreDoc[] hits, out Dictionary<int, int> firstClause)
 		{
 			Dictionary<int, List<string>> tags = new Dictionary<int, List<string>>();
+			firstClause = new Dictionary<int, int>();
 			if (qb.Tagged.Count == 0)
 				return tags;
 			HashSet<int> hitSet = new HashSet<int>(hits.Select(h => h.Doc));
-			foreach (KeyValuePair<string, Query> t in qb.Tagged)
-				foreach (ScoreDoc sd in s.Search(t.Value, Math.Max(1, s.IndexReader.MaxDoc)).ScoreDocs)
+			for (int i = 0; i < qb.Tagged.Count; i++)
+				foreach (ScoreDoc sd in s.Search(qb.Tagged[i].Value, Math.Max(1, s.IndexReader.MaxDoc)).ScoreDocs)
 				{
 					if (!hitSet.Contains(sd.Doc))
 						continue;
+					if (!firstClause.ContainsKey(sd.Doc))
+						firstClause[sd.Doc] = i;
+					KeyValuePair<string, Query> t = qb.Tagged[i];
 					List<string> l;
 					if (!tags.TryGetValue(sd.Doc, out l))
 						tags[sd.Doc] = l = new List<string>();
