@@ -1301,9 +1301,10 @@ namespace com.dalrilia.server.impl.search
                 //
                 String FQDocID = PT_CLASSIDS.PT_CATALOGFOLDER_ID + "." + nFolderID;
                 String searchTag = "PTPORTAL";
-                // Folders go into the insert set with ID "CLASS_TYPE_FOLDER.id". Their deletion
-                // through UnindexFolders builds the same ID.
-                ISearchDoc submitDoc = m_insertDocSet.Add(FQDocID, searchTag);
+                // Folders go into the update-or-add set with ID "CLASS_TYPE_FOLDER.id", so storing a
+                // folder already in the index updates its entry. Their deletion through UnindexFolders
+                // builds the same ID.
+                ISearchDoc submitDoc = m_updateAddAllDocSet.Add(FQDocID, searchTag);
 
                 String searchFieldName;
 
@@ -1381,7 +1382,7 @@ namespace com.dalrilia.server.impl.search
                 }
 
                 // The folder is opened after the bag fields are set. If it cannot be opened, the
-                // exception leaves the partly filled document in the insert set.
+                // exception leaves the partly filled document in the update-or-add set.
                 IPTFolder folderObject = m_InternalSession.GetSession().GetCatalog().OpenFolder(nFolderID, false);
                 if (null == folderObject)
                 {
