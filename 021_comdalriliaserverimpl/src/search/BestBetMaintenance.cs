@@ -1078,13 +1078,13 @@ namespace com.dalrilia.server.impl.search
 		private void _CheckIfAdminUser()
 		{
 			// The admin check is cached per instance. The first call probes by trying to
-			// impersonate the user with ID 1, and a thrown XPException marks the caller as
-			// non-admin.
+			// impersonate the user with ID 1 through the session's access check, and a thrown
+			// XPException marks the caller as non-admin.
 			if (m_nIsAdminUserFlag == UNKNOWN_USER_TYPE)
 			{
 				try
 				{
-					m_session.ImpersonateUser(1);
+					m_session.GetSession().ImpersonateUser(1);
 					m_nIsAdminUserFlag = ADMIN_USER_TYPE;
 				}
 					catch (OpenFoundation_Util.XPException)
