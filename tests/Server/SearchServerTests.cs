@@ -115,6 +115,28 @@ namespace Dalrilia.Tests
 			return folder.GetObjectID();
 		}
 
+		[Fact]
+		public void AnIndexedFolderRenamedTwiceIsFoundByItsNewNameOnly()
+		{
+			using (new SearchStandIn())
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				string[] words = { Unique("otter"), Unique("otter"), Unique("otter") };
+				int folderID = IndexedFolder(admin, "Folder " + words[0]);
+				for (int i = 1; i < words.Length; i++)
+				{
+					IPTFolder folder = admin.GetCatalog().OpenFolder(folderID, true);
+					folder.SetName("Folder " + words[i]);
+					folder.SetSettings(PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE, 1);
+					folder.Store();
+					folder.UnlockObject();
+				}
+				Assert.Empty(Find(admin, words[0], PT_CLASSIDS.PT_CATALOGFOLDER_ID));
+				Assert.Empty(Find(admin, words[1], PT_CLASSIDS.PT_CATALOGFOLDER_ID));
+				Assert.Equal(new[] { folderID }, Find(admin, words[2], PT_CLASSIDS.PT_CATALOGFOLDER_ID).Keys);
+			}
+		}
+
 		private static string[] Targets(IPTSearchBestBetMaintenance bbm, int i)
 		{
 			List<string> ids = new List<string>();
@@ -171,6 +193,20 @@ namespace Dalrilia.Tests
 				bbm.ApplyChanges();
 				Assert.Equal(0, bbm.GetDisplayedCount());
 				Assert.Null(bbm.FindFirstTargetForTrigger(word, null));
+			}
+		}
+
+		[Fact]
+		public void OnlyAnAdministratorAddsBestBets()
+		{
+			using (new SearchStandIn())
+			{
+				string word = Unique("guestbet");
+				IPTSearchBestBetMaintenance bbm = Server.Connect("Guest", "").GetSearchFactory().createAdmin().createBestBetMaintenance();
+				XPArrayList targets = new XPArrayList();
+				targets.Add(new PTBestBetTarget(PT_CLASSIDS.PT_CATALOGCARD_ID + ".987670", "PTPORTAL", word));
+				Assert.Contains("Only an admin user can call this method.", Assert.ThrowsAny<Exception>(() => bbm.AddBestBet(word, word, targets)).Message);
+				Assert.Contains("Only an admin user can call this method.", Assert.ThrowsAny<Exception>(() => bbm.ApplyChanges()).Message);
 			}
 		}
 
