@@ -325,6 +325,21 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void LoginThroughAnUnreachableAuthServiceIsANetworkError()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			int ws = NewWebService(admin, "PTC_HTTPAWS_AUTHURL", "http://127.0.0.1:" + port + "/aws");
+			string ann = NewSourceUser(admin, ((IPTServerContext)NewAuthSource(admin, "{8F2AF072-EB29-42F1-9F81-EA871C95B252}", ws)).GetObjectID(), "ann");
+			PTException e = Assert.IsAssignableFrom<PTException>(Record.Exception(() => Server.Connect(ann, "secret")));
+			Assert.Equal(com.dalrilia.server.xui.PT_SOAP_CONNECTION_RESULTCODES.PT_E_SOAP_CONNECTION_FAIL, e.GetErrorCode());
+			Assert.Contains("SOAP call failed due to an error", e.Message);
+		}
+
+		[Fact]
 		public void DynamicGroupsByMembershipAndProperty()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);

@@ -1080,13 +1080,13 @@ namespace com.dalrilia.server.impl.webservice
                     OKHttpException httpEx = spHTTPRequest.GetErrorInfo();
                     // Note: The number in the exception object below is a 32-bit COM-style error code, not a genuine .NET 64-bit exception code.
                     ThrowExceptionStatic(httpEx, "SOAP call failed due to an error: " + httpEx.GetMessage() +
-                        szDetailedErrorStr, unchecked((int)0x80440168));
+                        szDetailedErrorStr, com.dalrilia.server.xui.PT_SOAP_CONNECTION_RESULTCODES.PT_E_SOAP_CONNECTION_FAIL);
                 }
 
                 // Note: The number in the exception object below is a 32-bit COM-style error code, not a genuine .NET 64-bit exception code.
                 ThrowExceptionStatic("SOAP call failed due to a network timeout error. The final state of the " +
                     "request was: " + state.GetStatusDescription() + szDetailedErrorStr,
-                    unchecked((int)0x80440168));
+                    com.dalrilia.server.xui.PT_SOAP_CONNECTION_RESULTCODES.PT_E_SOAP_CONNECTION_FAIL);
             }
 
             spHTTPResponse = spHTTPRequest.GetResponse();
