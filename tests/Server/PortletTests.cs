@@ -114,6 +114,30 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void SsoCookiesReachThePortletServerBesideThePortletsOwnCookies()
+		{
+			using (TestHttpServer http = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200, "<html><body>Hi</body></html>",
+				"Content-Type: text/html; charset=utf-8", "Set-Cookie: own=mine; path=/")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTGadget portlet = RemotePortlet(admin, http, "portlet.html");
+				IPTState data = AppData();
+				IPTSSOInfo sso = PortalObjectsFactory.CreateSSOInfo();
+				sso.AddSecureSessionCookie("sso", "token", null, "/", ".127.0.0.1", false);
+				data.Add(DalriliaExtensibility.PT_SSOINFO_ON_STATE, sso, 0, false);
+				portlet.GetHTMLText(data);
+				portlet.GetHTMLText(data);
+				Assert.Equal("sso=token", http.Requests[0].Header("Cookie"));
+				Assert.Equal(new[] { "own=mine", "sso=token" }, http.Requests[1].Header("Cookie").Split(';').Select(c => c.Trim()).OrderBy(c => c));
+				// The portlet's own cookie stays in its jar, the SSO cookie in the session's global one.
+				XPHashtable jars = ((com.dalrilia.openkernel.http.IOKHttpSession)admin.OpenGlobalObject(PT_GLOBALOBJECTS.PT_GLOBAL_WEB_DOWNLOADER_SESSION, false)).GetCookies();
+				Func<string, string[]> names = jar => ((XPArrayList)jars.GetElement(jar)).Cast<com.dalrilia.openkernel.http.IOKHttpCookie>().Select(c => c.Name()).ToArray();
+				Assert.Equal(new[] { "sso" }, names(""));
+				Assert.Equal(new[] { "own" }, names(((IPTServerContext)portlet).GetObjectID() + "_43"));
+			}
+		}
+
+		[Fact]
 		public void GatewayFetchesPortletContentInItsSpaceOnly()
 		{
 			using (TestHttpServer http = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,

@@ -26,7 +26,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 			m_streamingProcessor = new PTStreamingProcessor(service);
 			m_sessionHttp       = session;
 			// The cookie jar defaults to the global one, where the session's SetCookie(cookie) puts
-			// cookies; a later call to SetCookieJarID replaces it.
+			// cookies; a later call to SetCookieJarID names the request's own jar, sent beside the global one.
 			m_cookieProcessor.SetSegmentID(PTCookieDatabase.SEGMENT_GLOBAL);
 
 			m_cookieProcessor.SetCookieDB(dbCookie);

@@ -6,8 +6,9 @@ namespace com.dalrilia.openkernel.impl.openhttp.processors
 {
 	/// <summary>
 	/// Keeps the cookies of a request in the session's cookie database, in the jar (segment)
-	/// named by the segment ID: the cookies that apply to the URL are sent with the request, and
-	/// the cookies the response sets are stored. A CONNECT to a proxy gets no cookies.
+	/// named by the segment ID: the cookies of that jar and of the global jar that apply to the
+	/// URL are sent with the request, and the cookies the response sets are stored in the request's
+	/// jar. A CONNECT to a proxy gets no cookies.
 	/// </summary>
 	public class PTCookieProcessor : PTBaseProcessor
 	{
@@ -44,11 +45,16 @@ namespace com.dalrilia.openkernel.impl.openhttp.processors
 			{
 				return true;
 			}
-			PTCookie[] cookies = m_cookieDB.GetCookies(m_strSegmentID, req.GetRequestURL());
-			if (null != cookies && cookies.Length > 0)
+			// The global jar (the session's SetCookie(cookie)) goes with every request; the request's
+			// own jar comes after it, so its cookies win by name.
+			foreach (string strSegment in new string[] { PTCookieDatabase.SEGMENT_GLOBAL, m_strSegmentID })
 			{
-				Logger.Debug("OnRequestSubmitted() - sending {0} cookies to [{1}].", (long)cookies.Length, req.GetRequestURL());
-				req.GetRequestHeaders().SetCookies(cookies);
+				PTCookie[] cookies = m_cookieDB.GetCookies(strSegment, req.GetRequestURL());
+				if (null != cookies && cookies.Length > 0)
+				{
+					Logger.Debug("OnRequestSubmitted() - sending {0} cookies to [{1}].", (long)cookies.Length, req.GetRequestURL());
+					req.GetRequestHeaders().SetCookies(cookies);
+				}
 			}
 			return true;
 		}
