@@ -52,11 +52,12 @@ namespace com.dalrilia.openkernel.impl.config
 			lock (this)
 			{
 				System.String sOld = m_sName;
-				base.setName(sNameURN);
+				// Moved first, so a name the Config refuses leaves this Component as it was.
 				if (m_config != null && null != sOld)
 				{
 					m_config.reindexComponent(sOld, sNameURN);
 				}
+				base.setName(sNameURN);
 			}
 		}
 

@@ -122,8 +122,8 @@ namespace com.dalrilia.openkernel.impl.config{
 		}
 		
 		/// <summary>
-		/// Renaming detaches all subscriptions, renames the Context and moves it to its new key,
-		/// then attaches again. Matching is by name, so without this the subscriptions would be
+		/// Renaming moves the Context to its new key, then detaches all subscriptions, renames the
+		/// Context and attaches again. Matching is by name, so without this the subscriptions would be
 		/// lost under the new name.
 		/// </summary>
 		public override void  setName(System.String sNameURN)
@@ -131,17 +131,16 @@ namespace com.dalrilia.openkernel.impl.config{
             lock (this)
             {
                 System.String sOld = m_sName;
-                IOKComponent[] s = getSubscriptions();
-                unsubscribeAll();
-                base.setName(sNameURN);
                 // Skipped on the first naming, when sOld is null, and for a Context with no
-                // Config, since there is no stored key to move.
+                // Config, since there is no stored key to move. Moved first, so a name the
+                // Config refuses leaves the Context with its old name and subscriptions.
                 if (m_config != null && null != sOld)
                 {
                     m_config.reindexContext(sOld, sNameURN);
                 }
-                // Attaching again comes after reindexContext, so if the reindex throws, the
-                // Context keeps its new name with no subscriptions.
+                IOKComponent[] s = getSubscriptions();
+                unsubscribeAll();
+                base.setName(sNameURN);
                 for (int i = 0; i < s.Length; i++)
                 {
                     s[i].addSubscriber(this);

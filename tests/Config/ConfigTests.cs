@@ -80,6 +80,30 @@ namespace Dalrilia.Tests
 			Assert.False(config.componentExists("lost"));
 		}
 
+		[Fact]
+		public void RefusedRenameLeavesComponentAndContextAsTheyWere()
+		{
+			string root = Write("configuration.xml", Doc("<context name=\"shop\"/><context name=\"admin\"/>\n" +
+				Logging("ConfigTestApp", "shop") + Component("mailer", "mail", Setting("mail:host", "string", "smtp1"), "shop")));
+			IOKConfig config = OKConfigFactory.createConfigInstance(root);
+			IOKComponent mailer = config.getComponent("mailer");
+			Assert.Throws<OKConfigInvalidNameException>(() => mailer.setName("shop-logging"));
+			Assert.Throws<OKConfigInvalidNameException>(() => mailer.setName(""));
+			Assert.Equal("mailer", mailer.getName());
+			mailer.setName("mailer2");
+			Assert.Equal("smtp1", config.getComponent("mailer2").getSettingValue("mail:host", ""));
+			Assert.Equal("ConfigTestApp", config.getComponent("shop-logging").getSettingValue("logging:server-name", ""));
+			Assert.False(config.componentExists("mailer"));
+
+			IOKContext shop = config.getContext("shop");
+			Assert.Throws<OKConfigInvalidNameException>(() => shop.setName("admin"));
+			Assert.Equal("shop", shop.getName());
+			Assert.Equal(2, shop.getSubscriptions().Length);
+			shop.setName("shop2");
+			Assert.Equal(2, config.getContext("shop2").getSubscriptions().Length);
+			Assert.Empty(config.getContext("admin").getSubscriptions());
+		}
+
 		[Theory]
 		[InlineData("duplicate", "A Component with this name already exists: search1")]
 		[InlineData("two values", "Multiple <value> tags defined in setting: a")]
