@@ -216,13 +216,12 @@ namespace com.dalrilia.pmb.impl
 				while (ie.MoveNext())
 				{
 					Tuple t = (Tuple) ie.GetCurrent();
-					// Setting the pass count to slowdown+1 makes the pass count one step ahead
-					// when Maintain next increments both. This does not force an immediate
-					// announce.
+					// Once Maintain next raises the pass count (and the slowdown, below the cap),
+					// the pass count equals the slowdown, so the name is announced at that pass.
 					if (t.m_ExpSlowdown < Tuple.MAX_SLOWDOWN)
-						t.m_PassCount = t.m_ExpSlowdown + 1L;
-					else
 						t.m_PassCount = t.m_ExpSlowdown;
+					else
+						t.m_PassCount = t.m_ExpSlowdown - 1L;
 				}
 			}
 		}
@@ -240,9 +239,9 @@ namespace com.dalrilia.pmb.impl
 					if (s.Equals(b_s))
 					{
 						if (t.m_ExpSlowdown < Tuple.MAX_SLOWDOWN)
-							t.m_PassCount = t.m_ExpSlowdown + 1L;
-						else
 							t.m_PassCount = t.m_ExpSlowdown;
+						else
+							t.m_PassCount = t.m_ExpSlowdown - 1L;
 					}
 				}
 			}

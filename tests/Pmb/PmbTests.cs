@@ -91,6 +91,44 @@ namespace Dalrilia.Tests
 			Assert.Null(inbox.Next(1500));
 		}
 
+		/// <summary>A peer that starts later: a new AppDomain has a naming service of its own.</summary>
+		public class Newcomer : MarshalByRefObject
+		{
+			public string[] VisibleNames()
+			{
+				return OKPmbFactory1.getInstance(OKConfigFactory.createEmptyInstance("pmb-newcomer")).GetNamingService().GetVisibleNames(null);
+			}
+		}
+
+		[Fact]
+		public void NewcomerSeesNamesRegisteredBeforeIt()
+		{
+			IOKPmb pmb = OKPmbFactory1.getInstance(OKConfigFactory.createEmptyInstance("pmb-names"));
+			string unique = Guid.NewGuid().ToString("N").Substring(0, 8);
+			string[] names = Enumerable.Range(1, 3).Select(i => pmb.GenCompName(null, "PmbNamesApp", "grpN", "N" + i + unique)).ToArray();
+			foreach (string name in names)
+				Assert.True(pmb.RegisterHandler(name, new Inbox(), null));
+			// This peer answers name requests once it has asked for names itself; wait until
+			// the names have been announced.
+			DateTime until = DateTime.UtcNow.AddSeconds(10);
+			while (names.Except(pmb.GetNamingService().GetVisibleNames(null)).Any() && DateTime.UtcNow < until)
+				Thread.Sleep(500);
+
+			AppDomain domain = AppDomain.CreateDomain("pmb-newcomer", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				Newcomer peer = (Newcomer)domain.CreateInstanceAndUnwrap(typeof(Newcomer).Assembly.FullName, typeof(Newcomer).FullName);
+				until = DateTime.UtcNow.AddSeconds(10);
+				while (names.Except(peer.VisibleNames()).Any() && DateTime.UtcNow < until)
+					Thread.Sleep(500);
+				Assert.Empty(names.Except(peer.VisibleNames()));
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
 		[Fact]
 		public void BurstOfDifferentlySizedMessagesArrivesWhole()
 		{
