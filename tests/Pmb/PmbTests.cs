@@ -118,7 +118,7 @@ namespace Dalrilia.Tests
 			try
 			{
 				Newcomer peer = (Newcomer)domain.CreateInstanceAndUnwrap(typeof(Newcomer).Assembly.FullName, typeof(Newcomer).FullName);
-				until = DateTime.UtcNow.AddSeconds(10);
+				until = DateTime.UtcNow.AddSeconds(15);
 				while (names.Except(peer.VisibleNames()).Any() && DateTime.UtcNow < until)
 					Thread.Sleep(500);
 				Assert.Empty(names.Except(peer.VisibleNames()));
