@@ -77,6 +77,20 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void SiblingsOfOneNameAreRenamed()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTAdminCatalog catalog = admin.GetAdminCatalog();
+			int parent = NewFolder(catalog, Root, "Parent " + Guid.NewGuid().ToString("N").Substring(0, 12));
+			// The second insert fails on IX_PTADMINFOLDERNAMES' key and is stored as "Reports (2)".
+			int first = NewFolder(catalog, parent, "Reports");
+			int second = NewFolder(catalog, parent, "Reports");
+			Assert.Equal("Reports", catalog.OpenAdminFolder(first, false).GetName());
+			Assert.Equal("Reports (2)", catalog.OpenAdminFolder(second, false).GetName());
+			catalog.DeleteAdminFolder(parent);
+		}
+
+		[Fact]
 		public void Audit()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);

@@ -90,6 +90,21 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 
+		[Fact]
+		public void SiblingsOfOneNameAreRenamed()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			IPTFolder parent = NewFolder(catalog, 1, Unique("Parent"));
+			// The second insert fails on the folder's unique name under its parent and is stored as "Reports (2)".
+			IPTFolder first = NewFolder(catalog, parent.GetObjectID(), "Reports");
+			IPTFolder second = NewFolder(catalog, parent.GetObjectID(), "Reports");
+			Assert.Equal("Reports", catalog.OpenFolder(first.GetObjectID(), false).GetName());
+			Assert.Equal("Reports (2)", catalog.OpenFolder(second.GetObjectID(), false).GetName());
+			Assert.Equal(parent.GetPath() + "\\Reports (2)", catalog.OpenFolder(second.GetObjectID(), false).GetPath());
+			catalog.DeleteFolder(parent.GetObjectID(), true);
+		}
+
 		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0, bool folderACL = true)
 		{
 			IPTCard card = catalog.CreateCard();
