@@ -266,8 +266,10 @@ INSERT INTO PTJOBS (OBJECTID, FOLDERID, OWNERID, NAME, DESCRIPTION, ISLOCALIZED,
 INSERT INTO PTSEARCHSTATUS (CLASSID, OBJECTID, STATUS) VALUES (256, 8, 1);
 INSERT INTO PTJOBLISTS (JOBID, OPCLASSID, OPOBJECTID, LISTINDEX) VALUES (8, 58, 102, 0);
 -- Class descriptions (PTCLASSDESCRIPTION): one row per class of the upgrade's class list
--- (arrClasses, PTUpgradeManager.9.cs); the audit queries join the messages to them by CLASSID.
+-- (arrClasses, PTUpgradeManager.9.cs), and 0 for the global objects (PT_GLOBALOBJECT_ID), whose
+-- messages the audit manager and the scheduler write; the audit queries join the messages to them by CLASSID.
 INSERT INTO PTCLASSDESCRIPTION (CLASSID, DESCRIPTION) VALUES
+  (0, 'Global Object'),
   (7, 'Profile Sources'), (8, 'Experience Definition'), (20, 'Admin Folder'), (54, 'Community Template'),
   (55, 'Gadget Bundle'), (56, 'Page Template'), (47, 'Web Services'), (58, 'Extended Operations'),
   (59, 'Profile Page'), (60, 'Profile Section'), (61, 'Portlet Template'), (515, 'Site Map Folder'),

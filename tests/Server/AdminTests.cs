@@ -162,6 +162,28 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void AuditLevelChangeIsReadBack()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTAuditManager audit = (IPTAuditManager)admin.OpenGlobalObject(103, false);
+			int state = audit.GetAuditingState();
+			try
+			{
+				// The change is written as a message of class 0, the global objects.
+				audit.TurnOnGlobalAuditing(3);
+				object[][] global = { new object[] { 2 }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { PT_CLASSIDS.PT_GLOBALOBJECT_ID } };
+				IPTQueryResult msgs = audit.QueryAuditMsgs(8388608 | 524288, 2, 0, -1, global, 0);
+				Assert.True(msgs.RowCount() >= 1);
+				Assert.Equal("Audit level changed, lAuditMask=3", msgs.ItemAsString(0, 524288));
+				Assert.Equal("Global Object", msgs.ItemAsString(0, 8388608));
+			}
+			finally
+			{
+				audit.TurnOnAuditing(state);
+			}
+		}
+
+		[Fact]
 		public void DocumentTypeMap()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
