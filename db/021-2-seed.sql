@@ -4,13 +4,14 @@
 
 -- Server settings (PTSERVERCONFIG). Names, value types (3 integer, 5 double, 7 date, 8 string),
 -- cacheable flags and values are the seed rows of PTUpgradeSeedRowInfo; exceptions: 45 is the schema
--- version the code expects (GlobalSysInfo.PT_RDBMS_SCHEMA_VERSION_EXPECTED), and 79/80, the search
+-- version the code expects (GlobalSysInfo.PT_RDBMS_SCHEMA_VERSION_EXPECTED), 79/80, the search
 -- query, indexing and failover host and port (one setting each), point at the search stand-in on this
--- machine (stubs/searchserver, default port 15250).
+-- machine (stubs/searchserver, default port 15250), and 3, the display files URL that a card's relative
+-- document URL ("/..." or the gateway form "_...") is put behind (PTCard.GetDocumentURL), is this machine's.
 INSERT INTO PTSERVERCONFIG (SETTINGID, NAME, ISCACHEABLE, VALUETYPE, VALUE) VALUES
   (1, 'dalrilia server install path', 1, 8, 'C:\Dalrilia'),
   (2, 'dalrilia web server URL', 1, 8, NULL),
-  (3, 'display files directory URL', 1, 8, NULL),
+  (3, 'display files directory URL', 1, 8, 'http://127.0.0.1/portal'),
   (4, 'open federated search page URL', 1, 8, NULL),
   (8, 'image files path', 1, 8, NULL),
   (9, 'issues path', 1, 8, NULL),

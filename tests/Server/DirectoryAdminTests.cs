@@ -391,11 +391,7 @@ namespace Dalrilia.Tests
 				crawler.GetTaxonomist().AddDestinationFolder(top.GetObjectID());
 				crawler.GetTaxonomist().SetSettings(PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_TAXONOMIZE_FOLDER_BRANCH | PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_ONLY_APPLY_SUBFOLDER_FILTERS);
 
-				// Indexing reads the cards' document URLs, made from the display files URL the installer sets.
-				IPTServerConfigSettings settings = (IPTServerConfigSettings)admin.OpenGlobalObject(53, false);
-				if (string.IsNullOrEmpty(settings.GetSettingAsString(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL)))
-					settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL, "/portal/docs");
-
+				// Indexing reads the cards' document URLs, made from the display files URL (server setting 3) of the seed.
 				CrawlEngine engine = new CrawlEngine(admin, crawler, source);
 				com.dalrilia.server.impl.directory.utils.IPTCardBulkSubmit submit = engine.CreateCardBulkSubmit(0);
 				foreach (string path in new[] { "/budget", "/travel" })
