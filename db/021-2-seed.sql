@@ -4,13 +4,14 @@
 
 -- Server settings (PTSERVERCONFIG). Names, value types (3 integer, 5 double, 7 date, 8 string),
 -- cacheable flags and values are the seed rows of PTUpgradeSeedRowInfo; exceptions: 45 is the schema
--- version the code expects (GlobalSysInfo.PT_RDBMS_SCHEMA_VERSION_EXPECTED), and 79/80, the search
+-- version the code expects (GlobalSysInfo.PT_RDBMS_SCHEMA_VERSION_EXPECTED), 79/80, the search
 -- query, indexing and failover host and port (one setting each), point at the search stand-in on this
--- machine (stubs/searchserver, default port 15250).
+-- machine (stubs/searchserver, default port 15250), and 3, the display files URL that a card's relative
+-- document URL ("/..." or the gateway form "_...") is put behind (PTCard.GetDocumentURL), is this machine's.
 INSERT INTO PTSERVERCONFIG (SETTINGID, NAME, ISCACHEABLE, VALUETYPE, VALUE) VALUES
   (1, 'dalrilia server install path', 1, 8, 'C:\Dalrilia'),
   (2, 'dalrilia web server URL', 1, 8, NULL),
-  (3, 'display files directory URL', 1, 8, NULL),
+  (3, 'display files directory URL', 1, 8, 'http://127.0.0.1/portal'),
   (4, 'open federated search page URL', 1, 8, NULL),
   (8, 'image files path', 1, 8, NULL),
   (9, 'issues path', 1, 8, NULL),
@@ -266,8 +267,10 @@ INSERT INTO PTJOBS (OBJECTID, FOLDERID, OWNERID, NAME, DESCRIPTION, ISLOCALIZED,
 INSERT INTO PTSEARCHSTATUS (CLASSID, OBJECTID, STATUS) VALUES (256, 8, 1);
 INSERT INTO PTJOBLISTS (JOBID, OPCLASSID, OPOBJECTID, LISTINDEX) VALUES (8, 58, 102, 0);
 -- Class descriptions (PTCLASSDESCRIPTION): one row per class of the upgrade's class list
--- (arrClasses, PTUpgradeManager.9.cs); the audit queries join the messages to them by CLASSID.
+-- (arrClasses, PTUpgradeManager.9.cs), and 0 for the global objects (PT_GLOBALOBJECT_ID), whose
+-- messages the audit manager and the scheduler write; the audit queries join the messages to them by CLASSID.
 INSERT INTO PTCLASSDESCRIPTION (CLASSID, DESCRIPTION) VALUES
+  (0, 'Global Object'),
   (7, 'Profile Sources'), (8, 'Experience Definition'), (20, 'Admin Folder'), (54, 'Community Template'),
   (55, 'Gadget Bundle'), (56, 'Page Template'), (47, 'Web Services'), (58, 'Extended Operations'),
   (59, 'Profile Page'), (60, 'Profile Section'), (61, 'Portlet Template'), (515, 'Site Map Folder'),

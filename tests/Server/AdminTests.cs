@@ -77,6 +77,20 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void SiblingsOfOneNameAreRenamed()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTAdminCatalog catalog = admin.GetAdminCatalog();
+			int parent = NewFolder(catalog, Root, "Parent " + Guid.NewGuid().ToString("N").Substring(0, 12));
+			// The second insert fails on IX_PTADMINFOLDERNAMES' key and is stored as "Reports (2)".
+			int first = NewFolder(catalog, parent, "Reports");
+			int second = NewFolder(catalog, parent, "Reports");
+			Assert.Equal("Reports", catalog.OpenAdminFolder(first, false).GetName());
+			Assert.Equal("Reports (2)", catalog.OpenAdminFolder(second, false).GetName());
+			catalog.DeleteAdminFolder(parent);
+		}
+
+		[Fact]
 		public void Audit()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
@@ -144,6 +158,28 @@ namespace Dalrilia.Tests
 				audit.SetDaysInDB(daysInDB);
 				audit.SetDaysInArchive(daysInArchive);
 				Directory.Delete(archive, true);
+			}
+		}
+
+		[Fact]
+		public void AuditLevelChangeIsReadBack()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTAuditManager audit = (IPTAuditManager)admin.OpenGlobalObject(103, false);
+			int state = audit.GetAuditingState();
+			try
+			{
+				// The change is written as a message of class 0, the global objects.
+				audit.TurnOnGlobalAuditing(3);
+				object[][] global = { new object[] { 2 }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { PT_CLASSIDS.PT_GLOBALOBJECT_ID } };
+				IPTQueryResult msgs = audit.QueryAuditMsgs(8388608 | 524288, 2, 0, -1, global, 0);
+				Assert.True(msgs.RowCount() >= 1);
+				Assert.Equal("Audit level changed, lAuditMask=3", msgs.ItemAsString(0, 524288));
+				Assert.Equal("Global Object", msgs.ItemAsString(0, 8388608));
+			}
+			finally
+			{
+				audit.TurnOnAuditing(state);
 			}
 		}
 
