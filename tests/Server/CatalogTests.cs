@@ -90,7 +90,7 @@ namespace Dalrilia.Tests
 			catalog.DeleteFolder(target.GetObjectID(), true);
 		}
 
-		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0, bool folderACL = true)
+		private static IPTCard NewCard(IPTCatalog catalog, string name, int folderID, bool approved, int dataSourceID = 0, int crawlerID = 0, int documentTypeID = 0, bool folderACL = true, bool url = true)
 		{
 			IPTCard card = catalog.CreateCard();
 			card.SetDataSourceID(dataSourceID);
@@ -110,7 +110,8 @@ namespace Dalrilia.Tests
 			location.Write("PTC_UNIQUE", "doc:" + name);
 			location.Write("PTC_DOC_ID", name + ".html");
 			card.SetDocumentLocation(location);
-			card.SetDocumentURL("http://127.0.0.1/" + Uri.EscapeDataString(name));
+			if (url)
+				card.SetDocumentURL("http://127.0.0.1/" + Uri.EscapeDataString(name));
 			card.Store();
 			card.UnlockObject();
 			return card;
@@ -171,6 +172,27 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => catalog.OpenCard(plain, false));
 			catalog.DeleteFolder(a.GetObjectID(), true);
 			catalog.DeleteFolder(b.GetObjectID(), true);
+		}
+
+		// A card without a document URL (a dummy provider's) is edited and stored again, twice.
+		[Fact]
+		public void CardWithoutURLIsStoredAgain()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTCatalog catalog = admin.GetCatalog();
+			string name = Unique("No URL");
+			int id = NewCard(catalog, name, 2, true, url: false).GetObjectID();
+			foreach (string edited in new[] { name + " edited", name + " again" })
+			{
+				IPTCard edit = catalog.OpenCard(id, true);
+				edit.SetName(edited);
+				edit.Store();
+				edit.UnlockObject();
+			}
+			IPTCard reopened = catalog.OpenCard(id, false);
+			Assert.Equal(name + " again", reopened.GetName());
+			Assert.Equal("", reopened.GetDocumentURL());
+			catalog.DeleteCards(new[] { id });
 		}
 
 		[Fact]

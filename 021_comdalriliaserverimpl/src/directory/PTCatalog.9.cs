@@ -276,7 +276,7 @@ namespace com.dalrilia.server.impl.directory
 						&& propinfoArray[i].nMaxSize > 255)
 					{
 						string data = XPConvert.ToString(value);
-						int len = data.Length;
+						int len = (null == data) ? 0 : data.Length;
 						
 						// The update asserts a strictly smaller length than the maximum, while the
 						// insert allows a length equal to it.
@@ -288,8 +288,8 @@ namespace com.dalrilia.server.impl.directory
 						int j;
 						// Chunk count rounds up: 600 characters give 1+599/255 = 3 columns,
 						// holding 255, 255 and 90 characters; an empty string gives 1+(-1)/255 = 1
-						// column.
-						for (j = 1; j <= 1+(len-1)/255; j++)
+						// column, and a null none, so all its columns are set to null.
+						for (j = 1; null != data && j <= 1+(len-1)/255; j++)
 						{
 							strbCols.Append(", ").Append(propinfoArray[i].strDBColumn).Append(j).Append(" = ?");
 							// Add the data to the parameter collection.
