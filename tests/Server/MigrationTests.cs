@@ -104,6 +104,46 @@ namespace Dalrilia.Tests
 			Assert.True(import.QueryMigrationHistory(PT_CLASSIDS.PT_EXTOPERATION_ID, op).RowCount() >= 1);
 		}
 
+		// A job the import creates takes its operation list along, in order.
+		[Fact]
+		public void ImportedJobKeepsItsOperations()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			int op1 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation")), op2 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation"));
+			IPTObjectManager jobs = admin.GetObjectManagers(PT_CLASSIDS.PT_JOB_ID);
+			IPTJob job = (IPTJob)jobs.Create(Unclassified);
+			((IPTLocalizable)job).SetName(Unique("job"));
+			((IPTStorable)job).Store();
+			job.AddJobListEntry(-1, PT_CLASSIDS.PT_EXTOPERATION_ID, op1);
+			job.AddJobListEntry(-1, PT_CLASSIDS.PT_EXTOPERATION_ID, op2);
+			((IPTServerContext)job).UnlockObject();
+			int id = ((IPTServerContext)job).GetObjectID();
+
+			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
+			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			string uuid = export.ObjectIDToUUID(PT_CLASSIDS.PT_JOB_ID, id);
+			export.InitializeForExport(package);
+			export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_JOB_ID, id, PortalObjectsFactory.CreatePropertyBag()));
+			export.EndExport();
+			jobs.Delete(id);
+
+			// The job is gone, so the import creates it again.
+			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			import.InitializeForImport(package);
+			XPArrayList list = new XPArrayList();
+			list.Add(import.RetrieveObjectFromImportPackage(0, PT_CLASSIDS.PT_JOB_ID));
+			import.PerformImport(new[] { list }, false, true, false, false);
+			import.EndImport();
+			File.Delete(package);
+			int imported = Convert.ToInt32(import.UUIDToObjectID(uuid)[1]);
+			Assert.NotEqual(id, imported);
+			IPTQueryResult operations = ((IPTJob)jobs.Open(imported, false)).QueryJobList();
+			Assert.Equal(2, operations.RowCount());
+			Assert.Equal(op1, operations.ItemAsInt(0, PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID));
+			Assert.Equal(op2, operations.ItemAsInt(1, PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID));
+			jobs.Delete(imported);
+		}
+
 		[Fact]
 		public void StatusQueriesTakeTypedFilters()
 		{

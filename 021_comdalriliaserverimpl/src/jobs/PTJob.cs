@@ -843,7 +843,7 @@ namespace com.dalrilia.server.impl.jobs
 				{
 					Int32 nObjectId = spQR.ItemAsInt(iRow, PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID);
 					Int32 nClassId = spQR.ItemAsInt(iRow, PT_PROPIDS.PT_PROPID_JOB_OPERATIONCLASSID);
-					arrRefs[iRow] = new MigrationReference(nOpType, nObjectId, nClassId);
+					arrRefs[iRow] = new MigrationReference(nOpType, nClassId, nObjectId);
 				}
 				MigrationHelpers.PXOBJECTREFERENCEARRAY_SAVE( spME, "JOBOPERATIONS", arrRefs );
 			}
