@@ -52,7 +52,7 @@ namespace com.dalrilia.openkernel.impl.config
 			lock (this)
 			{
 				System.String sOld = m_sName;
-				// Moved first, so a name the Config refuses leaves this Component as it was.
+				// The Config checks and moves the key first, so a name it refuses leaves this Component as it was.
 				if (m_config != null && null != sOld)
 				{
 					m_config.reindexComponent(sOld, sNameURN);

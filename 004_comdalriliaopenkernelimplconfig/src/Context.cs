@@ -132,7 +132,7 @@ namespace com.dalrilia.openkernel.impl.config{
             {
                 System.String sOld = m_sName;
                 // Skipped on the first naming, when sOld is null, and for a Context with no
-                // Config, since there is no stored key to move. Moved first, so a name the
+                // Config, since there is no stored key to move. It comes first, so a name the
                 // Config refuses leaves the Context with its old name and subscriptions.
                 if (m_config != null && null != sOld)
                 {
