@@ -37,7 +37,7 @@ namespace com.dalrilia.openkernel.impl.search
 		 }
 
       /// <summary>
-      /// Reads the properties the file carries: its size and dates, and for HTML and PDF files the title, author,
+      /// Reads the properties the file carries: its size and dates, and for HTML, PDF and Office files the title, author,
       /// subject, keywords and the like. A file that cannot be read raises OpenSearchIOException.
       /// </summary>
       public virtual OpenSearchFileProperty[] GetProperties()

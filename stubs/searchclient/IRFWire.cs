@@ -1,9 +1,15 @@
 // Stand-in for the native search client library: message framing and file-to-text conversion, shared by the client and the stand-in search server.
+// The conversion reads text and markup files itself, the words of PDF files through PdfPig, and the text of the
+// Office Open XML formats (.docx, .xlsx, .pptx: zip files) from their document, shared strings and slide parts.
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using System.Xml.Linq;
+using UglyToad.PdfPig;
 
 namespace com.dalrilia.openkernel
 {
@@ -74,11 +80,15 @@ namespace com.dalrilia.openkernel
 	public static class IRFText
 	{
 		/// <summary>
-		/// Reads at most maxBytes (0 or less: no limit) of the file. Markup files lose their tags; a file
-		/// with NUL bytes is taken as a binary format this converter cannot read and gives null.
+		/// Reads at most maxBytes (0 or less: no limit) of the file. Markup files lose their tags; PDF and Office
+		/// Open XML files give their words (at most maxBytes characters of them); any other file with NUL bytes is
+		/// taken as a binary format this converter cannot read and gives null.
 		/// </summary>
 		public static string FileToText(string path, int maxBytes)
 		{
+			string words = DocumentText(path);
+			if (words != null)
+				return IRFWire.Clean(maxBytes > 0 && words.Length > maxBytes ? words.Substring(0, maxBytes) : words);
 			byte[] data;
 			using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			{
@@ -102,6 +112,46 @@ namespace com.dalrilia.openkernel
 			if (ext == ".htm" || ext == ".html" || ext == ".xml" || ext == ".xhtml" || text.TrimStart().StartsWith("<"))
 				text = StripMarkup(text);
 			return IRFWire.Clean(text);
+		}
+
+		/// <summary>The words of a PDF or of an Office Open XML file, in the order of its pages; null for other files.</summary>
+		private static string DocumentText(string path)
+		{
+			byte[] magic = new byte[4];
+			using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+				if (fs.Read(magic, 0, 4) < 4)
+					return null;
+			if (Encoding.ASCII.GetString(magic) == "%PDF")
+				using (PdfDocument pdf = PdfDocument.Open(path))
+					return string.Join(" ", pdf.GetPages().Select(p => string.Join(" ", p.GetWords().Select(w => w.Text))));
+			if (Encoding.ASCII.GetString(magic) != "PK\u0003\u0004")
+				return null;
+			StringBuilder sb = null;
+			using (ZipArchive zip = new ZipArchive(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				foreach (ZipArchiveEntry part in zip.Entries.Where(e => Regex.IsMatch(e.FullName, @"^(word/document|xl/sharedStrings|ppt/slides/slide\d+)\.xml$"))
+					.OrderBy(e => e.FullName.Length).ThenBy(e => e.FullName))
+				using (XmlReader r = XmlReader.Create(part.Open()))
+				{
+					// the text runs (w:t, a:t, t) of a paragraph or shared string join; paragraphs, tabs and breaks part words
+					sb = sb ?? new StringBuilder();
+					bool inText = false;
+					while (r.Read())
+						if (r.NodeType == XmlNodeType.Element)
+						{
+							inText = r.LocalName == "t" && !r.IsEmptyElement;
+							if (r.LocalName == "tab" || r.LocalName == "br")
+								sb.Append(' ');
+						}
+						else if (r.NodeType == XmlNodeType.EndElement)
+						{
+							inText = false;
+							if (r.LocalName == "p" || r.LocalName == "si")
+								sb.Append(' ');
+						}
+						else if (inText)
+							sb.Append(r.Value);
+				}
+			return sb == null ? null : Regex.Replace(sb.ToString(), @"\s+", " ").Trim();
 		}
 
 		public static string StripMarkup(string html)

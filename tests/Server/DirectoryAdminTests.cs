@@ -439,6 +439,110 @@ namespace Dalrilia.Tests
 			}
 		}
 
+		private static byte[] Pdf(string title, string author, params string[] lines)
+		{
+			// PdfPig writes its page content as a Flate stream, as PDF writers do
+			UglyToad.PdfPig.Writer.PdfDocumentBuilder pdf = new UglyToad.PdfPig.Writer.PdfDocumentBuilder();
+			pdf.DocumentInformation.Title = title;
+			pdf.DocumentInformation.Author = author;
+			UglyToad.PdfPig.Writer.PdfPageBuilder page = pdf.AddPage(UglyToad.PdfPig.Content.PageSize.A4);
+			for (int i = 0; i < lines.Length; i++)
+				page.AddText(lines[i], 8, new UglyToad.PdfPig.Core.PdfPoint(25, 700 - 20 * i), pdf.AddStandard14Font(UglyToad.PdfPig.Fonts.Standard14Fonts.Standard14Font.Helvetica));
+			return pdf.Build();
+		}
+
+		/// <summary>A .docx with its summary properties and a paragraph a line, the first word split over two runs.</summary>
+		private static byte[] Docx(string title, string author, params string[] lines)
+		{
+			MemoryStream data = new MemoryStream();
+			using (ICSharpCode.SharpZipLib.Zip.ZipOutputStream zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(data))
+				foreach (string[] part in new[] {
+					new[] { "docProps/core.xml", "<cp:coreProperties xmlns:cp=\"http://schemas.openxmlformats.org/package/2006/metadata/core-properties\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\"><dc:title>" + title + "</dc:title><dc:creator>" + author + "</dc:creator></cp:coreProperties>" },
+					new[] { "word/document.xml", "<w:document xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:body><w:p><w:r><w:t>" + lines[0].Substring(0, 3) + "</w:t></w:r><w:r><w:t>"
+						+ string.Join("</w:t></w:r></w:p><w:p><w:r><w:t>", lines).Substring(3) + "</w:t></w:r></w:p></w:body></w:document>" } })
+				{
+					zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(part[0]));
+					byte[] b = System.Text.Encoding.UTF8.GetBytes(part[1]);
+					zip.Write(b, 0, b.Length);
+				}
+			return data.ToArray();
+		}
+
+		[Fact]
+		public void ImportPdfAndOfficeDocuments()
+		{
+			SearchServerTests.SearchStandIn search = new SearchServerTests.SearchStandIn();
+			string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+			// the last word of each body comes after the 30 words of the summary
+			string more = string.Join(" ", Enumerable.Repeat("and so on", 11));
+			var documents = new System.Collections.Generic.Dictionary<string, byte[]> {
+				{ "/report.pdf", Pdf("Travel report " + tag, "J. Smith", "Quokkas" + tag + " crossed the river", more, "platypus" + tag) },
+				{ "/plan.docx", Docx("Budget plan " + tag, "A. Jones", "Wombats" + tag + " dig the budget", more, "echidna" + tag) } };
+			using (TestHttpServer web = new TestHttpServer((r, s) =>
+			{
+				byte[] b = TestHttpServer.Response(200, "OK", documents[r.Path], "Content-Type: application/octet-stream");
+				s.Write(b, 0, b.Length);
+				return true;
+			}))
+			try
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTCatalog catalog = admin.GetCatalog();
+				IPTFolder top = FilteredFolder(catalog, 1, Unique("Documents"), 0);
+				IPTDataSource source = NewDataSource(admin, WebProvider, 1002);
+				IPTCrawler crawler = (IPTCrawler)admin.GetCrawlers().Create(Unclassified);
+				crawler.Initialize(source.GetObjectID());
+				crawler.GetTaxonomist().AddDestinationFolder(top.GetObjectID());
+				crawler.GetTaxonomist().SetSettings(PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_TAXONOMIZE_FOLDER_BRANCH | PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_ONLY_APPLY_SUBFOLDER_FILTERS);
+				IPTServerConfigSettings settings = (IPTServerConfigSettings)admin.OpenGlobalObject(53, false);
+				if (string.IsNullOrEmpty(settings.GetSettingAsString(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL)))
+					settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_DALRILIA_DISPLAYFILESDIRECTORY_URL, "/portal/docs");
+				// the document types map the accessors' Author field to a property of their own
+				IPTProperty author = (IPTProperty)admin.GetObjectManagers(PT_CLASSIDS.PT_PROPERTY_ID).Create(Unclassified);
+				author.Initialize(PT_PROPERTY_TYPES.PT_PROPTYPE_STRING);
+				((IPTLocalizable)author).SetName(Unique("Author"));
+				((IPTStorable)author).Store();
+				((IPTServerContext)author).UnlockObject();
+				int authorID = ((IPTServerContext)author).GetObjectID();
+
+				com.dalrilia.server.impl.directory.utils.IPTCardBulkSubmit submit = new CrawlEngine(admin, crawler, source).CreateCardBulkSubmit(0);
+				foreach (string[] doc in new[] { new[] { "/report.pdf", "{64FED895-D031-11D2-8909-006008168DE5}" }, new[] { "/plan.docx", "{4A013C03-6394-11D2-88C2-006008168DE5}" } })
+				{
+					IPTDocumentType type = (IPTDocumentType)admin.GetDocumentTypes().Create(Unclassified);
+					type.SetAccessorCLSID(doc[1]);
+					type.SetName(Unique("Type"));
+					type.GetPropertyMap().SetMappedFieldNames(authorID, new[] { new object[] { "Author" } });
+					type.Store();
+					type.UnlockObject();
+					IPTCard card = catalog.CreateCard();
+					card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, 1);
+					source.ImportDocument(WebLocation(web.Url(doc[0])), type.GetObjectID(), card, true, null);
+					card.SetCardSettings(CreatorFlags, NewCard);
+					card.SetCardSettings(IndexContent, 1);
+					submit.Submit(card);
+				}
+				com.dalrilia.server.impl.directory.utils.PTCardBulkSubmitResult result = submit.Commit();
+				Assert.True(com.dalrilia.server.impl.directory.utils.PTCardBulkSubmitResult.SUCCESS == result.Code(), result.Description());
+
+				// Each card is named by its document's title, holds its author and a summary of its first words,
+				// and a search for the last word of its body finds it.
+				string[][] expected = { new[] { "Travel report " + tag, "J. Smith", "Quokkas" + tag, "platypus" + tag }, new[] { "Budget plan " + tag, "A. Jones", "Wombats" + tag, "echidna" + tag } };
+				for (int i = 0; i < 2; i++)
+				{
+					IPTCard card = catalog.OpenCard(result.cardIDsStored[i], false);
+					Assert.Equal(expected[i][0], card.GetName());
+					Assert.Equal(expected[i][1], card.GetPropertyValues().GetItem(authorID).GetValueAsString());
+					Assert.StartsWith(expected[i][2] + " ", card.GetDescription());
+					Assert.DoesNotContain(expected[i][3], card.GetDescription());
+					Assert.Contains(card.GetObjectID(), SearchServerTests.Find(admin, expected[i][3], PT_CLASSIDS.PT_CATALOGCARD_ID).Keys);
+				}
+			}
+			finally
+			{
+				search.Dispose();
+			}
+		}
+
 		[Fact]
 		public void SubmitHelpers()
 		{

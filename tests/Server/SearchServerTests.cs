@@ -53,7 +53,7 @@ namespace Dalrilia.Tests
 		private static string Unique(string name) { return name + Guid.NewGuid().ToString("N").Substring(0, 8); }
 
 		/// <summary>The object ids of the class the text query finds, with their folder paths.</summary>
-		private static Dictionary<int, string> Find(IPTSession session, string text, int classID)
+		internal static Dictionary<int, string> Find(IPTSession session, string text, int classID)
 		{
 			IPTSearchFactory f = session.GetSearchFactory();
 			IPTSQueryRequest req = f.createQueryRequest();
