@@ -362,6 +362,17 @@ namespace Dalrilia.Tests
 				m_source = source;
 			}
 
+			/// <summary>A web crawl, its cards sorted into the branch of top by its subfolders' filters.</summary>
+			public static CrawlEngine Into(IPTSession admin, IPTFolder top)
+			{
+				IPTDataSource source = NewDataSource(admin, WebProvider, 1002);
+				IPTCrawler crawler = (IPTCrawler)admin.GetCrawlers().Create(Unclassified);
+				crawler.Initialize(source.GetObjectID());
+				crawler.GetTaxonomist().AddDestinationFolder(top.GetObjectID());
+				crawler.GetTaxonomist().SetSettings(PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_TAXONOMIZE_FOLDER_BRANCH | PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_ONLY_APPLY_SUBFOLDER_FILTERS);
+				return new CrawlEngine(admin, crawler, source);
+			}
+
 			public IPTCrawler Crawler() { return m_crawler; }
 			public IPTDataSource DataSource() { return m_source; }
 			public int UnclassifiedFolderID() { return 0; }
@@ -384,15 +395,11 @@ namespace Dalrilia.Tests
 				IPTFolder top = FilteredFolder(catalog, 1, Unique("Crawled"), 0);
 				IPTFolder budgets = FilteredFolder(catalog, top.GetObjectID(), "Budgets", NewFilter(admin, "budget"));
 				IPTFolder travel = FilteredFolder(catalog, top.GetObjectID(), "Travel", NewFilter(admin, "travel"));
-				IPTDataSource source = NewDataSource(admin, WebProvider, 1002);
 				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
-				IPTCrawler crawler = (IPTCrawler)admin.GetCrawlers().Create(Unclassified);
-				crawler.Initialize(source.GetObjectID());
-				crawler.GetTaxonomist().AddDestinationFolder(top.GetObjectID());
-				crawler.GetTaxonomist().SetSettings(PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_TAXONOMIZE_FOLDER_BRANCH | PT_TAXONOMIST_SETTINGS.PT_TAXONOMIST_ONLY_APPLY_SUBFOLDER_FILTERS);
 
 				// Indexing reads the cards' document URLs, made from the display files URL (server setting 3) of the seed.
-				CrawlEngine engine = new CrawlEngine(admin, crawler, source);
+				CrawlEngine engine = CrawlEngine.Into(admin, top);
+				IPTDataSource source = engine.DataSource();
 				com.dalrilia.server.impl.directory.utils.IPTCardBulkSubmit submit = engine.CreateCardBulkSubmit(0);
 				foreach (string path in new[] { "/budget", "/travel" })
 				{
@@ -428,6 +435,58 @@ namespace Dalrilia.Tests
 				// Indexed: the search server holds both cards.
 				int[] indexed = admin.GetSearchFactory().createAdmin().getSearchableObjectIDsInRange(PT_CLASSIDS.PT_CATALOGCARD_ID, ids.Min(), false, ids.Max(), false, false);
 				Assert.Equal(ids.OrderBy(i => i), indexed.OrderBy(i => i));
+			}
+			finally
+			{
+				search.Dispose();
+			}
+		}
+
+		[Fact]
+		public void ChangedPagesAreIndexedAgainWhenCrawledAgain()
+		{
+			SearchServerTests.SearchStandIn search = new SearchServerTests.SearchStandIn();
+			string before = Guid.NewGuid().ToString("N").Substring(0, 8), after = Guid.NewGuid().ToString("N").Substring(0, 8), version = before;
+			using (TestHttpServer web = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,
+				"<html><head><title>" + r.Path.Trim('/') + " t" + version + "</title></head><body>All about " + r.Path.Trim('/') + " b" + version + "</body></html>", "Content-Type: text/html")))
+			try
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTCatalog catalog = admin.GetCatalog();
+				IPTFolder top = FilteredFolder(catalog, 1, Unique("Crawled"), 0);
+				FilteredFolder(catalog, top.GetObjectID(), "Budgets", NewFilter(admin, "budget"));
+				FilteredFolder(catalog, top.GetObjectID(), "Travel", NewFilter(admin, "travel"));
+				int type = NewDocumentType(admin, "{D2E2D5E0-84C9-11D2-A0C5-0060979C42D8}").GetObjectID();
+				CrawlEngine engine = CrawlEngine.Into(admin, top);
+
+				// A crawl as the host runs it: each page imported into its card (a stored one opened locked), one batch.
+				Func<string[], int[], int[], int[]> crawl = (paths, ids, flags) =>
+				{
+					com.dalrilia.server.impl.directory.utils.IPTCardBulkSubmit submit = engine.CreateCardBulkSubmit(0);
+					for (int i = 0; i < paths.Length; i++)
+					{
+						IPTCard card = ids[i] == 0 ? catalog.CreateCard() : catalog.OpenCard(ids[i], true);
+						engine.DataSource().ImportDocument(WebLocation(web.Url(paths[i])), type, card, true, null);
+						if (flags[i] >= 0)
+							card.SetCardSettings(CreatorFlags, flags[i]);
+						card.SetCardSettings(IndexContent, 1);
+						card.SetCardSettings(PT_CARD_SETTINGS.PT_CARD_INSERTAPPROVED, 1);
+						submit.Submit(card);
+					}
+					com.dalrilia.server.impl.directory.utils.PTCardBulkSubmitResult result = submit.Commit();
+					Assert.True(com.dalrilia.server.impl.directory.utils.PTCardBulkSubmitResult.SUCCESS == result.Code(), result.Description());
+					return result.cardIDsStored;
+				};
+				int[] first = crawl(new[] { "/budget", "/travel" }, new int[2], new[] { NewCard, NewCard });
+				Assert.Equal(first.OrderBy(i => i), SearchServerTests.Find(admin, "b" + before, PT_CLASSIDS.PT_CATALOGCARD_ID).Keys.OrderBy(i => i));
+				int[] ids = new[] { "budget", "travel" }.Select(page => first.Single(id => catalog.OpenCard(id, false).GetName() == page + " t" + before)).ToArray();
+
+				// Both pages change. The budget card keeps its creator flags; the travel card is marked to be imported and sorted again.
+				version = after;
+				int[] second = crawl(new[] { "/budget", "/travel", "/budget-new" }, new[] { ids[0], ids[1], 0 }, new[] { -1, 4 | 8, NewCard });
+				Assert.Equal(new[] { "budget t" + after, "travel t" + after }, ids.Select(id => catalog.OpenCard(id, false).GetName()));
+				Assert.Equal(second.OrderBy(i => i), SearchServerTests.Find(admin, "b" + after, PT_CLASSIDS.PT_CATALOGCARD_ID).Keys.OrderBy(i => i));
+				Assert.Empty(SearchServerTests.Find(admin, "t" + before, PT_CLASSIDS.PT_CATALOGCARD_ID));
 			}
 			finally
 			{

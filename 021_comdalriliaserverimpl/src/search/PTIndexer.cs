@@ -1834,8 +1834,8 @@ namespace com.dalrilia.server.impl.search
                 {
                     string docId = nClassID + "." + XPConvert.ToString(pObjectIDs[i]);
                     logger.Info("PTIndexer.RemoveAdminObjects: Adding {0} to pending delete list", docId);
-                    // Deletions are only queued here. They reach the server in CommitAll, after
-                    // the inserts and before the updates.
+                    // Deletions are only queued here. They reach the server in CommitAll, before
+                    // the inserts and the updates.
                     m_deleteDocSet.Add(docId, "PTPORTAL");
                 }
             }
@@ -2366,8 +2366,8 @@ namespace com.dalrilia.server.impl.search
                 logger.Info("PTIndexer.CommitAll() using Locale: " + m_strLanguage);
 
                 // In this method, we process four doc sets
-                //   * inserts
                 //   * deletes
+                //   * inserts
                 //   * updates
                 //   * updates that add new items
                 //
@@ -2412,6 +2412,16 @@ namespace com.dalrilia.server.impl.search
                     //
                     int added;
                     
+                    int n_deleted;
+                    if (m_deleteDocSet.Size()  > 0)
+                    {
+                        n_deleted = m_deleteDocSet.Size();
+                        logger.Debug("Deleting {0} searchable items", n_deleted);
+                        ExecuteRequest(request, /*SREQUEST_DELETE*/1, m_deleteDocSet, results, offset);
+                        deletedcount += n_deleted;
+                        offset += n_deleted;
+                        m_deleteDocSet.Clear();
+                    }
                     if (m_insertDocSet.Size()  > 0)
                     {
                         added = m_insertDocSet.Size();
@@ -2424,16 +2434,6 @@ namespace com.dalrilia.server.impl.search
                         // A set is cleared only after its request returns. If a request throws,
                         // that set and all later sets stay queued.
                         m_insertDocSet.Clear();
-                    }
-                    int n_deleted;
-                    if (m_deleteDocSet.Size()  > 0)
-                    {
-                        n_deleted = m_deleteDocSet.Size();
-                        logger.Debug("Deleting {0} searchable items", n_deleted);
-                        ExecuteRequest(request, /*SREQUEST_DELETE*/1, m_deleteDocSet, results, offset);
-                        deletedcount += n_deleted;
-                        offset += n_deleted;
-                        m_deleteDocSet.Clear();
                     }
                     if (m_updateDocSet.Size() > 0)
                     {

@@ -1115,6 +1115,12 @@ namespace com.dalrilia.server.impl.directory.utils
 							    crawlerPropertyValue.SetFieldValue(id);
 							    addedCrawlerProperty = true;
 						    }
+						    // An existing card's old index entry is deleted first; CommitAll runs
+						    // deletes before inserts.
+						    if (existingCard)
+						    {
+							    profileIndexer.UnindexCards(new int[] {docid});
+						    }
 						    profileIndexer.IndexCard(docid, card.GetPropertyValues(), null, null, null, filePath, GetDataSourceProviderCLSID(), bShouldIndex);
 						    if (addedCrawlerProperty)
 						    {
@@ -1236,9 +1242,12 @@ namespace com.dalrilia.server.impl.directory.utils
 				    // leaves their indexed content untouched.
 				    if(!isExisting || forceIndex)
 				    {
-					    //if it is fulltext indexable and we should index it, we still need to check if the index already exists.
-					    //it is possible we do not have any index to update. 
-					    //if we don't have the index existing, we need to add it.
+					    // An existing card may or may not have an index entry. Any entry is deleted
+					    // first, since CommitAll runs deletes before inserts, so the add finds none.
+					    if (isExisting)
+					    {
+						    nonProfileIndexer.UnindexCards(new int[] {docid});
+					    }
 					    string filePath = "";
 					    if (card.GetCardSettingsAsInt(SETTING_NOT_FULLTEXT_INDEXABLE) == 0)
 					    {
