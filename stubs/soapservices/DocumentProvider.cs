@@ -158,9 +158,7 @@ namespace soapservices
 			{
 				if (names.Count > 0 && !names.Contains(v.Key, StringComparer.OrdinalIgnoreCase))
 					continue;
-				call.Reply.Append("<NamedValue>");
-				call.Return("name", v.Key).Return("value", v.Value);
-				call.Reply.Append("</NamedValue>");
+				call.NamedValue(v.Key, v.Value);
 			}
 			call.Reply.Append("</return>");
 		}

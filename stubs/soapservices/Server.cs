@@ -65,6 +65,15 @@ namespace soapservices
 			return this;
 		}
 
+		/// <summary>Adds a NamedValue struct, its name and value, to the response.</summary>
+		public SoapCall NamedValue(string name, string value)
+		{
+			Reply.Append("<NamedValue>");
+			Return("name", name).Return("value", value);
+			Reply.Append("</NamedValue>");
+			return this;
+		}
+
 		public static string Escape(string value)
 		{
 			return value == null ? "" : value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");

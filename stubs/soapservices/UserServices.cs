@@ -119,11 +119,10 @@ namespace soapservices
 						call.Return("return", UserFiles.Hash(Properties(call.DataDir).Select(p => p[1] + "\t" + p[2])));
 						break;
 					case "GetUserProperties":
-						StringBuilder values = new StringBuilder();
+						call.Reply.Append("<return>");
 						foreach (string[] p in Properties(call.DataDir))
-							values.Append("<NamedValue><name>").Append(SoapCall.Escape(p[1])).Append("</name><value>")
-								.Append(SoapCall.Escape(p[2])).Append("</value></NamedValue>");
-						call.Reply.Append("<return>").Append(values).Append("</return>");
+							call.NamedValue(p[1], p[2]);
+						call.Reply.Append("</return>");
 						break;
 					case "GetGlobalSignature":
 						call.Return("return", UserFiles.Hash(UserFiles.Read(call.DataDir, "userproperties.txt").Select(r => string.Join("\t", r))));

@@ -84,11 +84,7 @@ namespace soapservices
 							settings[field.GetAttribute("name")] = field.GetAttribute("default");
 					call.Reply.Append("<return>");
 					foreach (KeyValuePair<string, string> kv in settings)
-					{
-						call.Reply.Append("<NamedValue>");
-						call.Return("name", kv.Key).Return("value", kv.Value);
-						call.Reply.Append("</NamedValue>");
-					}
+						call.NamedValue(kv.Key, kv.Value);
 					call.Reply.Append("</return>");
 					break;
 				}
