@@ -182,15 +182,7 @@ namespace Dalrilia.Tests
 			using (soapservices.SoapServer soap = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-				IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(Unclassified);
-				ws.SetName(Unique("migration service"));
-				ws.SetProviderCLSID(Guid.NewGuid().ToString("B").ToUpperInvariant());
-				IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
-				info.Write("PTC_HTTPMWS_MWSURL", soap.Url);
-				info.Write("PTC_HTTPSOAP_ENCODED", 0);
-				ws.SetProviderInfo(info);
-				ws.Store();
-				ws.UnlockObject();
+				IPTWebService ws = SoapService(admin, "migration service", 0, "PTC_HTTPMWS_MWSURL", soap.Url);
 				int wsID = ws.GetObjectID();
 
 				// The remote portal's service exports what it holds; the package travels in a portal package.
@@ -227,6 +219,22 @@ namespace Dalrilia.Tests
 			Directory.Delete(data, true);
 		}
 
+		/// <summary>A stored web service that calls the SOAP stand-in at url, named by the setting, with literal encoding.</summary>
+		private static IPTWebService SoapService(IPTSession admin, string name, int personalization, string setting, string url)
+		{
+			IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(Unclassified);
+			ws.SetName(Unique(name));
+			ws.SetProviderCLSID(Guid.NewGuid().ToString("B").ToUpperInvariant());
+			ws.SetSupportsPersonalization(personalization);
+			IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
+			info.Write(setting, url);
+			info.Write("PTC_HTTPSOAP_ENCODED", 0);
+			ws.SetProviderInfo(info);
+			ws.Store();
+			ws.UnlockObject();
+			return ws;
+		}
+
 		private static int[] Ids(IPTQueryResult result)
 		{
 			int[] ids = new int[result.RowCount()];
@@ -246,16 +254,7 @@ namespace Dalrilia.Tests
 			using (soapservices.SoapServer soap = new soapservices.SoapServer(data).Start("127.0.0.1", 0))
 			{
 				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-				IPTWebService ws = (IPTWebService)admin.GetObjectManagers(PT_CLASSIDS.PT_WEBSERVICE_ID).Create(Unclassified);
-				ws.SetName(Unique("remote portlet service"));
-				ws.SetProviderCLSID(Guid.NewGuid().ToString("B").ToUpperInvariant());
-				ws.SetSupportsPersonalization(32);
-				IXPPropertyBag info = PortalObjectsFactory.CreatePropertyBag();
-				info.Write("PTC_HTTPGADGET_MIGRATIONURL", soap.Url);
-				info.Write("PTC_HTTPSOAP_ENCODED", 0);
-				ws.SetProviderInfo(info);
-				ws.Store();
-				ws.UnlockObject();
+				IPTWebService ws = SoapService(admin, "remote portlet service", 32, "PTC_HTTPGADGET_MIGRATIONURL", soap.Url);
 				IPTGadget portlet = (IPTGadget)admin.GetObjectManagers(PT_CLASSIDS.PT_GADGET_ID).Create(Unclassified);
 				portlet.Initialize("{61266621-F525-11D3-9BE3-0050DAC4C6FA}");
 				((IPTLocalizable)portlet).SetName(Unique("remote portlet"));
