@@ -24,7 +24,7 @@ namespace com.dalrilia.uiinfrastructure.util {
                 IPHostEntry hostInfo = Dns.Resolve(m_hostname);
                 // for each address, find the first non-loopback address and use
                 // that.
-                if (hostInfo.AddressList.Length > 0)
+                if (hostInfo.AddressList.Length > 0) {
                     for (int ii = 0; ii < hostInfo.AddressList.Length; ii++) {
                         IPAddress addr = hostInfo.AddressList[ii];
                         if (!IPAddress.IsLoopback(addr)) {
@@ -32,6 +32,9 @@ namespace com.dalrilia.uiinfrastructure.util {
                             break;
                         }
                     }
+                    if (m_addr == null)
+                        m_addr = hostInfo.AddressList[0];
+                }
             }
             catch (Exception) {
                 return false;
