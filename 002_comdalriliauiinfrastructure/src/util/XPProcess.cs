@@ -44,11 +44,13 @@ namespace com.dalrilia.uiinfrastructure.util {
         public long GetVirtualMemoryBytes() {
             FailOnNotCurrentProcess("GetVirtualMemoryBytes");
             // Reads the process properties as they stand at this call; the values are in bytes.
+            process.Refresh();
             return process.VirtualMemorySize;
         }
 
         public long GetMemoryBytes() {
             FailOnNotCurrentProcess("GetMemoryBytes");
+            process.Refresh();
             return process.PrivateMemorySize;
         }
 
