@@ -152,6 +152,7 @@ namespace com.dalrilia.uiinfrastructure.web {
 
                 // The generated entry gets no callback and no update interval.
                 SetEntry(tokenForValuedObject, value_Renamed, null, 0);
+                m_ObjectNumberUniqueKey++;
                 return tokenForValuedObject;
             }
         }//------------------------------------------------
@@ -191,11 +192,12 @@ namespace com.dalrilia.uiinfrastructure.web {
 
                 //add attribute
                 m_Entries[key] = data;
-            }
 
-            //need to start the timer
-            if (m_Entries.Count > 0 && m_MaxInactiveInterval > 0) {
-                StartTimer();
+                //need to start the timer
+                if (m_Entries.Count > 0 && m_MaxInactiveInterval > 0
+                    && (m_Timer == null || !m_Timer.Enabled)) {
+                    StartTimer();
+                }
             }
         }//--------------------------------------------------------
 
