@@ -122,13 +122,13 @@ namespace com.dalrilia.uiinfrastructure.web {
         
         /// <summary>
         /// Clears the response and lets the next write decide compression again. The buffer is
-        /// rewound, not truncated, so ToArray can still return old bytes beyond the new position.
+        /// truncated to empty, so ToArray returns only bytes written after the reset.
         /// </summary>
         public virtual void reset() {
             response.ClearContent();
             response.ClearHeaders();
             if ((uncompressedBuffer != null)) {
-                uncompressedBuffer.Position = 0;
+                uncompressedBuffer.SetLength(0);
             }
             else {
                 uncompressedBuffer = new MemoryStream(bufferSize);
