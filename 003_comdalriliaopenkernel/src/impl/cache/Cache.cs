@@ -533,6 +533,10 @@ namespace com.dalrilia.openkernel.impl.cache
                             // An overwrite applies only the size difference; for 100 bytes
                             // replaced by 40, sizeDiff is -60.
                             m_numBytes += sizeDiff;
+                            if (expire < m_SoonestExpire)
+                            {
+                                m_SoonestExpire = expire;
+                            }
                         }
                     }
                 }
