@@ -282,11 +282,13 @@ namespace com.dalrilia.openkernel.impl.config
 		}
 		
 		/// <summary>
-		/// Component creation takes no lock, unlike createContext, so the duplicate check and
-		/// insert are not atomic across threads.
+		/// This overload holds the lock, like createContext, so the duplicate check and insert
+		/// are atomic across threads.
 		/// </summary>
 		public virtual IOKComponent createComponent(System.String sComponentURN)
 		{
+			lock (this)
+			{
 			if (m_xphComponents.ContainsKey(sComponentURN))
 			{
 				throw new OKConfigInvalidNameException(CONFIG.MSG_REDUNDANT_NAME_COMPONENT + sComponentURN);
@@ -304,6 +306,7 @@ namespace com.dalrilia.openkernel.impl.config
 			
 			getLogger().Debug(CONFIG.MSG_CREATED_COMPONENT, c.getName(), c.getSource());
 			return c;
+			}
 		}
 
 		public virtual IOKComponent createComponent(System.String sComponentURN, bool bPersist)
