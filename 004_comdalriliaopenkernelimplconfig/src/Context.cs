@@ -138,8 +138,11 @@ namespace com.dalrilia.openkernel.impl.config{
                 {
                     m_config.reindexContext(sOld, sNameURN);
                 }
-                IOKComponent[] s = getSubscriptions();
-                unsubscribeAll();
+                IOKComponent[] s = (m_config != null) ? getSubscriptions() : new IOKComponent[0];
+                if (m_config != null)
+                {
+                    unsubscribeAll();
+                }
                 base.setName(sNameURN);
                 for (int i = 0; i < s.Length; i++)
                 {
