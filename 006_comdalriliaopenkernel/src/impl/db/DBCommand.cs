@@ -280,9 +280,10 @@ namespace com.dalrilia.openkernel.impl.db {
 				}
 
 			} finally {
-				// Cleared on success and on failure, so plain Execute works again; the queued list
-				// and pending transaction are not cleared.
+				// Cleared on success and on failure, so plain Execute works again and the next
+				// batch starts with an empty queued list; the pending transaction is not cleared.
 				bBatchedCmd = false;
+				batchedUpdateQueryList = null;
 			}
 
 			return retVal;
