@@ -77,7 +77,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 		/// </summary>
 		private int AddHeaderChunk(byte[] arrData, int iStartIndex, int iEndIndex)
 		{
-			int iLen = iEndIndex > 0 ? iEndIndex - iStartIndex : arrData.Length - iStartIndex;
+			int iLen = iEndIndex >= 0 ? iEndIndex - iStartIndex : arrData.Length - iStartIndex;
 
 			byte[] chunk = new byte[iLen];
 			XPArray.Copy(arrData, iStartIndex, chunk, 0, chunk.Length);
@@ -388,21 +388,45 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 
 		internal virtual int FindResponseHeadersEnd(byte[] arrData, int iStartIndex)
 		{
-			for (int iCount = iStartIndex; iCount < arrData.Length - 1; iCount++)
+			byte[] arrTail = GetStoredHeaderTail(3);
+			byte[] arrSearch = new byte[arrTail.Length + arrData.Length - iStartIndex];
+			XPArray.Copy(arrTail, 0, arrSearch, 0, arrTail.Length);
+			XPArray.Copy(arrData, iStartIndex, arrSearch, arrTail.Length, arrData.Length - iStartIndex);
+
+			for (int iCount = 0; iCount < arrSearch.Length - 1; iCount++)
 			{
-				if ((arrData[iCount] == '\n') && (arrData[iCount+1] == '\n'))
+				if ((arrSearch[iCount] == '\n') && (arrSearch[iCount+1] == '\n'))
 				{
-					return (iCount + 1);
+					return (iCount + 1) - arrTail.Length + iStartIndex;
 				}
-				else if ((iCount < arrData.Length - 3) && (arrData[iCount] == '\r') &&
-					(arrData[iCount+2] == '\r') && (arrData[iCount+1] == '\n') &&
-					(arrData[iCount+3] == '\n'))
+				else if ((iCount < arrSearch.Length - 3) && (arrSearch[iCount] == '\r') &&
+					(arrSearch[iCount+2] == '\r') && (arrSearch[iCount+1] == '\n') &&
+					(arrSearch[iCount+3] == '\n'))
 				{
-					return (iCount + 3);
+					return (iCount + 3) - arrTail.Length + iStartIndex;
 				}
 			}
 
 			return -1;
+		}
+
+		private byte[] GetStoredHeaderTail(int iMaxLength)
+		{
+			byte[] arrTail = new byte[0];
+			IXPEnumerator iter = m_listResponseHeaderChunks.GetEnumerator();
+			while (iter.MoveNext())
+			{
+				byte[] part = (byte[]) iter.GetCurrent();
+				int iKeep = Math.Min(iMaxLength, arrTail.Length + part.Length);
+				int iFromPart = Math.Min(iKeep, part.Length);
+				int iFromTail = iKeep - iFromPart;
+				byte[] arrNew = new byte[iKeep];
+				XPArray.Copy(arrTail, arrTail.Length - iFromTail, arrNew, 0, iFromTail);
+				XPArray.Copy(part, part.Length - iFromPart, arrNew, iFromTail, iFromPart);
+				arrTail = arrNew;
+			}
+
+			return arrTail;
 		}
 
 	}
