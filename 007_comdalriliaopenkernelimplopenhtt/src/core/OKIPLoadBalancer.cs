@@ -130,7 +130,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 			if (lTotalWeight > 1024)
 			{
 				Logger.Warn("GetLoadBalancedIP() - sum of weights for load balanced host too high (> 1024) - please normalize weights!");
-				long lNormFactor = lMinWeight;
+				long lNormFactor = Math.Max(lMinWeight, 1L);
 				// Example: weights 1000, 100 and 10 give total 1110, min 10, 1110/10 = 111, so the
 				// factor stays 10 and the new weights are 101, 11 and 2. The "+1" keeps every
 				// weight at least 1, but the sum can stay above 1024.
