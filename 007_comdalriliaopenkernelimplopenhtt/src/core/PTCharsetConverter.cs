@@ -296,7 +296,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 					nTagEnd = i - 2;
 					if (bFoundContentAttribute)
 					{
-						if (null != strCharset)
+						if (!string.IsNullOrEmpty(strCharset))
 						{
 							if (!bRemoveTag) // If we are not asked to remove tag, just return
 							{
