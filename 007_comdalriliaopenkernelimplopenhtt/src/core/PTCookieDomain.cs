@@ -80,7 +80,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core {
 						PTCookie cookieTemp = (PTCookie)enumElements.GetCurrent();
 
 						if (XPStringUtility.Compare(sName, cookieTemp.Name()) == 0 &&
-							XPStringUtility.StartsWith(cookieTemp.Path(), sPath) &&
+							XPStringUtility.StartsWith(sPath, cookieTemp.Path()) &&
 							!cookieTemp.Expired())
 						{
 							if ((null == cookie) || (cookie.Path().Length < cookieTemp.Path().Length))
