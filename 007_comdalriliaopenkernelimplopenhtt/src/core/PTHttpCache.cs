@@ -40,7 +40,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
             Logger.Debug("Lookup() - Looking up response with Public Key <{0}> and Private Key <{1}> for {2}",
                          strRealPublicKey, strRealPrivateKey, request.GetRequestURL());
 
-            // PickNewerOne may erase the public entry as a side effect when both copies exist and
+            // PickNewerOne may erase the private entry as a side effect when both copies exist and
             // the public one wins.
             rv = PickNewerOne(strRealPublicKey, strRealPrivateKey);
 
@@ -343,9 +343,9 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
                 {
                     Logger.Debug("Lookup() - Using publicly cached response because it is newer than the private one.");
                     rv = pubOne;
-                    // When the public entry wins over an existing private one, the shared entry is
-                    // removed from the cache, yet it is still returned for this call.
-                    m_cache.Erase(pubOne.m_key);
+                    // When the public entry wins over an existing private one, the older private
+                    // entry is removed from the cache.
+                    m_cache.Erase(privOne.m_key);
                 }
             }
             else if (pubOne != null)
