@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Threading;
+using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openkernel.http;
@@ -13,11 +14,23 @@ namespace Dalrilia.Tests
 	/// <summary>
 	/// The HTTP client (007, with the SSL channel of 013) as the portal uses it: the service from
 	/// OKHttpFactory, a session, URLs, requests, Submit and a waiter, against servers on 127.0.0.1.
+	/// The SSL channel's certificate check is one switch for the process, set when a service starts,
+	/// so these tests share the collection of the server tests, whose HTTP service checks certificates.
 	/// </summary>
+	[Collection("PT_HOME")]
 	public class HttpTests
 	{
-		// One service for the class, as a server has one.
-		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() => OKHttpFactory.getInstance());
+		// One service for the class, as a server has one; the test servers' certificate is self-signed,
+		// so its setting turns the server certificate check off.
+		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() =>
+		{
+			IOKContext ctx = OKConfigFactory.createEmptyInstance("http-test");
+			IOKComponent comp = ctx.getConfig().createComponent(Guid.NewGuid().ToString(), "[generated]");
+			comp.setType("http://www.dalrilia.com/config/component/types/openhttp");
+			comp.addSubscriber(ctx);
+			comp.createSetting("openhttp:SSLValidateServerCertificates").setValue(false);
+			return OKHttpFactory.getInstance(ctx);
+		});
 
 		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 20000)
 		{

@@ -106,7 +106,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 		private long m_ltoHttpTraceBodyAndHeaders = XPSystem.GetCurrentTimeMilliSec();
 		private bool m_fHttpStripPortFromHostHeader = false;
 		private long m_ltoHttpStripPortFromHostHeader = XPSystem.GetCurrentTimeMilliSec();
-		private bool m_fSSLValidateCertificate = false;
+		private bool m_fSSLValidateCertificate = true;
 		private long m_ltoSSLValidateCertificate = XPSystem.GetCurrentTimeMilliSec();
 		private bool m_fSSLForceMutualAuthentication = false;
 		private long m_ltoSSLForceMutualAuthentication = XPSystem.GetCurrentTimeMilliSec();
@@ -452,8 +452,8 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 		  if (ltocur >= this.m_ltoSSLValidateCertificate || this.m_ltoSSLValidateCertificate - ltocur > SETTING_TTL_MS)
 		  {
 			this.m_ltoSSLValidateCertificate = XPSystem.GetCurrentTimeMilliSec() + SETTING_TTL_MS;
-			// Off by default, so server certificates are not validated unless the setting is on.
-			this.m_fSSLValidateCertificate = RawConfig.getSettingValue(SETTING_SSL_VALIDATE_SERVER_CERTIFICATE, false);
+			// On by default, so server certificates are validated unless the setting is off.
+			this.m_fSSLValidateCertificate = RawConfig.getSettingValue(SETTING_SSL_VALIDATE_SERVER_CERTIFICATE, true);
 		  }
 		  return this.m_fSSLValidateCertificate;
 		}
