@@ -176,6 +176,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
                 try 
                 {
                     _socket.EndConnect(aResult);
+                    _request.OnConnect(true);
                     Send();
                 }
                 catch (ObjectDisposedException e) 
@@ -248,11 +249,11 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 			}
 			catch(System.Net.Sockets.SocketException e) 
 			{
-				// 10055 (no buffer space) is dropped without error. The loop simply stops, and the
-				// request gets no callback for it.
+				// 10055 (no buffer space) is reported to the request like any other socket error.
 				if (10055 == e.ErrorCode) 
 				{
 					// no buffer space available - this can occur under heavy loadtesting
+					NotifyError(e);
 					return;
 				}
 				NotifyError(e);
