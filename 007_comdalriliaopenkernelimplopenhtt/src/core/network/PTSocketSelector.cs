@@ -30,6 +30,8 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 
 		private bool _exited = false;
 
+		private volatile bool _stopping = false;
+
 		private int _timeoutMicroSec = 10000; // Default 10 ms
 
 		// If selecting, don't allow writing a byte, so we can suppress counter operations.
@@ -64,6 +66,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 			_syncConnectHash = Hashtable.Synchronized(new Hashtable());
 			_syncIOHash = Hashtable.Synchronized(new Hashtable());
 
+			_stopping = false;
 			_myThread = new Thread(new ThreadStart(Run));
 			_myThread.IsBackground = true;
 			_myThread.Start();
@@ -77,6 +80,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 
 			// Interrupt only takes effect once the thread blocks in Monitor.Wait or Thread.Sleep;
 			// Stop spins until the loop sets _exited.
+			_stopping = true;
 			_myThread.Interrupt();
 
 			// Need to wait here for the selector thread to exit
@@ -241,7 +245,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 
 		private void ProcessSelection()
 		{
-			while (true)
+			while (!_stopping)
 			{
 				try
 				{
@@ -285,9 +289,9 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 						lock (this)
 						{
 							_selectingFlag = false;
-							// Parks until an Add method pulses; lock ownership makes the flag
-							// checks in the Add methods consistent with this wait.
-							Monitor.Wait(this); // wait until notified of a change then start the processing.
+							// Parks until an Add method pulses or the select timeout elapses; lock ownership
+							// makes the flag checks in the Add methods consistent with this wait.
+							Monitor.Wait(this, _timeoutMicroSec / 1000); // wait until notified of a change then start the processing.
 							// currently, thread continues if it's notified that it should stop waiting.
 							_selectingFlag = true;
 						}
