@@ -44,18 +44,23 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 		static String EncodeArgument(String strArg) {
 			int len = strArg.Length;
 			// Every character kept needs at most three output characters ("%" plus two hex digits
-			// for values below 256), so the builder is sized to avoid growth in that case.
+			// for values below 128), so the builder is sized to avoid growth in that case.
 			XPStringBuilder sb = new XPStringBuilder(len * 3);
 			for (int nIndex = 0; nIndex < len; nIndex++) {
 				char c = XPStringUtility.CharAt(strArg, nIndex);
 				// Only letters and digits pass through unchanged. Everything else, including
-				// spaces and "-", "_" and ".", becomes "%" plus the hex of the char value, so
-				// wider chars produce more than two digits.
+				// spaces and "-", "_" and ".", becomes "%" plus two hex digits for each byte of
+				// the char's UTF-8 form.
 				if (XPCharacterUtility.IsLetterOrDigit(c)) {
 					sb.Append((char)c);
 				} else {
-					sb.Append('%');
-					sb.Append(XPConvert.ToHexString((int)c));
+					int nCount = (Char.IsHighSurrogate(c) && nIndex + 1 < len && Char.IsLowSurrogate(strArg[nIndex + 1])) ? 2 : 1;
+					byte[] arrBytes = System.Text.Encoding.UTF8.GetBytes(strArg.Substring(nIndex, nCount));
+					nIndex += nCount - 1;
+					for (int b = 0; b < arrBytes.Length; b++) {
+						sb.Append('%');
+						sb.Append(arrBytes[b].ToString("x2"));
+					}
 				}
 			}
 			return sb.ToString();
@@ -89,9 +94,8 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 		public static OKIPAddress[] ConfigStringToIPAddresses(String strConfigValue, IOKDNSResolver syncResolver) 
 		{
 			XPStringTokenizer st = new XPStringTokenizer(strConfigValue, ";");
-			// The array is sized by token count, but one token can resolve to several addresses.
-			// Writing them all can overrun the array, and tokens that resolve to nothing leave
-			// trailing null entries.
+			// The array holds one entry per token, in the same order as the weights: the first
+			// resolved address, or null when the token resolves to nothing.
 			OKIPAddress[] arrRet = new OKIPAddress[st.GetTokenCount()];
 			int nAddresses = 0;
 			while ((st.HasMoreTokens()) && (nAddresses < arrRet.Length)) {
@@ -109,9 +113,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 				} else {
 					arrIPAddrs = syncResolver.GetIPAddresses(strToken);
 				}
-				for (int j = 0; j < arrIPAddrs.Length; j++) {
-					arrRet[nAddresses++] = arrIPAddrs[j];
-				}
+				arrRet[nAddresses++] = (arrIPAddrs.Length > 0) ? arrIPAddrs[0] : null;
 			}
 			return arrRet;
 		}
@@ -129,8 +131,12 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 			while ((st.HasMoreTokens()) && (nAddresses < arrRet.Length)) {
 				String strToken = st.GetNextToken();
 				OKIPAddress[] arrIPAddrs = syncResolver.GetIPAddresses(strToken);
-				arrRet[nAddresses++] = arrIPAddrs[0];
+				if (arrIPAddrs.Length > 0) {
+					arrRet[nAddresses++] = arrIPAddrs[0];
+				}
 			}
+			// A token that resolves to nothing is left out, so the array holds no null entries.
+			Array.Resize(ref arrRet, nAddresses);
 			return arrRet;
 		}
 		/// <summary>
