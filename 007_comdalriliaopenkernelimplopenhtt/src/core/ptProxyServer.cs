@@ -42,10 +42,15 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 		public virtual void SetProxyServer(IOKUrl url, int iResolutionTimeoutMs) {
 			// The URL is stored before resolution, so it stays set even when this method throws on
 			// a DNS failure or timeout.
+			IOKUrl urlPrevious = m_urlHttpProxyServer;
 			m_urlHttpProxyServer = url;
 			String strAuthority = m_urlHttpProxyServer.GetAuthority();
 			lock (this) 
 			{
+				if (null == urlPrevious || !String.Equals(strAuthority, urlPrevious.GetAuthority()))
+				{
+					m_objProxyIPAddress = null;
+				}
 				m_lLastUpdatedMs = XPSystem.GetCurrentTimeMilliSec();
 				// The resolver reports back through OnResolve, which takes the same lock.
 				// Monitor.Wait releases the lock so that callback can run.
@@ -58,7 +63,7 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 				{
 					//Java thread's wait() signature throws InterruptedException
 				}
-				// A previously resolved address stays in place, so on refresh a timeout does not
+				// A previously resolved address for the same host stays in place, so on refresh a timeout does not
 				// throw; the old address keeps being used.
 				if (null == m_objProxyIPAddress)
 				{
