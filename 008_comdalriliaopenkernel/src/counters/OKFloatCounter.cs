@@ -24,8 +24,11 @@ namespace com.dalrilia.openkernel.counters
 		
 		public virtual void  addToVal(float increment)
 		{
-			floatValue = floatValue + increment;
-			count++;
+			lock (this)
+			{
+				floatValue = floatValue + increment;
+				count++;
+			}
 		}
 		
 		public virtual float getFloatValue()
@@ -44,8 +47,11 @@ namespace com.dalrilia.openkernel.counters
 		
 		public override void  incr()
 		{
-			floatValue = floatValue + 1;
-			count++;
+			lock (this)
+			{
+				floatValue = floatValue + 1;
+				count++;
+			}
 		}
 	}
 }
