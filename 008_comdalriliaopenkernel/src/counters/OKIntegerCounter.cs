@@ -102,14 +102,20 @@ namespace com.dalrilia.openkernel.counters
 		
 		public virtual void  incr()
 		{
-			longValue++;
-			count++;
+			lock (this)
+			{
+				longValue++;
+				count++;
+			}
 		}
 		
 		public virtual void  addToVal(long increment)
 		{
-			longValue = longValue + increment;
-			count++;
+			lock (this)
+			{
+				longValue = longValue + increment;
+				count++;
+			}
 		}
 		
 		public virtual void  reset()
