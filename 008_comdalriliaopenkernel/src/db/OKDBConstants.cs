@@ -20,7 +20,7 @@ namespace com.dalrilia.openkernel.db
 		public static readonly int OTHER = 15;
 		public const int TIMESTAMP = 13;
 		public const int VARCHAR = 14;
-		public static readonly int VARGRAPHIC = 15;
+		public static readonly int VARGRAPHIC = 17;
 		public static readonly int READ_COMMITTED = 1;
 		public static readonly int READ_UNCOMMITTED = 2;
 		public static readonly int SERIALIZABLE = 3;
