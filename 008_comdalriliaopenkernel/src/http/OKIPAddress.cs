@@ -65,6 +65,11 @@ namespace com.dalrilia.openkernel.http
 				return XPStringUtility.EqualsIgnoreCase(this.ToString(), addr.ToString());
 		}
 		
+		public override bool Equals(System.Object obj)
+		{
+			return Equals(obj as OKIPAddress);
+		}
+		
 		public override int GetHashCode()
 		{
 			return this.ToString().GetHashCode();
