@@ -99,12 +99,12 @@ namespace com.dalrilia.openlog.impl.messages {
 				if (null == bufToWrite)
 					continue;
 				
-				// On a receiver every response goes back to the sender; note this passes the
-				// incoming arrbMessage, while the sender branch passes the response buffer.
+				// On a receiver every response goes back to the sender; both branches pass
+				// the response buffer.
 				if (m_runningOnReceiver)
 				{
 					//Message must be about changed flags or getting a definition .... always send to sender
-					OLReceiveManager.sendFilterMessageToSender(m_app, arrbMessage);
+					OLReceiveManager.sendFilterMessageToSender(m_app, bufToWrite);
 				}
 				else
 				{
