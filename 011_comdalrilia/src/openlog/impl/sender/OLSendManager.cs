@@ -135,10 +135,10 @@ namespace com.dalrilia.openlog.impl.sender
 
 			if (messagingEnabled)
 			{
-				// Only a newly created entry is registered. An existing entry is re-registered
-				// only if messaging was already enabled. If it was disabled before, enabling it
-				// now registers nothing.
-				if (newObject)
+				// A newly created entry, or an existing entry whose messaging was disabled before,
+				// is registered. An existing entry is re-registered only if messaging was already
+				// enabled.
+				if (newObject || !prevMessagingEnabled)
 				{
 					try
 					{
