@@ -28,7 +28,7 @@ namespace com.dalrilia.openlog.impl.util
 		// Note that the list is passed in as an argument.
 		private static IXPList FindAllElementsRecursively(string strElementName, XPElement element, IXPList list)
 		{
-			// If the current element is of the right type, add it to the list and return the list.
+			// If the current element is of the right type, add it to the list and do not search below it.
 
 			string strCurElementName = element.GetNodeName();
 
@@ -37,27 +37,29 @@ namespace com.dalrilia.openlog.impl.util
 			if (XPStringUtility.EqualsIgnoreCase(strCurElementName, strElementName))
 			{
 				((IXPCollection) list).Add(element);
-				return list;
 			}
-
-			// Otherwise, check all of the element's immediate child nodes, seeing if they are elements.
-			// For each child node that is an element, call this function again.
-
-			XPNodeList nl = element.GetChildNodes();
-
-			for (int i = 0; i < nl.GetLength(); i++)
+			else
 			{
-				XPNode child = nl.Item(i);
+				// Otherwise, find the first of the element's immediate child nodes that is an element
+				// and call this function on it; that call also covers the later siblings.
 
-				if (child is XPElement)
+				XPNodeList nl = element.GetChildNodes();
+
+				for (int i = 0; i < nl.GetLength(); i++)
 				{
-					XPElement childElement = (XPElement) child;
+					XPNode child = nl.Item(i);
 
-					list = FindAllElementsRecursively(strElementName, childElement, list);
+					if (child is XPElement)
+					{
+						XPElement childElement = (XPElement) child;
+
+						list = FindAllElementsRecursively(strElementName, childElement, list);
+						break;
+					}
 				}
 			}
 
-			// Now we get all its element siblings, calling this function on each.
+			// Now we call this function on the next element sibling; that call covers the siblings after it.
 
 			XPNode next = element.GetNextSibling();
 
@@ -67,6 +69,7 @@ namespace com.dalrilia.openlog.impl.util
 				{
 					XPElement child = (XPElement) next;
 					list = FindAllElementsRecursively(strElementName, child, list);
+					break;
 				}
 
 				next = next.GetNextSibling();
@@ -177,8 +180,8 @@ namespace com.dalrilia.openlog.impl.util
 					writer.Write(attrName);
 					writer.Write("=\"");
 					string attrValue = attr.GetValue();
-					// Attribute values are written exactly as stored.
-					writer.Write(attrValue);
+					// Attribute values are written with XML special characters escaped.
+					writer.Write(EscapeXml(attrValue));
 					writer.Write('"');
 				}
 
@@ -205,6 +208,20 @@ namespace com.dalrilia.openlog.impl.util
 				string nodeValue = comment.GetNodeValue();
 				writer.Write(nodeValue);
 				writer.WriteLine("-->");
+			}
+			else if (node is XPText)
+			{
+				string textData = ((XPText) node).GetData();
+				textData = (null == textData) ? "" : XPStringUtility.Trim(textData);
+
+				if (textData.Length > 0)
+				{
+					for (int i = 0; i < nIndentLevel; i++)
+					{
+						writer.Write('\t');
+					}
+					writer.WriteLine(EscapeXml(textData));
+				}
 			}
 
 			// Children go one tab deeper. Siblings are written by recursing at the same level, so
@@ -237,6 +254,12 @@ namespace com.dalrilia.openlog.impl.util
 			{
 				WriteNodeToStream(writer, next, nIndentLevel);
 			}
+		}
+
+		private static string EscapeXml(string s)
+		{
+			if (null == s) return s;
+			return s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
 		}
 
 		// This function returns the character data of a text node that is a single child of the given element.
