@@ -294,13 +294,26 @@ namespace com.dalrilia.openkernel.impl.sharedcache
 						case XmlNodeType.Element:
 					
 							xmlElement	= name;
+							bool isEmptyElement	= xmlReader.IsEmptyElement;
 							
 							xmlReader.MoveToAttribute( NAME_ATTRIBUTE );
 							label	= xmlReader.Value;
+							
+							if( STRING_ELEMENT.Equals( xmlElement ) )
+							{
+								if( doingArray )
+								{
+									PutValueInArray( arrayObj, GetIndicesAsArray( label ), String.Empty );
+								}
+								else
+								{
+									((IOKSharedCacheNode)currentNode).PutElement( label, String.Empty );
+								}
+							}
 						
 							if( ARRAY_ELEMENT.Equals( xmlElement ) )
 							{
-								doingArray = true;
+								doingArray = !isEmptyElement;
 								arrayObj = null;
 							
 								xmlReader.MoveToAttribute( ARRAY_COUNT_ATTRIBUTE );
@@ -334,13 +347,18 @@ namespace com.dalrilia.openkernel.impl.sharedcache
 								ISCPropertyBag child	= new SCPropertyBag();
 								currentNode.PutElement( label, child );
 								
-								stack.Push( currentNode ); 
-								currentNode	= child;
+								if( !isEmptyElement )
+								{
+									stack.Push( currentNode ); 
+									currentNode	= child;
+								}
 							}
 				
 							break;
 				
 						case XmlNodeType.Text:
+						case XmlNodeType.Whitespace:
+						case XmlNodeType.SignificantWhitespace:
 		
 							Object _value	= null;
 							
@@ -378,6 +396,7 @@ namespace com.dalrilia.openkernel.impl.sharedcache
 							break;
 				
 						case XmlNodeType.EndElement:
+							xmlElement	= null;
 		
 							if( ARRAY_ELEMENT.Equals( xmlReader.Name ) )
 							{
@@ -485,7 +504,11 @@ namespace com.dalrilia.openkernel.impl.sharedcache
 			{
 				Object[][] array2D	= (Object[][])_value;
 				int rows	= array2D.Length;
-				int columns	= array2D[0].Length;
+				int columns	= 0;
+				for( int i = 0; i < rows; i++ )
+				{
+					columns	= Math.Max( columns, array2D[i].Length );
+				}
 				
 				xmlWriter.WriteStartElement( ARRAY_ELEMENT );
 				xmlWriter.WriteAttributeString( NAME_ATTRIBUTE, name );
@@ -493,7 +516,7 @@ namespace com.dalrilia.openkernel.impl.sharedcache
 
 				for( int i = 0; i < rows; i++ )
 				{
-					for( int j = 0; j < columns; j++ )
+					for( int j = 0; j < array2D[i].Length; j++ )
 					{
 						WriteXMLPrimitive( xmlWriter, GetIndicesAsString( new int[] {i,j} ), array2D[i][j] );
 					}
