@@ -77,13 +77,14 @@ namespace com.dalrilia.openkernel.impl.sharedcache.load
                             m_logger.Debug(GetLogCacheIdentifier() + " received server acknowledgement for request from " + msg.GetSenderName() + "@" + sourceNode);
                             lock (m_dataLock)
                             {
-                                if (!m_sendingData)
+                                if (!m_sendingData && !m_receivingData)
                                 {
+                                    m_receivingData = true;
                                     SentMessageToMember(sourceNode, msg.GetSenderName(), LoadDataMessage.STATUS_CLIENT_CONFIRM_SENDER);
                                 }
                                 else
                                 {
-                                    m_logger.Debug(GetLogCacheIdentifier() + " is sending data and will not respond to server acknowledgement from " + msg.GetSenderName() + "@" + sourceNode);
+                                    m_logger.Debug(GetLogCacheIdentifier() + " is sending or receiving data and will not respond to server acknowledgement from " + msg.GetSenderName() + "@" + sourceNode);
                                 }
                             }
                             break;
