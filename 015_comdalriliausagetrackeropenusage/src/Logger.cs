@@ -70,7 +70,7 @@ namespace com.dalrilia.usagetracker.openusage
 		}
 
 		/// <summary>
-		/// On success this stores the logger but does not set logging60Enabled, so log still skips
+		/// On success this stores the logger and sets logging60Enabled, so log writes to
 		/// it.
 		/// </summary>
 		protected static bool load60Logger()
@@ -81,6 +81,7 @@ namespace com.dalrilia.usagetracker.openusage
 				IOKLogService aks_service = OKLogFactory.getInstance(log60Service, true);
 				IOKLogComponent component = aks_service.GetComponent(log60Service);
 				logger = aks_service.GetLogger(component, typeof(Logger));
+				logging60Enabled = true;
 			}
 			catch (System.Exception)
 			{
