@@ -158,7 +158,7 @@ public class ASEventImpl : IASEvent {
             IXPEnumerator i = getFields().GetKeys();
             while(i.MoveNext()) {
                 String key = (String) i.GetCurrent();
-                Object obj = getValue(key);
+                Object obj = getFields().GetElement(key);
                 
                 if (obj is XPHashtable) {
                     // Originals are collected and removed after the loop, because removing keys
@@ -221,7 +221,7 @@ public class ASEventImpl : IASEvent {
             IXPEnumerator i = getFields().GetKeys();
             while(i.MoveNext()) {
                 String key = (String) i.GetCurrent();
-                Object obj = getValue(key);
+                Object obj = getFields().GetElement(key);
                 offset = Util.writeField(offset, key, obj, buffer);
             }
         }
