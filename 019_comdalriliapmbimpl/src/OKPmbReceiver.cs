@@ -264,7 +264,17 @@ namespace com.dalrilia.pmb.impl {
                     //
                     // Use the destination name to find the callback and invoke it
                     //
-                    XPArrayList list = (XPArrayList)(m_mapCallbacks.GetElement(ns));
+                    XPArrayList list;
+                    lock(this) {
+                        list = (XPArrayList)(m_mapCallbacks.GetElement(ns));
+                        if (list != null) {
+                            XPArrayList snapshot = new XPArrayList();
+                            IXPEnumerator copyEnum = list.GetEnumerator();
+                            while (copyEnum.MoveNext())
+                                snapshot.Add(copyEnum.GetCurrent());
+                            list = snapshot;
+                        }
+                    }
                     if (list != null) {
                         //
                         // get the message bits
