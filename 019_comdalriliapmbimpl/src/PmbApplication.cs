@@ -31,7 +31,9 @@ namespace com.dalrilia.pmb.impl {
         public virtual IOKPmbGroup Join(string strGroupName, string strAddress) {
             
             string channelName = Channel.ReceiverChannel(m_strApplication, strGroupName, strAddress, null);
-            PMB.AddName(channelName);
+            bool success = PMB.AddName(channelName);
+            if (!success)
+                return null;
             
             // If we successfully joined and we have a naming service, publish our name.
             this.PublishName(channelName);
