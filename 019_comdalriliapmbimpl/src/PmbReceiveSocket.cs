@@ -73,7 +73,7 @@ namespace com.dalrilia.pmb.impl
 		{
 			PmbReceiveDatagram recv = null;
 
-			// A timeout of -1 (the default) waits forever; setSoTimeout takes seconds and converts
+			// A timeout of -1 (the default) waits forever; setSoTimeout takes milliseconds and converts
 			// them to the microseconds that Poll expects.
 			if(this._socket.Poll(this.m_SocketTimeout,System.Net.Sockets.SelectMode.SelectRead)) // we got something to read
 			{
@@ -82,32 +82,29 @@ namespace com.dalrilia.pmb.impl
 				// Several threads read this socket, so the pending datagram may be another one by
 				// the time it is read: the buffer takes the largest packet, so none is cut.
 				uint _len = (uint)this._socket.Available;
-				// When zero bytes are pending, this returns null just as it does on a timeout, so
-				// callers must treat null as "nothing received".
-				if (_len != 0) // we have something to read
+				// An empty datagram (zero bytes pending) is read as well, so it does not block those
+				// queued behind it; it comes back with length 0.
+				recv = new PmbReceiveDatagram((int)_len);
+				recv._recvData = new byte[OKPmbConfig.MAX_MSG_SIZE];
+				System.Net.EndPoint endPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
+				try
 				{
-					recv = new PmbReceiveDatagram((int)_len);
-					recv._recvData = new byte[OKPmbConfig.MAX_MSG_SIZE];
-					System.Net.EndPoint endPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
-					try
-					{
-						recv._recvLen = _socket.ReceiveFrom(recv._recvData, ref endPoint);            
-					}
-					catch (System.Net.Sockets.SocketException) // some other error happened around there
-					{
-						// A receive error is reported as null, the same as no data.
-						return null;
-					};
-					// In the form "address:port".
-					recv._fromAddress = ((System.Net.IPEndPoint) endPoint).ToString();
+					recv._recvLen = _socket.ReceiveFrom(recv._recvData, ref endPoint);            
 				}
+				catch (System.Net.Sockets.SocketException) // some other error happened around there
+				{
+					// A receive error is reported as null, the same as no data.
+					return null;
+				};
+				// In the form "address:port".
+				recv._fromAddress = ((System.Net.IPEndPoint) endPoint).ToString();
 			}
 			return recv;
 		}
 
 		public void setSoTimeout(int timeout)
 		{
-			// Seconds are turned into microseconds, the unit Poll takes; -1 means no timeout.
+			// Milliseconds are turned into microseconds, the unit Poll takes; -1 means no timeout.
 			m_SocketTimeout = timeout * 1000;
 		}
 	}
