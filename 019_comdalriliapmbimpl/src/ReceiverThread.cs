@@ -19,6 +19,7 @@ namespace com.dalrilia.pmb.impl {
                     // do a blocking call to get a message
                     pmb_message m = PMB.GetAlloc(200);
                     if (m != null) {
+                        try {
                         // parse the destination name
                         String dst = m.GetDestinationName();
                         Channel cinfo = new Channel(dst);
@@ -28,6 +29,13 @@ namespace com.dalrilia.pmb.impl {
                             m.GetMessage(),
                             m.GetSenderName(),
                             dst);
+                        }
+                        catch(XPNullPointerException) {
+                            throw;
+                        }
+                        catch(Exception e) {
+                            XPSystem.Out.WriteLine("WARNING: PmbApplication.run() failed to process a message: " + e);
+                        }
                     }
                 }
             }
