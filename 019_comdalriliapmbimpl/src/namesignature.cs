@@ -133,7 +133,7 @@ namespace com.dalrilia.pmb.impl
                                 {
                                     m_Zip = true;
                                 }
-                                else if (XPStringUtility.Substring(Name, i, i + 6).Equals("crypt=1"))
+                                else if (XPStringUtility.Substring(Name, i, i + 7).Equals("crypt=1"))
                                 {
                                     m_Crypt = true;
                                 }
