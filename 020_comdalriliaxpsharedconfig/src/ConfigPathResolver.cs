@@ -56,8 +56,10 @@ namespace com.dalrilia.xpshared.config
             {
                 // As in GetProductPath, only the first configpath element's first child text is
                 // read.
-                string path = prodElement.GetElementsByTagName(CONFIGPATH_TAG_NAME).
-                                 Item(0).GetChildNodes().Item(0).GetNodeValue();
+                XPNode configNode = prodElement.GetElementsByTagName(CONFIGPATH_TAG_NAME).Item(0);
+                if (configNode == null)
+                    return null;
+                string path = configNode.GetChildNodes().Item(0).GetNodeValue();
                 return path;
             }
             else
