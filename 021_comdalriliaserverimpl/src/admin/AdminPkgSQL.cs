@@ -1097,7 +1097,7 @@ namespace com.dalrilia.server.impl.admin
 			new String[]{ "F", "ORCL", UPGRADE_SELECT_EXISTING_TABLES, " "}, 
 			new String[]{ "F", "MSSQL", UPGRADE_SELECT_EXISTING_TABLES, "SELECT NAME FROM SYSOBJECTS WHERE XTYPE = \'U\'"}, 
 			new String[]{ "F", "ORCL", UPGRADE_CHANGE_TABLE_NAME, " "}, 
-			new String[]{ "F", "MSSQL", UPGRADE_CHANGE_TABLE_NAME, "sp_rename \'{0}\', \'{0}\', \'OBJECT\'"}, 
+			new String[]{ "F", "MSSQL", UPGRADE_CHANGE_TABLE_NAME, "sp_rename \'{0}\', \'{1}\', \'OBJECT\'"}, 
 			new String[]{ "F", "ANSI", UPGRADE_SCHEDULE_JOB_FOR_OP, "UPDATE PTJOBS SET NEXTRUNTIME = {0} WHERE OBJECTID = ? AND NOT EXISTS (SELECT * FROM PTJOBLISTS JL, PTJOBS J WHERE JL.JOBID = J.OBJECTID AND J.NEXTRUNTIME IS NOT NULL AND JL.OPCLASSID = ? AND JL.OPOBJECTID = ? AND JL.JOBID != ?)"}, 
 			new String[]{ "F", "MSSQL", UPGRADE_SET_COL_NOT_NULL, "UPDATE {0} SET {1} = {2} WHERE {1} IS NULL"}, 
 			new String[]{ "F", "ORCL", UPGRADE_SET_COL_NOT_NULL, "UPDATE {0} SET {1} = {2} WHERE {1} IS NULL AND ROWNUM < 1000"}, 
