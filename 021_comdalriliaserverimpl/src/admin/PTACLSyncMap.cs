@@ -31,7 +31,7 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 		private static com.dalrilia.openfoundation.util.XPHashtable m_mapNotFound = null;
 		private static com.dalrilia.openfoundation.util.XPHashtable m_mapAuthSourcePrefixes = null;
 		private static com.dalrilia.openfoundation.util.XPHashtable m_mapUnmapped = null;
-		private object m_csACLSyncCache = new object();
+		private static object m_csACLSyncCache = new object();
 		private bool m_bInitialized = false;
 		private int m_lDataSourceID = 0;
 		private bool m_bInitializedForGetACLs = false;
@@ -45,16 +45,18 @@ namespace com.dalrilia.server.impl.admin{	//------------------------------------
 		m_bInitialized = false;
 		m_lDataSourceID = 0;
 		m_bInitializedForGetACLs = false;
-		// The caches are static, so every new instance clears the maps shared by all instances,
-		// while m_bInitialized stays per instance; another instance may still treat the cleared
-		// maps as built until it rebuilds.
-		m_mapACLSyncGroups = new com.dalrilia.openfoundation.util.XPHashtable(0);
-		m_mapACLSyncDomains = new com.dalrilia.openfoundation.util.XPHashtable(0);
-		m_mapGroupIDs = new com.dalrilia.openfoundation.util.XPHashtable(0);
-		m_mapUserIDs = new com.dalrilia.openfoundation.util.XPHashtable(0);
-		m_mapNotFound = new com.dalrilia.openfoundation.util.XPHashtable(0);
-		m_mapAuthSourcePrefixes = new com.dalrilia.openfoundation.util.XPHashtable(0);
-		m_mapUnmapped = new com.dalrilia.openfoundation.util.XPHashtable(0);
+		// The caches are static and shared by all instances, so they are created only once.
+		lock(m_csACLSyncCache) {
+			if(null==m_mapACLSyncGroups) {
+				m_mapACLSyncGroups = new com.dalrilia.openfoundation.util.XPHashtable(0);
+				m_mapACLSyncDomains = new com.dalrilia.openfoundation.util.XPHashtable(0);
+				m_mapGroupIDs = new com.dalrilia.openfoundation.util.XPHashtable(0);
+				m_mapUserIDs = new com.dalrilia.openfoundation.util.XPHashtable(0);
+				m_mapNotFound = new com.dalrilia.openfoundation.util.XPHashtable(0);
+				m_mapAuthSourcePrefixes = new com.dalrilia.openfoundation.util.XPHashtable(0);
+				m_mapUnmapped = new com.dalrilia.openfoundation.util.XPHashtable(0);
+			}
+		}
 	}
     #endregion Constructors
     #region Public methods
