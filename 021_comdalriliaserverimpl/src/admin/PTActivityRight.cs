@@ -30,7 +30,7 @@ namespace com.dalrilia.server.impl.admin
 				this.m_objectUUID = PTMigrationManager.RetrieveObjectUUID(internalSession, 6, activityID);
 				if( this.m_objectUUID == null )
 				{
-					ThrowException(Global.ReplaceTokens("PTActivityRight(): Could not obtain UUID for activity {0}", activityID), -2147205120);
+					throw ThrowException(Global.ReplaceTokens("PTActivityRight(): Could not obtain UUID for activity {0}", activityID), -2147205120);
 				}
 			}
 			else
