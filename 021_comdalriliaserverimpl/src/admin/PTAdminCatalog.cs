@@ -362,14 +362,26 @@ namespace com.dalrilia.server.impl.admin
 					return;
 				}
 
-				if (bCheckSecurity)
+				IPTAdminFolder spTargetFolder;
+				try
 				{
-					VerifyPermission(m_InternalSession, ACCESS_LEVEL_EDIT, lOldParentFolderID);
-				}
+					if (bCheckSecurity)
+					{
+						VerifyPermission(m_InternalSession, ACCESS_LEVEL_EDIT, lOldParentFolderID);
+					}
 
-				// Both the moved folder and the target are locked for the duration of the move.
-				// They are released in the finally block.
-				IPTAdminFolder spTargetFolder = spThis.OpenAdminFolder(lTargetFolderID, true);	// lock down the target folder
+					// Both the moved folder and the target are locked for the duration of the move.
+					// They are released in the finally block.
+					spTargetFolder = spThis.OpenAdminFolder(lTargetFolderID, true);	// lock down the target folder
+				}
+				catch
+				{
+					if (OBJSTATE_LOCKED_BY_ME == spParentBase.GetLockState())
+					{
+						spParentBase.UnlockObject();
+					}
+					throw;
+				}
 				IPTServerContext spTargetBase = spTargetFolder;
 
 				// Merge ACLs
@@ -927,6 +939,10 @@ namespace com.dalrilia.server.impl.admin
 						{
 							// we should not be able to move home page, login page or system pages
 							arResults.Add(E_FAIL);
+							if (OBJSTATE_LOCKED_BY_ME == spBase.GetLockState())
+							{
+								spBase.UnlockObject();
+							}
 							continue;
 						}
 					}
@@ -937,6 +953,10 @@ namespace com.dalrilia.server.impl.admin
 					{
 						string strError = "User does not have sufficient access on object id = " + nObjectID + " of classid = " 
 							+ nClassID + " to move it.)";
+						if (OBJSTATE_LOCKED_BY_ME == spBase.GetLockState())
+						{
+							spBase.UnlockObject();
+						}
 						ThrowException(strError, E_INSUFFICIENT_ACCESS);
 					}
                     
@@ -1265,13 +1285,14 @@ namespace com.dalrilia.server.impl.admin
 							dbMyCmd.SetInt(0, nFolderID);
 							dbMyCmd.Execute();
 						}
-						else if (CLASSID_COMMUNITY == lClassID)
-						{
-							IOKDBCommand dbMyCmd = m_InternalSession.CreateCommand(CommPkgSQL.GetQuery("COMMUNITYMANSQL_UPDATE_DELETING_FOLDER"));
-							dbMyCmd.SetInt(0, lObjectID);
-							dbMyCmd.Execute();
-						}
 						
+					}
+
+					if (CLASSID_COMMUNITY == lClassID)
+					{
+						IOKDBCommand dbMyCmd = m_InternalSession.CreateCommand(CommPkgSQL.GetQuery("COMMUNITYMANSQL_UPDATE_DELETING_FOLDER"));
+						dbMyCmd.SetInt(0, lObjectID);
+						dbMyCmd.Execute();
 					}
 
 					// Delete the object.
