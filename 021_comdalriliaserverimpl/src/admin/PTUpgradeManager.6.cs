@@ -21,10 +21,10 @@ namespace com.dalrilia.server.impl.admin
                     try
                     {
                         com.dalrilia.openfoundation.util.XPArrayList seedDataParams = new com.dalrilia.openfoundation.util.XPArrayList();
-                        // A row first introduced in exactly the target version is inserted whole;
+                        // A row introduced after the source version is inserted whole;
                         // any older row is only updated, in the columns that changed between the
                         // two versions.
-                        if (rowInfo.fDalriliaVersion == dblVersionTo)
+                        if (rowInfo.fDalriliaVersion > dblVersionFrom)
                         {
                             System.String sPrimaryKeyStatement = "";
                             System.String sSetClauseExcludingKey = "";
