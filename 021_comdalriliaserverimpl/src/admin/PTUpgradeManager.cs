@@ -302,12 +302,11 @@ namespace com.dalrilia.server.impl.admin
 
 		public virtual void PerformUpgrade(object[][] arrUpgradeParameters, string sErrorLogFile)
 		{
+			PTSQLCallbackListener sqlCallbackListener = null;
 			try
 			{
 				if (null == m_InternalSession)
 					throw ThrowException("ERROR in CPTUpgradeManager- you must successfully call Connect before calling this function!", -2147205111);
-
-				PTSQLCallbackListener sqlCallbackListener = null;
 
 				if (null != m_sSQLLogFilePath)
 				{
@@ -451,6 +450,7 @@ namespace com.dalrilia.server.impl.admin
 				if (null != sqlCallbackListener)
 				{
 					sqlCallbackListener.CloseLog();
+					sqlCallbackListener = null;
 				}
 
 				// m_bErrorsRecorded is reset by Connect, so this only reports errors that were
@@ -473,6 +473,13 @@ namespace com.dalrilia.server.impl.admin
 				string sMsg = Global.DescribeFuncForError(e, "PTUpgradeManager.PerformUpgrade");
 				logger.Warn(e, sMsg);
 				throw XPException.GetInstance(sMsg, e);
+			}
+			finally
+			{
+				if (null != sqlCallbackListener)
+				{
+					sqlCallbackListener.CloseLog();
+				}
 			}
 		}
     }
