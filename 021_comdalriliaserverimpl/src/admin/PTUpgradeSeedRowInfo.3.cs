@@ -699,7 +699,7 @@ namespace com.dalrilia.server.impl.admin {
 																												new PTUpgradeSeedItemInfo("CREATED", 6d, "", true, 2, false),
 																												new PTUpgradeSeedItemInfo("LASTMODIFIED", 6d, "", true, 2, false),
 																												new PTUpgradeSeedItemInfo("LASTMODIFIEDBY", 6d, "1", false, 1, false),
-																												new PTUpgradeSeedItemInfo("PROVIDERCLSID", 6d, "'{61266621-F525-11D3-9BE3-0050DAC4C6FG}'", false, 3, false)
+																												new PTUpgradeSeedItemInfo("PROVIDERCLSID", 6d, "'{61266621-F525-11D3-9BE3-0050DAC4C6FA}'", false, 3, false)
 																											}
 				);
 				aSeedInfo[76] = new PTUpgradeSeedRowInfo("PTOBJECTSECURITY", 6d, new PTUpgradeSeedItemInfo[] { 
