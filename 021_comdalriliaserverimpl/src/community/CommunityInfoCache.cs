@@ -174,6 +174,10 @@ namespace com.dalrilia.server.impl.community
             // If the community entry did not exist in the cache, or was not up to date
             //  We need to re-retrieve the community object
             objecacheentry = FindOrCreateObjectCheckSecurity(nObjectID, internalsession);
+            if (null == objecacheentry)
+            {
+                ThrowException("Error in retrieving Community cache: User doesn't have sufficient access to the Community.", PT_RESULTCODES.PT_E_ACCESSDENIED);
+            }
             // Update the Last update checked parameter
             ((CommunityInfoCacheEntry)objecacheentry).SetDateLastModifiedChecked(new XPDateTime());
             return (CommunityInfoCacheEntry)objecacheentry;
