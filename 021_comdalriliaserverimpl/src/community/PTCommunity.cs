@@ -957,13 +957,13 @@ namespace com.dalrilia.server.impl.community
                 Monitor.Enter(synchronizeLock = GetSynchronizeLock());
                 try
                 {
-                    // Only positive IDs are checked for select access. Zero and negative marker
-                    // values skip the access check.
-                    if (0 < nFooterID)
+                    // Positive IDs, and negative IDs below -1 that become real IDs at once, are
+                    // checked for select access. Zero and negative marker values skip the check.
+                    if (0 < nFooterID || (-1 > nFooterID && !m_bInheritCommunityTemplate))
                     {
                         InternalSession internalSession = GetInternalSession();
                         int currentUserID = internalSession.GetSessionInfo().GetCurrentUserID();
-                        bool canSelect = internalSession.GetSession().GetGadgets().IsObjectAccessible(nFooterID, currentUserID, 3);
+                        bool canSelect = internalSession.GetSession().GetGadgets().IsObjectAccessible(Math.Abs(nFooterID), currentUserID, 3);
                         if (!canSelect)
                         {
                             ThrowException("User does not have select access on footer " + nFooterID, -2147205086);
@@ -1016,13 +1016,13 @@ namespace com.dalrilia.server.impl.community
                 Monitor.Enter(synchronizeLock = GetSynchronizeLock());
                 try
                 {
-                    // Only positive header IDs go through the gadget access check. Zero and
-                    // negative markers are accepted without it.
-                    if (0 < nHeaderID)
+                    // Positive header IDs, and negative IDs below -1 that become real IDs at once,
+                    // go through the gadget access check. Zero and negative markers skip it.
+                    if (0 < nHeaderID || (-1 > nHeaderID && !m_bInheritCommunityTemplate))
                     {
                         InternalSession internalSession = GetInternalSession();
                         int currentUserID = internalSession.GetSessionInfo().GetCurrentUserID();
-                        bool canSelect = internalSession.GetSession().GetGadgets().IsObjectAccessible(nHeaderID, currentUserID, 3);
+                        bool canSelect = internalSession.GetSession().GetGadgets().IsObjectAccessible(Math.Abs(nHeaderID), currentUserID, 3);
                         if (!canSelect)
                         {
                             ThrowException("User does not have select access on header " + nHeaderID, -2147205086);
@@ -1911,15 +1911,16 @@ namespace com.dalrilia.server.impl.community
                             int currentPageCount = currentPages.RowCount();
                             PTPageManager commPageManager = new PTPageManager(GetInternalSession());
                             // When the community has more pages than the export, the surplus is
-                            // removed by walking downward from index commPageCount. Pages whose
-                            // dynamic-page column is nonzero are skipped. The loop stops before
-                            // index 0 or once enough pages have been deleted.
+                            // removed by walking downward from the last page. Pages whose
+                            // dynamic-page column is nonzero are skipped. The loop stops below
+                            // index commPageCount, before index 0, or once enough pages have been
+                            // deleted.
                             if (currentPageCount > commPageCount)
                             {
                                 int excessCount = currentPageCount - commPageCount;
                                 int deletedCount = 0;
-                                int row = commPageCount;
-                                while (0 < row && deletedCount < excessCount)
+                                int row = currentPageCount - 1;
+                                while (commPageCount <= row && 0 < row && deletedCount < excessCount)
                                 {
                                     int dynamicPage = currentPages.ItemAsInt(row, 536870912);
                                     if (0 == dynamicPage)
