@@ -149,10 +149,11 @@ namespace com.dalrilia.server.impl.community
 			m_bIsFirstPageInContainer = bIsFirstPageInContainer;
 			m_nMode = nMode;
 			m_objAppDataStateObject = objAppDataStateObject;
-			// Init can run again on the same instance. The content array is rebuilt, but the
-			// seen-id and collapsed tables are created only in the constructor and keep their
-			// earlier entries.
+			// Init can run again on the same instance. The content array and the seen-id table
+			// are rebuilt, but the collapsed table is created only in the constructor and keeps
+			// its earlier entries.
 			m_arrGadgetContent = null;
+			m_tableAlreadySeenGadgetIDs = new XPHashtable();
 			
 			// -------------------------------------------------------
 			// Prepare the GadgetGadgetsforThisSession
