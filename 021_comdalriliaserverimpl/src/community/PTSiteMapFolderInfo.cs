@@ -139,9 +139,16 @@ namespace com.dalrilia.server.impl.community
                     //Transpose the 'array' into a 2d array of data.
                     for (int j = 0; j < arrLinks.GetSize(); j++)
                     {
-                        // Assumes every element has 8 entries; a subfolder row, which has only 3,
-                        // would throw IndexOutOfRange here.
+                        // A subfolder row has only 3 entries [folderID, name, description]; it fills
+                        // the name, description and object ID columns and leaves the rest null.
                         object[] linkin = (object[])arrLinks.GetElement(j);
+                        if (linkin.Length == 3)
+                        {
+                            data[2][j] = linkin[1];
+                            data[3][j] = linkin[2];
+                            data[6][j] = linkin[0];
+                            continue;
+                        }
                         data[0][j] = linkin[0];
                         data[1][j] = linkin[1];
                         data[2][j] = linkin[2];
