@@ -424,14 +424,25 @@ namespace com.dalrilia.server.impl.community
                 int clonedFolderID = XPConvert.ToInteger((int)_kEnum.GetCurrent());
                 IPTSiteMapFolder smFolder = (IPTSiteMapFolder)spSMFolders.Open(clonedFolderID, false);
                 string gid = smFolder.GetGID();
+                string[] gidParts = gid.Split('/');
+                bool[] gidPartReplaced = new bool[gidParts.Length];
                 IXPEnumerator _kEnum2 = _htSiteMapFolders.GetKeys();
                 while (_kEnum2.MoveNext())
                 {
                     int key = (int)_kEnum2.GetCurrent();
-                    // Plain substring replacement of each original ID by its clone ID across the
-                    // whole GID.
-                    gid = Global.StringReplace(gid, XPConvert.ToString(key), XPConvert.ToString((int)_htSiteMapFolders.GetElement(key)));
+                    // Each GID segment equal to an original ID is replaced by its clone ID, at
+                    // most once per segment.
+                    string strKey = XPConvert.ToString(key);
+                    for (int p = 0; p < gidParts.Length; p++)
+                    {
+                        if (!gidPartReplaced[p] && gidParts[p] == strKey)
+                        {
+                            gidParts[p] = XPConvert.ToString((int)_htSiteMapFolders.GetElement(key));
+                            gidPartReplaced[p] = true;
+                        }
+                    }
                 }
+                gid = string.Join("/", gidParts);
 
                 int parentFolderID = smFolder.GetParentFolderID();
                 int newParentFolderID = 0;
