@@ -44,6 +44,8 @@ namespace com.dalrilia.server.impl.condition
 		}
 
 		private static ExpressionEngine INSTANCE;
+
+		private static readonly object INSTANCE_LOCK = new object();
 		
 		private static readonly OpenLogger logger = OpenLogService.GetLogger(PortalLogComponents.Condition, typeof(ExpressionEngine));
 		
@@ -52,14 +54,17 @@ namespace com.dalrilia.server.impl.condition
 		/// <returns>The Expression Engine instance</returns>
 		public static ExpressionEngine GetInstance()
 		{
-			// The check and the assignment are not locked, so two threads that make the first call
-			// at the same moment can each build an instance.
-			if (null == ExpressionEngine.INSTANCE)
+			// The check and the assignment are locked, so two threads that make the first call
+			// at the same moment share one instance.
+			lock (INSTANCE_LOCK)
 			{
-				ExpressionEngine.INSTANCE = new ExpressionEngine();
+				if (null == ExpressionEngine.INSTANCE)
+				{
+					ExpressionEngine.INSTANCE = new ExpressionEngine();
+				}
+				
+				return ExpressionEngine.INSTANCE;
 			}
-			
-			return ExpressionEngine.INSTANCE;
 		}
 		
 		/// <summary>
