@@ -50,6 +50,10 @@
 
 				Object[] arrUserAndGroupIDs = GetUsersAndGroupsForACLCheck(session);
 				IPTAccessList acl = GetACL();
+				if(null == (object)acl) 
+				{
+					return ACCESSLEVEL_NONE;
+				}
 				IPTAccessListEntry entry;
 				// Starts from no access (0), so the method returns 0 when neither the user nor any
 				// group has an entry.
