@@ -215,10 +215,10 @@ namespace com.dalrilia.server.impl.core
 
 			// always do a search with the name selection, only return one. This shouldn't fail since we throw exception if 0 rows are returned..
 			ids = new int[numResults];
-			// Every slot takes the id from row 0, so all slots hold the same id.
+			// Each slot takes the id from its own row.
 			for (int i = 0; i < numResults; ++i)
 			{
-			  ids[i] = queryres.ItemAsInt(0, 1);
+			  ids[i] = queryres.ItemAsInt(i, 1);
 			}
 		  }
 		  // The entry name carries the class id so it matches the key FindOrCreateObjectInsecure
@@ -282,7 +282,7 @@ namespace com.dalrilia.server.impl.core
 		  //this case is more common than you think..but for direct SQL lookups the WAN case is rare and hard to get right with URL AOP. so we punt..
 		  ThrowException("Unable to contact Search service. Search service must be on when using document folder friendly urls without id.", PT_RESULTCODES.PT_E_OBJECTNOTFOUND);
 		}
-		int numResults = results.GetTotalMatches();
+		int numResults = results.GetResultsReturned();
 
 		if (logger.IsDebugEnabled())
 		{
