@@ -919,7 +919,7 @@ namespace com.dalrilia.server.impl.core
 					
 					return spBase;
 				}
-				catch (XPException ptexc)
+				catch (System.Exception ptexc)
 				{
 					// All objects must be destroyed before we unlock, or we could get a race condition
 					UnlockObject(pLock);
@@ -2230,7 +2230,7 @@ namespace com.dalrilia.server.impl.core
 		
 		
 		// Super-users get admin rights.
-		if (PTUser.IsUserInGroupHierarchical(GetInternalSession(), GetInternalSession().GetSessionInfo().GetCurrentUserID(), ADMINISTRATORS_GROUPID))
+		if (PTUser.IsUserInGroupHierarchical(GetInternalSession(), nUserID, ADMINISTRATORS_GROUPID))
 		{
 			return ACCESS_LEVEL_ADMIN;
 		}
