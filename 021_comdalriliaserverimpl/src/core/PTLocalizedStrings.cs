@@ -484,8 +484,11 @@ namespace com.dalrilia.server.impl.core
 		{
 			XPStringBuilder buf = new XPStringBuilder(100);
 			buf.Append(classID);
+			buf.Append(":");
 			buf.Append(itemID);
+			buf.Append(":");
 			buf.Append(stringID);
+			buf.Append(":");
 			buf.Append(language);
 			return buf.ToString();
 		}
