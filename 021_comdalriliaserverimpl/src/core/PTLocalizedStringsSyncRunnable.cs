@@ -75,11 +75,14 @@ namespace com.dalrilia.server.impl.core
 			{
 				// Each wake-up runs one sync and then clears m_runSync, so the loop keeps waiting
 				// for the next request instead of exiting.
-				while (! m_runSync)
+				while (true)
 				{
 					try
 					{
-						System.Threading.Monitor.Wait(this);
+						while (! m_runSync)
+						{
+							System.Threading.Monitor.Wait(this);
+						}
 						try
 						{
 							Sync(m_localizedStrings, m_internalSession,false);
