@@ -498,9 +498,9 @@ namespace com.dalrilia.server.impl.core
 					// and this also forces the object to be saved so the two stay consistent.
 					bool flag4 = this.m_spACL != null && (2 == lockState || this.m_spACL.GetDirty());
 					bool flag5 = false;
-					// baseObject is dereferenced here even when flag3 is false because it was
-					// null, so a null object reaches this call.
-					IPTPersist pTPersist = baseObject;
+					// A null object falls back to this context, which persists the global
+					// object's own fields.
+					IPTPersist pTPersist = (baseObject != null) ? (IPTPersist)baseObject : this;
 					if (pTPersist.GetDirty() || 2 == lockState || flag4)
 					{
 						flag5 = true;
