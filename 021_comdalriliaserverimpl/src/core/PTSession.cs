@@ -170,7 +170,7 @@ namespace com.dalrilia.server.impl.core
                     if (-1 != XPStringUtility.IndexOf(strFileNamePattern, '*'))
                     {
                         strFileNamePattern = XPStringUtility.Substring(strFileNamePattern,
-                                XPStringUtility.IndexOf(strFileNamePattern, '*'));
+                                XPStringUtility.IndexOf(strFileNamePattern, '*') + 1);
                     }
                     for (int i = 0; i < children.Length; i++)
                     {
@@ -219,7 +219,7 @@ namespace com.dalrilia.server.impl.core
                     if (-1 != XPStringUtility.IndexOf(strFileNamePattern, '*'))
                     {
                         strFileNamePattern = XPStringUtility.Substring(strFileNamePattern,
-                                XPStringUtility.IndexOf(strFileNamePattern, '*'));
+                                XPStringUtility.IndexOf(strFileNamePattern, '*') + 1);
                     }
                     for (int i = 0; i < children.Length; i++)
                     {
@@ -266,7 +266,7 @@ namespace com.dalrilia.server.impl.core
                     if (-1 != XPStringUtility.IndexOf(strFileNamePattern, '*'))
                     {
                         strFileNamePattern = XPStringUtility.Substring(strFileNamePattern,
-                        XPStringUtility.IndexOf(strFileNamePattern, '*'));
+                        XPStringUtility.IndexOf(strFileNamePattern, '*') + 1);
                     }
                     for (int i = 0; i < children.Length; i++)
                     {
@@ -1965,8 +1965,9 @@ namespace com.dalrilia.server.impl.core
             
             if (null == GUEST_READONLY_SESSION)
             {
-                GUEST_READONLY_SESSION = new PTSession();
-                GUEST_READONLY_SESSION.Connect(GUEST_USER_ID, null, null);
+                PTSession guestSession = new PTSession();
+                guestSession.Connect(GUEST_USER_ID, null, null);
+                GUEST_READONLY_SESSION = guestSession;
             }
             return GUEST_READONLY_SESSION;
         }
