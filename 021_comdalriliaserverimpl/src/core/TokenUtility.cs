@@ -127,8 +127,9 @@ namespace com.dalrilia.server.impl.core
 		{
 			logger.Info("PTTokenUtility::ResetKeys Resetting key.");
 			m_dtLastKeySet = new XPDateTime(); 
-			m_MACGen = new XPMACGenerator(); 
-			m_MACGen.InitializeMACGenerator(strNewSeedKey); 
+			XPMACGenerator newMACGen = new XPMACGenerator(); 
+			newMACGen.InitializeMACGenerator(strNewSeedKey); 
+			m_MACGen = newMACGen; 
 		} 	
 		/// <summary>
 		/// The expiry check and the key reset happen under one lock, so only one thread reloads the
