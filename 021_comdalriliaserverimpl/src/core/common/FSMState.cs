@@ -163,10 +163,13 @@ namespace com.dalrilia.server.impl.core.common
 					{
 						destinationStates[temp1] = trans.m_stateNext;
 						destinationStatesCaseInsensitive[temp1] = trans.m_stateNext;
-						// For an upper-case rule both the upper and lower char map in the
-						// insensitive table. For a lower-case rule only the lower char maps there,
-						// so only lower-case input is matched.
+						// For a letter rule both the upper and lower char map in the
+						// insensitive table, so input of either case is matched.
 						destinationStatesCaseInsensitive[getLower(trans.m_chRule)] = trans.m_stateNext;
+						if (trans.m_chRule >= 'a' && trans.m_chRule <= 'z')
+						{
+							destinationStatesCaseInsensitive[trans.m_chRule - 32] = trans.m_stateNext;
+						}
 					}
 				}
 				if (trans.m_chRule == FSMTransition.TokenSeparator)
