@@ -528,9 +528,9 @@ namespace com.dalrilia.server.impl.core.common
 					strBasePath = STR_SLASH;
 				}
 				
-				if (relativeUriParser.getQueryStart() != - 1 && relativeUriParser.getQueryEnd() != - 1)
+				if (baseUriParser.getQueryStart() != - 1 && baseUriParser.getQueryEnd() != - 1)
 				{
-					strQuery = XPStringUtility.Substring(lpctstrURIReference, relativeUriParser.getQueryStart(), relativeUriParser.getQueryEnd());
+					strQuery = XPStringUtility.Substring(lpctstrBaseURI, baseUriParser.getQueryStart(), baseUriParser.getQueryEnd());
 				}
 
 				if (relativeUriParser.getFragStart() != - 1 && relativeUriParser.getFragEnd() != - 1)
@@ -560,6 +560,7 @@ namespace com.dalrilia.server.impl.core.common
 				{
 					//build authority
 					strBaseAuthority = XPStringUtility.Substring(lpctstrURIReference, relativeUriParser.getAuthStart(), relativeUriParser.getAuthEnd());
+					strbPath.Append(GetURIPathFromParser(relativeUriParser, lpctstrURIReference));
 				}
 				else
 				{
