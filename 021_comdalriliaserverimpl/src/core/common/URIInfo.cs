@@ -157,7 +157,7 @@ namespace com.dalrilia.server.impl.core.common
 			else
 			{
 				//else try to remove everything after the last slash for a path
-				int nLastSlashPos = XPStringUtility.LastIndexOf(m_sURI, '/');
+				int nLastSlashPos = XPStringUtility.LastIndexOf(XPStringUtility.Substring(m_sURI, 0, nPathEnd), '/');
 
 				if (nLastSlashPos == nPathStart)
 				{
