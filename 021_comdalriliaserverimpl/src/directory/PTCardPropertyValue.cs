@@ -890,7 +890,7 @@ namespace com.dalrilia.server.impl.directory
                     // set. This is the default for the one-argument EnableCardMapping.
                     if (m_bDisableOverrideValue)
                     {
-                        ThrowException("Override value not available.", unchecked((int) 0x80070005));
+                        throw ThrowException("Override value not available.", unchecked((int) 0x80070005));
                     }
                     // A null here removes the override, so GetValueAsObject falls back to the
                     // field value.
