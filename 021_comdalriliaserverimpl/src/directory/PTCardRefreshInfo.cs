@@ -334,8 +334,8 @@ namespace com.dalrilia.server.impl.directory
 
 
 		/// <summary>
-		/// Reports whether SetCheckLinkOnly has been called since construction; loading from a bag
-		/// does not set this.
+		/// Reports whether SetCheckLinkOnly has been called or the flag has been loaded from a bag
+		/// since construction.
 		/// </summary>
 		public virtual bool GetValidCheckLinkOnly()
 		{
@@ -479,7 +479,7 @@ namespace com.dalrilia.server.impl.directory
 				if ((object) m_vdtExpirationDate != null)
 					PXDATE_SAVE(spBag, "PT_CRI_ED", m_vdtExpirationDate);
 				// An unset check-link-only flag is written as false, since only SetCheckLinkOnly
-				// marks the flag as valid; the in-memory value is overwritten too.
+				// or a load marks the flag as valid; the in-memory value is overwritten too.
 				m_bCheckLinkOnly = (m_bValidCheckLinkOnly)?m_bCheckLinkOnly:false;
 				PXINT_SAVE(spBag, "PT_CRI_RRU", m_lRefreshRateUnits);
 				PXINT_SAVE(spBag, "PT_CRI_RRN", m_lRefreshRateNumber);
@@ -500,10 +500,10 @@ namespace com.dalrilia.server.impl.directory
 				m_lMissingDocDeletionDelayUnits = PXINT_LOAD(spBag, "PT_CRI_DDU", 0);
 				m_lMissingDocDeletionDelayNumber = PXINT_LOAD(spBag, "PT_CRI_DDN", 0);
 				// Only a stored 1 means true; any other value, including a missing key, loads as
-				// false. The valid marker is not restored, so after a load the flag is written as
-				// false on the next save unless SetCheckLinkOnly is called again.
+				// false. The valid marker is set, so the loaded value is kept on the next save.
 				int nDefaultCLO = PXINT_LOAD(spBag, "PT_CRI_CLO", 0);
 				m_bCheckLinkOnly = (1 == nDefaultCLO)?true:false;
+				m_bValidCheckLinkOnly = true;
 			}
 		} //ns:Serialize
 		
