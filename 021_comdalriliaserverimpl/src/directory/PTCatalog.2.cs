@@ -188,10 +188,13 @@ namespace com.dalrilia.server.impl.directory
     {
       try
       {
-        // The one rank is wrapped as a one-element array. The array overload compares its length
+        // The one rank is repeated once per card. The array overload compares its length
         // against the number of card IDs.
-        int[] arrAFolderRanks = new int[1];
-        arrAFolderRanks[0] = nRankForEachCard;
+        int[] arrAFolderRanks = new int[vsaCardIDs.Length];
+        for (int i = 0; i < arrAFolderRanks.Length; i++)
+        {
+          arrAFolderRanks[i] = nRankForEachCard;
+        }
         return this.AddMultipleCardsToFolderWithRank(vsaCardIDs, arrAFolderRanks, lTargetFolderID, lRequestedApprovalState, bAddOnlyAtSpecifiedApprovalState);
       }
       catch (Exception error)
