@@ -19,6 +19,8 @@ namespace com.dalrilia.server.impl.directory
     {
         public virtual void MoveFolderInternal(int lFolderID, int lTargetFolderID)
         {
+            IPTServerContext sourceFolderAsRIC = null;
+            IPTServerContext targetFolderAsRIC = null;
             try
             {
 
@@ -33,7 +35,7 @@ namespace com.dalrilia.server.impl.directory
                 // always lock in the same order to avoid deadlock
 
                 IPTFolder sourceFolder = OpenFolder(lFolderID, true);
-                IPTServerContext sourceFolderAsRIC = (IPTServerContext)sourceFolder;
+                sourceFolderAsRIC = (IPTServerContext)sourceFolder;
 
                 int parentFolderID = sourceFolder.GetParentFolderID();
 
@@ -46,7 +48,7 @@ namespace com.dalrilia.server.impl.directory
                 }
 
                 IPTFolder targetFolder = OpenFolder(lTargetFolderID, true);
-                IPTServerContext targetFolderAsRIC = (IPTServerContext)targetFolder;
+                targetFolderAsRIC = (IPTServerContext)targetFolder;
 
                 //make sure I have write on all
                 VerifyPermissions(17, lFolderID, 7);
@@ -510,7 +512,7 @@ namespace com.dalrilia.server.impl.directory
                 catch (Exception e)
                 {
                     // Any failure inside the transaction rolls back all path updates. The locks on
-                    // both folders are not released on this path.
+                    // both folders are released by the outer handler.
                     m_InternalSession.RollbackTrans(transaction);
 
                     throw XPException.GetInstance(e);
@@ -527,6 +529,14 @@ namespace com.dalrilia.server.impl.directory
             }
             catch (Exception e)
             {
+                if (targetFolderAsRIC != null)
+                {
+                    try { targetFolderAsRIC.UnlockObject(); } catch (Exception) { }
+                }
+                if (sourceFolderAsRIC != null)
+                {
+                    try { sourceFolderAsRIC.UnlockObject(); } catch (Exception) { }
+                }
                 Exception full = e;
                  // wrap and rethrow the exception
                 string s = Global.DescribeFuncForError(
@@ -563,8 +573,8 @@ namespace com.dalrilia.server.impl.directory
                 if (0 == nAccessLevel)
                     ThrowException("Card not found or Current User does not have permission to access this card.", -2147024891);
 
-                // Access level 1 is read-only. Locking needs write access, so it is refused here.
-                if ((1 == nAccessLevel) && (bLockOnOpen == true))
+                // Levels below 7 lack write access. Locking needs write access, so it is refused here.
+                if ((nAccessLevel < 7) && (bLockOnOpen == true))
                     ThrowException("Card cannot be open in Locked mode as Current User does not have write access to it.", -2147024891);
 
 
