@@ -30,10 +30,9 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
 			g_sSQL_DeleteIndexingStatusRow_Folder =  Global.ReplaceTokens(sTemplateSQL,"PTFolderStatus");
 			g_sSQL_DeleteIndexingStatusRow_Card = Global.ReplaceTokens(sTemplateSQL, "PTCardStatus");
-			g_sSQL_DeleteIndexingStatusRow_SearchableObject = Global.ReplaceTokens(sTemplateSQL, "PTSearchStatus");
 			// Only the shared searchable-object table holds rows for many classes, so only its
 			// statement also filters on ClassID and needs a second parameter.
-			g_sSQL_DeleteIndexingStatusRow_SearchableObject += " AND ClassID = ?";
+			g_sSQL_DeleteIndexingStatusRow_SearchableObject = Global.ReplaceTokens(sTemplateSQL, "PTSearchStatus") + " AND ClassID = ?";
         }
 
         IOKDBCommand spActivateCommand;
@@ -166,6 +165,10 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
             }
             catch (OKSQLException)
             {
+                if (i == gx_lMaxNameRetries - 1)
+                {
+                    throw;
+                }
                 // A SQL failure is taken to mean a clash with a sibling's name under the new
                 // parent, so a unique name based on the original is picked and used by the next
                 // pass.
@@ -680,19 +683,21 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
         spPropBag.Write("ParentFolderID", lParentFolderID);
 
-        //-- Obtain the folder level and increment the value for the folder
-        //-- being copied.
-        int lFolderLevel = spPropBag.ReadAsInt("FolderLevel");
-        // The copy is one level below the destination, so it is the source's stored level plus
-        // one.
+        //-- Obtain the destination's folder level and increment the value for
+        //-- the copy.
+        IXPPropertyBag spDestPropBag = PortalObjectsFactory.CreatePropertyBag();
+        ((IPTPersist)spFolderDestination).Save(spDestPropBag);
+        int lFolderLevel = spDestPropBag.ReadAsInt("FolderLevel");
+        // The copy is one level below the destination, so it is the destination's stored level
+        // plus one.
         spPropBag.Write("FolderLevel", lFolderLevel + 1);
 
-        //-- Obtain the path from the folder being copied and extend it to
+        //-- Obtain the path from the destination folder and extend it to
         //-- include this current folder.
         XPStringBuilder strPath = new XPStringBuilder();
-        strPath.Append(spPropBag.ReadAsString("Path"));
-        // The path is built from the bag's stored path plus the source folder's name, joined with
-        // a backslash.
+        strPath.Append(spDestPropBag.ReadAsString("Path"));
+        // The path is built from the destination's stored path plus the source folder's name,
+        // joined with a backslash.
         strPath.Append("\\");
         strPath.Append(spFolderToCopy.GetName());
 
