@@ -110,7 +110,7 @@ namespace com.dalrilia.server.impl.directory
 				sql = DirPkgSQL.GetQuery("DELETE_FOLDER_NAME_PATH");
 				spCommand = m_InternalSession.CreateCommand(sql);
 				spCommand.SetInt(0, lFolderID);
-				result = spCommand.Execute();
+				result = spCommand.Execute(txn);
 				OpenCode.Assert(1 == result);
 				spCommand = null;
 
@@ -119,7 +119,7 @@ namespace com.dalrilia.server.impl.directory
 				sql = DirPkgSQL.GetQuery("DELETE_FOLDER_FILTERS");
 				spCommand = m_InternalSession.CreateCommand(sql);
 				spCommand.SetInt(0, lFolderID);
-				result = spCommand.Execute();
+				result = spCommand.Execute(txn);
 				spCommand = null;
 
 				// Also, delete ACLs:
@@ -130,7 +130,7 @@ namespace com.dalrilia.server.impl.directory
 				}
 				spCommand = m_InternalSession.CreateCommand(strDelACL);
 				spCommand.SetInt(0, lFolderID);
-				result = spCommand.Execute();
+				result = spCommand.Execute(txn);
 				// At least one security row must exist; more than one may be removed, so only a
 				// positive count is asserted.
 				OpenCode.Assert(0 < result); // could delete with inheritance
@@ -139,14 +139,14 @@ namespace com.dalrilia.server.impl.directory
 				sql = DirPkgSQL.GetQuery("DELETE_FOLDER_ROW");
 				spCommand = m_InternalSession.CreateCommand(sql);
 				spCommand.SetInt(0, lFolderID);
-				result = spCommand.Execute();
+				result = spCommand.Execute(txn);
 				OpenCode.Assert(1 == result);
 
 				spCommand = null;
 				sql = DirPkgSQL.GetQuery("DELETE_FOLDER_LOCK_ROW");
 				spCommand = m_InternalSession.CreateCommand(sql);
 				spCommand.SetInt(0, lFolderID);
-				result = spCommand.Execute();
+				result = spCommand.Execute(txn);
 				OpenCode.Assert(1 == result);
 
 				spCommand = null;
