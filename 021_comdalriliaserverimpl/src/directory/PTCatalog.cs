@@ -77,7 +77,7 @@ namespace com.dalrilia.server.impl.directory
 							 
 											   new CatalogObjPropInfo ( "OWNERID" , "f.OWNERID" , 0x00000004 , false , true , true , "OwnerID" , Global.INTEGER_CLASS , 4 , 1 ) ,
 											   new CatalogObjPropInfo ( "NAME" , "f.NAME" , 0x00000010 , false , true , true , "Name" , typeof ( string ) , 63 , 1 ) ,
-											   new CatalogObjPropInfo ( "DESCRIPTION" , "f.DESCRIPTION" , 0x00000020 , false , true , true , "Description" , typeof ( XPDateTime ) , 255 , 1 ) ,
+											   new CatalogObjPropInfo ( "DESCRIPTION" , "f.DESCRIPTION" , 0x00000020 , false , true , true , "Description" , typeof ( string ) , 255 , 1 ) ,
 											   new CatalogObjPropInfo ( "CREATED" , "f.CREATED" , 0x00000040 , false , true , true , "Created" , typeof ( XPDateTime ) , 8 , 1 ) ,
 											   new CatalogObjPropInfo ( "LASTMODIFIED" , "f.LASTMODIFIED" , 0x00000080 , false , true , true , "LastModified" , typeof ( XPDateTime ) , 8 , 1 ) ,
 											   new CatalogObjPropInfo ( "LASTMODIFIEDBY" , "f.LASTMODIFIEDBY" , 0x00008000 , false , true , true , "LastModifiedBy" , Global.INTEGER_CLASS , 4 , 1 ) ,
