@@ -806,14 +806,14 @@ namespace com.dalrilia.server.impl.directory
 		/// <param name="arADOParams"></param>
 		private void StatsParseQueryFilter(object[][] vQueryFilter, XPStringBuilder strWhere, XPArrayList arADOParams)
 		{
-			PTCatalog.ParseQueryFilter(PTCatalog.GetCardSchema(), vQueryFilter, arADOParams, strWhere);
+			XPStringBuilder strFilter = new XPStringBuilder();
+			PTCatalog.ParseQueryFilter(PTCatalog.GetCardSchema(), vQueryFilter, arADOParams, strFilter);
 	       
 			// The filter is prefixed with AND so it can follow the fixed conditions already in the
 			// query templates. An empty filter adds nothing.
-			if (0 != strWhere.GetLength())
+			if (0 != strFilter.GetLength())
 			{
-				string strTmp = strWhere.ToString();
-				strWhere = new XPStringBuilder();
+				string strTmp = strFilter.ToString();
 				strWhere.Append(" AND ").Append(strTmp);
 			}
 		}
