@@ -1358,9 +1358,9 @@ namespace com.dalrilia.server.impl.directory
 							{
 								"VALUE"
 							};
-							// The defaults row element is named "OVERRIDE" here while Export wrote
-							// "DEFAULT". Both sides must be changed together if either changes.
-							object[][] array4 = MigrationHelpers.PXARRAY2D_LOAD(spME, "PT_DOCTYPE_DEFAULTS", "OVERRIDE", sColumnElementNames);
+							// The defaults row element is named "DEFAULT", as Export wrote
+							// it. Both sides must be changed together if either changes.
+							object[][] array4 = MigrationHelpers.PXARRAY2D_LOAD(spME, "PT_DOCTYPE_DEFAULTS", "DEFAULT", sColumnElementNames);
 							int num = array4[0].Length;
 							for (int i = 0; i < num; i++)
 							{
