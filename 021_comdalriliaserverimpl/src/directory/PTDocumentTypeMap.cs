@@ -202,6 +202,7 @@ namespace com.dalrilia.server.impl.directory
 					if( null == xDTMSectionInfo )
 					{
 						logger.Warn("ERROR in PTDocumentTypeMap::GetSections, problem getting section info for section '{{0}}'.", iSectionKey);
+						continue;
 					}
 					
 					DBResults[1][ndx] = xDTMSectionInfo.bstrSectionName;
@@ -744,7 +745,7 @@ namespace com.dalrilia.server.impl.directory
 						lObjIdList.Add( spDocTypeList[iIndex].GetObjectID() );
 					}
 
-					if(bIsGlobal)
+					if(bIsGlobal && m_mapDocTypeMap.ContainsKey(sectionId))
 					{
 						// Existing mappings whose identifier equals an imported one are dropped,
 						// so the imported document type wins. Imported patterns come first and are
