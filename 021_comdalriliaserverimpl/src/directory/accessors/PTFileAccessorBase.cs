@@ -269,7 +269,7 @@ namespace com.dalrilia.server.impl.directory.accessors
                 if (iExtenIndex <= 0)
                     return sFileName;
 
-                String sCardName = XPStringUtility.Substring(sFileName, 0, iExtenIndex - 1);
+                String sCardName = XPStringUtility.Substring(sFileName, 0, iExtenIndex);
 
                 logger.Debug("Returning suggested card name {0} based on file name.", sCardName);
 
