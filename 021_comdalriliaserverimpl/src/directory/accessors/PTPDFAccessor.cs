@@ -432,7 +432,7 @@ namespace com.dalrilia.server.impl.directory.accessors
 
 			sPDFDate = XPStringUtility.Trim(sPDFDate);
 			// Strips the optional "D:" prefix that PDF date strings carry.
-			if (sPDFDate[0] == 'D' && sPDFDate[1] == ':')
+			if (2 <= sPDFDate.Length && sPDFDate[0] == 'D' && sPDFDate[1] == ':')
 			{
 				sPDFDate = XPStringUtility.Substring(sPDFDate, 2);
 			}
