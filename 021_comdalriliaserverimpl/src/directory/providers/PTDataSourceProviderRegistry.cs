@@ -263,7 +263,7 @@ namespace com.dalrilia.server.impl.directory.providers
 				dataSourceProviderInfo[2][colIndex] = "The Web Provider provides access to documents available on " +
 					" the World Wide Web.";
 				dataSourceProviderInfo[3][colIndex] = PTDataSourceProviderRegistry.CLSID_PROVIDER_WEB;
-				dataSourceProviderInfo[4][colIndex] = PTDataSourceProviderRegistry.CLSID_PROVIDER_SOAP;
+				dataSourceProviderInfo[4][colIndex] = PTDataSourceProviderRegistry.CLSID_PROVIDER_WEB;
 				dataSourceProviderInfo[5][colIndex] = "WebOpen.asp";
 				dataSourceProviderInfo[6][colIndex] = "1";	// visible
 				dataSourceProviderInfo[7][colIndex] = "0";	// template not supported.  0 is a bitmask
