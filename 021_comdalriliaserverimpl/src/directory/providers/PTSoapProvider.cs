@@ -197,9 +197,9 @@ namespace com.dalrilia.server.impl.directory.providers
 					m_bstrtSignature = "";
 				}
 
-				// Status 5 is also non-zero, so a not-modified document ends in the default branch
-				// and is raised after the flag and signature are recorded.
-				if (0 != lResult)
+				// Status 5 is excluded here, so a not-modified document completes the attach
+				// with the flag and signature recorded.
+				if (0 != lResult && !m_bNotModified)
 				{
 					// The service's log entries are fetched before throwing so the error message
 					// carries the remote side's explanation.
