@@ -567,7 +567,7 @@ namespace com.dalrilia.server.impl.directory.providers
         /// Merges the HTTP header fields with the reader's fields into m_saFields as two parallel
         /// rows: row 0 holds names, row 1 holds values. The provider's URL always comes first.
         /// Reader fields come next, then any provider fields whose names the reader did not also
-        /// return. The provider fields and the reader fields are both changed in place, since names
+        /// return. The provider fields and the copy of the reader fields are changed in place, since names
         /// get overwritten with the skip marker or renamed.
         /// </summary>
         bool ResolveFields(ObjectHolder ohProviderFields, ObjectHolder ohAccessorFields)
@@ -581,15 +581,26 @@ namespace com.dalrilia.server.impl.directory.providers
             // Both strings are the same, so I only declare one string and use it twice.
             object varSkipString = bsSkipString;
 
-            object[][] saAccessorFields = (object[][]) ohAccessorFields.value;
+            object[][] saReaderFields = (object[][]) ohAccessorFields.value;
             object[][] saProviderFields = (object[][]) ohProviderFields.value;
 
+            // The reader fields are indexed [field][0 = name, 1 = value]; they are copied into two
+            // rows like the provider fields, so the maps and the loop below read one layout.
+            object[][] saAccessorFields = new object[2][];
+            saAccessorFields[0] = new object[saReaderFields.Length];
+            saAccessorFields[1] = new object[saReaderFields.Length];
+            for (i = 0; i < saReaderFields.Length; i++)
+            {
+                saAccessorFields[0][i] = saReaderFields[i][0];
+                saAccessorFields[1][i] = saReaderFields[i][1];
+            }
+
             // The provider fields come as two rows of equal length, so the count is the length of
-            // row 0. Null header data counts as zero fields. The reader fields are indexed
-            // [field][0 = name, 1 = value], so their count is the outer length. Example: 5 headers
+            // row 0. Null header data counts as zero fields. The reader fields now use the same two
+            // rows, so their count is also the length of row 0. Example: 5 headers
             // and 3 reader fields give an output sized 8 before it is trimmed.
             int nProviderFields = (saProviderFields == null) ? 0 : saProviderFields[0].Length;
-            int nAccessorFields = saAccessorFields.Length;
+            int nAccessorFields = saAccessorFields[0].Length;
 
             m_saFields = null;
             m_saFields = new object[2][];
@@ -627,7 +638,7 @@ namespace com.dalrilia.server.impl.directory.providers
             for (i = 0; i < nAccessorFields; i++)
             {
                 // first the accessor's URL field (if any) is renamed, since the provider's URL is already in the output
-                object varAFType = saAccessorFields[i][0];
+                object varAFType = saAccessorFields[0][i];
                 var bsAFType = (string) varAFType;
                 // This comparison is ordinal and case-sensitive, so a reader field named "url" is
                 // not renamed. The CompareIgnoreCase checks further down, by contrast, ignore
@@ -645,7 +656,7 @@ namespace com.dalrilia.server.impl.directory.providers
                     mapAF.RemoveElement(bsURLString);
 
                     varAFType = bsAFType;
-                    saAccessorFields[i][0] = varAFType;
+                    saAccessorFields[0][i] = varAFType;
                 }
                 // Mark those fields in the Provider's collection if they have the same name as in the accessor.
                 // Accessor field values are preffered over those of the provider.
@@ -658,7 +669,7 @@ namespace com.dalrilia.server.impl.directory.providers
                 // Put the accessor field into the collections
                 if (0 != XPStringUtility.CompareIgnoreCase(bsAFType, bsSkipString))
                 {
-                    varValue.value = saAccessorFields[i][1];
+                    varValue.value = saAccessorFields[1][i];
                     PutFieldNameAndValue(m_saFields, nRow, bsAFType, varValue.value);
                     nRow++;
                 }
