@@ -632,11 +632,18 @@ namespace com.dalrilia.server.impl.directory.providers
 				byte[] buf = new byte[4096];
 
 				// copy data in chunks of 4096 bytes
-				while(oFileStream.Read(buf) >= 0)
+				int nRead;
+				while((nRead = oFileStream.Read(buf)) > 0)
 				{
-					// The loop writes the whole buffer each pass, not the count Read returned, so
-					// it depends on Read's return value to decide when to stop.
-					ostream.Write(buf);
+					// Each pass writes only the count Read returned; a count of 0 or less ends
+					// the loop.
+					byte[] chunk = buf;
+					if(nRead < buf.Length)
+					{
+						chunk = new byte[nRead];
+						Array.Copy(buf, chunk, nRead);
+					}
+					ostream.Write(chunk);
 				}
 				//close the streams
 				oFileStream.Close();
