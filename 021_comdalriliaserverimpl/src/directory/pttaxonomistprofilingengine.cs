@@ -47,21 +47,24 @@ namespace com.dalrilia.server.impl.directory
 			string thread_name = XPThread.GetCurrentThread().GetName();
 			IPTIndexer spCurIndexer = null;
 			// Keyed by thread name, so two threads sharing a name would share one profiler. The
-			// pool is read and written here without a lock.
-			if (!m_mapProfilerPool.ContainsKey(thread_name))
+			// pool is read and written here under the same lock that BuildProfile holds.
+			lock (m_csProfilingEngineFilterCacheSync)
 			{
-				//Happens only once per thread
+				if (!m_mapProfilerPool.ContainsKey(thread_name))
+				{
+					//Happens only once per thread
 
-				IPTIndexer spNewIndexer = m_spMasterProfiler.Clone();
-				logger.Info("CPTTaxonomistProfilingEngine::GetProfilerForThread Adding cloned profiler to pool for thread with name " + thread_name);
-				spCurIndexer = spNewIndexer;
-				m_mapProfilerPool.PutElement(thread_name, spCurIndexer);
-			}
-			else
-			{
-				//We have already initialized a profiler
+					IPTIndexer spNewIndexer = m_spMasterProfiler.Clone();
+					logger.Info("CPTTaxonomistProfilingEngine::GetProfilerForThread Adding cloned profiler to pool for thread with name " + thread_name);
+					spCurIndexer = spNewIndexer;
+					m_mapProfilerPool.PutElement(thread_name, spCurIndexer);
+				}
+				else
+				{
+					//We have already initialized a profiler
 
-				spCurIndexer = (IPTIndexer)m_mapProfilerPool.GetElement(thread_name);
+					spCurIndexer = (IPTIndexer)m_mapProfilerPool.GetElement(thread_name);
+				}
 			}
 			return spCurIndexer;
 		}
