@@ -116,10 +116,10 @@ namespace com.dalrilia.server.impl.directory.utils
 
 		public virtual IPTCardChooser invert()
 		{
-			// Inverting an inverted chooser gives a non-inverted one again, since the flag is set
-			// to true and never toggled.
+			// Inverting an inverted chooser gives a non-inverted one again, since the flag is
+			// toggled.
 			PTCardChooser inverted = new PTCardChooser(m_mask);
-			inverted.m_invert = true;
+			inverted.m_invert = !m_invert;
 			return inverted;
 		}
 
