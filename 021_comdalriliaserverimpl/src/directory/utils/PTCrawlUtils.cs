@@ -1428,7 +1428,7 @@ namespace com.dalrilia.server.impl.directory.utils
                     // their folders directly in the catalog.
                     bReturnVal = TaxonomizeList(m_rejectionChooser.filter(cards, ITEM_EXISTINGUNTAXONOMIZED_CARD),
                                                 taxonomist, catalog,
-                                                nonProfileIndexer, bExistingCards);
+                                                nonProfileIndexer, bExistingCards) && bReturnVal;
 
                     LogMed("FullySerializeCards: Updated cards' folder associations (in DB)");
 
@@ -1440,8 +1440,8 @@ namespace com.dalrilia.server.impl.directory.utils
 
                 LogMed("FullySerializeCards DONE");
 
-                // bReturnVal reflects only the last TaxonomizeList call. An earlier false result
-                // is overwritten when both groups are present.
+                // bReturnVal is false if any TaxonomizeList call failed. An earlier false result
+                // is kept when both groups are present.
                 if (!bReturnVal)
                 {
                     ThrowException("Fatal Bulk Import Error", HRESULT_FAIL);
@@ -1665,8 +1665,9 @@ namespace com.dalrilia.server.impl.directory.utils
 		}
 
 		/// <summary>
-		/// For every card with the rejected bit, logs it, counts it as rejected and records the
-		/// CRC64 of its document location. A rejected card must therefore have a PTC_UNIQUE
+		/// For every card with the rejected bit, logs it, counts it as rejected and, when the
+		/// crawler remembers classifications, records the CRC64 of its document location. A
+		/// rejected card must therefore have a PTC_UNIQUE
 		/// location, and a crawl must be present because Crawl() throws otherwise.
 		/// </summary>
 		public virtual void ActOnRejectedCards(IPTCard[] cards)
@@ -1697,7 +1698,10 @@ namespace com.dalrilia.server.impl.directory.utils
 				// The 64-bit CRC is stored as two 32-bit halves in the rejected-document row,
 				// keyed by the crawler's object id.
 				XPCRC.XPCRCValue crc = XPCRC.GenerateCRC64(docloc);
-				AddRejectedDocument(crc);
+				if (0 != rememberCrawler)
+				{
+					AddRejectedDocument(crc);
+				}
 			}
 		}
 
