@@ -916,11 +916,10 @@ namespace com.dalrilia.server.impl.jobs
                         }
                     }
 
-                    // Entries are inserted at their array position i. If a reference is skipped
-                    // because its object ID is 0, every later i is one past the current row count,
-                    // so AddJobListEntry throws E_INVALIDARG and the catch swallows it. For
-                    // example, with references A, 0, C, only A is added: C tries index 2 while the
-                    // list holds 1 row.
+                    // Entries are inserted at the next free position. A reference whose object ID
+                    // is 0 is skipped and does not take up an index. For example, with references
+                    // A, 0, C, A goes to index 0 and C to index 1.
+                    int nNextIndex = 0;
                     for (int i = 0; i < nNumRefs; i++)
 					{                        					
 						int nFinalObjectID = pReferences[i].GetObjectID();
@@ -930,7 +929,8 @@ namespace com.dalrilia.server.impl.jobs
 							{
 								// Failures are swallowed, so an import can finish with fewer
 								// operations than the element listed.
-								AddJobListEntry(i, pReferences[i].GetClassID(), nFinalObjectID);
+								AddJobListEntry(nNextIndex, pReferences[i].GetClassID(), nFinalObjectID);
+								nNextIndex++;
 							}
 							catch (Exception)
 							{
