@@ -1085,7 +1085,25 @@ namespace com.dalrilia.server.impl.migration
 					// object already exists in the system.
 					spIPTM = this.OpenObject(nClassID, nObjectID);
 
-					spIPTM.Import(spME, spMigrationConfigBag);
+					try
+					{
+						spIPTM.Import(spME, spMigrationConfigBag);
+					}
+					catch (System.Exception)
+					{
+						try
+						{
+							IPTServerContext iptLocked = spIPTM as IPTServerContext;
+							if (null != iptLocked && 1 == iptLocked.GetLockState())
+							{
+								iptLocked.UnlockObject();
+							}
+						}
+						catch (System.Exception)
+						{
+						}
+						throw;
+					}
 				} 
                 else
 				{
