@@ -55,7 +55,7 @@ namespace com.dalrilia.server.impl.portlet
             else
             {
                 logger.Warn("CPTGadgetCache::OpenGadgetProviderAndCacheSite, portlet {0} does not have an associated web service.  Unable to continue processing the portlet.", (long)iGadgetID);
-                ThrowException("Unable to process portlet without associated web service", -2147024809	/*XPERROR_INVALIDPARAM*/);
+                throw ThrowException("Unable to process portlet without associated web service", -2147024809	/*XPERROR_INVALIDPARAM*/);
             }
             // The same bag is reused for the web service below; Save then Load copies the state
             // into private objects detached from the open session.
