@@ -1645,8 +1645,14 @@ namespace com.dalrilia.server.impl.portlet
 					LockObject();
 				}
 				
-				Store();
-				UnlockObject();
+				try
+				{
+					Store();
+				}
+				finally
+				{
+					UnlockObject();
+				}
 			}
 			catch (System.Exception XPEx)
 			{
