@@ -268,7 +268,7 @@ namespace com.dalrilia.server.impl.portlet.transformers
 				new FSMTransition('/', s3), 
 				new FSMTransition('=', s8),
 				new FSMTransition(' ', s7) },
-				s7);
+				s6);
 
 			// After '=', a quote opens a quoted value (s9 or s10) and any other character opens an
 			// unquoted value through s21.
@@ -1479,8 +1479,20 @@ namespace com.dalrilia.server.impl.portlet.transformers
 						// replaced as a fragment of its own.
 						switch (tagIdentifier.BeginValue(cPos))
 						{
-							case 7:
 							case 15:
+							{
+								if (bProcessRefresh)
+								{
+									output.Add(new MarkupFragment(sMarkup, start, cPos));
+									start = cPos;
+								}
+								if (!processLink)
+								{
+									urlAttrib = true;
+								}
+								break;
+							}
+							case 7:
 							{
 								if (!processLink)
 								{
