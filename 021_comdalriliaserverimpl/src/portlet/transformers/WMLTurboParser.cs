@@ -822,7 +822,8 @@ namespace com.dalrilia.server.impl.portlet.transformers
 						parsingURL = true;
 					}
 				}
-				else if (state == s40 || state == s58 || state == s79 || state == s121)
+				else if (state == s40 || state == s58 || state == s79 || state == s121
+					|| (parsingURL && state == s0))
 				{
 					if (parsingURL)
 					{
