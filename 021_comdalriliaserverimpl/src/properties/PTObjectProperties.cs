@@ -1009,7 +1009,8 @@ namespace com.dalrilia.server.impl.properties
             int propertyTypeIndex;
             // The mask always includes the value type flag; when the name flag is set the
             // localization flag is added too, so name and islocalized sit at indexes 2 and 3 and
-            // the value type moves to index 4; otherwise it is at index 2.
+            // the value type moves to index 4; with only the localization flag it is at index 3,
+            // otherwise at index 2.
             if ((propIDMask & PROPFLAG_NAME) == PROPFLAG_NAME)
             {
                 // if they asked for no localization, the value type colum is not returned,
@@ -1018,12 +1019,13 @@ namespace com.dalrilia.server.impl.properties
             }
             else
             {
-                propertyTypeIndex = 2;
+                propertyTypeIndex = ((propIDMask & PROPFLAG_ISLOCALIZED) == PROPFLAG_ISLOCALIZED) ? 3 : 2;
             }
 
-            try
+            bool success = true;
+            for (int i = 0; i < propertyData[0].Length; ++i)
             {
-                for (int i = 0; i < propertyData[0].Length; ++i)
+                try
                 {
                     object propertyValue = propertyData[propertyValueIndex][i];
                     // If the db property value is null leave as is. 
@@ -1105,17 +1107,17 @@ namespace com.dalrilia.server.impl.properties
                         }
                     }
                 }
-            }
-            catch (System.Exception e)
-            {
-                // Any other conversion failure ends the loop early and returns false; rows already
-                // converted stay converted and the rest keep their raw strings, and the caller
-                // ignores the return value.
-                logger.Debug("Error in PTObjectProperties::StandardizeDataTypeToPropertyType. There was an error casting a value to the required type. " + e.Message);
-                return false;
+                catch (System.Exception e)
+                {
+                    // Any other conversion failure leaves that row's raw string, the remaining rows
+                    // are still converted, and false is returned; the caller ignores the return
+                    // value.
+                    logger.Debug("Error in PTObjectProperties::StandardizeDataTypeToPropertyType. There was an error casting a value to the required type. " + e.Message);
+                    success = false;
+                }
             }
 
-            return true;
+            return success;
         }
 
         /// <summary>
