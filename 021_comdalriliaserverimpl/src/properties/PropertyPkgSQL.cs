@@ -120,11 +120,10 @@ namespace com.dalrilia.server.impl.properties
 				// Removes reference values equal to the given id, but only for properties whose
 				// REFCLASS matches the second parameter.
 				tempQuery[16] = new System.String[]{"F", "ANSI", DELETE_PROPERTY_REFERENCES, "DELETE FROM PTPROPERTYDATA_REF WHERE VALUE=? AND EXISTS (" + "  SELECT OBJECTID FROM PTPROPERTIES p" + "  WHERE p.REFCLASS=?" + "  AND PROPERTYID=p.OBJECTID )"};
-				// A row is removed when its PROPERTYID and its CLASSID each appear in some
-				// unmapped row of {1}. Because the two IN lists are checked separately, a row is
-				// matched on both ids independently, not as a pair. {0} and {1} are normally the
-				// same table name.
-				tempQuery[17] = new System.String[]{"F", "ANSI", DELETE_UNMAPPED_PROPERTY_DATA, "DELETE FROM {0} WHERE PROPERTYID IN (" + "  SELECT PROPERTYID FROM {1} pd" + "  WHERE NOT EXISTS" + "  (" + "   SELECT PROPERTYID FROM PTPROPCLASSMAP PCM" + "   WHERE PCM.CLASSID=pd.CLASSID" + "   AND PCM.PROPERTYID=pd.PROPERTYID" + "  ) )" + " AND CLASSID IN" + "  (" + "  SELECT CLASSID FROM {1} pd" + "  WHERE NOT EXISTS" + "  (" + "   SELECT CLASSID FROM PTPROPCLASSMAP PCM" + "   WHERE PCM.CLASSID=pd.CLASSID" + "   AND PCM.PROPERTYID=pd.PROPERTYID" + "  ) )"};
+				// A row is removed when its PROPERTYID and CLASSID pair appears in some unmapped
+				// row of {1}; the two ids are matched together as a pair. {0} and {1} are
+				// normally the same table name.
+				tempQuery[17] = new System.String[]{"F", "ANSI", DELETE_UNMAPPED_PROPERTY_DATA, "DELETE FROM {0} WHERE EXISTS (" + "  SELECT PROPERTYID FROM {1} pd" + "  WHERE pd.PROPERTYID={0}.PROPERTYID" + "  AND pd.CLASSID={0}.CLASSID" + "  AND NOT EXISTS" + "  (" + "   SELECT PROPERTYID FROM PTPROPCLASSMAP PCM" + "   WHERE PCM.CLASSID=pd.CLASSID" + "   AND PCM.PROPERTYID=pd.PROPERTYID" + "  ) )"};
 				tempQuery[18] = new System.String[]{"F", "ANSI", DELETE_USER_INFO_PROP_MAP_ENTRIES, "DELETE FROM PTUSERINFOMAP WHERE PROPERTYID=?"};
 				tempQuery[19] = new System.String[]{"F", "ANSI", INSERT_MANAGED_PICKLIST_ITEM, "INSERT INTO PTPICKLISTDATA(PROPERTYID, PICKDATA, SORTDATA) VALUES(?,?,?)"};
 				tempQuery[20] = new System.String[]{"F", "ANSI", INSERT_PROPERTY_CLASS_MAPPING, "INSERT INTO PTPROPCLASSMAP(PROPERTYID, CLASSID) VALUES(?,?)"};
