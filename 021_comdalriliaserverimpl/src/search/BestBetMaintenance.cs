@@ -367,7 +367,7 @@ namespace com.dalrilia.server.impl.search
 												}
 											}
 
-											if (!bTargetsChanged)
+											if (!bTargetsChanged && String.Equals(item.setupQuery, setup))
 											{
 												return;
 											}
