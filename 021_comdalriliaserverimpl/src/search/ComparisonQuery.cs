@@ -341,7 +341,7 @@ namespace com.dalrilia.server.impl.search
                 }
 
                 //yield a true/false comparison query on the specified field
-                rval = searchService.CreateTermQuery(boolField, "1", "--");
+                rval = searchService.CreateTermQuery(boolField, _boolValue ? "1" : "0", "--");
             }
             else if (PTSFieldType.FLOAT.Equals(_type))
             {
