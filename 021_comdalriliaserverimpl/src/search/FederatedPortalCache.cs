@@ -67,7 +67,7 @@ namespace com.dalrilia.server.impl.search
             {
                 if (entry.IsUpToDate(internalsession))
                 {
-                    return entry;
+                    return FindOrCreateObjectCheckSecurity(iObjectID, internalsession);
                 }
             }
 
