@@ -175,7 +175,13 @@ public class PTPublicationsUpgrade : PTBase {
                         // The logged id is null when the settings lookup failed.
                         logger.Info("Done upgrading PropertyData_Ref with Portlet " + portletId + "'s Snapshot Query ID (" + (savedSearchSettings != null ? savedSearchSettings[1][0] : null) + ").");
                     }
-                    Object[][] displayFieldSettings = adminSettings.LookupAdminGadgetSettings("DISPLAYFLDS");
+                    Object[][] displayFieldSettings = null;
+                    try {
+                        displayFieldSettings = adminSettings.LookupAdminGadgetSettings("DISPLAYFLDS");
+                    } catch (PTException ex) {
+                        PTException error = (PTException)ex;
+                        um.RecordErrorAndContinue(error, "Unable to read Display Fields of SQ Portlet " + portletId + ".  Administrative Preferences were never set on this portlet.");
+                    }
                     // Display fields are filled only when unset, so existing values are kept.
                     if (displayFieldSettings == null || null == displayFieldSettings[1][0]) {
                         logger.Info("Begin upgrading Display Fields of Portlet " + portletId + ".");
@@ -189,7 +195,7 @@ public class PTPublicationsUpgrade : PTBase {
                             // (0). Non-string values are converted to an integer, and a failed
                             // conversion falls back to simple.
                             try {
-                                simpleValue = simpleSettings[1][0];
+                                simpleValue = simpleSettings != null ? simpleSettings[1][0] : null;
                                 if (null == simpleValue) {
                                     simpleMode = 1;
                                 } else {
