@@ -235,17 +235,26 @@ public class PTSnapshotQuery : PTBaseObject, IPTSavedSearch
             {
                 IPTSearchResponse response = null;
                 IPTSession session = GetInternalSession().DangerousImpersonateUserLight(lUserID);
-                IPTSearchRequest sr = m_spSearchRequest;
-                IPTSearchQuery sq = m_spSearchQuery;
-                m_spSearchRequest = session.GetSearchRequest();
-                SetupSearchRequestAfterSerialization();
-                if (null != m_spFilter)
+                lock (GetSynchronizeLock())
                 {
-                    m_spSearchQuery = m_spSearchRequest.CreateAdvancedQuery(m_spFilter);
+                    IPTSearchRequest sr = m_spSearchRequest;
+                    IPTSearchQuery sq = m_spSearchQuery;
+                    try
+                    {
+                        m_spSearchRequest = session.GetSearchRequest();
+                        SetupSearchRequestAfterSerialization();
+                        if (null != m_spFilter)
+                        {
+                            m_spSearchQuery = m_spSearchRequest.CreateAdvancedQuery(m_spFilter);
+                        }
+                        response = m_spSearchRequest.Search(m_spSearchQuery);
+                    }
+                    finally
+                    {
+                        m_spSearchRequest = sr;
+                        m_spSearchQuery = sq;
+                    }
                 }
-                response = m_spSearchRequest.Search(m_spSearchQuery);
-                m_spSearchRequest = sr;
-                m_spSearchQuery = sq;
                 return response;
             }
             ThrowException("IPTSearchResponse:SearchAsUser: Must be an administrator", -2147024891);
@@ -295,7 +304,7 @@ public class PTSnapshotQuery : PTBaseObject, IPTSavedSearch
             aCL.AggressiveMerge(((IPTServerContext)GetServerContext()).GetACL());
             if (0 == iPTServerContext.GetLockState())
             {
-                LockObject();
+                iPTServerContext.LockObject();
             }
             ((IPTStorable)iPTServerContext).Store();
             iPTServerContext.UnlockObject();
@@ -474,32 +483,41 @@ public class PTSnapshotQuery : PTBaseObject, IPTSavedSearch
         try
         {
             IPTSearchResponse pTSearchResponse = null;
-            IPTSearchRequest sr = m_spSearchRequest;
-            IPTSearchQuery sq = m_spSearchQuery;
-            IPTSession session = GetInternalSession().DangerousImpersonateUserLight(_lUserID);
-            m_spSearchRequest = session.GetSearchRequest();
-            SetupSearchRequestAfterSerialization();
-            if (null != m_spFilter)
+            lock (GetSynchronizeLock())
             {
-                m_spSearchQuery = m_spSearchRequest.CreateAdvancedQuery(m_spFilter);
+                IPTSearchRequest sr = m_spSearchRequest;
+                IPTSearchQuery sq = m_spSearchQuery;
+                IPTSession session = GetInternalSession().DangerousImpersonateUserLight(_lUserID);
+                try
+                {
+                    m_spSearchRequest = session.GetSearchRequest();
+                    SetupSearchRequestAfterSerialization();
+                    if (null != m_spFilter)
+                    {
+                        m_spSearchQuery = m_spSearchRequest.CreateAdvancedQuery(m_spFilter);
+                    }
+                    object[] array = new object[(_ptFollowupFilter != null) ? 2 : 1];
+                    array[0] = m_spSearchQuery;
+                    if (null != _ptFollowupFilter)
+                    {
+                        array[1] = m_spSearchRequest.CreateAdvancedQuery(_ptFollowupFilter);
+                    }
+                    if (0 != _lPropertyID)
+                    {
+                        m_spSearchRequest.SetSettings(35, _lPropertyID);
+                    }
+                    if (0 <= _lSkipResults)
+                    {
+                        m_spSearchRequest.SetSettings(10, _lSkipResults);
+                    }
+                    pTSearchResponse = m_spSearchRequest.FollowupSearch(array);
+                }
+                finally
+                {
+                    m_spSearchRequest = sr;
+                    m_spSearchQuery = sq;
+                }
             }
-            object[] array = new object[(_ptFollowupFilter != null) ? 2 : 1];
-            array[0] = m_spSearchQuery;
-            if (null != _ptFollowupFilter)
-            {
-                array[1] = m_spSearchRequest.CreateAdvancedQuery(_ptFollowupFilter);
-            }
-            if (0 != _lPropertyID)
-            {
-                m_spSearchRequest.SetSettings(35, _lPropertyID);
-            }
-            if (0 <= _lSkipResults)
-            {
-                m_spSearchRequest.SetSettings(10, _lSkipResults);
-            }
-            pTSearchResponse = m_spSearchRequest.FollowupSearch(array);
-            m_spSearchRequest = sr;
-            m_spSearchQuery = sq;
             return pTSearchResponse;
         }
         catch (Exception e)
