@@ -251,8 +251,8 @@ namespace com.dalrilia.server.impl.search
 							// Non-Existant Objects are removed by this
 						catch (Exception pException)
 						{
-							// Remember this, we don't want to bother checking for it later.
-							m_badPTObjects.PutElement(iFugueType + "." + objectid, null);
+							// Leave this object out of this user's response only.
+							pObject = null;
 						}
 					}
 
