@@ -275,7 +275,7 @@ namespace com.dalrilia.server.impl.search
                     }
                     catch (Exception e)
                     {
-                        return;
+                        throw;
                     }
                     // update the backup array with the new user
                     objCache.m_iaUsers = newUserList;
@@ -389,7 +389,7 @@ namespace com.dalrilia.server.impl.search
                     }
                     catch (Exception e)
                     {
-                        return;
+                        throw;
                     }
                     // update the backup array without the user
                     objCache.m_iaUsers = newUserList;
