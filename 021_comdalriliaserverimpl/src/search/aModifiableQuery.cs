@@ -83,7 +83,7 @@ public abstract class AModifiableQuery : IPTSModifiableQuery
   /// </summary>
   public bool usesTaggedOr()
   {
-    if(null!=_bestBetTrigger)
+    if(null!=_bestBetTrigger && -1==XPStringUtility.IndexOf(_bestBetTrigger,"*"))
       return true;
     return unmodifiedQueryUsesTaggedOr();
   }
