@@ -62,8 +62,8 @@ namespace com.dalrilia.server.impl.soap {
         }
         /// <summary>
         /// Marks the envelope read-only before loading, so the flag stays set even if loading
-        /// fails. m_vtEnvelope is not filled here, so Serialize afterwards returns whatever was
-        /// held before.
+        /// fails. m_vtEnvelope is filled with the file's bytes, so Serialize afterwards returns
+        /// the loaded envelope.
         /// </summary>
         public virtual void LoadFromFile(System.String strFileName) {
             System.String strMethodName = null;
@@ -72,6 +72,7 @@ namespace com.dalrilia.server.impl.soap {
                     try {
                         m_bReadOnly = true;
                         m_SOAPParser.LoadFromFile(strFileName);
+                        m_vtEnvelope = System.IO.File.ReadAllBytes(strFileName);
                     }
                     catch (System.Exception e) {
                         strMethodName = com.dalrilia.server.impl.core.Global.DescribeFuncForError(e, new System.Object[] { "SOAPEnvelope.LoadFromFile", "strFileName", strFileName });
