@@ -451,7 +451,7 @@ namespace com.dalrilia.server.impl.soap
 			int iIndex = com.dalrilia.openfoundation.util.XPStringUtility.IndexOf(dstrName,':');
 			if (iIndex > 0)
 			{
-				return com.dalrilia.openfoundation.util.XPStringUtility.Substring(dstrName, 0, iIndex - 1);
+				return com.dalrilia.openfoundation.util.XPStringUtility.Substring(dstrName, 0, iIndex);
 			}
 			return null;
 		}
@@ -566,7 +566,7 @@ namespace com.dalrilia.server.impl.soap
 			System.String nsname;
 			if (null != (nsname = GetPrefix(m_SOAPMethod.GetNodeName())))
 			{
-				nsname = ":" + nsname;
+				nsname = "xmlns:" + nsname;
 				XPNode nsnode = m_SOAPMethod.GetAttributes().GetNamedItem(nsname);
 				if (null != nsnode)
 				{
