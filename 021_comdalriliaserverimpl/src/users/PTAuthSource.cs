@@ -189,7 +189,7 @@ namespace com.dalrilia.server.impl.users
 					// The user and group lists must be the same length when the map is enabled. A
 					// mismatch stops the load instead of loading a map whose entries do not line
 					// up.
-					if (m_DefaultProfilesGroupIDs.Length != m_DefaultProfilesUserIDs.Length)
+					if ((m_DefaultProfilesGroupIDs == null ? 0 : m_DefaultProfilesGroupIDs.Length) != (m_DefaultProfilesUserIDs == null ? 0 : m_DefaultProfilesUserIDs.Length))
 					{
 						ThrowException("Auth source's default profiles map has been set incorrectly.  The array of user IDs must be the same length as the array of user group IDs and the array of folder IDs.", unchecked((int)0x80070057));
 					}
@@ -197,7 +197,7 @@ namespace com.dalrilia.server.impl.users
 					// set to the new-group folder, so a map saved without folders still has one
 					// folder per entry. Example: 3 groups with new-group folder 42 give [42, 42,
 					// 42].
-					if (m_DefaultProfilesFolderIDs == null || m_DefaultProfilesFolderIDs.Length != m_DefaultProfilesUserIDs.Length)
+					if (m_DefaultProfilesUserIDs != null && (m_DefaultProfilesFolderIDs == null || m_DefaultProfilesFolderIDs.Length != m_DefaultProfilesUserIDs.Length))
 					{
 						// backwards compatibility, set all of the the folders to the newgroup folder.
 						m_DefaultProfilesFolderIDs = new System.Object[m_DefaultProfilesUserIDs.Length];
@@ -1252,7 +1252,7 @@ namespace com.dalrilia.server.impl.users
 							{
 								MigrationReference git = new MigrationReference();
 								git.SetDependencyType(5);
-								git.SetClassID(2);
+								git.SetClassID(1);
 								git.SetObjectID(XPConvert.ToInteger(m_DefaultProfilesUserIDs[i]));
 								savedObjRefs[i] = git;
 							}
@@ -1264,12 +1264,11 @@ namespace com.dalrilia.server.impl.users
 							MigrationReference[] savedObjRefs = new MigrationReference[len];
 							for (int i = 0; i < len; i++)
 							{
-								// Folder entries of the map are exported with the same class ID as
-								// the group entries, unlike the single folder fields above, which
-								// use class 20.
+								// Folder entries of the map are exported with class 20, like the
+								// single folder fields above.
 								MigrationReference git = new MigrationReference();
 								git.SetDependencyType(5);
-								git.SetClassID(2);
+								git.SetClassID(20);
 								git.SetObjectID(XPConvert.ToInteger(m_DefaultProfilesFolderIDs[i]));
 								savedObjRefs[i] = git;
 							}
