@@ -363,7 +363,7 @@ namespace com.dalrilia.server.impl.users
 				try
 				{
 					transContext = this.m_InternalSession.BeginTrans();
-					// Clears and re-inserts in one transaction so an XPException rolls back to the
+					// Clears and re-inserts in one transaction so any exception rolls back to the
 					// old map.
 					IOKDBCommand iOKDBCommand = this.m_InternalSession.CreateCommand(UsersPkgSQL.GetQuery("CLEAR_USER_INFO_MAP"));
 					iOKDBCommand.Execute(transContext);
@@ -386,6 +386,11 @@ namespace com.dalrilia.server.impl.users
 				{
 					this.m_InternalSession.RollbackTrans(transContext);
 					throw XPException.GetInstance(ex);
+				}
+				catch (System.Exception)
+				{
+					this.m_InternalSession.RollbackTrans(transContext);
+					throw;
 				}
 			}
 			catch (System.Exception ex2)
