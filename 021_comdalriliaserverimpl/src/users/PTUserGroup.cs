@@ -1882,9 +1882,9 @@ namespace com.dalrilia.server.impl.users
                 strQuery = UsersPkgSQL.GetQuery("REMOVE_DYNAMIC_USERS_FROM_GROUP");
                 spCommand = spInternalSession.CreateCommand(strQuery);
                 spCommand.SetInt(0, nGroupID);
-                // These commands run without vTransContext, so they are not part of the caller's
-                // transaction even when one is passed in. Import's rollback does not undo them.
-                int nRows = spCommand.Execute();
+                // These commands run in vTransContext, so they are part of the caller's
+                // transaction when one is passed in.
+                int nRows = spCommand.Execute(vTransContext);
                 logger.Info("PTUserGroup::InternalRemoveAllUsers(): removed {0} dynamic user link(s) from group {1}", nRows, nGroupID);
             }
 
@@ -1898,7 +1898,7 @@ namespace com.dalrilia.server.impl.users
 
                 spCommand = spInternalSession.CreateCommand(strQuery);
                 spCommand.SetInt(0, nGroupID);
-                int nRows = spCommand.Execute();
+                int nRows = spCommand.Execute(vTransContext);
                 logger.Info("PTUserGroup::InternalRemoveAllUsers(): removed {0} static user link(s) from group {1}", nRows, nGroupID);
             }
 
@@ -1908,7 +1908,7 @@ namespace com.dalrilia.server.impl.users
 				strQuery = UsersPkgSQL.GetQuery("REMOVE_ALL_USERS_FROM_GROUP");
 				spCommand = spInternalSession.CreateCommand(strQuery);
 				spCommand.SetInt(0, nGroupID);
-				int retVal = spCommand.Execute();
+				int retVal = spCommand.Execute(vTransContext);
 
 				logger.Info("PTUserGroup::InternalRemoveAllUsers(): removed {0} total user(s) from group {1}", retVal, nGroupID);
 
