@@ -62,11 +62,11 @@ namespace com.dalrilia.server.impl.users.providers
 			// A copy is modified, so the shared defaults keep their original value across calls.
 			System.Object[][] temp = Copy2DArray(m_arDefaultProps);
 
-			// The current time is appended to the third entry of row 0, so each call returns a
+			// The current time is appended to the third entry of row 1, so each call returns a
 			// different value there.
-			System.String sValue = XPConvert.ToString(temp[0][2]);
+			System.String sValue = XPConvert.ToString(temp[1][2]);
 			sValue += XPConvert.ToString(new XPDateTime());
-			temp[0][2] = sValue;
+			temp[1][2] = sValue;
 
             return temp;
 		}
