@@ -106,8 +106,8 @@ namespace com.dalrilia.server.impl.webservice
 					MigrationHelpers.PXSTRING_SAVE(pME,"URL",this.m_strURL);
 					MigrationHelpers.PXSTRING_SAVE(pME,"DTDURL",this.m_strDTDURL);
 					// The MIMETYPES element is written only when there are types, so an empty list
-					// leaves it out. This needs m_arMIMETypes to be non-null.
-					if(0 != m_arMIMETypes.Length)
+					// leaves it out. A null array is treated as an empty list.
+					if(null != m_arMIMETypes && 0 != m_arMIMETypes.Length)
 					{
 						string[] arrstrColumns = new string[]{"NAME"};
 						MigrationHelpers.PXARRAY1D_SAVE(pME,"MIMETYPES","TYPE",arrstrColumns,this.m_arMIMETypes);
@@ -256,6 +256,10 @@ namespace com.dalrilia.server.impl.webservice
 			{
 				 // The array is copied so that a caller changing the result cannot change this
 				 // object's stored types.
+				 if (null == m_arMIMETypes)
+				 {
+					 return new object[]{};
+				 }
 				 object[] aResult = new object[m_arMIMETypes.Length];
 				XPArray.Copy(m_arMIMETypes, 0,aResult , 0, m_arMIMETypes.Length);
 
