@@ -304,6 +304,7 @@ namespace com.dalrilia.server.impl.webservice {
 
 						string sTagName = XPConvert.ToString(xmlTag[1][0]);
 						if (0 == sTagName.CompareTo("userInfo")) {
+							bWasSettingTagProcessed = true;
 							string sUserInfoAttribute = CSPResponse.GetNameAttribute(xmlTag);
 							// A tag with a missing or empty name attribute is only logged, and no
 							// value is looked up for it.
