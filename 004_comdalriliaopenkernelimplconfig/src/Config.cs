@@ -311,6 +311,8 @@ namespace com.dalrilia.openkernel.impl.config
 
 		public virtual IOKComponent createComponent(System.String sComponentURN, bool bPersist)
 		{
+			lock (this)
+			{
 			if (m_xphComponents.ContainsKey(sComponentURN))
 			{
 				throw new OKConfigInvalidNameException(CONFIG.MSG_REDUNDANT_NAME_COMPONENT + sComponentURN);
@@ -329,11 +331,14 @@ namespace com.dalrilia.openkernel.impl.config
 
             getLogger().Debug(CONFIG.MSG_CREATED_COMPONENT, c.getName(), c.getSource());
             return c;
+			}
 		}
 
 
 		public virtual IOKComponent createComponent(System.String sComponentURN, System.String sSourceURI)
 		{
+			lock (this)
+			{
 			if (m_xphComponents.ContainsKey(sComponentURN))
 			{
 				throw new OKConfigInvalidNameException(CONFIG.MSG_REDUNDANT_NAME_COMPONENT + sComponentURN);
@@ -351,6 +356,7 @@ namespace com.dalrilia.openkernel.impl.config
 			
 			getLogger().Debug(CONFIG.MSG_CREATED_COMPONENT, c.getName(), c.getSource());
 			return c;
+			}
 		}
 
 		/// <summary>
