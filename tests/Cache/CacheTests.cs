@@ -42,6 +42,17 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void OverwriteWithShortTtlExpires()
+		{
+			IOKCache cache = Service.Value.CreateCache(100, "overwrite");
+			cache.InsertNew("k", "forever");
+			Assert.Equal(1, cache.GetSize());
+			cache.InsertNew("k", "brief", 200L, true);
+			Thread.Sleep(400);
+			Assert.Equal(0, cache.GetSize());
+		}
+
+		[Fact]
 		public void BackgroundCleanupTakesOutExpiredEntries()
 		{
 			IOKCache cache = Service.Value.CreateCache(100, "gc");
