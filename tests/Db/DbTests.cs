@@ -193,6 +193,23 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void BatchRunsAgainOnTheSameCommand()
+		{
+			Db.Exec("CREATE TABLE DBT_REBATCH (ID INTEGER PRIMARY KEY)");
+			IOKDBTransaction txn = db.CreatePTTransaction();
+			txn.Begin();
+			IOKDBCommand batch = db.CreatePTCommand("INSERT INTO DBT_REBATCH (ID) VALUES (?)");
+			for (int i = 1; i <= 2; i++)
+			{
+				batch.SetInt(0, i);
+				batch.AddBatch(txn);
+				Assert.Equal(new[] { 1 }, batch.ExecuteBatch(txn));
+			}
+			txn.Commit();
+			Assert.Equal(2, Db.Count("DBT_REBATCH"));
+		}
+
+		[Fact]
 		public void StoredProcedureWithOutParameters()
 		{
 			Db.Exec("CREATE TABLE DBT_PROC_LOG (A INTEGER)");
