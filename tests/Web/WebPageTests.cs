@@ -193,6 +193,23 @@ namespace Dalrilia.Tests {
         }
 
         [Fact]
+        public void CachingManagerNeverReusesAKeyAndExpiresWhileEntriesAreSet() {
+            CachingManager cache = new CachingManager();
+            string first = cache.SetEntry("one");
+            cache.RemoveEntry(first);
+            Assert.NotEqual(first, cache.SetEntry("two"));
+
+            // An idle entry goes after the inactive interval, though others are set more often than the timer ticks.
+            cache.SetMaxInactiveInterval(1);
+            cache.SetEntry("idle", "x");
+            for (int i = 0; i < 25; i++) {
+                Thread.Sleep(100);
+                cache.SetEntry("busy", "y");
+            }
+            Assert.Null(cache.GetEntry("idle"));
+        }
+
+        [Fact]
         public void ApplicationMustBeCreatedWithItsVarPackFileFirst() {
             IApplicationManager manager = new ApplicationManager();
             Assert.Throws<ApplicationManager.ApplicationFailedToInitializeException>(() => manager.GetApplication("unset"));
