@@ -33,7 +33,11 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
 					int[] weights = PTHttpUtils.ConfigStringToIPWeights(strIPAddresses);
 					for (int index = 0; index < ips.Length && index < weights.Length; index++)
 					{
-						SetIPWeight(ips[index], weights[index]);
+						// A host that resolved to no address has a null entry and no weight to set.
+						if (null != ips[index])
+						{
+							SetIPWeight(ips[index], weights[index]);
+						}
 					}
 				}
 			}
