@@ -95,13 +95,15 @@ namespace com.dalrilia.openlog.impl.receiver
 			ObjectBooleanPair pair = m_applicationCache.defineApplication(applicationName);
 			SenderApplication app = (SenderApplication) pair.getObject();
 			bool created = pair.getBoolean();
+			bool prevMessagingEnabled = app.isMessagingEnabled();
 			// Settings are reapplied even when the application already existed, so a later call
 			// can change them.
 			app.setMessagingEnabled(messagingEnabled);
 			app.setRestrictedToLocal(restrictedToLocal);
-			// Only a newly created application is registered here; an existing one is registered
-			// again only through setReceiverInterface or globalOverrideEnable.
-			if (created && messagingEnabled)
+			// A newly created application, or an existing one whose messaging was disabled before,
+			// is registered here; otherwise an existing one is registered again only through
+			// setReceiverInterface or globalOverrideEnable.
+			if ((created || !prevMessagingEnabled) && messagingEnabled)
 			{
 				// Cannot register app until we know if the app is enabled for messaging...
 				// Bug #217136 fix.
