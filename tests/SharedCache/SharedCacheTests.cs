@@ -103,6 +103,10 @@ namespace Dalrilia.Tests
 			SCPropertyBag inner = new SCPropertyBag();
 			inner.PutElement("n", "nested");
 			bag.PutElement("p", (ISCPropertyBag)inner);
+			// Empty values are written as self-closing elements.
+			bag.PutElement("e", new object[0]);
+			bag.PutElement("q", (ISCPropertyBag)new SCPropertyBag());
+			bag.PutElement("b", "");
 			Assert.Throws<XPNullPointerException>(() => bag.PutElement("null", (object)null));
 
 			SCPropertyBag back = new SCPropertyBag();
@@ -113,6 +117,10 @@ namespace Dalrilia.Tests
 			Assert.Equal(1234567890123L, back.GetElementAsDateTime("t").GetTimeInMilliSeconds());
 			Assert.Equal(new object[] { "x", 7 }, back.GetElementAsArrayID("a"));
 			Assert.Equal("nested", back.GetElementAsISCPropertyBag("p").GetElementAsString("n"));
+			Assert.Empty(back.GetElementAsArrayID("e"));
+			Assert.True(back.GetElementAsISCPropertyBag("q").IsEmpty());
+			Assert.Equal("", back.GetElementAsString("b"));
+			Assert.Equal(9, back.GetSize());
 		}
 
 		[Fact]
