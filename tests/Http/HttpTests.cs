@@ -73,6 +73,9 @@ namespace Dalrilia.Tests
 				IOKHttpRequest form = Run(session, server.Url("/c"), r => { r.SetHttpMethod("POST"); r.AddFormVariable("a", "1 2", true); r.AddFormVariable("b", "x", true); });
 				Assert.Equal("got a=1%202&b=x", form.GetResponse().GetBodyAsString());
 				Assert.Equal("application/x-www-form-urlencoded", server.Requests[2].Header("Content-Type"));
+				// A line break or a sign past ASCII goes out as its UTF-8 bytes, two hex digits each.
+				IOKHttpRequest text = Run(session, server.Url("/d"), r => { r.SetHttpMethod("POST"); r.AddFormVariable("t", "a\nb\u20ac", true); });
+				Assert.Equal("got t=a%0ab%e2%82%ac", text.GetResponse().GetBodyAsString());
 			}
 		}
 
