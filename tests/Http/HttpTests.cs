@@ -80,6 +80,26 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void AResponseWhoseBlankLineArrivesInTwoReads()
+		{
+			using (var server = new TestHttpServer((r, s) =>
+			{
+				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 5\r\n\r");
+				s.Write(head, 0, head.Length);
+				s.Flush();
+				Thread.Sleep(300);
+				byte[] rest = Encoding.ASCII.GetBytes("\nsplit");
+				s.Write(rest, 0, rest.Length);
+				return true;
+			}))
+			{
+				IOKHttpRequest req = Run(Service.Value.CreateHttpSession(), server.Url("/split"), null, 10000);
+				Assert.Equal(OKHttpRequestState.DONE, req.GetRequestState());
+				Assert.Equal("split", req.GetResponse().GetBodyAsString());
+			}
+		}
+
+		[Fact]
 		public void HttpsToALocalServerWithATestCertificate()
 		{
 			using (var server = new TestHttpServer(Hello, true))
