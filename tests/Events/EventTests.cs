@@ -225,6 +225,21 @@ namespace Dalrilia.Tests
 			}
 		}
 
+		// A table value's sub-keys keep their case; the flattened fields are written with their values.
+		[Fact]
+		public void ASEventWritesTableValuesWithLowerCaseKeys()
+		{
+			ASEventImpl evt = new ASEventImpl("EVENT_TAGS");
+			XPHashtable tags = new XPHashtable();
+			tags.PutElement("color", "blue");
+			evt.setValue("TAGS", tags);
+			for (int i = 0; i < 2; i++)
+			{
+				IASEvent back = new ASEventImpl().deserialize(evt.serialize());
+				Assert.Equal("blue", ((XPHashtable)back.getValue("TAGS")).GetElement("color"));
+			}
+		}
+
 		[Fact]
 		public void UTEventKeepsFieldTypesFlagsAndUnknownTypes()
 		{
