@@ -176,6 +176,7 @@ namespace Dalrilia.Tests
 			Assert.Equal(5, opts.TTL());
 			Assert.True(opts.m_Zip);
 			Assert.False(opts.m_Crypt);
+			Assert.True(new namesignature("//App@grp/*|zip=1;crypt=1/type").m_Crypt);
 			Assert.Equal(0, new namesignature("//App@grp/localhost/type").TTL());
 			Assert.Equal(OKPmbConfig.DEFAULT_TTL, new namesignature("//App@grp/*/type").TTL());
 			Assert.ThrowsAny<Exception>(() => new namesignature("/App@grp"));
