@@ -144,6 +144,41 @@ namespace Dalrilia.Tests
 			jobs.Delete(imported);
 		}
 
+		// An operation that is gone from the portal is left out, and the ones after it still come along.
+		[Fact]
+		public void ImportedJobSkipsAMissingOperation()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			int op1 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation")), op2 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation"));
+			IPTObjectManager jobs = admin.GetObjectManagers(PT_CLASSIDS.PT_JOB_ID);
+			IPTJob job = (IPTJob)jobs.Create(Unclassified);
+			((IPTLocalizable)job).SetName(Unique("job"));
+			((IPTStorable)job).Store();
+			job.AddJobListEntry(-1, PT_CLASSIDS.PT_EXTOPERATION_ID, op1);
+			job.AddJobListEntry(-1, PT_CLASSIDS.PT_EXTOPERATION_ID, op2);
+			((IPTServerContext)job).UnlockObject();
+			int id = ((IPTServerContext)job).GetObjectID();
+
+			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
+			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			export.InitializeForExport(package);
+			export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_JOB_ID, id, PortalObjectsFactory.CreatePropertyBag()));
+			export.EndExport();
+			admin.GetObjectManagers(PT_CLASSIDS.PT_EXTOPERATION_ID).Delete(op1);
+
+			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
+			import.InitializeForImport(package);
+			XPArrayList list = new XPArrayList();
+			list.Add(import.RetrieveObjectFromImportPackage(0, PT_CLASSIDS.PT_JOB_ID));
+			import.PerformImport(new[] { list }, false, true, false, false);
+			import.EndImport();
+			File.Delete(package);
+			IPTQueryResult operations = ((IPTJob)jobs.Open(id, false)).QueryJobList();
+			Assert.Equal(1, operations.RowCount());
+			Assert.Equal(op2, operations.ItemAsInt(0, PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID));
+			jobs.Delete(id);
+		}
+
 		[Fact]
 		public void StatusQueriesTakeTypedFilters()
 		{
