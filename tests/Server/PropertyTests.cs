@@ -103,6 +103,27 @@ namespace Dalrilia.Tests
 			Assert.Empty(Values(catalog.OpenAdminFolder(folder.GetObjectID(), false).GetObjectProperties().GetPropertyData(-1), text));
 		}
 
+		private static IPTObjectProperties NewFolderProperties(IPTSession admin, string name)
+		{
+			IPTAdminFolder folder = admin.GetAdminCatalog().CreateAdminFolder(PT_INTRINSICS.PT_ADMIN_FOLDER_ROOTFOLDER, 0);
+			folder.SetName(name);
+			folder.Store();
+			folder.UnlockObject();
+			return folder.GetObjectProperties();
+		}
+
+		[Fact]
+		public void PasswordValuesAreMaskedWhicheverColumnsAreAsked()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			string tag = Tag();
+			int password = NewProperty(admin.GetObjectManagers(PT_CLASSIDS.PT_PROPERTY_ID), PT_PROPERTY_TYPES.PT_PROPTYPE_ENCRYPTED, "Pin " + tag);
+			IPTObjectProperties values = NewFolderProperties(admin, "Password folder " + tag);
+			values.SetPropertyData(new object[][] { new object[] { password }, new object[] { "secret" } });
+			Assert.Equal(new object[] { "********" }, Values(values.GetPropertyData(-1), password).ToArray());
+			Assert.Equal(new object[] { "********" }, Values(values.GetPropertyData(PT_PROPIDS.PT_PROPID_ISLOCALIZED), password).ToArray());
+		}
+
 		[Fact]
 		public void PickListAndPickTree()
 		{
