@@ -125,6 +125,50 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void RemovingAMappingKeepsTheValuesOfThePairsStillMapped()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTObjectManager properties = admin.GetObjectManagers(PT_CLASSIDS.PT_PROPERTY_ID);
+			string tag = Tag();
+			int kept = NewProperty(properties, PT_PROPERTY_TYPES.PT_PROPTYPE_STRING, "Kept " + tag);
+			int moved = NewProperty(properties, PT_PROPERTY_TYPES.PT_PROPTYPE_STRING, "Moved " + tag);
+			foreach (int id in new[] { kept, moved })
+			{
+				IPTProperty property = (IPTProperty)properties.Open(id, true);
+				property.SetMappings(new[] { PT_CLASSIDS.PT_ADMIN_FOLDER_ID, PT_CLASSIDS.PT_USER_ID });
+				((IPTStorable)property).Store();
+				((IPTServerContext)property).UnlockObject();
+			}
+			IPTObjectProperties folder = NewFolderProperties(admin, "Mapping folder " + tag);
+			folder.SetPropertyData(new object[][] { new object[] { kept, moved }, new object[] { "folder kept", "folder moved" } });
+			int userID = Users.Create(admin, "Mapping user " + tag, "pw");
+			IPTObjectProperties user = ((IPTObject)admin.GetObjectManagers(PT_CLASSIDS.PT_USER_ID).Open(userID, false)).GetObjectProperties();
+			user.SetPropertyData(new object[][] { new object[] { kept, moved }, new object[] { "user kept", "user moved" } });
+
+			// The users lose one property from the class side, which leaves its user value behind unmapped.
+			IPTObjectPropertyMap map = (IPTObjectPropertyMap)admin.OpenGlobalObject(4, false);
+			IPTQueryResult userMappings = map.QueryClassPropertyMappings(PT_CLASSIDS.PT_USER_ID, 0);
+			List<int> userProperties = new List<int>();
+			for (int i = 0; i < userMappings.RowCount(); i++)
+				userProperties.Add(userMappings.ItemAsInt(i, PT_PROPIDS.PT_PROPID_OBJECTID));
+			try
+			{
+				map.SetClassPropertyMappings(PT_CLASSIDS.PT_USER_ID, userProperties.FindAll(id => id != kept).ToArray());
+				// The other property leaves the admin folders: only its folder value goes.
+				IPTProperty leaving = (IPTProperty)properties.Open(moved, true);
+				leaving.SetMappings(new[] { PT_CLASSIDS.PT_USER_ID });
+				((IPTStorable)leaving).Store();
+				((IPTServerContext)leaving).UnlockObject();
+				Assert.Equal(new object[] { "user moved" }, Values(user.GetPropertyData(-1), moved).ToArray());
+				Assert.Equal(new object[] { "folder kept" }, Values(folder.GetPropertyData(-1), kept).ToArray());
+			}
+			finally
+			{
+				map.SetClassPropertyMappings(PT_CLASSIDS.PT_USER_ID, userProperties.ToArray());
+			}
+		}
+
+		[Fact]
 		public void PickListAndPickTree()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
