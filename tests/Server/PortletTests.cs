@@ -114,6 +114,19 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void ALinkAfterABareAttributeIsRewrittenToo()
+		{
+			using (TestHttpServer http = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200,
+				"<a download href=\"file.html\">file</a>", "Content-Type: text/html; charset=utf-8")))
+			{
+				IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+				IPTGadget portlet = RemotePortlet(admin, http, "portlet.html");
+				string text = Text(portlet.GetHTMLText(AppData()));
+				Assert.Contains("<a download href=\"http://portal.test/gw/" + ((IPTServerContext)portlet).GetObjectID() + "_0_0_43/file.html\"", text);
+			}
+		}
+
+		[Fact]
 		public void SsoCookiesReachThePortletServerBesideThePortletsOwnCookies()
 		{
 			using (TestHttpServer http = new TestHttpServer((r, s) => TestHttpServer.Send(s, 200, "<html><body>Hi</body></html>",
