@@ -91,5 +91,30 @@ namespace Dalrilia.Tests
 
 			Assert.Equal(1, admin.CloneSession().GetSessionInfo().GetCurrentUserID());
 		}
+
+		[Fact]
+		public void SerializedPropertyBagsAreFoundByAWildcardPattern()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTServerConfigSettings settings = (IPTServerConfigSettings)admin.OpenGlobalObject(53, false);
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bags" + Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(dir);
+			settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_PROPBAG_FILES_PATH, dir);
+			try
+			{
+				com.dalrilia.openfoundation.util.IXPPropertyBag bag = admin.GetEmptyPropertyBag();
+				bag.Write("NAME", "first");
+				admin.CreateSerializedPropertyBag("first.xml", bag);
+				System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "notes.txt"), "not a bag");
+				Assert.Equal(1, admin.GetNumberOfSerializedPropertyBags("*.xml"));
+				Assert.Equal("first.xml", admin.GetSerializedPropertyBagName(null, 0));
+				Assert.Equal("first", admin.GetSerializedPropertyBag("*.xml", 0).ReadAsString("NAME"));
+			}
+			finally
+			{
+				settings.SetSetting(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_PROPBAG_FILES_PATH, "");
+				System.IO.Directory.Delete(dir, true);
+			}
+		}
 	}
 }
