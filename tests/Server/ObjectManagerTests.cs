@@ -53,6 +53,17 @@ namespace Dalrilia.Tests
 			Assert.Equal(0, activities.QueryItems(-1, 0, -1, new object[][] { new object[] { 65536 }, new object[] { PT_FILTEROPS.PT_FILTEROP_EQ }, new object[] { uri } }).RowCount());
 		}
 
+		[Fact]
+		public void AnAdministratorAsksForAnotherUsersRealAccess()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			int template = CommunityTests.CreateTemplate(admin, "Access" + Guid.NewGuid().ToString("N").Substring(0, 8));
+			IPTObjectManager templates = admin.GetCommunityTemplates();
+			Assert.True(templates.IsObjectAccessible(template, 1, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_ADMIN));
+			// The Guest's own rights, not the asking Administrator's.
+			Assert.False(templates.IsObjectAccessible(template, 2, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT));
+		}
+
 		private const int PT_GLOBALOBJECTS_ACTIVITY = 55;
 	}
 }
