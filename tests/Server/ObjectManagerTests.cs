@@ -64,6 +64,27 @@ namespace Dalrilia.Tests
 			Assert.False(templates.IsObjectAccessible(template, 2, PT_ACCESS_LEVELS.PT_ACCESS_LEVEL_EDIT));
 		}
 
+		[Fact]
+		public void LocalizedStringsOfIdsWithTheSameDigitsStayApart()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			var session = ((com.dalrilia.server.impl.core.PTSession)admin).GetInternalSession();
+			var strings = com.dalrilia.server.impl.core.PTLocalizedStrings.g_cacheLocalizedStrings;
+			try
+			{
+				// Class 1 item 23 and class 12 item 3.
+				Assert.True(strings.SetString(session, 1, 23, 1, "de", "Eins"));
+				Assert.True(strings.SetString(session, 12, 3, 1, "de", "Zwei"));
+				Assert.Equal("Eins", strings.LookupString(session, 1, 23, 1, "de"));
+				Assert.Equal("Zwei", strings.LookupString(session, 12, 3, 1, "de"));
+			}
+			finally
+			{
+				strings.DeleteString(session, 1, 23, 1, "de");
+				strings.DeleteString(session, 12, 3, 1, "de");
+			}
+		}
+
 		private const int PT_GLOBALOBJECTS_ACTIVITY = 55;
 	}
 }
