@@ -180,6 +180,11 @@ namespace Dalrilia.Tests
 				IPTSResult first = bbm.FindFirstTargetForTrigger(word, new IPTSField[] { f.PortalCollection().ObjectID() });
 				Assert.Equal(987661, first.getFieldAsInt(f.PortalCollection().ObjectID()));
 
+				// A change of the setup text alone is kept.
+				bbm.UpdateBestBet(word, true, word, word + " setup", targets);
+				bbm.ApplyChanges();
+				Assert.Equal(word + " setup", bbm.GetDisplayedItemSetupString(0));
+
 				// Update to one target, then delete.
 				XPArrayList one = new XPArrayList();
 				one.Add(new PTBestBetTarget(a, "PTPORTAL", "Card A " + word));
