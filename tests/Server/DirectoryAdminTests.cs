@@ -268,7 +268,7 @@ namespace Dalrilia.Tests
 				location.Write("PTC_UNIQUE", "reports/q1.html");
 				using (System.Security.Cryptography.SHA1 sha = System.Security.Cryptography.SHA1.Create())
 					location.Write("PTC_SIGNATURE", BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(page))).Replace("-", ""));
-				Assert.Contains("CPTSOAPProvider::AttachToDocument", Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
+				Assert.Contains("Not Modified status code", Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
 				catalog.DeleteCards(new[] { card.GetObjectID() });
 			}
 			Directory.Delete(data, true);
