@@ -259,6 +259,11 @@ namespace Dalrilia.Tests
 				File.WriteAllText(page, "<html><head><title>Quarter one, revised</title></head><body>Sales</body></html>");
 				source.RefreshCard(card.GetObjectID(), true, null);
 				Assert.Equal("Quarter one, revised", catalog.OpenCard(card.GetObjectID(), false).GetName());
+				// Unchanged since then, it is not modified: a refresh with the card's signature keeps the card as it is.
+				IPTCard same = catalog.OpenCard(card.GetObjectID(), true);
+				same.Refresh(false, false);
+				Assert.Equal("Quarter one, revised", same.GetName());
+				same.UnlockObject();
 
 				// A document the repository lacks fails with the repository's own log entry.
 				location.Write("PTC_UNIQUE", "reports/absent.html");
