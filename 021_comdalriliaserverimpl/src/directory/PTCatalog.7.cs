@@ -174,9 +174,9 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
                 // pass.
                 folderName = GetUniqueSubfolderName(lNewParentFolderID, lFolderID, oldname,
                     vTransContext);
-                // The caller's builder is replaced rather than changed, so the caller never sees
-                // the new name through strName.
-                strName = new XPStringBuilder();
+                // The caller's builder is emptied and refilled, so the caller sees the new name
+                // through strName.
+                strName.SetLength(0);
                 strName.Append(folderName);
             }
             catch (PTException pte)
