@@ -76,6 +76,11 @@ namespace Dalrilia.Tests
 			Assert.Equal(1, Subfolders(catalog.OpenFolder(a.GetObjectID(), false)));
 
 			IPTFolder target = NewFolder(catalog, 1, Unique("Target"));
+			// A move that fails because the target is locked leaves b unlocked.
+			IPTFolder held = catalog.OpenFolder(target.GetObjectID(), true);
+			Assert.ThrowsAny<Exception>(() => catalog.MoveFolder(b.GetObjectID(), target.GetObjectID()));
+			held.UnlockObject();
+			catalog.OpenFolder(b.GetObjectID(), true).UnlockObject();
 			catalog.CopyFolder(a.GetObjectID(), target.GetObjectID(), true, false);
 			IPTQueryResult copies = target.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null);
 			Assert.Equal(1, copies.RowCount());
