@@ -339,6 +339,10 @@ namespace Dalrilia.Tests
 			Assert.NotEqual(5, catalog.GetCardRank(c1.GetObjectID(), fid));
 			catalog.AddCardToMultipleFoldersWithRank(c1.GetObjectID(), new[] { g.GetObjectID() }, new[] { 7 }, PT_CARDREF_STATES.PT_APPROVED, false);
 			Assert.Equal(7, catalog.GetCardRank(c1.GetObjectID(), g.GetObjectID()));
+			// One rank for several cards gives each card that rank.
+			IPTFolder h = NewFolder(catalog, 1, Unique("Ranked other"));
+			catalog.AddMultipleCardsToFolderWithRank(new[] { c2.GetObjectID(), c3.GetObjectID() }, 4, h.GetObjectID(), PT_CARDREF_STATES.PT_APPROVED, false);
+			Assert.Equal(4, catalog.GetCardRank(c3.GetObjectID(), h.GetObjectID()));
 
 			// Popularity: every access counts at a sampling rate of 1; halving leaves c2 at 1.
 			IPTCatalogStatistics stats = catalog.GetStatistics();
@@ -382,6 +386,7 @@ namespace Dalrilia.Tests
 
 			catalog.DeleteCards(new[] { c1.GetObjectID(), c2.GetObjectID(), c3.GetObjectID() });
 			catalog.DeleteFolder(fid, true);
+			catalog.DeleteFolder(h.GetObjectID(), true);
 			types.Delete(type);
 		}
 	}
