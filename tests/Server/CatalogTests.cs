@@ -374,6 +374,9 @@ namespace Dalrilia.Tests
 			IPTQueryResult filtered = catalog.QueryCards(35, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, byName);
 			Assert.Equal(1, filtered.RowCount());
 			Assert.Equal(c3.GetObjectID(), filtered.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			IPTQueryResult popularByName = stats.QueryPopularCardsByFolder(fid, 0, -1, mask, byName);
+			Assert.Equal(1, popularByName.RowCount());
+			Assert.Equal(c3.GetObjectID(), popularByName.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
 			Assert.Equal(1, catalog.QueryCards(38, crawler, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
 			Assert.Equal(2, catalog.QueryCards(37, type, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
 			Assert.ThrowsAny<Exception>(() => catalog.QueryCards(1, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null));
