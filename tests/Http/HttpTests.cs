@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Threading;
+using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openkernel.http;
@@ -13,11 +14,23 @@ namespace Dalrilia.Tests
 	/// <summary>
 	/// The HTTP client (007, with the SSL channel of 013) as the portal uses it: the service from
 	/// OKHttpFactory, a session, URLs, requests, Submit and a waiter, against servers on 127.0.0.1.
+	/// The SSL channel's certificate check is one switch for the process, set when a service starts,
+	/// so these tests share the collection of the server tests, whose HTTP service checks certificates.
 	/// </summary>
+	[Collection("PT_HOME")]
 	public class HttpTests
 	{
-		// One service for the class, as a server has one.
-		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() => OKHttpFactory.getInstance());
+		// One service for the class, as a server has one; the test servers' certificate is self-signed,
+		// so its setting turns the server certificate check off.
+		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() =>
+		{
+			IOKContext ctx = OKConfigFactory.createEmptyInstance("http-test");
+			IOKComponent comp = ctx.getConfig().createComponent(Guid.NewGuid().ToString(), "[generated]");
+			comp.setType("http://www.dalrilia.com/config/component/types/openhttp");
+			comp.addSubscriber(ctx);
+			comp.createSetting("openhttp:SSLValidateServerCertificates").setValue(false);
+			return OKHttpFactory.getInstance(ctx);
+		});
 
 		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 20000)
 		{
@@ -60,6 +73,29 @@ namespace Dalrilia.Tests
 				IOKHttpRequest form = Run(session, server.Url("/c"), r => { r.SetHttpMethod("POST"); r.AddFormVariable("a", "1 2", true); r.AddFormVariable("b", "x", true); });
 				Assert.Equal("got a=1%202&b=x", form.GetResponse().GetBodyAsString());
 				Assert.Equal("application/x-www-form-urlencoded", server.Requests[2].Header("Content-Type"));
+				// A line break or a sign past ASCII goes out as its UTF-8 bytes, two hex digits each.
+				IOKHttpRequest text = Run(session, server.Url("/d"), r => { r.SetHttpMethod("POST"); r.AddFormVariable("t", "a\nb\u20ac", true); });
+				Assert.Equal("got t=a%0ab%e2%82%ac", text.GetResponse().GetBodyAsString());
+			}
+		}
+
+		[Fact]
+		public void AResponseWhoseBlankLineArrivesInTwoReads()
+		{
+			using (var server = new TestHttpServer((r, s) =>
+			{
+				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 5\r\n\r");
+				s.Write(head, 0, head.Length);
+				s.Flush();
+				Thread.Sleep(300);
+				byte[] rest = Encoding.ASCII.GetBytes("\nsplit");
+				s.Write(rest, 0, rest.Length);
+				return true;
+			}))
+			{
+				IOKHttpRequest req = Run(Service.Value.CreateHttpSession(), server.Url("/split"), null, 10000);
+				Assert.Equal(OKHttpRequestState.DONE, req.GetRequestState());
+				Assert.Equal("split", req.GetResponse().GetBodyAsString());
 			}
 		}
 

@@ -76,6 +76,11 @@ namespace Dalrilia.Tests
 			Assert.Equal(1, Subfolders(catalog.OpenFolder(a.GetObjectID(), false)));
 
 			IPTFolder target = NewFolder(catalog, 1, Unique("Target"));
+			// A move that fails because the target is locked leaves b unlocked.
+			IPTFolder held = catalog.OpenFolder(target.GetObjectID(), true);
+			Assert.ThrowsAny<Exception>(() => catalog.MoveFolder(b.GetObjectID(), target.GetObjectID()));
+			held.UnlockObject();
+			catalog.OpenFolder(b.GetObjectID(), true).UnlockObject();
 			catalog.CopyFolder(a.GetObjectID(), target.GetObjectID(), true, false);
 			IPTQueryResult copies = target.QuerySubfolders(PT_PROPIDS.PT_PROPID_OBJECTID | PT_PROPIDS.PT_PROPID_NAME, 0, PT_PROPIDS.PT_PROPID_OBJECTID, 0, -1, null);
 			Assert.Equal(1, copies.RowCount());
@@ -334,6 +339,10 @@ namespace Dalrilia.Tests
 			Assert.NotEqual(5, catalog.GetCardRank(c1.GetObjectID(), fid));
 			catalog.AddCardToMultipleFoldersWithRank(c1.GetObjectID(), new[] { g.GetObjectID() }, new[] { 7 }, PT_CARDREF_STATES.PT_APPROVED, false);
 			Assert.Equal(7, catalog.GetCardRank(c1.GetObjectID(), g.GetObjectID()));
+			// One rank for several cards gives each card that rank.
+			IPTFolder h = NewFolder(catalog, 1, Unique("Ranked other"));
+			catalog.AddMultipleCardsToFolderWithRank(new[] { c2.GetObjectID(), c3.GetObjectID() }, 4, h.GetObjectID(), PT_CARDREF_STATES.PT_APPROVED, false);
+			Assert.Equal(4, catalog.GetCardRank(c3.GetObjectID(), h.GetObjectID()));
 
 			// Popularity: every access counts at a sampling rate of 1; halving leaves c2 at 1.
 			IPTCatalogStatistics stats = catalog.GetStatistics();
@@ -365,6 +374,9 @@ namespace Dalrilia.Tests
 			IPTQueryResult filtered = catalog.QueryCards(35, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, byName);
 			Assert.Equal(1, filtered.RowCount());
 			Assert.Equal(c3.GetObjectID(), filtered.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
+			IPTQueryResult popularByName = stats.QueryPopularCardsByFolder(fid, 0, -1, mask, byName);
+			Assert.Equal(1, popularByName.RowCount());
+			Assert.Equal(c3.GetObjectID(), popularByName.ItemAsInt(0, PT_PROPIDS.PT_PROPID_OBJECTID));
 			Assert.Equal(1, catalog.QueryCards(38, crawler, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
 			Assert.Equal(2, catalog.QueryCards(37, type, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null).RowCount());
 			Assert.ThrowsAny<Exception>(() => catalog.QueryCards(1, source, false, false, cols, PT_PROPIDS.PT_PROPID_NAME, 0, -1, null));
@@ -377,6 +389,7 @@ namespace Dalrilia.Tests
 
 			catalog.DeleteCards(new[] { c1.GetObjectID(), c2.GetObjectID(), c3.GetObjectID() });
 			catalog.DeleteFolder(fid, true);
+			catalog.DeleteFolder(h.GetObjectID(), true);
 			types.Delete(type);
 		}
 	}

@@ -259,6 +259,11 @@ namespace Dalrilia.Tests
 				File.WriteAllText(page, "<html><head><title>Quarter one, revised</title></head><body>Sales</body></html>");
 				source.RefreshCard(card.GetObjectID(), true, null);
 				Assert.Equal("Quarter one, revised", catalog.OpenCard(card.GetObjectID(), false).GetName());
+				// Unchanged since then, it is not modified: a refresh with the card's signature keeps the card as it is.
+				IPTCard same = catalog.OpenCard(card.GetObjectID(), true);
+				same.Refresh(false, false);
+				Assert.Equal("Quarter one, revised", same.GetName());
+				same.UnlockObject();
 
 				// A document the repository lacks fails with the repository's own log entry.
 				location.Write("PTC_UNIQUE", "reports/absent.html");
@@ -268,7 +273,7 @@ namespace Dalrilia.Tests
 				location.Write("PTC_UNIQUE", "reports/q1.html");
 				using (System.Security.Cryptography.SHA1 sha = System.Security.Cryptography.SHA1.Create())
 					location.Write("PTC_SIGNATURE", BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(page))).Replace("-", ""));
-				Assert.Contains("CPTSOAPProvider::AttachToDocument", Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
+				Assert.Contains("Not Modified status code", Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
 				catalog.DeleteCards(new[] { card.GetObjectID() });
 			}
 			Directory.Delete(data, true);
