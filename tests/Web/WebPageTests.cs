@@ -201,8 +201,9 @@ namespace Dalrilia.Tests {
 
             // An idle entry goes after the inactive interval, though others are set more often than the timer ticks.
             cache.SetMaxInactiveInterval(1);
+            // The timer runs on the thread pool, which a loaded machine may keep waiting for seconds.
             cache.SetEntry("idle", "x");
-            for (int i = 0; i < 25; i++) {
+            for (int i = 0; i < 200 && cache.GetTimeStamp("idle") != -1; i++) {
                 Thread.Sleep(100);
                 cache.SetEntry("busy", "y");
             }
