@@ -1166,7 +1166,7 @@ CREATE VIEW PTVGROUPMEMBERSHIP AS SELECT UL.USERID AS USERID, GG.PARENTID AS GRO
 CREATE FUNCTION LOCATE(SEARCH VARCHAR, SOURCE VARCHAR) RETURNS INTEGER
   AS 'SELECT POSITION(SEARCH IN SOURCE)' LANGUAGE SQL IMMUTABLE;
 
--- Job lists and job folders (PTUpgradeManager.9 table definitions; JobsPkgSQL)
+-- Job lists and job folders (PTUpgradeManager.ReferenceTables table definitions; JobsPkgSQL)
 CREATE TABLE PTJOBLISTS (
   JOBID                INTEGER NOT NULL,
   OPCLASSID            INTEGER NOT NULL,
@@ -1355,7 +1355,7 @@ CREATE TABLE PTDOCTYPEINFO (
   LASTMODIFIED_T       TIMESTAMP DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (DOCUMENTTYPEID)
 );
--- Folder security per user, as PTUpgradeManager.9 defines it (its outer join to PTUSERGROUPS keeps
+-- Folder security per user, as PTUpgradeManager.ReferenceTables defines it (its outer join to PTUSERGROUPS keeps
 -- every membership row, the users' own groups too, and selects nothing from it, so it is left out).
 CREATE VIEW PTVFOLDERSECURITY AS SELECT FS.OBJECTID, FS.GROUPID, FS.ACCESSLEVEL, GM.USERID
   FROM PTFOLDERSECURITY FS, PTVGROUPMEMBERSHIP GM WHERE FS.GROUPID = GM.GROUPID;

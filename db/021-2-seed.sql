@@ -267,7 +267,7 @@ INSERT INTO PTJOBS (OBJECTID, FOLDERID, OWNERID, NAME, DESCRIPTION, ISLOCALIZED,
 INSERT INTO PTSEARCHSTATUS (CLASSID, OBJECTID, STATUS) VALUES (256, 8, 1);
 INSERT INTO PTJOBLISTS (JOBID, OPCLASSID, OPOBJECTID, LISTINDEX) VALUES (8, 58, 102, 0);
 -- Class descriptions (PTCLASSDESCRIPTION): one row per class of the upgrade's class list
--- (arrClasses, PTUpgradeManager.9.cs), and 0 for the global objects (PT_GLOBALOBJECT_ID), whose
+-- (arrClasses, PTUpgradeManager.ReferenceTables.cs), and 0 for the global objects (PT_GLOBALOBJECT_ID), whose
 -- messages the audit manager and the scheduler write; the audit queries join the messages to them by CLASSID.
 INSERT INTO PTCLASSDESCRIPTION (CLASSID, DESCRIPTION) VALUES
   (0, 'Global Object'),
