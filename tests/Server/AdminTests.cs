@@ -7,7 +7,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>
-	/// Administration from the server start (issue 17): admin folders, audit, the document type map,
+	/// Administration from the server start: admin folders, audit, the document type map,
 	/// activity rights and the upgrade manager's start.
 	/// </summary>
 	[Collection("PT_HOME")]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>The faults that every object-model job met first (issue 14): activity rights, property-bag
+	/// <summary>The faults that every object-model job met first: activity rights, property-bag
 	/// names, SOAP reply values, admin folder paths and text compared with a literal.</summary>
 	[Collection("PT_HOME")]
 	public class BlockerTests

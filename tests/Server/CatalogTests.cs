@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>The directory catalog (issue 19): folders, cards, approval, access lists, ranks and statistics.</summary>
+	/// <summary>The directory catalog: folders, cards, approval, access lists, ranks and statistics.</summary>
 	[Collection("PT_HOME")]
 	public class CatalogTests
 	{

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Communities, pages, My Pages, site map, sub-portals, guest logins, invitations (issue 18).</summary>
+	/// <summary>Communities, pages, My Pages, site map, sub-portals, guest logins, invitations.</summary>
 	[Collection("PT_HOME")]
 	public class CommunityTests
 	{

@@ -8,7 +8,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>
-	/// The ConfigVerify program (issue 8, job 1) run as the README runs it: mono ConfigVerify.exe with the
+	/// The ConfigVerify program run as the README runs it: mono ConfigVerify.exe with the
 	/// sample config folder and context "portal", against the database of ./netns-run and the search
 	/// stand-in on the port the seed rows name (PTSERVERCONFIG 80).
 	/// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Directory admin objects and document import (issue 20): data sources, crawlers, document types,
+	/// <summary>Directory admin objects and document import: data sources, crawlers, document types,
 	/// filters, taxonomists, the web, dummy and SOAP providers, the crawl utilities and the submit helpers.</summary>
 	[Collection("PT_HOME")]
 	public class DirectoryAdminTests

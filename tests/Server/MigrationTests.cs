@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Migration (issue 23, jobs 6 and 7): a package exported and imported again, status queries, and the
+	/// <summary>Migration: a package exported and imported again, status queries, and the
 	/// remote migration web service.</summary>
 	[Collection("PT_HOME")]
 	public class MigrationTests

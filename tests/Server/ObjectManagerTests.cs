@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>The session's object managers and global objects of the users, community, admin and core parts (issue 8, job 4).</summary>
+	/// <summary>The session's object managers and global objects of the users, community, admin and core parts.</summary>
 	[Collection("PT_HOME")]
 	public class ObjectManagerTests
 	{

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Portlets and web services (issue 22): a remote portlet rendered from a local HTTP server,
+	/// <summary>Portlets and web services: a remote portlet rendered from a local HTTP server,
 	/// the gateway, the web service manager, SOAP calls, XUI and the submit helpers.</summary>
 	[Collection("PT_HOME")]
 	public class PortletTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Properties, pick lists and rules from the server start (issue 24).</summary>
+	/// <summary>Properties, pick lists and rules from the server start.</summary>
 	[Collection("PT_HOME")]
 	public class PropertyTests
 	{

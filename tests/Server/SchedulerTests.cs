@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>The scheduler's job store (issue 23, jobs 1 to 5): jobs, job servers, job history, external
+	/// <summary>The scheduler's job store: jobs, job servers, job history, external
 	/// operations, the card refresh agent and search maintenance, from the server start.</summary>
 	[Collection("PT_HOME")]
 	public class SchedulerTests

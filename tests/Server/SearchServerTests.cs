@@ -15,7 +15,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>
-	/// Search from the server start (issue 21): indexing cards and folders, best bets, saved searches,
+	/// Search from the server start: indexing cards and folders, best bets, saved searches,
 	/// federated portals and the outgoing federated search. The portal's search host and port are the
 	/// seed's 127.0.0.1:15250; each test starts the stand-in search server there unless one runs already
 	/// (./netns-run --search).

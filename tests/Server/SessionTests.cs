@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Start-up and the factory's Create* calls (issue 8, job 2) and the session logins (job 3).</summary>
+	/// <summary>Start-up and the factory's Create* calls and the session logins.</summary>
 	[Collection("PT_HOME")]
 	public class SessionTests
 	{

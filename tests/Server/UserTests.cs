@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Users, groups, auth sources and profile sources (issue 16), from the server start.</summary>
+	/// <summary>Users, groups, auth sources and profile sources, from the server start.</summary>
 	[Collection("PT_HOME")]
 	public class UserTests
 	{
