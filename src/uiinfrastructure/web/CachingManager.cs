@@ -133,9 +133,9 @@ namespace com.dalrilia.uiinfrastructure.web {
         /// <summary>
         /// Stores the value under a newly generated key.
         /// </summary>
-        /// <param name="value_Renamed">the attributes value</param>
+        /// <param name="value">the attributes value</param>
         /// <returns>the key for this object</returns>
-        public virtual String SetEntry(Object value_Renamed) {
+        public virtual String SetEntry(Object value) {
             lock (this) {
                 String tokenForValuedObject = null;
 
@@ -151,7 +151,7 @@ namespace com.dalrilia.uiinfrastructure.web {
                 }
 
                 // The generated entry gets no callback and no update interval.
-                SetEntry(tokenForValuedObject, value_Renamed, null, 0);
+                SetEntry(tokenForValuedObject, value, null, 0);
                 m_ObjectNumberUniqueKey++;
                 return tokenForValuedObject;
             }
@@ -162,9 +162,9 @@ namespace com.dalrilia.uiinfrastructure.web {
         /// value, but without any callbacks or timeout.
         /// </summary>
         /// <param name="key">the entry's key</param>
-        /// <param name="value_Renamed">the value associated with the key</param>
-        public virtual void SetEntry(String key, Object value_Renamed) {
-            SetEntry(key, value_Renamed, null, 0);
+        /// <param name="value">the value associated with the key</param>
+        public virtual void SetEntry(String key, Object value) {
+            SetEntry(key, value, null, 0);
         }
 
         /// <summary>
@@ -174,15 +174,15 @@ namespace com.dalrilia.uiinfrastructure.web {
         /// reached (in which case the LRU will be removed).
         /// </summary>
         /// <param name="key">the key to associate with the value</param>
-        /// <param name="value_Renamed">the value to associated with the key</param>
+        /// <param name="value">the value to associated with the key</param>
         /// <param name="callback">the callback to fetch the data when the cache is outdated.</param>
         /// <param name="timeout">the interval when the object is stale and needs to be re-requested</param>
-        public virtual void SetEntry(String key, Object value_Renamed,
+        public virtual void SetEntry(String key, Object value,
             ICacheUpdateListener callback,
             int timeout) {
             //wrap the object in a DataHolder that contains callback info,
             //creation time, and last use information
-            DataHolder data = new DataHolder(this, value_Renamed, callback, timeout);
+            DataHolder data = new DataHolder(this, value, callback, timeout);
 
             lock (this) {
                 //pull off the appropriate number of old items
@@ -350,10 +350,10 @@ namespace com.dalrilia.uiinfrastructure.web {
             /*---------------------------Constructors----------------------------*/
             ///<summary> Constructor to initialize
             ///</summary>
-            public DataHolder(CachingManager enclosingInstance, Object value_Renamed, ICacheUpdateListener callback,
+            public DataHolder(CachingManager enclosingInstance, Object value, ICacheUpdateListener callback,
                 int seconds) {
                 this.enclosingInstance = enclosingInstance;
-                m_Value = value_Renamed;
+                m_Value = value;
                 m_Callback = callback;
                 m_LastAccessed = CurrentTimeInMillis;
                 m_LastCallback = m_LastAccessed;
@@ -364,8 +364,8 @@ namespace com.dalrilia.uiinfrastructure.web {
 
             ///<summary> Constructor to initialize
             ///</summary>
-            public DataHolder(CachingManager enclosingInstance, Object value_Renamed)
-                : this(enclosingInstance, value_Renamed, null, 0) {
+            public DataHolder(CachingManager enclosingInstance, Object value)
+                : this(enclosingInstance, value, null, 0) {
                 this.enclosingInstance = enclosingInstance;
             }
 

@@ -147,11 +147,11 @@ namespace com.dalrilia.usagetracker.openusage
 			// Figure out an size for array of fields
 			if (getFields().GetSize() > 0)
 			{
-				IXPEnumerator enum_Renamed = getFields().GetKeys();
-				while (enum_Renamed.MoveNext())
+				IXPEnumerator keys = getFields().GetKeys();
+				while (keys.MoveNext())
 				{
 					totalsize += 4;
-					string key = (string)enum_Renamed.GetCurrent();
+					string key = (string)keys.GetCurrent();
 					// This adds the character count of the key, not its encoded byte count, so a
 					// key whose encoding is longer than its character count would give a size too
 					// small for the buffer.
@@ -190,10 +190,10 @@ namespace com.dalrilia.usagetracker.openusage
 			// write fields
 			if (getFields().GetSize() > 0)
 			{
-				IXPEnumerator enum_Renamed = getFields().GetKeys();
-				while (enum_Renamed.MoveNext())
+				IXPEnumerator keys = getFields().GetKeys();
+				while (keys.MoveNext())
 				{
-					string key = (string)enum_Renamed.GetCurrent();
+					string key = (string)keys.GetCurrent();
 					object obj = getField(key);
 					offset = Util.writeField(offset, key, obj, buffer);
 				}
@@ -653,10 +653,10 @@ namespace com.dalrilia.usagetracker.openusage
 
 			if (getFields().GetSize() > 0)
 			{
-				IXPEnumerator enum_Renamed = getFields().GetKeys();
-				while (enum_Renamed.MoveNext())
+				IXPEnumerator keys = getFields().GetKeys();
+				while (keys.MoveNext())
 				{
-					string key = (string)enum_Renamed.GetCurrent();
+					string key = (string)keys.GetCurrent();
 					object val = getField(key);
 					buff.Append(key);
 					buff.Append(": ");

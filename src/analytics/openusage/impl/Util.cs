@@ -208,11 +208,11 @@ namespace com.dalrilia.analytics.openusage.impl
 		/// </summary>
 		public static bool readBoolean(byte[] buffer, int offset)
 		{
-			int bool_Renamed = readInteger(buffer, offset);
+			int value = readInteger(buffer, offset);
 
 			// Any value below 1, including negatives, reads as false; any positive value reads as
 			// true.
-			if (bool_Renamed < 1)
+			if (value < 1)
 			{
 				return false;
 			}

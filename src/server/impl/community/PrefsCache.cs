@@ -503,9 +503,9 @@ namespace com.dalrilia.server.impl.community
 				    // Add the keys to an array and sort it.
 				    Object[] objSortArray = new Object[prefsHashtable.GetSize()];
 				    int iCurArrIndex = 0;
-				    for (IXPEnumerator enum_Renamed = prefsHashtable.GetKeys(); enum_Renamed.MoveNext(); iCurArrIndex++)
+				    for (IXPEnumerator keys = prefsHashtable.GetKeys(); keys.MoveNext(); iCurArrIndex++)
 				    {
-					    objSortArray[iCurArrIndex] = (Object)enum_Renamed.GetCurrent();
+					    objSortArray[iCurArrIndex] = (Object)keys.GetCurrent();
 				    }
 				    // Names are sorted so both arrays in the cache entry share one ordered index.
 				    XPArray.Sort(objSortArray);

@@ -103,12 +103,12 @@ namespace com.dalrilia.server.impl.directory
 			try
 			{
 				XPRandom rand = new XPRandom();
-				int value_Renamed = rand.NextInt();
+				int value = rand.NextInt();
 				// Only accesses whose random value is a multiple of the rate are recorded, about
 				// one in every rate accesses. Each recorded hit then adds the rate to the
 				// counters, so the totals approximate the true count. For example, with a rate of
 				// 10, about 1 in 10 accesses writes to the database, and each of those adds 10.
-				int rem = value_Renamed % m_lPopularitySamplingRate;
+				int rem = value % m_lPopularitySamplingRate;
 				if (0 == rem)
 				{
 					// The sampling rate is passed as the increment so the sampled counts scale

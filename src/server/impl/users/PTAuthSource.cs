@@ -1401,44 +1401,44 @@ namespace com.dalrilia.server.impl.users
 						if (spME.ChildElementExists("MAPDEFAULTPROFILESGROUPIDS"))
 						{
 							MigrationReference[] savedObjRefs = MigrationHelpers.PXOBJECTREFERENCEARRAY_LOAD(spME, "MAPDEFAULTPROFILESGROUPIDS");
-							System.Object[] value_Renamed = new System.Object[savedObjRefs.Length];
+							System.Object[] value = new System.Object[savedObjRefs.Length];
 							for (int i = 0; i < savedObjRefs.Length; i++)
 							{
-								value_Renamed[i] = savedObjRefs[i].GetObjectID();
+								value[i] = savedObjRefs[i].GetObjectID();
 							}
-							m_DefaultProfilesGroupIDs = value_Renamed;
+							m_DefaultProfilesGroupIDs = value;
 						}
 						if (spME.ChildElementExists("MAPDEFAULTPROFILESUSERIDS"))
 						{
 							MigrationReference[] savedObjRefs = MigrationHelpers.PXOBJECTREFERENCEARRAY_LOAD(spME, "MAPDEFAULTPROFILESUSERIDS");
-							System.Object[] value_Renamed = new System.Object[savedObjRefs.Length];
+							System.Object[] value = new System.Object[savedObjRefs.Length];
 							for (int i = 0; i < savedObjRefs.Length; i++)
 							{
-								value_Renamed[i] = savedObjRefs[i].GetObjectID();
+								value[i] = savedObjRefs[i].GetObjectID();
 							}
-							m_DefaultProfilesUserIDs = value_Renamed;
+							m_DefaultProfilesUserIDs = value;
 						}
 						if (spME.ChildElementExists("MAPDEFAULTPROFILESFOLDERIDS"))
 						{
 							MigrationReference[] savedObjRefs = MigrationHelpers.PXOBJECTREFERENCEARRAY_LOAD(spME, "MAPDEFAULTPROFILESFOLDERIDS");
-							System.Object[] value_Renamed = new System.Object[savedObjRefs.Length];
+							System.Object[] value = new System.Object[savedObjRefs.Length];
 							for (int i = 0; i < savedObjRefs.Length; i++)
 							{
-								value_Renamed[i] = savedObjRefs[i].GetObjectID();
+								value[i] = savedObjRefs[i].GetObjectID();
 							}
-							m_DefaultProfilesFolderIDs = value_Renamed;
+							m_DefaultProfilesFolderIDs = value;
 						}
 					}
 					
 					if (spME.ChildElementExists("FULLSYNCGROUPS"))
 					{
 						MigrationReference[] savedObjRefs = MigrationHelpers.PXOBJECTREFERENCEARRAY_LOAD(spME, "FULLSYNCGROUPS");
-						System.Object[] value_Renamed = new System.Object[savedObjRefs.Length];
+						System.Object[] value = new System.Object[savedObjRefs.Length];
 						for (int i = 0; i < savedObjRefs.Length; i++)
 						{
-							value_Renamed[i] = savedObjRefs[i].GetObjectID();
+							value[i] = savedObjRefs[i].GetObjectID();
 						}
-						m_FullSyncGroups = value_Renamed;
+						m_FullSyncGroups = value;
 					}
 					
 					// Prefix and provider are re-initialised only when the package carries a
@@ -1588,12 +1588,12 @@ namespace com.dalrilia.server.impl.users
 				return null;
 			}
 			int lengthOfArray = intArray.Length;
-			System.Object[] value_Renamed = new System.Object[lengthOfArray];
+			System.Object[] value = new System.Object[lengthOfArray];
 			for (int i = 0; i < lengthOfArray; i++)
 			{
-				value_Renamed[i] = intArray[i];
+				value[i] = intArray[i];
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		//_________________________________________________________________________

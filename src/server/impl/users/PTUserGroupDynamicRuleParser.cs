@@ -619,7 +619,7 @@ namespace com.dalrilia.server.impl.users {
             		int nOperator = stmt.GetOperator();
             	    int nOperand = stmt.GetOperand();
 
-            	    object value_Renamed;
+            	    object value;
 
             	    XPStringBuilder sbSearchVal = new XPStringBuilder();
 
@@ -627,16 +627,16 @@ namespace com.dalrilia.server.impl.users {
             	    int piptype = ValidatePropertyAndOperator(nOperand, nOperator);
             	    switch(piptype){
             	        case NODE_TYPE_INT:
-            	            value_Renamed = stmt.GetValueAsInt();
+            	            value = stmt.GetValueAsInt();
             	            break;
             	        case NODE_TYPE_FLOAT:
-            	            value_Renamed = stmt.GetValueAsDouble();
+            	            value = stmt.GetValueAsDouble();
             	            break;
             	        case NODE_TYPE_DATE:
-            	            value_Renamed = stmt.GetValueAsXPDateTime();
+            	            value = stmt.GetValueAsXPDateTime();
             	            break;
             	        default:
-            	            value_Renamed = stmt.GetValueAsObject();
+            	            value = stmt.GetValueAsObject();
             	            break;
             	    }
 
@@ -649,11 +649,11 @@ namespace com.dalrilia.server.impl.users {
             	            // The value of a membership statement must convert to an integer group
             	            // id; a format failure is logged and rethrown as an invalid-group
             	            // error.
-            	            int nEncGroupID = XPConvert.ToInteger(value_Renamed);
+            	            int nEncGroupID = XPConvert.ToInteger(value);
             	            htPropertiesSeen.PutElement(-nEncGroupID, -nEncGroupID);
             	        }
             	        catch(XPFormatException be){
-            	            logger.Error(be, "Unable to convert {0} to an integer.  This is not a valid group id for a membership clause.", value_Renamed);
+            	            logger.Error(be, "Unable to convert {0} to an integer.  This is not a valid group id for a membership clause.", value);
             	            ThrowException(be, "Invalid group id used for membership rule.", -2147199465);
             	        }
 					
@@ -674,7 +674,7 @@ namespace com.dalrilia.server.impl.users {
             	    }
             			
             	    ret = new PTUserGroupDynamicRuleClause(this, bIsOracle);
-            	    ret.AppendClause(iClauseType, piptype, nOperand, nOperator, value_Renamed);
+            	    ret.AppendClause(iClauseType, piptype, nOperand, nOperator, value);
 
             	}
             	break;
