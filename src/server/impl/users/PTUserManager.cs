@@ -277,20 +277,20 @@ namespace com.dalrilia.server.impl.users
         public override void OnCreateCheckActivityRight()
         {
             // If reading the setting throws XPException, the exception is swallowed and the value
-            // stays null. A null value means no permission is required.
-            object adminPermSetting = null;
+            // stays null. A null value means creation is not open to all.
+            object openToAllSetting = null;
             try {
-                adminPermSetting = GetInternalSession().GetServerConfigParameter(10);
+                openToAllSetting = GetInternalSession().GetServerConfigParameter(PT_SERVER_CONFIG_SETTINGNAME.PT_SETTINGNAME_ALLOW_NEW_USER_CREATION_TO_ALL);
             }
             catch (XPException) {} // defaults to false
-            bool bPermRequired = false;
-            if (adminPermSetting != null) {
-                bPermRequired = XPConvert.ToBoolean(adminPermSetting);
+            bool bOpenToAll = false;
+            if (openToAllSetting != null) {
+                bOpenToAll = XPConvert.ToBoolean(openToAllSetting);
             }
 
-            // The base creation-right check runs only when the setting does not require permission
-            // and the create is not coming from an invitation. Either condition alone skips it.
-            if (!bPermRequired && !m_bCreateUsingInvitation) {
+            // The base creation-right check runs only when creation is not open to all and the
+            // create is not coming from an invitation. Either condition alone skips it.
+            if (!bOpenToAll && !m_bCreateUsingInvitation) {
                 base.OnCreateCheckActivityRight();
             }
         }
