@@ -1,4 +1,4 @@
--- Externalized SQL (006 QueryHelperImpl): a row here replaces the built-in text of an OpenQueryHelper
+-- Externalized SQL (QueryHelperImpl in src/openkernel/impl/db): a row here replaces the built-in text of an OpenQueryHelper
 -- query flagged "T", for its package and database type; long texts continue on PAGENUM 1, 2, ...
 CREATE TABLE PTEXTDBQUERIES (
   QUERYNAME   VARCHAR(255)  NOT NULL,

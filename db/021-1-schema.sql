@@ -1,8 +1,8 @@
--- Schema of the portal server (part 021): the tables and views that the SQL of its packages (the
+-- Schema of the portal server (src/server/impl): the tables and views that the SQL of its packages (the
 -- *PkgSQL classes, DB2 rows where a vendor row exists, else ANSI) and of its object managers reads and
 -- writes, with only the columns that SQL names. Types: INTEGER, VARCHAR, TIMESTAMP, BYTEA.
 -- Generated from the managers' OMSchema declarations and the package SQL; plain DDL.
--- 006 DBQuery uppercases the whole SQL text, quoted literals too: a column that given SQL compares
+-- DBQuery (src/openkernel/impl/db) uppercases the whole SQL text, quoted literals too: a column that given SQL compares
 -- with a literal is CITEXT, which compares without case as the code's databases did.
 CREATE EXTENSION IF NOT EXISTS citext;
 
@@ -1181,7 +1181,7 @@ CREATE TABLE PTJOBFOLDERS (
   PRIMARY KEY (FOLDERID, SERVERNAME)
 );
 
--- Job servers, operation history and search update settings (021 jobs: JobsPkgSQL, PTSearchMaintenance)
+-- Job servers, operation history and search update settings (src/server/impl/jobs: JobsPkgSQL, PTSearchMaintenance)
 CREATE TABLE PTJOBSERVERS (
   SERVERNAME           VARCHAR(255) NOT NULL,
   LASTUPDATED          TIMESTAMP,
@@ -1209,7 +1209,7 @@ CREATE TABLE PTSUACONFIG (
   PRIMARY KEY (NAME)
 );
 
--- Directory catalog (021 directory/): folder cards, folder name and id paths (28 levels), card
+-- Directory catalog (src/server/impl/directory/): folder cards, folder name and id paths (28 levels), card
 -- properties pages, indexing status, card statistics, crawler card info and rejects, folder filters,
 -- document type card images (DirPkgSQL, JobsPkgSQL, PTCrawlUtils)
 CREATE TABLE PTFOLDERCARDS (
@@ -1359,7 +1359,7 @@ CREATE TABLE PTDOCTYPEINFO (
 -- every membership row, the users' own groups too, and selects nothing from it, so it is left out).
 CREATE VIEW PTVFOLDERSECURITY AS SELECT FS.OBJECTID, FS.GROUPID, FS.ACCESSLEVEL, GM.USERID
   FROM PTFOLDERSECURITY FS, PTVGROUPMEMBERSHIP GM WHERE FS.GROUPID = GM.GROUPID;
--- Users (021 users/): the group-link procedures that PTUserGroup calls as ADD_CHILD_GROUP_STORED_PROC and
+-- Users (src/server/impl/users/): the group-link procedures that PTUserGroup calls as ADD_CHILD_GROUP_STORED_PROC and
 -- DELETE_CHILD_GROUP_STORED_PROC. PTGROUPLINKS holds the direct links, PTGROUPSINGROUPS their flattened
 -- closure with each group's self-link. The two leading flags are 0,0 for an add and 1,1 for a removal.
 -- Adding an existing link fails on PTGROUPLINKS' key, as the caller expects; (1,1,g,g) takes the deleted

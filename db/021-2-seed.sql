@@ -1,4 +1,4 @@
--- Seed rows the portal server (part 021) needs to start, log in and verify its configuration:
+-- Seed rows the portal server (src/server/impl) needs to start, log in and verify its configuration:
 -- server settings, the Administrator (1) and Guest (2) users, the Administrators (1) and Everyone (51)
 -- groups, authentication source 1, the administration folders and the object ID counters.
 
@@ -180,7 +180,7 @@ INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
   ('{395FCF1F-3AD2-4B31-A78E-A982EB73F42F}', 0, 2),
   ('{67291BC3-D66D-4C40-95D1-3353780A5204}', 0, 3);
 
--- Activities (class 6): one row for each right of 018 PT_ACTIVITY_RIGHTS, numbered as it numbers them
+-- Activities (class 6): one row for each right of PT_ACTIVITY_RIGHTS (src/server), numbered as it numbers them
 -- (PTActivitySecurityManager reads NAME and URI; 43 and its migration UUID are the upgrade's seed rows),
 -- all granted to Administrators (1) as AdminPkgSQL UPGRADE_GRANT_ALL_ACTIVITES_TO_ADMIN grants them.
 INSERT INTO PTACTIVITIES (OBJECTID, NAME, DESCRIPTION, URI) VALUES
@@ -312,13 +312,13 @@ INSERT INTO PTDTMIDENTIFIERS (SECTIONID, IDENTIFIER) VALUES
   (1003, 'IPM.Task'), (1004, 'vsd*'), (1004, 'excel*'), (1004, 'ppt*'), (1004, 'powerpoint'),
   (1004, 'msproject*'), (1004, 'msw*'), (1004, 'rtf'), (1004, 'pdf*'), (1004, 'crtext'), (1004, 'mactext'),
   (1004, 'text'), (1004, 'html'), (1004, '*');
--- Search update settings (021 jobs, PTSearchMaintenance): one row per setting name, the counters at 0 and
+-- Search update settings (src/server/impl/jobs, PTSearchMaintenance): one row per setting name, the counters at 0 and
 -- the times not yet set.
 INSERT INTO PTSUACONFIG (NAME, VALUE_INT, VALUE_TIME) VALUES
   ('next classid', 0, NULL), ('next objectid', 0, NULL), ('search update begin time', NULL, NULL),
   ('next repair time', NULL, NULL), ('last repair time', NULL, NULL), ('number of days between repair', 0, NULL);
 
--- Directory catalog (021 directory/): the root folder 1 and the unclassified cards folder 2
+-- Directory catalog (src/server/impl/directory/): the root folder 1 and the unclassified cards folder 2
 -- (PT_FOLDER_ROOTFOLDER, PT_FOLDER_UNCLASSIFIEDCARDS). Name paths hold each level with its leading
 -- '\' (PTCatalogCommon.ParseFolderPath); the root is level 1. Administrators have full access (15) to
 -- both; Everyone may read (1) the root. Their index status is clean (0).
@@ -341,7 +341,7 @@ INSERT INTO PTFOLDERSTATUS (OBJECTID, STATUS) VALUES
 INSERT INTO PTMIGRATION (UUID, CLASSID, OBJECTID) VALUES
   ('{1E5D6F1A-3B7C-4E2D-9A61-5C0B8E4F7D21}', 17, 1),
   ('{8A2C4B6D-0F1E-4A3B-8C5D-7E9F1A2B3C4D}', 17, 2);
--- Search (021 search/): the standard properties (class 36) the code names by number (PT_INTRINSICS
+-- Search (src/server/impl/search/): the standard properties (class 36) the code names by number (PT_INTRINSICS
 -- PT_PROPERTY_*: 1 name, 2 description, 3 created, 4 last modified, 5 document URL, 8 content language,
 -- 26 email) and the upgrade's seed row 80 (snapshot query reference, mapped to portlets, class 43);
 -- Administrators own them and Everyone may select (3) them, as seed row 80 grants. The saved search

@@ -1,4 +1,4 @@
-// Stand-in for the remote document repository behind a SOAP data source (021 directory/providers/PTSoapProvider,
+// Stand-in for the remote document repository behind a SOAP data source (src/server/impl/directory/providers/PTSoapProvider,
 // urn:dalrilia-com:DocumentProvider: Initialize, AttachToDocument, GetDocumentSignature, GetMetaData,
 // GetDocument, GetLogEntries, Shutdown). The repository is outside this tree; this handler serves the files
 // under the data folder's "documents" folder: a document location is a path relative to it, its signature

@@ -1,4 +1,4 @@
-// Stand-in for the remote migration services that part 021 calls (migration/providers/MWSProvider and
+// Stand-in for the remote migration services that src/server/impl calls (migration/providers/MWSProvider and
 // migration/PTRemoteMigrationContext), which are another portal's or a remote portlet's, outside this tree:
 // - the migration web service (urn:dalrilia-com:MigrationProvider): ExportPackage makes a package of the
 //   objects it holds, ImportPackage takes a package and holds its objects;

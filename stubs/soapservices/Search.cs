@@ -1,5 +1,5 @@
 // Stand-in for another portal's search web service (urn:dalrilia-com:Search), which the portal's outgoing
-// federated search (021 search/providers/PTFederatedSearchProvider) calls with BasicSearch: it checks the
+// federated search (src/server/impl/search/providers/PTFederatedSearchProvider) calls with BasicSearch: it checks the
 // requesting portal and its password against the portals its data folder names, then searches the documents
 // of its data folder for the search string.
 //

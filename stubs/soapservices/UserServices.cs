@@ -1,4 +1,4 @@
-// Stand-in for the remote user services that auth and profile sources call (021 users/providers): the
+// Stand-in for the remote user services that auth and profile sources call (src/server/impl/users/providers): the
 // authentication web service (AWSProvider, urn:dalrilia-com:AWService: Initialize, Authenticate) and the
 // profile web service (PRIVOMEXProvider, urn:dalrilia-com:ProfileSourceProvider: Initialize, AttachToUser,
 // GetUserSignature, GetUserProperties, GetGlobalSignature, Shutdown). Both are sign-in and directory servers

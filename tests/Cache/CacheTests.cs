@@ -11,7 +11,7 @@ namespace Dalrilia.Tests
 	[CollectionDefinition("CachingService", DisableParallelization = true)]
 	public class CachingServiceCollection { }
 
-	/// <summary>Object cache (003) as the server gets it: OKCacheFactory over a config context.</summary>
+	/// <summary>Object cache (src/openkernel/impl/cache) as the server gets it: OKCacheFactory over a config context.</summary>
 	[Collection("CachingService")]
 	public class CacheTests
 	{

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Counters (005) as the server gets them: OKCounterFactory over a config context.</summary>
+	/// <summary>Counters (src/openkernel/impl/counters) as the server gets them: OKCounterFactory over a config context.</summary>
 	public class CounterTests
 	{
 		private static OKCounterCategory Category()

@@ -16,7 +16,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>
-	/// Usage (015) and analytics (016/017) events. UTEvent and ASEventImpl each read
+	/// Usage (src/usagetracker/openusage) and analytics (src/analytics/openusage) events. UTEvent and ASEventImpl each read
 	/// PT_HOME/settings/ptanalytics/PortalAnalyticsConfig.xml once per process, so the tests that may
 	/// trigger that read point PT_HOME at their home first. Runs only inside ./netns-run (the bus).
 	/// </summary>
@@ -44,7 +44,7 @@ namespace Dalrilia.Tests
 			return home;
 		}
 
-		// 015 has no port key: the bus name's port option goes with the address. A port of its own: of the
+		// src/usagetracker/openusage has no port key: the bus name's port option goes with the address. A port of its own: of the
 		// sockets sharing a port only the last one opened gets a unicast datagram, and other tests open some.
 		static readonly string UtHome = Home("<UT_MODE>YES</UT_MODE><UNICAST_MODE>YES</UNICAST_MODE>" +
 			"<UNICAST_IP>127.0.0.1|port=31342</UNICAST_IP><CONSOLE_LOGGING>YES</CONSOLE_LOGGING>");

@@ -12,7 +12,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>
-	/// The HTTP client (007, with the SSL channel of 013) as the portal uses it: the service from
+	/// The HTTP client (src/openkernel/impl/openhttp, with the SSL channel of src/opensslchannel) as the portal uses it: the service from
 	/// OKHttpFactory, a session, URLs, requests, Submit and a waiter, against servers on 127.0.0.1.
 	/// The SSL channel's certificate check is one switch for the process, set when a service starts,
 	/// so these tests share the collection of the server tests, whose HTTP service checks certificates.

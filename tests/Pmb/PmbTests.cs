@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Message bus (019) through OKPmbFactory / OKPmbFactory1. Runs only inside ./netns-run.</summary>
+	/// <summary>Message bus (src/pmb) through OKPmbFactory / OKPmbFactory1. Runs only inside ./netns-run.</summary>
 	public class PmbTests
 	{
 		private class Inbox : IOKPmbMessageListener, IOKPmbListener

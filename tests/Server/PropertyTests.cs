@@ -212,8 +212,8 @@ namespace Dalrilia.Tests
 			Assert.ThrowsAny<Exception>(() => ((IPTPickListEditor)iterator).RemoveAll());
 		}
 
-		// Two condition types as the portal that calls this library hands them in (018 IConditionServerType).
-		// The built-in IP address type (018 ConditionTypeConstants): the client's IP address ("IP" in the environment)
+		// Two condition types as the portal that calls this library hands them in (IConditionServerType in src/server/condition).
+		// The built-in IP address type (ConditionTypeConstants in src/server/condition): the client's IP address ("IP" in the environment)
 		// matches the stored one part by part, "*" any part.
 		private sealed class IPAddressType : IConditionServerType
 		{

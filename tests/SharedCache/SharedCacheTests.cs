@@ -13,7 +13,7 @@ using Xunit;
 namespace Dalrilia.Tests
 {
 	/// <summary>
-	/// One service of the shared cache (012) as a process gets it through OKSharedCacheFactory. Each
+	/// One service of the shared cache (src/openkernel/impl/sharedcache) as a process gets it through OKSharedCacheFactory. Each
 	/// one lives in its own application domain, with its own message bus, as a separate service
 	/// on this machine would.
 	/// </summary>
@@ -40,7 +40,7 @@ namespace Dalrilia.Tests
 		public string Get(int c, object key) { return (string)Cache(c).GetElement(key); }
 	}
 
-	/// <summary>Shared cache (012) over the message bus. Runs only inside ./netns-run.</summary>
+	/// <summary>Shared cache (src/openkernel/impl/sharedcache) over the message bus. Runs only inside ./netns-run.</summary>
 	public class SharedCacheTests
 	{
 		private static void WaitFor(Func<bool> done)

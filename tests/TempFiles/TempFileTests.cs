@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Dalrilia.Tests
 {
-	/// <summary>Temp files (014) as the server gets them: OKTempFileFactory with a temp folder path.</summary>
+	/// <summary>Temp files (src/openkernel/impl/resource) as the server gets them: OKTempFileFactory with a temp folder path.</summary>
 	public class TempFileTests
 	{
 		private static long Now() { return XPSystem.GetCurrentTimeMilliSec(); }
