@@ -104,12 +104,11 @@ namespace Dalrilia.Tests
 			Assert.True(import.QueryMigrationHistory(PT_CLASSIDS.PT_EXTOPERATION_ID, op).RowCount() >= 1);
 		}
 
-		// A job the import creates takes its operation list along, in order.
-		[Fact]
-		public void ImportedJobKeepsItsOperations()
+		// A stored job with two operations in its list, exported alone to a new package.
+		private static int ExportedJobWithTwoOperations(IPTSession admin, out int op1, out int op2, out string package)
 		{
-			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-			int op1 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation")), op2 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation"));
+			op1 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation"));
+			op2 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation"));
 			IPTObjectManager jobs = admin.GetObjectManagers(PT_CLASSIDS.PT_JOB_ID);
 			IPTJob job = (IPTJob)jobs.Create(Unclassified);
 			((IPTLocalizable)job).SetName(Unique("job"));
@@ -119,15 +118,17 @@ namespace Dalrilia.Tests
 			((IPTServerContext)job).UnlockObject();
 			int id = ((IPTServerContext)job).GetObjectID();
 
-			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
+			package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
 			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
-			string uuid = export.ObjectIDToUUID(PT_CLASSIDS.PT_JOB_ID, id);
 			export.InitializeForExport(package);
 			export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_JOB_ID, id, PortalObjectsFactory.CreatePropertyBag()));
 			export.EndExport();
-			jobs.Delete(id);
+			return id;
+		}
 
-			// The job is gone, so the import creates it again.
+		// Imports the job of a package, as a new job where it is gone, and deletes the package file.
+		private static IPTMigrationManager ImportJob(IPTSession admin, string package)
+		{
 			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
 			import.InitializeForImport(package);
 			XPArrayList list = new XPArrayList();
@@ -135,6 +136,23 @@ namespace Dalrilia.Tests
 			import.PerformImport(new[] { list }, false, true, false, false);
 			import.EndImport();
 			File.Delete(package);
+			return import;
+		}
+
+		// A job the import creates takes its operation list along, in order.
+		[Fact]
+		public void ImportedJobKeepsItsOperations()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTObjectManager jobs = admin.GetObjectManagers(PT_CLASSIDS.PT_JOB_ID);
+			int op1, op2;
+			string package;
+			int id = ExportedJobWithTwoOperations(admin, out op1, out op2, out package);
+			string uuid = ((IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false)).ObjectIDToUUID(PT_CLASSIDS.PT_JOB_ID, id);
+			jobs.Delete(id);
+
+			// The job is gone, so the import creates it again.
+			IPTMigrationManager import = ImportJob(admin, package);
 			int imported = Convert.ToInt32(import.UUIDToObjectID(uuid)[1]);
 			Assert.NotEqual(id, imported);
 			IPTQueryResult operations = ((IPTJob)jobs.Open(imported, false)).QueryJobList();
@@ -149,30 +167,13 @@ namespace Dalrilia.Tests
 		public void ImportedJobSkipsAMissingOperation()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
-			int op1 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation")), op2 = Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation"));
 			IPTObjectManager jobs = admin.GetObjectManagers(PT_CLASSIDS.PT_JOB_ID);
-			IPTJob job = (IPTJob)jobs.Create(Unclassified);
-			((IPTLocalizable)job).SetName(Unique("job"));
-			((IPTStorable)job).Store();
-			job.AddJobListEntry(-1, PT_CLASSIDS.PT_EXTOPERATION_ID, op1);
-			job.AddJobListEntry(-1, PT_CLASSIDS.PT_EXTOPERATION_ID, op2);
-			((IPTServerContext)job).UnlockObject();
-			int id = ((IPTServerContext)job).GetObjectID();
-
-			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
-			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
-			export.InitializeForExport(package);
-			export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_JOB_ID, id, PortalObjectsFactory.CreatePropertyBag()));
-			export.EndExport();
+			int op1, op2;
+			string package;
+			int id = ExportedJobWithTwoOperations(admin, out op1, out op2, out package);
 			admin.GetObjectManagers(PT_CLASSIDS.PT_EXTOPERATION_ID).Delete(op1);
 
-			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
-			import.InitializeForImport(package);
-			XPArrayList list = new XPArrayList();
-			list.Add(import.RetrieveObjectFromImportPackage(0, PT_CLASSIDS.PT_JOB_ID));
-			import.PerformImport(new[] { list }, false, true, false, false);
-			import.EndImport();
-			File.Delete(package);
+			IPTMigrationManager import = ImportJob(admin, package);
 			IPTQueryResult operations = ((IPTJob)jobs.Open(id, false)).QueryJobList();
 			Assert.Equal(1, operations.RowCount());
 			Assert.Equal(op2, operations.ItemAsInt(0, PT_PROPIDS.PT_PROPID_JOB_OPERATIONOBJECTID));
