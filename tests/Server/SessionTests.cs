@@ -1,5 +1,7 @@
 using System;
+using com.dalrilia.openkernel.impl.openhttp.core;
 using com.dalrilia.server;
+using com.dalrilia.server.impl.core;
 using com.dalrilia.server.marshalers;
 using Xunit;
 
@@ -23,6 +25,8 @@ namespace Dalrilia.Tests
 			// Init logged the guest's read-only session in.
 			Assert.Equal(2, PortalObjectsFactory.GetGuestReadOnlySession().GetSessionInfo().GetCurrentUserID());
 			Assert.NotNull(PortalObjectsFactory.GetExpressionEngineInstance());
+			// The server's HTTP client checks server certificates, as its settings don't turn that off.
+			Assert.True(((PTOpenHttpService)InternalSession.GetHttpService()).GetHttpConfig().SSLValidateCertificate());
 			// No sub-portal has a guest login of its own.
 			Assert.Null(PortalObjectsFactory.CreateGuestLoginInfo(0));
 			foreach (object o in new object[] { PortalObjectsFactory.CreateSession(), PortalObjectsFactory.CreatePropertyBag(),
