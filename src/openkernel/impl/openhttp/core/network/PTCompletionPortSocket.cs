@@ -249,13 +249,8 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
 			}
 			catch(System.Net.Sockets.SocketException e) 
 			{
-				// 10055 (no buffer space) is reported to the request like any other socket error.
-				if (10055 == e.ErrorCode) 
-				{
-					// no buffer space available - this can occur under heavy loadtesting
-					NotifyError(e);
-					return;
-				}
+				// 10055 (no buffer space, which can occur under heavy load testing) is reported to
+				// the request like any other socket error.
 				NotifyError(e);
 			}
 		}
