@@ -685,19 +685,15 @@ public partial class PTCatalog : PTBase, IPTCatalog, IPTUnknown {
 
         //-- Obtain the destination's folder level and increment the value for
         //-- the copy.
-        IXPPropertyBag spDestPropBag = PortalObjectsFactory.CreatePropertyBag();
-        ((IPTPersist)spFolderDestination).Save(spDestPropBag);
-        int lFolderLevel = spDestPropBag.ReadAsInt("FolderLevel");
-        // The copy is one level below the destination, so it is the destination's stored level
-        // plus one.
-        spPropBag.Write("FolderLevel", lFolderLevel + 1);
+        // The copy is one level below the destination, so it is the destination's level plus one.
+        spPropBag.Write("FolderLevel", spFolderDestination.GetFolderLevel() + 1);
 
         //-- Obtain the path from the destination folder and extend it to
         //-- include this current folder.
         XPStringBuilder strPath = new XPStringBuilder();
-        strPath.Append(spDestPropBag.ReadAsString("Path"));
-        // The path is built from the destination's stored path plus the source folder's name,
-        // joined with a backslash.
+        strPath.Append(spFolderDestination.GetPath());
+        // The path is built from the destination's path plus the source folder's name, joined
+        // with a backslash.
         strPath.Append("\\");
         strPath.Append(spFolderToCopy.GetName());
 
