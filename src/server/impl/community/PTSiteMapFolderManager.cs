@@ -425,20 +425,18 @@ namespace com.dalrilia.server.impl.community
                 IPTSiteMapFolder smFolder = (IPTSiteMapFolder)spSMFolders.Open(clonedFolderID, false);
                 string gid = smFolder.GetGID();
                 string[] gidParts = gid.Split('/');
-                bool[] gidPartReplaced = new bool[gidParts.Length];
-                IXPEnumerator _kEnum2 = _htSiteMapFolders.GetKeys();
-                while (_kEnum2.MoveNext())
+                for (int p = 0; p < gidParts.Length; p++)
                 {
-                    int key = (int)_kEnum2.GetCurrent();
                     // Each GID segment equal to an original ID is replaced by its clone ID, at
                     // most once per segment.
-                    string strKey = XPConvert.ToString(key);
-                    for (int p = 0; p < gidParts.Length; p++)
+                    IXPEnumerator _kEnum2 = _htSiteMapFolders.GetKeys();
+                    while (_kEnum2.MoveNext())
                     {
-                        if (!gidPartReplaced[p] && gidParts[p] == strKey)
+                        int key = (int)_kEnum2.GetCurrent();
+                        if (gidParts[p] == XPConvert.ToString(key))
                         {
                             gidParts[p] = XPConvert.ToString((int)_htSiteMapFolders.GetElement(key));
-                            gidPartReplaced[p] = true;
+                            break;
                         }
                     }
                 }
