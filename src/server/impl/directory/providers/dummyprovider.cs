@@ -637,13 +637,7 @@ namespace com.dalrilia.server.impl.directory.providers
 				{
 					// Each pass writes only the count Read returned; a count of 0 or less ends
 					// the loop.
-					byte[] chunk = buf;
-					if(nRead < buf.Length)
-					{
-						chunk = new byte[nRead];
-						Array.Copy(buf, chunk, nRead);
-					}
-					ostream.Write(chunk);
+					ostream.Write(buf, 0, nRead);
 				}
 				//close the streams
 				oFileStream.Close();
