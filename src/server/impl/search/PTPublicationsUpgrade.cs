@@ -68,8 +68,7 @@ public class PTPublicationsUpgrade : PTBase {
                             logger.Info("Successfully created saved search gadget: " + publicationName);
                         }
                     } catch (PTException ex) {
-                        PTException error = (PTException)ex;
-                        um.RecordErrorAndContinue(error, "Error during read and saved search gadget store for publication: " + publicationName + ", ID: " + publicationId);
+                        um.RecordErrorAndContinue(ex, "Error during read and saved search gadget store for publication: " + publicationName + ", ID: " + publicationId);
                     }
                     rowIndex = rowIndex + 1;
                 }
@@ -149,8 +148,7 @@ public class PTPublicationsUpgrade : PTBase {
                         try {
                             savedSearchSettings = adminSettings.LookupAdminGadgetSettings("SAVSRCHID");
                         } catch (PTException ex) {
-                            PTException error = (PTException)ex;
-                            um.RecordErrorAndContinue(error, "Unable to upgrade Reference List of SQ Portlet " + portletId + ".  Administrative Preferences were never set on this portlet.");
+                            um.RecordErrorAndContinue(ex, "Unable to upgrade Reference List of SQ Portlet " + portletId + ".  Administrative Preferences were never set on this portlet.");
                         }
                         // The setting's value is read from row 1, column 0. A null array or null
                         // value counts as no snapshot query.
@@ -166,8 +164,7 @@ public class PTPublicationsUpgrade : PTBase {
                                 command.SetInt(4, XPConvert.ToInteger(savedSearchSettings[1][0]));
                                 command.Execute();
                             } catch (PTException ex) {
-                                PTException error = (PTException)ex;
-                                um.RecordErrorAndContinue(error, "Unable to upgrade Reference List of SQ Portlet " + portletId + ".  Continuing with Portlet Administrative Preference upgrade.");
+                                um.RecordErrorAndContinue(ex, "Unable to upgrade Reference List of SQ Portlet " + portletId + ".  Continuing with Portlet Administrative Preference upgrade.");
                             }
                         } else {
                             um.RecordErrorAndContinue("SQ Portlet " + portletId + " does not have a Snapshot Query associated with it.  Continuing with next SQ Portlet.");
@@ -179,8 +176,7 @@ public class PTPublicationsUpgrade : PTBase {
                     try {
                         displayFieldSettings = adminSettings.LookupAdminGadgetSettings("DISPLAYFLDS");
                     } catch (PTException ex) {
-                        PTException error = (PTException)ex;
-                        um.RecordErrorAndContinue(error, "Unable to read Display Fields of SQ Portlet " + portletId + ".  Administrative Preferences were never set on this portlet.");
+                        um.RecordErrorAndContinue(ex, "Unable to read Display Fields of SQ Portlet " + portletId + ".  Administrative Preferences were never set on this portlet.");
                     }
                     // Display fields are filled only when unset, so existing values are kept.
                     if (displayFieldSettings == null || null == displayFieldSettings[1][0]) {
@@ -225,8 +221,7 @@ public class PTPublicationsUpgrade : PTBase {
                             adminSettings.AddAdminGadgetSetting("DISPLAYFLDS", 1 != simpleMode ? advancedDisplayFields : simpleDisplayFields);
                             settingsUpgraded = true;
                         } catch (PTException ex) {
-                            PTException error = (PTException)ex;
-                            um.RecordErrorAndContinue(error, "Unable to upgrade Administrative Preferences of SQ Portlet " + portletId + ".  Continuning with next Portlet upgrade.");
+                            um.RecordErrorAndContinue(ex, "Unable to upgrade Administrative Preferences of SQ Portlet " + portletId + ".  Continuning with next Portlet upgrade.");
                         }
                         // The portlet is stored only when the setting was added, so a failed
                         // lookup leaves it untouched.
@@ -237,8 +232,7 @@ public class PTPublicationsUpgrade : PTBase {
                                     storedGadget.LockObject();
                                     storedGadget.Store();
                                 } catch (PTException ex) {
-                                    PTException error = (PTException)ex;
-                                    um.RecordErrorAndContinue(error, "Error occured while trying to lock and store portlet with upgraded Administrative Preferences of SQ Portlet " + portletId + "; unlocking and continuning with next Portlet upgrade.");
+                                    um.RecordErrorAndContinue(ex, "Error occured while trying to lock and store portlet with upgraded Administrative Preferences of SQ Portlet " + portletId + "; unlocking and continuning with next Portlet upgrade.");
                                 }
                             } finally {
                                 // Unlock runs even when locking or storing failed, so no portlet
