@@ -70,8 +70,7 @@ namespace com.dalrilia.usagetracker.openusage
 		}
 
 		/// <summary>
-		/// On success this stores the logger and sets logging60Enabled, so log writes to
-		/// it.
+		/// On success this stores the logger and sets logging60Enabled, so log writes to it.
 		/// </summary>
 		protected static bool load60Logger()
 		{
