@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using com.dalrilia.openkernel.config;
+using com.dalrilia.openkernel.factory;
 
 namespace Dalrilia.Tests
 {
@@ -46,6 +48,18 @@ namespace Dalrilia.Tests
 				File.WriteAllText(file, pathsAndContents[i + 1]);
 			}
 			return root;
+		}
+
+		/// <summary>A context in memory holding one generated component of the type, as a factory finds
+		/// it; settings, if given, fills in the component's settings.</summary>
+		public static IOKContext InMemory(string contextName, string type, Action<IOKComponent> settings = null)
+		{
+			IOKContext ctx = OKConfigFactory.createEmptyInstance(contextName);
+			IOKComponent comp = ctx.getConfig().createComponent(Guid.NewGuid().ToString(), "[generated]");
+			comp.setType(TYPES + type);
+			comp.addSubscriber(ctx);
+			if (settings != null) settings(comp);
+			return ctx;
 		}
 
 		/// <summary>Messages of an exception and of all it wraps.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.counters;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
@@ -22,13 +21,11 @@ namespace Dalrilia.Tests
 
 		private static IOKCounterSystem FromContext(string location, string service)
 		{
-			IOKContext ctx = OKConfigFactory.createEmptyInstance("counter-test");
-			IOKComponent comp = ctx.getConfig().createComponent(Guid.NewGuid().ToString(), "[generated]");
-			comp.setType("http://www.dalrilia.com/config/component/types/opencounters");
-			comp.addSubscriber(ctx);
-			comp.createSetting("opencounters:location").setValue(location);
-			comp.createSetting("opencounters:service-name").setValue(service);
-			return OKCounterFactory.getInstance(ctx);
+			return OKCounterFactory.getInstance(ConfigFolder.InMemory("counter-test", "opencounters", comp =>
+			{
+				comp.createSetting("opencounters:location").setValue(location);
+				comp.createSetting("opencounters:service-name").setValue(service);
+			}));
 		}
 
 		[Fact]

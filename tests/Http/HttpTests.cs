@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Threading;
-using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openkernel.http;
@@ -23,14 +22,8 @@ namespace Dalrilia.Tests
 		// One service for the class, as a server has one; the test servers' certificate is self-signed,
 		// so its setting turns the server certificate check off.
 		private static readonly Lazy<IOKHttpService> Service = new Lazy<IOKHttpService>(() =>
-		{
-			IOKContext ctx = OKConfigFactory.createEmptyInstance("http-test");
-			IOKComponent comp = ctx.getConfig().createComponent(Guid.NewGuid().ToString(), "[generated]");
-			comp.setType("http://www.dalrilia.com/config/component/types/openhttp");
-			comp.addSubscriber(ctx);
-			comp.createSetting("openhttp:SSLValidateServerCertificates").setValue(false);
-			return OKHttpFactory.getInstance(ctx);
-		});
+			OKHttpFactory.getInstance(ConfigFolder.InMemory("http-test", "openhttp",
+				comp => comp.createSetting("openhttp:SSLValidateServerCertificates").setValue(false))));
 
 		private static IOKHttpRequest Run(IOKHttpSession session, string url, Action<IOKHttpRequest> setup = null, int wait = 20000)
 		{

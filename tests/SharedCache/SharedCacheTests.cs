@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Threading;
 using com.dalrilia.openfoundation.util;
-using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openkernel.impl.sharedcache;
 using com.dalrilia.openkernel.impl.sharedcache.messages;
@@ -26,11 +25,7 @@ namespace Dalrilia.Tests
 
 		public void Start()
 		{
-			IOKContext ctx = OKConfigFactory.createEmptyInstance("shared-cache-peer");
-			IOKComponent comp = ctx.getConfig().createComponent(Guid.NewGuid().ToString(), "[generated]");
-			comp.setType("http://www.dalrilia.com/config/component/types/sharedcache");
-			comp.addSubscriber(ctx);
-			m_service = OKSharedCacheFactory.getInstance(ctx);
+			m_service = OKSharedCacheFactory.getInstance(ConfigFolder.InMemory("shared-cache-peer", "sharedcache"));
 		}
 
 		public int Open(string group) { return m_caches.Add(m_service.CreateCache(group)); }
