@@ -183,6 +183,20 @@ namespace Dalrilia.Tests
 		}
 
 		[Fact]
+		public void OnceScheduleRunsAtItsStart()
+		{
+			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);
+			IPTSchedule schedule = ((IPTJob)admin.GetScheduler().GetScheduledJobs().Create(Unclassified)).GetSchedule();
+			XPDateTime now = new XPDateTime(), start = new XPDateTime(now.GetTimeInMilliSeconds() / 60000 * 60000 + 3600000);
+			schedule.SetStartTimestamp(start);
+			schedule.SetScheduleType(PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE);
+			Assert.Equal(start.GetTimeInMilliSeconds(), schedule.CalculateNextRuntime(now).GetTimeInMilliSeconds());
+			Assert.True(schedule.CalculateNextRuntime(start).GetTimeInMilliSeconds() < now.GetTimeInMilliSeconds());
+			schedule.SetScheduleType(PT_SCHEDULETYPES.PT_SCHEDULETYPE_NEVER);
+			Assert.True(schedule.CalculateNextRuntime(now).GetTimeInMilliSeconds() < now.GetTimeInMilliSeconds());
+		}
+
+		[Fact]
 		public void CardRefreshAgentAndSearchMaintenance()
 		{
 			IPTSession admin = Server.Connect("Administrator", Server.AdminPassword);

@@ -369,10 +369,10 @@ namespace com.dalrilia.server.impl.jobs
 					// produce the next step, as the remarks above explain. Stop 10:00 gives lUntil
 					// 10:01:05.
 					lUntil = m_dtStopTimeStamp.GetTimeInMilliSeconds() + 65000;
-					// The order of these checks matters. ONCE never repeats, even when "after"
-					// lies before the start. NONE can still return the start time once, because
+					// The order of these checks matters. NEVER has no runtime, even when "after"
+					// lies before the start. ONCE still returns the start time once, because
 					// its check comes after the start-time check.
-					if (PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE == m_nScheduleType)
+					if (PT_SCHEDULETYPES.PT_SCHEDULETYPE_NEVER == m_nScheduleType)
 					{
 						return Global.INVALID_DATE;
 					}
@@ -386,7 +386,7 @@ namespace com.dalrilia.server.impl.jobs
 					{
 						return m_dtStartTimeStamp;
 					}
-					if (PT_SCHEDULETYPES.PT_SCHEDULETYPE_NEVER == m_nScheduleType)
+					if (PT_SCHEDULETYPES.PT_SCHEDULETYPE_ONCE == m_nScheduleType)
 					{
 						return Global.INVALID_DATE;
 					}
