@@ -374,6 +374,18 @@ namespace Dalrilia.Tests
 				Assert.Equal(2, manager.GetFollowupResults(id, 1, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, 0, null).GetResultsReturned());
 				Assert.Equal(2, opened.SearchAsUser(1).GetResultsReturned());
 
+				// A user who may read the saved search follows it up as themself, not as another user.
+				string login = Unique("follower");
+				int user = Users.Create(admin, login, "pw");
+				IPTSavedSearch shared = (IPTSavedSearch)((IPTObjectManager)manager).Open(id, true);
+				((IPTServerContext)shared).GetACL().Add(PT_CLASSIDS.PT_USER_ID, user, 1, login, -1, false);
+				((IPTStorable)shared).Store();
+				((IPTServerContext)shared).UnlockObject();
+				IPTSavedSearchManager follower = (IPTSavedSearchManager)Server.Connect(login, "pw").GetSavedSearches();
+				Assert.NotNull(follower.GetFollowupResults(id, user, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, 0, null));
+				Exception impersonating = Assert.ThrowsAny<Exception>(() => follower.GetFollowupResults(id, 1, PT_INTRINSICS.PT_PROPERTY_OBJECTNAME, 0, null));
+				Assert.Equal(PT_RESULTCODES.PT_E_ACCESSDENIED, Assert.IsAssignableFrom<com.dalrilia.server.marshalers.PTException>(impersonating).GetErrorCode());
+
 				manager.AddSubscription(id, 2);
 				Assert.True(manager.IsSubscribed(id, 2));
 				manager.RemoveSubscription(id, 2);

@@ -483,6 +483,11 @@ public class PTSnapshotQuery : PTBaseObject, IPTSavedSearch
         try
         {
             IPTSearchResponse pTSearchResponse = null;
+            int currentUserID = GetInternalSession().GetSessionInfo().GetCurrentUserID();
+            if (_lUserID != currentUserID && !PTUser.IsUserInGroupHierarchical(GetInternalSession(), currentUserID, 1))
+            {
+                ThrowException("IPTSearchResponse:FollowupSearch: Must be an administrator", -2147024891);
+            }
             lock (GetSynchronizeLock())
             {
                 IPTSearchRequest sr = m_spSearchRequest;
