@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.exceptions;
@@ -59,6 +61,11 @@ namespace Dalrilia.Tests
 			Assert.False(search2.settingExists("search:ratio"));
 			Assert.Equal("totext", search2.getSettingValue("search:document-to-text-command", ""));
 			Assert.Equal(indexed.ToString(), search2.getSettingValue("search:last-indexed", (XPDateTime)null).ToString());
+			// The saved date reads the same where the culture writes the day first.
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+			try { Assert.Equal(indexed, OKConfigFactory.createConfigInstance(root).getComponent("search1").getSettingValue("search:last-indexed", (XPDateTime)null)); }
+			finally { Thread.CurrentThread.CurrentCulture = culture; }
 			IOKComponent temp2 = again.getComponentByType(TYPES + "opentempfile");
 			Assert.Equal("search1 (2)", temp2.getName());
 			Assert.Equal("/tmp/files", temp2.getSetting("tempfile:temp-file-path").getStringValue());

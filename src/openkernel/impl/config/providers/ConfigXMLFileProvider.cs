@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openfoundation.util;
+using com.dalrilia.openfoundation.internationalization;
 using com.dalrilia.openfoundation.io;
 using com.dalrilia.openfoundation.xml.dom;
 
@@ -830,8 +832,8 @@ namespace com.dalrilia.openkernel.impl.config.providers
                     break;
                 case OKConfigDataTypes.TYPE_DATE:
                     eValue.SetAttribute(PROV.A_TYPE_XSI, PROV.VALUE_TYPE_DATE);
-                    // A date is written with DateTime.ToString(). Load parses dates with the short
-                    // date/time format, so both sides rely on the current culture agreeing.
+                    // A date is written with XPDateTime.ToString(), culture-invariant M/d/yyyy
+                    // h:mm:ss AM/PM; load parses that same layout in the invariant culture.
                     tempString = setting.getDateValue().ToString();
                     break;
                 default:
@@ -1390,10 +1392,11 @@ namespace com.dalrilia.openkernel.impl.config.providers
                     }
                     else if (0 == XPStringUtility.Compare(xpaValueType.GetValue(), PROV.VALUE_TYPE_DATE))
                     {
-                        // Dates are parsed with the short date and short time formats. A value
-                        // that does not match throws an XPFormatException, reported below as a
-                        // format error.
-                        XPDateFormat fmtDate = XPDateFormat.GetDateTimeInstance(XPDateFormat.DATETIME_SHORT, XPDateFormat.DATETIME_SHORT);
+                        // Dates are parsed in the culture-invariant layout that save writes with
+                        // XPDateTime.ToString(). A value that cannot be read as a date throws an
+                        // XPFormatException, reported below as a format error.
+                        XPDateFormat fmtDate = XPDateFormat.GetDateTimeInstance(XPDateFormat.DATETIME_SHORT, XPDateFormat.DATETIME_SHORT, new XPLocale(CultureInfo.InvariantCulture), null);
+                        fmtDate.ApplyPattern("M/d/yyyy h:mm:ss a");
                         isCurrent.setValue(fmtDate.Parse(sValue));
                     }
                     else
