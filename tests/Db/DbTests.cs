@@ -312,7 +312,8 @@ namespace Dalrilia.Tests
 			foreach (string[] ext in new string[][] {
 				new string[] { "OVERRIDDEN", "SELECT 'EXTERNAL' AS SRC,", "0" },
 				new string[] { "OVERRIDDEN", " ID AS NUM FROM DBT_CAT", "1" },
-				new string[] { "FIXED", "SELECT 'EXTERNAL' AS SRC", "0" } })
+				new string[] { "FIXED", "SELECT 'EXTERNAL' AS SRC", "0" },
+				new string[] { "FIXED", " FROM DBT_CAT", "1" } })
 			{
 				IOKDBCommand ins = db.CreatePTCommand("INSERT INTO PTEXTDBQUERIES (QUERYNAME, QUERYSTRING, PAGENUM, PACKAGENAME, DBTYPE) VALUES (?, ?, ?, ?, ?)");
 				ins.SetString(0, ext[0]);

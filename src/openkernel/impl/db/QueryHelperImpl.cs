@@ -177,13 +177,12 @@ namespace com.dalrilia.openkernel.impl.db
 						}
 
                         // A continuation page is appended only when the previous page 0 row had
-                        // the same key. Example: page 0 "SELECT A" followed by page 1 " FROM T"
-                        // gives "SELECT A FROM T".
+                        // the same key and was taken. Example: page 0 "SELECT A" followed by page 1
+                        // " FROM T" gives "SELECT A FROM T".
                         if (pagenum > 0)
                         {
-                            // currentID is set for every page 0 row, even one flagged "F", so
-                            // later pages of a non-externalizable key are still appended to the
-                            // built-in text.
+                            // currentID is set only for a page 0 row that replaced the built-in
+                            // query, so pages of a key flagged "F" never reach its built-in text.
                             if (!id.Equals(currentID))
                             {
                                 logger.Error("PTEXTDBQUERIES row with key: '" + id + "' and page number: " + pagenum + " either does not match key of prior row, or database page sequence number incorrect.");
@@ -198,12 +197,12 @@ namespace com.dalrilia.openkernel.impl.db
                         }
                         else
                         {
-                            currentID = id;
                                // A page 0 row replaces the table entry with a new element instead
                                // of editing the built-in one, and marks it externalized so the
                                // header reads EXT.
                                if (qe.GetExternalizable().Equals("T"))
 							{
+								currentID = id;
 								qe = new QueryElement("T", overrideQueryType, id, text);
 								qe.SetExternalized();
 								qTbl.PutElement(id, qe);
