@@ -91,6 +91,7 @@ namespace Dalrilia.Tests
 			IOKTempFile again = svc.CreateTempFile("page", "html", later);
 			File.WriteAllText(again.GetFile().GetFullPath(), "<p/>");
 			Assert.ThrowsAny<OKException>(() => svc.CreateTempFile("page", "html", later));
+			Assert.ThrowsAny<OKException>(() => svc.CreateTempFile("page", "html", later + 1000));
 			svc.Shutdown();
 		}
 

@@ -160,11 +160,12 @@ namespace com.dalrilia.openkernel.impl.resource
 					XPFile tempFile = new XPFile(physicalTempFileName);
 
 					// Only a key that is both indexed and present on disk is refused; an indexed
-					// key whose file is gone is silently replaced.
+					// key whose file is gone is silently replaced. The indexed file is the one
+					// checked, as its name may carry another expiry than the new one.
 					if (m_TempFilesInfo.Contains(tempFileKey) == true)
 					{
 						// If the temp file already exists, throw an exception.
-						if (tempFile.Exists() == true)
+						if (((TempFile)m_TempFilesInfo.GetElement(tempFileKey)).GetFile().Exists() == true)
 						{
 							string sMsg = "Temp file " + tempFileKey + " already exists.";
 							m_logger.Error(sMsg);
