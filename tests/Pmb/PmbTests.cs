@@ -78,6 +78,16 @@ namespace Dalrilia.Tests
 			Assert.True(pmb.SendTo(zipped, Bytes(big)));
 			Assert.Equal(big, inbox.Next(10000));
 
+			// Encrypted, and zipped then encrypted: any bytes arrive as they were sent.
+			byte[] binary = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+			foreach (string secret in new[] { "//PmbLowApp@grpL/*|crypt=1/Secret", "//PmbLowApp@grpL/*|zip=1;crypt=1/ZipSecret" })
+			{
+				Assert.True(pmb.RegisterHandler(secret, inbox, "s"));
+				Assert.True(pmb.SendTo(secret, binary));
+				Assert.True(inbox.Got.TryTake(out got, 10000));
+				Assert.Equal(binary, got.Item1.GetMessage());
+			}
+
 			// Names registered here are advertised and seen by the naming service.
 			IOKPmbNaming naming = pmb.GetNamingService();
 			DateTime until = DateTime.UtcNow.AddSeconds(30);

@@ -187,12 +187,13 @@ namespace com.dalrilia.pmb.impl
                 if (ns.m_Crypt)
                 {
                     IXPCrypto crypto = XPCrypto.GetInstance(XPCryptoType.AES_128);
-                    // The ciphertext string is turned back into bytes, so the payload grows after
-                    // encryption.
+                    // Each byte goes into the cipher as one ISO-8859-1 character, so any payload
+                    // (zipped bits too) comes back whole. The ciphertext string is turned back into
+                    // bytes, so the payload grows after encryption.
                     arrbyteMessage =
                         XPStringUtility.GetBytes(
                             crypto.Encrypt(
-                                XPEncoding.GetString(arrbyteMessage, "UTF-8")
+                                XPEncoding.GetString(arrbyteMessage, "ISO-8859-1")
                                 , CryptoKey));
                 }
 

@@ -284,15 +284,15 @@ namespace com.dalrilia.pmb.impl {
                         if (DebugLevel >= 4)
                             XPSystem.Out.WriteLine("OKPmbReceiver.Run() :> Received matched message from " + fromAddress + " to " + destinationName);
                         //
-                        // unzip and decrypt the bits as the name requires
+                        // decrypt and unzip the bits as the name requires (the sender zips first)
                         //
                         IXPEnumerator enum_ = list.GetEnumerator();
-                        if (ns.m_Zip) {
-                            msgdata = PTGZip.Unzip(msgdata);
-                        }
                         if (ns.m_Crypt) {
                             IXPCrypto crypt = XPCrypto.GetInstance(XPCryptoType.AES_128);
-                            msgdata = XPStringUtility.GetBytes(crypt.Decrypt(XPEncoding.GetString(msgdata, "UTF-8"), CryptoKey));
+                            msgdata = XPEncoding.GetBytes(crypt.Decrypt(XPEncoding.GetString(msgdata, "UTF-8"), CryptoKey), "ISO-8859-1");
+                        }
+                        if (ns.m_Zip) {
+                            msgdata = PTGZip.Unzip(msgdata);
                         }
                         PmbMessage msg = new PmbMessage(null, null, null, msgdata, fromAddress, destinationName);
                         while (enum_.MoveNext()) {
