@@ -128,6 +128,18 @@ namespace Dalrilia.Tests
 			try
 			{
 				Newcomer peer = (Newcomer)domain.CreateInstanceAndUnwrap(typeof(Newcomer).Assembly.FullName, typeof(Newcomer).FullName);
+				// An announcement that comes while the newcomer waits for answers to its name
+				// request is in its first list.
+				string announced = pmb.GenCompName(null, "PmbNamesApp", "grpN", "Announced" + unique);
+				using (ManualResetEventSlim asked = new ManualResetEventSlim())
+				{
+					Thread announcer = new Thread(() => { while (!asked.Wait(50)) pmb.SendTo(PmbNaming.m_PublishName, Bytes(announced)); });
+					announcer.Start();
+					string[] first = peer.VisibleNames();
+					asked.Set();
+					announcer.Join();
+					Assert.Contains(announced, first);
+				}
 				until = DateTime.UtcNow.AddSeconds(15);
 				while (names.Except(peer.VisibleNames()).Any() && DateTime.UtcNow < until)
 					Thread.Sleep(500);

@@ -83,8 +83,8 @@ namespace com.dalrilia.pmb.impl
 			lock (m_vSeenNames)
 			{
 				// This runs only on the first call. It registers the handlers, asks peers for
-				// their names and waits 500 ms for replies while holding the lock. Later calls
-				// return straight from the table.
+				// their names and waits 500 ms for replies, letting go of the lock meanwhile so
+				// that the handlers can record them. Later calls return straight from the table.
 				if (!m_fSeenNames)
 				{
 					
@@ -103,9 +103,10 @@ namespace com.dalrilia.pmb.impl
 					m_Pmb.RegisterHandler(m_CheckName, new NamingHandler(this), "NAME_CHECK");
 					m_Pmb.RegisterHandler(m_RequestNames, new NamingHandler(this), "NAME_RQ");
 					m_Pmb.SendTo(m_RequestNames, XPEncoding.GetBytes("Requesting Naming Data for a new PMB instance..", "UTF-8"));
-					XPThread.Sleep(500);
-					// Sleep a little bit waiting for responses to the name request.
 					m_fSeenNames = true;
+					// Wait a little bit for responses to the name request; a call that comes
+					// meanwhile returns what has been seen so far.
+					System.Threading.Monitor.Wait(m_vSeenNames, 500);
 				}
 				
 				// Iterate through all the keys of names that we have seen
