@@ -100,13 +100,14 @@ namespace com.dalrilia.pmb.impl {
             if (XPSystem.IsRunningInDotNet())
                 return null;
             try {
-                if (PmbNaming.m_fInitialized)
+                if (m_NamingSvc != null)
                 {
                     return m_NamingSvc;
                 }
+                m_NamingSvc = new PmbNaming();
             }
             catch (Exception) {
-                m_NamingSvc = new PmbNaming();
+                // naming could not start: no names are published
             }
             return m_NamingSvc;
         }
