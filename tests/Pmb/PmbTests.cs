@@ -78,6 +78,16 @@ namespace Dalrilia.Tests
 			Assert.True(pmb.SendTo(zipped, Bytes(big)));
 			Assert.Equal(big, inbox.Next(10000));
 
+			// Encrypted, and zipped then encrypted: any bytes arrive as they were sent.
+			byte[] binary = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
+			foreach (string secret in new[] { "//PmbLowApp@grpL/*|crypt=1/Secret", "//PmbLowApp@grpL/*|zip=1;crypt=1/ZipSecret" })
+			{
+				Assert.True(pmb.RegisterHandler(secret, inbox, "s"));
+				Assert.True(pmb.SendTo(secret, binary));
+				Assert.True(inbox.Got.TryTake(out got, 10000));
+				Assert.Equal(binary, got.Item1.GetMessage());
+			}
+
 			// Names registered here are advertised and seen by the naming service.
 			IOKPmbNaming naming = pmb.GetNamingService();
 			DateTime until = DateTime.UtcNow.AddSeconds(30);
@@ -118,6 +128,18 @@ namespace Dalrilia.Tests
 			try
 			{
 				Newcomer peer = (Newcomer)domain.CreateInstanceAndUnwrap(typeof(Newcomer).Assembly.FullName, typeof(Newcomer).FullName);
+				// An announcement that comes while the newcomer waits for answers to its name
+				// request is in its first list.
+				string announced = pmb.GenCompName(null, "PmbNamesApp", "grpN", "Announced" + unique);
+				using (ManualResetEventSlim asked = new ManualResetEventSlim())
+				{
+					Thread announcer = new Thread(() => { while (!asked.Wait(50)) pmb.SendTo(PmbNaming.m_PublishName, Bytes(announced)); });
+					announcer.Start();
+					string[] first = peer.VisibleNames();
+					asked.Set();
+					announcer.Join();
+					Assert.Contains(announced, first);
+				}
 				until = DateTime.UtcNow.AddSeconds(15);
 				while (names.Except(peer.VisibleNames()).Any() && DateTime.UtcNow < until)
 					Thread.Sleep(500);
