@@ -174,6 +174,13 @@ namespace Dalrilia.Tests
 			Assert.Equal("edited", reopened.GetDescription());
 			Assert.Equal("a value", reopened.GetPropertyValues().GetItem(100).GetValueAsString());
 
+			// An explicit last-modified date is kept, not replaced by the time of the edit.
+			XPDateTime date = new XPDateTime(2040, 1, 2, 3, 4, 5);
+			IPTCard dated = catalog.OpenCard(id, true);
+			dated.SetLastModified(date);
+			Assert.Equal(date.GetTimeInMilliSeconds(), dated.GetLastModified().GetTimeInMilliSeconds());
+			dated.UnlockObject();
+
 			// Also in b, approved; moved from a to the unclassified folder; removed; deleted.
 			catalog.AddCardToMultipleFolders(id, new[] { b.GetObjectID() }, PT_CARDREF_STATES.PT_APPROVED, false);
 			Assert.Equal(1, CardCount(catalog.OpenFolder(a.GetObjectID(), false), false));

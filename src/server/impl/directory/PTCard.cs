@@ -1131,9 +1131,9 @@ namespace com.dalrilia.server.impl.directory
 				{
 					ThrowException("Trying to set an older date", PT_RESULTCODES.PT_E_INVALIDARG);
 				}
-				m_dtLastModified = newDate;
-				
+				// SetDirty(true) stamps the current time, so the given date is set after it.
 				SetDirty(true);
+				m_dtLastModified = newDate;
 			}
 			catch (System.Exception pERr)
 			{
