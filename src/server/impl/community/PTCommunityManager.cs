@@ -990,52 +990,57 @@ namespace com.dalrilia.server.impl.community
                 s_bIsTabsMapBeingUpdated = true;
             }
 
-            // we're dealing with a pretty smal result set here
-            XPArrayList arrMTabsBin = new XPArrayList();
+            try
+            {
+                // we're dealing with a pretty smal result set here
+                XPArrayList arrMTabsBin = new XPArrayList();
 
-            String sqlText = CommPkgSQL.GetQuery(CommPkgSQL.MYPAGES_QUERY_GROUPS_WITH_MANDATORY_TABS); 
-            IOKDBCursor dbCursor = GetInternalSession().CreateCursor(sqlText);
-            dbCursor.SetInt(0, 3);
+                String sqlText = CommPkgSQL.GetQuery(CommPkgSQL.MYPAGES_QUERY_GROUPS_WITH_MANDATORY_TABS); 
+                IOKDBCursor dbCursor = GetInternalSession().CreateCursor(sqlText);
+                dbCursor.SetInt(0, 3);
             
-            IOKDBResultSet dbResultSet = dbCursor.Open(-1);
-            int y = 0;
+                IOKDBResultSet dbResultSet = dbCursor.Open(-1);
+                int y = 0;
             
-            IOKDBRow ptRow = dbResultSet.GetRow(0);
+                IOKDBRow ptRow = dbResultSet.GetRow(0);
 
-            // GetRow returns null past the last row, and that ends the loop. An empty result
-            // leaves the map empty.
-            while (ptRow != null)
-            {
-                MandatoryTabsObject xpmto = new MandatoryTabsObject();
+                // GetRow returns null past the last row, and that ends the loop. An empty result
+                // leaves the map empty.
+                while (ptRow != null)
+                {
+                    MandatoryTabsObject xpmto = new MandatoryTabsObject();
 
-                int nGroupID = ptRow.GetInt("GroupID");
-                int nCommunityID = ptRow.GetInt("ObjectID");
-                int nOrder = ptRow.GetInt("MandatoryTabOrder");
-                int nIsLocalized = ptRow.GetInt("IsLocalized");
-                String strCommunityName = ptRow.GetString("Name");
+                    int nGroupID = ptRow.GetInt("GroupID");
+                    int nCommunityID = ptRow.GetInt("ObjectID");
+                    int nOrder = ptRow.GetInt("MandatoryTabOrder");
+                    int nIsLocalized = ptRow.GetInt("IsLocalized");
+                    String strCommunityName = ptRow.GetString("Name");
 
-                xpmto.m_strCommunityName = strCommunityName;
-                xpmto.m_nGroupID = nGroupID;
-                xpmto.m_nCommunityID = nCommunityID;
-                xpmto.m_nMandatoryTabOrder = nOrder;
-                xpmto.m_nIsLocalized = nIsLocalized;
+                    xpmto.m_strCommunityName = strCommunityName;
+                    xpmto.m_nGroupID = nGroupID;
+                    xpmto.m_nCommunityID = nCommunityID;
+                    xpmto.m_nMandatoryTabOrder = nOrder;
+                    xpmto.m_nIsLocalized = nIsLocalized;
 
-                arrMTabsBin.Add(xpmto);
+                    arrMTabsBin.Add(xpmto);
 
-                ptRow = dbResultSet.GetRow(++y);
+                    ptRow = dbResultSet.GetRow(++y);
+                }
+
+                // then finally set the tabs map, once this thing has been created,
+                lock (s_objMandatoryTabsCache)
+                {
+                    s_xpdtMandatoryTabsLastUpdated = new XPDateTime();
+                    s_arrGroupsWithMandatoryTabs = arrMTabsBin;
+                }
             }
-
-            // then finally set the tabs map, once this thing has been created,
-            lock (s_objMandatoryTabsCache)
+            finally
             {
-                s_xpdtMandatoryTabsLastUpdated = new XPDateTime();
-                s_arrGroupsWithMandatoryTabs = arrMTabsBin;
-            }
-
-            // unlock that bad boy for the next time
-            lock (s_objMandatoryTabsBeingUpdated)
-            {
-                s_bIsTabsMapBeingUpdated = false;
+                // unlock that bad boy for the next time, also when the query or a row throws
+                lock (s_objMandatoryTabsBeingUpdated)
+                {
+                    s_bIsTabsMapBeingUpdated = false;
+                }
             }
 
             logger.Info("Updated Mandatory Tabs Map");
