@@ -956,83 +956,88 @@ namespace com.dalrilia.server.impl.community
 				s_bIsGadgetsMapBeingUpdated = true;
 			}
 
-			//really need to update the Map
-			//INNER JOIN:: => DalriliaGroupMandatoryGadgets ON Groups.ObjectID=GroupID
-			//Referencing the Gadgets => Page Container Config ON ObjectID=GadgetID
-			XPArrayList arrGroupsWithMandatoryGadgets = new XPArrayList();
-
-			string query = CommPkgSQL.GetQuery("MYPAGES_QUERY_GROUPS_WITH_MANDATORY_GADGETS");
-			IOKDBCursor cursor = m_InternalSession.CreateCursor( query );
-			IOKDBResultSet rs = cursor.Open( -1 );
-
-			int i = 0;
-
-			// Rows are read until GetRow returns null, so an empty result gives an empty list
-			// rather than an exception from this loop.
-			IOKDBRow row = rs.GetRow( 0 );
-			int GroupID;
-			int ObjectID;
-			int MandatoryOrder;
-			XPDateTime LastModified;
-			int Alignment;
-			int GadgetType;
-			string GadgetName;
-			int IsLocalized;
-			int Personalization;
-			string UUID;
-
-			while ( null != ( Object ) row )
+			try
 			{
+				//really need to update the Map
+				//INNER JOIN:: => DalriliaGroupMandatoryGadgets ON Groups.ObjectID=GroupID
+				//Referencing the Gadgets => Page Container Config ON ObjectID=GadgetID
+				XPArrayList arrGroupsWithMandatoryGadgets = new XPArrayList();
 
-				GroupID = row.GetInt( "GroupID" );
-				ObjectID = row.GetInt( "ObjectID" );
-				MandatoryOrder = row.GetInt( "MandatoryOrder" );
-				LastModified = row.GetDate( "LastModified" );
-				Alignment = row.GetInt( "Alignment" );
-				GadgetType = row.GetInt( "GadgetType" );
-				GadgetName = row.GetString( "Name" );
-				IsLocalized = row.GetInt( "IsLocalized" );
-				Personalization = row.GetInt("Personalization");
-				UUID = row.GetString("UUID");
+				string query = CommPkgSQL.GetQuery("MYPAGES_QUERY_GROUPS_WITH_MANDATORY_GADGETS");
+				IOKDBCursor cursor = m_InternalSession.CreateCursor( query );
+				IOKDBResultSet rs = cursor.Open( -1 );
 
-				/////
-				//construct the object and put it into the arraylist
-				MandatoryGadgetsObject tpMandatoryGadgetsObject = new MandatoryGadgetsObject();
-				tpMandatoryGadgetsObject.strGadgetName = GadgetName;
-				tpMandatoryGadgetsObject.nIsLocalized = IsLocalized;
-				tpMandatoryGadgetsObject.nGroupID = GroupID;
-				tpMandatoryGadgetsObject.nGadgetID = ObjectID;
-				tpMandatoryGadgetsObject.nMandatoryGadgetOrder = MandatoryOrder;
-				// Mandatory gadgets have no stored position here. Every entry gets topic position
-				// -1 and column 0.
-				tpMandatoryGadgetsObject.nTopicPos = -1;
-				tpMandatoryGadgetsObject.nGadgetColumn = 0;
-				tpMandatoryGadgetsObject.nGadgetAlignment = Alignment;
-				tpMandatoryGadgetsObject.dtLastModified = LastModified;
-				tpMandatoryGadgetsObject.bEnabled = true;
-				tpMandatoryGadgetsObject.nGadgetType = GadgetType;
-				tpMandatoryGadgetsObject.nSupportsPersonalization = Personalization;
-				tpMandatoryGadgetsObject.strUUID = UUID;
+				int i = 0;
 
-				arrGroupsWithMandatoryGadgets.Add(tpMandatoryGadgetsObject);
+				// Rows are read until GetRow returns null, so an empty result gives an empty list
+				// rather than an exception from this loop.
+				IOKDBRow row = rs.GetRow( 0 );
+				int GroupID;
+				int ObjectID;
+				int MandatoryOrder;
+				XPDateTime LastModified;
+				int Alignment;
+				int GadgetType;
+				string GadgetName;
+				int IsLocalized;
+				int Personalization;
+				string UUID;
 
-				i++;
-				row = rs.GetRow( i );
+				while ( null != ( Object ) row )
+				{
+
+					GroupID = row.GetInt( "GroupID" );
+					ObjectID = row.GetInt( "ObjectID" );
+					MandatoryOrder = row.GetInt( "MandatoryOrder" );
+					LastModified = row.GetDate( "LastModified" );
+					Alignment = row.GetInt( "Alignment" );
+					GadgetType = row.GetInt( "GadgetType" );
+					GadgetName = row.GetString( "Name" );
+					IsLocalized = row.GetInt( "IsLocalized" );
+					Personalization = row.GetInt("Personalization");
+					UUID = row.GetString("UUID");
+
+					/////
+					//construct the object and put it into the arraylist
+					MandatoryGadgetsObject tpMandatoryGadgetsObject = new MandatoryGadgetsObject();
+					tpMandatoryGadgetsObject.strGadgetName = GadgetName;
+					tpMandatoryGadgetsObject.nIsLocalized = IsLocalized;
+					tpMandatoryGadgetsObject.nGroupID = GroupID;
+					tpMandatoryGadgetsObject.nGadgetID = ObjectID;
+					tpMandatoryGadgetsObject.nMandatoryGadgetOrder = MandatoryOrder;
+					// Mandatory gadgets have no stored position here. Every entry gets topic position
+					// -1 and column 0.
+					tpMandatoryGadgetsObject.nTopicPos = -1;
+					tpMandatoryGadgetsObject.nGadgetColumn = 0;
+					tpMandatoryGadgetsObject.nGadgetAlignment = Alignment;
+					tpMandatoryGadgetsObject.dtLastModified = LastModified;
+					tpMandatoryGadgetsObject.bEnabled = true;
+					tpMandatoryGadgetsObject.nGadgetType = GadgetType;
+					tpMandatoryGadgetsObject.nSupportsPersonalization = Personalization;
+					tpMandatoryGadgetsObject.strUUID = UUID;
+
+					arrGroupsWithMandatoryGadgets.Add(tpMandatoryGadgetsObject);
+
+					i++;
+					row = rs.GetRow( i );
+				}
+
+				//updae the timestamp and the access blokc now
+				lock (s_objMandatoryGadgetsCache)
+				{
+					//Update the Map right away
+					s_xpdtMandatoryGadgetsLastUpdated = new XPDateTime();
+					s_arrGroupsWithMandatoryGadgets = arrGroupsWithMandatoryGadgets;
+				}
 			}
-
-			//updae the timestamp and the access blokc now
-			lock (s_objMandatoryGadgetsCache)
+			finally
 			{
-				//Update the Map right away
-				s_xpdtMandatoryGadgetsLastUpdated = new XPDateTime();
-				s_arrGroupsWithMandatoryGadgets = arrGroupsWithMandatoryGadgets;
-			}
-
-			// The flag is cleared only after a successful publish. If the query throws, the flag
-			// stays set, and every later call skips the rebuild.
-			lock (s_objMandatoryGadgetsBeingUpdated)
-			{
-				s_bIsGadgetsMapBeingUpdated = false;
+				// The flag is cleared whether or not the rebuild succeeded, so a failed query does
+				// not stop every later call from rebuilding.
+				lock (s_objMandatoryGadgetsBeingUpdated)
+				{
+					s_bIsGadgetsMapBeingUpdated = false;
+				}
 			}
 
 			logger.Info("Updated Mandatory Gadgets Map");
