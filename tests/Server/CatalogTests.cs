@@ -180,6 +180,10 @@ namespace Dalrilia.Tests
 			dated.SetLastModified(date);
 			Assert.Equal(date.GetTimeInMilliSeconds(), dated.GetLastModified().GetTimeInMilliSeconds());
 			dated.UnlockObject();
+			IPTFolder datedFolder = catalog.OpenFolder(a.GetObjectID(), true);
+			datedFolder.SetLastModified(date);
+			Assert.Equal(date.GetTimeInMilliSeconds(), datedFolder.GetLastModified().GetTimeInMilliSeconds());
+			datedFolder.UnlockObject();
 
 			// Also in b, approved; moved from a to the unclassified folder; removed; deleted.
 			catalog.AddCardToMultipleFolders(id, new[] { b.GetObjectID() }, PT_CARDREF_STATES.PT_APPROVED, false);

@@ -2127,8 +2127,9 @@ namespace com.dalrilia.server.impl.directory
                         ThrowException("Invalid date value: " + dtLastModified, PT_RESULTCODES.PT_E_INVALIDARG);
                     }
 
-                    m_dtLastModified = dtLastModified;
+                    // SetDirty(true) stamps the current time, so the given date is set after it.
                     SetDirty(true);
+                    m_dtLastModified = dtLastModified;
                 }
             }
             catch (Exception e)
