@@ -6,6 +6,7 @@ using System.Threading;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openkernel.http;
+using com.dalrilia.openkernel.impl.openhttp.core;
 using Xunit;
 
 namespace Dalrilia.Tests
@@ -288,6 +289,9 @@ namespace Dalrilia.Tests
 			}))
 			{
 				IOKHttpSession session = Service.Value.CreateHttpSession();
+				var svc = (PTOpenHttpService)Service.Value;
+				Func<long> active = () => svc.GetCounter(PTOpenHttpBaseObject.CATEGORY_NETWORK_HTTP_LEVEL, "127.0.0.1", PTOpenHttpBaseObject.COUNTER_REQUESTS_ACTIVE).GetValue();
+				long activeBefore = active();
 				IOKHttpResponse gz = Run(session, server.Url("/gz")).GetResponse();
 				Assert.Equal("compressed text, compressed text, compressed text", gz.GetBodyAsString());
 				Assert.Null(gz.GetResponseHeaders().GetHeader("Content-Encoding"));
@@ -299,6 +303,8 @@ namespace Dalrilia.Tests
 				Assert.False(fetched.GetTimings().IsResponseFromCache());
 				Assert.True(again.GetTimings().IsResponseFromCache());
 				Assert.Single(server.Requests.FindAll(r => r.Path == "/cached"));
+				// A finished request, fetched or taken from the cache, is no longer counted as active.
+				Assert.Equal(activeBefore, active());
 
 				// The waiter returns once the headers are in; the body is read as it arrives.
 				IOKHttpRequest streamed = Run(session, server.Url("/stream"), r => r.EnableStreaming(new StreamAll()));

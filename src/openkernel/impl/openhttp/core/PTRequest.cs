@@ -1417,16 +1417,16 @@ namespace com.dalrilia.openkernel.impl.openhttp.core
         private bool SetState(OKHttpRequestState newState)
         {
             // Leaving INITIALIZING counts the request as active for its host; entering a terminal
-            // state from a non-terminal one counts it as processed and touches the active counter
-            // again.
+            // state from a non-terminal one (INITIALIZING too) counts it as processed and no longer
+            // active.
             if (OKHttpRequestState.INITIALIZING == m_objRequestState)
             {
                 IncrementCounter(CATEGORY_NETWORK_HTTP_LEVEL, GetRemoteHostName(), COUNTER_REQUESTS_ACTIVE);
             }
-            else if (!m_objRequestState.IsTerminalState() && newState.IsTerminalState())
+            if (!m_objRequestState.IsTerminalState() && newState.IsTerminalState())
             {
                 IncrementCounter(CATEGORY_NETWORK_HTTP_LEVEL, GetRemoteHostName(), COUNTER_REQUESTS_PROCESSED);
-                IncrementCounter(CATEGORY_NETWORK_HTTP_LEVEL, GetRemoteHostName(), COUNTER_REQUESTS_ACTIVE);
+                DecrementCounter(CATEGORY_NETWORK_HTTP_LEVEL, GetRemoteHostName(), COUNTER_REQUESTS_ACTIVE);
             }
 
             if (OKHttpRequestState.ERROR == newState)
