@@ -152,7 +152,8 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
                     }
 
                 }
-                while (!doneReading);
+                // A request that OnReadData finished or failed has been removed, and _request with it.
+                while (!doneReading && !_removed);
             }
             catch (Exception e)
             {
