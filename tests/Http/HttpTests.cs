@@ -132,6 +132,17 @@ namespace Dalrilia.Tests
 				Assert.Equal("CONNECT 127.0.0.1:" + tls.Port + " HTTP/1.1", proxy.Requests[1].Line);
 				Assert.Equal("Basic dXNlcjpwdw==", proxy.Requests[1].Header("Proxy-Authorization"));
 				Assert.Null(tls.Requests[0].Header("Proxy-Authorization"));
+
+				// A tunnel to a port that answers in plain HTTP fails the handshake, and the selector
+				// serves the next request.
+				var plainPort = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+				plainPort.Start();
+				byte[] bad = Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+				new Thread(() => { try { while (true) using (var c = plainPort.AcceptTcpClient()) c.GetStream().Write(bad, 0, bad.Length); } catch (Exception) { } }) { IsBackground = true }.Start();
+				IOKHttpRequest failed = Run(session, "https://127.0.0.1:" + ((System.Net.IPEndPoint)plainPort.LocalEndpoint).Port + "/");
+				Assert.Equal(OKHttpRequestState.ERROR, failed.GetRequestState());
+				Assert.Equal(OKHttpRequestState.DONE, Run(Service.Value.CreateHttpSession(), server.Url("/after")).GetRequestState());
+				plainPort.Stop();
 			}
 		}
 

@@ -266,9 +266,12 @@ namespace com.dalrilia.openkernel.impl.openhttp.core.network
             // A request cancelled before this work item ran has been removed, and _request with it.
             if (_removed)
                 return;
-            AuthenticateSSL();
-            Logger.Debug("Adding read/write event to proxy SSL.");
-            _selector.AddReadWrite(_socket, this);
+            // A failed handshake has closed the socket already (NotifyError).
+            if (AuthenticateSSL())
+            {
+                Logger.Debug("Adding read/write event to proxy SSL.");
+                _selector.AddReadWrite(_socket, this);
+            }
         }
 
         ///
