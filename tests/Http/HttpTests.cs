@@ -6,6 +6,7 @@ using System.Threading;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
 using com.dalrilia.openkernel.http;
+using com.dalrilia.openkernel.impl.openhttp.core;
 using Xunit;
 
 namespace Dalrilia.Tests
@@ -131,6 +132,17 @@ namespace Dalrilia.Tests
 				Assert.Equal("CONNECT 127.0.0.1:" + tls.Port + " HTTP/1.1", proxy.Requests[1].Line);
 				Assert.Equal("Basic dXNlcjpwdw==", proxy.Requests[1].Header("Proxy-Authorization"));
 				Assert.Null(tls.Requests[0].Header("Proxy-Authorization"));
+
+				// A tunnel to a port that answers in plain HTTP fails the handshake, and the selector
+				// serves the next request.
+				var plainPort = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+				plainPort.Start();
+				byte[] bad = Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+				new Thread(() => { try { while (true) using (var c = plainPort.AcceptTcpClient()) c.GetStream().Write(bad, 0, bad.Length); } catch (Exception) { } }) { IsBackground = true }.Start();
+				IOKHttpRequest failed = Run(session, "https://127.0.0.1:" + ((System.Net.IPEndPoint)plainPort.LocalEndpoint).Port + "/");
+				Assert.Equal(OKHttpRequestState.ERROR, failed.GetRequestState());
+				Assert.Equal(OKHttpRequestState.DONE, Run(Service.Value.CreateHttpSession(), server.Url("/after")).GetRequestState());
+				plainPort.Stop();
 			}
 		}
 
@@ -288,6 +300,9 @@ namespace Dalrilia.Tests
 			}))
 			{
 				IOKHttpSession session = Service.Value.CreateHttpSession();
+				var svc = (PTOpenHttpService)Service.Value;
+				Func<long> active = () => svc.GetCounter(PTOpenHttpBaseObject.CATEGORY_NETWORK_HTTP_LEVEL, "127.0.0.1", PTOpenHttpBaseObject.COUNTER_REQUESTS_ACTIVE).GetValue();
+				long activeBefore = active();
 				IOKHttpResponse gz = Run(session, server.Url("/gz")).GetResponse();
 				Assert.Equal("compressed text, compressed text, compressed text", gz.GetBodyAsString());
 				Assert.Null(gz.GetResponseHeaders().GetHeader("Content-Encoding"));
@@ -299,6 +314,8 @@ namespace Dalrilia.Tests
 				Assert.False(fetched.GetTimings().IsResponseFromCache());
 				Assert.True(again.GetTimings().IsResponseFromCache());
 				Assert.Single(server.Requests.FindAll(r => r.Path == "/cached"));
+				// A finished request, fetched or taken from the cache, is no longer counted as active.
+				Assert.Equal(activeBefore, active());
 
 				// The waiter returns once the headers are in; the body is read as it arrives.
 				IOKHttpRequest streamed = Run(session, server.Url("/stream"), r => r.EnableStreaming(new StreamAll()));
