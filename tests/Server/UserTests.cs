@@ -462,6 +462,13 @@ namespace Dalrilia.Tests
 			Assert.Equal(3, opened.GetPosition());
 			IPTProfileSection reopened = (IPTProfileSection)sections.Open(sectionID, false);
 			Assert.Equal(new[] { phone, email }, Ids(reopened.GetProperties()));
+
+			// A stored page moved on its own keeps the new position.
+			IPTProfilePage moved = (IPTProfilePage)pages.Open(((IPTServerContext)page).GetObjectID(), true);
+			moved.SetPosition(5);
+			((IPTStorable)moved).Store();
+			((IPTServerContext)moved).UnlockObject();
+			Assert.Equal(5, ((IPTProfilePage)pages.Open(((IPTServerContext)page).GetObjectID(), false)).GetPosition());
 		}
 
 		[Fact]

@@ -128,14 +128,12 @@ namespace com.dalrilia.server.impl.users
 			}
 		}
 
-		/// <summary>
-		/// Unlike the other setters, this one does not mark the page dirty.
-		/// </summary>
 		public virtual void SetPosition(int position)
 		{
 			try
 			{
 				this.m_Position = position;
+				this.SetDirty(true);
 			}
 			catch (System.Exception ex)
 			{
