@@ -314,6 +314,8 @@ namespace Dalrilia.Tests
 			Directory.Delete(data, true);
 
 			// Single sign-on: a token from the server's generator logs the user in once.
+			// (Started at a full second, so the change below falls in the second the source was made in.)
+			System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
 			int sso = ((IPTServerContext)NewAuthSource(admin, "{0BBF2983-0825-4C6F-8D85-71681A7D2B1D}", 0)).GetObjectID();
 			string carol = NewSourceUser(admin, sso, "carol");
 			string token = PortalObjectsFactory.CreateSSOAuthTokenGenerator().GetSecureToken();
@@ -322,6 +324,14 @@ namespace Dalrilia.Tests
 			Assert.Equal(carol, session.GetSessionInfo().GetCurrentUserLoginName());
 			Assert.ThrowsAny<Exception>(() => PortalObjectsFactory.CreateSession().Connect(carol, "", token));
 			Assert.ThrowsAny<Exception>(() => Server.Connect(carol, ""));
+
+			// A changed provider takes over at the next login: the TEST provider refuses everyone.
+			IPTAuthSource changed = (IPTAuthSource)admin.GetObjectManagers(PT_CLASSIDS.PT_AUTHSOURCE_ID).Open(sso, true);
+			changed.SetProviderCLSID("TEST");
+			((IPTStorable)changed).Store();
+			((IPTServerContext)changed).UnlockObject();
+			string fresh = PortalObjectsFactory.CreateSSOAuthTokenGenerator().GetSecureToken();
+			Assert.Equal(PT_RESULTCODES.PT_E_PASSWORDINVALID, Code(() => PortalObjectsFactory.CreateSession().Connect(carol, "", fresh)));
 		}
 
 		[Fact]

@@ -44,9 +44,11 @@ namespace com.dalrilia.server.impl.users
 			}
 			int nAuthSourceID = userRow.GetInt("AuthSourceID");
 			int nUserID = userRow.GetInt("ObjectID");
-			// This is the user row's modification time. RetrieveEntry compares it with the cached
-			// entry's timestamp to decide whether to rebuild the providers.
-			long lLastModified = userRow.GetDate("LastModified").GetTimeInMilliSeconds
+			// This is the auth source's modification time, from the PTAuthSources columns the
+			// user row carries. RetrieveEntry compares it with the cached entry's timestamp to
+			// decide whether to rebuild the providers. It is read with its milliseconds, as the
+			// opened auth source gives the cached one; GetDate would drop them.
+			long lLastModified = ((XPDateTime)userRow.GetColumn("LastModified")).GetTimeInMilliSeconds
 				();
 			//  get the auth source's provider
 			CacheEntry entry = RetrieveEntry(nAuthSourceID, lLastModified, session);
