@@ -473,12 +473,34 @@ namespace Dalrilia.Tests
 			IPTProfileSection reopened = (IPTProfileSection)sections.Open(sectionID, false);
 			Assert.Equal(new[] { phone, email }, Ids(reopened.GetProperties()));
 
-			// A stored page moved on its own keeps the new position.
-			IPTProfilePage moved = (IPTProfilePage)pages.Open(((IPTServerContext)page).GetObjectID(), true);
+			// Exported, then moved on its own: the stored page keeps the new position.
+			int pageID = ((IPTServerContext)page).GetObjectID();
+			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
+			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(56, false);
+			export.InitializeForExport(package);
+			export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_PROFILEPAGE_ID, pageID, PortalObjectsFactory.CreatePropertyBag()));
+			export.EndExport();
+			IPTProfilePage moved = (IPTProfilePage)pages.Open(pageID, true);
 			moved.SetPosition(5);
 			((IPTStorable)moved).Store();
 			((IPTServerContext)moved).UnlockObject();
-			Assert.Equal(5, ((IPTProfilePage)pages.Open(((IPTServerContext)page).GetObjectID(), false)).GetPosition());
+			Assert.Equal(5, ((IPTProfilePage)pages.Open(pageID, false)).GetPosition());
+			IPTProfilePage shown = (IPTProfilePage)pages.Open(pageID, true);
+			shown.SetIsPrivate(false);
+			((IPTStorable)shown).Store();
+			((IPTServerContext)shown).UnlockObject();
+
+			// Imported again, the page takes back the position and flag of the package.
+			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(56, false);
+			import.InitializeForImport(package);
+			XPArrayList list = new XPArrayList();
+			list.Add(import.RetrieveObjectFromImportPackage(0, PT_CLASSIDS.PT_PROFILEPAGE_ID));
+			import.PerformImport(new[] { list }, false, true, false, false);
+			import.EndImport();
+			File.Delete(package);
+			opened = (IPTProfilePage)pages.Open(pageID, false);
+			Assert.Equal(3, opened.GetPosition());
+			Assert.True(opened.GetIsPrivate());
 		}
 
 		[Fact]

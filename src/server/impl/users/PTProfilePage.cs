@@ -204,8 +204,7 @@ namespace com.dalrilia.server.impl.users
 		}
 
 		/// <summary>
-		/// Only section references are read back here; without references the current sections are
-		/// kept.
+		/// Without section references the current sections are kept.
 		/// </summary>
 		public override void Import(IPTMigrationElement spME, IXPPropertyBag spMigrationConfigBag)
 		{
@@ -214,6 +213,8 @@ namespace com.dalrilia.server.impl.users
 				bool isMigrationTopLevelElement = false;
 				base.ImportBasic(spME, spMigrationConfigBag);
 				spME.BeginComplexElement("PTPROFILEPAGE", isMigrationTopLevelElement);
+				this.m_Position = MigrationHelpers.PXINT_LOAD(spME, "POSITION", this.m_Position);
+				this.m_IsPrivate = XPConvert.ToBoolean(MigrationHelpers.PXINT_LOAD(spME, "ISPRIVATE", XPConvert.ToInteger(this.m_IsPrivate)));
 				MigrationReference[] array = MigrationHelpers.PXOBJECTREFERENCEARRAY_LOAD(spME, "PT_PROFILEPAGE_SECTIONS");
 				if (array != null && array.Length > 0)
 				{
