@@ -314,6 +314,8 @@ namespace Dalrilia.Tests
 			Directory.Delete(data, true);
 
 			// Single sign-on: a token from the server's generator logs the user in once.
+			// (Started at a full second, so the change below falls in the second the source was made in.)
+			System.Threading.Thread.Sleep(1000 - DateTime.Now.Millisecond);
 			int sso = ((IPTServerContext)NewAuthSource(admin, "{0BBF2983-0825-4C6F-8D85-71681A7D2B1D}", 0)).GetObjectID();
 			string carol = NewSourceUser(admin, sso, "carol");
 			string token = PortalObjectsFactory.CreateSSOAuthTokenGenerator().GetSecureToken();
@@ -322,6 +324,14 @@ namespace Dalrilia.Tests
 			Assert.Equal(carol, session.GetSessionInfo().GetCurrentUserLoginName());
 			Assert.ThrowsAny<Exception>(() => PortalObjectsFactory.CreateSession().Connect(carol, "", token));
 			Assert.ThrowsAny<Exception>(() => Server.Connect(carol, ""));
+
+			// A changed provider takes over at the next login: the TEST provider refuses everyone.
+			IPTAuthSource changed = (IPTAuthSource)admin.GetObjectManagers(PT_CLASSIDS.PT_AUTHSOURCE_ID).Open(sso, true);
+			changed.SetProviderCLSID("TEST");
+			((IPTStorable)changed).Store();
+			((IPTServerContext)changed).UnlockObject();
+			string fresh = PortalObjectsFactory.CreateSSOAuthTokenGenerator().GetSecureToken();
+			Assert.Equal(PT_RESULTCODES.PT_E_PASSWORDINVALID, Code(() => PortalObjectsFactory.CreateSession().Connect(carol, "", fresh)));
 		}
 
 		[Fact]
@@ -462,6 +472,35 @@ namespace Dalrilia.Tests
 			Assert.Equal(3, opened.GetPosition());
 			IPTProfileSection reopened = (IPTProfileSection)sections.Open(sectionID, false);
 			Assert.Equal(new[] { phone, email }, Ids(reopened.GetProperties()));
+
+			// Exported, then moved on its own: the stored page keeps the new position.
+			int pageID = ((IPTServerContext)page).GetObjectID();
+			string package = Path.Combine(Path.GetTempPath(), Unique("package") + ".xml");
+			IPTMigrationManager export = (IPTMigrationManager)admin.OpenGlobalObject(56, false);
+			export.InitializeForExport(package);
+			export.StoreObjectInExportPackage(export.ExportObject(PT_CLASSIDS.PT_PROFILEPAGE_ID, pageID, PortalObjectsFactory.CreatePropertyBag()));
+			export.EndExport();
+			IPTProfilePage moved = (IPTProfilePage)pages.Open(pageID, true);
+			moved.SetPosition(5);
+			((IPTStorable)moved).Store();
+			((IPTServerContext)moved).UnlockObject();
+			Assert.Equal(5, ((IPTProfilePage)pages.Open(pageID, false)).GetPosition());
+			IPTProfilePage shown = (IPTProfilePage)pages.Open(pageID, true);
+			shown.SetIsPrivate(false);
+			((IPTStorable)shown).Store();
+			((IPTServerContext)shown).UnlockObject();
+
+			// Imported again, the page takes back the position and flag of the package.
+			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(56, false);
+			import.InitializeForImport(package);
+			XPArrayList list = new XPArrayList();
+			list.Add(import.RetrieveObjectFromImportPackage(0, PT_CLASSIDS.PT_PROFILEPAGE_ID));
+			import.PerformImport(new[] { list }, false, true, false, false);
+			import.EndImport();
+			File.Delete(package);
+			opened = (IPTProfilePage)pages.Open(pageID, false);
+			Assert.Equal(3, opened.GetPosition());
+			Assert.True(opened.GetIsPrivate());
 		}
 
 		[Fact]
