@@ -50,11 +50,16 @@ namespace Dalrilia.Tests
 			((IPTStorable)folder).Store();
 			((IPTServerContext)folder).UnlockObject();
 			int folderID = ((IPTServerContext)folder).GetObjectID();
+			string userName = Unique("user");
+			int userID = Users.Create(admin, userName, "pw");
+			IPTMyPages myPages = Server.Connect(userName, "pw").GetMyPages();
+			int page1 = myPages.AddPage("one", 1);
+			int page2 = myPages.AddPage("two", 1);
 			int[][] objects =
 			{
 				new[] { PT_CLASSIDS.PT_ADMIN_FOLDER_ID, folderID },
 				new[] { PT_CLASSIDS.PT_USERGROUP_ID, Store(admin, PT_CLASSIDS.PT_USERGROUP_ID, Unique("group")) },
-				new[] { PT_CLASSIDS.PT_USER_ID, Users.Create(admin, Unique("user"), "pw") },
+				new[] { PT_CLASSIDS.PT_USER_ID, userID },
 				new[] { PT_CLASSIDS.PT_AUTHSOURCE_ID, 1 },
 				new[] { PT_CLASSIDS.PT_PROPERTY_ID, Store(admin, PT_CLASSIDS.PT_PROPERTY_ID, Unique("property")) },
 				new[] { PT_CLASSIDS.PT_EXTOPERATION_ID, Store(admin, PT_CLASSIDS.PT_EXTOPERATION_ID, Unique("operation")) },
@@ -76,6 +81,8 @@ namespace Dalrilia.Tests
 			foreach (int[] o in objects)
 				if (o[0] != PT_CLASSIDS.PT_GLOBALOBJECT_ID)
 					SetDescription(admin, o[0], o[1], "changed");
+			myPages.AddPage("three", 1);
+			myPages.AddPage("four", 1);
 
 			// Imported over the same portal, each object takes back what the package holds.
 			IPTMigrationManager import = (IPTMigrationManager)admin.OpenGlobalObject(PT_GLOBALOBJECTS_MIGRATIONMANAGER, false);
@@ -94,6 +101,11 @@ namespace Dalrilia.Tests
 			foreach (int[] o in objects)
 				if (o[0] != PT_CLASSIDS.PT_GLOBALOBJECT_ID)
 					Assert.Equal("exported", Description(admin, o[0], o[1]));
+			// The user's pages beyond the package's two are deleted; the first two stay.
+			IPTQueryResult pages = myPages.QueryPages(0);
+			Assert.Equal(2, pages.RowCount());
+			Assert.Equal(page1, pages.ItemAsInt(0, 1));
+			Assert.Equal(page2, pages.ItemAsInt(1, 1));
 
 			// UUIDs and the status of the imported objects.
 			int op = objects[5][1];

@@ -1160,15 +1160,15 @@ namespace com.dalrilia.server.impl.community
 				int queryCount = myPages.RowCount();
 
 				// There are more existing pages than imported ones, so surplus temporary pages are
-				// removed. The loop counts down from index numReadPages, stops before index 0, and
-				// deletes only rows whose column 536870912 is 0.
+				// removed. The loop counts down from the last row, stops before index numReadPages
+				// and before index 0, and deletes only rows whose column 536870912 is 0.
 				if ( queryCount > numReadPages )
 				{
 					//if query count is greater than read pages then delete rows
 					//at the end of the query results that are tempororay
 					int rowsToDelete = queryCount - numReadPages;
 					int deleted = 0;
-					for (int i = numReadPages; (i > 0 && deleted < rowsToDelete); i--)
+					for (int i = queryCount - 1; (i >= numReadPages && i > 0 && deleted < rowsToDelete); i--)
 					{
 						//check for temporary columns
 						int pageTestID = myPages.ItemAsInt(i, 536870912);
