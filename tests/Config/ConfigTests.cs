@@ -6,6 +6,8 @@ using com.dalrilia.openfoundation.util;
 using com.dalrilia.openkernel.config;
 using com.dalrilia.openkernel.exceptions;
 using com.dalrilia.openkernel.factory;
+using com.dalrilia.openkernel.impl.config.providers;
+using com.dalrilia.openkernel.log;
 using Xunit;
 using static Dalrilia.Tests.ConfigFolder;
 
@@ -53,6 +55,7 @@ namespace Dalrilia.Tests
 			temp.setType(TYPES + "opentempfile");
 			temp.createSetting("tempfile:temp-file-path").setValue("/tmp/files");
 			ctx.subscribe(temp);
+			config.createComponent("added", "/added").setType(TYPES + "x");
 			config.save(root);
 
 			IOKContext again = OKConfigFactory.createConfigInstance(root).getContext("portal");
@@ -72,6 +75,29 @@ namespace Dalrilia.Tests
 			// Loaded elements go back to their own file, new ones to configuration.xml.
 			Assert.Contains("search1 (2)", File.ReadAllText(Path.Combine(root, "configuration.xml")));
 			Assert.DoesNotContain("search1 (2)", File.ReadAllText(Path.Combine(root, "sub", "search.xml")));
+			Assert.Contains("added", File.ReadAllText(Path.Combine(root, "added.xml")));
+
+			// One provider used again on another folder carries nothing over from the first.
+			string other = Write("configuration.xml", Doc("<context name=\"shop\"/>\n"));
+			Provider provider = new Provider();
+			provider.load(OKConfigFactory.createEmptyInstance("x").getConfig(), root);
+			IOKConfig shop = OKConfigFactory.createEmptyInstance("y").getConfig();
+			provider.load(shop, other);
+			Assert.Empty(shop.getContext("shop").getSubscriptions());
+			provider.save(config, root);
+			provider.save(shop, other);
+			Assert.False(File.Exists(Path.Combine(other, "added.xml")));
+		}
+
+		class Provider : ConfigXMLFileProvider
+		{
+			public Provider() : base(null) { }
+
+			protected override IOKLogger getLogger()
+			{
+				IOKLogService log = OKLogFactory.getDisabledInstance();
+				return log.GetLogger(log.GetComponent("test"), GetType());
+			}
 		}
 
 		[Fact]

@@ -252,6 +252,8 @@ namespace com.dalrilia.openkernel.impl.config.providers
                 getLogger().Info(PROV.MSG_SAVE_ROOT, sRoot);
                 m_config = config;
                 m_sRoot = sRoot;
+                // Documents read by an earlier save belong to that save's root.
+                m_xphtDOMList.Clear();
 
                 XPDirectory xpd = new XPDirectory(m_sRoot);
                 if (! xpd.Exists()) 
@@ -542,10 +544,10 @@ namespace com.dalrilia.openkernel.impl.config.providers
                 if (! xpf.Exists())
                 {
                     try {
-                        // This creates an empty file so the path exists. It is not parsed into the
-                        // DOM list; getUpdateElement creates a new document for that token, and
-                        // that document is written over the empty file.
-                        xpf.CreateText();
+                        // This creates an empty file so the path exists, and closes it again. It
+                        // is not parsed into the DOM list; getUpdateElement creates a new document
+                        // for that token, and that document is written over the empty file.
+                        xpf.CreateText().Close();
                     } 
                     catch(Exception)
                     {
@@ -1063,8 +1065,8 @@ namespace com.dalrilia.openkernel.impl.config.providers
 			XPDocument xpdNew = new XPDocument();
 			xpdNew.SetEncoding(PROV.DEFAULT_ENCODING);
 			
-			// Create the root config node.
-			XPElement eRoot = xpdNew.CreateElement(PROV.E_DOCUMENT_ELEMENT);
+			// Create the root config node, in the config namespace its xmlns attribute declares.
+			XPElement eRoot = xpdNew.CreateElementNS(PROV.NS_CONFIG, PROV.E_DOCUMENT_ELEMENT);
             eRoot.SetAttribute(PROV.NAMESPACE_ATTRIBUTE, PROV.NS_CONFIG);
             eRoot.SetAttribute(PROV.NAMESPACE_ATTRIBUTE_XSI, PROV.NS_XSI);
             xpdNew.AppendChild(eRoot);
@@ -1177,6 +1179,8 @@ namespace com.dalrilia.openkernel.impl.config.providers
                 getLogger().Info(PROV.MSG_LOAD_ROOT, sRoot);
                 m_config = config;
                 m_sRoot = sRoot;
+                // Subscriptions read by an earlier load belong to that load's config.
+                m_xpalClientList.Clear();
 
                 // Unlike save, load does not create a missing root; it throws.
                 XPDirectory xpdCurrent = new XPDirectory(m_sRoot);
