@@ -41,9 +41,13 @@ namespace Dalrilia.Tests
 			string old = Path.Combine(root, "tmp", "old~~~1000.txt");
 			File.WriteAllText(old, "x");
 			File.WriteAllText(Path.Combine(root, "tmp", "kept~~~" + later + ".txt"), "y");
+			// Not one of ours (no '.' after the separator): left alone, not indexed.
+			string odd = Path.Combine(root, "tmp", "notes~~~1000");
+			File.WriteAllText(odd, "z");
 
 			IOKResourceMgmtService svc = OKTempFileFactory.getInstance(root);
 			Assert.False(File.Exists(old));
+			Assert.True(File.Exists(odd));
 			Assert.Equal(later, svc.GetTempFile("kept", "txt").GetExpirationTime());
 
 			// A new file gets a day from now, and lives through the daemon's next scan.
@@ -85,6 +89,9 @@ namespace Dalrilia.Tests
 			IOKResourceMgmtService svc = OKTempFileFactory.getInstance(NewRoot());
 			long later = Now() + 3600000;
 			Assert.ThrowsAny<OKException>(() => svc.CreateTempFile("a~~~b", "txt", later));
+			// A directory can't be imported; nothing is indexed.
+			Assert.ThrowsAny<OKException>(() => svc.ImportTempFile(Path.GetTempPath(), "dir", "bin", later));
+			Assert.Null(svc.GetTempFile("dir", "bin"));
 
 			IOKTempFile first = svc.CreateTempFile("page", "html", later);
 			// Until the first one is written, the name may be handed out again.

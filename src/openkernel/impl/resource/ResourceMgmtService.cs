@@ -241,9 +241,12 @@ namespace com.dalrilia.openkernel.impl.resource
 				// Copy the file over
 				try
 				{
-					// Copy's false result is ignored; only an XPException is reported as a failed
-					// import, yet the file is still indexed below after a false return.
-					Copy(importFileName, physicalTempFileName);
+					// A false result (no such source file, or a directory) is reported as a failed
+					// import like any other copy error, and nothing is indexed.
+					if (Copy(importFileName, physicalTempFileName) == false)
+					{
+						throw new XPIOException("Cannot copy '" + importFileName + "'");
+					}
 				}
 				catch (XPException ex)
 				{
@@ -330,9 +333,12 @@ namespace com.dalrilia.openkernel.impl.resource
                             }
 
                             long iExpiration = (-1);
-                            // With no '.' after the separator, pos is -1 here, so this Substring
-                            // call gets a length of -1 and the file is skipped through the catch
-                            // below only if that call throws an XPException.
+                            // A name with no '.' after the separator is not one of ours and is
+                            // skipped like a name without the separator.
+                            if (pos == -1)
+                            {
+                                continue;
+                            }
                             fileName = XPStringUtility.Substring(fileName, 0, pos);
 
                             try
@@ -515,9 +521,16 @@ namespace com.dalrilia.openkernel.impl.resource
             // hour-long sleep early.
             while (m_DaemonIsRunning == true)
             {
-                // The scan both deletes expired files and re-indexes live ones; an exception
-                // thrown here ends the daemon thread.
-                ScanTempfileRepository();
+                // The scan both deletes expired files and re-indexes live ones; a failed scan is
+                // logged and the next pass tries again.
+                try
+                {
+                    ScanTempfileRepository();
+                }
+                catch (XPException e)
+                {
+                    m_logger.Error(e, "Failed to scan temp file repository");
+                }
                 try
                 {
                     XPThread.Sleep(m_DaemonUpdateInterval);
