@@ -274,6 +274,9 @@ namespace Dalrilia.Tests
 				using (System.Security.Cryptography.SHA1 sha = System.Security.Cryptography.SHA1.Create())
 					location.Write("PTC_SIGNATURE", BitConverter.ToString(sha.ComputeHash(File.ReadAllBytes(page))).Replace("-", ""));
 				Assert.Contains("Not Modified status code", Assert.ThrowsAny<Exception>(() => source.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
+				// A repository that cannot be reached fails every try: the import fails with the connection error.
+				IPTDataSource down = SoapSource(admin, "http://127.0.0.1:1/");
+				Assert.Contains("SOAP call failed", Assert.ThrowsAny<Exception>(() => down.ImportDocument(location, type, catalog.CreateCard(), true, null)).Message);
 				catalog.DeleteCards(new[] { card.GetObjectID() });
 			}
 			Directory.Delete(data, true);

@@ -195,8 +195,7 @@ namespace com.dalrilia.server.impl.directory.providers
         /// <summary>
         /// Invokes the service up to RETRY_FAILED_SOAP_CONNECT_X_TIMES times. Only a PTException
         /// with error code -2147201112 is retried, after a 300 ms pause; any other exception is
-        /// rethrown immediately. If every try fails with that code, the method returns with no
-        /// exception.
+        /// rethrown immediately. If every try fails with that code, the last one is rethrown.
         /// </summary>
         public static void TryTryAgain(PTWebService service, ISOAPEnvelope env, string url, string action, IOKHttpSession http)
         {
@@ -226,7 +225,7 @@ namespace com.dalrilia.server.impl.directory.providers
                                 , 282611);
                         }
                         com.dalrilia.server.marshalers.PTException pte = (com.dalrilia.server.marshalers.PTException)e;
-                        if (pte.GetErrorCode() == -2147201112)
+                        if (pte.GetErrorCode() == -2147201112 && ntries < RETRY_FAILED_SOAP_CONNECT_X_TIMES)
                         {
                             XPThread.Sleep(300);
                         }
