@@ -90,6 +90,14 @@ namespace Dalrilia.Tests
 				string path = folder.GetPath();
 				Assert.Equal(new Dictionary<int, string> { { folderID, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID));
 				Assert.Equal(new Dictionary<int, string> { { 987650, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGCARD_ID));
+
+				// A second basic query on a request keeps its field list: the name field, not the description.
+				string described = Unique("ibis");
+				IndexedFolder(admin, "Folder " + Unique("ibis"), "About " + described);
+				Assert.Equal(1, admin.GetSearchRequest().Search(admin.GetSearchRequest().CreateBasicQuery(described, null)).GetResultsReturned());
+				IPTSearchRequest request = admin.GetSearchRequest();
+				Assert.Equal(1, request.Search(request.CreateBasicQuery(word, "PT1")).GetResultsReturned());
+				Assert.Equal(0, request.Search(request.CreateBasicQuery(described, "PT1")).GetResultsReturned());
 			}
 		}
 
@@ -104,11 +112,11 @@ namespace Dalrilia.Tests
 		}
 
 		/// <summary>A new catalog folder, indexed as it is stored.</summary>
-		private static int IndexedFolder(IPTSession admin, string name)
+		private static int IndexedFolder(IPTSession admin, string name, string description = "folder for the search tests")
 		{
 			IPTFolder folder = admin.GetCatalog().CreateFolder(1);
 			folder.SetName(name);
-			folder.SetDescription("folder for the search tests");
+			folder.SetDescription(description);
 			folder.SetSettings(PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE, 1);
 			folder.Store();
 			folder.UnlockObject();

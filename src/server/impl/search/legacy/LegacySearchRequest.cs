@@ -1464,10 +1464,9 @@ namespace com.dalrilia.server.impl.search.legacy
 		 * returns a weighted field list, or null if no field could be parsed
 		 */
 	    private IPTSWeightedFieldList parseSearchFieldString(string searchFields) {
-			// When fields were already parsed, this returns null, and the caller then overwrites
-			// the stored list with that null.
+			// When fields were already parsed, the stored list is returned and kept.
 			if(_defaultBasicSearch !=null && _defaultBasicSearch.getSize()>0){
-				return null;
+				return _defaultBasicSearch;
 			}
 
 			IPTSPortalCollection portalCollection = _factory.PortalCollection();
