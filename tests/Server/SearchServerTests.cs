@@ -91,6 +91,17 @@ namespace Dalrilia.Tests
 				Assert.Equal(new Dictionary<int, string> { { folderID, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID));
 				Assert.Equal(new Dictionary<int, string> { { 987650, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGCARD_ID));
 
+				// A relative time is minutes from now: the folder and card indexed just now were modified in the last five minutes.
+				IPTSearchFactory f = admin.GetSearchFactory();
+				foreach (IPTSQuery recent in new[] { f.createComparisonQuery(f.PortalCollection().LastModified(), PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT, -5f),
+					f.createComparisonQuery(f.PortalCollection().LastModified(), PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT, -5L) })
+				{
+					IPTSQueryRequest req = f.createQueryRequest();
+					req.setQuery(word);
+					req.restrictTo(recent);
+					Assert.Equal(2, req.execute().getTotalCount());
+				}
+
 				// A second basic query on a request keeps its field list: the name field, not the description.
 				string described = Unique("ibis");
 				IndexedFolder(admin, "Folder " + Unique("ibis"), "About " + described);

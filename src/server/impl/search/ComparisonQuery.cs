@@ -140,9 +140,9 @@ namespace com.dalrilia.server.impl.search
 
                 long nowInMillis = new XPDateTime().GetTimeInMilliSeconds();
 
-                // The float offset is converted to long and added to the current millisecond time.
-                // For example, now plus -60000 gives a point one minute earlier.
-                _dateValue = new XPDateTime(nowInMillis + XPConvert.ToLong(comparisonValue));
+                // The float offset in minutes is converted to milliseconds and added to the current
+                // millisecond time. For example, now plus -1 gives a point one minute earlier.
+                _dateValue = new XPDateTime(nowInMillis + XPConvert.ToLong(comparisonValue * 60000));
             }
             else
             {
@@ -230,9 +230,9 @@ namespace com.dalrilia.server.impl.search
 
                 long nowInMillis = new XPDateTime().GetTimeInMilliSeconds();
 
-                // The offset is added to the current time in milliseconds, so the date is fixed
-                // when the query is built rather than when it runs.
-                _dateValue = new XPDateTime(nowInMillis + comparisonValue);
+                // The offset in minutes is added to the current time in milliseconds, so the date
+                // is fixed when the query is built rather than when it runs.
+                _dateValue = new XPDateTime(nowInMillis + comparisonValue * 60000);
             }
             else
             {
