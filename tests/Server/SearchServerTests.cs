@@ -109,7 +109,32 @@ namespace Dalrilia.Tests
 				IPTSearchRequest request = admin.GetSearchRequest();
 				Assert.Equal(1, request.Search(request.CreateBasicQuery(word, "PT1")).GetResultsReturned());
 				Assert.Equal(0, request.Search(request.CreateBasicQuery(described, "PT1")).GetResultsReturned());
+
+				// A query that runs, and one that fails on its syntax, both give back their connection
+				// (one not given back stays open until the collector finalizes it).
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+				long open = Connections();
+				Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID);
+				for (int i = 0; i < 3; i++)
+				{
+					IPTSQueryRequest bad = f.createQueryRequest();
+					bad.setQuery(word + " )");
+					Assert.ThrowsAny<com.dalrilia.server.search.exceptions.PTSSyntaxException>(() => bad.execute());
+				}
+				for (int i = 0; i < 10 && Connections() > open; i++)
+					System.Threading.Thread.Sleep(20);
+				Assert.True(Connections() <= open);
 			}
+		}
+
+		/// <summary>The connections the search server has open, besides the one that asks.</summary>
+		private static long Connections()
+		{
+			com.dalrilia.openkernel.search.ISearchService s = InternalSession.GetSearchService();
+			com.dalrilia.openkernel.search.ISearchConnection con = s.GetSingleHostConFactory("127.0.0.1", 15250).GetConnection();
+			try { return s.CreateStatusRequest(con).Execute().GetConnections() - 1; }
+			finally { con.Close(); }
 		}
 
 		private static void IndexCard(IPTSession admin, int cardID, string name)

@@ -335,10 +335,11 @@ namespace com.dalrilia.server.impl.search
                     new PTSException("Failed to initialize OpenKernelSearch", E_FAIL),
                     logger);
             }
+            ISearchConnection connection = null;
+            ISearchQueryRequest queryRequest = null;
 	    try
 	    {
                 // Create a connection
-                ISearchConnection connection = null;			
                 connection = connectionFactory.GetConnection();
 		
                 // If the user wants a short connection timeout, set one on the connection
@@ -350,7 +351,7 @@ namespace com.dalrilia.server.impl.search
 		// Create a submittable query object and an empty query request object, then populate
 		// the request with the various bits of query information
                 ISearchQuery query = makeSecuredQuery(okSearch);
-                ISearchQueryRequest queryRequest = okSearch.CreateQueryRequest(connection, query);
+                queryRequest = okSearch.CreateQueryRequest(connection, query);
 
 		// A null list means lookup found no usable fields, so no field alias is set and the
 		// server's own default fields apply.
@@ -577,10 +578,6 @@ namespace com.dalrilia.server.impl.search
                 eventDispatcher.onAfterQuery(new PTSQueryEvent(this, queryRequest, okResponse));
 		logger.Info("SQueryRequest.execute() completed query execution");
 
-		// We're done with the query object, so free it now so we don't accumulate memory
-		// stuck in the system.
-                queryRequest.Free();
-
 		results = new SQueryResponse(_session, okSearch,
 		    okResponse, _language, internalGroupByField, groupingAnalysis, 
 		    this);
@@ -661,6 +658,19 @@ namespace com.dalrilia.server.impl.search
 		    new PTSInvalidSearchException(e, "Unknown exception in OpenKernelSearch: " +
 			PTSearchHelper.MakeExceptionMessage(e)),
 		    logger);
+	    }
+	    finally
+	    {
+		// We're done with the query object and the connection, so free them now, whether the
+		// query ran or failed, so we don't accumulate memory stuck in the system.
+		if (null != queryRequest)
+		{
+		    queryRequest.Free();
+		}
+		if (null != connection)
+		{
+		    connection.Close();
+		}
 	    }
 
 	    return results;
