@@ -90,7 +90,51 @@ namespace Dalrilia.Tests
 				string path = folder.GetPath();
 				Assert.Equal(new Dictionary<int, string> { { folderID, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID));
 				Assert.Equal(new Dictionary<int, string> { { 987650, path } }, Find(admin, word, PT_CLASSIDS.PT_CATALOGCARD_ID));
+
+				// A relative time is minutes from now: the folder and card indexed just now were modified in the last five minutes.
+				IPTSearchFactory f = admin.GetSearchFactory();
+				foreach (IPTSQuery recent in new[] { f.createComparisonQuery(f.PortalCollection().LastModified(), PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT, -5f),
+					f.createComparisonQuery(f.PortalCollection().LastModified(), PT_FILTEROPS.PT_FILTEROP_RELATIVE_GT, -5L) })
+				{
+					IPTSQueryRequest req = f.createQueryRequest();
+					req.setQuery(word);
+					req.restrictTo(recent);
+					Assert.Equal(2, req.execute().getTotalCount());
+				}
+
+				// A second basic query on a request keeps its field list: the name field, not the description.
+				string described = Unique("ibis");
+				IndexedFolder(admin, "Folder " + Unique("ibis"), "About " + described);
+				Assert.Equal(1, admin.GetSearchRequest().Search(admin.GetSearchRequest().CreateBasicQuery(described, null)).GetResultsReturned());
+				IPTSearchRequest request = admin.GetSearchRequest();
+				Assert.Equal(1, request.Search(request.CreateBasicQuery(word, "PT1")).GetResultsReturned());
+				Assert.Equal(0, request.Search(request.CreateBasicQuery(described, "PT1")).GetResultsReturned());
+
+				// A query that runs, and one that fails on its syntax, both give back their connection
+				// (one not given back stays open until the collector finalizes it).
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+				long open = Connections();
+				Find(admin, word, PT_CLASSIDS.PT_CATALOGFOLDER_ID);
+				for (int i = 0; i < 3; i++)
+				{
+					IPTSQueryRequest bad = f.createQueryRequest();
+					bad.setQuery(word + " )");
+					Assert.ThrowsAny<com.dalrilia.server.search.exceptions.PTSSyntaxException>(() => bad.execute());
+				}
+				for (int i = 0; i < 10 && Connections() > open; i++)
+					System.Threading.Thread.Sleep(20);
+				Assert.True(Connections() <= open);
 			}
+		}
+
+		/// <summary>The connections the search server has open, besides the one that asks.</summary>
+		private static long Connections()
+		{
+			com.dalrilia.openkernel.search.ISearchService s = InternalSession.GetSearchService();
+			com.dalrilia.openkernel.search.ISearchConnection con = s.GetSingleHostConFactory("127.0.0.1", 15250).GetConnection();
+			try { return s.CreateStatusRequest(con).Execute().GetConnections() - 1; }
+			finally { con.Close(); }
 		}
 
 		private static void IndexCard(IPTSession admin, int cardID, string name)
@@ -104,11 +148,11 @@ namespace Dalrilia.Tests
 		}
 
 		/// <summary>A new catalog folder, indexed as it is stored.</summary>
-		private static int IndexedFolder(IPTSession admin, string name)
+		private static int IndexedFolder(IPTSession admin, string name, string description = "folder for the search tests")
 		{
 			IPTFolder folder = admin.GetCatalog().CreateFolder(1);
 			folder.SetName(name);
-			folder.SetDescription("folder for the search tests");
+			folder.SetDescription(description);
 			folder.SetSettings(PT_FOLDER_SETTINGS.PT_FOLDER_INDEXONSTORE, 1);
 			folder.Store();
 			folder.UnlockObject();
