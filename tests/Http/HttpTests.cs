@@ -134,11 +134,12 @@ namespace Dalrilia.Tests
 				Assert.Null(tls.Requests[0].Header("Proxy-Authorization"));
 
 				// A tunnel to a port that answers in plain HTTP fails the handshake, and the selector
-				// serves the next request.
+				// serves the next request. The port answers the handshake's first bytes, as an HTTP server
+				// answers a request: a server that spoke first could reach the client with the tunnel's reply.
 				var plainPort = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 				plainPort.Start();
 				byte[] bad = Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-				new Thread(() => { try { while (true) using (var c = plainPort.AcceptTcpClient()) c.GetStream().Write(bad, 0, bad.Length); } catch (Exception) { } }) { IsBackground = true }.Start();
+				new Thread(() => { try { while (true) using (var c = plainPort.AcceptTcpClient()) { c.GetStream().Read(new byte[4096], 0, 4096); c.GetStream().Write(bad, 0, bad.Length); } } catch (Exception) { } }) { IsBackground = true }.Start();
 				IOKHttpRequest failed = Run(session, "https://127.0.0.1:" + ((System.Net.IPEndPoint)plainPort.LocalEndpoint).Port + "/");
 				Assert.Equal(OKHttpRequestState.ERROR, failed.GetRequestState());
 				Assert.Equal(OKHttpRequestState.DONE, Run(Service.Value.CreateHttpSession(), server.Url("/after")).GetRequestState());
